@@ -1,0 +1,53 @@
+namespace BrivaRix.Common.Managers.Rooms
+{
+    using System;
+    using System.Threading.Tasks;
+    using Evtero.Scene;
+    using Monosyne.SceneV2.Widgets;
+    using Monosyne.SceneV2.Widgets.Define;
+    using Slots.Common.Helpers.Logging;
+    using Slots.Common.Lobby.Model;
+    using Slots.Common.Lobby.Model.Games;
+    using Screens;
+    using System.Collections.Generic;
+    using Evtero.Graphics;
+    using Screens.Lobby.Rooms;
+    using Screens.Popups;
+    using ScenePath;
+    using Slots.Common.CrashReport;
+    using Slots.Common.Lobby;
+    using Slots.Common.LuaGameInfo;
+    using Client.Common;
+    using XLog;
+    using Monosyne.SceneV2.Nodes.Resources;
+    using Screens.LuaGameInfo;
+    using Monosyne.Font;
+    using Lobby;
+    using Screens.Lobby;
+
+    /// <summary>
+    /// Init must run before the other members are used. The extraRoomPlaceholder scene object is
+    /// where any extra room is placed.
+    /// </summary>
+    public interface IRoomsManager : IDisposable
+    {
+        SceneObject MarketingAreaHolder { get; }
+
+        void Init(IGameIconFactory gameIconFactory, IEnumerable<GameSubType> gamesInfo, LobbyMode lobbyMode, bool featuredMachineSupported, bool goldenRoomSupported, string marketingAreaType, SceneObject extraRoomPlaceholder);
+        
+        Task<bool> UpdateRoomsInfo(IViewContext screen);
+        Task<bool> OpenRoom(RoomName roomName, IViewContext screen);
+
+        RoomName GetRoomNameByRoomId(int roomId);
+
+        List<RoomName> GetRoomNames();
+
+        int GetRoomIdByName(RoomName roomName);
+
+        /// <summary>
+        /// The collections are passed by ref, so the implementation may fill or swap them, and
+        /// callers must not keep old references to them.
+        /// </summary>
+        void BuildRooms(ref List<SceneObject> gamesPages, ref List<LobbyRoom> lobbyRooms, ref Dictionary<int, Button> icons);
+    }
+}

@@ -1,0 +1,13 @@
+namespace BrivaRix.Common.Managers
+{
+    public enum TooltipType
+    {
+        DoubleXpInfo,
+
+        Menu,
+        
+        DepositBoxInitial,
+
+        DoubleXpOnMaxBet
+    }
+}

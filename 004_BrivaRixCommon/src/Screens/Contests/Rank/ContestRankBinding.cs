@@ -1,0 +1,42 @@
+using System;
+using Caesarslots.Common.Screens.Contests.Rank;
+using BrivaRix.Common.Screens.Contests.Data;
+using BrivaRix.Common.Screens.Popups;
+using Evtero;
+using Evtero.Content;
+using Evtero.Graphics;
+using Monosyne.MVC;
+using Evtero.Scene;
+using Monosyne.SceneV2.Widgets;
+using It = BrivaRix.Common.Screens.Contests.Data.ContestRankItemData;
+
+namespace BrivaRix.Common.Screens.Contests.Rank
+{
+    /// <summary>
+    /// Binds the contest rank list and loads player avatars from the web for items of ImageSize.
+    /// </summary>
+    class ContestRankBinding : SimpleDataViewBindingWithWebImage<ContestRankItem, It>
+    {
+        private readonly IContentManager _contentManager;
+
+        public ContestRankBinding(IContentManager contentManager) : base(Static.Game, 3, 1)
+        {
+            _contentManager = contentManager;
+        }
+
+        protected override void SetDataOverride(ContestRankItem sceneItem, It data, Index index)
+        {
+            sceneItem.SetData(data, GetWebImage(index));
+        }
+
+        protected override ContestRankItem CreateSceneItem()
+        {
+            return new ContestRankItem(_contentManager);
+        }
+
+        protected override string GetUri(It model)
+        {
+            return model.GetAvatarUri(ImageSize);
+        }
+    }
+}

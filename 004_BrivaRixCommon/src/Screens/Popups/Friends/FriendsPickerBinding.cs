@@ -1,0 +1,58 @@
+using System;
+using BrivaRix.Common.Stages.Lobby.Friends;
+using Evtero;
+using Evtero.Content;
+using Evtero.Graphics;
+using Monosyne.MVC;
+using Slots.Common;
+using Slots.Common.Authentication.SocialNetwork;
+
+namespace BrivaRix.Common.Screens.Popups.Friends
+{
+    /// <summary>
+    /// Binds checkbox-wrapped friends to picker rows; the selection is kept on the CheckboxItem,
+    /// not on the row.
+    /// </summary>
+    public class FriendsPickerBinding : SimpleDataViewBindingWithWebImage<FriendsPickerItem, CheckboxItem<SocialNetworkFriend>>
+    {
+        private readonly IContentManager _contentManager;
+
+        public FriendsPickerBinding(SlotsGame game, IContentManager contentManager)
+            :base(game, 4, 2)
+        {
+            IsAsync = true;
+            _contentManager = contentManager;
+        }
+
+        protected override void SetDataOverride(FriendsPickerItem friendItem, CheckboxItem<SocialNetworkFriend> score, Index idx)
+        {
+            SpriteFrameSheet frameSheet = GetWebImage(idx);
+            friendItem.SetData(score, frameSheet, idx);
+        }
+
+        protected override FriendsPickerItem CreateSceneItem()
+        {
+            return new FriendsPickerItem(_contentManager);
+        }
+
+        protected override string GetUri(CheckboxItem<SocialNetworkFriend> model)
+        {
+            return model.Data.GetAvatarUri(ImageSize);
+        }
+    }
+
+    /// <summary>
+    /// Wraps a model with a checked flag that outlives row recycling, since rows are reused while
+    /// scrolling.
+    /// </summary>
+    public class CheckboxItem<T>
+    {
+        public CheckboxItem(T item)
+        {
+            Data = item;
+        }
+
+        public bool IsChecked { get; set; }
+        public T Data { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace BrivaRix.Common.Screens.Popups
+{
+    /// <summary>
+    /// Close is 0, the default result.
+    /// </summary>
+    public enum InsufficientFundsPopupResult
+    {
+        Close,
+        BuyCoins,
+        Play
+    }
+}

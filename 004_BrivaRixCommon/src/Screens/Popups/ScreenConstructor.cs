@@ -1,0 +1,13 @@
+namespace BrivaRix.Common.Screens.Popups
+{
+    /// <summary>
+    /// A bit flag set: Both is both flags combined. There is no member for zero.
+    /// </summary>
+    [System.Flags]
+    public enum ScreenConstructor
+    {
+        SelfCreatedCM = 1,
+        SharedCM = 2,
+        Both = SelfCreatedCM | SharedCM
+    }
+}

@@ -1,0 +1,13 @@
+namespace BrivaRix.Common.Screens.Popups
+{
+    /// <summary>
+    /// Close is 0, the default result.
+    /// </summary>
+    public enum SettingsPopupResultType
+    {
+        Close,
+        ConnectToFacebook,
+        AccountRestore,
+        Logout
+    }
+}

@@ -1,0 +1,7 @@
+namespace Plugin.Common.Minigame.Common
+{
+	public interface IRotateable
+	{
+		float Angle { get; set; }
+	}
+}

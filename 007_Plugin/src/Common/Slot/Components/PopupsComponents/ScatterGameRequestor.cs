@@ -1,0 +1,46 @@
+using System.Threading.Tasks;
+
+using Evtero;
+using Evtero.Content;
+using Monosyne.SceneV2;
+using Monosyne.SceneV2.Resource;
+using Monosyne.SceneV2.Widgets;
+
+using Slots.Common.Plugin.Command;
+using Slots.Common.Configs.Layout;
+using Slots.Common.Plugin.Model;
+
+using ReelsEngine.BaseGame.ReelNetAPI;
+
+using Plugin.VideoSlot.Core;
+using Evtero.Scene;
+
+using XLog;
+using Evtero.Entities;
+using Monosyne.Actions;
+using System.Runtime.CompilerServices;
+using Plugin.VideoSlot.Core.Model;
+using Plugin.Common.Slot.Slot.LoadContext;
+
+namespace Plugin.Common.Slot.Components.PopupsComponents
+{
+    /// <summary>
+    /// Adapts a ScatterGameRequestAsync delegate to IScatterGameRequestor; the selection is passed
+    /// through unchanged.
+    /// </summary>
+    public class ScatterGameRequestor : IScatterGameRequestor
+    {
+        private readonly ScatterGameRequestAsync _requestor;
+
+        public ScatterGameRequestor(ScatterGameRequestAsync requestor)
+        {
+            _requestor = requestor;
+        }
+
+        public Task<ScatterResponse> SendScatterRequestAsync(int selection)
+        {
+            return _requestor(selection);
+        }
+    }
+
+}

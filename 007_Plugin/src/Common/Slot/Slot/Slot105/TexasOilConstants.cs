@@ -1,0 +1,13 @@
+namespace Plugin.Common.Slot.Slot.Slot105
+{
+	class TexasOilConstants
+	{
+		public const int WILD_ICON_INDEX = 2;
+		/// <summary>
+		/// An icon above MAX_ORIGINAL_ICON_INDEX maps back by this offset, so 19 becomes 11.
+		/// </summary>
+		public const int ICON_OFFSET = 8;
+		public const int MAX_ORIGINAL_ICON_INDEX = 10;
+		public const int FEATURED_WILD_ICON_INDEX = 19;
+	}
+}

@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+using Plugin.Common.Slot.Slot.Common.LineModel;
+using ReelsEngine.Lines;
+using Evtero.Scene;
+using Evtero.Content;
+using Evtero.Graphics;
+using ReelsEngine.BaseGame;
+using ReelsEngine.BaseGame.ReelNetAPI;
+using Plugin.Common.Slot.Renvatra;
+
+namespace Plugin.Common.Slot.Slot.Slot70
+{
+    class TigerLineModelProvider : NWaysLineModelProvider
+    {
+        protected override ILineModel CreateModel(PolylineSheet lines, PolylineSheet symbolBounds, PolylineSheet colorMap)
+        {
+            // Passes icon 3 as the excluded list, the same id the builder component leaves without
+            // an outline. The paylines sheet is not passed on.
+            return new NoWinLinesLineModel(
+                symbolBounds,
+                colorMap,
+                LineWidth,
+                new List<int>() { 3 });
+        }
+    }
+}

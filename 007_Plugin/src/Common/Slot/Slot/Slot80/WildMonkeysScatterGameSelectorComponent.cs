@@ -1,0 +1,33 @@
+using ReelsEngine;
+using ReelsEngine.BaseGame.ReelNetAPI;
+using ReelsEngine.BaseGame;
+using Evtero;
+using Monosyne.Actions;
+using Evtero.Content;
+using Evtero.Entities;
+using Evtero.Scene;
+using Monosyne.SceneV2;
+using Monosyne.SceneV2.Widgets;
+using Evtero.States;
+using BrivaRix.Common.Utils;
+
+namespace Plugin.Common.Slot.Slot.Slot80
+{
+    internal class WildMonkeysScatterGameSelectorComponent : Common.Slot.ScatterGameSelector.ScatterGameSelectorComponent
+    {
+        /// <summary>
+        /// Buttons are found as "item_0", "item_1" and so on. The total feature value is passed in
+        /// the popup's totalBet slot.
+        /// </summary>
+        protected override Common.Slot.ScatterGameSelector.AbstractScatterPopup CreateScatterPopup()
+        {
+            var dto = new Common.Slot.ScatterGameSelector.ScatterPopupConfigurationDto
+            {
+                ButtonNamePattern = "item_{0}",
+                Fade = .8f
+            };
+
+            return new WildMonkeysScatterPopup(_scatterGameRequest, _contentManager, _builder, _gameFeatureManager.TotalFeatureValue, dto);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Plugin
+{
+	/// <summary>
+	/// Carries no arguments; subscribers learn only that the event happened.
+	/// </summary>
+	public delegate void FiveInRowEvent();
+}

@@ -1,0 +1,11 @@
+namespace Plugin.VideoSlot
+{
+	/// <summary>
+	/// Names of icon animations.
+	/// </summary>
+	public enum AnimationState
+	{
+		flip,
+		Wild
+	}
+}

@@ -1,0 +1,26 @@
+using ValvoRix.Infrastructure.Sound;
+using Evtero;
+using Monosyne.Actions;
+using Evtero.Content;
+using Evtero.Graphics;
+using Evtero.Scene;
+
+using Content = Evtero.Content;
+using Slots.Common.Plugin.Model;
+using Slots.Common;
+using Color = Evtero.Graphics.Color;
+using Plugin.Common;
+
+namespace Plugin.VideoSlot
+{
+    /// <summary>
+    /// Slot variant that adds nothing to the base Slot behaviour.
+    /// </summary>
+    class Slot31 : Slot
+    {
+        public Slot31(SlotsGame game, Content.IContentManager commonContentManager)
+            : base(game, commonContentManager)
+        {
+        }
+    }
+}

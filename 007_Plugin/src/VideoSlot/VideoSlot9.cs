@@ -1,0 +1,32 @@
+using ValvoRix.Infrastructure.Sound;
+using ValvoRix.Infrastructure.State;
+using ValvoRix.Windows.ControlLibrary.Slot;
+using Evtero;
+using Monosyne.Actions;
+using Monosyne.Android.Logging;
+using Evtero.Scene;
+using Evtero.Scene.Components;
+using Evtero.Scene.Resource;
+using Plugin.Windows.Plugins.HelpPage;
+using Slots.Common;
+using Slots.Common.DeviceInfo;
+using Slots.Common.Plugin;
+
+namespace Plugin.VideoSlot
+{
+    /// <summary>
+    /// Slot variant 9; it only supplies its own reel layout through Slot9 and keeps every base
+    /// behavior.
+    /// </summary>
+    public class VideoSlot9 : VideoSlotPlugin
+    {
+        public VideoSlot9(GameService gameService, UserSettings userSettings, GameSession gameSession): base(9, gameService, userSettings , gameSession, false)
+        {
+        }
+
+        protected override Slot CreateSlot(SlotsGame game, Evtero.Content.IContentManager commonContentManager)
+        {
+            return new Slot9(game, commonContentManager);
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Evtero.Graphics
+{
+	/// <summary>
+	/// Placement and transform of a mask texture sampled through ProgramSamplers.MaskSampler.
+	/// </summary>
+	public struct MaskParameters
+	{
+		public Vector2D MaskTexCoord;
+		public Vector2D MaskTexCoordScale;
+		public Vector2D MaskPosition;
+		public Vector2D MaskOrigin;
+		public Matrix2D MaskMatrix;
+	}
+}

@@ -1,0 +1,65 @@
+namespace Evtero.Graphics
+{
+	public class YUVConversion : Effect, IYUVConversion
+	{
+		
+		public YUVConversion (RenderSupport renderSupport)
+			: base (renderSupport, typeof(IYUVConversion))
+		{
+			
+		}
+		
+		
+		#region IYUVConversion implementation
+		public Texture2D U { get; set; } 
+	
+		public Texture2D V { get; set; }
+		
+		public Texture2D A { get; set; }
+		#endregion
+		
+		public Vector2D UVTexCoordScale { get; set; }
+		
+		public override void Begin ()
+		{
+			// Slot 0 holds the brightness plane, and its texture defines pick the program variant.
+			ProgramDefines defines = 
+				AbstractProgram.GetTextureDefines (Device.Textures [0]) | ProgramDefines.YuvTexturing;
+				
+			if (A != null)
+				defines |= ProgramDefines.YuvAlpha;
+				
+			var program = GetProgram<IDefaultProgram> ((ulong)defines);
+			Device.Program =  program;
+			
+			// Slot 4 is bound only with alpha, so End clears it anyway.
+			if (A != null)
+				Device.Textures [4] = A;
+			
+			Device.Textures [2] =  U;
+			Device.Textures [3] = V;
+			program.TexFixVector = UVTexCoordScale;
+		}
+		
+		/// <summary>
+		/// Clears every slot Begin may have set, so planes never leak into the next effect.
+		/// </summary>
+		public override void End ()
+		{
+			Device.Textures [2] = null;
+			Device.Textures [3] = null;
+			Device.Textures [4] = null;
+			Device.Program = null;
+			
+		}
+		
+		/// <summary>
+		/// Plane identity, not contents, decides equality.
+		/// </summary>
+		public override bool Equals (Effect other)
+		{
+			var o = other as YUVConversion;
+			return ((object)o != null) && ((object)U == (object)o.U) && ((object)V == (object)o.V) && ((object)A == (object)o.A);
+		}
+	}
+}

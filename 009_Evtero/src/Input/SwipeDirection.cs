@@ -1,0 +1,14 @@
+namespace Evtero.Input
+{
+	/// <summary>
+	/// Swipe direction.
+	/// </summary>
+	public enum SwipeDirection
+	{
+		Left,
+		Right,
+		Up,
+		Down,
+		Unknown
+	}
+}
