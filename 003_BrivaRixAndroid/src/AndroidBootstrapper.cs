@@ -9,7 +9,7 @@ using BrivaRix.Common.Managers.TotalRewardSocial;
 using Core;
 using Core.Network;
 using Evtero;
-using Monosyne.Android;
+using Evtero.Android;
 using Slots.Android;
 using Slots.Android.Notifications;
 using Slots.Common;

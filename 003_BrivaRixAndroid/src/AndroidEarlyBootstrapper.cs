@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Android.App;
 using BRITEVEX.Android.Common;
-using Monosyne.Android;
+using Evtero.Android;
 using XLog;
 using XLog.Android.Targets;
 using XLog.NET.Targets;

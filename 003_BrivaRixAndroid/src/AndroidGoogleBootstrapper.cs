@@ -7,7 +7,7 @@ using Slots.Common.Network;
 using Slots.Common.Config;
 using Slots.Android.Managers;
 using Slots.Common.Managers;
-using Monosyne.Android;
+using Evtero.Android;
 using Slots.Common.Authentication;
 using Slots.Common;
 using BrivaRix.Common;

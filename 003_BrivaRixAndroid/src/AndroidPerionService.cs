@@ -7,7 +7,7 @@ using Slots.Common.Config;
 using XLog;
 using System.Collections.Generic;
 using Android.App;
-using Monosyne.Android;
+using Evtero.Android;
 using Slots.Common;
 
 namespace BrivaRix.Android

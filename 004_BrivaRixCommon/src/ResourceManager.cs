@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Evtero;
-using Monosyne.Caching;
+using Evtero.Caching;
 using Evtero.Content;
 using Evtero.Storage;
 using Slots.Common;

@@ -5,7 +5,7 @@ using Evtero;
 using MinigameEngine.Infrastructure.Executor.Extensions;
 using MinigameEngine.Infrastructure.Executor.Message;
 using MinigameEngine.Infrastructure.Executor.OnceExecute;
-using Monosyne.Actions;
+using Evtero.Actions;
 using MinigameEngine.Infrastructure.Executor.CustomAction;
 using Evtero.Scene;
 

@@ -4,7 +4,7 @@ using MinigameEngine.Infrastructure.Executor.Extensions;
 using MinigameEngine.Infrastructure.Executor.Message;
 using MinigameEngine.Infrastructure.Executor.OnceExecute;
 using Evtero.Scene;
-using Monosyne.Actions;
+using Evtero.Actions;
 
 namespace MinigameEngine.Infrastructure.Executor.Container
 {

@@ -16,7 +16,7 @@ using System.IO;
 using Plugin.Common.Content;
 using Slots.Common.Infrastructure.Formatting.Stream;
 using Slots.Common.Plugin.Model;
-using Monosyne.Serialization.Xml;
+using Evtero.Serialization.Xml;
 using System.Diagnostics.Contracts;
 
 

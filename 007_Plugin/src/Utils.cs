@@ -3,14 +3,14 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Events;
 using Evtero.Graphics;
 using Evtero.Input;
 using Evtero.Scene;
 using Evtero.Scene.Resource;
 using Evtero.Scene.Widgets;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Plugin.GameControls;
 
 namespace Plugin

@@ -1,6 +1,6 @@
 using System;
 using Evtero;
-using Monosyne.Tweeners;
+using Evtero.Tweeners;
 
 namespace ReelsEngine
 {

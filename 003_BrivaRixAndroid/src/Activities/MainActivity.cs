@@ -8,7 +8,7 @@ using BrivaRix.Android.BroadcastReceivers;
 using BrivaRix.Common;
 using BrivaRix.Common.Bootstrapper;
 using Evtero;
-using Monosyne.Android;
+using Evtero.Android;
 using Evtero.Src.Utils;
 using Slots.Common;
 using Slots.Common.DeveloperTools.Dev;

@@ -4,7 +4,7 @@ using Lanmeza.Common.Infrastructure;
 
 using Android.App;
 using BrivaRix.Common.BootstrapperModules;
-using Monosyne.Android;
+using Evtero.Android;
 using Slots.Common.Config;
 
 namespace BrivaRix.Android.Modules

@@ -5,10 +5,10 @@ using System.Threading;
 using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Content;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Evtero.Scene;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Resource;
 using Slots.Common.Helpers;
 using Slots.Common.Lobby.Model.Games;
 

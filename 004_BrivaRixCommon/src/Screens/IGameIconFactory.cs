@@ -1,5 +1,5 @@
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 
 using Slots.Common.Lobby.Model.Games;
 

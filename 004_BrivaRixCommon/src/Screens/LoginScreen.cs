@@ -5,7 +5,7 @@ using Evtero;
 using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Slots.Common.Helpers;
 using Slots.Common.Utils;
 using BrivaRix.Common.Utils;

@@ -2,7 +2,7 @@ using System;
 using Evtero;
 using Evtero.Content;
 using Evtero.Scene;
-using Monosyne.SceneV2;
+using Evtero.SceneV2;
 using Slots.Common;
 
 namespace BrivaRix.Common.Screens

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Evtero;
 using Evtero.Content;
-using Monosyne.MVC;
+using Evtero.MVC;
 using Evtero.Scene;
 
 namespace BrivaRix.Common.Screens

@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 
 namespace BrivaRix.Common.Utils
 {

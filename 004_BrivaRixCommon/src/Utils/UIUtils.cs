@@ -3,9 +3,9 @@ using System.Linq;
 
 using Evtero;
 using Evtero.Graphics;
-using Monosyne.MVC;
+using Evtero.MVC;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 
 namespace BrivaRix.Common.Utils
 {

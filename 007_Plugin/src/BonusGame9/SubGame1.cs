@@ -6,7 +6,7 @@ using ValvoRix.Infrastructure.Model.Request;
 using ValvoRix.Infrastructure.Sound;
 using ValvoRix.Infrastructure.State;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Graphics;
 using Evtero.Scene;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Scene.Resource;
 using Evtero.Scene;

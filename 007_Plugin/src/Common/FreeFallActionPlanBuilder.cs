@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Entities;
 using Evtero.Scene;
 using ReelsEngine;
@@ -14,7 +14,7 @@ using ReelsEngine.Components;
 using ReelsEngine.Entities.Components;
 using ReelsEngine.Lines;
 using ReelsEngine.ReelsSceneObjects;
-using Color = Monosyne.Color;
+using Color = Evtero.Color;
 
 namespace Plugin.Common
 {

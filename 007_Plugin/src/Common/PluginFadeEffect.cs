@@ -1,6 +1,6 @@
 using System;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.AudioPlayers;
 using Slots.Common;
 

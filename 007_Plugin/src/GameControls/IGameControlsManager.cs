@@ -1,6 +1,6 @@
 using System;
 using Evtero.Input;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 
 namespace Plugin.GameControls
 {

@@ -3,7 +3,7 @@ using System.Diagnostics;
 using Evtero;
 using Evtero.Content;
 using Evtero.Scene;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2.Resource;
 using Evtero.Video;
 using Plugin.Common;
 using Plugin.Common.Content;

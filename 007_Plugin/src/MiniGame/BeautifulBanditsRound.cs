@@ -6,11 +6,11 @@ namespace Plugin.MiniGame
 	using ValvoRix.Infrastructure.Sound;
 
 	using Evtero;
-	using Monosyne.Actions;
+	using Evtero.Actions;
 	using Evtero.Content;
 	using Evtero.Scene;
-	using Monosyne.SceneV2;
-	using Monosyne.SceneV2.Resource;
+	using Evtero.SceneV2;
+	using Evtero.SceneV2.Resource;
 	using Evtero.States;
 
 	using Plugin.Common;

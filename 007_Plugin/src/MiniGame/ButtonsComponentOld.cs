@@ -3,7 +3,7 @@ using MinigameEngine.Infrastructure.Enums;
 using System.Collections.Generic;
 using System;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Evtero.Input;
 using MinigameEngine.Core;
 using MinigameEngine.Infrastructure.Configuration;

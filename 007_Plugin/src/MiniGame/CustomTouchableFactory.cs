@@ -3,7 +3,7 @@ using MinigameEngine.Core.Components;
 using MinigameEngine.Infrastructure.Configuration;
 using MinigameEngine.Infrastructure.Interface;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 
 namespace Plugin.MiniGame
 {

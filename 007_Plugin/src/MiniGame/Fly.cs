@@ -1,6 +1,6 @@
 using Evtero.Scene;
 using System;
-using Monosyne.Actions;
+using Evtero.Actions;
 
 namespace Plugin.MiniGame
 {

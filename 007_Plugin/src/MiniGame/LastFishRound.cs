@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;
@@ -17,8 +17,8 @@ namespace Plugin.MiniGame
 {
     using ValvoRix.Infrastructure.Helpers;
     using ValvoRix.Infrastructure.Sound;
-    using Monosyne.SceneV2;
-    using Monosyne.SceneV2.Resource;
+    using Evtero.SceneV2;
+    using Evtero.SceneV2.Resource;
     using StartParams = StartParams;
 
     /// <summary>

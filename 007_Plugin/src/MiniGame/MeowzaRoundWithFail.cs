@@ -4,7 +4,7 @@ using System.Linq;
 using Plugin.Common;
 using Plugin.Common.Minigame.SmartMiniGameV2;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Input;
 using Evtero.Scene;
 using Evtero.Scene.Widgets;

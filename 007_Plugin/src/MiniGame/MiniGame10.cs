@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using ValvoRix.Infrastructure.Helpers;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Input;
 using Evtero.Scene;
 using Evtero.Scene.Resource;
 using Evtero.Scene.Widgets;
-using Monosyne.Util;
+using Evtero.Util;
 using Plugin.Common;
 using Plugin.MiniGame;
 using Newtonsoft.Json;
@@ -18,7 +18,7 @@ using Slots.Android.Session.Model;
 using Slots.Common;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;
-using Debug = Monosyne.Debug;
+using Debug = Evtero.Debug;
 
 namespace Plugin.MiniGame
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ValvoRix.Infrastructure.Helpers;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.AudioPlayers;
 using Evtero.Content;
 using Evtero.Scene;

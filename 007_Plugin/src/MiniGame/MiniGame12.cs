@@ -12,7 +12,7 @@ namespace Plugin.MiniGame
     using ValvoRix.Infrastructure.Helpers;
     using Helpers;
     using Evtero;
-    using Monosyne.Actions;
+    using Evtero.Actions;
     using Evtero.Content;
     using Evtero.Scene;
     using Evtero.Scene.Resource;

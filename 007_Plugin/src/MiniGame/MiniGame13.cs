@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using ValvoRix.Infrastructure.Helpers;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Scene;
 using Plugin.Common;

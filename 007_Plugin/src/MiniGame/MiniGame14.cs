@@ -5,7 +5,7 @@ using System.IO;
 using System.Threading.Tasks;
 using ValvoRix.Infrastructure.Sound;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Audio;
 using Evtero.Content;
 using Evtero.Scene;

@@ -1,7 +1,7 @@
 namespace Plugin.MiniGame
 {
     using Evtero;
-    using Monosyne.Actions;
+    using Evtero.Actions;
     using Evtero.Content;
     using Evtero.Scene;
     using Evtero.Scene.Resource;

@@ -2,7 +2,7 @@ using Plugin.Common.Minigame;
 using Slots.Common.Plugin;
 using Evtero;
 using Evtero.Scene;
-using Monosyne.SceneV2;
+using Evtero.SceneV2;
 using MinigameEngine.Infrastructure.Configuration;
 using MinigameEngine.Infrastructure.Enums;
 using MinigameEngine.Infrastructure.Executor;
@@ -10,7 +10,7 @@ using MinigameEngine.Infrastructure.Interface;
 using MinigameEngine.Infrastructure.Messaging;
 using Slots.Common.Plugin.Model;
 using ValvoRix.Infrastructure;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using System.Collections.Generic;
 
 using System;

@@ -1,5 +1,5 @@
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 using Evtero.Scene.Resource;
 using Evtero.Video;
@@ -7,7 +7,7 @@ using Evtero.Content;
 using System.Collections.Generic;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;
-using Monosyne.Net.Data;
+using Evtero.Net.Data;
 using Slots.Common;
 using System;
 using Slots.Common.Managed;

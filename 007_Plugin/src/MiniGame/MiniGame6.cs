@@ -5,7 +5,7 @@ using Evtero.Scene;
 using Evtero.Video;
 using Evtero.Audio;
 using Evtero.Scene.Resource;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Graphics.Effects;
 using System;
 using ValvoRix.Infrastructure.Helpers;

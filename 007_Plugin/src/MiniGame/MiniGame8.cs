@@ -1,6 +1,6 @@
 using ValvoRix.Infrastructure.Helpers;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Scene;
 using Evtero.Scene.Resource;

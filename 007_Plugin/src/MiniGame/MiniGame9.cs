@@ -4,7 +4,7 @@ using System.IO;
 using System.Threading;
 using ValvoRix.Infrastructure.Helpers;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Scene;
 using Evtero.Scene.Resource;

@@ -1,6 +1,6 @@
 using ValvoRix.Infrastructure.Helpers;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Events;
 using Evtero.Scene;
 using Plugin.Common.Minigame.SmartMiniGameV2;

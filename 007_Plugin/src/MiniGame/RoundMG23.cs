@@ -5,7 +5,7 @@ using ValvoRix.Infrastructure.Helpers;
 using Slots.Common.Plugin.Model;
 using ValvoRix.Infrastructure.Sound;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;

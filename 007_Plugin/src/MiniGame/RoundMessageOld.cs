@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using MinigameEngine.Infrastructure.Messaging;
-using Monosyne.Actions;
+using Evtero.Actions;
 
 
 namespace Plugin.MiniGame

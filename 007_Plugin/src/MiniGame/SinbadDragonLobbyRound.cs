@@ -1,6 +1,6 @@
 using ValvoRix.Infrastructure.Sound;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;

@@ -11,7 +11,7 @@ using Plugin.Common.Minigame.SmartMiniGameV2;
 using Slots.Common;
 using Slots.Common.Plugin.Model;
 using Evtero.States;
-using Monosyne.Actions;
+using Evtero.Actions;
 
 
 

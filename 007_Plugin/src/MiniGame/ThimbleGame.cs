@@ -4,7 +4,7 @@ namespace Plugin.MiniGame
     using ValvoRix.Infrastructure.Sound;
     using ValvoRix.Infrastructure.State;
     using Evtero;
-    using Monosyne.Actions;
+    using Evtero.Actions;
     using Evtero.Content;
     using Evtero.Input;
     using Evtero.Scene;

@@ -6,7 +6,7 @@ using ValvoRix.Infrastructure.Helpers;
 using ValvoRix.Infrastructure.Sound;
 using Common.Minigame.SmartMiniGame;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Scene;
 using Evtero.Scene.Renderers;

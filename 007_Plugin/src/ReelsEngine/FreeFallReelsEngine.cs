@@ -4,7 +4,7 @@ using Evtero.Entities;
 using ReelsEngine.Components;
 using Plugin.Common.Slot.Slot.Slot57;
 using ReelsEngine.ReelsSceneObjects;
-using Vector2D = Monosyne.Vector2D;
+using Vector2D = Evtero.Vector2D;
 
 namespace ReelsEngine
 {

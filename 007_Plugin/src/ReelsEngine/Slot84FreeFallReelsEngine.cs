@@ -2,7 +2,7 @@ using Evtero;
 using ReelsEngine.Components;
 using Plugin.Common.Slot.Slot.Slot57;
 using ReelsEngine.ReelsSceneObjects;
-using Vector2D = Monosyne.Vector2D;
+using Vector2D = Evtero.Vector2D;
 
 namespace ReelsEngine
 {

@@ -5,7 +5,7 @@ namespace Plugin.VideoSlot {
 	using Evtero.Graphics;
 	using Evtero.Scene;
 	using Evtero.Scene.Widgets;
-	using Monosyne.SceneV2.Widgets;
+	using Evtero.SceneV2.Widgets;
 	using Slots.Common;
 	using Windows.Plugins.Plugin;
 	using Plugin.Common;

@@ -2,7 +2,7 @@ using Evtero;
 using Slots.Flash;
 using Slots.Common;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Evtero.Content;
 
 namespace Plugin.VideoSlot {

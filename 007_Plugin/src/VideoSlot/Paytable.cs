@@ -1,10 +1,10 @@
 using Evtero;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Evtero.Content;
 using Evtero.Input;
 using Evtero.Events;
-using Monosyne.Gui;
+using Evtero.Gui;
 using Slots.Flash;
 using Slots.Common;
 using Evtero.States;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Scene;
 using Evtero.Video;
@@ -8,7 +8,7 @@ using Plugin.Common;
 using ReelsEngine.Plugin;
 using Slots.Common;
 using Slots.Common.Plugin.Model;
-using Size = Monosyne.Size;
+using Size = Evtero.Size;
 
 namespace Plugin.VideoSlot
 {

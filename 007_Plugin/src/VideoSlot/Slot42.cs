@@ -4,7 +4,7 @@ namespace Plugin.VideoSlot
     using System.Collections.Generic;
     using MinigameEngine.Helpers;
     using Evtero;
-    using Monosyne.Actions;
+    using Evtero.Actions;
     using Evtero.Content;
     using Evtero.Scene;
     using Slots.Common;

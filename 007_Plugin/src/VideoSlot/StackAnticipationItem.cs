@@ -3,7 +3,7 @@ namespace Plugin.VideoSlot
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Monosyne.Actions;
+    using Evtero.Actions;
     using Evtero.Content;
     using Evtero.Scene;
     using Slots.Common;

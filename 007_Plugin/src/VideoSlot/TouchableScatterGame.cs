@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using Evtero.Content;
 using Evtero.Graphics;
 using Evtero.Scene;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Widgets;
 using MinigameEngine.Core.Messaging;
 using ReelsEngine.BaseGame.ReelNetAPI;
 

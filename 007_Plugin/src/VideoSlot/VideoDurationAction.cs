@@ -1,7 +1,7 @@
 namespace Plugin.VideoSlot {
     using System;
     using Evtero;
-    using Monosyne.Actions;
+    using Evtero.Actions;
 
     /// <summary>
     /// Action Video duration.

@@ -11,16 +11,16 @@ using Plugin.Scatter;
 using Slots.Common;
 using Slots.Common.Plugin;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Graphics;
-using Monosyne.Resource;
+using Evtero.Resource;
 using Evtero.Scene;
 using Evtero.Scene.Resource;
-using Monosyne.TimeLine.Resource;
+using Evtero.TimeLine.Resource;
 using System.Threading;
-using Monosyne.Tween;
-using Monosyne.Utilities;
+using Evtero.Tween;
+using Evtero.Utilities;
 using Evtero.Video;
 
 namespace Plugin.VideoSlot

@@ -3,12 +3,12 @@ namespace Plugin.VideoSlot
     using ValvoRix.Infrastructure.Sound;
     using ValvoRix.Infrastructure.State;
     using Evtero;
-    using Monosyne.Actions;
+    using Evtero.Actions;
     using Evtero.Content;
     using Evtero.Events;
     using Evtero.Graphics;
     using Evtero.Scene;
-    using Monosyne.SceneV2;
+    using Evtero.SceneV2;
     using Evtero.Video;
     using Slots.Common;
     using Slots.Common.Plugin;

@@ -1,7 +1,7 @@
 namespace Plugin.VideoSlot
 {
     using Evtero.Scene;
-    using Monosyne.SceneV2;
+    using Evtero.SceneV2;
     using Slots.Common;
     using Slots.Common.Plugin;
     using Slots.Common.Utils;

@@ -3,7 +3,7 @@ namespace Plugin.VideoSlot
     using ValvoRix.Infrastructure.Sound;
     using ValvoRix.Infrastructure.State;
     using Evtero;
-    using Monosyne.Actions;
+    using Evtero.Actions;
     using Evtero.AudioPlayers;
     using Evtero.Content;
     using Evtero.Scene;

@@ -1,7 +1,7 @@
 namespace Plugin.VideoSlot
 {
     using Evtero;
-    using Monosyne.Actions;
+    using Evtero.Actions;
     using Evtero.AudioPlayers;
     using Evtero.Scene;
     using Evtero.Video;

@@ -17,7 +17,7 @@ namespace Plugin.VideoSlot
     using Slots.Common.Utils;
     using ValvoRix.Infrastructure.Sound;
     using ValvoRix.Infrastructure.State;
-    using Monosyne.Actions;
+    using Evtero.Actions;
 
     internal class VideoSlot42 : VideoSlotPlugin
     {

@@ -6,14 +6,14 @@ namespace Plugin.VideoSlot
     using System.Linq;
     using System.Threading;
     using Evtero;
-    using Monosyne.Actions;
+    using Evtero.Actions;
     using Evtero.AudioPlayers;
     using Evtero.Content;
     using Evtero.Events;
     using Evtero.Scene;
     using Evtero.States;
-    using Monosyne.SceneV2;
-    using Monosyne.SceneV2.Resource;
+    using Evtero.SceneV2;
+    using Evtero.SceneV2.Resource;
     using Evtero.Video;
     using Slots.Common;
     using Slots.Common.DeviceInfo;

@@ -2,12 +2,12 @@ namespace Plugin.VideoSlot {
     using ValvoRix.Infrastructure.Sound;
     using ValvoRix.Infrastructure.State;
     using Evtero;
-    using Monosyne.Actions;
+    using Evtero.Actions;
     using Evtero.Content;
     using Evtero.Scene;
     using Evtero.Scene.Resource;
     using Evtero.Scene.Widgets;
-    using Monosyne.Settings;
+    using Evtero.Settings;
     using Newtonsoft.Json.Linq;
     using Plugin.Common;
     using Plugin.Common.Content;

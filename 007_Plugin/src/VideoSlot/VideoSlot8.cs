@@ -1,7 +1,7 @@
 using ValvoRix.Windows.ControlLibrary.Slot;
 using Evtero;
-using Monosyne.Actions;
-using Monosyne.Android.Logging;
+using Evtero.Actions;
+using Evtero.Android.Logging;
 using Evtero.Scene;
 using Evtero.Scene.Resource;
 using Plugin.Windows.Plugins.HelpPage;

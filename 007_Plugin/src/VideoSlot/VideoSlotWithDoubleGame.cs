@@ -6,13 +6,13 @@ using System.Threading;
 
 using Evtero;
 using Evtero.Scene;
-using Monosyne.SceneV2;
+using Evtero.SceneV2;
 using Evtero.Input;
 using Evtero.Events;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.States;
-using Monosyne.SceneV2.Widgets;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2.Widgets;
+using Evtero.SceneV2.Resource;
 using Evtero.Content;
 
 using Slots.Common;

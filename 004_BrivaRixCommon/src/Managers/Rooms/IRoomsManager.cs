@@ -3,8 +3,8 @@ namespace BrivaRix.Common.Managers.Rooms
     using System;
     using System.Threading.Tasks;
     using Evtero.Scene;
-    using Monosyne.SceneV2.Widgets;
-    using Monosyne.SceneV2.Widgets.Define;
+    using Evtero.SceneV2.Widgets;
+    using Evtero.SceneV2.Widgets.Define;
     using Slots.Common.Helpers.Logging;
     using Slots.Common.Lobby.Model;
     using Slots.Common.Lobby.Model.Games;
@@ -19,9 +19,9 @@ namespace BrivaRix.Common.Managers.Rooms
     using Slots.Common.LuaGameInfo;
     using Client.Common;
     using XLog;
-    using Monosyne.SceneV2.Nodes.Resources;
+    using Evtero.SceneV2.Nodes.Resources;
     using Screens.LuaGameInfo;
-    using Monosyne.Font;
+    using Evtero.Font;
     using Lobby;
     using Screens.Lobby;
 

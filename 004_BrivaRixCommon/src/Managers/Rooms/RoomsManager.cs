@@ -15,8 +15,8 @@ using Slots.Common.Lobby.Model;
 using Slots.Common.Lobby.Model.Games;
 using Evtero;
 using Evtero.Scene;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Widgets;
 using Slots.Common.Network;
 
 namespace BrivaRix.Common.Managers.Rooms

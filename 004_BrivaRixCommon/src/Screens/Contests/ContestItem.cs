@@ -5,7 +5,7 @@ namespace BrivaRix.Common.Screens.Contests
 
     using Evtero;
     using Evtero.Scene;
-    using Monosyne.SceneV2.Widgets;
+    using Evtero.SceneV2.Widgets;
 
     using Slots.Common;
     using Slots.Common.Helpers;

@@ -5,9 +5,9 @@ namespace BrivaRix.Common.Screens.Contests
     using Evtero;
     using Evtero.Content;
     using Evtero.Scene;
-    using Monosyne.SceneV2;
-    using Monosyne.SceneV2.Resource;
-    using Monosyne.SceneV2.Widgets;
+    using Evtero.SceneV2;
+    using Evtero.SceneV2.Resource;
+    using Evtero.SceneV2.Widgets;
 
     using Slots.Common.Lobby.Model.Contests.Response;
 

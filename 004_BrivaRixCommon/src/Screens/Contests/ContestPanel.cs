@@ -4,9 +4,9 @@ using Slots.Common.DeviceInfo;
 using Evtero;
 using Evtero.Content;
 using Evtero.Scene;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Layouts;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Layouts;
+using Evtero.SceneV2.Resource;
 using Slots.Common.Lobby.Model.Contests.Response;
 using Slots.Common.Navigation;
 

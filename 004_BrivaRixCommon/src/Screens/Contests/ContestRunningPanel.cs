@@ -3,9 +3,9 @@ namespace BrivaRix.Common.Screens.Contests
     using Evtero;
     using Evtero.Content;
     using Evtero.Scene;
-    using Monosyne.SceneV2;
-    using Monosyne.SceneV2.Resource;
-    using Monosyne.SceneV2.Widgets;
+    using Evtero.SceneV2;
+    using Evtero.SceneV2.Resource;
+    using Evtero.SceneV2.Widgets;
     using System;
     using System.Collections.Generic;
     using System.Globalization;
@@ -21,10 +21,10 @@ namespace BrivaRix.Common.Screens.Contests
     using Common.Screens.Popups;
     using Common.Utils;
     using Slots.Common.DeviceInfo;
-    using Monosyne.SceneV2.Action;
-    using Monosyne.Service.Sound;
-    using Monosyne.SM.Composite;
-    using Monosyne.SM.Node;
+    using Evtero.SceneV2.Action;
+    using Evtero.Service.Sound;
+    using Evtero.SM.Composite;
+    using Evtero.SM.Node;
     using Slots.Common;
     using Slots.Common.Lobby.Model.Contests.Response;
     using Slots.Common.Utils;

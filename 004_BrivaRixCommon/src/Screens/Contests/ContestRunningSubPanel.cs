@@ -9,7 +9,7 @@ using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Content;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 
 namespace BrivaRix.Common.Screens.Contests
 {

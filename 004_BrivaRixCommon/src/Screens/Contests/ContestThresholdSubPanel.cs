@@ -3,10 +3,10 @@ using Slots.Common.Utils;
 using BrivaRix.Common.Screens.Contests.Data;
 using BrivaRix.Common.Utils;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Scene;
-using Monosyne.SceneV2;
+using Evtero.SceneV2;
 
 namespace BrivaRix.Common.Screens.Contests
 {

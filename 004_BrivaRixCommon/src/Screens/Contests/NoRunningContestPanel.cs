@@ -3,8 +3,8 @@ using Slots.Common.Utils;
 using Evtero;
 using Evtero.Content;
 using Evtero.Scene;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Widgets;
 
 namespace BrivaRix.Common.Screens.Contests
 {

@@ -3,8 +3,8 @@ namespace BrivaRix.Common.Screens.DOS
     using Evtero;
     using Evtero.Content;
     using Evtero.Scene;
-    using Monosyne.SceneV2;
-    using Monosyne.SceneV2.Resource;
+    using Evtero.SceneV2;
+    using Evtero.SceneV2.Resource;
 
     /// <summary>
     /// Wrapper to load DOS related resources easier

@@ -7,7 +7,7 @@ using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;
 using Evtero.States;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Plugin;
 using BrivaRix.Common.Screens.Popups;
 using System.Collections.Generic;

@@ -10,7 +10,7 @@ using Evtero;
 using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Slots.Common.Lobby.Model.Bonus;
 using Slots.Common.Lobby.Model.UserInfo;
 using Slots.Common.Utils;

@@ -1,6 +1,6 @@
 using Evtero;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 
 namespace BrivaRix.Common.Screens.DepositBox
 {

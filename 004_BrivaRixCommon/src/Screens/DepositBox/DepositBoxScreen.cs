@@ -4,7 +4,7 @@ using Evtero;
 using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Slots.Common.Utils;
 
 namespace BrivaRix.Common.Screens.DepositBox

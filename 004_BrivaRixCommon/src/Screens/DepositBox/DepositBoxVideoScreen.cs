@@ -2,7 +2,7 @@ using System;
 using BrivaRix.Common.Screens.Popups;
 using Evtero;
 using Evtero.Content;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 
 namespace BrivaRix.Common.Screens.DepositBox
 {

@@ -1,7 +1,7 @@
 using Evtero;
 using Evtero.Events;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Slots.Common;
 using Slots.Common.Events.DepositBoxEvents;
 

@@ -2,11 +2,11 @@ namespace BrivaRix.Common.Screens.Jackpot {
     using System;
     using System.Threading.Tasks;
     using Evtero;
-    using Monosyne.Actions;
+    using Evtero.Actions;
     using Evtero.Content;
     using Evtero.Events;
     using Evtero.Scene;
-    using Monosyne.SceneV2.Widgets;
+    using Evtero.SceneV2.Widgets;
     using Evtero.States;
     using Slots.Common.Utils;
     using BrivaRix.Common.Screens.Popups;

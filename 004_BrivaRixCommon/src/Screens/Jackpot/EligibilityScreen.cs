@@ -6,9 +6,9 @@ using Evtero;
 using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Slots.Common.Utils;
 using BrivaRix.Common.Screens.Popups;
 

@@ -1,7 +1,7 @@
 using Evtero.Events;
 using Evtero.Scene;
 using Evtero.Content;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Evtero;
 using BrivaRix.Common.Screens.Popups;
 

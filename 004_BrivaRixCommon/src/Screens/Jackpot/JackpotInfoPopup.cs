@@ -1,6 +1,6 @@
 using Evtero;
 using Evtero.Content;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using BrivaRix.Common.Screens.Popups;
 
 

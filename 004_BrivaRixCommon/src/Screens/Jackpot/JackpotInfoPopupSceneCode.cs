@@ -1,7 +1,7 @@
 using Evtero;
 using Evtero.Content;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using BrivaRix.Common.Screens.Popups;
 
 namespace BrivaRix.Common.Screens.Jackpot

@@ -9,9 +9,9 @@ using BrivaRix.Common.Managers.Jackpot;
 using Evtero.Content;
 using Evtero.Events;
 using BrivaRix.Common.Utils;
-using Monosyne.SceneV2.Widgets;
-using Monosyne.Tweeners;
-using Button = Monosyne.SceneV2.Widgets.Button;
+using Evtero.SceneV2.Widgets;
+using Evtero.Tweeners;
+using Button = Evtero.SceneV2.Widgets.Button;
 
 namespace BrivaRix.Common.Screens.Jackpot
 {

@@ -2,10 +2,10 @@ using BrivaRix.Common.Screens.Popups;
 using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Evtero;
 using SceneObject = Evtero.Scene.SceneObject;
-using Button = Monosyne.SceneV2.Widgets.Button;
+using Button = Evtero.SceneV2.Widgets.Button;
 
 namespace BrivaRix.Common.Screens.Jackpot
 {

@@ -11,10 +11,10 @@ using BrivaRix.Common.Utils.Localization;
 using Evtero;
 using Evtero.Content;
 using Evtero.Scene;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Input;
-using Monosyne.SceneV2.Resource;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Input;
+using Evtero.SceneV2.Resource;
+using Evtero.SceneV2.Widgets;
 using Evtero.Events;
 using Slots.Common.Utils;
 

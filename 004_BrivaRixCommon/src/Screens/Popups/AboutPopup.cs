@@ -6,7 +6,7 @@ using Evtero;
 using Evtero.Content;
 using Evtero.Input;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Slots.Common;
 using Slots.Common.Analytics;
 using Slots.Common.Authentication.Flow;

@@ -3,7 +3,7 @@ using BrivaRix.Common.Utils;
 using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 
 namespace BrivaRix.Common.Screens.Popups
 {

@@ -7,7 +7,7 @@ using BrivaRix.Common.Utils;
 using Evtero.Content;
 using Evtero.Events;
 using Evtero.Graphics;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Evtero;
 using Evtero.States;
 using Slots.Common.Cache;

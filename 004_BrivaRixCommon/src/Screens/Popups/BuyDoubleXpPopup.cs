@@ -1,7 +1,7 @@
 using BrivaRix.Common.Utils;
 using Evtero.Scene;
 using SceneInnerPopups;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Slots.Common.Lobby.Model.Payments;
 using Slots.Common.Utils;
 using Evtero.Content;

@@ -6,7 +6,7 @@ using Evtero.Scene;
 using Slots.Common.Lobby.Model.Payments;
 using Slots.Common.Utils;
 using BrivaRix.Common.Utils;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 
 
 namespace BrivaRix.Common.Screens.Popups

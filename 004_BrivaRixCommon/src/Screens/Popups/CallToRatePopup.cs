@@ -1,6 +1,6 @@
 using Evtero.Scene;
 using SceneInnerPopups;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Evtero.Content;
 using Evtero;
 

@@ -1,6 +1,6 @@
 using Evtero.Scene;
 using SceneInnerPopups;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using BrivaRix.Common.Managers.TotalRewardSocial;
 using BrivaRix.Common.Utils;
 using Slots.Common.Utils;

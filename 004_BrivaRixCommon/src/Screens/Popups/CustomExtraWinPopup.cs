@@ -1,7 +1,7 @@
 using System;
 using Evtero;
 using Evtero.Content;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using BrivaRix.Common.Utils;
 
 

@@ -6,7 +6,7 @@ using Evtero;
 using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Evtero.States;
 using Plugin.Common.NameConventions;
 using Plugin.Common;

@@ -4,7 +4,7 @@ using Slots.Common.Utils;
 using Evtero;
 using Evtero.Content;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 namespace BrivaRix.Common.Screens.Popups
 {
     /// <summary>

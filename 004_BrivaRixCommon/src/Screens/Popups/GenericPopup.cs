@@ -2,7 +2,7 @@ using Evtero;
 using Evtero.Content;
 using System;
 using BrivaRix.Common.Utils;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Evtero.Scene;
 
 namespace BrivaRix.Common.Screens.Popups

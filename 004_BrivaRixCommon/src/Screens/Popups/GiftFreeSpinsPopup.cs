@@ -2,7 +2,7 @@ using Evtero;
 using Evtero.Content;
 using Evtero.Input;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Evtero.Events;
 
 namespace BrivaRix.Common.Screens.Popups

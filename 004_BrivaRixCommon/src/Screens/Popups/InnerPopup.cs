@@ -1,6 +1,6 @@
-using Monosyne.Common;
-using Monosyne.Common.Logging;
-using Monosyne.SceneV2.Widgets;
+using Evtero.Common;
+using Evtero.Common.Logging;
+using Evtero.SceneV2.Widgets;
 using Evtero.Content;
 using Evtero;
 using Evtero.Scene;

@@ -2,7 +2,7 @@ using Evtero;
 using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using TextSceneObject = Evtero.Scene.TextSceneObject;
 
 namespace BrivaRix.Common.Screens.Popups

@@ -2,7 +2,7 @@ using System;
 using Evtero.Content;
 using Evtero.Input;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Evtero;
 using Plugin.Common.NameConventions;
 using BrivaRix.Common.Utils;

@@ -6,7 +6,7 @@ using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;
 using Evtero.Graphics;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Slots.Common.Content;
 using Slots.Common.Utils;
 using BrivaRix.Common.Utils;

@@ -1,5 +1,5 @@
 using Evtero.Content;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using XLog;
 
 namespace BrivaRix.Common.Screens.Popups

@@ -3,9 +3,9 @@ using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;
 using Slots.Common.Utils;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using System.Collections.Generic;
-using Monosyne.SceneV2.Material;
+using Evtero.SceneV2.Material;
 using BrivaRix.Common.Utils;
 using BrivaRix.Common.Screens.WidgetHelpers;
 

@@ -2,9 +2,9 @@ using System;
 using BrivaRix.Common.Screens.Popups;
 using Evtero;
 using Evtero.Scene;
-using Monosyne.SceneV2.Material.ScreenEffects;
+using Evtero.SceneV2.Material.ScreenEffects;
 using BrivaRix.Common.Utils;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Evtero.Content;
 using BrivaRix.Common.Screens.WidgetHelpers;
 

@@ -5,7 +5,7 @@ using System;
 using Evtero.Scene;
 using BrivaRix.Common.Screens.Popups;
 using Evtero.Content;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 
 
 namespace BrivaRix.Common.Screens.Popups

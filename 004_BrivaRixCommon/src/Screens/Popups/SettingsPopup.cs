@@ -3,7 +3,7 @@ using Evtero;
 using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using BrivaRix.Common.Protocol.Action.ActionModel.User_Balance;
 using BrivaRix.Common.Utils;
 using Slots.Common;
@@ -12,7 +12,7 @@ using Slots.Common.Authentication.SocialNetwork;
 using Slots.Common.Elements;
 using Slots.Common.Plugin;
 using Slots.Common.Utils;
-using Button = Monosyne.SceneV2.Widgets.Button;
+using Button = Evtero.SceneV2.Widgets.Button;
 
 namespace BrivaRix.Common.Screens.Popups
 {

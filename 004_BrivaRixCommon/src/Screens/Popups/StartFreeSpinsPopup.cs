@@ -7,8 +7,8 @@ namespace BrivaRix.Common.Screens.Popups {
 	using Evtero.Input;
 	using Evtero.Scene;
 	using Evtero.States;
-	using Monosyne.Actions;
-	using Monosyne.Resolution;
+	using Evtero.Actions;
+	using Evtero.Resolution;
 
 	/// <summary>
 	/// Popup announcing free spins. Init must run after InitializeComponents, since it reads the

@@ -4,10 +4,10 @@ namespace BrivaRix.Common.Screens.Popups {
 	using Evtero.Scene;
 	using Evtero.Content;
 	using Evtero.States;
-	using Monosyne.Actions;
+	using Evtero.Actions;
 	using Evtero.Input;
 	using Evtero.Events;
-	using Monosyne.Resolution;
+	using Evtero.Resolution;
 
 	/// <summary>
 	/// Popup announcing re-spins; mirrors StartFreeSpinsPopup, with the branch chosen by the

@@ -1,10 +1,10 @@
 namespace BrivaRix.Common.Screens.Popups {
 	using Evtero;
-	using Monosyne.MVC;
+	using Evtero.MVC;
 	using Slots.Common.Attributes;
 	using Evtero.Scene;
 	using Evtero.States;
-	using Monosyne.SceneV2.Widgets;
+	using Evtero.SceneV2.Widgets;
 	using Evtero.Content;
 	using Slots.Common;
 	using Core.Model.Server.Container.TotalReward;

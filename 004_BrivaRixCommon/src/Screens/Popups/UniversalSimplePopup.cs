@@ -2,7 +2,7 @@ namespace BrivaRix.Common.Screens.Popups {
 	using System.Collections.Generic;
 	using Evtero;
 	using Evtero.Content;
-	using Monosyne.SceneV2.Widgets;
+	using Evtero.SceneV2.Widgets;
 
 	/// <summary>
 	/// Generic message popup: every button except the popup's own close button closes it with true;

@@ -1,10 +1,10 @@
 namespace BrivaRix.Common.Screens.Popups {
 	using Evtero;
 	using Evtero.Content;
-	using Monosyne.MVC;
+	using Evtero.MVC;
 	using Evtero.Scene;
 	using Slots.Common.Attributes;
-	using Monosyne.SceneV2.Widgets;
+	using Evtero.SceneV2.Widgets;
 	using Slots.Common.Utils;
 
 	/// <summary>

@@ -2,15 +2,15 @@ namespace BrivaRix.Common.Screens.Popups
 {
 	using Evtero;
 	using Evtero.Events;
-	using Monosyne.MVC;
+	using Evtero.MVC;
 	using Evtero.Scene;
-	using Monosyne.SceneV2.Resource;
-	using Monosyne.SceneV2.Widgets;
-	using Monosyne.SceneV2.Builder;
+	using Evtero.SceneV2.Resource;
+	using Evtero.SceneV2.Widgets;
+	using Evtero.SceneV2.Builder;
 	using Slots.Common.Attributes;
 	using Slots.Common.Utils;
 	using Evtero.Content;
-	using Monosyne.SceneV2;
+	using Evtero.SceneV2;
 	using Utils;
 	using Widgets;
 

@@ -1,7 +1,7 @@
 namespace BrivaRix.Common.Screens.Popups {
 	using System.Linq;
 	using System.Collections.Generic;
-	using Monosyne.MVC;
+	using Evtero.MVC;
 
 	/// <summary>
 	/// Table model that wraps a flat list into rows of a fixed column count.

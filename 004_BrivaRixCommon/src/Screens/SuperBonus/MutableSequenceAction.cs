@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Monosyne.Actions;
+using Evtero.Actions;
 
 namespace BrivaRix.Common.Screens.SuperBonus
 {

@@ -1,6 +1,6 @@
 using Evtero;
 using Evtero.Scene;
-using Monosyne.SceneV2;
+using Evtero.SceneV2;
 
 namespace BrivaRix.Common.Screens.SuperBonus
 {

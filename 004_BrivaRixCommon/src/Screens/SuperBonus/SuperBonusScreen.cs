@@ -4,9 +4,9 @@ using System.Collections.Generic;
 using Evtero;
 using Evtero.Content;
 using Evtero.Events;
-using Monosyne.Extensions;
+using Evtero.Extensions;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Evtero.States;
 
 using XLog;

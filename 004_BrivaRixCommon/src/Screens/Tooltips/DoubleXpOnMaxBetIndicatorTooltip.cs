@@ -1,6 +1,6 @@
 using Evtero;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Slots.Common;
 using Slots.Common.Events;
 using Slots.Common.Events.TooltipEvents;

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Evtero;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Slots.Common;
 using Slots.Common.Events;
 using Slots.Common.Events.TooltipEvents;

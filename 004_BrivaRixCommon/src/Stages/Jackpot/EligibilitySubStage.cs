@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Evtero;
-using Monosyne.Linq;
+using Evtero.Linq;
 using Slots.Common;
 using Slots.Common.Lobby.Model.Payments;
 using Slots.Common.Navigation;

@@ -14,7 +14,7 @@ using BrivaRix.Common.Screens.Popups.Contests;
 using BrivaRix.Common.Stages.Lobby;
 using Evtero;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Newtonsoft.Json;
 using Slots.Common;
 using Slots.Common.Authentication.Flow;

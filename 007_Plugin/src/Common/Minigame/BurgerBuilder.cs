@@ -10,7 +10,7 @@ namespace Plugin.Common.Minigame
     using BrivaRix.Common.Utils;
 
     using Evtero;
-    using Monosyne.Actions;
+    using Evtero.Actions;
 
     using MinigameEngine.Core.Messaging;
     using MinigameEngine.Infrastructure.Executor.CustomAction;

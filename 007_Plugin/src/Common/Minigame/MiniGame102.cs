@@ -5,7 +5,7 @@ using ValvoRix.Infrastructure;
 using ValvoRix.Infrastructure.Helpers;
 using BrivaRix.Common.Utils;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 using MinigameEngine.Core.Messaging;
 using MinigameEngine.Infrastructure.Constants;

@@ -6,7 +6,7 @@ using BrivaRix.Common.Utils;
 using MinigameEngine.Core.Messaging;
 using MinigameEngine.Infrastructure.Messaging;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 using Newtonsoft.Json.Linq;
 using Plugin.MiniGame;

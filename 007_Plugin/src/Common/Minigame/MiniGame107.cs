@@ -6,7 +6,7 @@ using MinigameEngine.Infrastructure.Messaging;
 using MinigameEngine.Plugins;
 using Plugin.MiniGame;
 using Slots.Common.Plugin.Model;
-using Monosyne.Actions;
+using Evtero.Actions;
 using ValvoRix.Infrastructure;
 
 namespace Plugin.Common.Minigame

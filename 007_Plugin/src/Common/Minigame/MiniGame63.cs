@@ -6,20 +6,20 @@ using ValvoRix.Infrastructure;
 using ValvoRix.Infrastructure.Finite_State_Machine;
 using ValvoRix.Infrastructure.Tracing;
 using Evtero;
-using Monosyne.Actions;
-using Monosyne.Infrastructure;
-using Monosyne.Infrastructure.Finite_State_Machine;
-using Monosyne.SceneV2.Widgets;
+using Evtero.Actions;
+using Evtero.Infrastructure;
+using Evtero.Infrastructure.Finite_State_Machine;
+using Evtero.SceneV2.Widgets;
 using MinigameEngine.Infrastructure.Messaging;
 using MinigameEngine.Core.Messaging;
 using MinigameEngine;
 using MinigameEngine.Core.Utils;
-using Monosyne.InputSystem;
-using Monosyne.InputSystem.WPFMonoGameInput;
+using Evtero.InputSystem;
+using Evtero.InputSystem.WPFMonoGameInput;
 using Plugin.MiniGame;
 using Slots.Common.Plugin;
 using Plugin.Common.Utils;
-using Monosyne.Sound;
+using Evtero.Sound;
 using Slots.Common.Plugin.Model;
 
 namespace Plugin.Common.Minigame

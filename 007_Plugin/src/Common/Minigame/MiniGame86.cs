@@ -5,20 +5,20 @@ using MinigameEngine;
 using BrivaRix.Common.plugin.Scene;
 using Evtero;
 using Evtero.Scene;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Animations;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Animations;
 using MiniGame.Converter;
 using MinigameEngine.Core.Messaging;
 using MinigameEngine.Infrastructure.Messaging;
 using Slots.Common.Plugin.Model;
 using Slots.Common.Plugin;
-using Monosyne.Utils;
-using Monosyne.Actions;
+using Evtero.Utils;
+using Evtero.Actions;
 using Plugin.MiniGame;
 using ValvoRix.Infrastructure;
 using ValvoRix.Infrastructure.Helpers;
-using Monosyne.Loaders;
-using Monosyne.SceneV2.Widgets;
+using Evtero.Loaders;
+using Evtero.SceneV2.Widgets;
 using BrivaRix.Common.Utils;
 
 namespace Plugin.Common.Minigame

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using MinigameEngine;
 using Evtero;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using MinigameEngine.Core.Messaging;
 using MinigameEngine.Infrastructure.Messaging;
 using Slots.Common.Plugin.Model;
@@ -11,7 +11,7 @@ using Slots.Common.Plugin;
 using Plugin.MiniGame;
 using ValvoRix.Infrastructure;
 using ValvoRix.Infrastructure.Helpers;
-using Monosyne.Loaders;
+using Evtero.Loaders;
 
 namespace Plugin.Common.Minigame
 {

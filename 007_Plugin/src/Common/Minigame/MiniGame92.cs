@@ -6,11 +6,11 @@ using MinigameEngine.Infrastructure.Messaging;
 using Plugin.MiniGame;
 using ValvoRix.Infrastructure;
 using ValvoRix.Infrastructure.Helpers;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 using Slots.Common.Plugin.Model;
 using Slots.Common.Plugin;
-using Monosyne.SceneV2;
+using Evtero.SceneV2;
 
 namespace Plugin.Common.Minigame
 {

@@ -9,7 +9,7 @@ using ValvoRix.Infrastructure;
 using ValvoRix.Infrastructure.Helpers;
 using Evtero;
 using Evtero.Content;
-using Monosyne.IO;
+using Evtero.IO;
 using Evtero.Scene;
 using Newtonsoft.Json;
 using Plugin.Common.Slot.Events;

@@ -1,9 +1,9 @@
 using System.Linq;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Events;
 using Evtero.Scene;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2.Resource;
 using Evtero.States;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.Events.ReelsEvents;

@@ -1,5 +1,5 @@
 using System.Linq;
-using Monosyne.Coroutines.Actions;
+using Evtero.Coroutines.Actions;
 using Plugin.Common.Slot.Common;
 using Plugin.Common.Slot.Common.Decorators;
 using Plugin.Common.Slot.Components;

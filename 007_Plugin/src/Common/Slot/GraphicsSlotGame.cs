@@ -7,8 +7,8 @@ namespace Plugin.Common.Slot
     using Evtero;
     using Evtero.Content;
     using Evtero.Scene;
-    using Monosyne.SceneV2;
-    using Monosyne.SceneV2.Resource;
+    using Evtero.SceneV2;
+    using Evtero.SceneV2.Resource;
     using MonoSyneServices.User.Service;
     using Plugin.Common.BonusGameLogic;
     using Plugin.Common.Content;

@@ -2,9 +2,9 @@ using System;
 using Evtero;
 using Evtero.Content;
 using Evtero.Scene;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Resource;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Resource;
+using Evtero.SceneV2.Widgets;
 
 namespace Plugin.Common.Slot {
     /// <summary>

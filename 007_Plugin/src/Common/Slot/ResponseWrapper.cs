@@ -1,4 +1,4 @@
-using Monosyne.Parser;
+using Evtero.Parser;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;
 using XLog;

@@ -1,8 +1,8 @@
 using Evtero;
 using Evtero.Content;
 using Evtero.Scene;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Resource;
 
 namespace Plugin.Common.Slot {
     /// <summary>

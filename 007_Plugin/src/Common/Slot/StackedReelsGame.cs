@@ -1,4 +1,4 @@
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.States;
 using ReelsEngine;
 using ReelsEngine.BaseGame.Config;

@@ -5,7 +5,7 @@ using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.Graphic;
 using ReelsEngine.Graphic.Components;
 using Evtero.States;
-using Monosyne.Actions;
+using Evtero.Actions;
 using System;
 
 namespace Plugin.Common.Slot

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Graphics;
 using Evtero.Input;
-using Monosyne.IO;
-using Monosyne.Mathematics;
+using Evtero.IO;
+using Evtero.Mathematics;
 using Evtero.Scene;
 using Evtero.Scene.Resource;
 using Evtero.Scene.Widgets;

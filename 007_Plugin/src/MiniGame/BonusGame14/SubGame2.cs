@@ -5,7 +5,7 @@ using System.IO;
 using ValvoRix.Infrastructure.Sound;
 using ValvoRix.Infrastructure.State;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Input;
 using Evtero.Scene;
@@ -15,10 +15,10 @@ using Plugin.Common;
 using Plugin.Common.Content;
 using Slots.Common;
 using Slots.Common.Plugin.Model;
-using AbstractAction = Monosyne.Actions.AbstractAction;
-using AbstractIntervalAction = Monosyne.Actions.AbstractIntervalAction;
-using ActionActivator = Monosyne.Actions.ActionActivator;
-using SequenceAction = Monosyne.Actions.SequenceAction;
+using AbstractAction = Evtero.Actions.AbstractAction;
+using AbstractIntervalAction = Evtero.Actions.AbstractIntervalAction;
+using ActionActivator = Evtero.Actions.ActionActivator;
+using SequenceAction = Evtero.Actions.SequenceAction;
 
 namespace Plugin.MiniGame.BonusGame14
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Graphics;
 using Evtero.Input;
@@ -17,7 +17,7 @@ using Animation = Evtero.Scene.Resource.Animation;
 using ValvoRix.Infrastructure.Helpers;
 using ValvoRix.Infrastructure.Sound;
 using ValvoRix.Infrastructure.State;
-using Color = Monosyne.Color;
+using Color = Evtero.Color;
 using Mask = Evtero.Graphics.Mask;
 using Plugin.Common;
 

@@ -1,7 +1,7 @@
 using ReelsEngine.BaseGame.Config;
 using ReelsEngine.Lines;
 using ReelsEngine.ReelsSceneObjects;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero;
 using System.Collections.Generic;
 using Evtero.Graphics;

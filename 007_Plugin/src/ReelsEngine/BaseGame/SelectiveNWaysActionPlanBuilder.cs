@@ -1,5 +1,5 @@
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Graphics;
 using ReelsEngine.BaseGame.Config;
 using ReelsEngine.Lines;

@@ -1,4 +1,4 @@
-using Monosyne.Actions;
+using Evtero.Actions;
 using ReelsEngine.BaseGame.Config;
 using ReelsEngine.Lines;
 using ReelsEngine.ReelsSceneObjects;

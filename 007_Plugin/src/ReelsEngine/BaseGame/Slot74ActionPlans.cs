@@ -5,7 +5,7 @@ using System.Linq;
 using ReelsEngine;
 
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 
 using Plugin.Common.Slot.Slot.Slot74;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using ReelsEngine;
 
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 
 using Plugin.Common.Slot.Slot.Slot74;

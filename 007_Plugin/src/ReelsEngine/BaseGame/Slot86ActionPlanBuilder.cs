@@ -10,7 +10,7 @@ using ReelsEngine.ReelsSceneObjects;
 using Plugin.Common.Slot;
 using Plugin.Common.Slot.Slot.Slot86;
 using ReelsEngine.BaseGame.ReelNetAPI;
-using Monosyne.Actions;
+using Evtero.Actions;
 using MinigameEngine.Prizes;
 
 namespace ReelsEngine.BaseGame

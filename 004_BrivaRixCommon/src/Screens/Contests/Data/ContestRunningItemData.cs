@@ -3,7 +3,7 @@ namespace BrivaRix.Common.Screens.Contests.Data
     using System;
 
     using Evtero;
-    using Monosyne.SceneV2.Widgets;
+    using Evtero.SceneV2.Widgets;
 
     using BrivaRix.Common.Managers.Contests;
 

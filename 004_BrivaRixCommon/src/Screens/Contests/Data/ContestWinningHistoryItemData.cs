@@ -2,7 +2,7 @@ namespace BrivaRix.Common.Screens.Contests.Data
 {
     using System;
 
-    using Monosyne.SceneV2.Widgets;
+    using Evtero.SceneV2.Widgets;
 
     using Slots.Common.Lobby.Model.Contests.Response;
 

@@ -6,7 +6,7 @@ namespace BrivaRix.Common.Screens.Contests.History
 
     using Evtero;
     using Evtero.Content;
-    using Monosyne.MVC;
+    using Evtero.MVC;
 
     /// <summary>
     /// Binds each winning-history entry to a reusable ContestHistoryItem row. The row index is not

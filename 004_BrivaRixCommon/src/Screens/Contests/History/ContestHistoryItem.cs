@@ -7,7 +7,7 @@ namespace BrivaRix.Common.Screens.Contests.History
     using Evtero;
     using Evtero.Content;
     using Evtero.Scene;
-    using Monosyne.SceneV2.Widgets;
+    using Evtero.SceneV2.Widgets;
 
     using Slots.Common;
     using Slots.Common.Lobby.Model.Contests.Response;

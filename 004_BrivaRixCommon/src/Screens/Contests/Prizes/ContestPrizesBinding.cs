@@ -5,7 +5,7 @@ namespace BrivaRix.Common.Screens.Contests.Prizes
     using Evtero.Content;
 
     using Slots.Common.Utils;
-    using Monosyne.MVC;
+    using Evtero.MVC;
     using Evtero;
 
     /// <summary>

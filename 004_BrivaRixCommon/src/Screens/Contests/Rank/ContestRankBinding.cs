@@ -5,9 +5,9 @@ using BrivaRix.Common.Screens.Popups;
 using Evtero;
 using Evtero.Content;
 using Evtero.Graphics;
-using Monosyne.MVC;
+using Evtero.MVC;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using It = BrivaRix.Common.Screens.Contests.Data.ContestRankItemData;
 
 namespace BrivaRix.Common.Screens.Contests.Rank

@@ -9,7 +9,7 @@ using Evtero.Content;
 using Evtero.Graphics;
 using Evtero.Graphics.Drawing;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Slots.Common.Helpers;
 
 namespace BrivaRix.Common.Screens.Contests.Rank

@@ -1,7 +1,7 @@
 using BrivaRix.Common.Screens.Contests.Data;
 using BrivaRix.Common.Screens.Popups;
 using Evtero.Content;
-using Monosyne.MVC;
+using Evtero.MVC;
 using Evtero.Scene;
 
 namespace BrivaRix.Common.Screens.Contests.Running

@@ -4,11 +4,11 @@ using BrivaRix.Common.Screens.Contests.Data;
 using BrivaRix.Common.Screens.Popups;
 using BrivaRix.Common.Utils;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Graphics;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Slots.Common.Utils;
 
 namespace BrivaRix.Common.Screens.Contests.Running

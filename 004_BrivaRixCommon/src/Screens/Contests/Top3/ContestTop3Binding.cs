@@ -2,7 +2,7 @@ using Caesarslots.Common.Screens.Contests.Rank;
 using BrivaRix.Common.Screens.Contests.Data;
 using BrivaRix.Common.Screens.Popups;
 using Evtero.Content;
-using Monosyne.MVC;
+using Evtero.MVC;
 using Evtero.Scene;
 
 namespace BrivaRix.Common.Screens.Contests.Top3

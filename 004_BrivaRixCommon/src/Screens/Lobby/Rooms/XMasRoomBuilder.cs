@@ -5,9 +5,9 @@ using System.Linq;
 using Evtero;
 using Evtero.Content;
 using Evtero.Graphics;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Resource;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Resource;
+using Evtero.SceneV2.Widgets;
 using Evtero.Scene;
 
 using Slots.Common.Content;

@@ -3,7 +3,7 @@ using System.Threading;
 using BrivaRix.Common.Utils;
 using Evtero.Content;
 using Evtero.Events;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Slots.Common.Utils;
 using Evtero;
 using Evtero.Scene;

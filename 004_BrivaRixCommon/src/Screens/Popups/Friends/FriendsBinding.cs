@@ -4,7 +4,7 @@ using BrivaRix.Common.Stages.Lobby.Friends;
 using Evtero;
 using Evtero.Content;
 using Evtero.Graphics;
-using Monosyne.MVC;
+using Evtero.MVC;
 using Slots.Common;
 
 namespace BrivaRix.Common.Screens.Popups.Friends

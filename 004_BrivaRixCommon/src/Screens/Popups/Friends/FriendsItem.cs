@@ -6,7 +6,7 @@ using Evtero.Content;
 using Evtero.Events;
 using Evtero.Graphics;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 
 namespace BrivaRix.Common.Screens.Popups.Friends
 {

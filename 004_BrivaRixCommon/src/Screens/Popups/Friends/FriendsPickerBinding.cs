@@ -3,7 +3,7 @@ using BrivaRix.Common.Stages.Lobby.Friends;
 using Evtero;
 using Evtero.Content;
 using Evtero.Graphics;
-using Monosyne.MVC;
+using Evtero.MVC;
 using Slots.Common;
 using Slots.Common.Authentication.SocialNetwork;
 

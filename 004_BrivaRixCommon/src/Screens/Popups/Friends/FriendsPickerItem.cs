@@ -4,9 +4,9 @@ using Evtero;
 using Evtero.Content;
 using Evtero.Events;
 using Evtero.Graphics;
-using Monosyne.MVC;
+using Evtero.MVC;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Slots.Common.Authentication.SocialNetwork;
 
 namespace BrivaRix.Common.Screens.Popups.Friends

@@ -8,15 +8,15 @@ using BrivaRix.Common.Screens.Overlay;
 using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Content;
-using Monosyne.MVC;
+using Evtero.MVC;
 using Evtero.Scene;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Resource;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Resource;
+using Evtero.SceneV2.Widgets;
 using ReelsEngine.Common;
 using Slots.Common.Authentication.SocialNetwork;
 using XLog;
-using Size = Monosyne.Size;
+using Size = Evtero.Size;
 
 namespace BrivaRix.Common.Screens.Popups.Friends
 {

@@ -9,10 +9,10 @@ using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Content;
 using Evtero.Events;
-using Monosyne.MVC;
+using Evtero.MVC;
 using Evtero.Scene;
-using Monosyne.SceneV2.Resource;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Resource;
+using Evtero.SceneV2.Widgets;
 using XLog;
 
 namespace BrivaRix.Common.Screens.Popups.Friends

@@ -15,12 +15,12 @@ using Evtero;
 using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2.Resource;
 using Slots.Common.Lobby.Model.Gifts;
 using Slots.Common.Utils;
-using Monosyne.SceneV2.Widgets;
-using ButtonState = Monosyne.SceneV2.Widgets.AbstractButton.State;
-using Monosyne.MVC;
+using Evtero.SceneV2.Widgets;
+using ButtonState = Evtero.SceneV2.Widgets.AbstractButton.State;
+using Evtero.MVC;
 
 namespace BrivaRix.Common.Screens.Popups.Gift
 {

@@ -3,7 +3,7 @@ using BrivaRix.Common.Stages.Lobby.Gift;
 using Evtero;
 using Evtero.Content;
 using Evtero.Graphics;
-using Monosyne.MVC;
+using Evtero.MVC;
 
 namespace BrivaRix.Common.Screens.Popups.Gift
 {

@@ -2,9 +2,9 @@ using Evtero;
 using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Evtero.States;
-using Monosyne.Utils;
+using Evtero.Utils;
 
 namespace BrivaRix.Common.Screens.Popups.MysteryGift
 {

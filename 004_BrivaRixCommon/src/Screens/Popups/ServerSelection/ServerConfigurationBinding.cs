@@ -1,8 +1,8 @@
 using Evtero;
 using Evtero.Content;
-using Monosyne.MVC;
+using Evtero.MVC;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets.Legacy;
+using Evtero.SceneV2.Widgets.Legacy;
 
 namespace BrivaRix.Common.Screens.Popups.ServerSelection
 {

@@ -1,6 +1,6 @@
 using Evtero.Content;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 
 namespace BrivaRix.Common.Screens.Popups.ServerSelection
 {

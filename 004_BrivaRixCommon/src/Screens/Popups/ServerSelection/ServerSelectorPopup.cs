@@ -5,9 +5,9 @@ using BrivaRix.Common.Screens.Popups;
 using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Content;
-using Monosyne.Math;
+using Evtero.Math;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 
 namespace BrivaRix.Common.Screens.Popups.ServerSelection
 {

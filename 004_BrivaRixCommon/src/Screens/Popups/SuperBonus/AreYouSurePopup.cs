@@ -1,7 +1,7 @@
 using Evtero.Content;
 using Evtero.Scene;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Widgets;
 using Slots.Common.Analytics;
 using Slots.Common.Analytics.EventStreaming;
 using Slots.Common.Scene;

@@ -2,7 +2,7 @@ using Evtero;
 using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 // ReSharper disable All
 
 namespace BrivaRix.Common.Screens.Popups.SuperBonus

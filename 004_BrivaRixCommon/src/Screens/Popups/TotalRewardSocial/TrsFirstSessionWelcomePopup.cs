@@ -3,7 +3,7 @@ namespace BrivaRix.Common.Screens.Popups.TotalRewardSocial
 	using Evtero;
 	using Evtero.Events;
 	using Evtero.Scene;
-	using Monosyne.SceneV2.Widgets;
+	using Evtero.SceneV2.Widgets;
 	using Slots.Common.Attributes;
 	using Evtero.Content;
 

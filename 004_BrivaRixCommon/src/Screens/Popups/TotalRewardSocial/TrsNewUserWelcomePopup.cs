@@ -5,9 +5,9 @@ using Evtero;
 using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
-using Monosyne.SceneV2.Widgets.Legacy;
-using Monosyne.SceneV2.Widgets.Legacy.Generics;
+using Evtero.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets.Legacy;
+using Evtero.SceneV2.Widgets.Legacy.Generics;
 
 namespace BrivaRix.Common.Screens.Popups.TotalRewardSocial
 {

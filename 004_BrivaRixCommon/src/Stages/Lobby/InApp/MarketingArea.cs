@@ -12,7 +12,7 @@ using Slots.Common.Lobby.Model.Payments;
 using Slots.Common.Utils;
 using Evtero;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 
 namespace BrivaRix.Common.Stages.Lobby.InApp
 {

@@ -10,7 +10,7 @@ using BrivaRix.Common.Stages.Panels;
 using BrivaRix.Common.Managers.SocialSharing;
 using BrivaRix.Common.Screens.Popups;
 using Static.Game;
-using Monosyne.Services;
+using Evtero.Services;
 using Evtero.Scene;
 
 namespace BrivaRix.Common.Stages.Slot.SlotListeners

@@ -8,7 +8,7 @@ using Slots.Common;
 using System;
 using System.Threading;
 using BrivaRix.Common.Screens;
-using Result = Monosyne.Unit;
+using Result = Evtero.Unit;
 
 namespace BrivaRix.Common.Stages.Slot.SlotListeners
 {

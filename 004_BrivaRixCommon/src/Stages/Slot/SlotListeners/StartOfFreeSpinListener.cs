@@ -7,7 +7,7 @@ using BrivaRix.Common.Screens;
 using BrivaRix.Common.Screens.Popups;
 using Evtero;
 using Evtero.Scene;
-using Monosyne.Type;
+using Evtero.Type;
 using Plugin.Common.Slot;
 using Plugin.Common.Slot.Events;
 using ReelsEngine.BaseGame;

@@ -14,7 +14,7 @@ using ReelsEngine.Extensions;
 using Slots.Common;
 using Slots.Common.Extensions;
 using Slots.Common.Helpers;
-using Monosyne.Type;
+using Evtero.Type;
 using Size = System.Drawing.Size;
 
 namespace BrivaRix.Common.Stages.Slot.SlotListeners

@@ -1,7 +1,7 @@
 using ValvoRix.Infrastructure;
 using ValvoRix.Infrastructure.Sound;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Slots.Common.Plugin.Model;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,7 @@ using ValvoRix.Infrastructure;
 using ValvoRix.Infrastructure.Helpers;
 using ValvoRix.Infrastructure.Sound;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.States;
 using Plugin.MiniGame;

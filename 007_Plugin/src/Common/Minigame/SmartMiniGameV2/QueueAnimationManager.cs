@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Monosyne.Actions;
+using Evtero.Actions;
 using SMEditor.App.AutoGenerate;
 
 namespace Plugin.Common.Minigame.SmartMiniGameV2

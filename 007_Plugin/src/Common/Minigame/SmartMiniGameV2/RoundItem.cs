@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Events;
 using Evtero.Input;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Evtero.States;
 using Evtero.Scene;
 

@@ -1,8 +1,8 @@
 using System;
 using ValvoRix.Infrastructure.Helpers;
 using Evtero;
-using Monosyne.Actions;
-using Monosyne.Controls;
+using Evtero.Actions;
+using Evtero.Controls;
 using Evtero.Events;
 using Evtero.Scene;
 using Evtero.States;

@@ -1,6 +1,6 @@
 using System;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 using Evtero.States;
 using ValvoRix.Infrastructure.Sound;

@@ -1,5 +1,5 @@
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 using Evtero.States;
 using Slots.Common;

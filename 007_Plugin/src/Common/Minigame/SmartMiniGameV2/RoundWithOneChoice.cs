@@ -1,5 +1,5 @@
 using System.Linq;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 using Evtero.States;
 using Slots.Common;

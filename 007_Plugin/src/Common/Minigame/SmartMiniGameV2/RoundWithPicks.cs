@@ -5,11 +5,11 @@ using Slots.Common.Plugin.Model;
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Monosyne.Actions;
+using Evtero.Actions;
 using ValvoRix.Infrastructure.Sound;
 using Evtero.Content;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Resource;
 using Plugin.MiniGame;
 using System.IO;
 

@@ -1,11 +1,11 @@
 using ValvoRix.Infrastructure.Sound;
 using ValvoRix.Infrastructure.State;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Input;
 using Evtero.Particles.Emitters;
-using Monosyne.Renderer.SpriteBatch;
+using Evtero.Renderer.SpriteBatch;
 using Evtero.Scene;
 using Plugin.MiniGame;
 using Slots.Common;

@@ -1,7 +1,7 @@
 using Evtero;
 using Evtero.Input;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Evtero.States;
 
 namespace Plugin.Common.Minigame.SmartMiniGameV2

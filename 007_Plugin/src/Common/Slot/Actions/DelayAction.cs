@@ -1,4 +1,4 @@
-using Monosyne.Actions;
+using Evtero.Actions;
 
 namespace Plugin.Common.Slot.Actions
 {

@@ -3,7 +3,7 @@ namespace Plugin.Common.Slot.Components
 	using System;
 	using BrivaRix.Common.Utils;
 	using Evtero;
-	using Monosyne.Actions;
+	using Evtero.Actions;
 	using Evtero.Entities;
 	using Evtero.Events;
 	using Evtero.Scene;

@@ -3,7 +3,7 @@ namespace Plugin.Common.Slot.Components
 	using System;
 	using System.Collections.Generic;
 	using System.Linq;
-	using Monosyne.Actions;
+	using Evtero.Actions;
 	using Plugin.Common.Slot.ReelEngineExtentions;
 	using ReelsEngine;
 	using Slots.Common.Plugin.Model;

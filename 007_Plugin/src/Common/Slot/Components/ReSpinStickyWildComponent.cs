@@ -4,7 +4,7 @@ namespace Plugin.Common.Slot.Components
 	using System.Collections.Generic;
 	using System.Linq;
 	using Evtero;
-	using Monosyne.Actions;
+	using Evtero.Actions;
 	using Evtero.Events;
 	using Plugin.Common.Slot.ReelEngineExtentions;
 	using ReelsEngine;

@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 
 using ReelsEngine;

@@ -11,8 +11,8 @@ using Slots.Common.Plugin;
 using Slots.Common.Plugin.ApplicationStates;
 using Slots.Common.Plugin.Model;
 using Plugin.VideoSlot;
-using Monosyne.Actions;
-using Monosyne.Helpers;
+using Evtero.Actions;
+using Evtero.Helpers;
 
 namespace Plugin.Common.Slot.Components
 {

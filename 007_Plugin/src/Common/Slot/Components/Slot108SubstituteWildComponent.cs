@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Entities;
 using Evtero.Scene;
 using Plugin.Common.Slot.Events.SkipEvents;

@@ -6,10 +6,10 @@ using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Content;
 using Evtero.Scene;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Widgets;
 using Plugin.Common.Minigame;
-using SceneType = Monosyne.SceneV2.Resource.SceneResource;
+using SceneType = Evtero.SceneV2.Resource.SceneResource;
 
 namespace Plugin.Common.Slot.CustomCheat
 {

@@ -6,14 +6,14 @@ using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Content;
 using Evtero.Scene;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Widgets;
 using Evtero.Storage;
 using Plugin.Common.Minigame;
 using Plugin.Common.Slot.Components;
 using ReelsEngine;
 using Slots.Common.Network.ApiRequests;
-using SceneType = Monosyne.SceneV2.Resource.SceneResource;
+using SceneType = Evtero.SceneV2.Resource.SceneResource;
 using SlotsUtils = Plugin.Common.Minigame.Utils;
 using XLog;
 

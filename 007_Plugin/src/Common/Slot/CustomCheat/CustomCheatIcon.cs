@@ -5,7 +5,7 @@ using ReelsEngine.ReelsSceneObjects;
 using Evtero;
 using Evtero.Content;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 
 namespace Plugin.Common.Slot.CustomCheat
 {

@@ -1,6 +1,6 @@
 using Evtero.Content;
-using Monosyne.FileSystem;
-using Monosyne.SceneV2.Resource;
+using Evtero.FileSystem;
+using Evtero.SceneV2.Resource;
 using Plugin.Common.NameConventions;
 using Plugin.Common.Slot.Slot;
 using ReelsEngine;

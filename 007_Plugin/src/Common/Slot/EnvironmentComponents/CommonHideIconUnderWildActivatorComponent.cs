@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Evtero.Scene;
-using Monosyne.SceneV2;
+using Evtero.SceneV2;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 

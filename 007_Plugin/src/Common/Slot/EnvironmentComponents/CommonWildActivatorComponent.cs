@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Evtero.Content;
 using Evtero.Scene;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Resource;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 

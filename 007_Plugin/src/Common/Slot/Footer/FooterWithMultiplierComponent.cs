@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using MiniGame.Modules.Body.PayTables;
 using Evtero;
 using Evtero.Scene;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2.Resource;
 using Plugin.Common.Slot.Slot;
 using Plugin.Common.Slot.Slot.Slot54.SceneComponents;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using MiniGame.Windows.MiniGame;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Events;
 using Evtero.Scene;
 using Evtero.States;

@@ -2,8 +2,8 @@ using System;
 using XLog;
 using Evtero;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
-using Monosyne.Actions;
+using Evtero.SceneV2.Widgets;
+using Evtero.Actions;
 using Plugin.GameControls;
 
 using Slots.Common;

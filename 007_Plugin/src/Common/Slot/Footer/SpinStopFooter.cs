@@ -6,9 +6,9 @@ using Evtero;
 using Evtero.Events;
 using XLog;
 
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 
 using Plugin.Common.Slot.Events.SlotEvents;
 using Plugin.Common.Slot.Events.FooterEvents;

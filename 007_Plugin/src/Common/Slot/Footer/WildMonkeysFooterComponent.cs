@@ -1,7 +1,7 @@
 using XLog;
 using Evtero;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 
 using Plugin.GameControls;
 

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2.Resource;
 using Plugin.Common.Minigame;
 using Plugin.Common.Slot.ReferenceAnticipators;
 using ReelsEngine;

@@ -7,7 +7,7 @@ using Plugin.VideoSlot;
 using ReelsEngine;
 using ReelsEngine.BaseGame.Config;
 using ReelsEngine.ReelsSceneObjects;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2.Resource;
 using Evtero.Scene;
 using Evtero;
 

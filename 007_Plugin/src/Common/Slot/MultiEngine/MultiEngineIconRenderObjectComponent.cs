@@ -3,7 +3,7 @@ using Plugin.Common.Slot.EnvironmentComponents;
 using Plugin.Common.Slot.Slot;
 using ReelsEngine;
 using ReelsEngine.ReelsSceneObjects;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2.Resource;
 
 namespace Plugin.Common.Slot.MultiEngine
 {

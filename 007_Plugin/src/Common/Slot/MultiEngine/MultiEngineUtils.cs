@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 using Plugin.Common.Slot.Common.Infra;
 using Plugin.Common.Slot.MultiEngine.Actions;

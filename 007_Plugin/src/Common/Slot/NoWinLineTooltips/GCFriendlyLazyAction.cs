@@ -1,5 +1,5 @@
 using System;
-using Monosyne.Actions;
+using Evtero.Actions;
 
 namespace Plugin.Common.Slot.NoWinLineTooltips
 {

@@ -1,8 +1,8 @@
 using System;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Input;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 
 namespace Plugin.Common.Slot.NoWinLineTooltips
 {

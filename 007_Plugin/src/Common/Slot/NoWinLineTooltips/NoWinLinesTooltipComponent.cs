@@ -1,5 +1,5 @@
 using Evtero;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.GameStateMachine;
 using ReelsEngine.BaseGame.ReelNetAPI;

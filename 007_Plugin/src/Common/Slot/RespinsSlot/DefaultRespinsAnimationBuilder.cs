@@ -1,7 +1,7 @@
 namespace Plugin.Common.Slot.RespinsSlot
 {
 	using Evtero;
-	using Monosyne.Actions;
+	using Evtero.Actions;
 	using ReelsEngine.BaseGame;
 	using ReelsEngine.BaseGame.ReelNetAPI;
 	

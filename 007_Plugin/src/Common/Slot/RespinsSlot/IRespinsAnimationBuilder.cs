@@ -1,4 +1,4 @@
-using Monosyne.Actions;
+using Evtero.Actions;
 using ReelsEngine.BaseGame.ReelNetAPI;
 
 namespace Plugin.Common.Slot.RespinsSlot

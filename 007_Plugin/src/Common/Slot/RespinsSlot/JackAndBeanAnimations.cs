@@ -1,4 +1,4 @@
-using Monosyne.Actions;
+using Evtero.Actions;
 using Plugin.Common.Interfaces;
 using Plugin.Common.Slot.Animations;
 using Plugin.Common.Slot.RespinsSlot;

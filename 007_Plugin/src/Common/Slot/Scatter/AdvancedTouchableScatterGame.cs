@@ -4,9 +4,9 @@ using MinigameEngine.Core.Messaging;
 using MinigameEngine.VideoSlot.RuntimeReels.GameLogic.BonusIcon;
 using Evtero;
 using Evtero.Content;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Resource;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Resource;
+using Evtero.SceneV2.Widgets;
 using Plugin.VideoSlot;
 using ReelsEngine.BaseGame.ReelNetAPI;
 

@@ -8,7 +8,7 @@ namespace Plugin.Common.Slot.Scatter
     using Evtero;
     using Evtero.Scene;
     using Evtero.Events;
-    using Monosyne.SceneV2;
+    using Evtero.SceneV2;
 
     using Plugin.Common.Slot.Components;
     using Plugin.VideoSlot;

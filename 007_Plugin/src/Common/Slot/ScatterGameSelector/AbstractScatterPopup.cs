@@ -3,9 +3,9 @@ using System.Threading.Tasks;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using Evtero.Content;
 using Evtero.Scene;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Resource;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Resource;
+using Evtero.SceneV2.Widgets;
 using LoadContext = Plugin.Common.Slot.Slot.LoadContext;
 
 namespace Plugin.Common.Slot.ScatterGameSelector

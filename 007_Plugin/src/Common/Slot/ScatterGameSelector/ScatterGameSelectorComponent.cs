@@ -7,9 +7,9 @@ namespace Plugin.Common.Slot.ScatterGameSelector
 
     using Evtero;
     using Evtero.Content;
-    using Monosyne.SceneV2;
-    using Monosyne.SceneV2.Events;
-    using Monosyne.SceneV2.Widgets;
+    using Evtero.SceneV2;
+    using Evtero.SceneV2.Events;
+    using Evtero.SceneV2.Widgets;
 
     using Plugin.Common.Slot.Components;
 

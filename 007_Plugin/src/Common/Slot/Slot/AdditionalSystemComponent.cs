@@ -1,7 +1,7 @@
 using System;
 using Evtero.Content;
 using Evtero.Entities;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2.Resource;
 using Plugin.Common.Resources;
 using Plugin.Common.Slot.Components;
 using ReelsEngine.BaseGame;

@@ -3,10 +3,10 @@ using Evtero;
 using Evtero.Content;
 using Evtero.Entities;
 using Evtero.Scene;
-using Monosyne.SceneV2.Resource;
-using Monosyne.SceneV2.Serialization.Xml;
-using Monosyne.Sound;
-using Monosyne.SoundV2.Sound3d.SoundScene;
+using Evtero.SceneV2.Resource;
+using Evtero.SceneV2.Serialization.Xml;
+using Evtero.Sound;
+using Evtero.SoundV2.Sound3d.SoundScene;
 using Plugin.Common.Resources;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.Events;
@@ -14,7 +14,7 @@ using Plugin.Common.Slot.Slot.Slot57.Events;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.Config;
-using Monosyne.SceneV2;
+using Evtero.SceneV2;
 
 namespace Plugin.Common.Slot.Slot
 {

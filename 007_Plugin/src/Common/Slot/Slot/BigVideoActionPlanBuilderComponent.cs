@@ -1,5 +1,5 @@
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.Config;

@@ -3,14 +3,14 @@ using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.Lines;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Events;
 using Evtero.Scene;
 using Evtero.States;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Widgets;
 using Evtero.Content;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2.Resource;
 using Plugin.Common.Minigame;
 
 

@@ -9,9 +9,9 @@ namespace Plugin.Common.Slot.Slot {
 
     using Evtero;
     using Evtero.Content;
-    using Monosyne.FeaturePerks;
+    using Evtero.FeaturePerks;
     using Evtero.Scene;
-    using Monosyne.SceneV2;
+    using Evtero.SceneV2;
 
     using ReelsEngine;
     using ReelsEngine.BaseGame;

@@ -7,7 +7,7 @@ using Evtero;
 using Evtero.Scene;
 using Evtero.States;
 using ReelsEngine.Lines.Model;
-using Monosyne.SceneV2;
+using Evtero.SceneV2;
 using ReelsEngine.BaseGame.Config;
 using Evtero.Content;
 using Plugin.VideoSlot;

@@ -1,6 +1,6 @@
 using Evtero;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Plugin.Common.Slot.Footer;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.GameStateMachine;

@@ -5,7 +5,7 @@ using ReelsEngine.BaseGame.GameStateMachine;
 using ReelsEngine.BaseGame.GameStateMachine.Transitions;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.States;
 
 namespace Plugin.Common.Slot.Slot

@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Evtero.Content;
 using Evtero.Scene;
-using Monosyne.SceneV2;
+using Evtero.SceneV2;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using Plugin.Common.Slot.Events;
 using Slots.Common;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Entities;
 using ReelsEngine;
 using ReelsEngine.Components;

@@ -1,6 +1,6 @@
 using System.Collections.ObjectModel;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Entities;
 using ReelsEngine;
 using ReelsEngine.Components;

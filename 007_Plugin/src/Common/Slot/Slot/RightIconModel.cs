@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using ReelsEngine;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 
 namespace Plugin.Common.Slot.Slot

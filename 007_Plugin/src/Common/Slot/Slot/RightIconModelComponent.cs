@@ -1,7 +1,7 @@
 using Evtero;
 using Evtero.Scene;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Resource;
 using Plugin.Common.Slot.EnvironmentComponents;
 using ReelsEngine;
 

@@ -1,5 +1,5 @@
 using Evtero;
-using Monosyne.SceneV2;
+using Evtero.SceneV2;
 using Evtero.Scene;
 using Plugin.Common.Slot.Footer;
 using Plugin.Common.Slot.Scatter;

@@ -1,6 +1,6 @@
 using Evtero;
 using Evtero.Scene;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2.Resource;
 using Evtero.States;
 using Plugin.Common.Slot.Events.SlotEvents;
 using Slots.Common;

@@ -2,7 +2,7 @@ using System;
 
 using Evtero;
 using Evtero.Scene;
-using Monosyne.SceneV2;
+using Evtero.SceneV2;
 
 using Plugin.Common.Slot.Common.Logging;
 using Plugin.Common.Slot.EnvironmentComponents;

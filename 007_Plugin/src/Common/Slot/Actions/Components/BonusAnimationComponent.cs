@@ -1,5 +1,5 @@
 using System.Linq;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Plugin.Common.Slot.Actions.Lines;
 using Plugin.Common.Slot.Actions.Stop;
 using ReelsEngine.BaseGame.GameStateMachine;

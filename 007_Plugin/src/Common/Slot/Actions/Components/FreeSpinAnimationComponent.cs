@@ -1,5 +1,5 @@
 using System.Linq;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Plugin.Common.Slot.Actions.Lines;
 using ReelsEngine.BaseGame.GameStateMachine.Transitions;
 using ReelsEngine.BaseGame.ReelNetAPI;

@@ -1,7 +1,7 @@
 using ReelsEngine;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using System.Linq;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Plugin.Common.Slot.Actions.Lines;
 using Plugin.Common.Slot.Actions.Stop;
 using ReelsEngine.BaseGame.GameStateMachine.Transitions;

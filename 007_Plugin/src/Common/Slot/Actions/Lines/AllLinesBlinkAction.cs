@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Monosyne.Actions;
+using Evtero.Actions;
 using ReelsEngine;
 using ReelsEngine.BaseGame.Config;
 using ReelsEngine.Lines;

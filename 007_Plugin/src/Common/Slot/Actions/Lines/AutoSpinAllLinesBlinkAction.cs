@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Monosyne.Actions;
+using Evtero.Actions;
 using ReelsEngine;
 using ReelsEngine.BaseGame.Config;
 using ReelsEngine.Lines;

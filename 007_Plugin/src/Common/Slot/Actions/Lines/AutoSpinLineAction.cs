@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 using Plugin.Common.Slot.Actions.Sounds;
 using ReelsEngine;

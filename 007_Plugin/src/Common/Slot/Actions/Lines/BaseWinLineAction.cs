@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 using ReelsEngine;
 using ReelsEngine.BaseGame.Config;

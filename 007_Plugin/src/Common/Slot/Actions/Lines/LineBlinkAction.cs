@@ -1,6 +1,6 @@
 using System.Linq;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using ReelsEngine.ReelsSceneObjects;
 
 namespace Plugin.Common.Slot.Actions.Lines

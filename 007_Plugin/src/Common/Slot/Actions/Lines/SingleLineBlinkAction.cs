@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 using Plugin.Common.Slot.Actions.Skip;
 using Plugin.Common.Slot.Common.Scene;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Monosyne.Actions;
+using Evtero.Actions;
 
 namespace Plugin.Common.Slot.Actions.Skip
 {

@@ -1,6 +1,6 @@
 using BrivaRix.Common.Utils;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 
 namespace Plugin.Common.Slot.Actions.Sounds

@@ -1,4 +1,4 @@
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 
 namespace Plugin.Common.Slot.Actions.Sounds

@@ -1,5 +1,5 @@
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using ReelsEngine;
 
 namespace Plugin.Common.Slot.Actions.Stop

@@ -1,5 +1,5 @@
 using System;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 using ReelsEngine;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Plugin.Common.Slot.Actions.Sounds;
 using ReelsEngine;
 using ReelsEngine.BaseGame.Config;

@@ -1,4 +1,4 @@
-using Monosyne.Actions;
+using Evtero.Actions;
 using ReelsEngine;
 
 namespace Plugin.Common.Slot.Actions.Stop

@@ -2,9 +2,9 @@ using System.Threading.Tasks;
 
 using Evtero;
 using Evtero.Content;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Resource;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Resource;
+using Evtero.SceneV2.Widgets;
 
 using Slots.Common.Plugin.Command;
 using Slots.Common.Configs.Layout;
@@ -17,7 +17,7 @@ using Evtero.Scene;
 
 using XLog;
 using Evtero.Entities;
-using Monosyne.Actions;
+using Evtero.Actions;
 using System.Runtime.CompilerServices;
 using Plugin.VideoSlot.Core.Model;
 using Plugin.Common.Slot.Slot.LoadContext;

@@ -4,7 +4,7 @@ using Evtero.Content;
 using Evtero.Entities;
 using Evtero.Entities.Particles;
 using Evtero.Scene;
-using Monosyne.SceneV2;
+using Evtero.SceneV2;
 using Plugin.Common.Slot.ReelEngineExtentions;
 using Slots.Common.Plugin.Model;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Plugin.Common.Slot.EnvironmentComponents;
 using Plugin.Common.Slot.Footer;
 using Plugin.Common.Slot.Slot.Slot38;

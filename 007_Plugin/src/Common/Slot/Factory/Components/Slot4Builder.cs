@@ -1,4 +1,4 @@
-using Monosyne.Actions;
+using Evtero.Actions;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.EnvironmentComponents;
 using Plugin.Common.Slot.Footer;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Plugin.Common.Slot.Footer;
 using Plugin.Common.Slot.EnvironmentComponents;
 using ReelsEngine;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.EnvironmentComponents;
 using Plugin.Common.Slot.Slot.Slot55;

@@ -1,6 +1,6 @@
 using Evtero;
 using Evtero.Scene;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2.Resource;
 using Plugin.Common.Slot.Footer;
 using Plugin.Common.Slot.Slot;
 using ReelsEngine.BaseGame.ReelNetAPI;

@@ -1,4 +1,4 @@
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Plugin.Common.Slot.Events.AutoSpinEvents;
 using Plugin.Common.Slot.Events.FooterEvents;
 using Plugin.Common.Slot.Events.SlotEvents;

@@ -1,4 +1,4 @@
-using Monosyne.Actions;
+using Evtero.Actions;
 using Plugin.Common.Slot.Actions;
 using Plugin.Common.Slot.Actions.Components;
 using Plugin.Common.Slot.Actions.Lines;

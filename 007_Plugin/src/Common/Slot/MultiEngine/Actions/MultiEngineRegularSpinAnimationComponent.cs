@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Plugin.Common.Slot.Actions;
 using Plugin.Common.Slot.Actions.Components;
 using Plugin.Common.Slot.Actions.Lines;

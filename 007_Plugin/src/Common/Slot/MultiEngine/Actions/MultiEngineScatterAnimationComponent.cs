@@ -1,6 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Linq;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Plugin.Common.Slot.Actions.Components;
 using Plugin.Common.Slot.Actions.Lines;
 using ReelsEngine;

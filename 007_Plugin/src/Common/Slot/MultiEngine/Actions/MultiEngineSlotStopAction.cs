@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Plugin.Common.Slot.Actions.Sounds;
 using Plugin.Common.Slot.Actions.Stop;
 using ReelsEngine;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Plugin.Common.Slot.ReelEngineExtentions;
 using Plugin.Common.Slot.Components.ProgressPanel;
 using Plugin.Common.Slot.RespinsSlot;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2.Resource;
 using ReelsEngine;
 
 namespace Plugin.Common.Slot.Slot.Slot100

@@ -2,7 +2,7 @@ using Plugin.Common.Slot.BaseGame.GameURI;
 using Plugin.Common.Slot.BaseGameActions;
 using Plugin.Common.Slot.Footer;
 using Plugin.Common.Slot.Slot.Slot57;
-using Monosyne.Actions;
+using Evtero.Actions;
 using ReelsEngine.BaseGame.GameStateMachine.Transitions;
 using ReelsEngine.BaseGame.ReelNetAPI;
 

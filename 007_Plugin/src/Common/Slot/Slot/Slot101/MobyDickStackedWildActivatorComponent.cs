@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Plugin.Common.Slot.Slot.Rtp;
 using Plugin.Common.Slot.Slot.Slot41;
 using ReelsEngine.BaseGame.GameStateMachine;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using BrivaRix.Common.Utils;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Graphics;
 using Evtero.Scene;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using BrivaRix.Common.Sound;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Plugin.Common.Slot.Slot.Slot77;
 using ReelsEngine;
 using ReelsEngine.BaseGame.ActionPlans;

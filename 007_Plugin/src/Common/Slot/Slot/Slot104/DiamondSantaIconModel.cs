@@ -1,7 +1,7 @@
 using System;
 using Evtero;
 using Evtero.Scene;
-using Monosyne.SceneV2;
+using Evtero.SceneV2;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using IDisposable = System.IDisposable;

@@ -1,6 +1,6 @@
 using ReelsEngine;
 using Evtero.Scene;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2.Resource;
 using Plugin.Common.Slot.EnvironmentComponents;
 
 namespace Plugin.Common.Slot.Slot.Slot104

@@ -1,5 +1,5 @@
 using BrivaRix.Common.Utils;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 using Slots.Common.Utils;
 

@@ -1,4 +1,4 @@
-using Monosyne.Actions;
+using Evtero.Actions;
 using Plugin.Common.Slot.RespinsSlot;
 using ReelsEngine.BaseGame.ReelNetAPI;
 

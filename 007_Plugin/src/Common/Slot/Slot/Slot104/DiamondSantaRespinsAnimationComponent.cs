@@ -1,5 +1,5 @@
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Plugin.Common.Slot.EnvironmentComponents;
 using Plugin.Common.Slot.RespinsSlot;
 using ReelsEngine;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using BrivaRix.Common.Utils;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Graphics;
 using Evtero.Scene;
 using MinigameEngine.Infrastructure.Executor.CustomAction;

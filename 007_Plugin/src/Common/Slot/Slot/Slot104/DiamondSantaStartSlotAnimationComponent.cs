@@ -1,7 +1,7 @@
 using Slots.Common.Utils;
 using MinigameEngine.Infrastructure.Events;
-using Monosyne.Actions;
-using Monosyne.SceneV2.Resource;
+using Evtero.Actions;
+using Evtero.SceneV2.Resource;
 using Evtero.Scene;
 using Evtero.States;
 using Plugin.Common.Slot.Slot.Messages.Requests;

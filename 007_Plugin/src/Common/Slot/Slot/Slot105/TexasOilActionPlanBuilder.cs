@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.Config;

@@ -4,7 +4,7 @@ using System.Linq;
 using BrivaRix.Common;
 using BrivaRix.Common.Utils;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Entities;
 using Evtero.Scene;
 using ReelsEngine;

@@ -1,7 +1,7 @@
 using BrivaRix.Common;
 using BrivaRix.Common.Utils;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Graphics;
 using ReelsEngine;
 using ReelsEngine.BaseGame;

@@ -5,7 +5,7 @@ using Plugin.Common.Slot.RespinsSlot;
 using Plugin.Common.Slot.Slot.Slot106;
 using ReelsEngine.BaseGame.ActionPlans;
 using ReelsEngine.BaseGame.ReelNetAPI;
-using Monosyne.Actions;
+using Evtero.Actions;
 using System.Collections.Generic;
 using Slots.Common;
 

@@ -1,6 +1,6 @@
 using BrivaRix.Common.Utils;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Scene;
 using Plugin.Common.Minigame;

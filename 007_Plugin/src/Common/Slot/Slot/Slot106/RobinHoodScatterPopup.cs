@@ -5,9 +5,9 @@ using Evtero;
 using Evtero.Content;
 using Evtero.Input;
 using Evtero.Scene;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Resource;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Resource;
+using Evtero.SceneV2.Widgets;
 using System;
 using System.Threading.Tasks;
 

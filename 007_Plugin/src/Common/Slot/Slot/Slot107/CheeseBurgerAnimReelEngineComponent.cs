@@ -4,7 +4,7 @@ using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.EnvironmentComponents;
 using Plugin.Common.Slot.MultiEngine;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Entities;
 using ReelsEngine;
 using ReelsEngine.BaseGame.GameStateMachine.States;
@@ -12,7 +12,7 @@ using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.Components;
 using DewModel = ReelsEngine.DewReelsGame.DewModel;
 using DewModelContainer = ReelsEngine.DewReelsGame.DewModelContainer;
-using Global = Monosyne.Global;
+using Global = Evtero.Global;
 
 
 namespace Plugin.Common.Slot.Slot.Slot107

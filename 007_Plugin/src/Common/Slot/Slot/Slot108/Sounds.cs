@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using Evtero;
-using Monosyne.Actions;
-using Monosyne.Components;
+using Evtero.Actions;
+using Evtero.Components;
 using Evtero.Entities;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
@@ -11,7 +11,7 @@ using ReelsEngine.BaseGame.Config.Cascad;
 using ReelsEngine.Components;
 using DewModel = ReelsEngine.DewReelsGame.DewModel;
 using DewModelContainer = ReelsEngine.DewReelsGame.DewModelContainer;
-using Global = Monosyne.Global;
+using Global = Evtero.Global;
 
 
 namespace Plugin.Common.Slot.Slot.Slot108

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 using Plugin.Common.Slot.Common.Controllers;
 using Plugin.Common.Slot.Common.SuperStack;

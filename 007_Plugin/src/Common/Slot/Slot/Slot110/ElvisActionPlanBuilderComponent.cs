@@ -1,7 +1,7 @@
 using System.Linq;
 using JetBrains.Annotations;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 using Plugin.Common.Slot.Common.Infra;
 using Plugin.Common.Slot.Common.SuperStack;

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 using ReelsEngine;
 

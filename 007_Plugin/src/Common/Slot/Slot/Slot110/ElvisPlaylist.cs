@@ -1,6 +1,6 @@
 using System;
 using BrivaRix.Common.Utils;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 
 namespace Plugin.Common.Slot.Slot.Slot110

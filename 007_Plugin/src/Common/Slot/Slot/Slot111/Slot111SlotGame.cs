@@ -1,7 +1,7 @@
 using BrivaRix.Common.Model;
 using Evtero;
-using Monosyne.Actions;
-using Monosyne.SceneV2.Widgets;
+using Evtero.Actions;
+using Evtero.SceneV2.Widgets;
 using Plugin.Common.Slot.Bonus;
 using Plugin.Common.Slot.Common.Controllers;
 using Plugin.Common.Slot.Components;

@@ -2,7 +2,7 @@ using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Events;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Plugin.Common.Slot.Components;
 using ReelsEngine.BaseGame;
 using ReelsEngine.EventArgs.FreeSpins;

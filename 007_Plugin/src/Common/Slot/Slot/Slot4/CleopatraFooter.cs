@@ -2,10 +2,10 @@ using System.Collections.Generic;
 using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Plugin.Common.Slot.Footer;
 using Slots.Common;
-using Button = Monosyne.SceneV2.Widgets.Button;
+using Button = Evtero.SceneV2.Widgets.Button;
 
 namespace Plugin.Common.Slot.Slot.Slot4
 {

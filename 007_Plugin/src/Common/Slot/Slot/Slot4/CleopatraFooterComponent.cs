@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Evtero;
 using Evtero.Input;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using Plugin.Common.Slot.Events.BetEvents;
 using Plugin.Common.Slot.Events.FooterEvents;
 using Plugin.Common.Slot.Events.FreeSpinsEvents;
@@ -10,7 +10,7 @@ using Plugin.Common.Slot.Footer;
 using Plugin.VideoSlot;
 using ReelsEngine.BaseGame;
 using Slots.Common;
-using Button = Monosyne.SceneV2.Widgets.Button;
+using Button = Evtero.SceneV2.Widgets.Button;
 
 namespace Plugin.Common.Slot.Slot.Slot4
 {

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Entities;
 using Evtero.Events;
-using Monosyne.GameComponentContainer;
+using Evtero.GameComponentContainer;
 using Evtero.Scene;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2.Resource;
 using MinigameEngine.Infrastructure.Executor.CustomAction;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.ReelEngineExtentions;

@@ -1,11 +1,11 @@
 using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Content;
-using Monosyne.GameComponentContainer;
+using Evtero.GameComponentContainer;
 using Evtero.Scene;
 using Evtero.States;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Resource;
 using Plugin.Common.Slot.Events.SlotEvents;
 using Slots.Common;
 using Slots.Common.Utils;

@@ -1,6 +1,6 @@
 using System.Linq;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Events;
 using Evtero.Scene;
 using Evtero.States;

@@ -1,4 +1,4 @@
-using Monosyne.Actions;
+using Evtero.Actions;
 using Plugin.Common.Slot.Common.Infra;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.Events;

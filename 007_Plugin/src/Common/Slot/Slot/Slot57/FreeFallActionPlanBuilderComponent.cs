@@ -1,6 +1,6 @@
 using Evtero;
-using Monosyne.Actions;
-using Monosyne.Logging;
+using Evtero.Actions;
+using Evtero.Logging;
 using Evtero.Scene;
 using Plugin.Common.Slot.Slot.Slot57.Actions;
 using Plugin.Common.Slot.Providers.Scenario;

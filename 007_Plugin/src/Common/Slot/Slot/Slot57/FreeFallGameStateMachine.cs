@@ -1,5 +1,5 @@
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.States;
 using Plugin.Common.Slot.Slot.Slot57.Transitions;
 using ReelsEngine.BaseGame.GameStateMachine;

@@ -1,5 +1,5 @@
 using Evtero.Scene;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2.Resource;
 using ReelsEngine;
 using Plugin.Common.Slot.EnvironmentComponents;
 

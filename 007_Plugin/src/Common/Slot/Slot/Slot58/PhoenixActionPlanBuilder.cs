@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Plugin.Common.Slot.ReelEngineExtentions;
 using Plugin.Common.Slot.Components;
 using ReelsEngine;

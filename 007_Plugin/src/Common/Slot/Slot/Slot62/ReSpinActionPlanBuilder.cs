@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 using Plugin.Common.Slot.Events.AutoSpinEvents;
 using ReelsEngine;

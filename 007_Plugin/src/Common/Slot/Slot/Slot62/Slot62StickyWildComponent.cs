@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.ReelEngineExtentions;
-using Monosyne.Actions;
+using Evtero.Actions;
 
 namespace Plugin.Common.Slot.Slot.Slot62
 {

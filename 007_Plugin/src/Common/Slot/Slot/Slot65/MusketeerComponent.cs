@@ -1,6 +1,6 @@
 using Evtero;
 using Evtero.Scene;
-using Monosyne.Actions;
+using Evtero.Actions;
 using BrivaRix.Common.Utils;
 using ReelsEngine.BaseGame;
 using Plugin.Common.Slot.Components;

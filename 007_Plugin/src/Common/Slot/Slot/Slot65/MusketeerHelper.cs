@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Evtero;
 using Evtero.Scene;
-using Monosyne.Actions;
+using Evtero.Actions;
 using BrivaRix.Common.Utils;
 
 namespace Plugin.Common.Slot.Slot.Slot65

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Evtero;
-using Monosyne.Actions;
-using Monosyne.Components;
+using Evtero.Actions;
+using Evtero.Components;
 using Evtero.Scene;
 using Plugin.Common.Id;
 using Plugin.Common.Slot.Components;

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Evtero;
-using Monosyne.Actions;
-using Monosyne.Components;
+using Evtero.Actions;
+using Evtero.Components;
 using Evtero.Entities;
 using Evtero.Scene;
 using Plugin.Common.Id;

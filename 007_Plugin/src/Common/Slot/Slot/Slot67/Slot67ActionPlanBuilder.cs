@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using MinigameEngine;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Events;
 using Evtero.Scene;
 using MinigameEngine.Framework;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Monosyne.Actions;
+using Evtero.Actions;
 using System.Linq;
 using Evtero.States;
 using Evtero;

@@ -1,7 +1,7 @@
 using System;
 using BrivaRix.Common.Utils;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Entities;
 using Evtero.Scene;
 using ReelsEngine;

@@ -3,13 +3,13 @@ using System.Text.RegularExpressions;
 using BrivaRix.Common.Actions;
 using BrivaRix.Common.Utils;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Entities;
 using Evtero.Events;
 using Evtero.Graphics;
 using Evtero.Scene;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Resource;
 using Evtero.States;
 using ReelsEngine;
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Evtero.Scene;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2.Resource;
 using ReelsEngine;
 
 namespace Plugin.Common.Slot.Slot.Slot67

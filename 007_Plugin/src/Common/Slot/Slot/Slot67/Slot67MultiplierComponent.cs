@@ -1,7 +1,7 @@
 using BrivaRix.Common.Components.Starter;
 using BrivaRix.Common.Utils;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 using ReelsEngine;
 using Slots.Common.Plugin.Model;

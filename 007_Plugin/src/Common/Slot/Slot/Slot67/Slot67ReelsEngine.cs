@@ -4,7 +4,7 @@ using ReelsEngine.ReelsSceneObjects;
 using Evtero;
 using System;
 using ReelsEngine.Components;
-using Monosyne.Actions;
+using Evtero.Actions;
 using ReelsEngine.Systems;
 using Evtero.Graphics.SceneGraph;
 

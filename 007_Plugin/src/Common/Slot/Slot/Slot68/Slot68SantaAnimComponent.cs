@@ -1,9 +1,9 @@
 using BrivaRix.Common.Utils;
 using Evtero;
-using Monosyne.Assets;
+using Evtero.Assets;
 using Evtero.Events;
 using Evtero.Scene;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2.Resource;
 using Plugin.Common.Slot.WindowTransition;
 using ReelsEngine;
 using Evtero.States;

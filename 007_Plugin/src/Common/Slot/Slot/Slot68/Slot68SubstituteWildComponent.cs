@@ -4,13 +4,13 @@ using Evtero;
 using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Resource;
 using Evtero.States;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 
-using Monosyne.Actions;
+using Evtero.Actions;
 using BrivaRix.Common.Utils;
 using MinigameEngine.Infrastructure.Executor.CustomAction;
 using System.Linq;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Graphics;
 using Evtero.Scene;
 using ReelsEngine;
@@ -12,7 +12,7 @@ using ReelsEngine.Lines;
 using ReelsEngine.ReelsSceneObjects;
 using Plugin.Common.Slot.Renvatra;
 using Plugin.VideoSlot;
-using Color = Monosyne.Color;
+using Color = Evtero.Color;
 using Line = ReelsEngine.BaseGame.ReelNetAPI.Line;
 using LineActions = ReelsEngine.BaseGame.ActionPlans.Line;
 using Sounds = ReelsEngine.BaseGame.ActionPlans.Sounds;

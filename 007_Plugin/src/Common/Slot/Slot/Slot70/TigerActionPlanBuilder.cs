@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
@@ -9,7 +9,7 @@ using ReelsEngine.BaseGame.Config;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.ReelsSceneObjects;
 using Plugin.Common.Slot.Renvatra;
-using Color = Monosyne.Color;
+using Color = Evtero.Color;
 using LineActions = ReelsEngine.BaseGame.ActionPlans.Line;
 using Sounds = ReelsEngine.BaseGame.ActionPlans.Sounds;
 

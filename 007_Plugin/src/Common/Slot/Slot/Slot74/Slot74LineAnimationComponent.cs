@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Resource;
 using Evtero.Content;
 using ReelsEngine;
 using ReelsEngine.BaseGame;

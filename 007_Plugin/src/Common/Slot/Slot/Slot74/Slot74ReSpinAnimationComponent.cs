@@ -1,6 +1,6 @@
 using BrivaRix.Common.Utils;
 using Evtero;
-using Monosyne.SceneV2;
+using Evtero.SceneV2;
 using Evtero.States;
 using Plugin.Common.Slot.EnvironmentComponents;
 using Plugin.Common.Slot.Footer;
@@ -8,7 +8,7 @@ using ReelsEngine;
 using ReelsEngine.BaseGame;
 using ReelsEngine.Lines;
 using Evtero.Scene;
-using Monosyne.Actions;
+using Evtero.Actions;
 
 namespace Plugin.Common.Slot.Slot.Slot74
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Evtero;
 using ReelsEngine.BaseGame;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Plugin.Common.Slot.Components;
 using Evtero.States;
 using ReelsEngine;

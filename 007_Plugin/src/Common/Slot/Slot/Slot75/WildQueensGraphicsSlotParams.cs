@@ -1,9 +1,9 @@
 using System.Linq;
 using Evtero.Scene;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2.Resource;
 using ReelsEngine;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using ReelsEngine.Configurations;
 using ReelsEngine.ParticleEffects;
 using ReelsEngine.Systems;

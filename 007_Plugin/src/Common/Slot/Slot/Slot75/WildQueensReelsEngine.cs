@@ -1,6 +1,6 @@
 using Evtero;
 using Evtero.Entities;
-using Monosyne.Systems;
+using Evtero.Systems;
 using ReelsEngine;
 using ReelsEngine.Components;
 using ReelsEngine.ReelsSceneObjects;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BrivaRix.Common.Utils;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 using ReelsEngine;
 using ReelsEngine.BaseGame.ActionPlans;

@@ -3,7 +3,7 @@ using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.Actions;
 using System.Collections.Generic;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 
 namespace Plugin.Common.Slot.Slot.Slot76

@@ -3,7 +3,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Plugin.Common.Slot.EnvironmentComponents;
 using ReelsEngine;
 using ReelsEngine.BaseGame.Config;

@@ -2,13 +2,13 @@ using System.Collections.Generic;
 using System.Linq;
 using ReelsEngine.BaseGame.Config;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.ActionPlans;
 using ReelsEngine.Lines;
 using ReelsEngine.ReelsSceneObjects;
-using Color = Monosyne.Color;
+using Color = Evtero.Color;
 
 namespace Plugin.Common.Slot.Slot.Slot77 {
     /// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Evtero;
-using Monosyne.Logic;
+using Evtero.Logic;
 using Plugin.Common.Slot.Components;
 using ReelsEngine.BaseGame;
 using ReelsEngine.ReelsSceneObjects;

@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using BrivaRix.Common.Utils;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 using Plugin.Common.Minigame;
 using Plugin.Common.Slot.Events;

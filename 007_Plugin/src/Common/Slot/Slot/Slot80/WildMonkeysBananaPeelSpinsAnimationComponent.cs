@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using BrivaRix.Common.Utils;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using ReelsEngine;
 using ReelsEngine.BaseGame.GameStateMachine;

@@ -2,7 +2,7 @@ using BrivaRix.Common;
 using BrivaRix.Common.Audio;
 using BrivaRix.Common.Utils;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 using ReelsEngine;
 using ReelsEngine.BaseGame;

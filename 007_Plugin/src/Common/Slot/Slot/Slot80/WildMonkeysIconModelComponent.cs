@@ -1,4 +1,4 @@
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2.Resource;
 using ReelsEngine;
 
 namespace Plugin.Common.Slot.Slot.Slot80

@@ -2,7 +2,7 @@ using Common.Utils.Logger;
 using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Content;
-using Monosyne.Effects;
+using Evtero.Effects;
 using Evtero.Entities;
 using Evtero.Scene;
 using Plugin.Common.Slot.Components;

@@ -2,12 +2,12 @@ using ReelsEngine;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.BaseGame;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Entities;
 using Evtero.Scene;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Widgets;
 using Evtero.States;
 using BrivaRix.Common.Utils;
 

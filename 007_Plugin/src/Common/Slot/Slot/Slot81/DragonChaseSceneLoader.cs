@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Evtero;
 using Evtero.Content;
 using Evtero.Scene;
-using Monosyne.Utilities;
+using Evtero.Utilities;
 using Plugin.Common.Minigame;
 
 namespace Plugin.Common.Slot.Slot.Slot81

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using BrivaRix.Common.UI;
 using BrivaRix.Common.Utils;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Entities;
 using Evtero.Scene;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using BrivaRix.Common.Audio;
 using BrivaRix.Common.Utils;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Scene;
 using Evtero.Video;

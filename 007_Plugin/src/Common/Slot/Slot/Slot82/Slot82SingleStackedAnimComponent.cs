@@ -1,6 +1,6 @@
 using System;
 using Evtero;
-using Monosyne.Particle;
+using Evtero.Particle;
 using Evtero.Scene;
 using Plugin.Common.Slot.EnvironmentComponents;
 using Plugin.Common.Slot.Components;

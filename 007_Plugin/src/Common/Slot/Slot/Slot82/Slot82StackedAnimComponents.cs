@@ -3,7 +3,7 @@ using System.Linq;
 using Evtero;
 using Evtero.Content;
 using Evtero.Scene;
-using Monosyne.SceneV2;
+using Evtero.SceneV2;
 using Plugin.Common.Slot.Components.Stack;
 using ReelsEngine;
 

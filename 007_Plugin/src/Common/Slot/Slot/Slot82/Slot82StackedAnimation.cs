@@ -1,7 +1,7 @@
 using Evtero;
 using Evtero.Content;
 using Evtero.Scene;
-using Monosyne.SceneV2;
+using Evtero.SceneV2;
 using Plugin.Common.Slot.Components.Stack;
 using ReelsEngine;
 

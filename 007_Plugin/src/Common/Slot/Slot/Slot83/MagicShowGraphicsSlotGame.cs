@@ -3,7 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Evtero;
 using Evtero.Content;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2.Resource;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.Factory.Components;
 using ReelsEngine.BaseGame;

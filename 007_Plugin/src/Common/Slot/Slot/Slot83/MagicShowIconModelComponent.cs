@@ -1,7 +1,7 @@
 using ReelsEngine;
 using Evtero.Scene;
 using System.IO;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2.Resource;
 using Plugin.Common.Slot.EnvironmentComponents;
 
 namespace Plugin.Common.Slot.Slot.Slot83

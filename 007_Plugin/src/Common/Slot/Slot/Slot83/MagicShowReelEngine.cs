@@ -2,7 +2,7 @@ using System;
 using System.Collections
   .Generic;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Entities;
 using Plugin.Common.Slot.EnvironmentComponents;
 using ReelsEngine;

@@ -1,5 +1,5 @@
 using Evtero.Content;
-using Monosyne.SceneV2;
+using Evtero.SceneV2;
 using Plugin.Common.Slot.ScatterGameSelector;
 
 namespace Plugin.Common.Slot.Slot.Slot83

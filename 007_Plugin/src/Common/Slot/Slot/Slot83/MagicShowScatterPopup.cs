@@ -3,8 +3,8 @@ using System.Threading.Tasks;
 using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Content;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Widgets;
 using Plugin.Common.Slot.ScatterGameSelector;
 
 namespace Plugin.Common.Slot.Slot.Slot83

@@ -4,7 +4,7 @@ using Plugin.Common.Slot.EnvironmentComponents;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 
 namespace Plugin.Common.Slot.Slot.Slot84
 {

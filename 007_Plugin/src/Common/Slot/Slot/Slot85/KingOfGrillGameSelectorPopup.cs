@@ -2,11 +2,11 @@ using System;
 using System.Threading.Tasks;
 using Evtero;
 using Evtero.Scene;
-using Monosyne.SceneV2;
-using Monosyne.Styles;
+using Evtero.SceneV2;
+using Evtero.Styles;
 using Slots.Common.Utils;
 using BrivaRix.Common.Utils;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Plugin.Common.Slot.ScatterGameSelector;
 
 namespace Plugin.Common.Slot.Slot.Slot85

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BrivaRix.Common.Utils;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 using Plugin.Common.Slot.Slot.Slot68;
 using ReelsEngine;

@@ -6,7 +6,7 @@ using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine;
 using Slots.Common;
 using XLog;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Plugin.Common.Slot.EnvironmentComponents;
 
 namespace Plugin.Common.Slot.Slot.Slot86

@@ -1,6 +1,6 @@
 using BrivaRix.Common.Utils;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Entities;
 using Evtero.Scene;
 using Plugin.Common.Slot.Footer;
@@ -12,7 +12,7 @@ using Slots.Common.Plugin.Model;
 using XLog;
 using Plugin.Common.Slot.EnvironmentComponents;
 using Slots.Common.Interfaces;
-using Monosyne.Mathematics;
+using Evtero.Mathematics;
 
 namespace Plugin.Common.Slot.Slot.Slot86
 {

@@ -1,12 +1,12 @@
 using Evtero;
-using Monosyne.BaseGame;
+using Evtero.BaseGame;
 using Evtero.Content;
 using Evtero.Scene;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Resource;
 using ReelsEngine;
 using ReelsEngine.ReelsSceneObjects;
-using Monosyne.Logger;
+using Evtero.Logger;
 using Plugin.Common.Slot.EnvironmentComponents;
 using Plugin.Common.Slot.Slot.Slot68;
 

@@ -6,7 +6,7 @@ using ReelsEngine.Balance.Message;
 using Slots.Common;
 using System.Collections.Generic;
 using Slots.Common.Plugin.Handler;
-using Monosyne.Actions;
+using Evtero.Actions;
 using ReelsEngine.BaseGame;
 
 namespace Plugin.Common.Slot.Slot.Slot86

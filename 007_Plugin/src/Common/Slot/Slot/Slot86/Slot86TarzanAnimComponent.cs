@@ -1,6 +1,6 @@
 using System;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 using Slots.Common.Plugin.Model;
 using BrivaRix.Common.Utils;

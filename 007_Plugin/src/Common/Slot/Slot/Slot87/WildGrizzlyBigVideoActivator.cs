@@ -1,6 +1,6 @@
 using System.Linq;
 using BrivaRix.Common.Utils;
-using Monosyne.Actions;
+using Evtero.Actions;
 using ReelsEngine;
 using XLog;
 using ReelsEngine.BaseGame;

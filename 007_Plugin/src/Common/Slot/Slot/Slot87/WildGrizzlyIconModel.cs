@@ -5,9 +5,9 @@ using Evtero.Scene;
 using Evtero;
 using ReelsEngine;
 using ReelsEngine.Components;
-using Monosyne.Actions;
+using Evtero.Actions;
 using XLog;
-using Monosyne.Media;
+using Evtero.Media;
 
 namespace Plugin.Common.Slot.Slot.Slot87
 {

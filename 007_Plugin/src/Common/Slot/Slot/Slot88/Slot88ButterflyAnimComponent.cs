@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using BrivaRix.Common.BaseGameplay;
 using BrivaRix.Common.Utils;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Entities;
 using Evtero.Scene;
 using Plugin.Common.Slot.Components;

@@ -6,7 +6,7 @@ using ReelsEngine.BaseGame;
 using Evtero;
 using ReelsEngine;
 using ReelsEngine.BaseGame.Components;
-using Monosyne.Actions;
+using Evtero.Actions;
 using System.Xml.Linq;
 using Evtero.Entities;
 using ReelsEngine.Components;

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using Evtero;
-using Monosyne.Actions;
-using Monosyne.Sound;
+using Evtero.Actions;
+using Evtero.Sound;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.Controls;
 using Plugin.Common.Slot.EnvironmentComponents;

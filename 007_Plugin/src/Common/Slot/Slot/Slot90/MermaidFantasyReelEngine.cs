@@ -7,7 +7,7 @@ using Evtero;
 using Evtero.Entities;
 using ReelsEngine.Components;
 using ReelsEngine.ReelsSceneObjects;
-using Monosyne.Actions;
+using Evtero.Actions;
 using ReelsEngine.Systems;
 
 namespace Plugin.Common.Slot.Slot.Slot90

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using ReelsEngine.BaseGame;
 
 namespace Plugin.Common.Slot.Slot.Slot90

@@ -5,7 +5,7 @@ namespace Plugin.Common.Slot.Slot.Slot91
 
     using Evtero.Events;
     using Evtero.Scene;
-    using Monosyne.SceneV2.Widgets;
+    using Evtero.SceneV2.Widgets;
 
     using Slots.Common;
     using Common.Slot.Events.FooterEvents;

@@ -4,7 +4,7 @@ namespace Plugin.Common.Slot.Slot.Slot91
     using System.Linq;
 
     using Evtero;
-    using Monosyne.Actions;
+    using Evtero.Actions;
     using Evtero.Graphics;
 
     using ReelsEngine;

@@ -3,7 +3,7 @@ namespace Plugin.Common.Slot.Slot.Slot91
     using Evtero;
     using Evtero.Events;
     using Evtero.Input;
-    using Monosyne.SceneV2.Widgets;
+    using Evtero.SceneV2.Widgets;
 
     using Footer.SpinButtons;
 

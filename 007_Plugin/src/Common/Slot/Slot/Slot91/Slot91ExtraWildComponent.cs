@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using BrivaRix.Common.Utils;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 using Evtero.States;
 using Plugin.Common.Slot.Components;

@@ -1,5 +1,5 @@
-using Monosyne.Actions;
-using Monosyne.Reflection;
+using Evtero.Actions;
+using Evtero.Reflection;
 using Evtero.Scene;
 using Plugin.Common.Slot.Events.FooterEvents;
 using Plugin.Common.Slot.Events.ReelsEvents;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Plugin.Common.Slot.LongIcons;
 using Plugin.Common.Slot.Slot.Slot92.Wilds;
 using ReelsEngine;

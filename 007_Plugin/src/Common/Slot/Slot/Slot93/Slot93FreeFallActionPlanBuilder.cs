@@ -5,7 +5,7 @@ namespace Plugin.Common.Slot.Slot.Slot93
     using System.Linq;
 
     using Evtero;
-    using Monosyne.Actions;
+    using Evtero.Actions;
     using Evtero.Entities;
 
     using ReelsEngine;

@@ -3,7 +3,7 @@ namespace Plugin.Common.Slot.Slot.Slot93
     using System.Collections.Generic;
 
     using Evtero;
-    using Monosyne.Actions;
+    using Evtero.Actions;
     using Evtero.Scene;
 
     using ReelsEngine;

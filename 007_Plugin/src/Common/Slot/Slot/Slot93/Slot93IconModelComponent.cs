@@ -1,7 +1,7 @@
 namespace Plugin.Common.Slot.Slot.Slot93
 {
     using Evtero.Scene;
-    using Monosyne.SceneV2.Resource;
+    using Evtero.SceneV2.Resource;
 
     using Plugin.Common.Slot.EnvironmentComponents;
 

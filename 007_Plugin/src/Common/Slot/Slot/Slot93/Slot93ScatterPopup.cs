@@ -1,8 +1,8 @@
 using Evtero;
 using Evtero.Content;
 using Evtero.Graphics;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Widgets;
 using Evtero.Scene;
 using Plugin.Common.Slot.ScatterGameSelector;
 using System;

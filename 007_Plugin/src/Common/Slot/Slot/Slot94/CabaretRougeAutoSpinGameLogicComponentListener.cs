@@ -1,4 +1,4 @@
-using Monosyne.Actions;
+using Evtero.Actions;
 using Plugin.Common.Slot.Footer;
 using Plugin.Common.Slot.Slot.Slot57;
 using ReelsEngine.BaseGame.GameStateMachine.Transitions;

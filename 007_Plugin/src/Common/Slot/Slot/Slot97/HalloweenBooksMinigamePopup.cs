@@ -4,11 +4,11 @@ namespace Plugin.Common.Slot.Slot.Slot97
     using System.Threading.Tasks;
     using BrivaRix.Common.Utils;
     using Evtero;
-    using Monosyne.Actions;
+    using Evtero.Actions;
     using Evtero.Content;
     using Evtero.Scene;
-    using Monosyne.SceneV2;
-    using Monosyne.SceneV2.Widgets;
+    using Evtero.SceneV2;
+    using Evtero.SceneV2.Widgets;
     using Evtero.States;
     using Plugin.Common.Slot.Components.PopupsComponents;
     using ReelsEngine.BaseGame.ReelNetAPI;

@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
 using Evtero.Content;
-using Monosyne.SceneV2;
+using Evtero.SceneV2;
 using Plugin.Common.Slot.Components.PopupsComponents;
 using Plugin.Common.Slot.Components.ProgressPanel;
 using Slots.Common;

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using BrivaRix.Common.Utils;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 using Plugin.Common.Slot.Components.ProgressPanel;
 using Plugin.Common.Slot.ReelEngineExtentions;

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Scene;
-using Monosyne.SceneV2;
+using Evtero.SceneV2;
 using Plugin.Common.Slot.Components.PopupsComponents;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using Evtero;

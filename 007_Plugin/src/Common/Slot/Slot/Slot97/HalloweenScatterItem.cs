@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Evtero.Scene;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2.Widgets;
 using BrivaRix.Common.Utils;
 
 namespace Plugin.Common.Slot.Slot.Slot97

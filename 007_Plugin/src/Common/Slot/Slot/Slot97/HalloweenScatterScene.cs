@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Scene;
 using Slots.Common.Utils;
 using BrivaRix.Common.Utils;

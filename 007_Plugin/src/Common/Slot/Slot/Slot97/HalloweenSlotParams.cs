@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Evtero;
 using Evtero.Scene;
-using Monosyne.SceneV2;
+using Evtero.SceneV2;
 using ReelsEngine;
 
 namespace Plugin.Common.Slot.Slot.Slot97

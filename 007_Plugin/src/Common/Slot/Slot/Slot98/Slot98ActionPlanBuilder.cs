@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 
 using Plugin.Common.Slot.Components;
 

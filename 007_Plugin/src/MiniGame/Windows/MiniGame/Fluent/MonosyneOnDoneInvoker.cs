@@ -1,6 +1,6 @@
 using System;
 using ValvoRix.Infrastructure.Sound;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Plugin;
 using Plugin.Common.Minigame.Fluent.Core.Engine;
 

@@ -1,7 +1,7 @@
 using ValvoRix.Infrastructure.Helpers;
 using ValvoRix.Infrastructure.Sound;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;

@@ -4,7 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using BrivaRix.Common.Utils;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Entities;
 using Evtero.Scene;
 using Plugin.Common.Slot.Components;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using BrivaRix.Common.Utils;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Graphics;
 using Evtero.Scene;
 using Slots.Common;

@@ -5,7 +5,7 @@ namespace Plugin.Common.Slot.Slot.Slot101.MysteryWilds
     using System.Threading;
     using System.Threading.Tasks;
     using Evtero;
-    using Monosyne.Actions;
+    using Evtero.Actions;
     using Evtero.Entities;
     using Evtero.Scene;
     using ReelsEngine;

@@ -1,6 +1,6 @@
 using Evtero.Content;
 using Evtero.Scene.Widgets;
-using Monosyne.SceneV2;
+using Evtero.SceneV2;
 using Plugin.Common.Slot.Components.PopupsComponents;
 
 namespace Plugin.Common.Slot.Slot.Slot110.ProgressPanel

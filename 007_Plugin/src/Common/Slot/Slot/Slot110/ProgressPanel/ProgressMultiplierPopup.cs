@@ -4,8 +4,8 @@ using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Content;
 using Evtero.Scene.Widgets;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Widgets;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Widgets;
 using Plugin.Common.Slot.Components.PopupsComponents;
 using Slots.Common.Utils;
 

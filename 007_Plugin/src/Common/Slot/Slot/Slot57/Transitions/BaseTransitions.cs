@@ -1,4 +1,4 @@
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Events;
 using Evtero.States;
 using ReelsEngine.BaseGame.GameStateMachine;

@@ -5,7 +5,7 @@ using Evtero;
 using Plugin.Common.Slot.Slot.Slot92;
 using ReelsEngine.BaseGame.GameStateMachine.States;
 using ReelsEngine.BaseGame.ReelNetAPI;
-using Monosyne.Actions;
+using Evtero.Actions;
 using BrivaRix.Common.Utils;
 using Evtero.Entities;
 using Evtero.Scene;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Evtero;
 using Plugin.Common.Slot.Slot.Slot92;
-using Monosyne.Actions;
+using Evtero.Actions;
 using BrivaRix.Common.Utils;
 using BrivaRix.Common.Utils.GameActivation;
 using Evtero.Entities;

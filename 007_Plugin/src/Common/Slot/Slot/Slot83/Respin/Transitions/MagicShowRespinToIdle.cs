@@ -3,7 +3,7 @@ using ReelsEngine.BaseGame.GameStateMachine.Events;
 using ReelsEngine.BaseGame.GameStateMachine.Transitions.Infra;
 using ReelsEngine.BaseGame.GameStateMachine.StateMachines;
 using ReelsEngine.BaseGame.ReelNetAPI;
-using Logger = Monosyne.Logger.Logger;
+using Logger = Evtero.Logger.Logger;
 using Evtero.States;
 
 namespace Plugin.Common.Slot.Slot.Slot83.Respin.Transitions

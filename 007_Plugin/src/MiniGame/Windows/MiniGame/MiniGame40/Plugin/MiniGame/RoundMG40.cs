@@ -6,13 +6,13 @@ using ValvoRix.Infrastructure.Helpers;
 using ValvoRix.Infrastructure.Sound;
 using MiniGame.Windows.MiniGame;
 using Evtero;
-using Monosyne.Actions;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;
 using Evtero.States;
-using Monosyne.SceneV2;
-using Monosyne.SceneV2.Resource;
+using Evtero.SceneV2;
+using Evtero.SceneV2.Resource;
 
 using Plugin;
 using Plugin.Common;
@@ -20,7 +20,7 @@ using Plugin.Common.Minigame.SmartMiniGameV2;
 using Plugin.MiniGame;
 using Slots.Common;
 using Slots.Common.Plugin.Model;
-using Vector2D = Monosyne.Vector2D;
+using Vector2D = Evtero.Vector2D;
 
 namespace MiniGame.Windows.MiniGame.MiniGame40.Plugin.MiniGame
 {
