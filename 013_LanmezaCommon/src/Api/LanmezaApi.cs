@@ -16,7 +16,7 @@ namespace Lanmeza.Common.Api
 	public class LanmezaApi : ILanmezaApi
 	{
 		public const string AUTHENTICATE_PATH = "lanmeza://auth/?app-id={0}&scope={1}&identifier={2}";
-		public const string BASE_API_URL = "https://apps.lanmeza.com/viberapi/1/";
+		public static string BASE_API_URL = "https://apps.lanmeza.com/viberapi/1/";
 		public const string IMAGE_URL = "https://share.api.lanmeza.com/1/photo_download?&object_id={0}&filetype=JPG";
 
 		private const string GET_PROFILE = "get_profile";
