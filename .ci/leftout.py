@@ -4,8 +4,8 @@ error, and repeats until the project builds. Usage: python3 .ci/leftout.py [cspr
 (projects in dependency order; default: all in the solution's order below)."""
 import os, re, subprocess, sys
 
-ORDER = ["stubs/XLog/XLog.csproj", "stubs/Android/Android.csproj", "015_Core/Core.csproj",
-         "009_Evtero/Evtero.csproj", "013_LanmezaCommon/Lanmeza.Common.csproj",
+ORDER = ["stubs/XLog/XLog.csproj", "stubs/Android/Android.csproj", "009_Evtero/Evtero.csproj",
+         "015_Core/Core.csproj", "013_LanmezaCommon/Lanmeza.Common.csproj",
          "005_EventStreaming/EventStreaming.csproj", "008_ApiCommunication/ApiCommunication.csproj",
          "014_SlotsCommon/Slots.Common.csproj", "010_ReelsEngine/ReelsEngine.csproj",
          "006_MinigameEngineInfrastructureExec/MinigameEngine.csproj",

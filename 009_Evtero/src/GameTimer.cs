@@ -12,7 +12,16 @@ namespace Evtero
         public enum TimerMode
         {
             OnlyOnce,
-            ResetOnComplete
+            ResetOnComplete,
+
+            // Other names callers use for the two modes.
+            Single = OnlyOnce,
+            One = OnlyOnce,
+            OneTime = OnlyOnce,
+            OneShot = OnlyOnce,
+            Repeat = ResetOnComplete,
+            Cycled = ResetOnComplete,
+            Infinite = ResetOnComplete,
         }
 
         public event Action Elapsed = delegate { };

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 
 using Evtero.Graphics;
-using Evtero.Graphics.Render;
 using Evtero.Scene;
 using Evtero.Scene.Resource;
 

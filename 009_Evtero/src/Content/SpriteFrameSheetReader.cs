@@ -1,5 +1,4 @@
 using Evtero.Graphics;
-using Evtero.Graphics.Animation;
 using System.IO;
 
 namespace Evtero.Content

@@ -1,4 +1,3 @@
-using Evtero.Geometry;
 using Evtero.Graphics;
 using Evtero.Scene;
 using Evtero.Content;

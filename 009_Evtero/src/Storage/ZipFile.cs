@@ -13,6 +13,8 @@ namespace Evtero.Storage
 
 		private string _zipName;
 
+		private int _references;
+
 		/// <summary>
 		/// Returns null when storage is null or the archive stream cannot be opened. caseSensitive
 		/// is passed to ZipArchive for entry-name lookups.
@@ -84,6 +86,22 @@ namespace Evtero.Storage
 		public bool ContaintsEntry(string name)
 		{
 			return _zipArchive.ContainsEntry(name);
+		}
+
+		/// <summary>
+		/// Each holder of the zip takes a reference; the last Release disposes the archive.
+		/// </summary>
+		public void AddReference()
+		{
+			System.Threading.Interlocked.Increment(ref _references);
+		}
+
+		public void Release()
+		{
+			if (System.Threading.Interlocked.Decrement(ref _references) <= 0)
+			{
+				Dispose();
+			}
 		}
 
 		public void Dispose()

@@ -1,6 +1,5 @@
 using Evtero.Graphics;
 using Evtero.Scene;
-using OpenTK;
 using System.Drawing;
 
 namespace Evtero.Src.Utils

@@ -33,9 +33,15 @@ namespace Evtero.Video
 				// for the old decoder must go before the swap.
 				FreeTexture();
 				_lastRawFrame = null;
-				_decoder.Release();
+				if (_decoder != null)
+				{
+					_decoder.Release();
+				}
 				_decoder = value;
-				_decoder.AddReference();
+				if (_decoder != null)
+				{
+					_decoder.AddReference();
+				}
 			}
 		}
 
@@ -99,7 +105,10 @@ namespace Evtero.Video
 				FreeTexture();
 				_device.DeviceReady -= OnDeviceReady;
 				_device.DeviceLost -= OnDeviceLost;
-				_decoder.Release();
+				if (_decoder != null)
+				{
+					_decoder.Release();
+				}
 				_decoder = null;
 			}
 		}

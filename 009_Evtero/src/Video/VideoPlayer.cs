@@ -1,5 +1,5 @@
 using Evtero.Graphics;
-using Evtero.Media;
+using Evtero.AudioPlayers;
 using System;
 
 namespace Evtero.Video

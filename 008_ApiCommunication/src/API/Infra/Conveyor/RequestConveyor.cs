@@ -26,7 +26,7 @@ namespace ApiCommunication.API.Infra.Conveyor {
       try {
         // AppException from any step is swallowed here, so a failed call surfaces as
         // NoResponseException below instead.
-        apiResponse = await Decorate(() => _apiRequestManager.MakeRawRequest<T>(rpcAddress, requestDtoFactory(), ignoreErrorCodes: false), reqParams)();
+        apiResponse = await Decorate(() => _apiRequestManager.MakeRawRequest<T>(rpcAddress, requestDtoFactory(), ignoreAllErrorCodes: false), reqParams)();
       } catch (AppException) { }
 
       if (apiResponse != null) return apiResponse.GetResult().Data;

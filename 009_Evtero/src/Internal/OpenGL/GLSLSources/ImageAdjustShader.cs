@@ -1,4 +1,3 @@
-using OpenTK.Graphics.ES20;
 
 namespace Evtero.Internal.OpenGL.GLSLSources
 {

@@ -1,0 +1,139 @@
+using Autofac;
+using BrivaRix.Common.Bonuses;
+using BrivaRix.Common.BootstrapperModules;
+using BrivaRix.Common.Managers;
+using BrivaRix.Common.Managers.Contests;
+using BrivaRix.Common.Managers.DeepLinkLogic;
+using BrivaRix.Common.Managers.Gifts;
+using BrivaRix.Common.Managers.InApp;
+using BrivaRix.Common.Managers.Jackpot;
+using BrivaRix.Common.Managers.Plugins;
+using BrivaRix.Common.Managers.TotalRewardSocial;
+using BrivaRix.Common.Screens;
+using BrivaRix.Common.Screens.Overlay;
+using BrivaRix.Common.Stages;
+using BrivaRix.Common.Stages.Lobby;
+using BrivaRix.Common.Stages.Plugin;
+using BrivaRix.Common.Stages.PreLobby;
+using Evtero;
+using Slots.Common;
+using Slots.Common.Config;
+using Slots.Common.DeviceInfo;
+using Slots.Common.Navigation;
+using XLog;
+
+namespace BrivaRix.Common.Bootstrapper
+{
+    /// <summary>
+    /// The composition root: builds the container of the app's services, managers and stages for a
+    /// game; each platform adds its own services in RegisterPlatformServices.
+    /// </summary>
+    public abstract class BootstrapperBase
+    {
+        private static readonly Logger Log = LogManager.Default.GetLogger(typeof(BootstrapperBase).Name);
+
+        private readonly EarlyBootstrapper _earlyBootstrapper;
+
+        protected BootstrapperBase(EarlyBootstrapper earlyBootstrapper)
+        {
+            _earlyBootstrapper = earlyBootstrapper;
+        }
+
+        /// <summary>
+        /// Null until Build has run.
+        /// </summary>
+        public IContainer Container { get; private set; }
+
+        public IDeviceInfo DeviceInfo
+        {
+            get { return _earlyBootstrapper.DeviceInfo; }
+        }
+
+        protected EventAggregator EventAggregator { get; private set; }
+
+        protected abstract PlatformType GetPlatformType();
+
+        protected abstract string GetPlatformName();
+
+        protected abstract void TrackInstall();
+
+        /// <summary>
+        /// The app's services first, then the platform's (which may override them), then the install
+        /// is tracked.
+        /// </summary>
+        public IContainer Build(BrivaRixGame game)
+        {
+            Log.Info(string.Format("Building the container for {0} ({1})", GetPlatformName(), GetPlatformType()));
+            EventAggregator = new EventAggregator(game.Platform.GameThreadEnvironment);
+
+            var builder = new ContainerBuilder();
+            RegisterServices(builder, game);
+            RegisterPlatformServices(builder, game);
+            Container = builder.Build();
+
+            TrackInstall();
+            return Container;
+        }
+
+        protected virtual void RegisterPlatformServices(ContainerBuilder builder, Game game)
+        {
+        }
+
+        /// <summary>
+        /// Adds the service to the event aggregator's listeners.
+        /// </summary>
+        protected T SubscribeToEvents<T>(T service)
+        {
+            EventAggregator.AddListener(service);
+            return service;
+        }
+
+        private void RegisterServices(ContainerBuilder builder, BrivaRixGame game)
+        {
+            builder.RegisterInstance(EventAggregator).As<EventAggregator>().As<IEventAggregator>();
+            builder.RegisterInstance(game).As<BrivaRixGame>().As<SlotsGame>().As<Game>().ExternallyOwned();
+            builder.RegisterInstance(game.Platform).As<IPlatform>().ExternallyOwned();
+            builder.RegisterInstance(game.ComponentManager).As<IComponentManager>().ExternallyOwned();
+            builder.RegisterInstance(DeviceInfo).As<IDeviceInfo>();
+
+            // What Static.Initialize resolves.
+            builder.RegisterType<DeviceEnvironment>().SingleInstance();
+            builder.RegisterType<LoadingOverlayManager>().As<ILoadingOverlayManager>().SingleInstance();
+            builder.RegisterType<SoundManager>().SingleInstance();
+            builder.RegisterType<ResourceManager>().As<ResourceManager>().As<IResourceManager>().SingleInstance();
+            builder.RegisterType<NavigationStackService>().SingleInstance();
+            builder.RegisterType<Dispatch>().SingleInstance();
+            builder.RegisterType<DeeplinkController>().SingleInstance();
+            builder.RegisterType<GameSession>().As<GameSession>().As<IGameSession>().SingleInstance();
+            builder.RegisterType<UserSettings>().SingleInstance();
+            builder.RegisterType<TrsController>().As<TrsController>().As<ITrsController>().SingleInstance();
+
+            // The game's lifecycle and the stages up to the pre-lobby.
+            builder.RegisterType<DynamicConfig>().SingleInstance();
+            builder.RegisterType<RequestManager>().SingleInstance();
+            builder.RegisterType<LifecycleManager>().SingleInstance();
+            builder.RegisterType<PauseResumeController>().SingleInstance();
+            builder.RegisterType<DeviceSpaceController>().SingleInstance();
+            builder.Register(c => new StageFactory(EventAggregator, Container)).As<IStageFactory>().SingleInstance();
+            builder.RegisterType<StageManager>().As<IStageManager>().OnActivated(e => SubscribeToEvents(e.Instance)).SingleInstance();
+            builder.RegisterType<SpecialAssetsSwitcher>().SingleInstance();
+            builder.RegisterType<FeaturesChecker.FeaturesChecker>().SingleInstance();
+            builder.RegisterType<ScreenFactory>().As<ScreenFactory>().As<IScreenFactory>().SingleInstance();
+            builder.RegisterType<RequestFacade>().SingleInstance();
+            builder.RegisterType<GoldenRoomManager>().SingleInstance();
+            builder.RegisterType<GiftManager>().As<GiftManager>().As<IGiftManager>().SingleInstance();
+            builder.RegisterType<PreLobbyStage>();
+            builder.RegisterType<LobbyPreloader>();
+            builder.RegisterType<PluginPreloader>();
+            builder.RegisterType<PluginsManager>().SingleInstance();
+            builder.RegisterType<ContestsManager>().SingleInstance();
+            builder.RegisterType<InAppManager>().SingleInstance();
+            builder.RegisterType<JackpotController>().SingleInstance();
+            builder.RegisterType<MgapBonus>().OnActivated(e => SubscribeToEvents(e.Instance)).SingleInstance();
+            builder.RegisterType<DosBonus>().As<IBonus>().OnActivated(e => SubscribeToEvents(e.Instance)).SingleInstance();
+
+            HttpModule.Load(builder);
+            SocialNetworkModule.Register(builder);
+        }
+    }
+}

@@ -1,0 +1,90 @@
+using System;
+using Autofac;
+using BrivaRix.Common.Bootstrapper;
+using BrivaRix.Common.Stages;
+using Evtero;
+using Slots.Common;
+using XLog;
+
+namespace BrivaRix.Common
+{
+    /// <summary>
+    /// The app's game. Initialize builds the container through the platform's bootstrapper, sets up
+    /// the global services, tells the activity (Initialized) and starts the first stage; every frame
+    /// the lifecycle manager updates the stages and sends queued requests.
+    /// </summary>
+    public class BrivaRixGame : SlotsGame
+    {
+        private static readonly Logger Log = LogManager.Default.GetLogger(typeof(BrivaRixGame).Name);
+
+        private readonly BootstrapperBase _bootstrapper;
+        private LifecycleManager _lifecycleManager;
+
+        /// <summary>
+        /// Raised once the container can resolve services, before the first stage starts.
+        /// </summary>
+        public event Action Initialized;
+
+        public BrivaRixGame(IPlatform platform, BootstrapperBase bootstrapper) : base(platform)
+        {
+            _bootstrapper = bootstrapper;
+            ComponentManager = new ComponentManager(this);
+            Components.Add(ComponentManager);
+        }
+
+        /// <summary>
+        /// The stack of scenes on screen.
+        /// </summary>
+        public ComponentManager ComponentManager { get; private set; }
+
+        public override void Initialize()
+        {
+            base.Initialize();
+
+            var container = _bootstrapper.Build(this);
+            Static.Initialize(this, container, _bootstrapper.DeviceInfo);
+            _lifecycleManager = container.Resolve<LifecycleManager>();
+            var stageManager = container.Resolve<IStageManager>();
+
+            var initialized = Initialized;
+            if (initialized != null)
+            {
+                initialized();
+            }
+
+            Log.Info("Game initialized, loading the first stage");
+            stageManager.ReloadGame();
+        }
+
+        public override void Update(GameTime time)
+        {
+            base.Update(time);
+            if (_lifecycleManager != null)
+            {
+                _lifecycleManager.Update(time);
+            }
+        }
+
+        /// <summary>
+        /// True when the game used the back press (the top view closed); false lets the activity
+        /// ask whether to exit.
+        /// </summary>
+        public bool ProcessBackButton()
+        {
+            return Static.NavigationStack != null && Static.NavigationStack.ProcessBackButton();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                Static.DeInitialize();
+                if (_bootstrapper.Container != null)
+                {
+                    _bootstrapper.Container.Dispose();
+                }
+            }
+            base.Dispose(disposing);
+        }
+    }
+}

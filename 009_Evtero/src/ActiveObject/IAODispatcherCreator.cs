@@ -1,0 +1,9 @@
+namespace Evtero.ActiveObject
+{
+	public interface IAODispatcherCreator
+	{
+		IActiveObjectDispatcher CreateAODispatcher();
+
+		void ReleaseAODispatcher(IActiveObjectDispatcher dispatcher);
+	}
+}

@@ -1,0 +1,7 @@
+namespace Evtero.Events
+{
+	public interface IEventListener
+	{
+		void SendEvent(Event e);
+	}
+}

@@ -1,0 +1,14 @@
+namespace Evtero.Graphics
+{
+	/// <summary>
+	/// A display's size in pixels and the stencil bits asked of it.
+	/// </summary>
+	public struct DisplayMode
+	{
+		public int Width;
+
+		public int Height;
+
+		public int Stencil;
+	}
+}

@@ -1,0 +1,9 @@
+namespace Evtero.Graphics
+{
+	/// <summary>
+	/// Effect resource entry asking for the saturation effect.
+	/// </summary>
+	public class SaturationEffect
+	{
+	}
+}

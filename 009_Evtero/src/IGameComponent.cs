@@ -1,0 +1,9 @@
+using System;
+
+namespace Evtero
+{
+    public interface IGameComponent : IDisposable
+    {
+        void Initialize();
+    }
+}

@@ -1,0 +1,13 @@
+using Evtero.Events;
+
+namespace Evtero.Input
+{
+    public interface IInputManager
+    {
+        IKeyboard Keyboard { get; }
+
+        void ShowSoftInput(IEventListener receiver, string initialText);
+
+        void HideSoftInput();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Evtero.Input
+{
+    public class InputInitialData
+    {
+        public KeyboardInitialData Keyboard { get; set; }
+    }
+}

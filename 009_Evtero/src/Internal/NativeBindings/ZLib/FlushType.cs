@@ -1,0 +1,10 @@
+namespace Evtero.Internal.NativeBindings.ZLib
+{
+	/// <summary>
+	/// zlib flush values passed to inflate.
+	/// </summary>
+	internal enum FlushType
+	{
+		NoFlush = 0
+	}
+}

@@ -1,0 +1,46 @@
+using System;
+
+namespace Evtero
+{
+    public struct Point : IEquatable<Point>
+    {
+        public int X;
+        public int Y;
+
+        public Point(int x, int y)
+        {
+            X = x;
+            Y = y;
+        }
+
+        public static bool operator ==(Point a, Point b)
+        {
+            return a.X == b.X && a.Y == b.Y;
+        }
+
+        public static bool operator !=(Point a, Point b)
+        {
+            return !(a == b);
+        }
+
+        public bool Equals(Point other)
+        {
+            return this == other;
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is Point && this == (Point)obj;
+        }
+
+        public override int GetHashCode()
+        {
+            return X ^ (Y * 397);
+        }
+
+        public override string ToString()
+        {
+            return string.Format("({0}, {1})", X, Y);
+        }
+    }
+}

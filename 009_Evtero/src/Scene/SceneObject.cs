@@ -1,0 +1,652 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Evtero.Content;
+using Evtero.Events;
+using Evtero.Graphics;
+using Evtero.Input;
+using Evtero.States;
+
+namespace Evtero.Scene
+{
+    /// <summary>
+    /// A node of the scene graph: a model (geometry relative to the parent), children, touch
+    /// handling and a frame pulse that beats while the object is updated. Drawing only works out
+    /// what to draw and hands it to the sprite batch manager.
+    /// </summary>
+    public partial class SceneObject : ComplexGameComponent, IEventListener
+    {
+        protected SceneObjectModel model = new SceneObjectModel();
+
+        private readonly IContentManager _contentManager;
+        private readonly List<IEventFilter> _eventFilters = new List<IEventFilter>();
+        private readonly HashSet<TouchKey> _capturedTouches = new HashSet<TouchKey>();
+        private ManualFramePulse _framePulse;
+        private uint _frameNumber;
+
+        /// <summary>
+        /// Touch events of one gesture share the begin touch, though as new objects, so they are
+        /// matched by its values.
+        /// </summary>
+        private struct TouchKey : IEquatable<TouchKey>
+        {
+            private readonly Point _location;
+            private readonly long _time;
+
+            public TouchKey(Touch touch)
+            {
+                _location = touch.Location;
+                _time = touch.Time;
+            }
+
+            public bool Equals(TouchKey other)
+            {
+                return _location == other._location && _time == other._time;
+            }
+
+            public override bool Equals(object obj)
+            {
+                return obj is TouchKey && Equals((TouchKey)obj);
+            }
+
+            public override int GetHashCode()
+            {
+                return _location.GetHashCode() ^ _time.GetHashCode();
+            }
+        }
+
+        public event Action<SceneObject, Touch> Touch;
+
+        public event Action<SceneObject, Touch, Touch> TouchUp;
+
+        /// <summary>
+        /// Raised for every touch event this object handles.
+        /// </summary>
+        public event Action<SceneObject, AbstractTouchEvent> TouchEvent;
+
+        public SceneObject()
+            : this(null, null)
+        {
+        }
+
+        public SceneObject(Game game)
+            : this(game, null)
+        {
+        }
+
+        public SceneObject(Game game, IContentManager contentManager)
+            : base(game)
+        {
+            _contentManager = contentManager;
+        }
+
+        private static readonly PropertyMap _propertyMap = CreatePropertyMap<SceneObject>();
+
+        protected override PropertyMap GetPropertyMap()
+        {
+            return _propertyMap;
+        }
+
+        /// <summary>
+        /// The properties a scene object can have set by name.
+        /// </summary>
+        protected override void RegisterProperties(PropertyMap propertyMap)
+        {
+            base.RegisterProperties(propertyMap);
+            propertyMap.Register<SceneObject, bool>("Visible", (o, v) => o.Visible = v, o => o.Visible, true);
+            propertyMap.Register<SceneObject, bool>("Active", (o, v) => o.Active = v, o => o.Active, true);
+            propertyMap.Register<SceneObject, bool>("IsTouchable", (o, v) => o.IsTouchable = v, o => o.IsTouchable);
+            propertyMap.Register<SceneObject, int>("DrawOrder", (o, v) => o.DrawOrder = v, o => o.DrawOrder);
+        }
+
+        #region Properties
+
+        public SceneObjectModel Model
+        {
+            get { return model; }
+            set
+            {
+                model = value;
+                if (model != null)
+                {
+                    var parent = SceneParent;
+                    model.Parent = parent != null ? parent.model : null;
+                }
+                foreach (var child in Children())
+                {
+                    child.model.Parent = model;
+                }
+            }
+        }
+
+        public IContentManager ContentManager
+        {
+            get { return _contentManager; }
+        }
+
+        /// <summary>
+        /// The parent when it is a scene object.
+        /// </summary>
+        public SceneObject SceneParent
+        {
+            get { return Parent as SceneObject; }
+        }
+
+        public StateMachine StateMachine { get; set; }
+
+        /// <summary>
+        /// Beats on every update of this object with the elapsed milliseconds; actions run on it
+        /// stop while the object is inactive or out of the tree.
+        /// </summary>
+        public IFramePulse FramePulse
+        {
+            get
+            {
+                if (_framePulse == null)
+                {
+                    _framePulse = new ManualFramePulse();
+                }
+                return _framePulse;
+            }
+        }
+
+        public RenderSupport RenderSupport
+        {
+            get { return Game != null ? Game.RenderSupport : null; }
+        }
+
+        public BlendState BlendState { get; set; }
+
+        public Effect Effect { get; set; }
+
+        public object Tag { get; set; }
+
+        public bool IsTouchable { get; set; }
+
+        /// <summary>
+        /// The area, in the object's own space, that takes touches; when empty the model's size is
+        /// used.
+        /// </summary>
+        public Rectangle TouchableArea { get; set; }
+
+        public List<IEventFilter> EventFilters
+        {
+            get { return _eventFilters; }
+        }
+
+        #endregion
+
+        #region Children
+
+        public void AddChild(SceneObject child)
+        {
+            if (child.Parent != null)
+            {
+                throw new InvalidOperationException("Scene object already has a parent");
+            }
+            components.Add(child);
+            child.Parent = this;
+            child.model.Parent = model;
+            // A child added to a live tree comes up with it.
+            if (IsInitialized && !child.IsInitialized)
+            {
+                child.Initialize();
+            }
+        }
+
+        public void RemoveChild(GameComponent child)
+        {
+            RemoveChild(child, ComponentRemoveMode.None);
+        }
+
+        /// <summary>
+        /// Takes a child out; the mode says whether it is also deinitialized or disposed. Anything
+        /// that is not a child is left alone.
+        /// </summary>
+        public void RemoveChild(GameComponent child, ComponentRemoveMode mode)
+        {
+            var drawable = child as DrawableGameComponent;
+            if (drawable == null || child.Parent != this)
+            {
+                return;
+            }
+            child.Parent = null;
+            var sceneChild = child as SceneObject;
+            if (sceneChild != null)
+            {
+                sceneChild.model.Parent = null;
+            }
+            components.Remove(drawable, mode);
+            OnComponentRemoved(child, mode);
+        }
+
+        /// <summary>
+        /// Called after a child has been taken out.
+        /// </summary>
+        protected virtual void OnComponentRemoved(GameComponent component, ComponentRemoveMode mode)
+        {
+        }
+
+        public void RemoveAllChildren()
+        {
+            RemoveAllChildren(ComponentRemoveMode.None);
+        }
+
+        public void RemoveAllChildren(ComponentRemoveMode mode)
+        {
+            foreach (var child in Children())
+            {
+                RemoveChild(child, mode);
+            }
+        }
+
+        /// <summary>
+        /// Makes the given object the only child; the others are removed with the given mode.
+        /// </summary>
+        public void SetSingleChild(SceneObject child)
+        {
+            SetSingleChild(child, ComponentRemoveMode.None);
+        }
+
+        public void SetSingleChild(SceneObject child, ComponentRemoveMode mode)
+        {
+            foreach (var other in Children())
+            {
+                if (other != child)
+                {
+                    RemoveChild(other, mode);
+                }
+            }
+            if (child != null && child.Parent != this)
+            {
+                AddChild(child);
+            }
+        }
+
+        /// <summary>
+        /// Takes the object out of its parent (nothing else happens to it).
+        /// </summary>
+        public void RemoveFromParent()
+        {
+            var parent = SceneParent;
+            if (parent != null)
+            {
+                parent.RemoveChild(this);
+            }
+        }
+
+        /// <summary>
+        /// Takes a child out on the game's thread.
+        /// </summary>
+        public void RemoveSceneInUiThread(SceneObject child)
+        {
+            if (Game != null)
+            {
+                Game.Marshal(() => RemoveChild(child));
+            }
+            else
+            {
+                RemoveChild(child);
+            }
+        }
+
+        /// <summary>
+        /// The direct child of that id; null when there is none.
+        /// </summary>
+        public T FindChild<T>(FastString id) where T : class
+        {
+            foreach (var child in Children())
+            {
+                var found = child as T;
+                if (found != null && child.Id == id)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The objects whose ids the pattern gives for 0, 1, 2 ... (or from 1 when there is no 0),
+        /// up to the first number with no object.
+        /// </summary>
+        public IEnumerable<SceneObject> FindAllByPattern(string pattern)
+        {
+            int i = FindById<SceneObject>(string.Format(pattern, 0)) != null ? 0 : 1;
+            for (; ; i++)
+            {
+                var found = FindById<SceneObject>(string.Format(pattern, i));
+                if (found == null)
+                {
+                    yield break;
+                }
+                yield return found;
+            }
+        }
+
+        /// <summary>
+        /// The scene object children, in the order they were added (a copy).
+        /// </summary>
+        protected List<SceneObject> Children()
+        {
+            var result = new List<SceneObject>();
+            foreach (var component in components.All)
+            {
+                var child = component as SceneObject;
+                if (child != null)
+                {
+                    result.Add(child);
+                }
+            }
+            return result;
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Shows and runs the object, or hides and stops it.
+        /// </summary>
+        public void SetVisibility(bool visible)
+        {
+            Active = visible;
+            Visible = visible;
+        }
+
+        /// <summary>
+        /// Maps a world point into this object's own space (where its children are placed).
+        /// </summary>
+        public Vector2D TransformWorldToLocal(Vector2D world)
+        {
+            return model.TransformWorldToLocal(world);
+        }
+
+        public Vector2D TransformLocalToWorld(Vector2D local)
+        {
+            return model.TransformLocalToWorld(local);
+        }
+
+        #region Update and draw
+
+        /// <summary>
+        /// Initializes the children and starts the state machine.
+        /// </summary>
+        public override void Initialize()
+        {
+            base.Initialize();
+            if (StateMachine != null)
+            {
+                StateMachine.Start();
+            }
+        }
+
+        public override void Deinitialize()
+        {
+            if (StateMachine != null)
+            {
+                StateMachine.Stop();
+            }
+            base.Deinitialize();
+        }
+
+        public override void Update(GameTime time)
+        {
+            if (_framePulse != null)
+            {
+                _framePulse.Pulsate(++_frameNumber, (float)time.ElapsedTime.TotalMilliseconds);
+            }
+            UpdateSelf(time);
+            base.Update(time);
+        }
+
+        protected virtual void UpdateSelf(GameTime time)
+        {
+        }
+
+        public override void Draw(GameTime time, SpriteBatchManager manager)
+        {
+            if (Hidden)
+            {
+                return;
+            }
+            model.CalculateWorldParams();
+            // An effect or blend state of its own holds for the object and everything below it.
+            bool ownStates = Effect != null || BlendState != null;
+            if (ownStates)
+            {
+                manager.PushStates(Effect ?? manager.PeekStates().Effect, BlendState);
+            }
+            IsInterruptBatch = DrawSelf(time, manager);
+            base.Draw(time, manager);
+            if (ownStates)
+            {
+                manager.PopStates();
+            }
+        }
+
+        /// <summary>
+        /// Whether the last draw of the object itself drew anything (and so broke the batch).
+        /// </summary>
+        public bool IsInterruptBatch { get; protected set; }
+
+        /// <summary>
+        /// Brings the world values of the models above up to date, and then this one's.
+        /// </summary>
+        public void UpdateModelsForAllParents()
+        {
+            var parent = SceneParent;
+            if (parent != null)
+            {
+                parent.UpdateModelsForAllParents();
+            }
+            model.CalculateWorldParams();
+        }
+
+        /// <summary>
+        /// Loads the graphics of the object and of everything below it, now.
+        /// </summary>
+        public void LoadGfxContent()
+        {
+            LoadComponentGfxContent();
+            foreach (var child in Children())
+            {
+                child.LoadGfxContent();
+            }
+        }
+
+        /// <summary>
+        /// Lets go of the graphics of the object and of everything below it.
+        /// </summary>
+        public void UnloadGfxContent()
+        {
+            UnloadComponentGfxContent();
+            foreach (var child in Children())
+            {
+                child.UnloadGfxContent();
+            }
+        }
+
+        /// <summary>
+        /// Lets go of the graphics of the tree (before it is disposed or put away).
+        /// </summary>
+        public void Release()
+        {
+            UnloadGfxContent();
+        }
+
+        protected virtual void UnloadComponentGfxContent()
+        {
+        }
+
+        /// <summary>
+        /// Loads the graphics off the calling thread.
+        /// </summary>
+        public virtual Task LoadAsync()
+        {
+            return Task.Run(() => LoadGfxContent());
+        }
+
+        /// <summary>
+        /// Draws the object itself, before its children; returns whether anything was drawn.
+        /// </summary>
+        protected virtual bool DrawSelf(GameTime time, SpriteBatchManager manager)
+        {
+            return false;
+        }
+
+        #endregion
+
+        #region Touch
+
+        /// <summary>
+        /// Delivers an event. The event filters come first: one that returns true has handled the
+        /// event. A touch-down or gesture goes to the children from the top of the drawing order
+        /// down and then to this object, each taking it when touchable and hit, until one accepts
+        /// it; moves, releases and cancels go to the objects that took the gesture's touch-down,
+        /// wherever the point now is.
+        /// </summary>
+        public virtual void SendEvent(Event e)
+        {
+            for (int i = 0; i < _eventFilters.Count; i++)
+            {
+                if (_eventFilters[i].FilterEvent(this, e))
+                {
+                    return;
+                }
+            }
+
+            var touchEvent = e as AbstractTouchEvent;
+            if (touchEvent != null)
+            {
+                if (e is MoveEvent || e is UpEvent || e is CancelTouchEvent)
+                {
+                    RouteToCaptured(touchEvent, new TouchKey(touchEvent.Touch));
+                }
+                else
+                {
+                    RouteByHit(touchEvent);
+                }
+                return;
+            }
+
+            foreach (var child in Children())
+            {
+                if (e.IsAccepted)
+                {
+                    break;
+                }
+                child.SendEvent(e);
+            }
+        }
+
+        private bool TakesEvents
+        {
+            get { return Active && Visible && !Hidden; }
+        }
+
+        private void RouteByHit(AbstractTouchEvent e)
+        {
+            if (!TakesEvents)
+            {
+                return;
+            }
+            var drawable = components.Drawable;
+            for (int i = drawable.Length - 1; i >= 0 && !e.IsAccepted; i--)
+            {
+                var child = drawable[i] as SceneObject;
+                if (child != null)
+                {
+                    child.SendEvent(e);
+                }
+            }
+            if (!e.IsAccepted && IsTouchable && IsInPoint(e.Touch.Location))
+            {
+                if (e is TouchEvent)
+                {
+                    _capturedTouches.Add(new TouchKey(e.Touch));
+                }
+                DoTouch(e);
+            }
+        }
+
+        private void RouteToCaptured(AbstractTouchEvent e, TouchKey key)
+        {
+            var drawable = components.Drawable;
+            for (int i = drawable.Length - 1; i >= 0 && !e.IsAccepted; i--)
+            {
+                var child = drawable[i] as SceneObject;
+                if (child != null)
+                {
+                    child.SendEvent(e);
+                }
+            }
+            if (!_capturedTouches.Contains(key))
+            {
+                return;
+            }
+            if (!(e is MoveEvent))
+            {
+                _capturedTouches.Remove(key);
+            }
+            if (!e.IsAccepted)
+            {
+                DoTouch(e);
+            }
+        }
+
+        /// <summary>
+        /// Handles a touch event that reached this object and raises Touch (on touch-down) or
+        /// TouchUp (on a release over the object).
+        /// </summary>
+        protected void DoTouch(AbstractTouchEvent e)
+        {
+            OnTouch(e);
+            var touchEventHandler = TouchEvent;
+            if (touchEventHandler != null)
+            {
+                touchEventHandler(this, e);
+            }
+            if (e is TouchEvent)
+            {
+                DoTouch(e.Touch);
+            }
+            else
+            {
+                var up = e as UpEvent;
+                if (up != null && IsInPoint(up.UpTouch.Location))
+                {
+                    var handler = TouchUp;
+                    if (handler != null)
+                    {
+                        handler(this, up.Touch, up.UpTouch);
+                    }
+                }
+            }
+        }
+
+        protected void DoTouch(Touch touch)
+        {
+            var handler = Touch;
+            if (handler != null)
+            {
+                handler(this, touch);
+            }
+        }
+
+        protected virtual void OnTouch(AbstractTouchEvent e)
+        {
+        }
+
+        /// <summary>
+        /// Whether a world point falls in the touchable area (or, without one, in the model's
+        /// size).
+        /// </summary>
+        public bool IsInPoint(Point world)
+        {
+            var local = model.TransformWorldToLocal(new Vector2D(world.X, world.Y));
+            var area = TouchableArea.IsEmpty ? new Rectangle(model.Size) : TouchableArea;
+            return local.X >= area.X && local.Y >= area.Y && local.X < area.Right && local.Y < area.Bottom;
+        }
+
+        #endregion
+    }
+}

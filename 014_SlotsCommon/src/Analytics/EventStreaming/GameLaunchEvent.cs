@@ -1,0 +1,6 @@
+namespace Slots.Common.Analytics.EventStreaming
+{
+    public class GameLaunchEvent
+    {
+    }
+}

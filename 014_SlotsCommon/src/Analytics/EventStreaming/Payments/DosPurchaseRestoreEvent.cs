@@ -1,0 +1,6 @@
+namespace Slots.Common.Analytics.EventStreaming.Payments
+{
+    public class DosPurchaseRestoreEvent
+    {
+    }
+}

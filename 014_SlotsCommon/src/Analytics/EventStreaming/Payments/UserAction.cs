@@ -1,0 +1,12 @@
+namespace Slots.Common.Analytics.EventStreaming.Payments
+{
+    public enum UserAction
+    {
+        CoinsPaymentSelected,
+        OpenAppLink,
+        CouponReceived,
+        EmailPermissionSelected,
+        InAppShow,
+        OpenAppBrowser
+    }
+}

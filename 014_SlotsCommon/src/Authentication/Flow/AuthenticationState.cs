@@ -1,0 +1,16 @@
+namespace Slots.Common.Authentication.Flow
+{
+    public enum AuthenticationState
+    {
+        Undefined,
+        None,
+        NotAuthenticated,
+        Guest,
+        Registered,
+        Standalone,
+        Authenticated,
+        SocialAuthenticated,
+        LoggedIn,
+        Local
+    }
+}

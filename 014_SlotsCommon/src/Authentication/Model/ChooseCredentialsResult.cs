@@ -1,0 +1,7 @@
+namespace Slots.Common.Authentication.Model
+{
+    public class ChooseCredentialsResult : LoginFlowResult
+    {
+        public bool IsReturningUser { get; set; }
+    }
+}

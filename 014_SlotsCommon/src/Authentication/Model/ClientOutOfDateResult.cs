@@ -1,0 +1,7 @@
+namespace Slots.Common.Authentication.Model
+{
+    public class ClientOutOfDateResult : LoginFlowResult
+    {
+        public bool UpdateIsRequired { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Slots.Common.Authentication.Model
+{
+    public enum CredentialType
+    {
+        Anonymous,
+        Guest,
+        Facebook
+    }
+}

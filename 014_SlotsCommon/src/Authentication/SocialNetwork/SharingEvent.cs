@@ -1,0 +1,7 @@
+namespace Slots.Common.Authentication.SocialNetwork
+{
+    public enum SharingEvent
+    {
+        SuperBonus
+    }
+}

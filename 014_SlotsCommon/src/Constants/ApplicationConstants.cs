@@ -1,0 +1,6 @@
+namespace Slots.Common.Constants
+{
+    public class ApplicationConstants
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Slots.Common.DeviceInfo
+{
+    public enum ClientType
+    {
+        LantavexDroid,
+        LantavexDroidAmazon,
+        Google,
+        GooglePlus
+    }
+}

@@ -1,0 +1,9 @@
+namespace Slots.Common.DeviceInfo
+{
+    public enum DeviceType
+    {
+        Phone,
+        Tablet,
+        Large
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Slots.Common.Events.Jackpot
+{
+    public class JackpotMinigameStep
+    {
+        public List<JackpotMinigameOption> options { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Slots.Common.Lobby.Model.Admin
+{
+    public class UserHighscoreItem
+    {
+        public string userSnId { get; set; }
+    }
+}

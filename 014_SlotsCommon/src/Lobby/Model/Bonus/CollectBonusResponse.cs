@@ -1,0 +1,11 @@
+namespace Slots.Common.Lobby.Model.Bonus
+{
+    public class CollectBonusResponse
+    {
+        public int bonusId { get; set; }
+        public string bonusType { get; set; }
+        public long bonusValue { get; set; }
+        public string bonusOperationStatus { get; set; }
+        public SpinResultSuperBonusInfo bonusInfo { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Slots.Common.Lobby.Model.Bonus.MGAP
+{
+    public class MgapInfo
+    {
+        public List<int> transactions { get; set; }
+    }
+}

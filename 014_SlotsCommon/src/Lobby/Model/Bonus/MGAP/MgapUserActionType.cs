@@ -1,0 +1,7 @@
+namespace Slots.Common.Lobby.Model.Bonus.MGAP
+{
+    public enum MgapUserActionType
+    {
+        Try
+    }
+}

@@ -1,0 +1,7 @@
+namespace Slots.Common.Lobby.Model.Bonus
+{
+    public class SuperBonusInfoResponse
+    {
+        public MegaBonus megaBonus { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Slots.Common.Lobby.Model.DOS
+{
+    public class DOSCollectResponse
+    {
+        public DosLevelUpInfo dosLevelUpInfo { get; set; }
+    }
+}

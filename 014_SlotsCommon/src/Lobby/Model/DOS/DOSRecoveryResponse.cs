@@ -1,0 +1,7 @@
+namespace Slots.Common.Lobby.Model.DOS
+{
+    public class DOSRecoveryResponse
+    {
+        public bool recovery { get; set; }
+    }
+}

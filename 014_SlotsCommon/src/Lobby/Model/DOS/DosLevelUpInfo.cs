@@ -1,0 +1,9 @@
+using Slots.Common.Plugin.Model;
+
+namespace Slots.Common.Lobby.Model.DOS
+{
+    public class DosLevelUpInfo
+    {
+        public LevelRewards levelRewards { get; set; }
+    }
+}

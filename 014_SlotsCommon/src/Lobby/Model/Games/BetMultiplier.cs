@@ -1,0 +1,6 @@
+namespace Slots.Common.Lobby.Model.Games
+{
+    public class BetMultiplier : GameFeature
+    {
+    }
+}

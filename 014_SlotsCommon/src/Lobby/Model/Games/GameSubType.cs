@@ -1,0 +1,18 @@
+namespace Slots.Common.Lobby.Model.Games
+{
+    public class GameSubType
+    {
+        public int gameSubTypeId { get; set; }
+        public int gameTypeId { get; set; }
+        public bool upcomming { get; set; }
+        public int levelTypeId { get; set; }
+        public bool maintenanceMode { get; set; }
+        public bool featureGame { get; set; }
+        public string minAppVersion { get; set; }
+        public string maxAppVersion { get; set; }
+        public bool readyForUnlockByMoney { get; set; }
+        public RoomType roomType { get; set; }
+        public bool newGame { get; set; }
+        public int roomId { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Slots.Common.Lobby.Model.Games
+{
+    public enum RoomType
+    {
+        Free,
+        Standard,
+        Golden,
+        Premio,
+        Xmas
+    }
+}

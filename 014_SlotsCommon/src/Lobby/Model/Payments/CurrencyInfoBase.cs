@@ -1,0 +1,7 @@
+namespace Slots.Common.Lobby.Model.Payments
+{
+    public class CurrencyInfoBase
+    {
+        public double cost { get; set; }
+    }
+}

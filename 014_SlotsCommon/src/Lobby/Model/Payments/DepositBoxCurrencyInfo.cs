@@ -1,0 +1,6 @@
+namespace Slots.Common.Lobby.Model.Payments
+{
+    public class DepositBoxCurrencyInfo : CurrencyInfoBase
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Slots.Common.Lobby.Model.PersonalOffers
+{
+    public class GameOffer
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Slots.Common.Network.ApiRequests
+{
+    public enum BonusAction
+    {
+        None,
+        NORMAL,
+        ROUND,
+        REPLAY_START
+    }
+}

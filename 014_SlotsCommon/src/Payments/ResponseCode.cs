@@ -1,0 +1,9 @@
+namespace Slots.Common.Payments
+{
+    public enum ResponseCode
+    {
+        Ok,
+        ItemAlreadyOwned,
+        UserCancelled
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace Slots.Common.Plugin.Model
+{
+    public interface ISuperStack
+    {
+        List<int> positions { get; }
+        int leadIconId { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Slots.Common.Plugin.Model
+{
+    public class UserDonResponse
+    {
+        public UserDonInfo userDONInfo { get; set; }
+    }
+}

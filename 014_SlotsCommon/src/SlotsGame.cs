@@ -1,0 +1,14 @@
+using Evtero;
+
+namespace Slots.Common
+{
+    /// <summary>
+    /// The engine's game as the slots framework and its machines see it.
+    /// </summary>
+    public class SlotsGame : Game
+    {
+        public SlotsGame(IPlatform platform) : base(platform)
+        {
+        }
+    }
+}

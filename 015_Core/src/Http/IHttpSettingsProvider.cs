@@ -1,0 +1,7 @@
+namespace Core.Http
+{
+    public interface IHttpSettingsProvider
+    {
+        HttpSettings GetHttpSettings();
+    }
+}

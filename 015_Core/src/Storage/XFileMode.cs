@@ -1,0 +1,8 @@
+namespace Core.Storage
+{
+    public enum XFileMode
+    {
+        ReadOnly,
+        WriteOnly
+    }
+}

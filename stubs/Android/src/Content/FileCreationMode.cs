@@ -1,0 +1,8 @@
+// A plain stand-in of the Android API (no Android runs here).
+namespace Android.Content
+{
+    public enum FileCreationMode
+    {
+        Private = 0,
+    }
+}
