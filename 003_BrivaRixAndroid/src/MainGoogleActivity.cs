@@ -5,7 +5,7 @@ using Android.OS;
 using Autofac;
 using BrivaRix.Android.BroadcastReceivers;
 using BrivaRix.Android.Notifications;
-using BrivaRix.Common.Static;
+using static BrivaRix.Common.Static;
 using Slots.Android.Notifications;
 using Slots.Common.Notifications;
 

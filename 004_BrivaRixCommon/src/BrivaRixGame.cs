@@ -66,12 +66,11 @@ namespace BrivaRix.Common
         }
 
         /// <summary>
-        /// True when the game used the back press (the top view closed); false lets the activity
-        /// ask whether to exit.
+        /// True when a view on screen used the back press; false lets the activity ask whether to exit.
         /// </summary>
         public bool ProcessBackButton()
         {
-            return Static.NavigationStack != null && Static.NavigationStack.ProcessBackButton();
+            return Static.NavigationStack != null && Static.NavigationStack.NavigateBack();
         }
 
         protected override void Dispose(bool disposing)

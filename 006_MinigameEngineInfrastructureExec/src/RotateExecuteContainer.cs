@@ -5,6 +5,7 @@ using MinigameEngine.Infrastructure.Executor.Extensions;
 using MinigameEngine.Infrastructure.Executor.Message;
 using MinigameEngine.Infrastructure.Executor.OnceExecute;
 using Evtero.Scene;
+using Evtero.Actions;
 
 namespace MinigameEngine.Infrastructure.Executor.Container
 {

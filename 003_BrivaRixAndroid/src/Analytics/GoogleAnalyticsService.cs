@@ -1,6 +1,6 @@
 using Android.Content;
 using Android.Webkit;
-using BrivaRix.Common.Static;
+using static BrivaRix.Common.Static;
 using Com.Google.Analytics.Tracking.Android;
 using Slots.Common.Analytics;
 using Slots.Common.Config;

@@ -3,7 +3,7 @@ using Evtero;
 using Evtero.Content;
 using Evtero.Events;
 using Plugin.Common.Minigame.SmartMiniGameV2;
-using Plugin.Common.Minigame.SmartMiniGameV2.SmartMiniGamePluginV2;
+using static Plugin.Common.Minigame.SmartMiniGameV2.SmartMiniGamePluginV2;
 using Slots.Common;
 using Slots.Common.Plugin;
 

@@ -14,7 +14,7 @@ using Evtero.SceneV2;
 using Evtero.SceneV2.Resource;
 using Evtero.States;
 using Plugin.Common.Minigame.SmartMiniGameV2;
-using Plugin.Common.Minigame.SmartMiniGameV2.SmartMiniGamePluginV2;
+using static Plugin.Common.Minigame.SmartMiniGameV2.SmartMiniGamePluginV2;
 using Slots.Common;
 using Slots.Common.Plugin;
 using SMEditor.App.AutoGenerate;

@@ -4,7 +4,7 @@ using System.Linq;
 using Slots.Common;
 using Slots.Common.Lobby.Model.Games;
 using Slots.Common.Plugin.Model;
-using Plugin.Common.Slot.Events.BetEvents;
+using static Plugin.Common.Slot.Events.BetEvents;
 
 namespace Plugin.VideoSlot
 {

@@ -50,9 +50,16 @@ namespace Evtero.Android
             _view.OnResume();
         }
 
+        /// <summary>
+        /// The view gives up its surface, and with it the GL context.
+        /// </summary>
         protected override void OnPause()
         {
             _view.OnPause();
+            if (Game != null)
+            {
+                _platform.Device.LoseContext();
+            }
             base.OnPause();
         }
 

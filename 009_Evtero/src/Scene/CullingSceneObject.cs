@@ -19,7 +19,7 @@ namespace Evtero.Scene
             {
                 return;
             }
-            Model.CalculateWorldParams();
+            Model.EnsureWorld();
             IsInterruptBatch = DrawSelf(time, manager);
             var box = CullingBox();
             foreach (var drawable in components.Drawable)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Events;
 using Evtero.Graphics;
@@ -14,7 +15,7 @@ namespace Evtero.Scene
     /// handling and a frame pulse that beats while the object is updated. Drawing only works out
     /// what to draw and hands it to the sprite batch manager.
     /// </summary>
-    public partial class SceneObject : ComplexGameComponent, IEventListener
+    public class SceneObject : ComplexGameComponent, IEventListener
     {
         protected SceneObjectModel model = new SceneObjectModel();
 
@@ -385,6 +386,8 @@ namespace Evtero.Scene
             {
                 StateMachine.Stop();
             }
+            // Gestures under way are dropped with the object.
+            _capturedTouches.Clear();
             base.Deinitialize();
         }
 
@@ -408,7 +411,7 @@ namespace Evtero.Scene
             {
                 return;
             }
-            model.CalculateWorldParams();
+            model.EnsureWorld();
             // An effect or blend state of its own holds for the object and everything below it.
             bool ownStates = Effect != null || BlendState != null;
             if (ownStates)
@@ -433,12 +436,7 @@ namespace Evtero.Scene
         /// </summary>
         public void UpdateModelsForAllParents()
         {
-            var parent = SceneParent;
-            if (parent != null)
-            {
-                parent.UpdateModelsForAllParents();
-            }
-            model.CalculateWorldParams();
+            model.EnsureWorld();
         }
 
         /// <summary>
@@ -645,6 +643,134 @@ namespace Evtero.Scene
             var local = model.TransformWorldToLocal(new Vector2D(world.X, world.Y));
             var area = TouchableArea.IsEmpty ? new Rectangle(model.Size) : TouchableArea;
             return local.X >= area.X && local.Y >= area.Y && local.X < area.Right && local.Y < area.Bottom;
+        }
+
+        #endregion
+
+        #region State machine and actions
+
+        public void PostStateMachineEvent(FastString name)
+        {
+            if (StateMachine != null)
+            {
+                StateMachine.PostEvent(new ParamEvent<FastString>(name));
+            }
+        }
+
+        /// <summary>
+        /// Posts the event named after the value (its name as written in the enum).
+        /// </summary>
+        public void PostStateMachineEvent(System.Enum name)
+        {
+            PostStateMachineEvent(new FastString(name.ToString()));
+        }
+
+        /// <summary>
+        /// Posts the event; the task ends when the enter action of the state of that name is done,
+        /// or at once when there is no such state or it has no enter action.
+        /// </summary>
+        public Task PostStateMachineEventAsync(FastString name)
+        {
+            var state = StateMachine != null ? StateMachine.FindStateById(name) : null;
+            if (state == null || state.EnterAction == null)
+            {
+                PostStateMachineEvent(name);
+                return Task.CompletedTask;
+            }
+            var completion = new TaskCompletionSource<bool>();
+            var action = state.EnterAction;
+            System.Action onDone = null;
+            onDone = () =>
+            {
+                action.Done -= onDone;
+                completion.TrySetResult(true);
+            };
+            action.Done += onDone;
+            PostStateMachineEvent(name);
+            return completion.Task;
+        }
+
+        /// <summary>
+        /// An action that posts the event when it begins and lasts as long as the state's enter
+        /// action, plus the given extra milliseconds.
+        /// </summary>
+        public AbstractIntervalAction PostStateMachineEventAndWait(FastString name)
+        {
+            return PostStateMachineEventAndWait(name, 0);
+        }
+
+        public AbstractIntervalAction PostStateMachineEventAndWait(FastString name, float extraTime)
+        {
+            return new StateMachineEventAction(this, name, extraTime);
+        }
+
+        /// <summary>
+        /// Duration in milliseconds of the enter action of the state of that name; 0 when there is
+        /// none.
+        /// </summary>
+        public float FindStateDuration(FastString name)
+        {
+            var state = StateMachine != null ? StateMachine.FindStateById(name) : null;
+            return state != null && state.EnterAction != null ? state.EnterAction.Duration : 0;
+        }
+
+        /// <summary>
+        /// The action of that name of this object; null when there is none.
+        /// </summary>
+        public AbstractIntervalAction GetAction(FastString name)
+        {
+            AbstractIntervalAction action;
+            return Actions.TryGetValue(name, out action) ? action : null;
+        }
+
+        /// <summary>
+        /// The actions of that name of this object and of every object below it, run together.
+        /// </summary>
+        public ParallelAction CollectParallelAction(FastString name)
+        {
+            var actions = new List<AbstractIntervalAction>();
+            CollectActions(name, actions);
+            return new ParallelAction(actions);
+        }
+
+        private void CollectActions(FastString name, List<AbstractIntervalAction> result)
+        {
+            AbstractIntervalAction action;
+            if (Actions.TryGetValue(name, out action))
+            {
+                result.Add(action);
+            }
+            foreach (var child in Children())
+            {
+                child.CollectActions(name, result);
+            }
+        }
+
+        private sealed class StateMachineEventAction : AbstractIntervalAction
+        {
+            private readonly SceneObject _target;
+            private readonly FastString _name;
+            private readonly float _extraTime;
+
+            public StateMachineEventAction(SceneObject target, FastString name, float extraTime)
+            {
+                _target = target;
+                _name = name;
+                _extraTime = extraTime;
+                Duration = target.FindStateDuration(name) + extraTime;
+            }
+
+            public override void Begin()
+            {
+                // The state machine may have changed since the action was made.
+                Duration = _target.FindStateDuration(_name) + _extraTime;
+                base.Begin();
+                _target.PostStateMachineEvent(_name);
+            }
+
+            protected override void Update(float elapsedtime, float lastupdatetime)
+            {
+            }
         }
 
         #endregion

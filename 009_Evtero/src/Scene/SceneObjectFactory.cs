@@ -18,21 +18,25 @@ namespace Evtero.Scene
 
         /// <summary>
         /// The scene object class of that name (short or full) among the loaded assemblies;
-        /// SceneObject for an empty name, null for an unknown one.
+        /// SceneObject for an empty name, null for an unknown one. Where the engine has a class of
+        /// that name in both scene formats (Button, CheckBox ...), the one of the given format
+        /// wins; the engine's classes win over namesakes elsewhere.
         /// </summary>
-        public static Type ResolveType(string name)
+        public static Type ResolveType(string name, bool secondFormat)
         {
             if (string.IsNullOrEmpty(name))
             {
                 return typeof(SceneObject);
             }
+            var key = (secondFormat ? "2:" : "1:") + name;
             lock (_types)
             {
                 Type type;
-                if (_types.TryGetValue(name, out type))
+                if (_types.TryGetValue(key, out type))
                 {
                     return type;
                 }
+                int best = -1;
                 foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
                 {
                     Type[] candidates;
@@ -46,23 +50,25 @@ namespace Evtero.Scene
                     }
                     foreach (var candidate in candidates)
                     {
-                        if (candidate != null && !candidate.IsAbstract && typeof(SceneObject).IsAssignableFrom(candidate) &&
-                            (candidate.FullName == name || candidate.Name == name))
+                        if (candidate == null || candidate.IsAbstract || !typeof(SceneObject).IsAssignableFrom(candidate) ||
+                            (candidate.FullName != name && candidate.Name != name))
                         {
+                            continue;
+                        }
+                        int rank = 0;
+                        if (candidate.Assembly == typeof(SceneObject).Assembly)
+                        {
+                            bool isSecond = candidate.Namespace != null && candidate.Namespace.StartsWith("Evtero.SceneV2", StringComparison.Ordinal);
+                            rank = isSecond == secondFormat ? 2 : 1;
+                        }
+                        if (rank > best)
+                        {
+                            best = rank;
                             type = candidate;
-                            // The engine's own class wins over a namesake elsewhere.
-                            if (candidate.Assembly == typeof(SceneObject).Assembly)
-                            {
-                                break;
-                            }
                         }
                     }
-                    if (type != null && type.Assembly == typeof(SceneObject).Assembly)
-                    {
-                        break;
-                    }
                 }
-                _types[name] = type;
+                _types[key] = type;
                 return type;
             }
         }

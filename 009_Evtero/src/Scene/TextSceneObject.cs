@@ -1,4 +1,5 @@
 using System.Globalization;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Graphics;
 
@@ -50,6 +51,39 @@ namespace Evtero.Scene
         public long Num
         {
             set { Text = value.ToString(CultureInfo.InvariantCulture); }
+        }
+
+        /// <summary>
+        /// An action counting the number shown up (or down) to the value over the duration (ms),
+        /// keeping the text's thousands separators when it has them; null when the text is not a
+        /// number or already shows the value.
+        /// </summary>
+        public AbstractAction GetAnimateTextLabelDigitAction(long value, float duration)
+        {
+            var text = Text;
+            long current;
+            if (!long.TryParse(text.Replace(",", string.Empty), NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out current) ||
+                current == value)
+            {
+                return null;
+            }
+            var format = text.Contains(",") ? "N0" : "D";
+            var action = new InterpolateAction<long>().WithParameters(duration, current, value,
+                (from, to, amount) => from + (long)System.Math.Round((to - from) * (double)amount));
+            action.ValueChange += number => Text = number.ToString(format, CultureInfo.InvariantCulture);
+            return action;
+        }
+
+        /// <summary>
+        /// Counts the number shown to the value over the duration (ms), on the object's frame pulse.
+        /// </summary>
+        public void AnimateDigitValue(long value, float duration)
+        {
+            var action = GetAnimateTextLabelDigitAction(value, duration);
+            if (action != null)
+            {
+                new ActionActivator(FramePulse, action).Start();
+            }
         }
 
         protected override void LoadComponentGfxContent()

@@ -2,6 +2,7 @@ using System;
 using Evtero;
 using Evtero.Entities;
 using ReelsEngine.Components;
+using Index = Evtero.Entities.Index;
 
 namespace ReelsEngine.Systems
 {

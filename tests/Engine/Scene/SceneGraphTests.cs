@@ -4,7 +4,6 @@ using Evtero;
 using Evtero.Events;
 using Evtero.Input;
 using Evtero.Scene;
-using Evtero.SceneV2;
 using Evtero.SceneV2.Resource;
 using Evtero.SceneV2.Widgets;
 using Xunit;
@@ -36,7 +35,7 @@ namespace EngineTests.Scene
             var head = new Evtero.Scene.Resource.ObjectResource { Id = "head_static" };
             head.Children.Add(new Evtero.Scene.Resource.ObjectResource { Type = "TextSceneObject", Id = "win.text" });
             legacy.Objects.Add(head);
-            var round = new Evtero.Scene.SceneBuilder().BuildScene(null, null, legacy);
+            var round = new SceneBuilder().BuildScene(null, null, legacy);
 
             var container = Node("container", 0, 0, 100, 100);
             container.AddChild(round);
@@ -129,7 +128,8 @@ namespace EngineTests.Scene
             title.Properties["Id"] = "title.text";
             title.Properties["Position"] = new Dictionary<string, object> { { "x", 10 }, { "y", 20 } };
             title.Properties["TextLineRenderer"] = new Dictionary<string, object> { { "HorizontalAlignment", "Center" } };
-            var ok = new SceneObjectResource { Name = "ok", Type = "Evtero.SceneV2.Widgets.Button" };
+            // A short class name the two scene formats share resolves to the second format's class.
+            var ok = new SceneObjectResource { Name = "ok", Type = "Button" };
             ok.Properties["Id"] = "ok.button";
             ok.Properties["Size"] = new Dictionary<string, object> { { "w", 80 }, { "h", 40 } };
             ok.Actions = new ActionsResource();
@@ -148,7 +148,7 @@ namespace EngineTests.Scene
             resource.Add(title);
             resource.Add(ok);
 
-            var scene = new Evtero.SceneV2.SceneBuilder(null, null).BuildSceneObject<SceneObject>("root", resource);
+            var scene = new SceneBuilder(null, null).BuildSceneObject<SceneObject>("root", resource);
             scene.Initialize();
 
             Assert.Equal(new Size(300, 200), scene.Model.Size);

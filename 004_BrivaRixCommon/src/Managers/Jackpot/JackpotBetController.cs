@@ -1,5 +1,5 @@
 using BrivaRix.Common.FeaturesChecker;
-using Plugin.Common.Slot.Events.BetEvents;
+using static Plugin.Common.Slot.Events.BetEvents;
 using Plugin.VideoSlot;
 using Plugin.VideoSlot.Features.FeatureBase;
 using Slots.Common;

@@ -3,7 +3,7 @@ using Evtero.Events;
 using Evtero.Scene;
 using Evtero.SceneV2.Widgets;
 using Slots.Common;
-using Slots.Common.Events.DepositBoxEvents;
+using static Slots.Common.Events.DepositBoxEvents;
 
 namespace BrivaRix.Common.Screens.DepositBox
 {

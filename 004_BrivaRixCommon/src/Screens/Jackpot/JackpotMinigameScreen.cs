@@ -10,7 +10,7 @@ using Evtero.Content;
 using Evtero.Events;
 using BrivaRix.Common.Utils;
 using Evtero.SceneV2.Widgets;
-using Evtero.Tweeners;
+using static Evtero.Tweeners;
 using Button = Evtero.SceneV2.Widgets.Button;
 
 namespace BrivaRix.Common.Screens.Jackpot

@@ -6,7 +6,7 @@ using Evtero.Scene;
 using Slots.Common;
 using Slots.Common.Utils;
 using Slots.Common.Events;
-using Slots.Common.Events.DepositBoxEvents;
+using static Slots.Common.Events.DepositBoxEvents;
 using BrivaRix.Common.Managers;
 using BrivaRix.Common.Utils;
 

@@ -4,7 +4,7 @@ using Evtero.Scene;
 using Slots.Common;
 using Slots.Common.Utils;
 using Slots.Common.Events;
-using Slots.Common.Events.TooltipEvents;
+using static Slots.Common.Events.TooltipEvents;
 using BrivaRix.Common.Managers;
 using BrivaRix.Common.Utils;
 

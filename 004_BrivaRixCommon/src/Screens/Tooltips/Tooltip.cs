@@ -2,7 +2,7 @@ using Evtero;
 using Evtero.Events;
 using Evtero.Scene;
 using Slots.Common;
-using Slots.Common.Events.TooltipEvents;
+using static Slots.Common.Events.TooltipEvents;
 using BrivaRix.Common.Managers;
 
 namespace BrivaRix.Common.Screens.Tooltips

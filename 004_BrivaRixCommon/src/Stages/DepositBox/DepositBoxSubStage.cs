@@ -7,7 +7,7 @@ using BrivaRix.Common.Screens.DepositBox;
 using BrivaRix.Common.Screens.Overlay;
 using Evtero;
 using Slots.Common;
-using Slots.Common.Events.DepositBoxEvents;
+using static Slots.Common.Events.DepositBoxEvents;
 using Slots.Common.Exceptions;
 using Slots.Common.Lobby.Model.Payments;
 

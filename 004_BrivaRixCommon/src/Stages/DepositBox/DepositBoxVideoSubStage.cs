@@ -1,6 +1,6 @@
 using System;
 using Evtero;
-using Slots.Common.Events.DepositBoxEvents;
+using static Slots.Common.Events.DepositBoxEvents;
 using Slots.Common.Navigation;
 using BrivaRix.Common.Screens;
 using BrivaRix.Common.Screens.DepositBox;

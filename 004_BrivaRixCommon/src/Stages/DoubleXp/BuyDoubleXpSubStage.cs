@@ -14,7 +14,7 @@ using Slots.Common.Analytics.EventStreaming;
 using Slots.Common.Authentication.SocialNetwork;
 using Slots.Common.Lobby.Model.Payments;
 using Slots.Common.Payments;
-using Static;
+using static BrivaRix.Common.Static;
 
 namespace BrivaRix.Common.Stages.DoubleXp
 {

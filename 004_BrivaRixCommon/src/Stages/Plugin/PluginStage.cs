@@ -21,7 +21,7 @@ using Plugin;
 using Plugin.Common;
 using Plugin.Common.Minigame;
 using Plugin.Common.NameConventions;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using Plugin.Common.VideoSlot;
 using Plugin.VideoSlot;
 using ReelsEngine;

@@ -29,9 +29,9 @@ using Plugin.Common;
 using Plugin.Common.Minigame;
 using Plugin.Common.Slot;
 using Plugin.Common.Slot.Events;
-using Plugin.Common.Slot.Events.SlotEvents;
-using Plugin.Common.Slot.Events.ReelsEvents;
-using Plugin.Common.Slot.Events.ExtraWinEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.ReelsEvents;
+using static Plugin.Common.Slot.Events.ExtraWinEvents;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using Slots.Common.Lobby.Bonus;
@@ -48,7 +48,7 @@ using Slots.Common.Lobby.Coupons;
 using Slots.Common.Plugin.Model;
 using Slots.Common.Analytics.EventStreaming;
 using Slots.Common.Analytics.EventStreaming.Enums;
-using Plugin.Common.Slot.Events.TopPanelEvents;
+using static Plugin.Common.Slot.Events.TopPanelEvents;
 
 namespace BrivaRix.Common.Stages.Slot
 {

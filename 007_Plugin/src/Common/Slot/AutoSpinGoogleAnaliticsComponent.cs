@@ -1,7 +1,7 @@
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.Events;
-using Plugin.Common.Slot.Events.AutoSpinEvents;
-using Plugin.Common.Slot.Events.FooterEvents;
+using static Plugin.Common.Slot.Events.AutoSpinEvents;
+using static Plugin.Common.Slot.Events.FooterEvents;
 using Slots.Common;
 using Slots.Common.Analytics;
 

@@ -1,7 +1,7 @@
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.Events;
-using Plugin.Common.Slot.Events.BetEvents;
-using Plugin.Common.Slot.Events.FooterEvents;
+using static Plugin.Common.Slot.Events.BetEvents;
+using static Plugin.Common.Slot.Events.FooterEvents;
 using Slots.Common;
 using Plugin.VideoSlot;
 

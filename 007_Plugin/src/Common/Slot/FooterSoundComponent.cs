@@ -1,9 +1,9 @@
 using System;
 using Plugin.Common.Slot.Components;
-using Plugin.Common.Slot.Events.BetEvents;
-using Plugin.Common.Slot.Events.FooterEvents;
-using Plugin.Common.Slot.Events.PaytableEvents;
-using Plugin.Common.Slot.Events.SoundEvents;
+using static Plugin.Common.Slot.Events.BetEvents;
+using static Plugin.Common.Slot.Events.FooterEvents;
+using static Plugin.Common.Slot.Events.PaytableEvents;
+using static Plugin.Common.Slot.Events.SoundEvents;
 using Plugin.Common.Slot.Slot;
 using ReelsEngine.Impl;
 using Slots.Common;

@@ -6,7 +6,7 @@ using Evtero.Scene;
 using Evtero.SceneV2.Resource;
 using Evtero.States;
 using Plugin.Common.Slot.Components;
-using Plugin.Common.Slot.Events.ReelsEvents;
+using static Plugin.Common.Slot.Events.ReelsEvents;
 using Plugin.Common.Slot.Slot;
 using ReelsEngine;
 

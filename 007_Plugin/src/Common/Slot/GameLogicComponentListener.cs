@@ -4,9 +4,9 @@ using Plugin.Common.Slot.Common;
 using Plugin.Common.Slot.Common.Decorators;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.Events;
-using Plugin.Common.Slot.Events.AutoSpinEvents;
-using Plugin.Common.Slot.Events.BetEvents;
-using Plugin.Common.Slot.Events.FooterEvents;
+using static Plugin.Common.Slot.Events.AutoSpinEvents;
+using static Plugin.Common.Slot.Events.BetEvents;
+using static Plugin.Common.Slot.Events.FooterEvents;
 using Plugin.Common.Slot.Slot;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
@@ -19,7 +19,7 @@ using ReelsEngine.GraphicsComponent.BigWin;
 using Slots.Common;
 using XLog;
 using EmitSoundRequest = Plugin.Common.Slot.Events.AudioEvents.EmitSoundRequest;
-using Plugin.Common.Slot.Events.PaytableEvents;
+using static Plugin.Common.Slot.Events.PaytableEvents;
 
 namespace Plugin.Common.Slot
 {

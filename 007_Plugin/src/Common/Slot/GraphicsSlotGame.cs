@@ -19,9 +19,9 @@ namespace Plugin.Common.Slot
     using Plugin.Common.Slot.Common.Infra;
     using Plugin.Common.Slot.Components;
     using Plugin.Common.Slot.Events;
-    using Plugin.Common.Slot.Events.BetEvents;
-    using Plugin.Common.Slot.Events.ReelsEvents;
-    using Plugin.Common.Slot.Events.SlotEvents;
+    using static Plugin.Common.Slot.Events.BetEvents;
+    using static Plugin.Common.Slot.Events.ReelsEvents;
+    using static Plugin.Common.Slot.Events.SlotEvents;
     using Plugin.Common.Slot.EnvironmentComponents;
     using Plugin.Common.Slot.Factory.Components;
     using Plugin.Common.Slot.Footer;

@@ -1,7 +1,7 @@
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.Events;
-using Plugin.Common.Slot.Events.AutoSpinEvents;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.AutoSpinEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using ReelsEngine.EventArgs.FreeSpins;
 using ReelsEngine.EventArgs.ReSpins;
 

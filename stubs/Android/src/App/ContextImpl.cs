@@ -19,6 +19,7 @@ namespace Android.App
         private readonly PackageManager _packageManager;
         private readonly AssetManager _assets;
         private readonly ContentResolver _contentResolver = new ContentResolver();
+        private readonly Text.ClipboardManager _clipboard = new Text.ClipboardManager();
         private readonly Dictionary<string, SharedPreferencesImpl> _preferences = new Dictionary<string, SharedPreferencesImpl>();
         private readonly List<KeyValuePair<BroadcastReceiver, IntentFilter>> _receivers = new List<KeyValuePair<BroadcastReceiver, IntentFilter>>();
 
@@ -81,6 +82,8 @@ namespace Android.App
             {
                 case ActivityService:
                     return new ActivityManager();
+                case ClipboardService:
+                    return _clipboard;
                 case ConnectivityService:
                     return new ConnectivityManager();
                 case TelephonyService:
@@ -130,9 +133,22 @@ namespace Android.App
         }
 
         /// <summary>
-        /// Delivers to every receiver whose filter holds the intent's action, highest priority first.
+        /// Delivers to every receiver whose filter holds the intent's action.
         /// </summary>
         public override void SendBroadcast(Intent intent)
+        {
+            Deliver(intent, false);
+        }
+
+        /// <summary>
+        /// Delivers highest priority first, until a receiver aborts the broadcast.
+        /// </summary>
+        public override void SendOrderedBroadcast(Intent intent, string receiverPermission)
+        {
+            Deliver(intent, true);
+        }
+
+        private void Deliver(Intent intent, bool ordered)
         {
             List<KeyValuePair<BroadcastReceiver, IntentFilter>> matching;
             lock (_receivers)
@@ -142,7 +158,12 @@ namespace Android.App
             matching.Sort((a, b) => b.Value.Priority.CompareTo(a.Value.Priority));
             foreach (var pair in matching)
             {
+                pair.Key.AbortBroadcast = false;
                 pair.Key.OnReceive(ApplicationContext, intent);
+                if (ordered && pair.Key.AbortBroadcast)
+                {
+                    break;
+                }
             }
         }
 

@@ -8,6 +8,7 @@ namespace Android.Content
     public abstract class Context : Java.Lang.Object
     {
         public const string ActivityService = "activity";
+        public const string ClipboardService = "clipboard";
         public const string ConnectivityService = "connectivity";
         public const string TelephonyService = "phone";
         public const string WifiService = "wifi";
@@ -41,6 +42,8 @@ namespace Android.Content
         public abstract void UnregisterReceiver(BroadcastReceiver receiver);
 
         public abstract void SendBroadcast(Intent intent);
+
+        public abstract void SendOrderedBroadcast(Intent intent, string receiverPermission);
 
         public abstract void StartActivity(Intent intent);
     }

@@ -93,6 +93,11 @@ namespace Android.Content
             _base.SendBroadcast(intent);
         }
 
+        public override void SendOrderedBroadcast(Intent intent, string receiverPermission)
+        {
+            _base.SendOrderedBroadcast(intent, receiverPermission);
+        }
+
         public override void StartActivity(Intent intent)
         {
             _base.StartActivity(intent);

@@ -55,11 +55,6 @@ namespace Android.Content
         /// </summary>
         public string Component { get; private set; }
 
-        public ICollection<string> Categories
-        {
-            get { return _categories; }
-        }
-
         public Bundle Extras
         {
             get { return _extras; }

@@ -10,11 +10,6 @@ namespace Android.Net
 
         public ConnectivityType Type { get; private set; }
 
-        public bool IsConnected
-        {
-            get { return true; }
-        }
-
         public bool IsConnectedOrConnecting
         {
             get { return true; }

@@ -5,11 +5,11 @@ using ReelsEngine.BaseGame;
 using System.Threading;
 using System;
 using System.Collections.Generic;
-using Plugin.Common.Slot.Events.TopPanelEvents;
+using static Plugin.Common.Slot.Events.TopPanelEvents;
 using BrivaRix.Common.Stages.Panels;
 using BrivaRix.Common.Managers.SocialSharing;
 using BrivaRix.Common.Screens.Popups;
-using Static.Game;
+using static BrivaRix.Common.Static;
 using Evtero.Services;
 using Evtero.Scene;
 

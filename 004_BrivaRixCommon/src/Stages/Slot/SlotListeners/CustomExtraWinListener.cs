@@ -3,14 +3,14 @@ using BrivaRix.Common.Screens;
 using BrivaRix.Common.Screens.Popups;
 using BrivaRix.Common.Utils;
 using Plugin.Common.Slot;
-using Plugin.Common.Slot.Events.ExtraWinEvents;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.ExtraWinEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using System;
 using System.Threading;
 using Slots.Common;
 using Slots.Common.Helpers;
 using BrivaRix.Common.Managers.SocialSharing;
-using Static.Game;
+using static BrivaRix.Common.Static;
 
 namespace BrivaRix.Common.Stages.Slot.SlotListeners
 {

@@ -3,7 +3,7 @@ using BrivaRix.Common.Screens;
 using System;
 using System.Threading;
 using Plugin.Common.Slot;
-using Plugin.Common.Slot.Events.SoundEvents;
+using static Plugin.Common.Slot.Events.SoundEvents;
 using ReelsEngine.BaseGame;
 using ReelsEngine.EventArgs.FreeSpins;
 using Slots.Common;

@@ -14,7 +14,7 @@ using ReelsEngine;
 using ReelsEngine.EventArgs.FreeSpins;
 using Slots.Common;
 using Slots.Common.Helpers;
-using Static.Game;
+using static BrivaRix.Common.Static;
 
 namespace BrivaRix.Common.Stages.Slot.SlotListeners
 {

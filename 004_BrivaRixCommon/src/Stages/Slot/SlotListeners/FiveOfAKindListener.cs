@@ -4,7 +4,7 @@ using BrivaRix.Common.Screens;
 using BrivaRix.Common.Screens.Popups;
 using Evtero;
 using Plugin.Common.Slot.Events;
-using Plugin.Common.Slot.Events.ExtraWinEvents;
+using static Plugin.Common.Slot.Events.ExtraWinEvents;
 using Slots.Common;
 using Slots.Common.Helpers;
 

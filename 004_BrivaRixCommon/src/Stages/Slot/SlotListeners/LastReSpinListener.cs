@@ -9,7 +9,7 @@ using ReelsEngine;
 using ReelsEngine.EventArgs.ReSpins;
 using Slots.Common;
 using Slots.Common.Helpers;
-using Static.Game;
+using static BrivaRix.Common.Static;
 
 namespace BrivaRix.Common.Stages.Slot.SlotListeners
 {

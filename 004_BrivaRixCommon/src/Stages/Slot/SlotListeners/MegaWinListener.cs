@@ -1,5 +1,5 @@
 using Evtero;
-using Plugin.Common.Slot.Events.ExtraWinEvents;
+using static Plugin.Common.Slot.Events.ExtraWinEvents;
 using Slots.Common;
 using Slots.Common.Analytics.EventStreaming.Enums;
 using Slots.Common.Helpers;

@@ -1,7 +1,7 @@
 using Evtero;
 using Plugin.Common.Slot;
-using Plugin.Common.Slot.Events.ExtraWinEvents;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.ExtraWinEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using Slots.Common;

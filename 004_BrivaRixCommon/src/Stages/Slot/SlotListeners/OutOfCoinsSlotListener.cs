@@ -1,6 +1,6 @@
 using Evtero;
 using Plugin.Common.Slot;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using Slots.Common;

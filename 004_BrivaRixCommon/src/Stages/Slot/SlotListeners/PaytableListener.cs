@@ -1,8 +1,8 @@
 using Evtero;
 using Plugin.Common.Slot;
-using Plugin.Common.Slot.Events.FooterEvents;
-using Plugin.Common.Slot.Events.PaytableEvents;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.FooterEvents;
+using static Plugin.Common.Slot.Events.PaytableEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using Slots.Common;

@@ -4,7 +4,7 @@ using BrivaRix.Common.Screens;
 using BrivaRix.Common.Screens.Popups;
 using Evtero;
 using Plugin.Common.Slot;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using ReelsEngine.BaseGame;
 using Slots.Common;
 

@@ -1,5 +1,5 @@
 using System.Threading;
-using Static.Game;
+using static BrivaRix.Common.Static;
 using BrivaRix.Common.Screens;
 using BrivaRix.Common.Screens.Popups;
 using BrivaRix.Common.Stages.Panels;

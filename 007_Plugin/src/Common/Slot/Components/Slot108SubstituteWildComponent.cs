@@ -5,7 +5,7 @@ using Evtero;
 using Evtero.Actions;
 using Evtero.Entities;
 using Evtero.Scene;
-using Plugin.Common.Slot.Events.SkipEvents;
+using static Plugin.Common.Slot.Events.SkipEvents;
 using Plugin.Common.Slot.ReelEngineExtentions;
 using Plugin.Common.Slot.Slot;
 using Plugin.Common.Slot.Slot.Slot108;

@@ -9,7 +9,7 @@ using Evtero.Events;
 using Evtero.Scene;
 using Evtero.SceneV2;
 using Plugin.Common.Slot.EnvironmentComponents;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using Plugin.Common.Slot.ReelEngineExtentions;
 using Plugin.Common.Slot.Slot;
 using Plugin.Common.Slot.Slot.Slot57;

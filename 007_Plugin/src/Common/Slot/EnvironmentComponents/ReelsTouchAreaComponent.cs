@@ -5,7 +5,7 @@ using Slots.Common;
 using Evtero;
 using Evtero.Scene;
 using Plugin.Common.Slot.Common.Infra;
-using Plugin.Common.Slot.Events.FooterEvents;
+using static Plugin.Common.Slot.Events.FooterEvents;
 
 namespace Plugin.Common.Slot.EnvironmentComponents
 {

@@ -4,7 +4,7 @@ using Evtero.States;
 using Evtero.Scene;
 using Evtero.Events;
 using MiniGame.Modules.Body.PayTables;
-using Plugin.Common.Slot.Events.FooterEvents;
+using static Plugin.Common.Slot.Events.FooterEvents;
 using Plugin.Common.Slot.Slot.Slot54.SceneComponents;
 using ReelsEngine.EventArgs.Events;
 using Plugin.Common.Slot.Footer.SpinButtons;

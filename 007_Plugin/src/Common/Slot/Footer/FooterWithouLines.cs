@@ -1,6 +1,6 @@
 using Evtero;
 using Evtero.Scene;
-using Plugin.Common.Slot.Events.FooterEvents;
+using static Plugin.Common.Slot.Events.FooterEvents;
 using Slots.Common;
 
 namespace Plugin.Common.Slot.Footer

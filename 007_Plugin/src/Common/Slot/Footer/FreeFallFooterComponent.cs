@@ -4,8 +4,8 @@ using Evtero.Scene;
 using ReelsEngine.BaseGame.GameStateMachine.States;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.EventArgs.Events;
-using Plugin.Common.Slot.Events.FooterEvents;
-using Plugin.Common.Slot.Events.ReelsEvents;
+using static Plugin.Common.Slot.Events.FooterEvents;
+using static Plugin.Common.Slot.Events.ReelsEvents;
 using Slots.Common;
 using Plugin.Common.Slot.Slot.Slot57;
 

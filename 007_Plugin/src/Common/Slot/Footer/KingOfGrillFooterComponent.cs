@@ -15,7 +15,7 @@ using Plugin.Common.Slot.Footer;
 using Plugin.Common.Settings;
 using Plugin.Common.Slot.Footer.SpinButtons;
 using Plugin.Common.Slot.Events;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using ReelsEngine.Interfaces;
 
 namespace Plugin.Common.Slot.Footer

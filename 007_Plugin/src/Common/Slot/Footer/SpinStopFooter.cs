@@ -10,8 +10,8 @@ using Evtero.Actions;
 using Evtero.Scene;
 using Evtero.SceneV2.Widgets;
 
-using Plugin.Common.Slot.Events.SlotEvents;
-using Plugin.Common.Slot.Events.FooterEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.FooterEvents;
 using Slots.Common;
 using Slots.Common.Utils;
 using Plugin.Common.Slot.Events;

@@ -2,7 +2,7 @@ using System.Linq;
 using BrivaRix.Common.Utils;
 using Evtero.Scene;
 using Plugin.Common.Slot.Common.Infra;
-using Plugin.Common.Slot.Events.ReelsEvents;
+using static Plugin.Common.Slot.Events.ReelsEvents;
 using Plugin.Common.Slot.Slot;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using Slots.Common;

@@ -1,6 +1,6 @@
 using BrivaRix.Common.Utils;
 using Evtero;
-using Plugin.Common.Slot.Events.ReelsEvents;
+using static Plugin.Common.Slot.Events.ReelsEvents;
 using Plugin.Common.Slot.Slot;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using Slots.Common;

@@ -1,6 +1,6 @@
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.Events;
-using Plugin.Common.Slot.Events.FooterEvents;
+using static Plugin.Common.Slot.Events.FooterEvents;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.GameStateMachine;
 using ReelsEngine.BaseGame.ReelNetAPI;

@@ -1,7 +1,7 @@
 using Evtero.Scene;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.Events;
-using Plugin.Common.Slot.Events.FooterEvents;
+using static Plugin.Common.Slot.Events.FooterEvents;
 using ReelsEngine.BaseGame.GameStateMachine;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using Slots.Common;

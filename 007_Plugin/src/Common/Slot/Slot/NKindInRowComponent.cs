@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Plugin.Common.Slot.Events.ExtraWinEvents;
+using static Plugin.Common.Slot.Events.ExtraWinEvents;
 using ReelsEngine;
 using SlotTools.BasePopupSystem.Managers;
 

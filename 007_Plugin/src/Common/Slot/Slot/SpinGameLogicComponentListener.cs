@@ -1,7 +1,7 @@
-using Plugin.Common.Slot.Events.AutoSpinEvents;
-using Plugin.Common.Slot.Events.BetEvents;
-using Plugin.Common.Slot.Events.FooterEvents;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.AutoSpinEvents;
+using static Plugin.Common.Slot.Events.BetEvents;
+using static Plugin.Common.Slot.Events.FooterEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using Plugin.Common.Slot.Footer;
 using Plugin.VideoSlot;
 using ReelsEngine.BaseGame;

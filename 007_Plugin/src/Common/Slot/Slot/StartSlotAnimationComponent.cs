@@ -2,7 +2,7 @@ using Evtero;
 using Evtero.Scene;
 using Evtero.SceneV2.Resource;
 using Evtero.States;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using Slots.Common;
 using Slots.Common.XLogger;
 using System;

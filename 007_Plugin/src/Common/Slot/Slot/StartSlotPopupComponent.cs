@@ -1,5 +1,5 @@
 using Plugin.Common.Slot.EnvironmentComponents;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.GameStateMachine;

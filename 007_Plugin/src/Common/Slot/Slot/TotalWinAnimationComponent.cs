@@ -7,8 +7,8 @@ using Evtero.Scene;
 using Plugin.Common.Slot.Common.Infra;
 using Plugin.Common.Slot.Common.Logging;
 using Plugin.Common.Slot.Components;
-using Plugin.Common.Slot.Events.FooterEvents;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.FooterEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using Plugin.Common.Slot.Factory.Components;
 using Plugin.Common.Slot.Footer;
 

@@ -12,8 +12,8 @@ using ReelsEngine.EventArgs.GiftSpins;
 using ReelsEngine.EventArgs.Tokens;
 using Slots.Events.Context;
 using Evtero.Events;
-using Plugin.Common.Slot.Events.ReelsEvents;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.ReelsEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using StopEvents = Plugin.Common.Slot.Events.ReelsEvents.Stop;
 namespace Plugin.Common.Slot.SlotEventSenders
 {

@@ -1,7 +1,7 @@
 using ReelsEngine.BaseGame.GameStateMachine.States;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.EventArgs.FreeSpins;
-using Plugin.Common.Slot.Events.ReelsEvents;
+using static Plugin.Common.Slot.Events.ReelsEvents;
 using Plugin.Common.Slot.Slot.Slot57;
 
 namespace Plugin.Common.Slot.SlotEventSenders

@@ -7,5 +7,7 @@ namespace Slots.Common.Lobby.Model.Gifts
         public string senderLastName { get; set; }
         public int giftTypeId { get; set; }
         public int isGiftBackAllowed { get; set; }
+        public string couponToken { get; set; }
+        public string giftTypeValue { get; set; }
     }
 }

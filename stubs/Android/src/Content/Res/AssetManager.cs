@@ -20,20 +20,5 @@ namespace Android.Content.Res
         {
             return File.OpenRead(Path.Combine(_root, fileName));
         }
-
-        public string[] List(string path)
-        {
-            var dir = Path.Combine(_root, path);
-            if (!Directory.Exists(dir))
-            {
-                return new string[0];
-            }
-            var entries = Directory.GetFileSystemEntries(dir);
-            for (int i = 0; i < entries.Length; i++)
-            {
-                entries[i] = Path.GetFileName(entries[i]);
-            }
-            return entries;
-        }
     }
 }

@@ -20,7 +20,7 @@ using Evtero.Entities;
 using Evtero.Actions;
 using System.Runtime.CompilerServices;
 using Plugin.VideoSlot.Core.Model;
-using Plugin.Common.Slot.Slot.LoadContext;
+using static Plugin.Common.Slot.Slot.LoadContext;
 
 namespace Plugin.Common.Slot.Components.PopupsComponents
 {

@@ -4,7 +4,7 @@ using Evtero.Actions;
 using Evtero.Entities;
 using Evtero.Events;
 using Evtero.Scene;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using Plugin.Common.Slot.MultySlot.Events;
 using Plugin.Common.Slot.ReelEngineExtentions;
 using Plugin.Common.Slot.Slot;

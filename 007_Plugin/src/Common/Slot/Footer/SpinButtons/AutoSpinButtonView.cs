@@ -1,7 +1,7 @@
 using Evtero.SceneV2.Widgets;
-using Plugin.Common.Slot.Events.AutoSpinEvents;
-using Plugin.Common.Slot.Events.FooterEvents;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.AutoSpinEvents;
+using static Plugin.Common.Slot.Events.FooterEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using Slots.Common;
 using Evtero.Scene;
 using System.Globalization;

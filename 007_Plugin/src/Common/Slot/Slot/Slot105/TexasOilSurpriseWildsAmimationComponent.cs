@@ -9,7 +9,7 @@ using ReelsEngine.BaseGame.GameStateMachine;
 using ReelsEngine.BaseGame.GameStateMachine.States;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.ReelsSceneObjects;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using Plugin.Common.Slot.Components;
 
 namespace Plugin.Common.Slot.Slot.Slot105

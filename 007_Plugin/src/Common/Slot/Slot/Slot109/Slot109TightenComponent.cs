@@ -9,7 +9,7 @@ using Evtero.Resources;
 using Evtero.Scene;
 using Evtero.SceneV2.Resource;
 using Evtero.States;
-using Evtero.Tweeners;
+using static Evtero.Tweeners;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.EnvironmentComponents;
 using Plugin.Common.Slot.ReelEngineExtentions;

@@ -18,7 +18,7 @@ using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.DevKit;
 using Plugin.Common.Slot.DevKit.Components;
 using Plugin.Common.Slot.EnvironmentComponents;
-using Plugin.Common.Slot.Events.FooterEvents;
+using static Plugin.Common.Slot.Events.FooterEvents;
 using Plugin.Common.Slot.Factory.Components;
 using Plugin.Common.Slot.Features;
 using Plugin.Common.Slot.Footer;

@@ -10,7 +10,7 @@ using Evtero.SceneV2.Resource;
 using MinigameEngine.Infrastructure.Executor.CustomAction;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.ReelEngineExtentions;
-using Plugin.Common.Slot.Events.ReelsEvents;
+using static Plugin.Common.Slot.Events.ReelsEvents;
 using ReelsEngine;
 using Slots.Common.Plugin.Model;
 using Slots.Common.Utils;

@@ -1,6 +1,6 @@
 using Evtero;
 using Evtero.Scene;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using ReelsEngine;
 using Slots.Common;
 

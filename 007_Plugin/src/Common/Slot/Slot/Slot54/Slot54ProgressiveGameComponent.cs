@@ -6,7 +6,7 @@ using Evtero.Scene;
 using Evtero.States;
 using Evtero.SceneV2;
 using Evtero.SceneV2.Resource;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using Slots.Common;
 using Slots.Common.Utils;
 

@@ -5,7 +5,7 @@ using Evtero.Events;
 using Evtero.Scene;
 using Evtero.States;
 using Plugin.Common.Minigame;
-using Plugin.Common.Slot.Events.ReelsEvents;
+using static Plugin.Common.Slot.Events.ReelsEvents;
 using Plugin.Common.Slot.EnvironmentComponents;
 using ReelsEngine;
 using ReelsEngine.BaseGame;

@@ -1,6 +1,6 @@
 using Evtero;
-using Plugin.Common.Slot.Events.AutoSpinEvents;
-using Plugin.Common.Slot.Events.FooterEvents;
+using static Plugin.Common.Slot.Events.AutoSpinEvents;
+using static Plugin.Common.Slot.Events.FooterEvents;
 using Plugin.Common.Slot.Footer;
 using Plugin.Common.Slot.RenderObjects;
 using Plugin.Common.Slot.Slot.Slot57.Actions;

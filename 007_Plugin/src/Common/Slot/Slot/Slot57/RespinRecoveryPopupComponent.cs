@@ -4,7 +4,7 @@ using Plugin.Common.Framework.Platform;
 using Plugin.Common.Framework.Views;
 using Plugin.Common.Slot.Commands;
 using Plugin.Common.Slot.Components;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using ReelsEngine.BaseGame.GameStateMachine;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.Common;

@@ -5,7 +5,7 @@ using Evtero.Events;
 using Evtero.Scene;
 using Evtero.States;
 using Plugin.Common.Slot.Components;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using Plugin.Common.Slot.EnvironmentComponents;
 using ReelsEngine;
 using ReelsEngine.BaseGame;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Evtero;
 using Evtero.Actions;
 using Evtero.Scene;
-using Plugin.Common.Slot.Events.AutoSpinEvents;
+using static Plugin.Common.Slot.Events.AutoSpinEvents;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.ActionPlans;

@@ -3,7 +3,7 @@ using Evtero;
 using Evtero.Actions;
 using Evtero.Scene;
 using Plugin.Common.Slot.Components;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.ReelNetAPI;

@@ -1,4 +1,4 @@
-using Plugin.Common.Slot.Events.ReelsEvents;
+using static Plugin.Common.Slot.Events.ReelsEvents;
 using Plugin.Common.Slot.SlotEventSenders;
 
 namespace Plugin.Common.Slot.Slot.Slot81

@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Collections.Generic;
 using ReelsEngine;
-using Plugin.Common.Slot.Events.ExtraWinEvents;
+using static Plugin.Common.Slot.Events.ExtraWinEvents;
 using Slots.Common.Plugin.Model;
 
 namespace Plugin.Common.Slot.Slot.Slot82

@@ -1,4 +1,4 @@
-using Plugin.Common.Slot.Events.ReelsEvents;
+using static Plugin.Common.Slot.Events.ReelsEvents;
 
 namespace Plugin.Common.Slot.Slot.Slot83
 {

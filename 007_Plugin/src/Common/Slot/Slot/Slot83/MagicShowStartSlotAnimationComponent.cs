@@ -3,7 +3,7 @@ using Evtero;
 using Evtero.Scene;
 using Evtero.States;
 using Plugin.Common.Slot.Components;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.GameStateMachine;
 using ReelsEngine.BaseGame.ReelNetAPI;

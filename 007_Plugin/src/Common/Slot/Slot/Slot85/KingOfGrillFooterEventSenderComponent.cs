@@ -1,4 +1,4 @@
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using Plugin.Common.Slot.SlotEventSenders;
 using ReelsEngine.BaseGame.ReelNetAPI;
 

@@ -1,4 +1,4 @@
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using Plugin.Common.Slot.Footer;
 
 namespace Plugin.Common.Slot.Slot.Slot89

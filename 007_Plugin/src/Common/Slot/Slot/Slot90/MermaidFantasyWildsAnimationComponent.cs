@@ -7,7 +7,7 @@ using Evtero;
 using Evtero.Entities;
 using Evtero.Scene;
 using Plugin.Common.Slot.Components;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using Plugin.Common.Minigame;
 using ReelsEngine;
 using ReelsEngine.BaseGame;

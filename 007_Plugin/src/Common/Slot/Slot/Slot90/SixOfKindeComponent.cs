@@ -1,8 +1,8 @@
 using System.Linq;
 using Plugin.Common.Minigame;
 using Plugin.Common.Slot.Components;
-using Plugin.Common.Slot.Events.ExtraWinEvents;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.ExtraWinEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using ReelsEngine;
 using Slots.Common;
 using Slots.Common.Plugin.Model;

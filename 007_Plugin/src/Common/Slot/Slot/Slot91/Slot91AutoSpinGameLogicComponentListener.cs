@@ -1,4 +1,4 @@
-using Plugin.Common.Slot.Events.FooterEvents;
+using static Plugin.Common.Slot.Events.FooterEvents;
 using Plugin.Common.Slot.Footer;
 
 namespace Plugin.Common.Slot.Slot.Slot91;

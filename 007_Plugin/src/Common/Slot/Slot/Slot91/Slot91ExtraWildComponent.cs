@@ -5,7 +5,7 @@ using Evtero.Actions;
 using Evtero.Scene;
 using Evtero.States;
 using Plugin.Common.Slot.Components;
-using Plugin.Common.Slot.Events.FooterEvents;
+using static Plugin.Common.Slot.Events.FooterEvents;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.GameStateMachine;
 using Slots.Common;

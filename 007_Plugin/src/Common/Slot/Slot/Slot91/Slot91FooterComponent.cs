@@ -1,8 +1,8 @@
 using Evtero.Actions;
 using Evtero.Reflection;
 using Evtero.Scene;
-using Plugin.Common.Slot.Events.FooterEvents;
-using Plugin.Common.Slot.Events.ReelsEvents;
+using static Plugin.Common.Slot.Events.FooterEvents;
+using static Plugin.Common.Slot.Events.ReelsEvents;
 using Plugin.Common.Slot.Footer;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.GameStateMachine;

@@ -1,7 +1,7 @@
 using BrivaRix.Common.Utils;
 using Evtero.Scene;
 using Plugin.Common.Slot.Components;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using ReelsEngine.BaseGame;
 using Slots.Common;
 

@@ -8,7 +8,7 @@ using Evtero.Scene;
 using Evtero.States;
 using Plugin.Common.Slot.EnvironmentComponents;
 using Plugin.Common.Slot.Events;
-using Plugin.Common.Slot.Events.FooterEvents;
+using static Plugin.Common.Slot.Events.FooterEvents;
 using Slots.Common;
 using Slots.Common.Utils;
 

@@ -5,7 +5,7 @@ using Evtero;
 using Evtero.Actions;
 using Evtero.Scene;
 using Evtero.Vfx;
-using Plugin.Common.Slot.Events.FooterEvents;
+using static Plugin.Common.Slot.Events.FooterEvents;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.ActionPlans;

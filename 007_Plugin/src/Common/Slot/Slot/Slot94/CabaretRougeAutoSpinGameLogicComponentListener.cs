@@ -6,7 +6,7 @@ using ReelsEngine.BaseGame.ReelNetAPI;
 
 namespace Plugin.Common.Slot.Slot.Slot94
 {
-    using Plugin.Common.Slot.Events.FooterEvents;
+    using static Plugin.Common.Slot.Events.FooterEvents;
     using Slots.Common;
     using Slots.Common.Analytics;
 

@@ -3,7 +3,7 @@ using Evtero.Scene;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.EnvironmentComponents;
 using Evtero.Scene.Factory.StateMachine;
-using Plugin.Common.Slot.Events.ReelsEvents;
+using static Plugin.Common.Slot.Events.ReelsEvents;
 using ReelsEngine.BaseGame.GameStateMachine;
 using ReelsEngine.BaseGame.GameStateMachine.States.MachineStates;
 using ReelsEngine.BaseGame.ReelNetAPI;

@@ -4,7 +4,7 @@ using Evtero;
 using Plugin.Common.Event.Net;
 using Plugin.Common.Slot.Components.PopupsComponents;
 using Plugin.Common.Slot.Components.ProgressPanel;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using Slots.Common;
 using Slots.Common.Plugin.Model;
 

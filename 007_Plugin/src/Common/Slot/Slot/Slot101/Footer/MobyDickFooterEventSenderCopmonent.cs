@@ -3,7 +3,7 @@ using System.Linq;
 using Evtero;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using Slots.Common.Plugin.Model;
-using Plugin.Common.Slot.Events.SlotEvents;
+using static Plugin.Common.Slot.Events.SlotEvents;
 using Plugin.Common.Slot.SlotEventSenders;
 
 namespace Plugin.Common.Slot.Slot.Slot101.Footer

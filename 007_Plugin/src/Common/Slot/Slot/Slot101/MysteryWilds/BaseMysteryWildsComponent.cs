@@ -20,8 +20,8 @@ namespace Plugin.Common.Slot.Slot.Slot101.MysteryWilds
     using Plugin.Common.Slot.Common.Infra;
     using Plugin.Common.Slot.Components;
     using Plugin.Common.Slot.EnvironmentComponents;
-    using Plugin.Common.Slot.Events.ReelsEvents;
-    using Plugin.Common.Slot.Events.SlotEvents;
+    using static Plugin.Common.Slot.Events.ReelsEvents;
+    using static Plugin.Common.Slot.Events.SlotEvents;
     using Plugin.Common.Slot.ReelEngineExtentions;
     using Plugin.Common.Slot.Slot.Slot92;
     using BrivaRix.Common.Utils;

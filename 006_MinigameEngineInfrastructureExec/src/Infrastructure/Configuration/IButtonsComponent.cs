@@ -1,0 +1,15 @@
+using System;
+using MinigameEngine.Infrastructure.Messaging;
+
+namespace MinigameEngine.Infrastructure.Configuration
+{
+	/// <summary>
+	/// The touchable items of a round: raises OnTouch for a pick and keeps the round's selection.
+	/// </summary>
+	public interface IButtonsComponent
+	{
+		event EventHandler<SelectionEventArgs> OnTouch;
+
+		SelectionInfo GetSelectionInfo();
+	}
+}

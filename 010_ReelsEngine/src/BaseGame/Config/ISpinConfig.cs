@@ -1,0 +1,30 @@
+namespace ReelsEngine.BaseGame.Config
+{
+    /// <summary>
+    /// Timing and tapes of one spin type (regular, free, gift).
+    /// </summary>
+    public interface ISpinConfig
+    {
+        int[][] SpinedReels { get; }
+
+        int SpinSpeed { get; }
+
+        bool UseAnticipation { get; }
+
+        int[] Directions { get; }
+
+        int AccelerationDuration { get; }
+
+        int SpinStartDelay { get; }
+
+        int SpinStopDelay { get; }
+
+        int NoWinDelay { get; }
+
+        float BlinkDuration { get; }
+
+        int BlinkIterations { get; }
+
+        int[] SymbolReels { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ReelsEngine.BaseGame.Config
+{
+    public interface IStaticConfig
+    {
+        int[][] SpinedReels { get; }
+    }
+}

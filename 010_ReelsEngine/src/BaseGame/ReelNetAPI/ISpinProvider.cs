@@ -1,0 +1,6 @@
+namespace ReelsEngine.BaseGame.ReelNetAPI
+{
+    public interface ISpinProvider<T> : IProvider<T, SpinResponse>
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ReelsEngine.BaseGame.ReelNetAPI
+{
+    public interface IStartGameProvider<T> : IProvider<T, StartGameResponse>
+    {
+    }
+}

@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using Evtero;
+using Evtero.Content;
+using Evtero.Graphics;
+using Evtero.Scene;
+using ReelsEngine.Lines;
+
+namespace ReelsEngine.ReelsSceneObjects
+{
+    /// <summary>
+    /// Holds the win lines to draw with the line texture.
+    /// </summary>
+    public class LinesSceneObject : SceneObject, IReelsLinesObject
+    {
+        private readonly List<ColoringLine> _drawableLines = new List<ColoringLine>();
+
+        public LinesSceneObject(Game game, IContentManager contentManager, string lineTexture) : base(game, contentManager)
+        {
+            LineTexture = lineTexture;
+        }
+
+        public string LineTexture { get; private set; }
+
+        public List<ColoringLine> DrawableLines
+        {
+            get { return _drawableLines; }
+        }
+
+        public void AddLinesToDraw(IEnumerable<ColoringLine> lines)
+        {
+            _drawableLines.AddRange(lines);
+        }
+
+        public void ClearLines()
+        {
+            _drawableLines.Clear();
+        }
+    }
+}

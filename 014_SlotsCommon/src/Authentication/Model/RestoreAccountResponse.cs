@@ -1,0 +1,7 @@
+namespace Slots.Common.Authentication.Model
+{
+    public class RestoreAccountResponse
+    {
+        public long restoredUserId { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Slots.Common.Lobby.Model.Bonus
+{
+    public class MysteryGiftLevelResponse
+    {
+        public int level { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Slots.Common.Lobby.Model.UserInfo
+{
+    public enum RateAction
+    {
+        Later,
+        RateNow,
+        No
+    }
+}
