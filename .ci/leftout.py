@@ -7,11 +7,13 @@ import os, re, subprocess, sys
 ORDER = ["stubs/XLog/XLog.csproj", "stubs/Android/Android.csproj", "009_Evtero/Evtero.csproj",
          "015_Core/Core.csproj", "013_LanmezaCommon/Lanmeza.Common.csproj",
          "005_EventStreaming/EventStreaming.csproj", "008_ApiCommunication/ApiCommunication.csproj",
-         "014_SlotsCommon/Slots.Common.csproj", "010_ReelsEngine/ReelsEngine.csproj",
+         "014_SlotsCommon/Slots.Common.csproj", "stubs/GameServer/GameServer.csproj",
+         "010_ReelsEngine/ReelsEngine.csproj",
          "006_MinigameEngineInfrastructureExec/MinigameEngine.csproj",
          "004_BrivaRixCommon/BrivaRix.Common.csproj", "tests/Tests.csproj", "001_Com/Com.csproj",
          "002_ComGalsazo/ComGalsazo.csproj", "012_LanmezaAndroid/Lanmeza.Android.csproj",
-         "011_SlotsAndroid/Slots.Android.csproj", "003_BrivaRixAndroid/BrivaRix.Android.csproj"]
+         "011_SlotsAndroid/Slots.Android.csproj", "003_BrivaRixAndroid/BrivaRix.Android.csproj",
+         "stubs/AndroidHost/AndroidHost.csproj"]
 ERR = re.compile(r"^(/[^(]+\.cs)\(\d+,\d+\): error (CS\d+)")
 GROUP = re.compile(r"(<ItemGroup Label=\"LeftOut\"[^>]*>\n)(.*?)(  </ItemGroup>)", re.S)
 
@@ -26,6 +28,10 @@ def write(proj, items, text):
 def run(proj, reset):
     pdir = os.path.dirname(os.path.abspath(proj))
     text = open(proj).read()
+    if not GROUP.search(text):
+        res = subprocess.run(["dotnet", "build", proj, "--no-restore", "-nologo", "-v:q"], capture_output=True, text=True)
+        print("%s: %s" % (proj, "builds" if res.returncode == 0 else "DOES NOT BUILD"))
+        return
     items = [] if reset else entries(text)
     write(proj, items, text)
     for rnd in range(40):

@@ -13,7 +13,6 @@ using ValvoRix.Infrastructure.Helpers;
 using Plugin.Common;
 using Plugin.Common.Minigame.SmartMiniGameV2;
 using System.IO;
-using Plugin.Common.Content;
 using Slots.Common.Infrastructure.Formatting.Stream;
 using Slots.Common.Plugin.Model;
 using Evtero.Serialization.Xml;

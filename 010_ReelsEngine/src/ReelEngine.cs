@@ -233,13 +233,14 @@ namespace ReelsEngine
         #region Spin
 
         /// <summary>
-        /// Spins the reel up to the velocity (per second) within the time (seconds).
+        /// Spins the reel up to the velocity (per second) within the time (milliseconds).
         /// </summary>
         public virtual void Start(int reelIndex, Vector2D velocity, float time)
         {
+            System.IO.File.AppendAllText("/tmp/reels11b-trace.txt", "start " + reelIndex + "\n");
             _acceleratingReels.Add(reelIndex);
             _spinningReels.Add(reelIndex);
-            commandSystem.StartReel(reelIndex, CalculateVelocityInFrames(velocity), time * InternalConfig.FPS);
+            commandSystem.StartReel(reelIndex, CalculateVelocityInFrames(velocity), CalculateFrames(time));
         }
 
         /// <summary>
@@ -247,7 +248,7 @@ namespace ReelsEngine
         /// </summary>
         public void ChangeVelocity(int reelIndex, Vector2D velocity, float time)
         {
-            commandSystem.AccelerateReel(reelIndex, CalculateVelocityInFrames(velocity), time * InternalConfig.FPS);
+            commandSystem.AccelerateReel(reelIndex, CalculateVelocityInFrames(velocity), CalculateFrames(time));
         }
 
         /// <summary>
@@ -255,6 +256,7 @@ namespace ReelsEngine
         /// </summary>
         public virtual void Stop(int reelIndex, IEnumerable<int> winTapes)
         {
+            System.IO.File.AppendAllText("/tmp/reels11b-trace.txt", "stop " + reelIndex + "\n");
             iconEnumerator.SetWinTapes(reelIndex, winTapes);
             commandSystem.StopReel(reelIndex);
         }
@@ -262,6 +264,11 @@ namespace ReelsEngine
         protected Vector2D CalculateVelocityInFrames(Vector2D velocity)
         {
             return InternalConfig.FPS > 0 ? velocity / InternalConfig.FPS : velocity;
+        }
+
+        private float CalculateFrames(float milliseconds)
+        {
+            return milliseconds * InternalConfig.FPS / 1000;
         }
 
         public void Update(GameTime time)
@@ -353,6 +360,7 @@ namespace ReelsEngine
 
         protected void OnReelAccelerated(int reel)
         {
+            System.IO.File.AppendAllText("/tmp/reels11b-trace.txt", "accelerated " + reel + "\n");
             if (ReelAccelerated != null)
             {
                 ReelAccelerated(reel);

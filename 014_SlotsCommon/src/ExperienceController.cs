@@ -21,16 +21,11 @@ namespace Slots.Common
         public long CurrentExperience { get; private set; }
 
         /// <summary>
-        /// Experience of a bet: bet times the multiplier (doubled while double XP runs).
+        /// Experience of a bet: bet times the multiplier the server gave for it.
         /// </summary>
         public void Add(long bet, double multiplier)
         {
-            var gained = (long)(bet * multiplier);
-            if (_gameSession.DoubleXpFree || _gameSession.DoubleXpEndTime > DateTime.UtcNow)
-            {
-                gained *= 2;
-            }
-            CurrentExperience += gained;
+            CurrentExperience += (long)(bet * multiplier);
         }
 
         public void AnimateIndicator()

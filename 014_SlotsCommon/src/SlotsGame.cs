@@ -9,6 +9,9 @@ namespace Slots.Common
     {
         public SlotsGame(IPlatform platform) : base(platform)
         {
+            DeviceScreen = new DeviceScreen(() => GraphicsDevice.CoordinateSystem);
         }
+
+        public DeviceScreen DeviceScreen { get; private set; }
     }
 }

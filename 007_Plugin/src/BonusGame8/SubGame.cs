@@ -8,7 +8,6 @@ using Evtero.Scene.Resource;
 using Evtero.Scene.Widgets;
 using Evtero.Storage;
 using Plugin.Common;
-using Plugin.Common.Content;
 using Plugin.MiniGame;
 using Slots.Common;
 using Slots.Common.Plugin.Model;

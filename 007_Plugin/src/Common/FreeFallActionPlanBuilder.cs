@@ -4,6 +4,7 @@ using System.Linq;
 using Evtero;
 using Evtero.Actions;
 using Evtero.Entities;
+using Index = Evtero.Entities.Index;
 using Evtero.Scene;
 using ReelsEngine;
 using ReelsEngine.BaseGame;

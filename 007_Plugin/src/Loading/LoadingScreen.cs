@@ -6,7 +6,6 @@ using Evtero.Scene;
 using Evtero.SceneV2.Resource;
 using Evtero.Video;
 using Plugin.Common;
-using Plugin.Common.Content;
 using Slots.Common;
 using XLog;
 using AbstractSceneObject = Evtero.Scene.AbstractSceneObject;
@@ -76,7 +75,7 @@ namespace Plugin.Loading
 
         private void ConstructV2(IContentManager contentManager)
         {
-            var builder = new Evtero.SceneV2.SceneBuilder(m_game, contentManager);
+            var builder = new Evtero.Scene.SceneBuilder(m_game, contentManager);
             var sceneResource = contentManager.Load<SceneResource>("loading/scene.object");
 
             m_scene = new PluginScene(m_game, contentManager);

@@ -20,7 +20,6 @@ using Slots.Common;
 using Slots.Common.Network.ApiRequests;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;
-using Plugin.Common.Content;
 using Plugin.Windows.Plugins.Plugin;
 using Evtero.Scene.Particles;
 using System.Threading;

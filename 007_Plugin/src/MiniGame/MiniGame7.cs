@@ -720,7 +720,7 @@ namespace Plugin.MiniGame
 
             // Both hint parts fade out and get their colours back, so the next round can show them
             // at full opacity.
-            var hideHintAction = Evtero.Scene.Utils.BuildAction(this.m_scobjChooseHand, this.m_animDisappear, this.m_actionBuilder, this.m_game);
+            var hideHintAction = Plugin.Utils.BuildAction(this.m_scobjChooseHand, this.m_animDisappear, this.m_actionBuilder, this.m_game);
             hideHintAction.Done +=
                 delegate
                 {
@@ -728,7 +728,7 @@ namespace Plugin.MiniGame
                     this.m_scobjChooseHand.Model.Color = colorOld;
                 };
 
-            var hideTextAction = Evtero.Scene.Utils.BuildAction(this.m_textstaticChooseHand, this.m_animDisappear, this.m_actionBuilder, this.m_game);
+            var hideTextAction = Plugin.Utils.BuildAction(this.m_textstaticChooseHand, this.m_animDisappear, this.m_actionBuilder, this.m_game);
             hideTextAction.Done +=
                 delegate
                 {
@@ -742,7 +742,7 @@ namespace Plugin.MiniGame
             if (this.m_currRound > 1)
             {
                 var infoMessage = this.m_infoPanelMessages[this.m_currRound - 2];
-                var infoTextRunning = Evtero.Scene.Utils.BuildAction(infoMessage, this.m_animInfoTextRunning, this.m_actionBuilder, this.m_game, typeof(IMask));
+                var infoTextRunning = Plugin.Utils.BuildAction(infoMessage, this.m_animInfoTextRunning, this.m_actionBuilder, this.m_game, typeof(IMask));
                 infoTextRunning.Beginning +=
                     delegate
                     {
@@ -754,7 +754,7 @@ namespace Plugin.MiniGame
                         MiniGamePlugin.SetVisibility(infoMessage, false);
                     };
 
-                var infopanelShowAction = Evtero.Scene.Utils.BuildAction(this.m_infoPanelContainer, this.m_animInfoPanelApperar, this.m_actionBuilder, this.m_game);
+                var infopanelShowAction = Plugin.Utils.BuildAction(this.m_infoPanelContainer, this.m_animInfoPanelApperar, this.m_actionBuilder, this.m_game);
 
                 infopanelShowAction.Beginning +=
                     delegate
@@ -1309,7 +1309,7 @@ namespace Plugin.MiniGame
             if (this.m_currRound > 1)
             {
                 var refColor = this.m_infoPanelContainer.Model.Color.ARGB;
-                var hideMessageAction = Evtero.Scene.Utils.BuildAction(this.m_infoPanelContainer,
+                var hideMessageAction = Plugin.Utils.BuildAction(this.m_infoPanelContainer,
                     this.m_animDisappear, this.m_actionBuilder,
                     this.m_game);
                 hideMessageAction.Done +=
@@ -1439,8 +1439,8 @@ namespace Plugin.MiniGame
                 // the next fade starts from the same colour.
                 var refColor = ((SceneObject)m_btnNextRound).Model.Color;
                 var showNextBtnAct = new ParallelAction(
-                    Evtero.Scene.Utils.BuildAction(m_btnNextRound, this.m_animAppear, this.m_actionBuilder, this.m_game),
-                    Evtero.Scene.Utils.BuildAction(m_textstaticNextRound, this.m_animAppear, this.m_actionBuilder, this.m_game)
+                    Plugin.Utils.BuildAction(m_btnNextRound, this.m_animAppear, this.m_actionBuilder, this.m_game),
+                    Plugin.Utils.BuildAction(m_textstaticNextRound, this.m_animAppear, this.m_actionBuilder, this.m_game)
                     );
                 var emptyAction = new EmptyAction { Duration = 2000 };
                 var seqAction = new SequenceAction(emptyAction, showNextBtnAct);
@@ -1832,13 +1832,13 @@ namespace Plugin.MiniGame
                 for (int i = 0; i < cardSprites.Length; i++)
                 {
                     var cardBackSprite = this.cardBacks[i];
-                    var prevStateCardBack = Evtero.Scene.Utils.BackupState(cardBackSprite);
-                    var action = Evtero.Scene.Utils.BuildAction(cardBackSprite, animDesc1, actionBuilder, game);
+                    var prevStateCardBack = Plugin.Utils.BackupState(cardBackSprite);
+                    var action = Plugin.Utils.BuildAction(cardBackSprite, animDesc1, actionBuilder, game);
                     action.Done +=
                         delegate
                         {
                             MiniGamePlugin.SetVisibility(cardBackSprite, false);
-                            Evtero.Scene.Utils.RestoreState(cardBackSprite, prevStateCardBack);
+                            Plugin.Utils.RestoreState(cardBackSprite, prevStateCardBack);
                         };
                     actions.Add(action);
 
@@ -1846,7 +1846,7 @@ namespace Plugin.MiniGame
                     MiniGamePlugin.SetVisibility(cardSprite, false);
                     this.cardsPlaceholders[i].AddChild(cardSprite);
                     miniGame.RefreshSprite(cardSprite);
-                    action = Evtero.Scene.Utils.BuildAction(cardSprite, animDesc2, actionBuilder, game);
+                    action = Plugin.Utils.BuildAction(cardSprite, animDesc2, actionBuilder, game);
                     action.Beginning +=
                         delegate
                         {

@@ -15,7 +15,6 @@ using Evtero.Scene.Resource;
 using Evtero.Scene.Widgets;
 using Evtero.Video;
 using Plugin.Common;
-using Plugin.Common.Content;
 using Plugin.Common.Minigame;
 using Plugin.Loading;
 using Slots.Common;
@@ -495,7 +494,7 @@ namespace Plugin.MiniGame {
       SceneBuilder bld = new SceneBuilder();
 
       SlotsGame game = m_game;
-      this.m_roundContentManager = CreateManagedContentManager(m_game.Platform, m_globalContentManager, GetPackageName());
+      this.m_roundContentManager = CreateManagedContentManager(m_game.Platform, m_globalContentManager, this.GetPackageName());
       SceneObject mainScene = bld.BuildScene(game, m_roundContentManager, m_roundContentManager.Load<SceneResource>(this.GetRoundPath() + "scene.object"));
 
       this.m_textTotalWin = this.GetTotalWinText(mainScene);
@@ -670,7 +669,7 @@ namespace Plugin.MiniGame {
         CenterScene(sceneObject);
       }
       else {
-        Evtero.SceneV2.SceneBuilder builderV2 = new Evtero.SceneV2.SceneBuilder(m_game, cm);
+        Evtero.Scene.SceneBuilder builderV2 = new Evtero.Scene.SceneBuilder(m_game, cm);
         Evtero.SceneV2.Resource.SceneResource srv2 = cm.Load<Evtero.SceneV2.Resource.SceneResource>(GetFinishPath(m_currRound, isWinning) + "scene.object");
         sceneObject = builderV2.BuildSceneObject<SceneObject>("root", srv2);
         sceneObject.Initialize();

@@ -12,7 +12,6 @@ namespace Plugin.MiniGame
     using Evtero.Scene.Widgets;
     using Evtero.Storage;
     using Plugin.Common;
-    using Plugin.Common.Content;
     using Plugin.Windows.Plugins.Plugin;
     using Slots.Common;
     using Slots.Common.Plugin.Model;

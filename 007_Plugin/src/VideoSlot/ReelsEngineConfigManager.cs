@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Plugin.Common.Content;
 using System.Collections.Generic;
 using System.IO;
 using Evtero.Content;

@@ -473,7 +473,7 @@ namespace Plugin.VideoSlot
             }
             else
             {
-                var sceneBuilder20 = new Evtero.SceneV2.SceneBuilder(m_game, m_contentManager);
+                var sceneBuilder20 = new Evtero.Scene.SceneBuilder(m_game, m_contentManager);
                 Evtero.SceneV2.Resource.SceneResource popupSceneResource = m_contentManager.Load<Evtero.SceneV2.Resource.SceneResource>("slot/scatter/scene.object", null);
                 popupScene = sceneBuilder20.BuildSceneObject<SceneObject>("root", popupSceneResource);
 

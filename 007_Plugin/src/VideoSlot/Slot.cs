@@ -17,7 +17,6 @@ using Evtero.Storage;
 using Evtero.Video;
 using NewReelsEngine;
 using Newtonsoft.Json.Linq;
-using Plugin.Common.Content;
 using Plugin.Common.VideoSlot;
 using Plugin.Windows.Plugins;
 using Slots.Common;

@@ -107,7 +107,7 @@ namespace Plugin.VideoSlot
             // Scatter content is built over the common manager with the "game3" package, so
             // scatter assets load and unload separately.
             m_scatterContentMngr =
-                Common.Content.CompositeContentManager.Build(game, commonContentManager, "game3");
+                Evtero.Content.CompositeContentManager.Build(game, commonContentManager, "game3");
         }
         
         public override void Init(string packageName, int gameSubTypeId)

@@ -7,7 +7,6 @@ using ValvoRix.Infrastructure.State;
 using Plugin.Backup;
 using Plugin.MiniGame;
 using Plugin.ReelsEngineAdapter;
-using Plugin.Scatter;
 using Slots.Common;
 using Slots.Common.Plugin;
 using Evtero;

@@ -1,6 +1,5 @@
 using ValvoRix.Infrastructure.Sound;
 using Plugin.MiniGame;
-using Plugin.Scatter;
 using Slots.Common;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;

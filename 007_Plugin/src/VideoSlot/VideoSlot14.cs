@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Evtero.Actions;
 using Plugin.MiniGame;
-using Plugin.Scatter;
 using Slots.Common;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;

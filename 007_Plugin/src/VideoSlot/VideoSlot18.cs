@@ -9,7 +9,6 @@ using Evtero.SceneV2.Resource;
 using Evtero.SceneV2.Widgets;
 using Evtero.States;
 using Plugin.Common;
-using Plugin.Common.Content;
 using Plugin.Common.VideoSlot;
 using Slots.Common;
 using Slots.Common.DeviceInfo;

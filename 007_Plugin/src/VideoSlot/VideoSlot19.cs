@@ -14,7 +14,6 @@ namespace Plugin.VideoSlot
     using Slots.Common.Plugin;
     using Slots.Common.Utils;
     using System;
-    using VideoSlotPlugin;
 
     /// <summary>
     /// Slot machine 0x13. Plays a full-screen intro video when it starts, and again when free spins

@@ -5,12 +5,11 @@ namespace Plugin.VideoSlot
     using Slots.Common;
     using Slots.Common.Plugin;
     using Slots.Common.Utils;
-    using VideoSlotPlugin;
 
     /// <summary>
     /// Slot machine 20. It only changes the iPad position.
     /// </summary>
-    public class VideoSlot20 : VideoSlotPlugin.VideoSlotPlugin
+    public class VideoSlot20 : Plugin.VideoSlot.VideoSlotPlugin
     {
         public VideoSlot20(GameService gameService, Slots.Common.DeviceInfo.UserSettings userSettings, GameSession gameSession) : 
             base(20, gameService, userSettings, gameSession, false)

@@ -17,13 +17,12 @@ namespace Plugin.VideoSlot
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using VideoSlotPlugin;
 
     /// <summary>
     /// Slot machine 0x15. Plays a rotating background song during spins. A fixed song, index 5,
     /// plays while free or auto spins run. The song fades out after each spin stops.
     /// </summary>
-    public class VideoSlot21 : VideoSlotPlugin.VideoSlotPlugin, IListener<AutoSpinEvents.End>
+    public class VideoSlot21 : Plugin.VideoSlot.VideoSlotPlugin, IListener<AutoSpinEvents.End>
     {
         private PluginFadeEffect m_songEffect;
         private AbstractPlayer m_song;

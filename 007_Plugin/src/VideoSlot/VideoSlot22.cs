@@ -12,7 +12,6 @@ namespace Plugin.VideoSlot
     using Slots.Common.Plugin.Model;
     using Slots.Common.Sound;
     using System;
-    using VideoSlotPlugin;
 
     /// <summary>
     /// Slot machine 0x16. Scatter is icon 5. Scatter sounds come from "slot/sounds", and a

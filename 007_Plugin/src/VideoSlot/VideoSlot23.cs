@@ -9,7 +9,6 @@ namespace Plugin.VideoSlot
     using Slots.Common;
     using Slots.Common.Sound;
     using System;
-    using VideoSlotPlugin;
 
     /// <summary>
     /// Slot machine 0x17. Scatter is icon 13. The result popup shows the win split into a

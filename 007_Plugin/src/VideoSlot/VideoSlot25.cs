@@ -12,12 +12,11 @@ namespace Plugin.VideoSlot
     using Slots.Common.Localization;
     using Slots.Common.Plugin;
     using Slots.Common.Plugin.Model;
-    using VideoSlotPlugin;
 
     /// <summary>
     /// Slot machine 0x19. All behaviour comes from the base plugin.
     /// </summary>
-    public class VideoSlot25 : VideoSlotPlugin.VideoSlotPlugin
+    public class VideoSlot25 : Plugin.VideoSlot.VideoSlotPlugin
     {
         public VideoSlot25(GameService gameService, Slots.Common.DeviceInfo.UserSettings userSettings, GameSession gameSession) : 
             base(0x19, gameService, userSettings, gameSession, true)

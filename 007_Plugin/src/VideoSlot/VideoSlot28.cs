@@ -9,12 +9,11 @@ namespace Plugin.VideoSlot
     using Slots.Common;
     using Slots.Common.Plugin;
     using Slots.Common.Sound;
-    using VideoSlotPlugin;
 
     /// <summary>
     /// Slot machine 28. Shows the free-spin intro even when free spins come without a scatter.
     /// </summary>
-    public class VideoSlot28 : VideoSlotPlugin.VideoSlotPlugin
+    public class VideoSlot28 : Plugin.VideoSlot.VideoSlotPlugin
     {
         public VideoSlot28(GameService gameService, Slots.Common.DeviceInfo.UserSettings userSettings, GameSession gameSession) : 
             base(28, gameService, userSettings, gameSession, true)

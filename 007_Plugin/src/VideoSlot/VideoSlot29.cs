@@ -10,13 +10,12 @@ namespace Plugin.VideoSlot
     using Slots.Common.Plugin;
     using Slots.Common.Sound;
     using System;
-    using VideoSlotPlugin;
 
     /// <summary>
     /// Slot machine 0x1d. Line animations wait for stack videos. Free-spin end is delayed until any
     /// extra video finishes.
     /// </summary>
-    public class VideoSlot29 : VideoSlotPlugin.VideoSlotPlugin
+    public class VideoSlot29 : Plugin.VideoSlot.VideoSlotPlugin
     {
         private StreamingPlayer m_song;
         private bool freeSpinsInProgress;

@@ -1,7 +1,6 @@
 using Evtero.Content;
 using Evtero.Scene;
 using Plugin.Common;
-using Plugin.Common.Content;
 using Slots.Common;
 using Slots.Common.DeviceInfo;
 using Slots.Common.Network.Services;
@@ -31,7 +30,7 @@ namespace Plugin.VideoSlot
         protected virtual void CreateIntroPopup()
         {
             m_startContentManager = CompositeContentManager.Build(m_game, m_contentManager, this.GetPackageName());
-            var root = new Evtero.SceneV2.SceneBuilder(m_game, m_startContentManager).BuildSceneObject<SceneObject>(
+            var root = new Evtero.Scene.SceneBuilder(m_game, m_startContentManager).BuildSceneObject<SceneObject>(
                 "root", 
                 m_startContentManager.Load<Evtero.SceneV2.Resource.SceneResource>("slot/popups/start/scene.object"));
             root.Model.Position = new Evtero.Vector2D(

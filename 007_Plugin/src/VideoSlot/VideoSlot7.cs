@@ -10,7 +10,6 @@ namespace Plugin.VideoSlot {
     using Evtero.Settings;
     using Newtonsoft.Json.Linq;
     using Plugin.Common;
-    using Plugin.Common.Content;
     using Slots.Common;
     using Slots.Common.Handlers;
     using Slots.Common.Helpers;

@@ -4,7 +4,6 @@ using Evtero.Actions;
 using Evtero.Android.Logging;
 using Evtero.Scene;
 using Evtero.Scene.Resource;
-using Plugin.Windows.Plugins.HelpPage;
 using Slots.Common;
 using Slots.Common.DeviceInfo;
 using Slots.Common.Plugin;

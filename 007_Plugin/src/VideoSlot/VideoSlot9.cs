@@ -7,7 +7,6 @@ using Evtero.Android.Logging;
 using Evtero.Scene;
 using Evtero.Scene.Components;
 using Evtero.Scene.Resource;
-using Plugin.Windows.Plugins.HelpPage;
 using Slots.Common;
 using Slots.Common.DeviceInfo;
 using Slots.Common.Plugin;

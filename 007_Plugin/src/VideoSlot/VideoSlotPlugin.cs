@@ -17,7 +17,6 @@ using Evtero.SceneV2.Resource;
 using Evtero.SceneV2.Widgets;
 using Evtero.States;
 using Plugin.Common;
-using Plugin.Common.Content;
 using Plugin.Common.Slot;
 using Plugin.Common.VideoSlot;
 using Plugin.Loading;

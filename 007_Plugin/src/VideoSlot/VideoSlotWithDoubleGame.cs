@@ -25,7 +25,6 @@ using Slots.Common.Helpers;
 using Slots.Common.DeviceInfo;
 
 using Plugin.Common;
-using Plugin.Common.Content;
 
 namespace Plugin.VideoSlot
 {

@@ -119,7 +119,7 @@ namespace ReelsEngine.Systems
 
         public override void Update(GameTime time)
         {
-            var elapsed = (float)time.ElapsedTime.TotalSeconds;
+            var elapsed = (float)time.ElapsedTime.TotalMilliseconds;
             foreach (var entity in processAnimationEntities.Array)
             {
                 foreach (var action in entity.Get<SetArray<AbstractIntervalAction>>(processAnimationIndex).Array)

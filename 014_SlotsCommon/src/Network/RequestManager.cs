@@ -67,6 +67,11 @@ namespace Slots.Common.Network
                     }
                     completion.TrySetResult(await make(new RequestExecutionParams(isRetryAllowed, sessionLess)).ConfigureAwait(false));
                 }
+                catch (BadResponseException e)
+                {
+                    // A reply that could not be read is not an error code; callers catch it as it is.
+                    completion.TrySetException(e);
+                }
                 catch (ApiResponseException e)
                 {
                     completion.TrySetException(Translate(e) ?? (translateAll ? new ApiRequestException(e.Message, e.ErrorCode) : (Exception)e));

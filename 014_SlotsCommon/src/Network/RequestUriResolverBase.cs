@@ -33,9 +33,13 @@ namespace Slots.Common.Network
             return BasePath + _dynamicConfig.GetValueAsString("servers:feature_checker_url") + "?client_version=" + clientVersion;
         }
 
+        /// <summary>
+        /// Where the event-streaming config is read from ("servers:event_streaming_config_url");
+        /// null when the app ships none.
+        /// </summary>
         public string GetEventStreamingUrl()
         {
-            return _dynamicConfig.GetValueAsString("servers:event_streaming_url");
+            return _dynamicConfig.GetValueAsString("servers:event_streaming_config_url");
         }
     }
 }

@@ -13,19 +13,26 @@ namespace Slots.Common.Network
     //   {"errorCode": <code>, "data": null}          on failure.
     // Codes the client turns into exceptions (RequestManager): -1100 session expired, -1101 and -1103
     // session taken by another login (critical), -1200 maintenance, -1300 account restored on another
-    // device; any other nonzero code -> ApiRequestException.
+    // device; any other nonzero code -> ApiRequestException (jackpot/*: ApiResponseException, and
+    // play_minigame hands 36004/36006 back as the reply). A reply that can't be read ->
+    // BadResponseException; none at all -> NoResponseException.
     //
-    // Models that travel both ways: Coupon (get_coupons and create/gain replies carry it; send,
-    // collect and gain send it back in ApiRequest.CouponAction) and MultiplierData (sent in Spin,
-    // read back from the game info). All others go one way: ApiRequest.* up, the named model down.
+    // Models that travel both ways: Coupon (get_coupons and the coupon replies carry it; send,
+    // collect and gain send it back in ApiRequest.CouponAction). The enums in requests
+    // (BonusAction) go as their numbers. All else goes one way: ApiRequest.* up, the named model down.
     public static class RpcAddresses
     {
         public static readonly IServerCommunicator GameServer = new GameServerCommunicator();
 
         #region Authentication
 
-        // ApiRequest.Login -> Authentication.Model.LoginResponse (sessionInfo, coins)
+        // ApiRequest.Login -> Authentication.Model.LoginResponse (sessionInfo, isNewUser; its own
+        // errorCode 1 = a newer client exists, 2 = the client must update)
         public static readonly RpcAddress Login = Post("auth/login.do");
+        // ApiRequest.Login (the guid of the anonymous account to merge into the logged-in one) -> no data
+        public static readonly RpcAddress Merge = Post("auth/merge.do").WithExpectNullData();
+        // ApiRequest.AuthProperties -> no data
+        public static readonly RpcAddress UpdateAuthProperties = Post("auth/update_properties.do").WithExpectNullData();
         // ApiRequest.Base -> no data
         public static readonly RpcAddress Logout = Post("auth/logout.do").WithExpectNullData();
         // ApiRequest.Token (token = restore code) -> Authentication.Model.RestoreAccountResponse

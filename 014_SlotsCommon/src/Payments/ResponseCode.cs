@@ -4,6 +4,7 @@ namespace Slots.Common.Payments
     {
         Ok,
         ItemAlreadyOwned,
-        UserCancelled
+        UserCancelled,
+        ItemNotOwned
     }
 }

@@ -15,6 +15,7 @@ namespace BrivaRix.Common.Managers.Contests
 	using Slots.Common.DeviceInfo;
 	using Slots.Common.Events;
 	using Slots.Common.Exceptions;
+	using ApiCommunication.Exceptions;
 	using Slots.Common.Helpers;
 	using Slots.Common.Lobby;
 	using Slots.Common.Lobby.Model.Contests.Response;

@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Evtero;
 using Evtero.Scene;
-using Slots.Common.Animatable;
+using Plugin.Common;
 using Slots.Common.Navigation;
 
 namespace BrivaRix.Common.Screens.Slot

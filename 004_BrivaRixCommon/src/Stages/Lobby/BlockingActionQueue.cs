@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Src.Utils;
-using Evtero.Src.Utils.Extensions;
 
 namespace BrivaRix.Common.Stages.Lobby
 {

@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using BrivaRix.Common.Managers;
-using BrivaRix.Common.Managers.DeepLinkLogic;
 using BrivaRix.Common.Screens;
 using BrivaRix.Common.Stages.FreeCoins;
 using BrivaRix.Common.Stages.Lobby;

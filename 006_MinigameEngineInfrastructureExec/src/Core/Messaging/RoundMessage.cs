@@ -31,6 +31,40 @@ namespace MinigameEngine.Core.Messaging
 			IsRestore = false;
 		}
 
+		/// <summary>
+		/// A copy of another message: its result, values and dynamic actions.
+		/// </summary>
+		public RoundMessage(IRoundMessage source)
+			: this(source.Result)
+		{
+			Name = source.Name;
+			SetPicksManually = source.SetPicksManually;
+			foreach (var action in source.DynamicActions)
+			{
+				DynamicActions[action.Key] = action.Value;
+			}
+
+			var message = source as RoundMessage;
+			if (message != null)
+			{
+				foreach (var value in message._properties)
+				{
+					_properties[value.Key] = value.Value;
+				}
+				return;
+			}
+
+			TotalWin = source.TotalWin;
+			SelectedValue = source.SelectedValue;
+			OtherValues = source.OtherValues;
+			AllValues = source.AllValues;
+			Picks = source.Picks;
+			IsShare = source.IsShare;
+			IsRestore = source.IsRestore;
+			SelectionArgs = source.SelectionArgs;
+			States = source.States;
+		}
+
 		public MessageResult Result { get; set; }
 
 		public string Name { get; set; }

@@ -20,7 +20,7 @@ namespace MinigameEngine.Infrastructure.Messaging
 		/// <summary>
 		/// A restore of several picks at once: the last one is the current index.
 		/// </summary>
-		public SelectionEventArgs(List<int> restoredIndexes, int valueToServer = -1)
+		public SelectionEventArgs(IEnumerable<int> restoredIndexes, int valueToServer = -1)
 			: this(restoredIndexes.Any() ? restoredIndexes.Last() : -1, valueToServer)
 		{
 			RestoredIndex.AddRange(restoredIndexes);

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Plugin.Common.Minigame.Extensions;
 using Slots.Common.Plugin;
 using MinigameEngine.Core.Messaging;
 using MinigameEngine.Infrastructure.Configuration;

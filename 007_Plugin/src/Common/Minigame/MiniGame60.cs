@@ -18,7 +18,6 @@ using Evtero.InputSystem;
 using Evtero.InputSystem.WPFMonoGameInput;
 using Plugin.MiniGame;
 using Slots.Common.Plugin;
-using Plugin.Common.Utils;
 using Evtero.Sound;
 using Slots.Common.Plugin.Model;
 

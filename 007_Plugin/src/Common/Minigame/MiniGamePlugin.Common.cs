@@ -8,7 +8,6 @@ using ValvoRix.Infrastructure.Helpers;
 using Evtero;
 using Evtero.Content;
 using Evtero.Scene;
-using Plugin.Common.Content;
 
 namespace Plugin.Common.Minigame
 {
@@ -100,7 +99,7 @@ namespace Plugin.Common.Minigame
         {
             // The scene is initialized here, so every scene returned by LoadScene and
             // ResourceItem.Build is ready for use before the caller sees it.
-            var scene = new Evtero.SceneV2.SceneBuilder(game, contentManager).BuildSceneObject<SceneObject>(id, resource);
+            var scene = new Evtero.Scene.SceneBuilder(game, contentManager).BuildSceneObject<SceneObject>(id, resource);
             scene.Initialize();
             return scene;
         }
@@ -366,7 +365,7 @@ namespace Plugin.Common.Minigame
             var commonPackageName = this.GetGameCommonPacakgeName() + ".zip";
             
             using(var storage = new Evtero.Storage.ZipFileStorage(Evtero.Storage.ZipFile.CreateZipFile(
-                Content.CompositeContentManager.GetStorage(game.Platform, commonPackageName), commonPackageName, false), string.Empty))
+                Evtero.Content.CompositeContentManager.GetStorage(game.Platform, commonPackageName), commonPackageName, false), string.Empty))
             {
                 using (var file = storage.OpenStream(GetConfigFileName()))
                 {

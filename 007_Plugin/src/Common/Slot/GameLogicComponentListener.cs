@@ -1,7 +1,6 @@
 using System.Linq;
 using Evtero.Coroutines.Actions;
 using Plugin.Common.Slot.Common;
-using Plugin.Common.Slot.Common.Decorators;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.Events;
 using static Plugin.Common.Slot.Events.AutoSpinEvents;

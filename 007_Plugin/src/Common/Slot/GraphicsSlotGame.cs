@@ -10,12 +10,7 @@ namespace Plugin.Common.Slot
     using Evtero.SceneV2;
     using Evtero.SceneV2.Resource;
     using MonoSyneServices.User.Service;
-    using Plugin.Common.BonusGameLogic;
-    using Plugin.Common.Content;
-    using Plugin.Common.Logger;
     using Plugin.Common.NameConventions;
-    using Plugin.Common.ReelLogic;
-    using Plugin.Common.Resource;
     using Plugin.Common.Slot.Common.Infra;
     using Plugin.Common.Slot.Components;
     using Plugin.Common.Slot.Events;
@@ -26,8 +21,6 @@ namespace Plugin.Common.Slot
     using Plugin.Common.Slot.Factory.Components;
     using Plugin.Common.Slot.Footer;
     using Plugin.Common.Slot.Slot;
-    using Plugin.Common.Slot.Slot.BonusGame;
-    using Plugin.Common.Slot.Slot.FreeSpinLogic;
     using Plugin.VideoSlot;
     using ReelsEngine;
     using ReelsEngine.BaseGame.ReelNetAPI;

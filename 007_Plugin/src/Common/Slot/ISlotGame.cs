@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ReelsEngine.BaseGame.Config;
 using Plugin.Common.Slot.Components;
-using Plugin.Common.Slot.Resource.Confituration.ShortResources;
 using ReelsEngine;
 using ReelsEngine.Lines;
 using ReelsEngine.Logic.BaseSlotBehavior;

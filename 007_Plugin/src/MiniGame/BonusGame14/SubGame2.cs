@@ -12,7 +12,6 @@ using Evtero.Scene;
 using Evtero.Scene.Resource;
 using Evtero.Scene.Widgets;
 using Plugin.Common;
-using Plugin.Common.Content;
 using Slots.Common;
 using Slots.Common.Plugin.Model;
 using AbstractAction = Evtero.Actions.AbstractAction;

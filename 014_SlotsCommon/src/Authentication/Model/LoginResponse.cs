@@ -2,6 +2,11 @@ namespace Slots.Common.Authentication.Model
 {
     public class LoginResponse
     {
+        /// <summary>
+        /// 0, or 1 when a newer client may be installed, 2 when it must be.
+        /// </summary>
         public int errorCode { get; set; }
+        public Slots.Common.Lobby.Model.UserInfo.SessionInfo sessionInfo { get; set; }
+        public bool isNewUser { get; set; }
     }
 }

@@ -46,8 +46,13 @@ namespace Slots.Common.Network.ApiRequests
             public string guid { get; set; }
             public int client_type_id { get; set; }
             public string client_version { get; set; }
-            public string sn_token { get; set; }
             public Slots.Common.Authentication.Model.InstallationTrackingParametersRequestPart tracking { get; set; }
+        }
+
+        public class AuthProperties : Base
+        {
+            public string sn_user_id { get; set; }
+            public int game_friends_count { get; set; }
         }
 
         public class Token : Base

@@ -5,6 +5,8 @@ namespace Slots.Common.Network.ApiRequests
         None,
         NORMAL,
         ROUND,
-        REPLAY_START
+        REPLAY_START,
+        PICK_OBJECT,
+        SELECT_INDEX
     }
 }

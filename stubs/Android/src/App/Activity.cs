@@ -10,6 +10,14 @@ namespace Android.App
     {
         private readonly Window _window = new Window();
 
+        public Activity()
+        {
+        }
+
+        protected Activity(System.IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+
         public Intent Intent { get; set; }
 
         public Application Application { get; private set; }

@@ -3,6 +3,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using Android.Content;
 using Android.Content.PM;
 using Android.Content.Res;
@@ -22,6 +24,10 @@ namespace Android.App
         private readonly Text.ClipboardManager _clipboard = new Text.ClipboardManager();
         private readonly Dictionary<string, SharedPreferencesImpl> _preferences = new Dictionary<string, SharedPreferencesImpl>();
         private readonly List<KeyValuePair<BroadcastReceiver, IntentFilter>> _receivers = new List<KeyValuePair<BroadcastReceiver, IntentFilter>>();
+        private readonly AlarmManager _alarmManager = new AlarmManager();
+        private readonly NotificationManager _notificationManager = new NotificationManager();
+        private Resources _resources;
+        private List<Type> _components;
 
         public ContextImpl(PackageInfo packageInfo, string dataDir, string assetsDir)
         {
@@ -71,6 +77,56 @@ namespace Android.App
             get { return _assets; }
         }
 
+        public override Resources Resources
+        {
+            get { return _resources ?? (_resources = new Resources(Application != null ? Application.GetType().Assembly : null)); }
+        }
+
+        public override ApplicationInfo ApplicationInfo
+        {
+            get { return new ApplicationInfo { PackageName = PackageName }; }
+        }
+
+        /// <summary>
+        /// The app's components (as its manifest lists them): the types of the application's
+        /// assembly and of the assemblies it references.
+        /// </summary>
+        private List<Type> Components
+        {
+            get
+            {
+                if (_components == null)
+                {
+                    var components = new List<Type>();
+                    if (Application != null)
+                    {
+                        var app = Application.GetType().Assembly;
+                        foreach (var assembly in new[] { app }.Concat(app.GetReferencedAssemblies().Select(Assembly.Load)))
+                        {
+                            components.AddRange(assembly.GetTypes().Where(t => !t.IsAbstract
+                                && (t.IsDefined(typeof(BroadcastReceiverAttribute)) || t.IsDefined(typeof(ServiceAttribute)))));
+                        }
+                    }
+                    _components = components;
+                }
+                return _components;
+            }
+        }
+
+        /// <summary>
+        /// Starts the service the intent names on a new instance of it; null when the app has none.
+        /// </summary>
+        public override ComponentName StartService(Intent service)
+        {
+            var type = service.ComponentType ?? Components.FirstOrDefault(t => t.FullName == service.Component);
+            if (type == null || !typeof(Service).IsAssignableFrom(type))
+            {
+                return null;
+            }
+            ((Service)Activator.CreateInstance(type)).PerformStart(ApplicationContext, service);
+            return new ComponentName(PackageName, type.FullName);
+        }
+
         public override DirectoryInfo FilesDir
         {
             get { return new DirectoryInfo(Path.Combine(_dataDir, "files")); }
@@ -82,6 +138,10 @@ namespace Android.App
             {
                 case ActivityService:
                     return new ActivityManager();
+                case AlarmService:
+                    return _alarmManager;
+                case NotificationService:
+                    return _notificationManager;
                 case ClipboardService:
                     return _clipboard;
                 case ConnectivityService:
@@ -148,12 +208,28 @@ namespace Android.App
             Deliver(intent, true);
         }
 
+        /// <summary>
+        /// Registered receivers and (on a new instance each time) the manifest's, whose filter holds
+        /// the intent's action and categories.
+        /// </summary>
         private void Deliver(Intent intent, bool ordered)
         {
             List<KeyValuePair<BroadcastReceiver, IntentFilter>> matching;
             lock (_receivers)
             {
-                matching = _receivers.FindAll(pair => pair.Value.HasAction(intent.Action));
+                matching = _receivers.FindAll(pair => pair.Value.Matches(intent));
+            }
+            foreach (var type in Components.Where(t => t.IsDefined(typeof(BroadcastReceiverAttribute))))
+            {
+                foreach (var attribute in type.GetCustomAttributes<IntentFilterAttribute>())
+                {
+                    var filter = new IntentFilter(attribute, PackageName);
+                    if (filter.Matches(intent))
+                    {
+                        matching.Add(new KeyValuePair<BroadcastReceiver, IntentFilter>((BroadcastReceiver)Activator.CreateInstance(type), filter));
+                        break;
+                    }
+                }
             }
             matching.Sort((a, b) => b.Value.Priority.CompareTo(a.Value.Priority));
             foreach (var pair in matching)

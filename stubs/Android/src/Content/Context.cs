@@ -8,6 +8,8 @@ namespace Android.Content
     public abstract class Context : Java.Lang.Object
     {
         public const string ActivityService = "activity";
+        public const string AlarmService = "alarm";
+        public const string NotificationService = "notification";
         public const string ClipboardService = "clipboard";
         public const string ConnectivityService = "connectivity";
         public const string TelephonyService = "phone";
@@ -31,6 +33,15 @@ namespace Android.Content
 
         public abstract AssetManager Assets { get; }
 
+        public abstract Resources Resources { get; }
+
+        public abstract ApplicationInfo ApplicationInfo { get; }
+
+        public string GetString(int resId)
+        {
+            return Resources.GetString(resId);
+        }
+
         public abstract DirectoryInfo FilesDir { get; }
 
         public abstract Java.Lang.Object GetSystemService(string name);
@@ -46,5 +57,7 @@ namespace Android.Content
         public abstract void SendOrderedBroadcast(Intent intent, string receiverPermission);
 
         public abstract void StartActivity(Intent intent);
+
+        public abstract ComponentName StartService(Intent service);
     }
 }

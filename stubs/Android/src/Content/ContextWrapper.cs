@@ -63,6 +63,21 @@ namespace Android.Content
             get { return _base.Assets; }
         }
 
+        public override Resources Resources
+        {
+            get { return _base.Resources; }
+        }
+
+        public override ApplicationInfo ApplicationInfo
+        {
+            get { return _base.ApplicationInfo; }
+        }
+
+        public override ComponentName StartService(Intent service)
+        {
+            return _base.StartService(service);
+        }
+
         public override DirectoryInfo FilesDir
         {
             get { return _base.FilesDir; }

@@ -34,6 +34,7 @@ namespace Android.Content
         public Intent(Context packageContext, Type type)
         {
             Component = type.FullName;
+            ComponentType = type;
         }
 
         public string Action { get; set; }
@@ -55,6 +56,8 @@ namespace Android.Content
         /// </summary>
         public string Component { get; private set; }
 
+        internal Type ComponentType { get; private set; }
+
         public Bundle Extras
         {
             get { return _extras; }
@@ -65,6 +68,13 @@ namespace Android.Content
         public Intent SetFlags(ActivityFlags flags)
         {
             Flags = flags;
+            return this;
+        }
+
+        public Intent SetClassName(Context packageContext, string className)
+        {
+            Component = className;
+            ComponentType = null;
             return this;
         }
 
@@ -83,6 +93,11 @@ namespace Android.Content
             return this;
         }
 
+        internal IEnumerable<string> Categories
+        {
+            get { return _categories; }
+        }
+
         public bool HasCategory(string category)
         {
             return _categories.Contains(category);
@@ -96,6 +111,58 @@ namespace Android.Content
             }
             _extras.PutString(name, value);
             return this;
+        }
+
+        public Intent PutExtra(string name, long value)
+        {
+            return Put(name, value);
+        }
+
+        public Intent PutExtra(string name, bool value)
+        {
+            return Put(name, value);
+        }
+
+        public Intent PutExtras(Bundle extras)
+        {
+            if (extras != null)
+            {
+                if (_extras == null)
+                {
+                    _extras = new Bundle();
+                }
+                _extras.PutAll(extras);
+            }
+            return this;
+        }
+
+        private Intent Put(string name, object value)
+        {
+            if (_extras == null)
+            {
+                _extras = new Bundle();
+            }
+            _extras.Put(name, value);
+            return this;
+        }
+
+        public long GetLongExtra(string name, long defaultValue)
+        {
+            return _extras != null ? _extras.Get(name, defaultValue) : defaultValue;
+        }
+
+        public bool GetBooleanExtra(string name, bool defaultValue)
+        {
+            return _extras != null ? _extras.Get(name, defaultValue) : defaultValue;
+        }
+
+        /// <summary>
+        /// Equal for intent resolution: action, data, class and categories (extras do not count).
+        /// </summary>
+        public bool FilterEquals(Intent other)
+        {
+            return other != null && Action == other.Action && DataString == other.DataString && Component == other.Component
+                && _categories.Count == other._categories.Count && _categories.TrueForAll(other._categories.Contains);
         }
 
         public bool HasExtra(string name)

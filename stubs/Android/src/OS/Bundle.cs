@@ -7,9 +7,26 @@ namespace Android.OS
     {
         private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
 
+        public Bundle()
+        {
+        }
+
+        public Bundle(Bundle other)
+        {
+            PutAll(other);
+        }
+
         public bool ContainsKey(string key)
         {
             return _values.ContainsKey(key);
+        }
+
+        public void PutAll(Bundle other)
+        {
+            foreach (var pair in other._values)
+            {
+                _values[pair.Key] = pair.Value;
+            }
         }
 
         public void PutString(string key, string value)
@@ -21,6 +38,20 @@ namespace Android.OS
         {
             object value;
             return _values.TryGetValue(key, out value) ? value as string : null;
+        }
+
+        internal void Put(string key, object value)
+        {
+            _values[key] = value;
+        }
+
+        /// <summary>
+        /// The value when it is a T; the default otherwise (Android logs the wrong type and gives the default).
+        /// </summary>
+        internal T Get<T>(string key, T defaultValue)
+        {
+            object value;
+            return _values.TryGetValue(key, out value) && value is T ? (T)value : defaultValue;
         }
     }
 }

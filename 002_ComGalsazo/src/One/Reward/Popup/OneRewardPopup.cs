@@ -1,6 +1,5 @@
 using System;
 using Android.Content;
-using Android.Graphics;
 using Android.OS;
 using Android.Runtime;
 using Android.Util;

@@ -5,10 +5,15 @@ namespace MinigameEngine.Infrastructure.Executor.Extensions
 	public static class ListExtensions
 	{
 		/// <summary>
-		/// The value at the index; the default value when the list is shorter.
+		/// The value at the index. A single value stands for every index; a longer list that
+		/// runs short gives the default value.
 		/// </summary>
 		public static T GetValueByIndex<T>(this List<T> list, int index)
 		{
+			if (list.Count == 1)
+			{
+				return list[0];
+			}
 			return index >= 0 && index < list.Count ? list[index] : default(T);
 		}
 	}

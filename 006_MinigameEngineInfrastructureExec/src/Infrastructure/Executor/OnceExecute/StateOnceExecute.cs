@@ -29,7 +29,8 @@ namespace MinigameEngine.Infrastructure.Executor.OnceExecute
 		public override void Start()
 		{
 			_remaining = _iterations;
-			if (IsInitial || _isLoop)
+			// Repeats and loops follow the state's end even when nobody waits for it.
+			if (IsInitial || _isLoop || _iterations > 1)
 			{
 				Subscribe();
 			}

@@ -4,7 +4,8 @@ namespace MinigameEngine.Infrastructure.Executor.OnceExecute
 {
 	/// <summary>
 	/// Plays a streamed sound; done when the sound ends (a looping one is done as soon as it starts).
-	/// Nothing plays while sounds are switched off.
+	/// Nothing plays while sounds are switched off. The player belongs to SharedExecutes, so the
+	/// end of a run leaves the sound playing; Release stops it.
 	/// </summary>
 	public class StreamSoundExecute : BaseOnceExecute
 	{
@@ -42,25 +43,22 @@ namespace MinigameEngine.Infrastructure.Executor.OnceExecute
 			_player.Play();
 		}
 
-		/// <summary>
-		/// Stops the sound; the player is kept for the next run of a shared executor.
-		/// </summary>
 		public override void Dispose()
 		{
 			_player.PlayingFinished -= OnPlayingFinished;
-			if (!_player.IsDisposed)
-			{
-				_player.Stop();
-			}
 		}
 
 		/// <summary>
-		/// Releases the player for good.
+		/// Stops the sound and releases the player for good.
 		/// </summary>
 		public void Release()
 		{
 			Dispose();
-			_player.Dispose();
+			if (!_player.IsDisposed)
+			{
+				_player.Stop();
+				_player.Dispose();
+			}
 		}
 
 		private void OnPlayingFinished()

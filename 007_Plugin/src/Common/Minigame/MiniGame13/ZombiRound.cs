@@ -6,7 +6,6 @@ using Evtero.Content;
 using Evtero.Input;
 using Evtero.Scene;
 using Plugin.Common.Minigame.SmartMiniGameV2;
-using Plugin.MiniGame.Common;
 using Slots.Common;
 using Slots.Common.Plugin.Model;
 using Evtero.Events;

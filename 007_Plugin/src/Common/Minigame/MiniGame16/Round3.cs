@@ -15,13 +15,10 @@ using Evtero.SceneV2.Widgets;
 using Evtero.SceneV2.Widgets.Layout;
 using Evtero.Testing;
 using Plugin.Common.Minigame.SmartMiniGameV2;
-using Plugin.Core;
-using Plugin.MiniGame.Common;
 using Slots.Common;
 using Slots.Common.Plugin.Model;
 using Evtero.SceneV2;
 using Evtero.Platform;
-using Plugin.MiniGame.ImageImpl;
 
 namespace Plugin.Common.Minigame.MiniGame16
 {

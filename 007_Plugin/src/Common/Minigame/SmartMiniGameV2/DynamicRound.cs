@@ -2,6 +2,7 @@ using ValvoRix.Infrastructure.Sound;
 using Evtero;
 using Evtero.Content;
 using Evtero.Events;
+using Evtero.Scene;
 using Evtero.SceneV2;
 using Evtero.SceneV2.Resource;
 using Plugin.MiniGame;

@@ -15,7 +15,6 @@ using Evtero.SceneV2.Resource;
 using Evtero.SceneV2.Widgets;
 using Evtero.States;
 using Plugin.MiniGame;
-using Plugin.MiniGame.Events;
 using Slots.Common.Utils;
 
 #endregion
@@ -106,7 +105,7 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
             // disable bonus round touches
             m_currentRound.SetRoundTouchable(false);
 
-            var sceneBuilder = new global::Evtero.SceneV2.SceneBuilder(m_currentRound.Game, m_contentManager);
+            var sceneBuilder = new global::Evtero.Scene.SceneBuilder(m_currentRound.Game, m_contentManager);
             var sceneResource = m_contentManager.Load<SceneResource>(m_configReader.IntroSceneDescription.ScenePath + m_configReader.IntroSceneDescription.SceneFile);
             StartScene = sceneBuilder.BuildSceneObject<SceneObject>("root", sceneResource);
 

@@ -14,11 +14,10 @@ namespace Plugin.Common.Slot.Components
     using ReelsEngine.BaseGame.GameStateMachine.States;
     using ReelsEngine.BaseGame.ReelNetAPI;
     using ReelsEngine.EventArgs.FreeSpins;
-    using Slot.Events;
-    using Slot.Events.BetEvents;
-    using Slot.Events.FeatureEvents;
-    using Slot.Events.FooterEvents;
-    using Slot.Events.SlotEvents;
+    using Plugin.Common.Slot.Events;
+    using static Plugin.Common.Slot.Events.BetEvents;
+    using static Plugin.Common.Slot.Events.FooterEvents;
+    using static Plugin.Common.Slot.Events.SlotEvents;
     using Slots.Common;
     using Slots.Common.Plugin.Model;
     using VideoSlot;

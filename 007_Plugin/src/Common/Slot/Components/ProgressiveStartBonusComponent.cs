@@ -6,9 +6,9 @@ namespace Plugin.Common.Slot.Components
     using NameConventions;
     using NameConventions.GameSpecific;
     using ReelsEngine;
-    using Slot.Events;
-    using Slot.Events.SlotEvents;
-    using Slot.ReelEngineExtentions;
+    using Plugin.Common.Slot.Events;
+    using static Plugin.Common.Slot.Events.SlotEvents;
+    using Plugin.Common.Slot.ReelEngineExtentions;
     using Slots.Common;
     using Slots.Common.Plugin.Events;
     using Slots.Common.Plugin.Model;

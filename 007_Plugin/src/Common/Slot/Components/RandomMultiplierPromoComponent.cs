@@ -4,9 +4,9 @@ namespace Plugin.Common.Slot.Components
     using System.Linq;
     using NameConventions;
     using ReelsEngine;
-    using Slot.Events;
-    using Slot.Events.ExtraWinEvents;
-    using Slot.Events.SlotEvents;
+    using Plugin.Common.Slot.Events;
+    using static Plugin.Common.Slot.Events.ExtraWinEvents;
+    using static Plugin.Common.Slot.Events.SlotEvents;
     using Slots.Common;
 
     internal class RandomMultiplierPromoComponent : SlotComponent, IRunnerComponent

@@ -18,7 +18,7 @@ namespace Plugin.Common.Slot.EnvironmentComponents
     {
         private readonly IList<int> _bonusIcons;
 
-        public CustomBonusActionPlanBuilder(ReelEngine engine, ILineModel lineModel, IReelsLinesObject lineRenderer, FastString animationName, IList<IReelAnimationActivator> anticipatorActivator, IReelAnimationActivator wildActivator, IReelAnimationActivator featureActivator, List<IconDescr> wildIcons, IWildEnumerator wildEnumerator, Slot.Slot.ICustomBonusGraphicsSlotParams bonusParams) : base(engine, lineModel, lineRenderer, animationName, anticipatorActivator, wildActivator, featureActivator, wildIcons, wildEnumerator)
+        public CustomBonusActionPlanBuilder(ReelEngine engine, ILineModel lineModel, IReelsLinesObject lineRenderer, FastString animationName, IList<IReelAnimationActivator> anticipatorActivator, IReelAnimationActivator wildActivator, IReelAnimationActivator featureActivator, List<IconDescr> wildIcons, IWildEnumerator wildEnumerator, Plugin.Common.Slot.Slot.ICustomBonusGraphicsSlotParams bonusParams) : base(engine, lineModel, lineRenderer, animationName, anticipatorActivator, wildActivator, featureActivator, wildIcons, wildEnumerator)
         {
             // No custom bonus params keeps _bonusIcons null and the base behaviour.
             if (bonusParams == null) return;

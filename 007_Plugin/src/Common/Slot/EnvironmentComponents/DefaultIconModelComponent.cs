@@ -3,7 +3,6 @@ using Evtero.Content;
 using Evtero.Scene;
 using Evtero.SceneV2;
 using Evtero.SceneV2.Resource;
-using Plugin.Common.Interfaces;
 using Plugin.Common.NameConventions;
 using Plugin.Common.Slot.Slot;
 using ReelsEngine;

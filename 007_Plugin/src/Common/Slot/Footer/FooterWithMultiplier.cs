@@ -5,7 +5,6 @@ using Evtero.Scene;
 using Evtero.Events;
 using MiniGame.Modules.Body.PayTables;
 using static Plugin.Common.Slot.Events.FooterEvents;
-using Plugin.Common.Slot.Slot.Slot54.SceneComponents;
 using ReelsEngine.EventArgs.Events;
 using Plugin.Common.Slot.Footer.SpinButtons;
 using Slots.Common;

@@ -4,7 +4,6 @@ using Evtero;
 using Evtero.Scene;
 using Evtero.SceneV2.Resource;
 using Plugin.Common.Slot.Slot;
-using Plugin.Common.Slot.Slot.Slot54.SceneComponents;
 
 namespace Plugin.Common.Slot.Footer
 {

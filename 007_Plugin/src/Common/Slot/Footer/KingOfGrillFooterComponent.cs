@@ -12,7 +12,6 @@ using Slots.Common.Utils;
 using Plugin.Common.Slot.Slot;
 using Plugin.Common.Slot.Slot.Slot85;
 using Plugin.Common.Slot.Footer;
-using Plugin.Common.Settings;
 using Plugin.Common.Slot.Footer.SpinButtons;
 using Plugin.Common.Slot.Events;
 using static Plugin.Common.Slot.Events.SlotEvents;

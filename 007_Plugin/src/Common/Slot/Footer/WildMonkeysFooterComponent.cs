@@ -10,7 +10,6 @@ using Slots.Common.GameControls;
 using Plugin.Common.Slot.Slot;
 using Plugin.Common.Slot.Slot.Slot80;
 using Plugin.Common.Slot.Footer;
-using Plugin.Common.Settings;
 using Plugin.Common.Slot.Footer.SpinButtons;
 using Plugin.Common.Slot.Events;
 using ReelsEngine.Interfaces;

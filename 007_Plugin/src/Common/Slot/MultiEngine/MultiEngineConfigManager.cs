@@ -3,7 +3,6 @@ using Evtero;
 using Evtero.Content;
 using NewReelsEngine.Config;
 using Newtonsoft.Json.Linq;
-using Plugin.Common.Content;
 using Plugin.VideoSlot;
 
 namespace Plugin.Common.Slot.MultiEngine

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Plugin.Common.Slot.EnvironmentComponents;
 using Plugin.Common.Slot.Slot;
-using Plugin.Common.Utils;
 using Plugin.VideoSlot;
 using ReelsEngine;
 using ReelsEngine.BaseGame.Config;

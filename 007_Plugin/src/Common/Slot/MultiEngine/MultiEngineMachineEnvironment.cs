@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Plugin.Common.Slot.EnvironmentComponents.Sound;
 using Plugin.Common.Slot.Slot;
 using Plugin.VideoSlot;
-using Plugin.VideoSlot.SlotParams;
 using ReelsEngine;
 using ReelsEngine.BaseGame.Config;
 using ReelsEngine.BaseGame.ReelNetAPI;

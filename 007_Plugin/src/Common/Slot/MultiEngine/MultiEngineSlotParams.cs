@@ -7,7 +7,6 @@ using Evtero.Scene;
 using Plugin.Common.Slot.Common.LineModel;
 using Evtero.Content;
 using System.Collections.ObjectModel;
-using Plugin.Common.Slot.Common.Loading;
 
 
 namespace Plugin.Common.Slot.MultiEngine

@@ -1,9 +1,6 @@
 using Evtero.Actions;
-using Plugin.Common.Interfaces;
-using Plugin.Common.Slot.Animations;
 using Plugin.Common.Slot.RespinsSlot;
 using Plugin.Common.Slot.Slot.Slot100;
-using Plugin.Common.Slot.Slot.Slot108.Animations;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.BaseGame.Responces;

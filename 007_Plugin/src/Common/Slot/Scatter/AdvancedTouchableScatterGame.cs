@@ -4,6 +4,7 @@ using MinigameEngine.Core.Messaging;
 using MinigameEngine.VideoSlot.RuntimeReels.GameLogic.BonusIcon;
 using Evtero;
 using Evtero.Content;
+using Evtero.Scene;
 using Evtero.SceneV2;
 using Evtero.SceneV2.Resource;
 using Evtero.SceneV2.Widgets;

@@ -12,7 +12,6 @@ namespace Plugin.Common.Slot.Scatter
 
     using Plugin.Common.Slot.Components;
     using Plugin.VideoSlot;
-    using Plugin.VideoSlot.Utils;
 
     using ReelsEngine.Android;
 

@@ -7,6 +7,7 @@ namespace Plugin.Common.Slot.ScatterGameSelector
 
     using Evtero;
     using Evtero.Content;
+    using Evtero.Scene;
     using Evtero.SceneV2;
     using Evtero.SceneV2.Events;
     using Evtero.SceneV2.Widgets;

@@ -2,7 +2,6 @@ using System;
 using Evtero.Content;
 using Evtero.Entities;
 using Evtero.SceneV2.Resource;
-using Plugin.Common.Resources;
 using Plugin.Common.Slot.Components;
 using ReelsEngine.BaseGame;
 

@@ -1,6 +1,5 @@
 using Evtero.Scene;
 using Plugin.Common.NameConventions;
-using Plugin.Common.Resources;
 using Plugin.Common.Slot.Footer;
 using Plugin.Common.Slot.Slot.Slot57;
 using System;

@@ -1,5 +1,4 @@
 using Evtero.Scene;
-using Plugin.Common.Minigame.Footer;
 using Plugin.Common.Slot.Footer;
 using Plugin.VideoSlot;
 

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using Evtero;
 using Evtero.Actions;
 using Evtero.Entities;
+using Index = Evtero.Entities.Index;
 using ReelsEngine;
 using ReelsEngine.Components;
 using ReelsEngine.Systems;

@@ -4,7 +4,6 @@ using Evtero;
 using Evtero.Scene;
 using Evtero.SceneV2;
 
-using Plugin.Common.Slot.Common.Logging;
 using Plugin.Common.Slot.EnvironmentComponents;
 
 using ReelsEngine;

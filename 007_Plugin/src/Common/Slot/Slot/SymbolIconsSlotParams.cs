@@ -5,7 +5,6 @@ using System.Linq;
 using Evtero;
 using Evtero.Scene;
 
-using Plugin.Common.Slot.Common.Logging;
 
 using ReelsEngine;
 

@@ -5,7 +5,6 @@ using Evtero.Actions;
 using Evtero.Scene;
 
 using Plugin.Common.Slot.Common.Infra;
-using Plugin.Common.Slot.Common.Logging;
 using Plugin.Common.Slot.Components;
 using static Plugin.Common.Slot.Events.FooterEvents;
 using static Plugin.Common.Slot.Events.SlotEvents;

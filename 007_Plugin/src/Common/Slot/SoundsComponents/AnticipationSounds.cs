@@ -3,7 +3,7 @@ namespace Plugin.Common.Slot.SoundsComponents
     using System.Linq;
     using Evtero;
     using Evtero.Scene;
-    using Slot.MultiEngine;
+    using Plugin.Common.Slot.MultiEngine;
 
     /// <summary>
     /// Builds one anticipation sound per reel column by formatting the pattern with the column

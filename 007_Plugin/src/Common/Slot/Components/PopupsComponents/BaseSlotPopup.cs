@@ -8,7 +8,6 @@ using Evtero.Entities;
 
 using Slots.Common.Configs.Layout;
 using Slots.Common.Plugin.Command;
-using Plugin.VideoSlot.Core;
 using ReelsEngine.BaseGame;
 using Slots.Common;
 using Slots.Common.Plugin.Model;

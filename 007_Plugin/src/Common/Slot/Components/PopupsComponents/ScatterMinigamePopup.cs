@@ -15,14 +15,12 @@ using Slots.Common.Plugin.Model;
 
 using ReelsEngine.BaseGame.ReelNetAPI;
 
-using Plugin.VideoSlot.Core;
 using Evtero.Scene;
 
 using XLog;
 using Evtero.Entities;
 using Evtero.Actions;
 using System.Runtime.CompilerServices;
-using Plugin.VideoSlot.Core.Model;
 
 
 

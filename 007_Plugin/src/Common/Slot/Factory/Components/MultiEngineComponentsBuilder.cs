@@ -1,5 +1,4 @@
 using Plugin.Common.Slot.Slot;
-using Plugin.Common.Slot.Slot.SimpleSlot;
 using Slots.Common;
 
 namespace Plugin.Common.Slot.Factory.Components

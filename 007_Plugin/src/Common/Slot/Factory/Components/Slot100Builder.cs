@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.EnvironmentComponents;
-using Plugin.Common.Slot.EnvironmentComponents.Bonus;
 using Plugin.Common.Slot.Factory.FiveOfAKind;
 using Plugin.Common.Slot.ReferenceAnticipators;
 using Plugin.Common.Slot.RespinsSlot;

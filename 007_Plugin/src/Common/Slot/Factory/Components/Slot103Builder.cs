@@ -7,7 +7,6 @@ using Plugin.Common.Slot.Slot;
 using Plugin.Common.Slot.Slot.Slot103;
 using Plugin.Common.Slot.Slot.Slot77;
 using Plugin.Common.Slot.Slot.Slot102;
-using Plugin.Common.Slot.EnvironmentComponents.HighSpeedSlotComponents.SlamStop;
 using Plugin.Common.Slot.Footer;
 using Plugin.VideoSlot;
 using ReelsEngine;

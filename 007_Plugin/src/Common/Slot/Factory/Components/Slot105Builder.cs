@@ -7,7 +7,6 @@ using Plugin.Common.Slot.Slot.Slot105;
 using Plugin.Common.Slot.Slot.Slot87;
 using Plugin.Common.Slot.Slot.Slot89;
 using Plugin.Common.Slot.Slot.Slot94;
-using Plugin.Common.Slot.Slot.Slot95;
 using Plugin.Common.Slot.Slot.Slot97;
 using Plugin.Common.Slot.Slot.Slot99;
 using Plugin.Common.Slot.Footer;

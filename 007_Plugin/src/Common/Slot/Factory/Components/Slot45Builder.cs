@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Plugin.Common.Slot.EnvironmentComponents;
 using Plugin.Common.Slot.Footer;
-using Plugin.Common.Slot.Slot.Slot45;
 using ReelsEngine;
 
 namespace Plugin.Common.Slot.Factory.Components

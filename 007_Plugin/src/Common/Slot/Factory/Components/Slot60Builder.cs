@@ -1,13 +1,11 @@
 using System.Collections.Generic;
 using MinigameEngine;
 using Evtero;
-using Plugin.Common.Slot.Bonus;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.EnvironmentComponents;
 using Plugin.Common.Slot.Footer;
 using Plugin.Common.Slot.Slot;
 using Plugin.Common.Slot.Slot.Slot57;
-using Plugin.Common.Slot.Slot.Slot60;
 using Plugin.VideoSlot;
 using ReelsEngine;
 using ReelsEngine.BaseGame;

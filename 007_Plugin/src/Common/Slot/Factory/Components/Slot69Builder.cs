@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Plugin.Common.Plugin5;
-using Plugin.Common.Slot.AbstractMethodsClasses;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.EnvironmentComponents;
 using Plugin.Common.Slot.Factory;

@@ -1,9 +1,7 @@
-using Plugin.Common.Plugin5;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.EnvironmentComponents;
 using Plugin.Common.Slot.Factory;
 using Plugin.Common.Slot.FreeSpinSoundComponents;
-using Plugin.Common.Slot.Refresher;
 using Plugin.Common.Slot.Slot.Slot71;
 using Plugin.Common.Slot.Renvatra.Anticipators;
 using Plugin.Common.Slot.CentringSlotComponent;

@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using Evtero;
-using Plugin.Common.Plugin5;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.EnvironmentComponents;
 using Plugin.Common.Slot.Factory;
 using Plugin.Common.Slot.FreeSpinSoundComponents;
-using Plugin.Common.Slot.Refresher;
 using Plugin.Common.Slot.ReelNetAPI;
 using Plugin.Common.Slot.Slot;
 using Plugin.Common.Slot.Slot.Slot72;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Evtero;
-using Plugin.Common.Plugin5;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.EnvironmentComponents;
 using Plugin.Common.Slot.Factory;

@@ -1,4 +1,3 @@
-using Plugin.Common.Plugin5;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.EnvironmentComponents;
 using Plugin.Common.Slot.Factory;

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using Plugin.Common.Plugin5;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.EnvironmentComponents;
 using Plugin.Common.Slot.Factory;
-using Plugin.Common.Slot.Refresher;
 using Plugin.Common.Slot.Slot.Slot76;
 using ReelsEngine;
 using Plugin.Common.Slot.Footer;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Evtero;
-using Plugin.Common.Plugin5;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.EnvironmentComponents;
 using Plugin.Common.Slot.Factory;

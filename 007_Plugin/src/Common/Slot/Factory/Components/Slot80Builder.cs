@@ -1,8 +1,8 @@
 namespace Plugin.Common.Slot.Factory.Components
 {
-    using Common.Slot.EnvironmentComponents;
-    using Common.Slot.Footer;
-    using Common.Slot.SlotEventSenders;
+    using Plugin.Common.Slot.EnvironmentComponents;
+    using Plugin.Common.Slot.Footer;
+    using Plugin.Common.Slot.SlotEventSenders;
     using Components;
     using Plugin.Common.Slot.Components;
     using Plugin.Common.Slot.Slot.Slot80;

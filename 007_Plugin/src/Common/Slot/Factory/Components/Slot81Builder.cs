@@ -1,10 +1,10 @@
 namespace Plugin.Common.Slot.Factory.Components
 {
     using System.Collections.Generic;
-    using Common.Slot.Components;
-    using Common.Slot.Slot;
-    using Common.Slot.Slot.Slot81;
-    using Common.Slot.SlotEventSenders;
+    using Plugin.Common.Slot.Components;
+    using Plugin.Common.Slot.Slot;
+    using Plugin.Common.Slot.Slot.Slot81;
+    using Plugin.Common.Slot.SlotEventSenders;
     using ReelsEngine;
     using Slots.Common;
     /// <summary>

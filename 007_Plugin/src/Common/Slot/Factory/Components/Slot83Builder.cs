@@ -1,11 +1,11 @@
 namespace Plugin.Common.Slot.Factory.Components
 {
-    using Common.Slot.Components;
-    using Common.Slot.Footer;
-    using Common.Slot.Slot;
-    using Common.Slot.Slot.Slot83;
-    using Common.Slot.Slot.Slot83.Respin;
-    using Common.Slot.SlotEventSenders;
+    using Plugin.Common.Slot.Components;
+    using Plugin.Common.Slot.Footer;
+    using Plugin.Common.Slot.Slot;
+    using Plugin.Common.Slot.Slot.Slot83;
+    using Plugin.Common.Slot.Slot.Slot83.Respin;
+    using Plugin.Common.Slot.SlotEventSenders;
     using Slots.Common.Plugin.Model;
     using VideoSlot;
 

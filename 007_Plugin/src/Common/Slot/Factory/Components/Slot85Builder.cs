@@ -1,10 +1,10 @@
 namespace Plugin.Common.Slot.Factory.Components
 {
-    using Common.Slot.Components;
-    using Common.Slot.Footer;
-    using Common.Slot.Slot;
-    using Common.Slot.Slot.Slot85;
-    using Common.Slot.SlotEventSenders;
+    using Plugin.Common.Slot.Components;
+    using Plugin.Common.Slot.Footer;
+    using Plugin.Common.Slot.Slot;
+    using Plugin.Common.Slot.Slot.Slot85;
+    using Plugin.Common.Slot.SlotEventSenders;
     using VideoSlot;
 
     /// <summary>

@@ -1,8 +1,8 @@
 namespace Plugin.Common.Slot.Factory.Components
 {
-    using Common.Slot.Components;
-    using Common.Slot.Slot;
-    using Common.Slot.Slot.Slot87;
+    using Plugin.Common.Slot.Components;
+    using Plugin.Common.Slot.Slot;
+    using Plugin.Common.Slot.Slot.Slot87;
     
     /// <summary>
     /// Assembles the Wild Grizzly game. Apart from the pieces below it keeps the state-machine

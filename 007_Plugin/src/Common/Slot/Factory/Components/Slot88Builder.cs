@@ -5,7 +5,6 @@ namespace Plugin.Common.Slot.Factory.Components
     using Plugin.Common.Slot.Components;
     using Plugin.Common.Slot.EnvironmentComponents;
     using Plugin.Common.Slot.Slot;
-    using Plugin.Common.Slot.Slot.Slot41;
     using Plugin.Common.Slot.Slot.Slot88;
     using Plugin.VideoSlot;
     using ReelsEngine;

@@ -7,7 +7,6 @@ using Plugin.Common.Slot.Slot.Slot57;
 using Plugin.Common.Slot.Slot.Slot90;
 using Plugin.Common.Slot.Slot.Slot90.ResponseProviders;
 using Plugin.Common.Slot.SlotEventSenders;
-using Plugin.Common.Slot.WildReelsView;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using Evtero;

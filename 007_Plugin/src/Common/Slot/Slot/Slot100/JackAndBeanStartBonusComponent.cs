@@ -1,8 +1,5 @@
 using Evtero.Content;
-using Plugin.Common.Interfaces;
 using Plugin.Common.Slot.Slot;
-using Plugin.Common.Slot.Slot.Bonuses;
-using Plugin.Common.Slot.Slot.Slot108.Animations;
 using Plugin.MiniGame;
 using ReelsEngine.BaseGame;
 using Slots.Common;

@@ -1,5 +1,3 @@
-using Plugin.Common.Slot.BaseGame.GameURI;
-using Plugin.Common.Slot.BaseGameActions;
 using Plugin.Common.Slot.Footer;
 using Plugin.Common.Slot.Slot.Slot57;
 using Evtero.Actions;

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using Evtero.Actions;
-using Plugin.Common.Slot.Slot.Rtp;
-using Plugin.Common.Slot.Slot.Slot41;
 using ReelsEngine.BaseGame.GameStateMachine;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using System.Collections.Generic;

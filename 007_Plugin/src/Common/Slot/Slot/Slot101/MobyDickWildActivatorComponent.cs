@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Evtero;
 using Evtero.Scene;
 using Plugin.Common.Slot.EnvironmentComponents;
-using Plugin.Common.Slot.Slot.Rtp;
 using Plugin.Common.Slot.Slot.Slot57;
 using ReelsEngine.BaseGame.GameStateMachine;
 using ReelsEngine.BaseGame.GameStateMachine.States;

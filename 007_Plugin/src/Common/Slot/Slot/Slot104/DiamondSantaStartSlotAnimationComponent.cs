@@ -4,7 +4,6 @@ using Evtero.Actions;
 using Evtero.SceneV2.Resource;
 using Evtero.Scene;
 using Evtero.States;
-using Plugin.Common.Slot.Slot.Messages.Requests;
 using ReelsEngine.BaseGame.GameStateMachine;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using Slots.Common;

@@ -5,6 +5,7 @@ using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Actions;
 using Evtero.Entities;
+using Index = Evtero.Entities.Index;
 using Evtero.Resources;
 using Evtero.Scene;
 using Evtero.SceneV2.Resource;

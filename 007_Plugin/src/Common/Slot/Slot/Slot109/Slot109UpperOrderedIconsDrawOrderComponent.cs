@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Evtero.Graphics;
-using Plugin.Common.Slot.GameManager.EnvironmentComponents;
 using Plugin.Common.Slot.Slot.Slot102;
 using ReelsEngine.ReelsSceneObjects;
 

@@ -5,7 +5,6 @@ using JetBrains.Annotations;
 using Evtero;
 using Evtero.Actions;
 using Evtero.Scene;
-using Plugin.Common.Slot.Common.Controllers;
 using Plugin.Common.Slot.Common.SuperStack;
 using ReelsEngine;
 using ReelsEngine.BaseGame;

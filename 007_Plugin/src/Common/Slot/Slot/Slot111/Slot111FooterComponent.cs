@@ -2,7 +2,6 @@ using Evtero;
 using Evtero.Scene;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.Events;
-using Plugin.Common.Slot.Events.FreeSpinsEvents;
 using Plugin.Common.Slot.Footer;
 using ReelsEngine;
 using ReelsEngine.BaseGame;

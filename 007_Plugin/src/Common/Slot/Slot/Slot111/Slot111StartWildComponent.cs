@@ -3,18 +3,16 @@ using System.Collections.Generic;
 using BrivaRix.Common.Model;
 using JetBrains.Annotations;
 using Evtero.Scene;
-using Plugin.Common.Slot.Common.Controllers;
 using Plugin.Common.Slot.Common.SuperStack;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.Footer;
 using Plugin.Common.Slot.Slot.Slot111;
-using Plugin.Common.Slot.Wild;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using ReelsEngine.Interfaces;
 using ReelsEngine.Tester.GameStateMachine;
 using ReelsEngine.Wild;
-using IGraphicsSlotParams = Plugin.Common.Slot.Common.Controllers.IGraphicsSlotParams;
+using IGraphicsSlotParams = Plugin.Common.Slot.IGraphicsSlotParams;
 
 namespace Plugin.Common.Slot.Slot.Slot111
 {

@@ -5,7 +5,6 @@ using Evtero.Scene;
 using Evtero.SceneV2.Widgets;
 using static Plugin.Common.Slot.Events.BetEvents;
 using static Plugin.Common.Slot.Events.FooterEvents;
-using Plugin.Common.Slot.Events.FreeSpinsEvents;
 using Plugin.Common.Slot.Footer;
 using Plugin.VideoSlot;
 using ReelsEngine.BaseGame;

@@ -3,6 +3,7 @@ namespace Plugin.Common.Slot.Slot.Slot57
     using System;
     using Evtero;
     using Evtero.Entities;
+    using Index = Evtero.Entities.Index;
     using ReelsEngine;
     using ReelsEngine.Components;
 

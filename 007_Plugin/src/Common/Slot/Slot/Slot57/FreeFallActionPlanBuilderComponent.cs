@@ -2,10 +2,6 @@ using Evtero;
 using Evtero.Actions;
 using Evtero.Logging;
 using Evtero.Scene;
-using Plugin.Common.Slot.Slot.Slot57.Actions;
-using Plugin.Common.Slot.Providers.Scenario;
-using Plugin.Common.Slot.Slot.Slot57.GraphicModels;
-using Plugin.Common.Slot.Slot.Slot57.RenderObjects;
 using ReelsEngine;
 using ReelsEngine.Actions;
 using ReelsEngine.DataModel;
@@ -16,7 +12,7 @@ using ReelsEngine.Utils;
 
 namespace Plugin.Common.Slot.Slot.Slot57
 {
-    internal class FreeFallActionPlanBuilderComponent : Common.Slot.EnvironmentComponents.BaseActionPlanBuilderComponent
+    internal class FreeFallActionPlanBuilderComponent : Plugin.Common.Slot.EnvironmentComponents.BaseActionPlanBuilderComponent
     {
         private readonly bool _isNWays;
 

@@ -3,7 +3,6 @@ using static Plugin.Common.Slot.Events.AutoSpinEvents;
 using static Plugin.Common.Slot.Events.FooterEvents;
 using Plugin.Common.Slot.Footer;
 using Plugin.Common.Slot.RenderObjects;
-using Plugin.Common.Slot.Slot.Slot57.Actions;
 using Plugin.Common.Slot.Slot.Slot57.Transitions;
 using ReelsEngine;
 using ReelsEngine.BaseGame.GameStateMachine;

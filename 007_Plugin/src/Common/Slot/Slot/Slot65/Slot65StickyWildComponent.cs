@@ -3,7 +3,6 @@ using Evtero;
 using Evtero.Actions;
 using Evtero.Components;
 using Evtero.Scene;
-using Plugin.Common.Id;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.Footer;
 using Plugin.Common.Slot.ReelEngineExtentions;

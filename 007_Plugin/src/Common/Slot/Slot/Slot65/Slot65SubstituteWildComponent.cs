@@ -5,7 +5,6 @@ using Evtero.Actions;
 using Evtero.Components;
 using Evtero.Entities;
 using Evtero.Scene;
-using Plugin.Common.Id;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.Footer;
 using Plugin.Common.Slot.ReelEngineExtentions;

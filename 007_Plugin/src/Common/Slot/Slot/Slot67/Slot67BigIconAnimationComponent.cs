@@ -4,6 +4,7 @@ using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Content;
 using Evtero.Entities;
+using Index = Evtero.Entities.Index;
 using Evtero.Scene;
 using Evtero.SceneV2;
 using Evtero.SceneV2.Resource;

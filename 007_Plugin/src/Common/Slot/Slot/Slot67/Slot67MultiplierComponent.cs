@@ -7,7 +7,7 @@ using ReelsEngine;
 using Slots.Common.Plugin.Model;
 using System.Collections.Generic;
 using System.Linq;
-using GameComponent = Plugin.Common.Slot.Components.GameComponent;
+using GameComponent = Evtero.GameComponent;
 using Plugin.Common.Slot.Footer;
 using BrivaRix.Common.Actions;
 

@@ -10,7 +10,7 @@ namespace Plugin.Common.Slot.Slot.Slot68
 		{
 		}
 
-		public override void Create(Evtero.SceneV2.SceneBuilder sceneBuilder, IContentManager contentManager, string nameScene, double baseWin)
+		public override void Create(Evtero.Scene.SceneBuilder sceneBuilder, IContentManager contentManager, string nameScene, double baseWin)
 		{
 			base.Create (sceneBuilder, contentManager, nameScene, baseWin);
 			// Centers the bonus scene on screen after the base build.

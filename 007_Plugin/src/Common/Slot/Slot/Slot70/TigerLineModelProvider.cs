@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Plugin.Common.Slot.Slot.Common.LineModel;
 using ReelsEngine.Lines;
 using Evtero.Scene;
 using Evtero.Content;

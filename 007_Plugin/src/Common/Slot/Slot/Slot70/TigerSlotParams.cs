@@ -1,4 +1,3 @@
-using Plugin.Common.Slot.Slot.Common.LineModel;
 using ReelsEngine.Lines;
 using Evtero.Scene;
 using Evtero.Content;

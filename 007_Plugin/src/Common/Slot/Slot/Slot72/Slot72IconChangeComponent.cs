@@ -1,5 +1,6 @@
 using BrivaRix.Common.Utils;
 using Evtero.Entities;
+using Index = Evtero.Entities.Index;
 using Evtero.States;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.EnvironmentComponents;

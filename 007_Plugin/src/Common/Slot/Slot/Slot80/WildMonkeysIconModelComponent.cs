@@ -3,7 +3,7 @@ using ReelsEngine;
 
 namespace Plugin.Common.Slot.Slot.Slot80
 {
-    internal class WildMonkeysIconModelComponent : Common.Slot.EnvironmentComponents.DefaultIconModelComponent
+    internal class WildMonkeysIconModelComponent : Plugin.Common.Slot.EnvironmentComponents.DefaultIconModelComponent
     {
         /// <summary>
         /// Builds the icon scene here so the game-specific model can receive it. InitializeIcons

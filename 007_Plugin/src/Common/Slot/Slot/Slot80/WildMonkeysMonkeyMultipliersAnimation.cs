@@ -40,7 +40,7 @@ namespace Plugin.Common.Slot.Slot.Slot80
         private SceneObject _multiplier;
         private TextSceneObject _multiplierText;
 
-        public WildMonkeysMonkeyMultipliersAnimation(LoadContext context, Common.Slot.Footer.SpinStopFooter footer)
+        public WildMonkeysMonkeyMultipliersAnimation(LoadContext context, Plugin.Common.Slot.Footer.SpinStopFooter footer)
             : base(context)
         {
             _footer = (WildMonkeysFooter)footer;

@@ -7,7 +7,7 @@ namespace Plugin.Common.Slot.Slot.Slot80
     /// <summary>
     /// Installs the WildMonkeys engine so its own animation and render systems are used.
     /// </summary>
-    internal class WildMonkeysReelEngineComponent : Common.Slot.EnvironmentComponents.BaseReelEngineComponent
+    internal class WildMonkeysReelEngineComponent : Plugin.Common.Slot.EnvironmentComponents.BaseReelEngineComponent
     {
         public override void ProcessEnvironment(MachineEnvironment environment)
         {

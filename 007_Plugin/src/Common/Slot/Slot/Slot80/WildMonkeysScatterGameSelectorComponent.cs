@@ -13,15 +13,15 @@ using BrivaRix.Common.Utils;
 
 namespace Plugin.Common.Slot.Slot.Slot80
 {
-    internal class WildMonkeysScatterGameSelectorComponent : Common.Slot.ScatterGameSelector.ScatterGameSelectorComponent
+    internal class WildMonkeysScatterGameSelectorComponent : Plugin.Common.Slot.ScatterGameSelector.ScatterGameSelectorComponent
     {
         /// <summary>
         /// Buttons are found as "item_0", "item_1" and so on. The total feature value is passed in
         /// the popup's totalBet slot.
         /// </summary>
-        protected override Common.Slot.ScatterGameSelector.AbstractScatterPopup CreateScatterPopup()
+        protected override Plugin.Common.Slot.ScatterGameSelector.AbstractScatterPopup CreateScatterPopup()
         {
-            var dto = new Common.Slot.ScatterGameSelector.ScatterPopupConfigurationDto
+            var dto = new Plugin.Common.Slot.ScatterGameSelector.ScatterPopupConfigurationDto
             {
                 ButtonNamePattern = "item_{0}",
                 Fade = .8f

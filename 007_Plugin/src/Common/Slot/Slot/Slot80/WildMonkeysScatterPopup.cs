@@ -20,7 +20,7 @@ namespace Plugin.Common.Slot.Slot.Slot80
     /// Pick popup: it reveals the chosen award, plays the gorilla, then reveals and dims the other
     /// items.
     /// </summary>
-    internal class WildMonkeysScatterPopup : Common.Slot.ScatterGameSelector.AbstractScatterPopup
+    internal class WildMonkeysScatterPopup : Plugin.Common.Slot.ScatterGameSelector.AbstractScatterPopup
     {
         private const int SHOW_GORILLA_DELAY = 500;
         private const int SHOW_SELECTED_ITEM_DURATION = 500;
@@ -34,7 +34,7 @@ namespace Plugin.Common.Slot.Slot.Slot80
         private const string ITEM_SOUND_PATTERN = "item_sound";
 
         public WildMonkeysScatterPopup(LoadContext.ScatterGameRequestAsync scatterGameRequest, IContentManager contentManager, 
-            Evtero.SceneV2.SceneBuilder builder, long totalBet, Common.Slot.ScatterGameSelector.ScatterPopupConfigurationDto dto)
+            Evtero.Scene.SceneBuilder builder, long totalBet, Plugin.Common.Slot.ScatterGameSelector.ScatterPopupConfigurationDto dto)
             : base(scatterGameRequest,  contentManager, builder, totalBet, dto)
         {
             // Buttons stay untouchable until the welcome "anim" enter action is done. The handler

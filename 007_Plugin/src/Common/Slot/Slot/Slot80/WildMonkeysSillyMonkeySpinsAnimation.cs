@@ -9,6 +9,7 @@ using Evtero.Effects;
 using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Entities;
+using Index = Evtero.Entities.Index;
 using Evtero.Scene;
 using Evtero.SceneV2;
 using ReelsEngine;

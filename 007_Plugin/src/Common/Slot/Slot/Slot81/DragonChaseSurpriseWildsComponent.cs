@@ -9,6 +9,7 @@ using Evtero;
 using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Entities;
+using Index = Evtero.Entities.Index;
 using Evtero.Scene;
 using Evtero.States;
 using Plugin.Common.Slot.Components;

@@ -19,6 +19,7 @@ using ReelsEngine.Models;
 using Evtero;
 using Evtero.Actions;
 using Evtero.Entities;
+using Index = Evtero.Entities.Index;
 using Evtero.Extensions;
 using Evtero.Scene;
 using Evtero.States;

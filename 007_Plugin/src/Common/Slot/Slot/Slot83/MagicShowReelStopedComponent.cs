@@ -4,6 +4,7 @@ using System.Runtime.CompilerServices;
 using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Entities;
+using Index = Evtero.Entities.Index;
 using Evtero.Scene;
 using Plugin.Common.Slot.Components;
 using ReelsEngine;

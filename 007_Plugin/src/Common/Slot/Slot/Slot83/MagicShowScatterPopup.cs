@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Content;
+using Evtero.Scene;
 using Evtero.SceneV2;
 using Evtero.SceneV2.Widgets;
 using Plugin.Common.Slot.ScatterGameSelector;

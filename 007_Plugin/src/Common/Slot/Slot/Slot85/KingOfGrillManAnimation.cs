@@ -1,6 +1,7 @@
 using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Entities;
+using Index = Evtero.Entities.Index;
 using Evtero.Scene;
 using Evtero.States;
 using Plugin.Common.Minigame;

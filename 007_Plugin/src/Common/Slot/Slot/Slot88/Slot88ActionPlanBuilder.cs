@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Evtero;
 using Evtero.Actions;
 using Evtero.Graphics;
-using Plugin.Common.Slot.Controls;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.ActionPlans;

@@ -4,7 +4,6 @@ using Evtero;
 using Evtero.Actions;
 using Evtero.Sound;
 using Plugin.Common.Slot.Components;
-using Plugin.Common.Slot.Controls;
 using Plugin.Common.Slot.EnvironmentComponents;
 using Plugin.Common.Slot.Footer;
 using Plugin.Common.Slot.Slot.Slot77;

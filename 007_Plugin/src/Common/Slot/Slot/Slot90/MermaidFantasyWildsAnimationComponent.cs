@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Entities;
+using Index = Evtero.Entities.Index;
 using Evtero.Scene;
 using Plugin.Common.Slot.Components;
 using static Plugin.Common.Slot.Events.SlotEvents;

@@ -8,7 +8,7 @@ namespace Plugin.Common.Slot.Slot.Slot91
     using Evtero.SceneV2.Widgets;
 
     using Slots.Common;
-    using Common.Slot.Events.FooterEvents;
+    using static Plugin.Common.Slot.Events.FooterEvents;
 
     internal class FooterWithSkip : SpinStopFooter
     {

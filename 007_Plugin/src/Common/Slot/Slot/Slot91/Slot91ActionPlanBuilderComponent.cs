@@ -1,6 +1,6 @@
 namespace Plugin.Common.Slot.Slot.Slot91
 {
-    using Common.Slot.EnvironmentComponents;
+    using Plugin.Common.Slot.EnvironmentComponents;
 
     /// <summary>
     /// Installs the Slot91 action plan builder in the environment so the extra wild component can

@@ -6,7 +6,7 @@ namespace Plugin.Common.Slot.Slot.Slot93
 
     using Slot.Slot57;
 
-    using Slot.EnvironmentComponents;
+    using Plugin.Common.Slot.EnvironmentComponents;
 
     /// <summary>
     /// Puts the Slot93 plan builder into the environment in place of the default one.

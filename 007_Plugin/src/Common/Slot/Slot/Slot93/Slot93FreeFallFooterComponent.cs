@@ -2,8 +2,8 @@ namespace Plugin.Common.Slot.Slot.Slot93
 {
     using ReelsEngine.BaseGame.ReelNetAPI;
 
-    using Slot.Footer;
-    using Slot.ReelNetAPI;
+    using Plugin.Common.Slot.Footer;
+    using Plugin.Common.Slot.ReelNetAPI;
 
     using Slots.Common;
 

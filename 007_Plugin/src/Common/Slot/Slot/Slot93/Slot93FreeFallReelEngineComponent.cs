@@ -1,6 +1,6 @@
 namespace Plugin.Common.Slot.Slot.Slot93
 {
-    using Slot.EnvironmentComponents;
+    using Plugin.Common.Slot.EnvironmentComponents;
 
     /// <summary>
     /// Installs the Slot93 reels engine, which supplies its own easing and post-acceleration

@@ -1,6 +1,6 @@
 namespace Plugin.Common.Slot.Slot.Slot93
 {
-    using Slot.ReelNetAPI;
+    using Plugin.Common.Slot.ReelNetAPI;
 
     using ReelsEngine.BaseGame.ReelNetAPI;
 

@@ -6,6 +6,7 @@ using Evtero;
 using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Entities;
+using Index = Evtero.Entities.Index;
 using Evtero.Events;
 using Evtero.Scene;
 using Evtero.States;

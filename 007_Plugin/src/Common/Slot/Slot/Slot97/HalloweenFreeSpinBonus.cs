@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using Evtero.Content;
+using Evtero.Scene;
 using Evtero.SceneV2;
 using Plugin.Common.Slot.Components.PopupsComponents;
 using Plugin.Common.Slot.Components.ProgressPanel;

@@ -1,6 +1,5 @@
 using Evtero.States;
 
-using Plugin.Common.Slot.BaseGame;
 
 using ReelsEngine.BaseGame.Config;
 

@@ -3,7 +3,6 @@ using Evtero.Content;
 using Evtero.Scene;
 using Evtero.SceneV2;
 
-using Plugin.Common.Slot.BaseGame;
 using Plugin.Common.Slot.Components.Stack;
 using Plugin.Common.Slot.Logic;
 

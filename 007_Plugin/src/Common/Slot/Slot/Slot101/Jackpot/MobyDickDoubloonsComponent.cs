@@ -59,7 +59,7 @@ namespace Plugin.Common.Slot.Slot.Slot101.Jackpot
 
         private Evtero.Content.IContentManager _contentManager;
 
-        private Evtero.SceneV2.SceneBuilder _sceneBuilder;
+        private Evtero.Scene.SceneBuilder _sceneBuilder;
 
         private const string REPEATED_PATTERN = "repeated";
 

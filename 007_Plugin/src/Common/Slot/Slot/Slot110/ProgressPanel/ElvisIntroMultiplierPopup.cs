@@ -1,5 +1,6 @@
 using Evtero.Content;
 using Evtero.Scene.Widgets;
+using Evtero.Scene;
 using Evtero.SceneV2;
 using Plugin.Common.Slot.Components.PopupsComponents;
 

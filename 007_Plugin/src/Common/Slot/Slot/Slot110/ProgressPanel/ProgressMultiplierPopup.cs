@@ -4,6 +4,7 @@ using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Content;
 using Evtero.Scene.Widgets;
+using Evtero.Scene;
 using Evtero.SceneV2;
 using Evtero.SceneV2.Widgets;
 using Plugin.Common.Slot.Components.PopupsComponents;

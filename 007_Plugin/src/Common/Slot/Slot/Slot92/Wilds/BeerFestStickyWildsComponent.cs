@@ -5,13 +5,13 @@ namespace Plugin.Common.Slot.Slot.Slot92.Wilds
     using System.Linq;
     using System.Threading.Tasks;
 
-    using Common.Slot.EnvironmentComponents;
-    using Common.Slot.LongIcons;
-    using Common.Slot.ReelEngineExtentions;
-    using Common.Slot.Response;
+    using Plugin.Common.Slot.EnvironmentComponents;
+    using Plugin.Common.Slot.LongIcons;
+    using Plugin.Common.Slot.ReelEngineExtentions;
 
     using Evtero;
     using Evtero.Entities;
+    using Index = Evtero.Entities.Index;
     using Evtero.Events;
     using Evtero.States;
 

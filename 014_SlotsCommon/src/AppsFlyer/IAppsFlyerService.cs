@@ -1,0 +1,12 @@
+namespace Slots.Common.AppsFlyer
+{
+    /// <summary>
+    /// Install attribution (AppsFlyer).
+    /// </summary>
+    public interface IAppsFlyerService
+    {
+        void Initialize();
+
+        void TrackInstall();
+    }
+}

@@ -1,0 +1,46 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Slots.Common.Helpers
+{
+    public static class TaskHelpers
+    {
+        public static Task CompletedTask
+        {
+            get { return Task.CompletedTask; }
+        }
+
+        /// <summary>
+        /// The task's result as an object, for lists of tasks of several result types.
+        /// </summary>
+        public static async Task<object> UpCastToObject<T>(this Task<T> task)
+        {
+            return await task.ConfigureAwait(false);
+        }
+
+        /// <summary>
+        /// A task that ends with the event's first value (cancelled with the token); the handler
+        /// is removed again either way.
+        /// </summary>
+        public static Task<T> FromEvent<T>(Action<Action<T>> subscribe, Action<Action<T>> unsubscribe, CancellationToken cancellationToken)
+        {
+            var completion = new TaskCompletionSource<T>();
+            CancellationTokenRegistration registration = default(CancellationTokenRegistration);
+            Action<T> handler = null;
+            handler = value =>
+            {
+                unsubscribe(handler);
+                registration.Dispose();
+                completion.TrySetResult(value);
+            };
+            subscribe(handler);
+            registration = cancellationToken.Register(() =>
+            {
+                unsubscribe(handler);
+                completion.TrySetCanceled(cancellationToken);
+            });
+            return completion.Task;
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace Slots.Common.Payments
+{
+    /// <summary>
+    /// The platform's store: buys a product, gives the data the server verifies and consumes it.
+    /// </summary>
+    public interface IPurchaseService
+    {
+        bool Initialize();
+
+        bool IsInitialized();
+
+        Task<bool> IsPurchased(PaymentInfo paymentInfo);
+
+        Task Purchase(PaymentInfo paymentInfo);
+
+        KeyValuePair<string, string>[] GetVerificationData(PaymentInfo paymentInfo);
+
+        Task<bool> Consume(PaymentInfo paymentInfo);
+
+        Task UpdateCache();
+    }
+}

@@ -1,0 +1,13 @@
+// A plain stand-in of the Android API (no Android runs here): an app component that runs without a screen.
+using Android.Content;
+
+namespace Android.App
+{
+    public abstract class Service : ContextWrapper
+    {
+        internal virtual void PerformStart(Context context, Intent intent)
+        {
+            Attach(context);
+        }
+    }
+}

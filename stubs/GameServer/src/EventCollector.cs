@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using EventStreaming;
+using EventStreaming.DTO;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    /// <summary>
+    /// The event-streaming collector and its config: GET config gives a LogConfig that sends every
+    /// event type of the app (each ESEventBase in Slots.Common) to POST collect, which keeps the
+    /// batches.
+    /// </summary>
+    public class EventCollector
+    {
+        private readonly List<JObject> _events = new List<JObject>();
+
+        /// <summary>
+        /// The events collected so far, oldest first.
+        /// </summary>
+        public List<JObject> Events
+        {
+            get
+            {
+                lock (_events)
+                {
+                    return new List<JObject>(_events);
+                }
+            }
+        }
+
+        public string Answer(string method, string body, string baseUrl, out int status)
+        {
+            status = 200;
+            switch (method)
+            {
+                case "config":
+                    return JsonConvert.SerializeObject(new LogConfig<Dictionary<string, object>>
+                    {
+                        base_url = baseUrl + "collect",
+                        version = "1",
+                        base_percent = 100,
+                        base_info = new Dictionary<string, object>(),
+                        events = EventTypes().Select(type => new Dictionary<string, object> { { "event_type", type } }).ToArray()
+                    });
+                case "collect":
+                    var batch = JArray.Parse(body);
+                    lock (_events)
+                    {
+                        _events.AddRange(batch.OfType<JObject>());
+                    }
+                    return string.Empty;
+                default:
+                    status = 404;
+                    return string.Empty;
+            }
+        }
+
+        /// <summary>
+        /// Each event class sets its type in its constructor, so one is built with default
+        /// arguments to read it.
+        /// </summary>
+        private static IEnumerable<string> EventTypes()
+        {
+            var types = typeof(Slots.Common.Network.RpcAddresses).Assembly.GetTypes()
+                .Where(t => !t.IsAbstract && t.IsSubclassOf(typeof(ESEventBase)));
+            foreach (var type in types)
+            {
+                string eventType = null;
+                foreach (var constructor in type.GetConstructors())
+                {
+                    try
+                    {
+                        var args = constructor.GetParameters().Select(p => p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray();
+                        eventType = ((ESEventBase)constructor.Invoke(args)).event_type;
+                        break;
+                    }
+                    catch (Exception)
+                    {
+                        // This constructor needs real arguments; try the next.
+                    }
+                }
+                if (eventType != null)
+                {
+                    yield return eventType;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,78 @@
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    /// <summary>
+    /// The Lanmeza API (Lanmeza.Common.Api.LanmezaApi, BASE_API_URL = <server>/lanmeza/): each
+    /// access token seen is one Lanmeza user; its contacts are the other users, and messages go
+    /// to a known user's inbox. Replies carry the API's status codes.
+    /// </summary>
+    public class LanmezaApiServer
+    {
+        private const int Success = 0;
+        private const int NotAuthenticated = 5;
+        private const int InvalidDestination = 9;
+        private const int BadParameters = 11;
+
+        private class LanmezaUser
+        {
+            public string Id;
+            public string Name;
+            public readonly List<JObject> Inbox = new List<JObject>();
+        }
+
+        private readonly Dictionary<string, LanmezaUser> _byToken = new Dictionary<string, LanmezaUser>();
+
+        public string Answer(string method, string body)
+        {
+            lock (_byToken)
+            {
+                var request = string.IsNullOrEmpty(body) ? new JObject() : JObject.Parse(body);
+                var token = (string)request["token"];
+                if (string.IsNullOrWhiteSpace(token))
+                {
+                    return Status(NotAuthenticated);
+                }
+                LanmezaUser user;
+                if (!_byToken.TryGetValue(token, out user))
+                {
+                    var number = _byToken.Count + 1;
+                    user = new LanmezaUser { Id = "lz" + number, Name = "Lanmeza player " + number };
+                    _byToken[token] = user;
+                }
+
+                switch (method)
+                {
+                    case "get_profile":
+                        return JsonConvert.SerializeObject(new { status = Success, user.Id, user.Name, Photo = (string)null });
+                    case "get_contacts":
+                        var book = _byToken.Values.Where(u => u != user)
+                            .ToDictionary(u => u.Id, u => new { u.Name, Photo = (string)null, Language = "en", Has = true });
+                        return JsonConvert.SerializeObject(new { status = Success, AppAddressBook = book });
+                    case "on_active_user":
+                        return Status(Success);
+                    case "send_message":
+                        var dest = _byToken.Values.FirstOrDefault(u => u.Id == (string)request["dest"]);
+                        if (dest == null)
+                        {
+                            return Status(InvalidDestination);
+                        }
+                        request.Remove("token");
+                        request["from"] = user.Id;
+                        dest.Inbox.Add(request);
+                        return JsonConvert.SerializeObject(new { status = Success, seq = (int?)request["seq"] ?? 0 });
+                    default:
+                        return Status(BadParameters);
+                }
+            }
+        }
+
+        private static string Status(int status)
+        {
+            return JsonConvert.SerializeObject(new { status });
+        }
+    }
+}

@@ -1,0 +1,170 @@
+// A plain stand-in of the game's server (the real one can't be had), on 127.0.0.1: it answers the
+// requests the app's own services send (Slots.Common.Network.RpcAddresses) from their inputs and
+// its own state - users, coins, spins, bonus games - and stands in as well for the event-streaming
+// collector (/events/), the Lanmeza API (/lanmeza/) and HockeyApp's crash upload (/api/2/apps/).
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using Slots.Common.Config;
+
+namespace GameServer
+{
+    /// <summary>
+    /// The server: Start(port) listens on http://127.0.0.1:port/, Stop() ends it. Each request is
+    /// logged as one line. The app finds it through its dynamic config (servers:game_server_url);
+    /// the Lanmeza client through LanmezaApi.BASE_API_URL = BaseUrl + "lanmeza/".
+    /// </summary>
+    public class Server
+    {
+        private const string EventsPath = "/events/";
+        private const string LanmezaPath = "/lanmeza/";
+        private const string HockeyAppPath = "/api/2/apps/";
+
+        private readonly HttpListener _listener = new HttpListener();
+        // The feature checker's address below the game server's base path, as the app's config has it.
+        private readonly string _featureCheckerPath = "/" + (new DynamicConfig().GetValueAsString("servers:feature_checker_url") ?? "usersegm/get_available_features.do");
+        private readonly TextWriter _log;
+        private readonly GameApi _gameApi;
+        private readonly EventCollector _collector = new EventCollector();
+        private readonly LanmezaApiServer _lanmeza = new LanmezaApiServer();
+        private readonly HockeyAppServer _hockeyApp = new HockeyAppServer();
+
+        public Server()
+            : this(Console.Out, new Random())
+        {
+        }
+
+        public Server(TextWriter log, Random random)
+        {
+            _log = TextWriter.Synchronized(log);
+            _gameApi = new GameApi(random);
+            _gameApi.Mail = text => _log.WriteLine("{0:HH:mm:ss.fff} mail: {1}", DateTime.Now, text);
+        }
+
+        /// <summary>
+        /// http://127.0.0.1:port/ once started.
+        /// </summary>
+        public string BaseUrl { get; private set; }
+
+        public EventCollector Collector
+        {
+            get { return _collector; }
+        }
+
+        public HockeyAppServer HockeyApp
+        {
+            get { return _hockeyApp; }
+        }
+
+        /// <summary>
+        /// Port 0 takes a free port (BaseUrl tells which).
+        /// </summary>
+        public void Start(int port)
+        {
+            if (port == 0)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+            }
+            BaseUrl = "http://127.0.0.1:" + port + "/";
+            _listener.Prefixes.Add(BaseUrl);
+            _listener.Start();
+            _log.WriteLine("Game server stand-in listening on " + BaseUrl);
+            Task.Run(Serve);
+        }
+
+        public void Stop()
+        {
+            _listener.Close();
+        }
+
+        private async Task Serve()
+        {
+            while (_listener.IsListening)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = await _listener.GetContextAsync();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                var _ = Task.Run(() => Answer(context));
+            }
+        }
+
+        private void Answer(HttpListenerContext context)
+        {
+            var request = context.Request;
+            var response = context.Response;
+            var path = request.Url.AbsolutePath;
+            try
+            {
+                string body;
+                using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
+                {
+                    body = reader.ReadToEnd();
+                }
+
+                string reply;
+                string outcome;
+                var status = 200;
+                if (path.StartsWith(EventsPath))
+                {
+                    reply = _collector.Answer(path.Substring(EventsPath.Length), body, BaseUrl + EventsPath.TrimStart('/'), out status);
+                    outcome = status.ToString();
+                }
+                else if (path.StartsWith(LanmezaPath))
+                {
+                    reply = _lanmeza.Answer(path.Substring(LanmezaPath.Length), body);
+                    outcome = reply;
+                }
+                else if (path.StartsWith(HockeyAppPath))
+                {
+                    reply = _hockeyApp.Answer(path.Substring(HockeyAppPath.Length), body, out status);
+                    outcome = status.ToString();
+                }
+                else if (path == _featureCheckerPath)
+                {
+                    reply = _gameApi.AvailableFeatures(body);
+                    outcome = reply;
+                }
+                else
+                {
+                    long errorCode;
+                    reply = _gameApi.Answer(path.TrimStart('/'), body, out errorCode);
+                    outcome = "errorCode " + errorCode;
+                }
+
+                _log.WriteLine("{0:HH:mm:ss.fff} {1} {2} -> {3}", DateTime.Now, request.HttpMethod, path, outcome);
+                response.StatusCode = status;
+                response.ContentType = "application/json";
+                var bytes = Encoding.UTF8.GetBytes(reply ?? string.Empty);
+                response.OutputStream.Write(bytes, 0, bytes.Length);
+            }
+            catch (Exception e)
+            {
+                _log.WriteLine("{0:HH:mm:ss.fff} {1} {2} failed: {3}", DateTime.Now, request.HttpMethod, path, e);
+                response.StatusCode = 500;
+            }
+            finally
+            {
+                try
+                {
+                    response.Close();
+                }
+                catch (Exception)
+                {
+                    // The client has gone.
+                }
+            }
+        }
+    }
+}
