@@ -5,8 +5,6 @@ using Slots.Android.Payments;
 using Slots.Common.GoogleAdWords;
 using Slots.Common.Network;
 using Slots.Common.Config;
-using Slots.Android.Managers;
-using Slots.Common.Managers;
 using Evtero.Android;
 using Slots.Common.Authentication;
 using Slots.Common;

@@ -13,9 +13,7 @@ using ValvoRix.Infrastructure.Helpers;
 using Plugin.Common;
 using Plugin.Common.Minigame.SmartMiniGameV2;
 using System.IO;
-using Slots.Common.Infrastructure.Formatting.Stream;
 using Slots.Common.Plugin.Model;
-using Evtero.Serialization.Xml;
 using System.Diagnostics.Contracts;
 
 

@@ -51,7 +51,7 @@ namespace Plugin
         /// The posted state name must match a state in the object's state machine: "up" when
         /// enabled, "dis" when disabled.
         /// </summary>
-        public static void EnableControl(SceneObject sceneObject, bool enable)
+        public static void EnableControl(this SceneObject sceneObject, bool enable)
         {
             sceneObject.IsTouchable = enable;
             sceneObject.StateMachine.PostEvent(new ParamEvent<FastString>(enable ? "up" : "dis"));
@@ -290,13 +290,40 @@ namespace Plugin
         /// Every game-control helper does nothing when no controls manager is present, so it is
         /// safe to call on devices without game controls.
         /// </summary>
-        public static void AddGameControlHandler(Evtero.SceneV2.Widgets.AbstractButton btn, GameButton gameBtnId)
+        public static void AddGameControlHandler(this Evtero.SceneV2.Widgets.AbstractButton btn, GameButton gameBtnId)
         {
             IGameControlsManager manager = GameControlsProvider.Instance.Manager;
             if (manager != null)
             {
                 manager.AddGameButtonListener(btn, gameBtnId);
             }
+        }
+
+        /// <summary>
+        /// A press held at least longPressTime (touch time, ms) calls onLongPress, a shorter one or
+        /// a click from a game controller calls onPress; both run on the given context. The owner
+        /// is the object that keeps the button.
+        /// </summary>
+        public static void AddBtnPressHandlers(this Evtero.SceneV2.Widgets.AbstractButton btn, long longPressTime, Action onLongPress, Action onPress, System.Threading.SynchronizationContext context, object owner)
+        {
+            bool isLongPress = false;
+            btn.Up += (button, touch, upTouch) =>
+            {
+                isLongPress = upTouch.Time - touch.Time >= longPressTime;
+                if (isLongPress)
+                {
+                    context.Post(state => onLongPress(), owner);
+                }
+            };
+            btn.Clicked += () =>
+            {
+                if (isLongPress)
+                {
+                    isLongPress = false;
+                    return;
+                }
+                context.Post(state => onPress(), owner);
+            };
         }
 
         public static void RemoveGameControlHandler(Evtero.SceneV2.Widgets.AbstractButton btn, GameButton gameBtnId)
@@ -636,7 +663,7 @@ namespace Plugin
         /// Labels with fixed width and height are left alone. Otherwise clipping is turned off, and
         /// text wider than the label is scaled down to 95% of the label width.
         /// </summary>
-        public static void FixTextScale(TextSceneObject textScObj)
+        public static void FixTextScale(this TextSceneObject textScObj)
         {
             if (textScObj.TextLineRenderer.DimensionSource == DimensionSource.WidthHeight)
             {

@@ -237,7 +237,6 @@ namespace ReelsEngine
         /// </summary>
         public virtual void Start(int reelIndex, Vector2D velocity, float time)
         {
-            System.IO.File.AppendAllText("/tmp/reels11b-trace.txt", "start " + reelIndex + "\n");
             _acceleratingReels.Add(reelIndex);
             _spinningReels.Add(reelIndex);
             commandSystem.StartReel(reelIndex, CalculateVelocityInFrames(velocity), CalculateFrames(time));
@@ -256,7 +255,6 @@ namespace ReelsEngine
         /// </summary>
         public virtual void Stop(int reelIndex, IEnumerable<int> winTapes)
         {
-            System.IO.File.AppendAllText("/tmp/reels11b-trace.txt", "stop " + reelIndex + "\n");
             iconEnumerator.SetWinTapes(reelIndex, winTapes);
             commandSystem.StopReel(reelIndex);
         }
@@ -307,19 +305,6 @@ namespace ReelsEngine
             return InternalConfig.SlotPosition + position + InternalConfig.SymbolSize / 2;
         }
 
-        /// <summary>
-        /// Shows another icon on the stopped entity, when it shows the one given.
-        /// </summary>
-        public void SubstituteEntity(int reelIndex, int lineIndex, int drawIndex, int newDrawIndex)
-        {
-            var entity = GetStopedEntity(reelIndex, lineIndex);
-            var index = engine.GetComponentIndex(ComponentNames.DrawableIndex);
-            if (entity.Get<int>(index) == drawIndex)
-            {
-                entity.Set(index, newDrawIndex);
-            }
-        }
-
         public void SetVisible(Entity entity, bool visible)
         {
             commandSystem.SetVisible(entity, visible);
@@ -360,7 +345,6 @@ namespace ReelsEngine
 
         protected void OnReelAccelerated(int reel)
         {
-            System.IO.File.AppendAllText("/tmp/reels11b-trace.txt", "accelerated " + reel + "\n");
             if (ReelAccelerated != null)
             {
                 ReelAccelerated(reel);

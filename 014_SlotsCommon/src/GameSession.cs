@@ -15,6 +15,7 @@ namespace Slots.Common
     public class GameSession : IGameSession
     {
         private readonly IDeviceInfo _deviceInfo;
+        private UserInfo _userInfo;
 
         public GameSession(IDeviceInfo deviceInfo)
         {
@@ -51,7 +52,22 @@ namespace Slots.Common
         public UserStatus UserStatus { get; private set; }
         public ExperienceController ExperienceController { get; private set; }
 
-        public UserInfo UserInfo { get; set; }
+        /// <summary>
+        /// Setting it also takes the end of the user's XP multiplier (double XP), if any.
+        /// </summary>
+        public UserInfo UserInfo
+        {
+            get { return _userInfo; }
+            set
+            {
+                _userInfo = value;
+                var xpMultiplier = value != null ? value.GetFeature<XPMultiplier>() : null;
+                if (xpMultiplier != null)
+                {
+                    DoubleXpEndTime = DateTime.Now.AddMilliseconds(xpMultiplier.timeToEnd);
+                }
+            }
+        }
         public UserBonusesResponse UserBonusInfo { get; set; }
         public DailyBonusInfoResponse DailyBonusInfo { get; set; }
         public GetGamesInfoResponse GamesInfo { get; set; }
@@ -60,6 +76,14 @@ namespace Slots.Common
 
         public bool DoubleXpFree { get; set; }
         public DateTime DoubleXpEndTime { get; set; }
+
+        /// <summary>
+        /// 2 while double XP runs (free or bought), else 1.
+        /// </summary>
+        public double XpMultiplierValue
+        {
+            get { return DoubleXpFree || DoubleXpEndTime > DateTime.Now ? 2 : 1; }
+        }
         public DateTime PersonalOfferEndTime { get; set; }
         public int CountMaxBetInfoDisplayed { get; set; }
         public string CheatValue { get; set; }

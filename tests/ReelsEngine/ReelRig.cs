@@ -55,10 +55,8 @@ namespace ReelsEngineTests
 
         public void Frame()
         {
-            System.IO.File.AppendAllText("/tmp/reels11b-trace.txt", "frame " + _frame + "\n");
             var elapsed = TimeSpan.FromMilliseconds(1000.0 / 60);
             Pulse.Pulsate(++_frame, (float)elapsed.TotalMilliseconds);
-            System.IO.File.AppendAllText("/tmp/reels11b-trace.txt", "pulsed\n");
             Engine.Update(new GameTime(TimeSpan.FromTicks(elapsed.Ticks * _frame), elapsed));
         }
     }

@@ -172,7 +172,7 @@ namespace BrivaRix.Android.Activities
             }
 
             Process.GetCurrentProcess().Kill();
-            Environment.Exit(10);
+            System.Environment.Exit(10);
         }
 
         protected override void OnStop()

@@ -161,16 +161,16 @@ namespace BrivaRix.Android.Notifications
             String title;
             if (bundle.ContainsKey("push_title"))
             {
-                Log.Debug("Slots", "Setting push message title from intent 'push_title' value");
+                global::Android.Util.Log.Debug("Slots", "Setting push message title from intent 'push_title' value");
                 title = bundle.GetString("push_title");
             }
             else
             {
-                Log.Debug("Slots", "Setting push message title from app title.");
+                global::Android.Util.Log.Debug("Slots", "Setting push message title from app title.");
 
                 // The app name is the fallback when the push carries no title.
                 var defaultTitle = context.GetString(Resource.String.AppName);
-                Log.Debug("Slots", string.Format("Value from 'R.string.app_name' is '{0}'", defaultTitle));
+                global::Android.Util.Log.Debug("Slots", string.Format("Value from 'R.string.app_name' is '{0}'", defaultTitle));
 
                 title = defaultTitle;
             }

@@ -67,7 +67,7 @@ namespace BrivaRix.Android.Notifications
             Utils.Log("GCM: has message ? " + isRich);
 
             // Argument order: alert is passed as tickerText and description as description.
-            SendNotification(context, messageId, title, description, alert, sound, intentToSend);
+            SendNotification(context, messageId, title, alert, description, sound, intentToSend);
         }
 
         [SuppressMessage("Microsoft.Security", "CA2000:DisposeObjectsBeforeLosingScope", Justification = "Android")]

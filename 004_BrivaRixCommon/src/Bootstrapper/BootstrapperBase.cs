@@ -1,3 +1,8 @@
+using System;
+using System.Net.Http;
+using ApiCommunication.API.Infra;
+using ApiCommunication.API.Infra.Conveyor;
+using ApiCommunication.Http;
 using Autofac;
 using BrivaRix.Common.Bonuses;
 using BrivaRix.Common.BootstrapperModules;
@@ -40,6 +45,18 @@ using Slots.Common;
 using Slots.Common.Config;
 using Slots.Common.DeviceInfo;
 using Slots.Common.Navigation;
+using Slots.Common.API.Model.Jackpot;
+using Slots.Common.Authentication;
+using Slots.Common.Authentication.Flow;
+using Slots.Common.Cache;
+using Slots.Common.Events.Jackpot;
+using Slots.Common.Lobby;
+using Slots.Common.Lobby.Model.Bonus;
+using Slots.Common.Lobby.Model.Contests.Response;
+using Slots.Common.Network;
+using Slots.Common.Plugin;
+using Core.Http;
+using Core.Network;
 using XLog;
 
 namespace BrivaRix.Common.Bootstrapper
@@ -135,6 +152,7 @@ namespace BrivaRix.Common.Bootstrapper
             builder.RegisterType<DebugDisplay>().As<IDebugDisplay>().SingleInstance();
             builder.RegisterType<PauseResumeController>().SingleInstance();
             builder.RegisterType<DeviceSpaceController>().SingleInstance();
+            builder.RegisterType<DeviceSpaceChecker>().SingleInstance();
             builder.Register(c => new StageFactory(EventAggregator, Container)).As<IStageFactory>().As<StageFactory>().SingleInstance();
             builder.RegisterType<StageManager>().As<IStageManager>().OnActivated(e => SubscribeToEvents(e.Instance)).SingleInstance();
             builder.RegisterType<SpecialAssetsSwitcher>().SingleInstance();
@@ -163,7 +181,7 @@ namespace BrivaRix.Common.Bootstrapper
             builder.RegisterType<SocialNetworkRewardController>().SingleInstance();
             builder.RegisterType<LeaderboardManager>().SingleInstance();
             builder.RegisterType<MgapChecker>().SingleInstance();
-            builder.RegisterType<UserAvatarLoader>().SingleInstance();
+            builder.RegisterType<UserAvatarLoader>().AsSelf().As<IUserAvatarLoader>().SingleInstance();
             builder.RegisterType<PaymentPagesManager>().SingleInstance();
             builder.RegisterType<TooltipController>().SingleInstance();
             builder.RegisterType<FullScreenController>().SingleInstance();
@@ -171,6 +189,9 @@ namespace BrivaRix.Common.Bootstrapper
             builder.RegisterType<JackpotTopPanelController>().SingleInstance();
             builder.RegisterType<JackpotMiniGameController>().SingleInstance();
             builder.RegisterType<DepositBoxController>().SingleInstance();
+            builder.RegisterType<BasePaymentPageProvider>().SingleInstance();
+            builder.RegisterType<BasePaymentSystem>().SingleInstance();
+            builder.RegisterType<PaymentAbstractFactory>().SingleInstance();
             builder.RegisterType<PaymentFacade>().As<IPaymentFacade>().SingleInstance();
             builder.Register(c => c.Resolve<ScreenFactory>().TopPanel()).SingleInstance();
             builder.RegisterType<InAppMessageHandler>();
@@ -206,7 +227,28 @@ namespace BrivaRix.Common.Bootstrapper
             builder.RegisterType<DepositBoxSubStage>();
             builder.RegisterType<DepositBoxVideoSubStage>();
 
+            // The services that talk to the game's server.
+            builder.Register(c => new RequestConveyor(new ApiRequestManager(new DtoFormatter(), c.Resolve<HttpService>(), c.Resolve<IUriResolver>())) { Steps = new IRequestConveyorStep[] { new RepeatRequestConveyorStep(c.Resolve<IClientHttpSettings>(), c.Resolve<INetworkStatusMonitor>()) } }).As<IRequestConveyor>().SingleInstance();
+            builder.RegisterType<GlobalClientSettings>().As<GlobalClientSettings>().As<IClientHttpSettings>().SingleInstance();
+            builder.RegisterType<MaintenanceChecker>().SingleInstance();
+            builder.RegisterType<GameService>().SingleInstance();
+            builder.RegisterType<LobbyService>().As<LobbyService>().As<ILobbyService>().SingleInstance();
+            builder.RegisterType<BonusService>().As<BonusService>().As<IBonusService>().SingleInstance();
+            builder.RegisterType<ContestService>().SingleInstance();
+            builder.RegisterType<UserService>().SingleInstance();
+            builder.RegisterType<AuthenticationFlowFacade>().SingleInstance();
+            builder.RegisterType<JackpotApi>().As<JackpotApi>().As<IJackpotMinigameApi>().SingleInstance();
+            builder.RegisterType<CacheManager>().SingleInstance();
+
             HttpModule.Load(builder);
+            // HttpService takes the client factory by this name: the module's last HttpClient, which
+            // traces when a debugger is attached.
+            builder.Register(c =>
+                {
+                    var context = c.Resolve<IComponentContext>();
+                    return new Func<HttpClient>(() => context.Resolve<HttpClient>());
+                })
+                .Named<Func<HttpClient>>("WithDebugTraceHandler");
             SocialNetworkModule.Register(builder);
         }
     }

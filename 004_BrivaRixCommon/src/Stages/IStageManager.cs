@@ -14,14 +14,9 @@ using Slots.Common.Analytics.EventStreaming;
 using Slots.Common.Helpers;
 using Slots.Common.Lobby.Model;
 using Slots.Common.Lobby.Model.Bonus;
-using Slots.Common.Lobby.Model.IncomingMessages;
-using Slots.Common.Lobby.Model.Players;
-using Slots.Common.Lobby.Requests.Option;
 using Slots.Common.Network.ApiRequests;
-using Slots.Common.Network.ApiRequests.Extensions;
 using Slots.Common.Payments;
 using Slots.Common.Plugin;
-using Slots.Common.Utility;
 
 using System.Net.Http;
 using System.Threading.Tasks;

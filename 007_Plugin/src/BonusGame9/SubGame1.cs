@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ValvoRix.Infrastructure.Helpers;
-using ValvoRix.Infrastructure.Model.Request;
 using ValvoRix.Infrastructure.Sound;
 using ValvoRix.Infrastructure.State;
 using Evtero;

@@ -8,11 +8,11 @@ using Index = Evtero.Entities.Index;
 using Evtero.Scene;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
-using ReelsEngine.BaseGame.ActionPlans;
+using static ReelsEngine.BaseGame.ActionPlans;
+using Line = ReelsEngine.BaseGame.ReelNetAPI.Line;
 using ReelsEngine.BaseGame.Config;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.Components;
-using ReelsEngine.Entities.Components;
 using ReelsEngine.Lines;
 using ReelsEngine.ReelsSceneObjects;
 using Color = Evtero.Color;
@@ -111,7 +111,7 @@ namespace Plugin.Common
 
                 // Lines are cleared before the looping spin sound starts, then all reels start
                 // together, each with its own offset.
-                return new SequenceAction(Line.ClearLines(lineRenderer), Sounds.PlayLooping(sounds.GetStartSpinSound()),
+                return new SequenceAction(ActionPlans.Line.ClearLines(lineRenderer), Sounds.PlayLooping(sounds.GetStartSpinSound()),
                     new ParallelAction(entityActions));
             }
 
@@ -296,12 +296,12 @@ namespace Plugin.Common
                             delay = ignore.Duration;
                         }
 
-                        animationActions.Add(Line.StartAnimationOnIcon(engine, i, path, _bangAnimName));
+                        animationActions.Add(ActionPlans.Line.StartAnimationOnIcon(engine, i, path, _bangAnimName));
                         animationActions.Add(new EmptyAction() {Duration = delay});
                         // Taken before the animation is stopped, so HideEntity later acts on the
                         // entity standing at this cell now.
                         Entity hidenEntity = _engine.GetStopedEntity(i, path);
-                        animationActions.Add(Line.StopAnimationOnIcon(engine, i, path, _bangAnimName));
+                        animationActions.Add(ActionPlans.Line.StopAnimationOnIcon(engine, i, path, _bangAnimName));
                         animationActions.Add(new FuncAction(() =>
                         {
                             _engine.HideEntity(hidenEntity);
@@ -414,18 +414,18 @@ namespace Plugin.Common
                 AnimationLinesData animationData, FastString animation, float blinkDuration, int blinkIterations, IReelSoundModel sounds)
             {
                 const float iterationsDelay = 0f;
-                AbstractIntervalAction blink = Line.Blink(lineRenderer, blinkDuration, blinkIterations);
+                AbstractIntervalAction blink = ActionPlans.Line.Blink(lineRenderer, blinkDuration, blinkIterations);
 
                 List<AbstractIntervalAction> animationActions = new List<AbstractIntervalAction>();
                 // Only the first batch is drawn; when it has no lines, no blink or win sound plays
                 // at all.
                 if (animationData[0].LinesBatch.Count > 0)
                 {
-                    animationActions.Add(Line.AddLinesToDraw(renderer, animationData[0].LinesBatch));
+                    animationActions.Add(ActionPlans.Line.AddLinesToDraw(renderer, animationData[0].LinesBatch));
                     animationActions.Add(iterationsDelay > 0
                         ? new TimedAction(blink, iterationsDelay)
                         : blink);
-                    animationActions.Add(Line.ClearLines(renderer));
+                    animationActions.Add(ActionPlans.Line.ClearLines(renderer));
                 }
 
                 if (animationActions.Count > 0)
@@ -564,7 +564,7 @@ namespace Plugin.Common
                 }
 
                 totalActions.Add(new ParallelAction(
-                    Line.StartLineAnimations(engine, lineRenderer, allLinesData, animationName, config.BlinkDuration,
+                    ActionPlans.Line.StartLineAnimations(engine, lineRenderer, allLinesData, animationName, config.BlinkDuration,
                         config.BlinkIterations, WildIcons, WildEnumerator, viewReels, wildActivator),
                     Sounds.StartLineSound(engine, allLinesData, animationName, config.BlinkDuration,
                         config.BlinkIterations, sounds, WildIcons, WildEnumerator, viewReels, wildActivator)));
@@ -719,7 +719,7 @@ namespace Plugin.Common
                     resultActions.Add(Sounds.Stop(sounds.GetStartSpinSound()));
                     resultActions.Add(new ParallelAction(wildAnimationActions));
                     resultActions.Add(new ParallelAction(
-                        Line.StartLineAnimations(engine, lineRenderer, newAllLinesData, animationName,
+                        ActionPlans.Line.StartLineAnimations(engine, lineRenderer, newAllLinesData, animationName,
                             config.BlinkDuration, config.BlinkIterations, WildIcons, WildEnumerator, viewReels,
                             wildActivator), Sounds.StartLineSound(engine, newAllLinesData, animationName,
                             config.BlinkDuration,

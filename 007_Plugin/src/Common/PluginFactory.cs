@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using ReelsEngine.Common;
-using ReelsEngine.Common.MiniGame2;
+using BrivaRix.Common;
 using Plugin.MiniGame;
 using Slots.Common;
 using Slots.Common.DeviceInfo;
 using Slots.Common.Lobby.Model.Games;
 using Slots.Common.Plugin;
-using Slots.Common.Plugin.GameEvent;
 
 namespace Plugin.Common
 {

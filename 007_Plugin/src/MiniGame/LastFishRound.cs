@@ -19,7 +19,6 @@ namespace Plugin.MiniGame
     using ValvoRix.Infrastructure.Sound;
     using Evtero.SceneV2;
     using Evtero.SceneV2.Resource;
-    using StartParams = StartParams;
 
     /// <summary>
     /// Final picking round: a light sweeps from the last picked item to the new pick while a hole

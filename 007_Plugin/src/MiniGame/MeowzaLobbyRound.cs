@@ -21,7 +21,7 @@ namespace Plugin.MiniGame
         {
         }
 
-        public override void Create(IContentManager contentManager, BonusLevelResponse response, ValvoRix.Infrastructure.Sound.ISoundManager soundManager, MiniGamePlugin.StartParams startParams)
+        public override void Create(IContentManager contentManager, BonusLevelResponse response, ValvoRix.Infrastructure.Sound.ISoundManager soundManager, StartParams startParams)
         {
             base.Create(contentManager, response, soundManager, startParams);
             fakeAnim = Scene.FindById<SceneObject>("fakeAnim");

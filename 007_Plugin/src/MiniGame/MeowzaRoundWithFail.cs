@@ -48,7 +48,7 @@ namespace Plugin.MiniGame
         {
         }
 
-        public override void Create(IContentManager contentManager, BonusLevelResponse response, ValvoRix.Infrastructure.Sound.ISoundManager soundManager, MiniGamePlugin.StartParams startParams)
+        public override void Create(IContentManager contentManager, BonusLevelResponse response, ValvoRix.Infrastructure.Sound.ISoundManager soundManager, StartParams startParams)
         {
             base.Create(contentManager, response, soundManager, startParams);
             // failCount must be set before any lose animation, because it selects the target
@@ -58,7 +58,7 @@ namespace Plugin.MiniGame
             mouse = Scene.FindById<SceneObject>(MouseObjectName);
         }
 
-        private void SetCorrectFailState(BonusLevelResponse response, MiniGamePlugin.StartParams startParams)
+        private void SetCorrectFailState(BonusLevelResponse response, StartParams startParams)
         {
             // Without a valid icon for the selection, failCount stays 0 and the fails display is
             // left unchanged.

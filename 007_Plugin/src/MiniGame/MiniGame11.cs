@@ -11,7 +11,6 @@ using Evtero.Scene.Widgets;
 using Slots.Common;
 using Slots.Common.Plugin;	
 using Slots.Common.Plugin.Model;
-using Slots.Common.Plugin.HiLow;
 using MinigameEngine;
 
 

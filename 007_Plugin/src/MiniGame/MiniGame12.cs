@@ -8,9 +8,7 @@ namespace Plugin.MiniGame
     using System.IO;
     using System.Linq;
     using BrivaRix;
-    using BrivaRix.Common.Plugin;
     using ValvoRix.Infrastructure.Helpers;
-    using Helpers;
     using Evtero;
     using Evtero.Actions;
     using Evtero.Content;

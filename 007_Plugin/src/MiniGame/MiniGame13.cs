@@ -12,6 +12,7 @@ using Slots.Common;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;
 using ReelsEngine.Android.Collections;
+using SmartMiniGameV2 = Plugin.Common.Minigame.SmartMiniGameV2;
 
 namespace Plugin.MiniGame
 {

@@ -1,9 +1,5 @@
 using System;
-using ValvoRix.Infrastructure.Events;
-using ValvoRix.Infrastructure.Extension;
 using Slots.Common.Plugin.Model;
-using ValvoRix.Infrastructure.Plugin.Model.Response;
-using ValvoRix.Infrastructure.ServerCore.Model;
 using ValvoRix.Infrastructure.Sound;
 using Evtero;
 using Evtero.Actions;

@@ -15,7 +15,6 @@ using System.Collections.Generic;
 
 using System;
 using Slots.Common.Utils;
-using MinigameEngine.Infrastructure.Services;
 using System.Linq;
 using ValvoRix.Infrastructure.Helpers;
 

@@ -14,12 +14,10 @@ using ValvoRix.Infrastructure.Helpers;
 using ValvoRix.Infrastructure.Sound;
 using Plugin.Common.Minigame.SmartMiniGameV2;
 using Plugin.Loading;
-using Plugin.Vo.MiniGame;
 using SMEditor.App.AutoGenerate;
 using Slots.Common;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;
-using Slots.Common.Plugin.Support;
 using StringFormater = Plugin.Common.StringFormater;
 
 namespace Plugin.MiniGame {

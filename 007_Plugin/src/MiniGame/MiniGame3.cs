@@ -7,12 +7,8 @@ using Evtero.Content;
 using System.Collections.Generic;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;
-using Evtero.Net.Data;
 using Slots.Common;
 using System;
-using Slots.Common.Managed;
-using Slots.Common.Data;
-using Evtero.Video.Manager;
 using Plugin.Common;
 
 namespace Plugin.MiniGame

@@ -3,7 +3,6 @@ namespace Plugin.MiniGame
 	using Evtero.Content;
 
 	using Plugin.Common.Minigame.SmartMiniGameV2;
-	using Plugin.Common.Minigame.SmartMiniGameV2.FruitsForGold;
 	using Plugin.Loading;
 
 	using Slots.Common;

@@ -34,7 +34,7 @@ namespace Plugin.MiniGame
         private BonusLevelResponse storedResponse;
         private MonosyneEngine engine;
 
-        public MiniGame33(GameService gameService, MiniGamePlugin.StartParams startParams)
+        public MiniGame33(GameService gameService, StartParams startParams)
             : base(1, 33, gameService, startParams)
         {
         }

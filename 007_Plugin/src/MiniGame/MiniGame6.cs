@@ -6,12 +6,10 @@ using Evtero.Video;
 using Evtero.Audio;
 using Evtero.Scene.Resource;
 using Evtero.Actions;
-using Evtero.Graphics.Effects;
 using System;
 using ValvoRix.Infrastructure.Helpers;
 using Slots.Common;
 using Evtero.Content;
-using Evtero.Audio.Resource;
 using Plugin.Common;
 
 namespace Plugin.MiniGame

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BrivaRix.Common;
 using Evtero;
 using Evtero.Actions;
 using Evtero.Graphics;

@@ -7,7 +7,6 @@ using Evtero.Scene.Resource;
 using Slots.Common;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;
-using Slots.Common.Plugin.Requests;
 using Plugin.BonusGame8;
 
 namespace Plugin.MiniGame

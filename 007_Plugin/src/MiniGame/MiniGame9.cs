@@ -11,7 +11,6 @@ using Evtero.Scene.Resource;
 using Slots.Common;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;
-using Slots.Common.Plugin.Requests;
 using Plugin.BonusGame9;
 using Slots.Common.Network.ApiRequests;
 

@@ -1,10 +1,8 @@
 using Evtero;
 using Evtero.Content;
 using ValvoRix.Infrastructure.Sound;
-using ValvoRix.Util.Xml;
 using Plugin.Common.Minigame.SmartMiniGameV2;
 using Plugin.Loading;
-using Slots.Common.GameController;
 using Slots.Common.Plugin.Model;
 
 namespace Plugin.MiniGame

@@ -21,6 +21,7 @@ using Plugin.Common;
 using Plugin.Common.Minigame;
 using Slots.Common;
 using Slots.Common.Plugin.Model;
+using SmartMiniGameV2 = Plugin.Common.Minigame.SmartMiniGameV2;
 
 namespace Plugin.MiniGame
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ValvoRix.Infrastructure.Extension;
 using ValvoRix.Infrastructure.Helpers;
 using Slots.Common.Plugin.Model;
 using ValvoRix.Infrastructure.Sound;

@@ -4,16 +4,13 @@ using System.Linq;
 
 using ValvoRix.Infrastructure.Helpers;
 using ValvoRix.Infrastructure.Sound;
-using Common.Minigame.SmartMiniGame;
 using Evtero;
 using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Scene;
-using Evtero.Scene.Renderers;
 
 using Slots.Common;
 using Slots.Common.Plugin.Model;
-using Slots.Reels.ReelGames;
 using Plugin.Common.Minigame.SmartMiniGameV2;
 
 namespace Plugin.MiniGame

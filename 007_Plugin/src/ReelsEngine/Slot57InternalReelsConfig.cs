@@ -1,6 +1,5 @@
 using System;
 using Evtero;
-using Slots.Common.Components;
 
 namespace ReelsEngine
 {

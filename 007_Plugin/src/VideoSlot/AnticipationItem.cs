@@ -8,8 +8,6 @@ using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;
-using Evtero.Slots;
-using Evtero.Utils;
 using Plugin.Common.Minigame;
 using Plugin.Windows.Plugins.Plugin;
 using Slots.Common;

@@ -1,4 +1,3 @@
-using MinigameEngine.Helpers;
 using Slots.Common;
 using Slots.Common.Helpers;
 using Slots.Common.Lobby.Model.Games;

@@ -8,8 +8,6 @@ using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Graphics;
 using Evtero.Scene;
-using Evtero.Slots;
-using Evtero.Utils;
 using Evtero.Video;
 using Plugin.Windows.Plugins.Plugin;
 using Slots.Common;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using MinigameEngine.Helpers;
 using Newtonsoft.Json;
 using Slots.Common;
 using Slots.Common.Helpers;

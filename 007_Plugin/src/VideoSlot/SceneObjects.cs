@@ -5,11 +5,9 @@ using Evtero.Graphics;
 using Evtero.Content;
 using Evtero.Input;
 using Evtero.Events;
-using Evtero.Gui;
 using Evtero.States;
 using Evtero.SceneV2.Widgets;
 using Slots;
-using Slots.Flash;
 using Slots.Common;
 
 namespace Plugin.VideoSlot {

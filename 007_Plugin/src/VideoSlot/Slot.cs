@@ -1639,7 +1639,7 @@ namespace Plugin.VideoSlot
         {
             // create reel engine with passed configuration
             var engineConfig = ReelsEngineConfigManager.GetConfig(m_game, subGameId);
-            m_reelEngine = new ReelsEngine(engineConfig);
+            m_reelEngine = new NewReelsEngine.ReelsEngine(engineConfig);
             m_reelEngine.Stopped += OnSlotStopped;
             for (var i = 0; i < ReelsCount; ++i)
             {
@@ -2269,7 +2269,7 @@ namespace Plugin.VideoSlot
 
         #endregion // sound
 
-        protected ReelsEngine m_reelEngine;
+        protected NewReelsEngine.ReelsEngine m_reelEngine;
 
         private AbstractIntervalAction m_linesAnimation;
 

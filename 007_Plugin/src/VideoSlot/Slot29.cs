@@ -5,7 +5,6 @@ using Evtero.Content;
 using Evtero.Scene;
 using Evtero.Video;
 using Plugin.Common;
-using ReelsEngine.Plugin;
 using Slots.Common;
 using Slots.Common.Plugin.Model;
 using Size = Evtero.Size;

@@ -2,7 +2,6 @@ namespace Plugin.VideoSlot
 {
     using System;
     using System.Collections.Generic;
-    using MinigameEngine.Helpers;
     using Evtero;
     using Evtero.Actions;
     using Evtero.Content;

@@ -1,7 +1,6 @@
 namespace Plugin.VideoSlot
 {
     using Evtero.Content;
-    using Plugin.VideoSlot.Helpers;
     using Slots.Common;
     using Evtero.Scene;
     using Slots.Common.Plugin.Model;

@@ -3,7 +3,6 @@ namespace Plugin.VideoSlot
     using Evtero.Content;
     using Slots.Common;
     using Evtero.Scene;
-    using Slots.Common.Plugin.Configuration;
     
     /// <summary>
     /// Slot variant with an extra free-spins background sprite shown only during free spins.

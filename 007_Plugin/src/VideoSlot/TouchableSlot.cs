@@ -5,7 +5,6 @@ using Evtero;
 using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Graphics;
-using Evtero.Graphics.Particles;
 using Evtero.Input;
 using Evtero.Scene;
 using Evtero.Scene.Resource;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using ValvoRix.Infrastructure.MiniGames;
 using ValvoRix.Infrastructure.Sound;
 using ValvoRix.Infrastructure.State;
 using Plugin.Backup;
@@ -70,7 +69,7 @@ namespace Plugin.VideoSlot
 
         #endregion
 
-        public VideoSlot10(Slots.Common.Plugin.GameService gameService, DeviceInfo.UserSettings userSettings,
+        public VideoSlot10(Slots.Common.Plugin.GameService gameService, Slots.Common.DeviceInfo.UserSettings userSettings,
             GameSession gameSession) : base(10, gameService, userSettings, gameSession, false)
         {
         }

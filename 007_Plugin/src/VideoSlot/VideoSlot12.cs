@@ -27,7 +27,7 @@ namespace Plugin.VideoSlot
         private int m_spinLoopedSoundCounter;
         private int m_spinSoundCounter;
 
-        public VideoSlot12(GameService gameService, DeviceInfo.UserSettings userSettings,
+        public VideoSlot12(GameService gameService, Slots.Common.DeviceInfo.UserSettings userSettings,
             GameSession gameSession) : base(12, gameService, userSettings, gameSession, false)
         {
         }

@@ -34,7 +34,7 @@ namespace Plugin.VideoSlot
         private bool m_freeSpinsRunning;
         #endregion
 
-        public VideoSlot14(GameService gameService, DeviceInfo.UserSettings userSettings, GameSession gameSession)
+        public VideoSlot14(GameService gameService, Slots.Common.DeviceInfo.UserSettings userSettings, GameSession gameSession)
             : base(14, gameService, userSettings, gameSession, false)
         {
 

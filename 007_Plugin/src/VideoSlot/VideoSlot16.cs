@@ -9,7 +9,7 @@ namespace Plugin.VideoSlot
 {
     public class VideoSlot16 : VideoSlotWithDoubleGame
     {
-        public VideoSlot16(GameService gameService, DeviceInfo.UserSettings userSettings, GameSession gameSession)
+        public VideoSlot16(GameService gameService, Slots.Common.DeviceInfo.UserSettings userSettings, GameSession gameSession)
             : base(16, gameService, userSettings, gameSession, false)
         {
         }

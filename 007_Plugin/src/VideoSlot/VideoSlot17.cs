@@ -11,7 +11,7 @@ namespace Plugin.VideoSlot
     /// </summary>
     public class VideoSlot17 : VideoSlotPlugin
     {
-        public VideoSlot17(GameService gameService, DeviceInfo.UserSettings userSettings, GameSession gameSession)
+        public VideoSlot17(GameService gameService, Slots.Common.DeviceInfo.UserSettings userSettings, GameSession gameSession)
             : base(17, gameService, userSettings, gameSession, false)
         {
         }

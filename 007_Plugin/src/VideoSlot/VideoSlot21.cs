@@ -1,6 +1,5 @@
 namespace Plugin.VideoSlot
 {
-    using ValvoRix.Infrastructure.MiniGame;
     using Evtero;
     using Evtero.Audio;
     using Evtero.AudioPlayers;
@@ -9,7 +8,6 @@ namespace Plugin.VideoSlot
     using Evtero.Scene;
     using Plugin.Common;
     using Plugin.Common.Slot.Events;
-    using Plugin.Windows.Plugins.Model;
     using Slots.Common;
     using Slots.Common.Events;
     using Slots.Common.Plugin;

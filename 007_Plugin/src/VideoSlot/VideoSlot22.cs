@@ -10,7 +10,6 @@ namespace Plugin.VideoSlot
     using Slots.Common;
     using Slots.Common.Plugin;
     using Slots.Common.Plugin.Model;
-    using Slots.Common.Sound;
     using System;
 
     /// <summary>

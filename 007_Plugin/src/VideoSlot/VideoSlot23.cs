@@ -7,7 +7,6 @@ namespace Plugin.VideoSlot
     using Evtero.Scene;
     using Plugin.Common;
     using Slots.Common;
-    using Slots.Common.Sound;
     using System;
 
     /// <summary>

@@ -9,7 +9,6 @@ namespace Plugin.VideoSlot
     using Plugin.Common.Slot.Events;
     using Slots.Common;
     using Slots.Common.Events;
-    using Slots.Common.Localization;
     using Slots.Common.Plugin;
     using Slots.Common.Plugin.Model;
 

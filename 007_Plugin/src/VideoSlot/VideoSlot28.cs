@@ -8,7 +8,6 @@ namespace Plugin.VideoSlot
     using Plugin.Common;
     using Slots.Common;
     using Slots.Common.Plugin;
-    using Slots.Common.Sound;
 
     /// <summary>
     /// Slot machine 28. Shows the free-spin intro even when free spins come without a scatter.

@@ -1,6 +1,5 @@
 namespace Plugin.VideoSlot
 {
-    using ValvoRix.Infrastructure.Localization;
     using ValvoRix.Infrastructure.Sound;
     using ValvoRix.Infrastructure.State;
     using Evtero.AudioPlayers;
@@ -8,7 +7,6 @@ namespace Plugin.VideoSlot
     using Evtero.Events;
     using Slots.Common;
     using Slots.Common.Plugin;
-    using Slots.Common.Sound;
     using System;
 
     /// <summary>

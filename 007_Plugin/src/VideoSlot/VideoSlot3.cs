@@ -3,7 +3,6 @@ using Evtero.Scene;
 using Plugin.Common;
 using Plugin.Common.VideoSlot;
 using Slots.Common;
-using Slots.Common.Network.Services;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;
 using System;

@@ -2,7 +2,6 @@ using Evtero.Scene;
 using Slots.Common;
 using Slots.Common.DeviceInfo;
 using Slots.Common.Network.ApiRequests;
-using Slots.Common.Network.Services;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;
 using Slots.Common.Utils;

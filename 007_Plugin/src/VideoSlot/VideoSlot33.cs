@@ -3,7 +3,6 @@ using Evtero.Input;
 using Slots.Common;
 using Slots.Common.DeviceInfo;
 using Slots.Common.Network.ApiRequests;
-using Slots.Common.Network.Services;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;
 using System.Collections.Generic;

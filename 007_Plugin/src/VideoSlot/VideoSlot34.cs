@@ -1,5 +1,4 @@
 using Slots.Common;
-using Slots.Common.Network.Services;
 using Slots.Common.Plugin;
 using Slots.Common.Utils;
 using System.Linq;

@@ -2,7 +2,6 @@ using Evtero.Scene;
 using Evtero.Scene.Resource;
 using Slots.Common;
 using Slots.Common.Network.ApiRequests;
-using Slots.Common.Network.Services;
 using Slots.Common.Plugin;
 using Evtero.Scene.Widgets;
 

@@ -1,6 +1,5 @@
 using Slots.Common;
 using Slots.Common.DeviceInfo;
-using Slots.Common.Network.Services;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;
 

@@ -3,7 +3,6 @@ using Evtero.Scene;
 using Plugin.Common;
 using Slots.Common;
 using Slots.Common.DeviceInfo;
-using Slots.Common.Network.Services;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;
 using Slots.Common.Utils;

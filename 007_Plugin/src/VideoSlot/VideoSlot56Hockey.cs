@@ -6,10 +6,8 @@ using Evtero.Scene;
 using Plugin.Common;
 using Slots.Common;
 using Slots.Common.Network.ApiRequests;
-using Slots.Common.Network.Services;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;
-using SlotUI.Base;
 using Slots.Common.Utils;
 
 namespace Plugin.VideoSlot

@@ -56,7 +56,7 @@ namespace Plugin.VideoSlot {
         private Animation m_animDoubleWinAppear;
         private Animation m_animDisappear;
 
-        public VideoSlot7(GameService gameService, DeviceInfo.UserSettings userSettings, GameSession gameSession)
+        public VideoSlot7(GameService gameService, Slots.Common.DeviceInfo.UserSettings userSettings, GameSession gameSession)
             : base(7, gameService, userSettings, gameSession, false) { }
 
         public override void Create(SlotsGame game, IContentManager commonContentManager)

@@ -1,7 +1,5 @@
-using ValvoRix.Windows.ControlLibrary.Slot;
 using Evtero;
 using Evtero.Actions;
-using Evtero.Android.Logging;
 using Evtero.Scene;
 using Evtero.Scene.Resource;
 using Slots.Common;

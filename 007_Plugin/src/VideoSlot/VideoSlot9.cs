@@ -1,11 +1,8 @@
 using ValvoRix.Infrastructure.Sound;
 using ValvoRix.Infrastructure.State;
-using ValvoRix.Windows.ControlLibrary.Slot;
 using Evtero;
 using Evtero.Actions;
-using Evtero.Android.Logging;
 using Evtero.Scene;
-using Evtero.Scene.Components;
 using Evtero.Scene.Resource;
 using Slots.Common;
 using Slots.Common.DeviceInfo;

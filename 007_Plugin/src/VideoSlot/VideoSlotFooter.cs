@@ -2,22 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using Evtero;
-using Evtero.Chess;
 using Evtero.Content;
 using Evtero.Events;
 using Evtero.Graphics;
-using Evtero.Resource;
 using Evtero.Scene;
 using Evtero.SceneV2;
 using Evtero.SceneV2.Resource;
 using Evtero.SceneV2.Widgets;
-using Evtero.UserInterface;
 using Plugin.Common;
 using Plugin.Common.Slot.Footer;
 using Plugin.Common.Slot.Footer.SpinButtons;
 using Plugin.GameControls;
 using Slots.Common;
-using Slots.Common.Reconnection.Strategies.ClientInputData;
 
 namespace Plugin.VideoSlot
 {

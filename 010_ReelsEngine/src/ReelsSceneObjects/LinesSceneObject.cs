@@ -8,7 +8,8 @@ using ReelsEngine.Lines;
 namespace ReelsEngine.ReelsSceneObjects
 {
     /// <summary>
-    /// Holds the win lines to draw with the line texture.
+    /// Holds the win lines to draw with the line texture. Drawing polylines is the graphics
+    /// device's part, which has no renderer here, so this object only keeps the lines.
     /// </summary>
     public class LinesSceneObject : SceneObject, IReelsLinesObject
     {

@@ -65,7 +65,6 @@ namespace ReelsEngine.Systems
                 // needed to run the rest of its slot plus one whole reel while slowing down.
                 if (_integratedTime[reel] <= 0)
                 {
-                    System.IO.File.AppendAllText("/tmp/reels11b-trace.txt", "calc " + reel + " v " + info.Velocity.Y + " p " + info.Position.Y + "\n");
                     var inSlot = info.Position.Y - (float)Math.Floor(info.Position.Y / symbolHeight) * symbolHeight + info.Offset.Y;
                     var distance = _config.SlotSize.Y + symbolHeight - direction * inSlot;
                     var deltaTime = distance / Math.Abs(info.Velocity.Y);

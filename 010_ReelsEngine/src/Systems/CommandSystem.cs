@@ -65,9 +65,7 @@ namespace ReelsEngine.Systems
         {
             while (_commands.Count > 0)
             {
-                System.IO.File.AppendAllText("/tmp/reels11b-trace.txt", "cmd\n");
                 _commands.Dequeue()();
-                System.IO.File.AppendAllText("/tmp/reels11b-trace.txt", "cmd done\n");
             }
         }
     }

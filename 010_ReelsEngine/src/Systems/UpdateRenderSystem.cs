@@ -8,8 +8,9 @@ using Index = Evtero.Entities.Index;
 namespace ReelsEngine.Systems
 {
     /// <summary>
-    /// Rebuilds the icon draw lists every frame: visible entities playing an animation go to the
-    /// animated icons object, the rest to the still one.
+    /// Rebuilds the icon draw lists every frame from the entities with an icon and a position:
+    /// visible ones playing an animation go to the animated icons object, the rest to the still
+    /// one.
     /// </summary>
     public class UpdateRenderSystem : AbstractSystem
     {
@@ -38,7 +39,7 @@ namespace ReelsEngine.Systems
             animationIndex = entitiesEngine.GetComponentIndex(ComponentNames.DrawAnimation);
             velocityIndex = entitiesEngine.GetComponentIndex(ComponentNames.Velocity);
             reelIndex = entitiesEngine.GetComponentIndex(ComponentNames.ReelIndex);
-            drawable = entitiesEngine.GetEntities(entitiesEngine.GetFilterByIndex(drawIndex, posIndex, visibleIndex, velocityIndex, reelIndex));
+            drawable = entitiesEngine.GetEntities(entitiesEngine.GetFilterByIndex(drawIndex, posIndex));
         }
 
         public void SetVisible(Entity entity, bool isVisible)
@@ -52,21 +53,24 @@ namespace ReelsEngine.Systems
             animIconRenderObject.DrawableIcons.Clear();
             foreach (var entity in drawable.Array)
             {
-                if (!entity.Get<bool>(visibleIndex))
+                // Entities that do not say otherwise are visible; those without a velocity rest.
+                var visible = entity.Get(visibleIndex);
+                if (visible != null && !(bool)visible)
                 {
                     continue;
                 }
                 var id = entity.Get<int>(drawIndex);
                 var position = entity.Get<Vector2D>(posIndex);
                 // Icons at rest are drawn on whole pixels.
-                if (Vector2D.Zero.Equals(entity.Get<Vector2D>(velocityIndex)))
+                var velocity = entity.Get(velocityIndex);
+                if (velocity == null || Vector2D.Zero.Equals((Vector2D)velocity))
                 {
                     position = new Vector2D((int)position.X, (int)position.Y);
                 }
                 var isAnimated = entity.Get<AbstractIntervalAction>(animationIndex) != null;
                 var iconInfo = new IconsInfo
                 {
-                    Icon = iconModel.Icon(id, isAnimated, entity.Get<int>(reelIndex)),
+                    Icon = iconModel.Icon(id, isAnimated, (int)(entity.Get(reelIndex) ?? 0)),
                     Position = position,
                     Id = id
                 };

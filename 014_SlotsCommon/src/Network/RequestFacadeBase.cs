@@ -23,7 +23,8 @@ namespace Slots.Common.Network
         public Task<T> CallAndRepeatWhileFails<T>(Func<Task<T>> task, object viewContext,
             CancellationToken cancelToken = default(CancellationToken), bool allowCancelRepeating = true,
             bool useSilentReconnect = true, bool showNetworkDialog = true, bool isOpenLoader = false,
-            bool reportError = false, bool useParametersLog = false, bool isTransactionalRequest = false)
+            bool reportError = false, bool useParametersLog = false, bool isTransactionalRequest = false,
+            bool show = false, bool overlay = false, bool isCatchable = false)
         {
             return Forward<T, T>("CallAndRepeatWhileFails", task, viewContext, cancelToken, allowCancelRepeating, useSilentReconnect);
         }

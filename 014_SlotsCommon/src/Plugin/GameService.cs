@@ -31,7 +31,7 @@ namespace Slots.Common.Plugin
         }
 
         public Task<T> SpinAsync<T>(int linesCount, int betId, int featureValue, int gameTypeId, int gameSubTypeId,
-            MultiplierData multiplier, ApiRequest.Cheat cheat = ApiRequest.Cheat.None) where T : class
+            MultiplierData multiplierData, ApiRequest.Cheat cheat = ApiRequest.Cheat.None) where T : class
         {
             return _requestManager.MakeRequest<T>(RpcAddresses.Spin, new ApiRequest.Spin
             {
@@ -40,7 +40,7 @@ namespace Slots.Common.Plugin
                 feature_value = featureValue,
                 game_type_id = gameTypeId,
                 game_sub_type_id = gameSubTypeId,
-                multiplier = multiplier,
+                multiplier = multiplierData,
                 cheat = CheatName(cheat)
             });
         }

@@ -16,6 +16,11 @@ namespace Slots.Common.Utils
             return value.ToString("#,0", CultureInfo.InvariantCulture);
         }
 
+        public static string ToCommaSeparatedString(this ulong value)
+        {
+            return value.ToString("#,0", CultureInfo.InvariantCulture);
+        }
+
         public static string ToCommaSeparatedString(this int value)
         {
             return ToCommaSeparatedString((long)value);

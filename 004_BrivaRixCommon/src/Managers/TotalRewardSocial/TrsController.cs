@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using BrivaRix.Common.FeaturesChecker;
+using BrivaRix.Common.Screens.Popups.TotalRewardSocial;
 using BrivaRix.Common.Stages;
 using Slots.Common;
 using Slots.Common.Config;
@@ -126,18 +127,26 @@ namespace BrivaRix.Common.Managers.TotalRewardSocial
         }
 
         /// <summary>
-        /// The welcome popup is shown once per device.
+        /// The first-session welcome, then in the next session the second-session one; the
+        /// benefits button opens the widget's own popup.
         /// </summary>
         public async Task RequestWelcomePopup()
         {
-            if (!IsEnabled || _storage.Get(WelcomePopupShownKey, false))
+            var shown = (PopupType)_storage.Get(WelcomePopupShownKey, (int)PopupType.None);
+            if (!IsEnabled || shown == PopupType.SecondSession)
             {
                 return;
             }
-            _storage.Put(WelcomePopupShownKey, true);
+            _storage.Put(WelcomePopupShownKey, (int)(shown == PopupType.None ? PopupType.FirstSession : PopupType.SecondSession));
 
-            var popup = await _screenFactory.TrsNewUserWelcomePopup();
-            await _stageManager.CurrentStage.Screen.ShowModal(popup);
+            TrsWelcomePopupBase popup = shown == PopupType.None
+                ? (TrsWelcomePopupBase)await _screenFactory.TotalRewardForExistingUserWelcomePopup()
+                : await _screenFactory.TotalRewardForNewUserSecondSessionWelcomePopup();
+            popup.Init(CurrentStatus, _gameSession.UserInfo != null ? _gameSession.UserInfo.userFirstName : null);
+            if (await _stageManager.CurrentStage.Screen.ShowModal(popup))
+            {
+                await OpenTrsNativePopup();
+            }
         }
 
         public int GetStatusPointsAmountForPurchase(double amount)

@@ -13,7 +13,7 @@ namespace BrivaRix.Common.Screens.Popups
 	/// <summary>
 	/// The scene is loaded through the shared content manager, not a per-popup one.
 	/// </summary>
-	[SceneResourceAttribute(@"Popups/sceneDoubleXpLevelUpFaster.object", ScreenConstructor.SharedCM)]
+	[SceneResourceAttribute(@"Popups/sceneDoubleXpLevelUpFaster.object", BrivaRix.Common.Screens.ScreenConstructor.SharedCM)]
 	public class BuyDoubleXpPopup
 		: Popup<System.Boolean>
 	{

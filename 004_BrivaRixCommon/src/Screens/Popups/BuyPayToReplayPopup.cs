@@ -10,7 +10,7 @@ using Evtero;
 
 namespace BrivaRix.Common.Screens.Popups
 {
-	[SceneResourceAttribute(@"Popups/ReplayBonusPopup/scene.object", ScreenConstructor.SharedCM)]
+	[SceneResourceAttribute(@"Popups/ReplayBonusPopup/scene.object", BrivaRix.Common.Screens.ScreenConstructor.SharedCM)]
 	public class BuyPayToReplayPopup
 		: Popup<PayToReplayPopupResult>
 	{

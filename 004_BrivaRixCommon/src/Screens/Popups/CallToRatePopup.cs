@@ -6,7 +6,7 @@ using Evtero;
 
 namespace BrivaRix.Common.Screens.Popups
 {
-	[SceneResourceAttribute(@"Popups/sceneRateUs.object", ScreenConstructor.SharedCM)]
+	[SceneResourceAttribute(@"Popups/sceneRateUs.object", BrivaRix.Common.Screens.ScreenConstructor.SharedCM)]
 	public class CallToRatePopup
 		: Popup<CallToRatePopupResult>
 	{

@@ -14,7 +14,7 @@ namespace BrivaRix.Common.Screens.Popups
 	/// <summary>
 	/// Shows collected coupon coins plus a loyalty-tier multiplier label.
 	/// </summary>
-	[SceneResourceAttribute(@"Popups/sceneCouponCollection.object", ScreenConstructor.SharedCM)]
+	[SceneResourceAttribute(@"Popups/sceneCouponCollection.object", BrivaRix.Common.Screens.ScreenConstructor.SharedCM)]
 	public class CouponCollectionPopup
 			: Popup<System.Boolean>
 	{

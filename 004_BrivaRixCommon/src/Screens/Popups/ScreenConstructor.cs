@@ -1,4 +1,4 @@
-namespace BrivaRix.Common.Screens.Popups
+namespace BrivaRix.Common.Screens
 {
     /// <summary>
     /// A bit flag set: Both is both flags combined. There is no member for zero.

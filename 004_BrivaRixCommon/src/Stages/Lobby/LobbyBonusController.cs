@@ -256,7 +256,7 @@ namespace BrivaRix.Common.Stages.Lobby
                 var popup = await _screenFactory.SessionExpiredPopup().WithCancellation(_cancellationToken);
                 // The game is reloaded only after the session-expired popup closes; the modal is
                 // not bound to the controller's token.
-                await _screen.ShowModal(popup, default(CancellationToken), transactionBlurIntensity: 0.85f);
+                await _screen.ShowModal(popup, default(CancellationToken), fade: 0.85f);
                 _stageManager.ReloadGame();
             }
             catch (OperationCanceledException)

@@ -124,7 +124,7 @@ namespace BrivaRix.Common.Stages.Lobby
                 await ((IViewContext) _lobbyScreen).WaitForIdle(CancellationToken);
                 _lobbyScreen.SctollToGames();
                 _lobbyScreen.BlinkContestButton(true);
-                await _lobbyScreen.ShowModal(popup, CancellationToken, transactionBlurIntensity: 0.2f);
+                await _lobbyScreen.ShowModal(popup, CancellationToken, fade: 0.2f);
                 // The blink is not switched off if ShowModal throws; the popup is still disposed
                 // by the using block.
                 _lobbyScreen.BlinkContestButton(false);

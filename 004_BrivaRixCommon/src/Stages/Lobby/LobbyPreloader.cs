@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Core;
-using BrivaRix.Common.Exceptions;
 using BrivaRix.Common.FeaturesChecker;
 using BrivaRix.Common.Managers.Contests;
 using BrivaRix.Common.Managers.InApp;

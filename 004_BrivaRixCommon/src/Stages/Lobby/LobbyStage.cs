@@ -22,6 +22,7 @@ using Evtero;
 using Slots.Common;
 using Slots.Common.Authentication.Flow;
 using Slots.Common.Cache;
+using Slots.Common.DeviceInfo;
 using Slots.Common.Lobby;
 using Slots.Common.Lobby.Model;
 using Slots.Common.Lobby.Model.Games;
@@ -53,6 +54,14 @@ namespace BrivaRix.Common.Stages.Lobby
         private readonly IGiftManager _giftManager;
         private readonly ApplicationEventsAggregator _applicationEventsAggregator;
         private readonly LobbyService _lobbyService;
+        private const string KeepFavoriteGamesShownKey = "KeepFavoriteGamesPopupShown";
+
+        private readonly Bonuses.IBonus _dosBonus;
+        private readonly Bonuses.MgapBonus _mgap;
+        private readonly SocialNetworkRewardController _socialNetworkRewardController;
+        private readonly FeaturesChecker.IFeaturesChecker _featuresChecker;
+        private readonly IKeyValueStorage _storage;
+        private readonly IEventAggregator _eventAggregator;
         private InApp.MarketingArea _marketingArea;
         private readonly InApp.InAppMessageHandler _inAppMessageHandler;
 
@@ -89,7 +98,13 @@ namespace BrivaRix.Common.Stages.Lobby
             InApp.InAppMessageHandler inAppMessageHandler,
             IGiftManager giftManager,
             ApplicationEventsAggregator applicationEventsAggregator,
-            LobbyService lobbyService)
+            LobbyService lobbyService,
+            Bonuses.IBonus dosBonus,
+            Bonuses.MgapBonus mgap,
+            SocialNetworkRewardController socialNetworkRewardController,
+            FeaturesChecker.IFeaturesChecker featuresChecker,
+            IKeyValueStorage storage,
+            IEventAggregator eventAggregator)
             : base(stageFactory, screenFactory, authenticationFlowFacade, socialSharingService, pluginsManager, pluginsFactory,
                 machineManager, applicationMarketplace, requestFacade, machineUnlockedManager)
         {
@@ -109,6 +124,12 @@ namespace BrivaRix.Common.Stages.Lobby
             _giftManager = giftManager;
             _applicationEventsAggregator = applicationEventsAggregator;
             _lobbyService = lobbyService;
+            _dosBonus = dosBonus;
+            _mgap = mgap;
+            _socialNetworkRewardController = socialNetworkRewardController;
+            _featuresChecker = featuresChecker;
+            _storage = storage;
+            _eventAggregator = eventAggregator;
             _inAppMessageHandler.GetEmailPermission += UpdateEmailPermission;
         }
 
@@ -133,6 +154,7 @@ namespace BrivaRix.Common.Stages.Lobby
 
             _lobbyScreen = _screenFactory.LobbyScreen();
             _lobbyScreen.RoomsManager = _roomsManager;
+            _lobbyScreen.JackpotIconsStickerController = new JackpotIconsStickerController(_jackpotController, _screenFactory.GetGameIconFactory(), _eventAggregator);
             _lobbyScreen.Init(_inAppManager.MarketingArea != null ? _inAppManager.MarketingArea.Formation.ToString() : "",
                 Parameters.OpenFreeSpinChooser ? LobbyMode.FreeSpin : LobbyMode.Default);
             _componentManager.Add(_lobbyScreen.SceneObject);
@@ -148,6 +170,7 @@ namespace BrivaRix.Common.Stages.Lobby
             _lobbyScreen.GoldenRoomClicked += LobbyScreenOnGoldenRoomClicked;
             _lobbyScreen.ExtraRoomClicked += LobbyScreenOnExtraRoomClicked;
             _goldenRoomManager.HandleLobbyOpen();
+            _lobbyScreen.JackpotIconsStickerController.UpdateStikers();
         }
 
         protected override void OnUnload()
@@ -193,7 +216,12 @@ namespace BrivaRix.Common.Stages.Lobby
 
             AddAction(ProcessDailyBonus, BlockingActionCommandType.LobbyStage_OnRun_DailyBonus, BlockingActionPriorityType.High);
             AddAction(RecoverSuperBonus, BlockingActionCommandType.LobbyStage_OnRun_SuperBonus, BlockingActionPriorityType.High);
+            AddAction(RecoverDos, BlockingActionCommandType.LobbyStage_OnRun_DosRecovery, BlockingActionPriorityType.High);
+            AddAction(CollectSocialNetworkReward, BlockingActionCommandType.LobbyStage_OnRun_SocialNetworkReward, BlockingActionPriorityType.Normal);
+            AddAction(CollectMgap, BlockingActionCommandType.LobbyStage_OnRun_MGAP, BlockingActionPriorityType.Normal);
             AddAction(ShowInApps, BlockingActionCommandType.LobbyStage_OnRun_InApp, BlockingActionPriorityType.Normal);
+            AddAction(() => { _lobbyContestsController.ShowWelcomeContestsPopup(); return Task.FromResult(true); },
+                BlockingActionCommandType.LobbyStage_OnRun_ShowWelcomeContestsPopup, BlockingActionPriorityType.Low);
             AddAction(ShowWelcomeFlow, BlockingActionCommandType.LobbyStage_OnRun_WelcomeFlow, BlockingActionPriorityType.Low);
             AddAction(() => _applicationEventsAggregator.RaiseEvent(ApplicationEventType.LobbyLoadedAndReady),
                 BlockingActionCommandType.LobbyStage_OnRun_ApplicationEventsAggregator, BlockingActionPriorityType.Low);
@@ -295,6 +323,33 @@ namespace BrivaRix.Common.Stages.Lobby
         }
 
         /// <summary>
+        /// A DOS purchase the pre-lobby found interrupted is offered again.
+        /// </summary>
+        private async Task RecoverDos()
+        {
+            if (Parameters.DosRecoveryAvailable)
+            {
+                await _dosBonus.TryCollect<DosStageResult>(this, CancellationToken);
+            }
+        }
+
+        private async Task CollectMgap()
+        {
+            if (await _mgap.IsBonusAvailable)
+            {
+                await _mgap.TryCollect<StageResultWithException>(this, CancellationToken);
+            }
+        }
+
+        /// <summary>
+        /// The bonuses the pre-lobby loaded, with the reward for connecting the social network.
+        /// </summary>
+        private async Task CollectSocialNetworkReward()
+        {
+            await _socialNetworkRewardController.CollectRewardsWithPopup(Parameters.UserBonuses, Screen, CancellationToken);
+        }
+
+        /// <summary>
         /// Each scheduled in-app message image in turn; a tap on the image hands the message to
         /// the handler.
         /// </summary>
@@ -333,10 +388,7 @@ namespace BrivaRix.Common.Stages.Lobby
         /// </summary>
         private async Task ShowWelcomeFlow()
         {
-            if (_trsController.IsEnabled)
-            {
-                await _trsController.RequestWelcomePopup();
-            }
+            await _trsController.RequestWelcomePopup();
             await _accountRestorationManager.TryDisplayReminder();
         }
 
@@ -507,10 +559,7 @@ namespace BrivaRix.Common.Stages.Lobby
 
         public async Task ShowTrsPopups()
         {
-            if (_trsController.IsEnabled)
-            {
-                await _trsController.ShowDelayedPopup();
-            }
+            await _trsController.ShowDelayedPopup();
         }
 
         public void UpdateEmailPermission(string obj)
@@ -527,12 +576,26 @@ namespace BrivaRix.Common.Stages.Lobby
             }
         }
 
+        /// <summary>
+        /// With machine management on, the player is told once that unplayed machines may be
+        /// removed; INFO opens the explanation.
+        /// </summary>
         public async void ShowKeepFavoriteGamesPopup()
         {
+            if (!_featuresChecker.IsEnabled(FeaturesChecker.FeatureType.MachineManagement) || _storage.Get(KeepFavoriteGamesShownKey, false))
+            {
+                return;
+            }
+            _storage.Put(KeepFavoriteGamesShownKey, true);
+
             try
             {
                 var popup = await _screenFactory.KeepFavoriteGamesPopup().WithCancellation(CancellationToken);
-                await Screen.ShowModal(popup);
+                if (await Screen.ShowModal(popup))
+                {
+                    var info = await _screenFactory.MachineManagementInfoPopup().WithCancellation(CancellationToken);
+                    await Screen.ShowModal(info);
+                }
             }
             catch (OperationCanceledException)
             {

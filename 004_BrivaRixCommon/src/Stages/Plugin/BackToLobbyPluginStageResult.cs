@@ -1,8 +1,6 @@
 using Slots.Common.Lobby.Model;
 using Slots.Common.Lobby.Model.Games;
 using BrivaRix.Common.Stages.Lobby;
-using BrivaRix.Common.Stages.FreeCoins;
-using BrivaRix.Common.Stages.ZeroBalance;
 using Slots.Common.Analytics;
 
 namespace BrivaRix.Common.Stages.Plugin

@@ -3,14 +3,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using BrivaRix.Common.Managers;
 using BrivaRix.Common.Screens;
-using BrivaRix.Common.Stages.FreeCoins;
 using BrivaRix.Common.Stages.Lobby;
-using BrivaRix.Common.Stages.ZeroBalance;
 using Evtero;
 using Slots.Common;
 using Slots.Common.Analytics;
-using Slots.Common.Analytics.ApiLatency;
-using Slots.Common.Analytics.ApiLatency.Abstract;
 using Slots.Common.Analytics.EventStreaming;
 using Slots.Common.Authentication.Flow;
 using Slots.Common.Authentication.Model;
@@ -20,20 +16,13 @@ using Slots.Common.DeviceInfo;
 using Slots.Common.Events;
 using Slots.Common.Lobby;
 using Slots.Common.Lobby.Model.Games;
-using Slots.Common.Network.ApiLatency;
 using XLog;
 using System.Collections.Generic;
 using Autofac;
 using BrivaRix.Common.Managers.Gifts;
-using BrivaRix.Common.RestAPI.Request.Reels;
 using BrivaRix.Common.Screens.Popups;
 using BrivaRix.Common.Screens.Popups.Merge;
-using Ornament;
-using Slots.Common.ResourceManagment.Provider.Types;
-using Slots.Common.Lobby.MaintenanceMode;
 using Slots.Common.Network;
-using Slots.Common.Store;
-using BrivaRix.Common.RateUs;
 
 namespace BrivaRix.Common.Stages.PreLobby
 {   
@@ -356,14 +345,14 @@ namespace BrivaRix.Common.Stages.PreLobby
 
             switch (mergePopupResult)
             {
-                case MergePopupResult.Cancel:
+                case MergePopupResult.LoginWithoutMerge:
                     break;
 
                 case MergePopupResult.Merge:
                     await _authFacade.MergeAsync();
                     break;
 
-                // Only Cancel and Merge are handled; any other popup result throws.
+                // Only LoginWithoutMerge and Merge are handled; any other popup result throws.
                 default:
                     throw new NotSupportedException();
             }

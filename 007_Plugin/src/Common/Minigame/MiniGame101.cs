@@ -4,7 +4,6 @@ using System.Linq;
 using ValvoRix.Infrastructure;
 using ValvoRix.Infrastructure.Helpers;
 using MinigameEngine.Core.Messaging;
-using MinigameEngine.Infrastructure.Constants;
 using MinigameEngine.Infrastructure.Messaging;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;

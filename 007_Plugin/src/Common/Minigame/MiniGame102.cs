@@ -14,6 +14,7 @@ using ReelsEngine.BaseGame;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;
 using Plugin.Common.Minigame.Common;
+using BrivaRix.Common.Screens.DailyBonus;
  
 namespace Plugin.Common.Minigame
 {

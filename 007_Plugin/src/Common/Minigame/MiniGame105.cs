@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using ValvoRix.Infrastructure;
-using ValvoRix.Infrastructure.Messaging.MessageResults;
 using BrivaRix.Common.Utils;
 using MinigameEngine.Core.Messaging;
 using MinigameEngine.Infrastructure.Messaging;
@@ -10,7 +9,6 @@ using Evtero.Actions;
 using Evtero.Scene;
 using Newtonsoft.Json.Linq;
 using Plugin.MiniGame;
-using Slots.Common.Extensions;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;
 

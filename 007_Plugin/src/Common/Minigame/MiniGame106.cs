@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 using ValvoRix.Infrastructure;
-using ValvoRix.Infrastructure.Messaging.MessageResults;
 using MinigameEngine.Core.Messaging;
 using MinigameEngine.Infrastructure.Messaging;
 using Plugin.MiniGame;
-using Slots.Common.Extensions;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;
 

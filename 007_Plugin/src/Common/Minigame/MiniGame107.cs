@@ -3,7 +3,6 @@ using System.Linq;
 using Slots.Common.Plugin;
 using MinigameEngine.Core.Messaging;
 using MinigameEngine.Infrastructure.Messaging;
-using MinigameEngine.Plugins;
 using Plugin.MiniGame;
 using Slots.Common.Plugin.Model;
 using Evtero.Actions;

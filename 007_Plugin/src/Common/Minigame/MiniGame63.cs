@@ -1,24 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Lantavex.MiniGame;
 using ValvoRix.Infrastructure;
-using ValvoRix.Infrastructure.Finite_State_Machine;
-using ValvoRix.Infrastructure.Tracing;
 using Evtero;
 using Evtero.Actions;
-using Evtero.Infrastructure;
-using Evtero.Infrastructure.Finite_State_Machine;
 using Evtero.SceneV2.Widgets;
 using MinigameEngine.Infrastructure.Messaging;
 using MinigameEngine.Core.Messaging;
 using MinigameEngine;
-using MinigameEngine.Core.Utils;
-using Evtero.InputSystem;
-using Evtero.InputSystem.WPFMonoGameInput;
 using Plugin.MiniGame;
 using Slots.Common.Plugin;
-using Evtero.Sound;
 using Slots.Common.Plugin.Model;
 
 namespace Plugin.Common.Minigame

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ValvoRix.Infrastructure;
 using ValvoRix.Infrastructure.Helpers;
-using ValvoRix.Infrastructure.Localization;
 using MinigameEngine.Core;
 using MinigameEngine.Core.Messaging;
 using MinigameEngine.Infrastructure.Messaging;

@@ -16,7 +16,6 @@ using BrivaRix.Common.Utils;
 using Slots.Common.Utils;
 using ValvoRix.Infrastructure;
 using ValvoRix.Infrastructure.Helpers;
-using Slots.Common.Utils.AnimatePropertyActions;
 
 #endregion
 

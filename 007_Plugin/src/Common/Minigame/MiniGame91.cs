@@ -11,7 +11,6 @@ using Slots.Common.Plugin;
 using Plugin.MiniGame;
 using ValvoRix.Infrastructure;
 using ValvoRix.Infrastructure.Helpers;
-using Evtero.Loaders;
 
 namespace Plugin.Common.Minigame
 {

@@ -249,7 +249,7 @@ namespace Plugin.Common.Minigame
 
         public event EventHandler<CountChangedEventArgs> PointsChanged;
 
-        public event EventHandler<Slots.Common.Navigation.CloseRequestEventArgs> CloseRequest;
+        public event EventHandler<Plugin.CloseRequestEventArgs> CloseRequest;
         public event EventHandler<BonusGameShareEventArgs> ShareBonusGame;
         public event EventHandler<PayToPlayBonusGameEventArgs> PayToPlayBonusGame;
         
@@ -704,7 +704,7 @@ namespace Plugin.Common.Minigame
         {
             if (CloseRequest != null)
             {
-                CloseRequest(this, new Slots.Common.Navigation.CloseRequestEventArgs(isShare));
+                CloseRequest(this, new Plugin.CloseRequestEventArgs(isShare));
             }
         }
         
@@ -777,7 +777,7 @@ namespace Plugin.Common.Minigame
         {
             // Going back before the server has closed the bonus asks for a forced close; the back
             // action is always reported as handled.
-            CloseRequest(this, new Slots.Common.Navigation.CloseRequestEventArgs(false) { IsForceClose = BonusGameState != ValvoRix.Infrastructure.BonusState.Closed });
+            CloseRequest(this, new Plugin.CloseRequestEventArgs(false) { IsForceClose = BonusGameState != ValvoRix.Infrastructure.BonusState.Closed });
             return true; 
         }
     }

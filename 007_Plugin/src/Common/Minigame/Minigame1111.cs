@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GameComponents;
-using GameComponents.Utils;
 using MinigameEngine.Core.Messaging;
 using MinigameEngine.Infrastructure.Messaging;
 using ValvoRix.Infrastructure;
 using ValvoRix.Infrastructure.Helpers;
 using Evtero;
 using Evtero.Content;
-using Evtero.IO;
 using Evtero.Scene;
 using Newtonsoft.Json;
 using Plugin.Common.Slot.Events;

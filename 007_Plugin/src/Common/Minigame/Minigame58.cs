@@ -1,14 +1,11 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Slots.Common.EntryPoint;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;
 using MinigameEngine.Core;
-using MinigameEngine.Core.Constants;
 using MinigameEngine.Core.Messaging;
 using MinigameEngine.Infrastructure;
-using MinigameEngine.Infrastructure.Extensions;
 using MinigameEngine.Infrastructure.Messaging;
 using Plugin.MiniGame;
 

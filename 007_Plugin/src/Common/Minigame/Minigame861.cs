@@ -5,7 +5,6 @@ using System.Runtime;
 using ValvoRix.Infrastructure;
 using ValvoRix.Infrastructure.Helpers;
 using BrivaRix.Common.Utils;
-using GameComponents;
 using MinigameEngine.Core.Messaging;
 using MinigameEngine.Infrastructure.Messaging;
 using Evtero;

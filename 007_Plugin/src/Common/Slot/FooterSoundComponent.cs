@@ -5,7 +5,6 @@ using static Plugin.Common.Slot.Events.FooterEvents;
 using static Plugin.Common.Slot.Events.PaytableEvents;
 using static Plugin.Common.Slot.Events.SoundEvents;
 using Plugin.Common.Slot.Slot;
-using ReelsEngine.Impl;
 using Slots.Common;
 using XLog;
 

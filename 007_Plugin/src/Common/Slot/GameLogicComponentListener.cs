@@ -1,5 +1,4 @@
 using System.Linq;
-using Evtero.Coroutines.Actions;
 using Plugin.Common.Slot.Common;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.Events;
@@ -11,10 +10,7 @@ using ReelsEngine;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.Config;
 using ReelsEngine.BaseGame.ReelNetAPI;
-using ReelsEngine.BaseGame.ReelNetAPI.Contexts;
 using ReelsEngine.BaseGame.SlotBehavior;
-using ReelsEngine.Coroutine;
-using ReelsEngine.GraphicsComponent.BigWin;
 using Slots.Common;
 using XLog;
 using EmitSoundRequest = Plugin.Common.Slot.Events.AudioEvents.EmitSoundRequest;

@@ -9,7 +9,6 @@ namespace Plugin.Common.Slot
     using Evtero.Scene;
     using Evtero.SceneV2;
     using Evtero.SceneV2.Resource;
-    using MonoSyneServices.User.Service;
     using Plugin.Common.NameConventions;
     using Plugin.Common.Slot.Common.Infra;
     using Plugin.Common.Slot.Components;
@@ -26,6 +25,7 @@ namespace Plugin.Common.Slot
     using ReelsEngine.BaseGame.ReelNetAPI;
     using ReelsEngine.Lines;
     using ReelsEngine.ReelsSceneObjects;
+    using LinesSceneObject = ReelsEngine.ReelsSceneObjects.LinesSceneObject;
     using Slots.Common;
     using Slots.Common.Authentication.SocialNetwork;
     using Slots.Common.DeviceInfo;
@@ -36,7 +36,6 @@ namespace Plugin.Common.Slot
     using Slots.Common.Events;
     using ReelsEngine.BaseGame;
     using ReelsEngine.BaseGame.GameStateMachine;
-    using ReelsEngine.Awaiters;
     using ReelsEngine.BaseGame.GameStateMachine.States;
 
     /// <summary>

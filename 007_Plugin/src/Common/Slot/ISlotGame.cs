@@ -1,16 +1,15 @@
 using System;
+using BrivaRix.Common;
 using System.Collections.Generic;
 using ReelsEngine.BaseGame.Config;
 using Plugin.Common.Slot.Components;
 using ReelsEngine;
 using ReelsEngine.Lines;
-using ReelsEngine.Logic.BaseSlotBehavior;
 using Evtero.Scene;
 using Evtero.Content;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.SlotBehavior;
 using Evtero;
-using ReelsEngine.Lines.FrameLinesEffects;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using Plugin.Common.Slot;
 using Slots.Common;
@@ -18,7 +17,6 @@ using Slots.Common.Plugin;
 using System.Threading;
 using System.Threading.Tasks;
 using Slots.Common.Lobby.Model.Games;
-using ReelsEngine.BaseGame.SlotBehavior.Base;
 
 namespace Plugin.Common.Slot
 {

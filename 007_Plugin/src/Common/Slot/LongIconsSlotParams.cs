@@ -4,7 +4,6 @@ using Evtero.Content;
 using Evtero.Graphics;
 using Evtero.Scene;
 using ReelsEngine;
-using ReelsEngine.Factory.Components.GraphicsSynthesizer;
 using ReelsEngine.Lines;
 
 namespace Plugin.Common.Slot

@@ -1,6 +1,5 @@
 using Evtero.Scene;
 using Evtero.Content;
-using ReelsEngine.Factory.Components.GraphicsSynthesizer;
 using ReelsEngine.Lines;
 using Plugin.Common.Slot.Common.LineModel;
 namespace Plugin.Common.Slot

@@ -1,11 +1,7 @@
 using System;
 using Plugin.Common.Slot.Events;
 using ReelsEngine;
-using ReelsEngine.Uno;
-using ReelsEngine.Uno.Type;
-using SlotPlugin.Components;
 using Slots.Common;
-using Slots.Common.Plugin.AspectFactory;
 using Slots.Common.Plugin.Model;
 
 namespace Plugin.Common.Slot

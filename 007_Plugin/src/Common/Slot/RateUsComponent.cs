@@ -1,9 +1,6 @@
 using System;
 using Plugin.Common.Slot.Events;
 using ReelsEngine;
-using ReelsEngine.Uno;
-using ReelsEngine.Uno.Type;
-using Slots.Common.Plugin.AspectFactory;
 using Slots.Common.Plugin.Model;
 
 namespace Plugin.Common.Slot

@@ -1,4 +1,3 @@
-using Evtero.Parser;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;
 using XLog;

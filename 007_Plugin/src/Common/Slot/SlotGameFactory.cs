@@ -1,4 +1,5 @@
 using System;
+using BrivaRix.Common;
 using System.Collections.Generic;
 using System.Linq;
 using Evtero;

@@ -4,6 +4,7 @@ using static Plugin.Common.Slot.Events.AutoSpinEvents;
 using static Plugin.Common.Slot.Events.SlotEvents;
 using ReelsEngine.EventArgs.FreeSpins;
 using ReelsEngine.EventArgs.ReSpins;
+using Slots.Common;
 
 namespace Plugin.Common.Slot
 {

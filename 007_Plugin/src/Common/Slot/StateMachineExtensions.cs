@@ -2,8 +2,6 @@ using Evtero;
 using ReelsEngine;
 using ReelsEngine.BaseGame.GameStateMachine.Transitions.Infra;
 using ReelsEngine.BaseGame.ReelNetAPI;
-using ReelsEngine.Graphic;
-using ReelsEngine.Graphic.Components;
 using Evtero.States;
 using Evtero.Actions;
 using System;

@@ -1,4 +1,3 @@
-using Slots.Common.Plugin.Game;
 using Slots.Common.Plugin.Model;
 
 namespace Plugin.Common.VideoSlot

@@ -5,15 +5,12 @@ using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Graphics;
 using Evtero.Input;
-using Evtero.IO;
-using Evtero.Mathematics;
 using Evtero.Scene;
 using Evtero.Scene.Resource;
 using Evtero.Scene.Widgets;
 using Evtero.Video;
 using Slots.Common;
 using Slots.Common.Plugin.Model;
-using Evtero.Scene.Text;
 using ValvoRix.Infrastructure.Sound;
 using XLog;
 

@@ -16,6 +16,7 @@ using ActionBuilder = Evtero.Scene.ActionBuilder;
 using Animation = Evtero.Scene.Resource.Animation;
 using ValvoRix.Infrastructure.Helpers;
 using ValvoRix.Infrastructure.Sound;
+using SoundManager = ValvoRix.Infrastructure.Sound.SoundManager;
 using ValvoRix.Infrastructure.State;
 using Color = Evtero.Color;
 using Mask = Evtero.Graphics.Mask;

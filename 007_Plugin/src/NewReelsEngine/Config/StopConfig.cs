@@ -1,4 +1,3 @@
-using ReelsEngine.Config;
 
 namespace NewReelsEngine.Config
 {

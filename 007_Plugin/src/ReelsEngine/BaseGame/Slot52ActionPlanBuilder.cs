@@ -1,7 +1,6 @@
 using Evtero;
 using Evtero.Actions;
 using ReelsEngine.BaseGame.Config;
-using ReelsEngine.Graphics;
 using ReelsEngine.Lines;
 using ReelsEngine.ReelsSceneObjects;
 using Plugin.Common.Slot.ReelEngineExtentions;

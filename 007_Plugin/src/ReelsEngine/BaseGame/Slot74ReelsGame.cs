@@ -3,7 +3,6 @@ using Plugin.Common.Slot.Slot.Slot74;
 using Plugin.Common.Slot.Slot.Slot73;
 using ReelsEngine.BaseGame.Config;
 using ReelsEngine.BaseGame.ReelNetAPI;
-using XLog.Data;
 using XLog;
 
 namespace ReelsEngine.BaseGame

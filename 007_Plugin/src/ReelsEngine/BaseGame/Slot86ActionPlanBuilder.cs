@@ -11,7 +11,6 @@ using Plugin.Common.Slot;
 using Plugin.Common.Slot.Slot.Slot86;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using Evtero.Actions;
-using MinigameEngine.Prizes;
 
 namespace ReelsEngine.BaseGame
 {

@@ -27,6 +27,8 @@ namespace Android.App
         private readonly AlarmManager _alarmManager = new AlarmManager();
         private readonly NotificationManager _notificationManager = new NotificationManager();
         private Resources _resources;
+        private List<Assembly> _appAssemblies;
+        private readonly Dictionary<Type, Service> _services = new Dictionary<Type, Service>();
         private List<Type> _components;
 
         public ContextImpl(PackageInfo packageInfo, string dataDir, string assetsDir)
@@ -42,6 +44,9 @@ namespace Android.App
                 // Like a debug build, the app is signed with a key made once on this machine.
                 packageInfo.Signatures = new[] { new Signature(Convert.FromHexString(ReadOrCreateId("signature", 64))) };
             }
+            // As Android does, a change of this machine's network is broadcast to the app.
+            System.Net.NetworkInformation.NetworkChange.NetworkAddressChanged +=
+                (sender, e) => SendBroadcast(new Intent(ConnectivityManager.ConnectivityAction));
         }
 
         /// <summary>
@@ -79,7 +84,7 @@ namespace Android.App
 
         public override Resources Resources
         {
-            get { return _resources ?? (_resources = new Resources(Application != null ? Application.GetType().Assembly : null)); }
+            get { return _resources ?? (_resources = new Resources(AppAssemblies)); }
         }
 
         public override ApplicationInfo ApplicationInfo
@@ -88,33 +93,45 @@ namespace Android.App
         }
 
         /// <summary>
-        /// The app's components (as its manifest lists them): the types of the application's
-        /// assembly and of the assemblies it references.
+        /// The app's assemblies: the application's and those it references that use this API (as
+        /// the Android build merges their manifests and resources into the app's).
+        /// </summary>
+        private List<Assembly> AppAssemblies
+        {
+            get
+            {
+                if (_appAssemblies == null)
+                {
+                    var assemblies = new List<Assembly>();
+                    if (Application != null)
+                    {
+                        var app = Application.GetType().Assembly;
+                        var api = typeof(Context).Assembly.GetName().Name;
+                        assemblies.Add(app);
+                        assemblies.AddRange(app.GetReferencedAssemblies().Select(Assembly.Load)
+                            .Where(a => a.GetReferencedAssemblies().Any(r => r.Name == api)));
+                    }
+                    _appAssemblies = assemblies;
+                }
+                return _appAssemblies;
+            }
+        }
+
+        /// <summary>
+        /// The app's components, as its manifest lists them: its receivers and services.
         /// </summary>
         private List<Type> Components
         {
             get
             {
-                if (_components == null)
-                {
-                    var components = new List<Type>();
-                    if (Application != null)
-                    {
-                        var app = Application.GetType().Assembly;
-                        foreach (var assembly in new[] { app }.Concat(app.GetReferencedAssemblies().Select(Assembly.Load)))
-                        {
-                            components.AddRange(assembly.GetTypes().Where(t => !t.IsAbstract
-                                && (t.IsDefined(typeof(BroadcastReceiverAttribute)) || t.IsDefined(typeof(ServiceAttribute)))));
-                        }
-                    }
-                    _components = components;
-                }
-                return _components;
+                return _components ?? (_components = AppAssemblies.SelectMany(a => a.GetTypes()).Where(t => !t.IsAbstract
+                    && (t.IsDefined(typeof(BroadcastReceiverAttribute)) || t.IsDefined(typeof(ServiceAttribute)))).ToList());
             }
         }
 
         /// <summary>
-        /// Starts the service the intent names on a new instance of it; null when the app has none.
+        /// Starts the service the intent names (one instance of it, made at its first start); null
+        /// when the app has none.
         /// </summary>
         public override ComponentName StartService(Intent service)
         {
@@ -123,7 +140,16 @@ namespace Android.App
             {
                 return null;
             }
-            ((Service)Activator.CreateInstance(type)).PerformStart(ApplicationContext, service);
+            Service running;
+            lock (_services)
+            {
+                if (!_services.TryGetValue(type, out running))
+                {
+                    running = (Service)Activator.CreateInstance(type);
+                    _services.Add(type, running);
+                }
+            }
+            running.PerformStart(ApplicationContext, service);
             return new ComponentName(PackageName, type.FullName);
         }
 

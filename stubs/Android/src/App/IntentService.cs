@@ -1,5 +1,5 @@
 // A plain stand-in of the Android API (no Android runs here): a service that handles each intent
-// started on it, one after another, on its own worker thread.
+// started on it, one after another in the order started, off the caller's thread.
 using System.Threading.Tasks;
 using Android.Content;
 
@@ -7,28 +7,24 @@ namespace Android.App
 {
     public abstract class IntentService : Service
     {
-        private readonly object _worker = new object();
+        private readonly object _lock = new object();
+        private readonly string _name;
+        private Task _queue = Task.CompletedTask;
 
         protected IntentService(string name)
         {
-            Name = name;
+            _name = name;
         }
-
-        public string Name { get; private set; }
 
         protected abstract void OnHandleIntent(Intent intent);
 
         internal override void PerformStart(Context context, Intent intent)
         {
-            base.PerformStart(context, intent);
-            Task.Run(() =>
+            lock (_lock)
             {
-                lock (_worker)
-                {
-                    OnHandleIntent(intent);
-                }
-            });
+                base.PerformStart(context, intent);
+                _queue = _queue.ContinueWith(_ => OnHandleIntent(intent), TaskScheduler.Default);
+            }
         }
-
     }
 }

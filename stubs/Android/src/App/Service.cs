@@ -5,9 +5,15 @@ namespace Android.App
 {
     public abstract class Service : ContextWrapper
     {
+        /// <summary>
+        /// The first start attaches the service to the app's context.
+        /// </summary>
         internal virtual void PerformStart(Context context, Intent intent)
         {
-            Attach(context);
+            if (BaseContext == null)
+            {
+                Attach(context);
+            }
         }
     }
 }

@@ -1,7 +1,8 @@
-// A plain stand-in of the JNI runtime (no Android runs here, and no Java): handles index a table of
-// managed values (class names, strings, arrays, lists, objects and their fields). Strings, arrays
-// and fields round-trip through it; a call of a Java method reaches no Java code, so it does
-// nothing and gives back null, false or zero.
+// A plain stand-in of the JNI runtime (no Android runs here, and no Java): no Java class is loaded,
+// so looking one up throws NoClassDefFoundError, as a JVM does for a class it does not have; a
+// binding of a Java class thus fails at its first use. Handles index a table of managed values
+// (strings, arrays, lists, objects and their fields) that round-trip through it; a call of a Java
+// method reaches no Java code.
 using System;
 using System.Collections.Generic;
 
@@ -11,7 +12,6 @@ namespace Android.Runtime
     {
         private static readonly object Lock = new object();
         private static readonly Dictionary<IntPtr, object> Values = new Dictionary<IntPtr, object>();
-        private static readonly Dictionary<string, IntPtr> Classes = new Dictionary<string, IntPtr>();
         private static readonly Dictionary<string, IntPtr> Members = new Dictionary<string, IntPtr>();
         private static readonly Dictionary<KeyValuePair<IntPtr, IntPtr>, IntPtr> Fields = new Dictionary<KeyValuePair<IntPtr, IntPtr>, IntPtr>();
         private static long _next;
@@ -22,11 +22,6 @@ namespace Android.Runtime
         private class Instance
         {
             public IntPtr Class;
-        }
-
-        private class ClassName
-        {
-            public string Name;
         }
 
         internal static IntPtr NewLocalRef(object value)
@@ -59,16 +54,7 @@ namespace Android.Runtime
 
         public static IntPtr FindClass(string className)
         {
-            lock (Lock)
-            {
-                IntPtr handle;
-                if (!Classes.TryGetValue(className, out handle))
-                {
-                    handle = NewLocalRef(new ClassName { Name = className });
-                    Classes.Add(className, handle);
-                }
-                return handle;
-            }
+            throw new Java.Lang.NoClassDefFoundError(className);
         }
 
         public static IntPtr FindClass(string className, ref IntPtr cachedJniClassHandle)
@@ -197,8 +183,8 @@ namespace Android.Runtime
             lock (Lock)
             {
                 var value = jobject == IntPtr.Zero ? null : (Values.TryGetValue(jobject, out var found) ? found : null);
-                // Class and object handles stay: their wrappers keep using them.
-                if (value != null && !(value is ClassName) && !(value is Instance))
+                // Object handles stay: their wrappers keep using them.
+                if (value != null && !(value is Instance))
                 {
                     Values.Remove(jobject);
                 }
@@ -226,10 +212,12 @@ namespace Android.Runtime
             return jobject != IntPtr.Zero && GetObjectClass(jobject) == jclass;
         }
 
+        /// <summary>
+        /// No class is loaded, so no object has a class name.
+        /// </summary>
         public static string GetClassNameFromInstance(IntPtr jobject)
         {
-            var name = GetValue(GetObjectClass(jobject), JniHandleOwnership.DoNotTransfer) as ClassName;
-            return name != null ? name.Name.Replace('/', '.') : null;
+            return null;
         }
 
         public static IntPtr ToLocalJniHandle(IJavaObject value)
@@ -281,19 +269,11 @@ namespace Android.Runtime
 
         #region calls of Java methods: no Java code runs here
 
-        public static void CallVoidMethod(IntPtr jobject, IntPtr jmethod)
-        {
-        }
-
         public static unsafe void CallVoidMethod(IntPtr jobject, IntPtr jmethod, JValue* parms)
         {
         }
 
         public static void CallVoidMethod(IntPtr jobject, IntPtr jmethod, params JValue[] parms)
-        {
-        }
-
-        public static void CallNonvirtualVoidMethod(IntPtr jobject, IntPtr jclass, IntPtr jmethod)
         {
         }
 
@@ -305,10 +285,6 @@ namespace Android.Runtime
         {
         }
 
-        public static void CallStaticVoidMethod(IntPtr jclass, IntPtr jmethod)
-        {
-        }
-
         public static unsafe void CallStaticVoidMethod(IntPtr jclass, IntPtr jmethod, JValue* parms)
         {
         }
@@ -317,22 +293,12 @@ namespace Android.Runtime
         {
         }
 
-        public static bool CallBooleanMethod(IntPtr jobject, IntPtr jmethod)
-        {
-            return false;
-        }
-
         public static unsafe bool CallBooleanMethod(IntPtr jobject, IntPtr jmethod, JValue* parms)
         {
             return false;
         }
 
         public static bool CallBooleanMethod(IntPtr jobject, IntPtr jmethod, params JValue[] parms)
-        {
-            return false;
-        }
-
-        public static bool CallNonvirtualBooleanMethod(IntPtr jobject, IntPtr jclass, IntPtr jmethod)
         {
             return false;
         }
@@ -347,22 +313,12 @@ namespace Android.Runtime
             return false;
         }
 
-        public static int CallIntMethod(IntPtr jobject, IntPtr jmethod)
-        {
-            return 0;
-        }
-
         public static unsafe int CallIntMethod(IntPtr jobject, IntPtr jmethod, JValue* parms)
         {
             return 0;
         }
 
         public static int CallIntMethod(IntPtr jobject, IntPtr jmethod, params JValue[] parms)
-        {
-            return 0;
-        }
-
-        public static int CallNonvirtualIntMethod(IntPtr jobject, IntPtr jclass, IntPtr jmethod)
         {
             return 0;
         }
@@ -377,22 +333,12 @@ namespace Android.Runtime
             return 0;
         }
 
-        public static long CallLongMethod(IntPtr jobject, IntPtr jmethod)
-        {
-            return 0;
-        }
-
         public static unsafe long CallLongMethod(IntPtr jobject, IntPtr jmethod, JValue* parms)
         {
             return 0;
         }
 
         public static long CallLongMethod(IntPtr jobject, IntPtr jmethod, params JValue[] parms)
-        {
-            return 0;
-        }
-
-        public static long CallNonvirtualLongMethod(IntPtr jobject, IntPtr jclass, IntPtr jmethod)
         {
             return 0;
         }
@@ -407,22 +353,12 @@ namespace Android.Runtime
             return 0;
         }
 
-        public static float CallFloatMethod(IntPtr jobject, IntPtr jmethod)
-        {
-            return 0;
-        }
-
         public static unsafe float CallFloatMethod(IntPtr jobject, IntPtr jmethod, JValue* parms)
         {
             return 0;
         }
 
         public static float CallFloatMethod(IntPtr jobject, IntPtr jmethod, params JValue[] parms)
-        {
-            return 0;
-        }
-
-        public static float CallNonvirtualFloatMethod(IntPtr jobject, IntPtr jclass, IntPtr jmethod)
         {
             return 0;
         }
@@ -437,22 +373,12 @@ namespace Android.Runtime
             return 0;
         }
 
-        public static IntPtr CallObjectMethod(IntPtr jobject, IntPtr jmethod)
-        {
-            return IntPtr.Zero;
-        }
-
         public static unsafe IntPtr CallObjectMethod(IntPtr jobject, IntPtr jmethod, JValue* parms)
         {
             return IntPtr.Zero;
         }
 
         public static IntPtr CallObjectMethod(IntPtr jobject, IntPtr jmethod, params JValue[] parms)
-        {
-            return IntPtr.Zero;
-        }
-
-        public static IntPtr CallNonvirtualObjectMethod(IntPtr jobject, IntPtr jclass, IntPtr jmethod)
         {
             return IntPtr.Zero;
         }
@@ -467,11 +393,6 @@ namespace Android.Runtime
             return IntPtr.Zero;
         }
 
-        public static IntPtr CallStaticObjectMethod(IntPtr jclass, IntPtr jmethod)
-        {
-            return IntPtr.Zero;
-        }
-
         public static unsafe IntPtr CallStaticObjectMethod(IntPtr jclass, IntPtr jmethod, JValue* parms)
         {
             return IntPtr.Zero;
@@ -481,6 +402,7 @@ namespace Android.Runtime
         {
             return IntPtr.Zero;
         }
+
         #endregion
     }
 }

@@ -17,5 +17,13 @@ namespace Android.Telephony
         {
             get { return ""; }
         }
+
+        /// <summary>
+        /// Null: a device without a phone radio has no IMEI.
+        /// </summary>
+        public string DeviceId
+        {
+            get { return null; }
+        }
     }
 }

@@ -23,6 +23,7 @@ using System.Linq;
 using IO = System.IO;
 using FluentCoreUTils = Plugin.Common.Minigame.Fluent.Core.Utils;
 using Sound = ValvoRix.Infrastructure.Sound.Sound;
+using Slots.Common;
 
 namespace Plugin.Common.Minigame.Fluent
 {

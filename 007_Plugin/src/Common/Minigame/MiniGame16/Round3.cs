@@ -12,13 +12,10 @@ using Evtero.Input;
 using Evtero.AudioPlayers;
 using Evtero.SceneV2.Resource;
 using Evtero.SceneV2.Widgets;
-using Evtero.SceneV2.Widgets.Layout;
-using Evtero.Testing;
 using Plugin.Common.Minigame.SmartMiniGameV2;
 using Slots.Common;
 using Slots.Common.Plugin.Model;
 using Evtero.SceneV2;
-using Evtero.Platform;
 
 namespace Plugin.Common.Minigame.MiniGame16
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Plugin.Common.Minigame.Fluent.Core.Definition;
 using Plugin.Common.Minigame.Fluent.Core.Engine;
-using Plugin.Common.Minigame.Fluent.Core.Data;
 using Slots.Common.Plugin.Model;
 using Slots.Common.Utils;
 

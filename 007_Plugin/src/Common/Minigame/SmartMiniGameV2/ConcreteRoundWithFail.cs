@@ -5,7 +5,6 @@ using ValvoRix.Infrastructure.Sound;
 using ValvoRix.Infrastructure.Helpers;
 using Evtero;
 using Evtero.Actions;
-using Evtero.Controls;
 using Evtero.Events;
 using Evtero.Scene;
 using Evtero.States;

@@ -9,7 +9,6 @@ using Plugin.MiniGame;
 using System;
 using System.Linq;
 using ValvoRix.Infrastructure;
-using Slots.Content;
 using Slots.Common;
 using Slots.Common.Plugin.Model;
 using SceneObject = Evtero.Scene.SceneObject;

@@ -1,4 +1,3 @@
-using GameComponents;
 using Evtero;
 
 namespace Plugin.Common.Minigame.SmartMiniGameV2

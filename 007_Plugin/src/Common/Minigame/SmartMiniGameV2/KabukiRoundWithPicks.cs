@@ -1,14 +1,8 @@
-using ValvoRix.Framework.Helpers;
-using ValvoRix.Framework.States;
 using ValvoRix.Infrastructure.Sound;
 using Evtero;
 using Evtero.Actions;
 using Evtero.Content;
-using Evtero.Events.Triggers;
 using Evtero.Input;
-using Evtero.Particles.Emitters;
-using Evtero.Renderer.SpriteBatch;
-using Evtero.RenderSupport;
 using Evtero.Scene;
 using Evtero.States;
 using Slots.Common;

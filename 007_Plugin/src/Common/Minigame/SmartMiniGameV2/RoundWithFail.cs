@@ -2,7 +2,6 @@ using System;
 using ValvoRix.Infrastructure.Helpers;
 using Evtero;
 using Evtero.Actions;
-using Evtero.Controls;
 using Evtero.Events;
 using Evtero.Scene;
 using Evtero.States;

@@ -1,6 +1,7 @@
 using System;
 using Evtero;
 using Evtero.Actions;
+using Evtero.Input;
 using Evtero.Scene;
 using Evtero.States;
 using ValvoRix.Infrastructure.Sound;

@@ -1,5 +1,6 @@
 using Evtero;
 using Evtero.Actions;
+using Evtero.Input;
 using Evtero.Scene;
 using Evtero.States;
 using Slots.Common;

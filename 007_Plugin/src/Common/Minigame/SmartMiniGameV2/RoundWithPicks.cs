@@ -1,4 +1,5 @@
 using Evtero;
+using Evtero.Input;
 using Evtero.Scene;
 using Slots.Common;
 using Slots.Common.Plugin.Model;

@@ -4,8 +4,6 @@ using Evtero;
 using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Input;
-using Evtero.Particles.Emitters;
-using Evtero.Renderer.SpriteBatch;
 using Evtero.Scene;
 using Plugin.MiniGame;
 using Slots.Common;

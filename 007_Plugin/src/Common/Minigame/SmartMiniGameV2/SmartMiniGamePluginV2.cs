@@ -1,5 +1,4 @@
 using System;
-using ValvoRix.Framework.Helpers;
 using ValvoRix.Infrastructure.Helpers;
 using ValvoRix.Infrastructure.Sound;
 using ValvoRix.Infrastructure.State;

@@ -1,6 +1,5 @@
 using Evtero;
 using ReelsEngine;
-using ReelsEngine.BaseGame.ReelEngineExtentions;
 using ReelsEngine.BaseGame.GameStateMachine.States;
 using ReelsEngine.BaseGame.ReelNetAPI;
 
@@ -10,7 +9,6 @@ using Plugin.Common.Slot.Slot;
 using Plugin.VideoSlot;
 
 using Slots.Common.Analytics;
-using Slots.Common.Network.ApiRequests.ApiRequests;
 
 namespace Plugin.Common.Slot.Components
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using ReelsEngine;
 using ReelsEngine.BaseGame.GameStateMachine;
-using ReelsEngine.BaseGame.ReelEngineExtentions;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using Plugin.Common.Slot.ReelEngineExtentions;
 

@@ -21,6 +21,7 @@ namespace Plugin.Common.Slot.Components
     using Slots.Common;
     using Slots.Common.Plugin.Model;
     using VideoSlot;
+    using Plugin.VideoSlot;
 
     /// <summary>
     /// Displays a pop-up with number of awarded free spins in gift spins.

@@ -2,15 +2,12 @@ namespace Plugin.Common.Slot.Components
 {
     using System;
     using System.Threading.Tasks;
-    using MachineEngine.Extensions;
     using NameConventions;
-    using NameConventions.GameSpecific;
     using ReelsEngine;
     using Plugin.Common.Slot.Events;
     using static Plugin.Common.Slot.Events.SlotEvents;
     using Plugin.Common.Slot.ReelEngineExtentions;
     using Slots.Common;
-    using Slots.Common.Plugin.Events;
     using Slots.Common.Plugin.Model;
 
     /// <summary>

@@ -6,13 +6,10 @@ using Plugin.Common.Slot.Slot;
 using Plugin.Common.Slot.Slot.Slot57;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.ReelNetAPI;
-using ReelsEngine.EventArgs.Gesture;
 using Slots.Common.Plugin;
-using Slots.Common.Plugin.ApplicationStates;
 using Slots.Common.Plugin.Model;
 using Plugin.VideoSlot;
 using Evtero.Actions;
-using Evtero.Helpers;
 
 namespace Plugin.Common.Slot.Components
 {

@@ -3,6 +3,7 @@ using Evtero.Content;
 using Evtero.Scene;
 using Evtero.SceneV2.Widgets;
 using ReelsEngine;
+using BrivaRix.Common.Widgets;
 
 namespace Plugin.Common.Slot.CustomCheat
 {

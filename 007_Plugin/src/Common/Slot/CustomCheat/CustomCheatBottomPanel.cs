@@ -10,6 +10,7 @@ using Evtero.SceneV2;
 using Evtero.SceneV2.Widgets;
 using Plugin.Common.Minigame;
 using SceneType = Evtero.SceneV2.Resource.SceneResource;
+using BrivaRix.Common.Widgets;
 
 namespace Plugin.Common.Slot.CustomCheat
 {

@@ -6,6 +6,7 @@ using Evtero;
 using Evtero.Content;
 using Evtero.Scene;
 using Evtero.SceneV2.Widgets;
+using ReelsEngine;
 
 namespace Plugin.Common.Slot.CustomCheat
 {

@@ -3,9 +3,7 @@ using Evtero;
 using Evtero.States;
 using Evtero.Scene;
 using Evtero.Events;
-using MiniGame.Modules.Body.PayTables;
 using static Plugin.Common.Slot.Events.FooterEvents;
-using ReelsEngine.EventArgs.Events;
 using Plugin.Common.Slot.Footer.SpinButtons;
 using Slots.Common;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using MiniGame.Modules.Body.PayTables;
 using Evtero;
 using Evtero.Scene;
 using Evtero.SceneV2.Resource;

@@ -31,7 +31,7 @@ namespace Plugin.Common.Slot.Footer
 		{
 			_isSpin = false;
 
-			ehn.ToEnabledSkip();
+			_spinButtonView.ToEnabledSkip();
 		}
 
 		/// <summary>

@@ -3,7 +3,6 @@ using Evtero.Events;
 using Evtero.Scene;
 using ReelsEngine.BaseGame.GameStateMachine.States;
 using ReelsEngine.BaseGame.ReelNetAPI;
-using ReelsEngine.EventArgs.Events;
 using static Plugin.Common.Slot.Events.FooterEvents;
 using static Plugin.Common.Slot.Events.ReelsEvents;
 using Slots.Common;

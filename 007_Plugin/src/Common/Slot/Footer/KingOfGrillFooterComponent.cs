@@ -7,7 +7,6 @@ using Evtero.Actions;
 using Plugin.GameControls;
 
 using Slots.Common;
-using Slots.Common.GameControls;
 using Slots.Common.Utils;
 using Plugin.Common.Slot.Slot;
 using Plugin.Common.Slot.Slot.Slot85;
@@ -15,7 +14,6 @@ using Plugin.Common.Slot.Footer;
 using Plugin.Common.Slot.Footer.SpinButtons;
 using Plugin.Common.Slot.Events;
 using static Plugin.Common.Slot.Events.SlotEvents;
-using ReelsEngine.Interfaces;
 
 namespace Plugin.Common.Slot.Footer
 {

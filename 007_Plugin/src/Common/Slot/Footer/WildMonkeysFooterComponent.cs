@@ -6,13 +6,11 @@ using Evtero.SceneV2.Widgets;
 using Plugin.GameControls;
 
 using Slots.Common;
-using Slots.Common.GameControls;
 using Plugin.Common.Slot.Slot;
 using Plugin.Common.Slot.Slot.Slot80;
 using Plugin.Common.Slot.Footer;
 using Plugin.Common.Slot.Footer.SpinButtons;
 using Plugin.Common.Slot.Events;
-using ReelsEngine.Interfaces;
 
 namespace Plugin.Common.Slot.Footer
 {

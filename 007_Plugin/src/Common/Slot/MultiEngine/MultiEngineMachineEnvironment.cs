@@ -5,7 +5,6 @@ using Plugin.VideoSlot;
 using ReelsEngine;
 using ReelsEngine.BaseGame.Config;
 using ReelsEngine.BaseGame.ReelNetAPI;
-using ReelsEngine.BaseGame.StatisticService;
 using ReelsEngine.ReelsSceneObjects;
 using Slots.Common.Exceptions;
 

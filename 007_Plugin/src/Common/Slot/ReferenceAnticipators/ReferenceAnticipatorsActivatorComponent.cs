@@ -7,7 +7,6 @@ using Evtero.Scene;
 using Evtero.States;
 using Plugin.Common.Minigame;
 using ReelsEngine;
-using Slots.Common.Plugin.Environment;
 
 namespace Plugin.Common.Slot.ReferenceAnticipators
 {

@@ -9,6 +9,7 @@ namespace Plugin.Common.Slot.RespinsSlot
 	using Plugin.Common.Slot.Slot;
 	using Slots.Common;
 	using Slots.Common.Plugin.Model;
+	using StartGameResponse = Slots.Common.Plugin.Model.StartGameResponse;
 
 	internal class EndGiftSpinToRespinRecoveryComponent : SlotComponent, IRunnerComponent
 	{

@@ -4,6 +4,7 @@ using Plugin.Common.Slot.Slot.Slot100;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.BaseGame.Responces;
+using ReelsEngine.BaseGame.Config;
 
 namespace Plugin.Common.Slot.RespinsSlot
 {

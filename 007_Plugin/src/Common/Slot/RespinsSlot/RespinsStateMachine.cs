@@ -5,6 +5,7 @@ namespace Plugin.Common.Slot.RespinsSlot
 	using ReelsEngine.BaseGame.GameStateMachine.States;
 	using ReelsEngine.BaseGame.ReelNetAPI;
 	using Plugin.Common.Slot.RespinsSlot.Transitions;
+	using Plugin.Common.Slot.Slot.Slot57.Transitions;
 
 	/// <summary>
 	/// Builds on the base game machine by adding respin states. There are three flows: begin,

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using MinigameEngine.Core.Messaging;
-using MinigameEngine.VideoSlot.RuntimeReels.GameLogic.BonusIcon;
 using Evtero;
 using Evtero.Content;
 using Evtero.Scene;

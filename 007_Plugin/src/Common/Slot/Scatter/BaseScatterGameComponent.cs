@@ -3,7 +3,6 @@ namespace Plugin.Common.Slot.Scatter
     using System;
     using System.Collections.Generic;
 
-    using MinigameEngine.VideoSlot.RuntimeReels.GameLogic.BonusIcon;
 
     using Evtero;
     using Evtero.Scene;
@@ -13,7 +12,6 @@ namespace Plugin.Common.Slot.Scatter
     using Plugin.Common.Slot.Components;
     using Plugin.VideoSlot;
 
-    using ReelsEngine.Android;
 
     using ReelsEngine.BaseGame;
     using ReelsEngine.BaseGame.ReelNetAPI;

@@ -7,6 +7,7 @@ namespace Plugin.Common.Slot.Scatter
 	using Plugin.Common.Slot.Components.ProgressPanel;
 	using Plugin.Common.Slot.Events;
 	using Slots.Common;
+	using FreeSpins = ReelsEngine.EventArgs.FreeSpins;
 
 	internal class FreeSpinsOrMinigameScatterComponent : ScatterBonusComponent
 	{

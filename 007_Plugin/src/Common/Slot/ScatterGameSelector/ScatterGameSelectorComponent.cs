@@ -9,7 +9,6 @@ namespace Plugin.Common.Slot.ScatterGameSelector
     using Evtero.Content;
     using Evtero.Scene;
     using Evtero.SceneV2;
-    using Evtero.SceneV2.Events;
     using Evtero.SceneV2.Widgets;
 
     using Plugin.Common.Slot.Components;

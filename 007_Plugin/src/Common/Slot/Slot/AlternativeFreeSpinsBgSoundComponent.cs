@@ -4,8 +4,6 @@ using static Plugin.Common.Slot.Events.FooterEvents;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.GameStateMachine;
 using ReelsEngine.BaseGame.ReelNetAPI;
-using ReelsEngine.BaseGame.Sound;
-using ReelsEngine.BaseGame.Sound.PlaySoundSystem;
 using Slots.Common;
 using ReelsEngine.EventArgs.FreeSpins;
 using ReelsEngine.EventArgs.GiftSpins;

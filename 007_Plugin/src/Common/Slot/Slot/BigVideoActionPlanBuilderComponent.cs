@@ -3,7 +3,6 @@ using Evtero.Actions;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.Config;
-using Slots.Common.Core.Lines;
 using ReelsEngine.Lines;
 using Evtero.Events;
 using Evtero.Scene;

@@ -9,7 +9,6 @@ namespace Plugin.Common.Slot.Slot {
 
     using Evtero;
     using Evtero.Content;
-    using Evtero.FeaturePerks;
     using Evtero.Scene;
     using Evtero.SceneV2;
 
@@ -20,7 +19,6 @@ namespace Plugin.Common.Slot.Slot {
 
     using Slots.Common;
     using Slots.Common.Authentication.SocialNetwork;
-    using Slots.Common.EventBus.Events;
     using Slots.Common.DeviceInfo;
     using Slots.Common.Network.ApiRequests;
     using Slots.Common.Plugin;

@@ -6,7 +6,6 @@ using ReelsEngine.BaseGame.Config;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using Evtero;
 using ReelsEngine.BaseGame.GameStateMachine;
-using ReelsEngine.BaseGame.GameStateMachine.States.ReelSpinStart;
 using ReelsEngine.ReelsSceneObjects;
 
 

@@ -1,12 +1,10 @@
 using ReelsEngine;
 using ReelsEngine.BaseGame;
-using ReelsEngine.BaseGame.Controller;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.Lines;
 using Evtero;
 using Evtero.Scene;
 using Evtero.States;
-using ReelsEngine.Lines.Model;
 using Evtero.SceneV2;
 using ReelsEngine.BaseGame.Config;
 using Evtero.Content;

@@ -3,7 +3,6 @@ using Evtero.Content;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.Config;
 using ReelsEngine.BaseGame.ReelNetAPI;
-using ReelsEngine.BaseGame.Runner;
 using Slots.Common.Plugin.Model;
 using Plugin.Common.Slot.Common.Infra;
 using Plugin.Common.Slot.Slot;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using static Plugin.Common.Slot.Events.ExtraWinEvents;
 using ReelsEngine;
-using SlotTools.BasePopupSystem.Managers;
 
 namespace Plugin.Common.Slot.Slot
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Plugin.Common.Slot.EnvironmentComponents;
 using ReelsEngine.BaseGame;
-using SlotTools.BasePopupSystem.Managers;
 
 namespace Plugin.Common.Slot.Slot
 {

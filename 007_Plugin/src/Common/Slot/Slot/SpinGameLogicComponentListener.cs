@@ -9,7 +9,6 @@ using ReelsEngine.BaseGame.GameStateMachine;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using Slots.Common;
 using Slots.Common.Analytics;
-using Slots.Common.XLogger;
 using System;
 
 namespace Plugin.Common.Slot.Slot

@@ -4,7 +4,6 @@ using Evtero.SceneV2.Resource;
 using Evtero.States;
 using static Plugin.Common.Slot.Events.SlotEvents;
 using Slots.Common;
-using Slots.Common.XLogger;
 using System;
 using Plugin.Common.Slot.EnvironmentComponents;
 

@@ -1,16 +1,10 @@
 using System;
 using ReelsEngine.BaseGame;
-using ReelsEngine.BaseGame.CreditButton;
-using ReelsEngine.BaseGame.FooterBar;
 using ReelsEngine.BaseGame.GameStateMachine;
 using ReelsEngine.BaseGame.GameStateMachine.States;
-using ReelsEngine.BaseGame.ReelAcceleration;
 using ReelsEngine.BaseGame.ReelNetAPI;
-using ReelsEngine.BaseGame.ReelSpinner;
 using ReelsEngine.EventArgs.FreeSpins;
 using ReelsEngine.EventArgs.GiftSpins;
-using ReelsEngine.EventArgs.Tokens;
-using Slots.Events.Context;
 using Evtero.Events;
 using static Plugin.Common.Slot.Events.ReelsEvents;
 using static Plugin.Common.Slot.Events.SlotEvents;

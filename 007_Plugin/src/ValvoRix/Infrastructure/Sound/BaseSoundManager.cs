@@ -56,7 +56,7 @@ namespace ValvoRix.Infrastructure.Sound
 		/// <summary>
 		/// A loaded manager of the package. Slots and mini-games read their packages the same way.
 		/// </summary>
-		public static ISoundManager Manager(Game game, StateType stateType, PackageInfo packageInfo)
+		public static SoundManager Manager(Game game, StateType stateType, PackageInfo packageInfo)
 		{
 			var manager = new SoundManager(game, packageInfo, sm_userSettings);
 			manager.Load();

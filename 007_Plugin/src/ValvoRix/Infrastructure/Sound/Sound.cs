@@ -33,10 +33,18 @@ namespace ValvoRix.Infrastructure.Sound
 			get { return Player.State == PlayerState.Playing; }
 		}
 
-		public event Action PlayingFinished
+		public event Action OnPlayingFinished
 		{
 			add { Player.PlayingFinished += value; }
 			remove { Player.PlayingFinished -= value; }
+		}
+
+		/// <summary>
+		/// Plays as the package describes it.
+		/// </summary>
+		public void Play()
+		{
+			Play(Looped);
 		}
 
 		public void Play(bool looped)

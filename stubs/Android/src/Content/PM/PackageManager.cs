@@ -1,29 +1,45 @@
-// A plain stand-in of the Android API (no Android runs here): knows the one app installed here.
+// A plain stand-in of the Android API (no Android runs here): knows the app installed here, and the
+// other apps the host (or a test) installs on this device.
 using System.Collections.Generic;
 
 namespace Android.Content.PM
 {
     public class PackageManager : Java.Lang.Object
     {
-        private readonly PackageInfo _installed;
+        private readonly List<PackageInfo> _installed = new List<PackageInfo>();
 
         public PackageManager(PackageInfo installed)
         {
-            _installed = installed;
+            _installed.Add(installed);
+        }
+
+        public void Install(PackageInfo other)
+        {
+            lock (_installed)
+            {
+                _installed.Add(other);
+            }
         }
 
         public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
         {
-            if (packageName != _installed.PackageName)
+            lock (_installed)
             {
-                throw new NameNotFoundException(packageName);
+                var info = _installed.Find(p => p.PackageName == packageName);
+                if (info == null)
+                {
+                    throw new NameNotFoundException(packageName);
+                }
+                return info;
             }
-            return _installed;
         }
 
         public IList<PackageInfo> GetInstalledPackages(PackageInfoFlags flags)
         {
-            return new List<PackageInfo> { _installed };
+            lock (_installed)
+            {
+                return new List<PackageInfo>(_installed);
+            }
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
 // A plain stand-in of the Android API (no Android runs here): the app's compiled resources. Their
 // ids are the constants of the app's Resource class (nested Drawable, Layout, Id, String ...
 // classes, as Xamarin generates it); string values are read from the Resources/values/*.xml files
-// shipped next to the app's assembly.
+// shipped next to the assembly holding that class.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,11 +17,12 @@ namespace Android.Content.Res
         private readonly Dictionary<int, string> _strings = new Dictionary<int, string>();
 
         /// <summary>
-        /// With no app assembly (or no Resource class in it) there are no resources.
+        /// The first of the app's assemblies with a Resource class has the resources; with none
+        /// there are no resources.
         /// </summary>
-        public Resources(Assembly appAssembly)
+        public Resources(IEnumerable<Assembly> appAssemblies)
         {
-            var resourceClass = appAssembly == null ? null : appAssembly.GetTypes().FirstOrDefault(t => t.Name == "Resource" && !t.IsNested);
+            var resourceClass = appAssemblies.SelectMany(a => a.GetTypes()).FirstOrDefault(t => t.Name == "Resource" && !t.IsNested);
             if (resourceClass == null)
             {
                 return;
@@ -33,7 +34,7 @@ namespace Android.Content.Res
                     _ids[kind.Name + "/" + field.Name] = (int)field.GetValue(null);
                 }
             }
-            var values = Path.Combine(Path.GetDirectoryName(appAssembly.Location), "Resources", "values");
+            var values = Path.Combine(Path.GetDirectoryName(resourceClass.Assembly.Location), "Resources", "values");
             if (!Directory.Exists(values))
             {
                 return;

@@ -5,7 +5,7 @@ using Evtero.Actions;
 using Plugin.Common.Slot.Actions.Lines;
 using Plugin.Common.Slot.Actions.Spin;
 using ReelsEngine;
-using ReelsEngine.BaseGame.ActionPlans;
+using static ReelsEngine.BaseGame.ActionPlans;
 using ReelsEngine.BaseGame.Config;
 using ReelsEngine.BaseGame.GameStateMachine.Transitions;
 using ReelsEngine.BaseGame.ReelNetAPI;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Evtero;
 using ReelsEngine.BaseGame.ReelNetAPI;
+using Line = ReelsEngine.BaseGame.ReelNetAPI.Line;
 using Plugin.VideoSlot;
 using System.Linq;
 using Slots.Common.Plugin;

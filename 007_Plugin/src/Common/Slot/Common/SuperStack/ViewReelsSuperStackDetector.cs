@@ -3,6 +3,7 @@ using System.Linq;
 using Evtero;
 using Plugin.VideoSlot;
 using ReelsEngine.BaseGame.ReelNetAPI;
+using Line = ReelsEngine.BaseGame.ReelNetAPI.Line;
 
 namespace Plugin.Common.Slot.Common.SuperStack
 {

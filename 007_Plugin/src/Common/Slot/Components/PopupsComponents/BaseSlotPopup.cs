@@ -6,8 +6,6 @@ using Evtero.Entities;
 
 
 
-using Slots.Common.Configs.Layout;
-using Slots.Common.Plugin.Command;
 using ReelsEngine.BaseGame;
 using Slots.Common;
 using Slots.Common.Plugin.Model;

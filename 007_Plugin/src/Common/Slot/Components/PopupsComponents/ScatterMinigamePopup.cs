@@ -9,8 +9,6 @@ using Evtero.SceneV2.Resource;
 using Evtero.SceneV2.Widgets;
 
 using Slots.Common;
-using Slots.Common.Configs.Layout;
-using Slots.Common.Plugin.Command;
 using Slots.Common.Plugin.Model;
 
 using ReelsEngine.BaseGame.ReelNetAPI;

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using Evtero.Actions;
+using Evtero.Entities;
 using ReelsEngine.BaseGame;
 using Slots.Common.Plugin.Model;
 
@@ -11,6 +13,40 @@ namespace Plugin.Common.Slot.Components.ProgressPanel
 	/// </summary>
 	internal static class ProgressPanelHelper
 	{
+		/// <summary>
+		/// Starts the game's icon animation on the entity when the action runs.
+		/// </summary>
+		public static AbstractIntervalAction GetStartIconAction(GameEnvironment gameEnvironment, Entity entity)
+		{
+			return new FuncAction(() => gameEnvironment.ReelEngine.StartAnimation(entity, gameEnvironment.AnimationName));
+		}
+
+		public static AbstractIntervalAction StopIconAction(GameEnvironment gameEnvironment, Entity entity)
+		{
+			return new FuncAction(() => gameEnvironment.ReelEngine.StopAnimation(entity, gameEnvironment.AnimationName));
+		}
+
+		/// <summary>
+		/// Stops the anticipation of every anticipated icon on its reels, as the reels' own stop
+		/// does. A machine without anticipation config or activators has nothing to stop.
+		/// </summary>
+		public static void StopAnticipators(GameEnvironment gameEnvironment)
+		{
+			var machineEnvironment = gameEnvironment as MachineEnvironment;
+			var config = machineEnvironment != null && machineEnvironment.GameConfig != null ? machineEnvironment.GameConfig.AnticipationConfig : null;
+			var activators = gameEnvironment.AnticipatorActivator;
+			if (config == null || activators == null)
+				return;
+
+			for (int k = 0; k < config.AnticipationIcons.Length && k < activators.Count; k++)
+			{
+				foreach (var reel in config.AnticipationReels[k])
+				{
+					activators[k].Stop(reel, k, -1, config.AnticipationIcons[k]);
+				}
+			}
+		}
+
 		public static List<IconIndex> FindIcons(SpinResult spinResult, List<int> icons)
 		{
 			return FindIcons(spinResult, icons.Contains);

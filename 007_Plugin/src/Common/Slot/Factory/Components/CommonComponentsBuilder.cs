@@ -23,7 +23,7 @@ namespace Plugin.Common.Slot.Factory.Components
     {
         protected readonly List<SlotComponent> _components = new List<SlotComponent>();
 
-        protected FooterComponent FooterComponent { get; private set; }
+        public FooterComponent FooterComponent { get; private set; }
 
         protected IEventAggregator EventAggregator { get; private set; }
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.EnvironmentComponents;
-using Plugin.Common.Slot.Factory.FiveOfAKind;
 using Plugin.Common.Slot.ReferenceAnticipators;
 using Plugin.Common.Slot.RespinsSlot;
 using Plugin.Common.Slot.Slot;
@@ -9,7 +8,6 @@ using Plugin.Common.Slot.Slot.Slot100;
 using Plugin.Common.Slot.SlotEventSenders;
 using Plugin.VideoSlot;
 using ReelsEngine;
-using ReelsEngine.Model;
 using Slots.Common;
 
 namespace Plugin.Common.Slot.Factory.Components

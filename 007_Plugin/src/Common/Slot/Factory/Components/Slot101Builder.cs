@@ -14,7 +14,6 @@ using Plugin.Common.Slot.Slot.Slot77;
 using Plugin.Common.Slot.SlotEventSenders;
 using Plugin.VideoSlot;
 using ReelsEngine;
-using ReelsEngine.Model;
 using Slots.Common;
 using Slots.Common.Plugin.Model;
 

@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.EnvironmentComponents;
-using Plugin.Common.Slot.Factory.FiveOfAKind;
 using Plugin.Common.Slot.ReferenceAnticipators;
 using Plugin.Common.Slot.Slot;
 using Plugin.Common.Slot.Slot.Slot102;
 using Plugin.VideoSlot;
-using ReelsEngine.Model;
 using Slots.Common;
 using Slots.Common.Plugin.Model;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.EnvironmentComponents;
-using Plugin.Common.Slot.Factory.FiveOfAKind;
 using Plugin.Common.Slot.ReferenceAnticipators;
 using Plugin.Common.Slot.Slot;
 using Plugin.Common.Slot.Slot.Slot103;
@@ -51,7 +50,7 @@ namespace Plugin.Common.Slot.Factory.Components
 
         protected override Plugin.Common.Slot.Footer.FooterComponent BuildFooterComponent()
         {
-            return new FooterWithoutLinesComponent { IsMaxBetMode = true };
+            return new Plugin.Common.Slot.Slot.FooterWithoutLinesComponent { IsMaxBetMode = true };
         }
 
         public override IGraphicsSlotParams GetSlotParameters()

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.EnvironmentComponents;
-using Plugin.Common.Slot.Factory.FiveOfAKind;
 using Plugin.Common.Slot.ReferenceAnticipators;
 using Plugin.Common.Slot.RespinsSlot;
 using Plugin.Common.Slot.Slot;

@@ -31,7 +31,7 @@ namespace Plugin.Common.Slot.Factory.Components
 
         protected override FooterComponent BuildFooterComponent()
         {
-            return new FooterWithoutLinesComponent { IsMaxBetMode = true };
+            return new Plugin.Common.Slot.Slot.FooterWithoutLinesComponent { IsMaxBetMode = true };
         }
 
         public override void BuildIconModelComponent()

@@ -26,7 +26,7 @@ namespace Plugin.Common.Slot.Factory.Components
         /// </summary>
         protected override FooterComponent BuildFooterComponent()
         {
-            return new FooterWithoutLinesComponent { IsMaxBetMode = true };
+            return new Plugin.Common.Slot.Footer.FooterWithoutLinesComponent { IsMaxBetMode = true };
         }
 
         public override IGraphicsSlotParams GetSlotParameters()

@@ -5,7 +5,6 @@ using Plugin.Common.Slot.Footer;
 using Plugin.Common.Slot.EnvironmentComponents;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
-using ReelsEngine.GameServerDispatcher;
 using Slots.Common;
 using Slots.Common.Plugin.Model;
 

@@ -30,7 +30,7 @@ namespace Plugin.Common.Slot.Factory.Components
         protected override FooterComponent BuildFooterComponent()
         {
             // Max bet mode with a footer without lines, matching the ways-based payout.
-            return new FooterWithoutLinesComponent() {IsMaxBetMode = true};
+            return new Plugin.Common.Slot.Footer.FooterWithoutLinesComponent() {IsMaxBetMode = true};
         }
 
         public override IGraphicsSlotParams GetSlotParameters()

@@ -5,6 +5,7 @@ using Plugin.Common.Slot.EnvironmentComponents;
 using Plugin.Common.Slot.Factory;
 using Plugin.Common.Slot.Slot;
 using Plugin.Common.Slot.Slot.Slot73;
+using Slots.Common;
 
 namespace Plugin.Common.Slot.Factory.Components
 {

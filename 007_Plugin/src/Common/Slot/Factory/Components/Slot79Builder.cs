@@ -9,6 +9,7 @@ using Plugin.Common.Slot.Slot.Slot79;
 using Plugin.VideoSlot;
 using ReelsEngine;
 using Plugin.Common.Slot.Footer;
+using Slots.Common;
 
 namespace Plugin.Common.Slot.Factory.Components
 {

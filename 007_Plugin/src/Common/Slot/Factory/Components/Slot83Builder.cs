@@ -8,6 +8,7 @@ namespace Plugin.Common.Slot.Factory.Components
     using Plugin.Common.Slot.SlotEventSenders;
     using Slots.Common.Plugin.Model;
     using VideoSlot;
+    using Plugin.VideoSlot;
 
     /// <summary>
     /// Assembles the Magic Show game. It replaces the game logic, reel engine, icon model and

@@ -12,6 +12,7 @@ namespace Plugin.Common.Slot.Factory.Components
     using Slots.Common.Plugin.Model;
 
     using VideoSlot;
+    using Plugin.VideoSlot;
 
     /// <summary>
     /// Assembles the Free Fall game with its own state machine, footer and reel engine. The

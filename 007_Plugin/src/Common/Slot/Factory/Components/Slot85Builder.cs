@@ -6,6 +6,7 @@ namespace Plugin.Common.Slot.Factory.Components
     using Plugin.Common.Slot.Slot.Slot85;
     using Plugin.Common.Slot.SlotEventSenders;
     using VideoSlot;
+    using Plugin.VideoSlot;
 
     /// <summary>
     /// Assembles the King of Grill game, using a static-lines bet manager and a max-bet footer.

@@ -10,7 +10,9 @@ namespace Plugin.Common.Slot.Factory.Components
     using ReelsEngine.BaseGame.ReelNetAPI;
     using Slots.Common;
     using Slots.Common.Plugin.Model;
+    using StartGameResponse = Slots.Common.Plugin.Model.StartGameResponse;
     using VideoSlot;
+    using Plugin.VideoSlot;
 
     /// <summary>
     /// Assembles an expanding-wild game with four rows. It adds its own sticky wild, progressive

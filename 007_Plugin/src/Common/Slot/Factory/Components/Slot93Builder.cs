@@ -13,6 +13,7 @@ using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using Slots.Common;
 using Slots.Common.Plugin.Model;
+using StartGameResponse = Slots.Common.Plugin.Model.StartGameResponse;
 using Plugin.VideoSlot;
 
 namespace Plugin.Common.Slot.Factory.Components

@@ -10,6 +10,7 @@ using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using Slots.Common;
 using Slots.Common.Plugin.Model;
+using StartGameResponse = Slots.Common.Plugin.Model.StartGameResponse;
 using Plugin.VideoSlot;
 using GameFeatureManager = Plugin.VideoSlot.GameFeatureManager;
 

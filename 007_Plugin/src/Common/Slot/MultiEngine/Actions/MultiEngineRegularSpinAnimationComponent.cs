@@ -7,7 +7,7 @@ using Plugin.Common.Slot.Actions;
 using Plugin.Common.Slot.Actions.Components;
 using Plugin.Common.Slot.Actions.Lines;
 using ReelsEngine;
-using ReelsEngine.BaseGame.ActionPlans;
+using static ReelsEngine.BaseGame.ActionPlans;
 using ReelsEngine.BaseGame.Config;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.ReelsSceneObjects;

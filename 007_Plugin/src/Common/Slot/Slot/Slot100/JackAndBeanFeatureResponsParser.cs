@@ -3,7 +3,6 @@ using System.Linq;
 using Evtero;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
-using ReelsEngine.Icons;
 using Slots.Common.Lobby.Model.Games;
 using Slots.Common.Plugin.Model;
 

@@ -9,10 +9,8 @@ using Plugin.Common.Slot.ReelEngineExtentions;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using ReelsEngine.Components;
-using ReelsEngine.Icons;
 using Slots.Common.Utils;
 using BrivaRix.Common.Utils;
-using Slots.Common.Utils.AnimatePropertyActions;
 
 namespace Plugin.Common.Slot.Slot.Slot100
 {

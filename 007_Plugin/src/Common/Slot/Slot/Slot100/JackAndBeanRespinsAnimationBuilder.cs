@@ -6,7 +6,6 @@ using Plugin.Common.Slot.Components.ProgressPanel;
 using Plugin.Common.Slot.RespinsSlot;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.ReelNetAPI;
-using ReelsEngine.Icons;
 
 namespace Plugin.Common.Slot.Slot.Slot100
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Evtero.Actions;
 using Evtero.Scene;
 using ReelsEngine;
-using ReelsEngine.BaseGame.ActionPlans;
+using static ReelsEngine.BaseGame.ActionPlans;
 using ReelsEngine.Components;
 
 namespace Plugin.Common.Slot.Slot.Slot101

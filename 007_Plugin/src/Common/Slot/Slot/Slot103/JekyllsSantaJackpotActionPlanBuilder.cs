@@ -1,10 +1,9 @@
 using System.Collections.Generic;
-using BrivaRix.Common.Sound;
 using Evtero;
 using Evtero.Actions;
 using Plugin.Common.Slot.Slot.Slot77;
 using ReelsEngine;
-using ReelsEngine.BaseGame.ActionPlans;
+using static ReelsEngine.BaseGame.ActionPlans;
 using ReelsEngine.BaseGame.Config;
 using ReelsEngine.Lines;
 using ReelsEngine.ReelsSceneObjects;

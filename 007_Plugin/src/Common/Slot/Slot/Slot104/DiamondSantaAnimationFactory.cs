@@ -7,6 +7,7 @@ using Plugin.Common.Slot.Events;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.Config;
 using Slots.Common;
+using ReelsEngine;
 
 namespace Plugin.Common.Slot.Slot.Slot104
 {

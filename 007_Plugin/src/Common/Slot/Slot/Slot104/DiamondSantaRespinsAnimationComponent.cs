@@ -5,7 +5,6 @@ using Plugin.Common.Slot.RespinsSlot;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.Config;
-using ReelsEngine.BaseGame.IconIndexComparators;
 using ReelsEngine.BaseGame.ReelNetAPI;
 
 namespace Plugin.Common.Slot.Slot.Slot104

@@ -8,7 +8,7 @@ using Evtero.Scene;
 using MinigameEngine.Infrastructure.Executor.CustomAction;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
-using ReelsEngine.BaseGame.ActionPlans;
+using static ReelsEngine.BaseGame.ActionPlans;
 using ReelsEngine.ReelsSceneObjects;
 
 namespace Plugin.Common.Slot.Slot.Slot104

@@ -1,5 +1,4 @@
 using Slots.Common.Utils;
-using MinigameEngine.Infrastructure.Events;
 using Evtero.Actions;
 using Evtero.SceneV2.Resource;
 using Evtero.Scene;

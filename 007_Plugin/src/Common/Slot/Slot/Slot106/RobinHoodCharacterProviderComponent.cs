@@ -4,7 +4,6 @@ using ReelsEngine.BaseGame.GameStateMachine.States;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using Slots.Common.Plugin.Model;
 using Plugin.Common.Slot.EnvironmentComponents;
-using ReelsEngine.Helpers;
 
 namespace Plugin.Common.Slot.Slot.Slot106
 {

@@ -1,11 +1,7 @@
 using System.Collections.ObjectModel;
 using Evtero;
 using Evtero.Entities;
-using Evtero.Entities.Features;
-using Evtero.Entities.Properties;
 using ReelsEngine;
-using ReelsEngine.Animations.Physics.Systems;
-using ReelsEngine.Animations.Physics.Systems.Braking;
 using ReelsEngine.Components;
 using ReelsEngine.ReelsSceneObjects;
 

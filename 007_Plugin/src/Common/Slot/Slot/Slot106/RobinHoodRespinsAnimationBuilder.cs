@@ -3,7 +3,7 @@ using ReelsEngine;
 using ReelsEngine.BaseGame;
 using Plugin.Common.Slot.RespinsSlot;
 using Plugin.Common.Slot.Slot.Slot106;
-using ReelsEngine.BaseGame.ActionPlans;
+using static ReelsEngine.BaseGame.ActionPlans;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using Evtero.Actions;
 using System.Collections.Generic;

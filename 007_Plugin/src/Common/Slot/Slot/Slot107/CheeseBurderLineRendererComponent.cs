@@ -6,7 +6,6 @@ using ReelsEngine;
 using ReelsEngine.ReelsSceneObjects;
 using DewModel = ReelsEngine.DewReelsGame.DewModel;
 using DewModelContainer = ReelsEngine.DewReelsGame.DewModelContainer;
-using Global = Evtero.Global;
 
 
 namespace Plugin.Common.Slot.Slot.Slot107

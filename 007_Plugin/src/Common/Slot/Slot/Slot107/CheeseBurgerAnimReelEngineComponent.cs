@@ -12,7 +12,6 @@ using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.Components;
 using DewModel = ReelsEngine.DewReelsGame.DewModel;
 using DewModelContainer = ReelsEngine.DewReelsGame.DewModelContainer;
-using Global = Evtero.Global;
 
 
 namespace Plugin.Common.Slot.Slot.Slot107

@@ -5,7 +5,6 @@ using Evtero;
 using ReelsEngine;
 using DewModel = ReelsEngine.DewReelsGame.DewModel;
 using DewModelContainer = ReelsEngine.DewReelsGame.DewModelContainer;
-using Global = Evtero.Global;
 
 
 namespace Plugin.Common.Slot.Slot.Slot107

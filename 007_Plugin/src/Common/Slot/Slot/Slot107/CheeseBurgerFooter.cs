@@ -1,4 +1,3 @@
-using BrivaRix.Common.Types;
 using Plugin.Common.Slot.Footer;
 using Evtero.Scene;
 using Slots.Common;

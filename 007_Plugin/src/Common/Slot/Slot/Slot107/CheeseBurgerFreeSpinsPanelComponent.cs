@@ -1,5 +1,4 @@
 using BrivaRix.Common.Utils;
-using BrivaRix.Common.Utils.Extensions;
 using Evtero.Scene;
 using Plugin.Common.Slot.Components;
 using ReelsEngine.BaseGame.ReelNetAPI;

@@ -1,5 +1,4 @@
 using System.Collections.ObjectModel;
-using BrivaRix.Common.Types;
 using Evtero;
 using Evtero.Scene;
 using Plugin.Common.Slot.Common.LineModel;

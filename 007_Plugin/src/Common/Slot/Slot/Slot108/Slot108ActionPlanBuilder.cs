@@ -6,13 +6,14 @@ using Evtero.Actions;
 using Evtero.Graphics;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
-using ReelsEngine.BaseGame.ActionPlans;
+using static ReelsEngine.BaseGame.ActionPlans;
 using ReelsEngine.BaseGame.Config;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.Lines;
 using ReelsEngine.ReelsSceneObjects;
 using Line = ReelsEngine.BaseGame.ReelNetAPI.Line;
 using LineAnimationActionPlan = ReelsEngine.BaseGame.ActionPlans.Line;
+using Plugin.Common.Slot.Components;
 
 namespace Plugin.Common.Slot.Slot.Slot108
 {

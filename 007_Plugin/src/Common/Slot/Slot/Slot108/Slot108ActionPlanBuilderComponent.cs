@@ -1,4 +1,5 @@
 using Plugin.Common.Slot.EnvironmentComponents;
+using Plugin.Common.Slot.Components;
 
 namespace Plugin.Common.Slot.Slot.Slot108
 {

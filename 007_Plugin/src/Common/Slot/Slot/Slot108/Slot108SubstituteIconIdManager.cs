@@ -6,7 +6,6 @@ using Evtero.Entities;
 using Plugin.Common.Slot.Components;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
-using ReelsEngine.BaseGame.Engines.Components;
 using ReelsEngine.Components;
 
 namespace Plugin.Common.Slot.Slot.Slot108

@@ -1,5 +1,4 @@
 using ReelsEngine.BaseGame;
-using ReelsEngine.DewReelsGame;
 using MGFooter = Plugin.Common.Slot.Footer;
 
 namespace Plugin.Common.Slot.Slot.Slot108

@@ -2,16 +2,13 @@ using System.Collections.Generic;
 using System.Linq;
 using Evtero;
 using Evtero.Actions;
-using Evtero.Components;
 using Evtero.Entities;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.Config;
-using ReelsEngine.BaseGame.Config.Cascad;
 using ReelsEngine.Components;
 using DewModel = ReelsEngine.DewReelsGame.DewModel;
 using DewModelContainer = ReelsEngine.DewReelsGame.DewModelContainer;
-using Global = Evtero.Global;
 
 
 namespace Plugin.Common.Slot.Slot.Slot108

@@ -6,7 +6,6 @@ using Evtero;
 using Evtero.Actions;
 using Evtero.Entities;
 using Index = Evtero.Entities.Index;
-using Evtero.Resources;
 using Evtero.Scene;
 using Evtero.SceneV2.Resource;
 using Evtero.States;
@@ -18,9 +17,7 @@ using ReelsEngine;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.Components;
 using XLog;
-using ReelsEngine.Util;
 using Slots.Common.Plugin.Model;
-using Slots.Common.Plugin.View;
 using Slots.Common.Utils;
 
 namespace Plugin.Common.Slot.Slot.Slot109

@@ -2,6 +2,7 @@ using System;
 using BrivaRix.Common.Utils;
 using Evtero.Actions;
 using Evtero.Scene;
+using Evtero;
 
 namespace Plugin.Common.Slot.Slot.Slot110
 {

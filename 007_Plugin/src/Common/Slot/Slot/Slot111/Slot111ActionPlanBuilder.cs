@@ -9,6 +9,7 @@ using ReelsEngine.BaseGame.Config;
 using ReelsEngine.Lines;
 using ReelsEngine.ReelsSceneObjects;
 using ActionPlans = ReelsEngine.BaseGame.ActionPlans;
+using Evtero;
 
 namespace Plugin.Common.Slot.Slot.Slot111
 {

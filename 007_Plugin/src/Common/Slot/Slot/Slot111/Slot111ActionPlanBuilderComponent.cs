@@ -1,9 +1,7 @@
-using Evtero.Entities.Components;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.EnvironmentComponents;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
-using ReelsEngine.BaseGame.Features;
 using ActionPlans = ReelsEngine.BaseGame.ActionPlans;
 
 namespace Plugin.Common.Slot.Slot.Slot111

@@ -1,4 +1,3 @@
-using BrivaRix.Common.Model;
 using Evtero;
 using Evtero.Actions;
 using Evtero.SceneV2.Widgets;
@@ -9,12 +8,8 @@ using Plugin.Common.Slot.Factory.Components;
 using Plugin.Common.Slot.Footer;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
-using ReelsEngine.Interfaces;
-using ReelsEngine.Tester.GameStateMachine;
-using ReelsEngine.Wild;
 using Slots.Common;
 using Slots.Common.Plugin;
-using Slots.Common.Statistics;
 
 namespace Plugin.Common.Slot.Slot.Slot111
 {

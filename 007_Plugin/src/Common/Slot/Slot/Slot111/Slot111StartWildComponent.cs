@@ -13,6 +13,7 @@ using ReelsEngine.Interfaces;
 using ReelsEngine.Tester.GameStateMachine;
 using ReelsEngine.Wild;
 using IGraphicsSlotParams = Plugin.Common.Slot.IGraphicsSlotParams;
+using Plugin.Common.Slot.EnvironmentComponents;
 
 namespace Plugin.Common.Slot.Slot.Slot111
 {

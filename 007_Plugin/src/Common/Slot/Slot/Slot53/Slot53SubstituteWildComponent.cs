@@ -4,7 +4,6 @@ using Evtero;
 using Evtero.Actions;
 using Evtero.Entities;
 using Evtero.Events;
-using Evtero.GameComponentContainer;
 using Evtero.Scene;
 using Evtero.SceneV2.Resource;
 using MinigameEngine.Infrastructure.Executor.CustomAction;

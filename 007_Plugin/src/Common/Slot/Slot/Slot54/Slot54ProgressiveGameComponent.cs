@@ -1,7 +1,6 @@
 using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Content;
-using Evtero.GameComponentContainer;
 using Evtero.Scene;
 using Evtero.States;
 using Evtero.SceneV2;

@@ -1,14 +1,7 @@
 using Evtero;
 using Evtero.Actions;
-using Evtero.Logging;
 using Evtero.Scene;
 using ReelsEngine;
-using ReelsEngine.Actions;
-using ReelsEngine.DataModel;
-using ReelsEngine.DataModel.ResponseModels;
-using ReelsEngine.Enumerators;
-using ReelsEngine.External.Mathematics;
-using ReelsEngine.Utils;
 
 namespace Plugin.Common.Slot.Slot.Slot57
 {

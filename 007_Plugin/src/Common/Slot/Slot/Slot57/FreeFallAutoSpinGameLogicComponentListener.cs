@@ -2,18 +2,10 @@ using Evtero;
 using static Plugin.Common.Slot.Events.AutoSpinEvents;
 using static Plugin.Common.Slot.Events.FooterEvents;
 using Plugin.Common.Slot.Footer;
-using Plugin.Common.Slot.RenderObjects;
 using Plugin.Common.Slot.Slot.Slot57.Transitions;
 using ReelsEngine;
 using ReelsEngine.BaseGame.GameStateMachine;
 using ReelsEngine.BaseGame.ReelNetAPI;
-using ReelsEngine.DataModel;
-using ReelsEngine.DataModel.ResponseModels;
-using ReelsEngine.Enumerators;
-using ReelsEngine.External.Mathematics;
-using ReelsEngine.Machine;
-using ReelsEngine.Sequences;
-using ReelsEngine.SoundModel;
 
 namespace Plugin.Common.Slot.Slot.Slot57
 {

@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
-using Plugin.Common.Framework.Platform;
-using Plugin.Common.Framework.Views;
-using Plugin.Common.Slot.Commands;
 using Plugin.Common.Slot.Components;
+using Plugin.Common.Slot.Events;
 using static Plugin.Common.Slot.Events.SlotEvents;
 using ReelsEngine.BaseGame.GameStateMachine;
 using ReelsEngine.BaseGame.ReelNetAPI;
-using ReelsEngine.Common;
 using Slots.Common;
 using ReelsEngine;
 using Slots.Common.Plugin.Model;

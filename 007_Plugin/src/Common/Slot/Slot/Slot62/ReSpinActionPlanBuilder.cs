@@ -6,7 +6,7 @@ using Evtero.Scene;
 using static Plugin.Common.Slot.Events.AutoSpinEvents;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
-using ReelsEngine.BaseGame.ActionPlans;
+using static ReelsEngine.BaseGame.ActionPlans;
 using ReelsEngine.BaseGame.Config;
 using ReelsEngine.Lines;
 using ReelsEngine.ReelsSceneObjects;

@@ -8,7 +8,6 @@ using Evtero.Content;
 using Evtero.Scene;
 using Evtero.SceneV2;
 using Evtero.SceneV2.Resource;
-using Evtero.Serialization;
 using Evtero.States;
 using ReelsEngine;
 using ReelsEngine.BaseGame;

@@ -8,6 +8,7 @@ using Plugin.Common.Slot.Events;
 using Slots.Common;
 using Slots.Common.Plugin.Model;
 using ReelsEngine.EventArgs;
+using FreeSpins = ReelsEngine.EventArgs.FreeSpins;
 
 namespace Plugin.Common.Slot.Slot.Slot65
 {

@@ -12,6 +12,7 @@ using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using Slots.Common;
 using ReelsEngine.EventArgs;
+using FreeSpins = ReelsEngine.EventArgs.FreeSpins;
 
 namespace Plugin.Common.Slot.Slot.Slot65
 {

@@ -10,6 +10,7 @@ using ReelsEngine;
 using ReelsEngine.EventArgs.FreeSpins;
 using ReelsEngine.Interfaces;
 using Slots.Common;
+using FreeSpins = ReelsEngine.EventArgs.FreeSpins;
 
 namespace Plugin.Common.Slot.Slot.Slot65
 {

@@ -4,17 +4,14 @@ using Evtero;
 using Evtero.Actions;
 using Evtero.Events;
 using Evtero.Scene;
-using MinigameEngine.Framework;
 using MinigameEngine.Infrastructure.Executor.CustomAction;
 using ReelsEngine;
 using ReelsEngine.BaseGame.Config;
-using ReelsEngine.Entities;
 using ReelsEngine.Lines;
 using ReelsEngine.ReelsSceneObjects;
 using Evtero.States;
 using ReelsEngine.BaseGame;
-using ReelsEngine.BaseGame.ActionPlans;
-using ReelsEngine.ActionPlanBuilder;
+using static ReelsEngine.BaseGame.ActionPlans;
 using Plugin.Common.Slot.ReelEngineExtentions;
 
 namespace Plugin.Common.Slot.Slot.Slot67

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using BrivaRix.Common.Actions;
 using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Actions;

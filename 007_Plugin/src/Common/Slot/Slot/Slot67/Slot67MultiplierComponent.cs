@@ -1,4 +1,3 @@
-using BrivaRix.Common.Components.Starter;
 using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Actions;
@@ -9,7 +8,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GameComponent = Evtero.GameComponent;
 using Plugin.Common.Slot.Footer;
-using BrivaRix.Common.Actions;
 
 namespace Plugin.Common.Slot.Slot.Slot67
 {

@@ -6,7 +6,6 @@ using System;
 using ReelsEngine.Components;
 using Evtero.Actions;
 using ReelsEngine.Systems;
-using Evtero.Graphics.SceneGraph;
 
 namespace Plugin.Common.Slot.Slot.Slot67
 {

@@ -11,7 +11,6 @@ using Slots.Common.Plugin.Model;
 using Evtero.Entities;
 using Slots.Common;
 using Plugin.Common.Slot.Events;
-using ReelsEngine.EventArgs.Win;
 
 
 namespace Plugin.Common.Slot.Slot.Slot68

@@ -1,14 +1,11 @@
 using BrivaRix.Common.Utils;
 using Evtero;
-using Evtero.Assets;
 using Evtero.Events;
 using Evtero.Scene;
 using Evtero.SceneV2.Resource;
-using Plugin.Common.Slot.WindowTransition;
 using ReelsEngine;
 using Evtero.States;
 using Plugin.Common.Slot;
-using Evtero.Content.Loaders.Predicates;
 
 namespace Plugin.Common.Slot.Slot.Slot68
 {

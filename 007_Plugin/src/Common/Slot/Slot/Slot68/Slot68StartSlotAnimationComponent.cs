@@ -1,23 +1,13 @@
 using Evtero;
-using Evtero.Assets;
 using Evtero.Content;
 using Evtero.Events;
-using Evtero.Math;
-using Evtero.Media;
 using Evtero.Scene;
 using Evtero.States;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
-using Slots.Common.Plugin.Service.Abstract;
-using Evtero.Media.Sound;
 using BrivaRix.Common.Utils;
-using Evtero.Services.Storage;
 using Evtero.SceneV2.Resource;
-using Slots.Common.Plugin.Common.State;
-using Slots.Common.Plugin.Animation;
 using Plugin.Common.Slot;
-using Plugin.Slots.Plugins.Plugin.Common.State;
-using ReelsEngine.ActionPlanBuilder;
 
 namespace Plugin.Common.Slot.Slot.Slot68
 {
@@ -36,7 +26,7 @@ namespace Plugin.Common.Slot.Slot.Slot68
 
         }
 
-        public override void Load(Components.LoadContext context)
+        public override void Load(Plugin.Common.Slot.Slot.LoadContext context)
         {
             base.Load(context);
 
@@ -64,7 +54,7 @@ namespace Plugin.Common.Slot.Slot.Slot68
             }
         }
 
-        public override void Unload(Components.LoadContext context)
+        public override void Unload(Plugin.Common.Slot.Slot.LoadContext context)
         {
             base.Unload(context);
 

@@ -78,7 +78,7 @@ namespace Plugin.Common.Slot.Slot.Slot68
             _reelConfig = environment.ReelConfig;
         }
 
-        public override void Load(Components.LoadContext context)
+        public override void Load(Plugin.Common.Slot.Slot.LoadContext context)
         {
             base.Load(context);
 
@@ -88,7 +88,7 @@ namespace Plugin.Common.Slot.Slot.Slot68
             _gameScene = context.GameScene as GraphicsSlotGame<ReelsEngine.BaseGame.BaseReelsGame>;
         }
 
-        public override void Unload(Components.LoadContext context)
+        public override void Unload(Plugin.Common.Slot.Slot.LoadContext context)
         {
             _contentManager = null;
             _scene = null;

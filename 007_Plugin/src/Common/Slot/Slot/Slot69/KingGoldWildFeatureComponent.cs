@@ -7,7 +7,6 @@ using static Plugin.Common.Slot.Events.SlotEvents;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.ReelNetAPI;
-using ReelsEngine.IconDescrs;
 using System.Collections.Generic;
 using System.Linq;
 

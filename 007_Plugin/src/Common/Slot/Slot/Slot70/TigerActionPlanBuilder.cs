@@ -12,6 +12,7 @@ using Plugin.Common.Slot.Renvatra;
 using Color = Evtero.Color;
 using LineActions = ReelsEngine.BaseGame.ActionPlans.Line;
 using Sounds = ReelsEngine.BaseGame.ActionPlans.Sounds;
+using ReelsEngine.Lines;
 
 namespace Plugin.Common.Slot.Slot.Slot70
 {

@@ -6,6 +6,7 @@ using Evtero.Graphics;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using Plugin.Common.Slot.Renvatra;
+using Plugin.Common.Slot.Common.LineModel;
 
 namespace Plugin.Common.Slot.Slot.Slot70
 {

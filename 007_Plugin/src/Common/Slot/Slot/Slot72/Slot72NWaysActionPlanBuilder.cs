@@ -4,7 +4,6 @@ using System.Linq;
 using Evtero;
 using Evtero.Actions;
 using ReelsEngine;
-using ReelsEngine.Animation;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.Config;
 using ReelsEngine.Lines;

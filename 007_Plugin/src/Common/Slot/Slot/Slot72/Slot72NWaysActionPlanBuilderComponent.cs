@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DTO;
 using ReelsEngine;
 
 namespace Plugin.Common.Slot.Slot.Slot72

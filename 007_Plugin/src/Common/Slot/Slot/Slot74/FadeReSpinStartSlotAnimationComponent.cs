@@ -1,5 +1,6 @@
 using Plugin.Common.Slot.EnvironmentComponents;
 using Slots.Common.Utils;
+using Evtero.Scene;
 
 namespace Plugin.Common.Slot.Slot.Slot74
 {

@@ -7,6 +7,7 @@ using ReelsEngine.BaseGame;
 using ReelsEngine.Components;
 using ReelsEngine.EventArgs.FreeSpins;
 using Slots.Common.Plugin.Model;
+using ReelsEngine;
 
 namespace Plugin.Common.Slot.Slot.Slot75
 {
@@ -18,7 +19,7 @@ namespace Plugin.Common.Slot.Slot.Slot75
     {
         #region Public methods
 
-        public override void Load(global::Plugin.Common.Slot.EnvironmentComponents.LoadContext context)
+        public override void Load(global::Plugin.Common.Slot.Slot.LoadContext context)
         {
             base.Load(context);
 

@@ -1,6 +1,5 @@
 using Evtero.Scene;
 using Plugin.Common.Slot.EnvironmentComponents;
-using Plugin.Common.Slot.Graphics;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using System.Linq;

@@ -4,8 +4,6 @@ using Evtero.SceneV2.Resource;
 using ReelsEngine;
 using Evtero;
 using Evtero.Actions;
-using ReelsEngine.Configurations;
-using ReelsEngine.ParticleEffects;
 using ReelsEngine.Systems;
 
 namespace Plugin.Common.Slot.Slot.Slot75

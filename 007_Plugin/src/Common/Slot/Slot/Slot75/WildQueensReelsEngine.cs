@@ -1,6 +1,5 @@
 using Evtero;
 using Evtero.Entities;
-using Evtero.Systems;
 using ReelsEngine;
 using ReelsEngine.Components;
 using ReelsEngine.ReelsSceneObjects;

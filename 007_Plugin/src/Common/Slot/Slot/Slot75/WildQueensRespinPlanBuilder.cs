@@ -5,7 +5,7 @@ using Evtero;
 using Evtero.Actions;
 using Evtero.Scene;
 using ReelsEngine;
-using ReelsEngine.BaseGame.ActionPlans;
+using static ReelsEngine.BaseGame.ActionPlans;
 using ReelsEngine.BaseGame.Config;
 using ReelsEngine.ReelsSceneObjects;
 

@@ -4,8 +4,8 @@ using Evtero;
 using Evtero.Actions;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
-using ReelsEngine.BaseGame.Actions;
-using ReelsEngine.BaseGame.ActionPlans;
+using static ReelsEngine.BaseGame.ActionPlans;
+using Line = ReelsEngine.BaseGame.ReelNetAPI.Line;
 using ReelsEngine.BaseGame.Config;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.Lines;
@@ -292,7 +292,7 @@ namespace Plugin.Common.Slot.Slot.Slot76
             Slot76WildEnumerator wildEnumerator, List<List<int>> viewReels, IReelAnimationActivator wildActivator = null)
         {
             var linesTime = 0f;
-            var linesBlink = Line.Blink(renderer, blinkDuration, blinkIterations);
+            var linesBlink = ActionPlans.Line.Blink(renderer, blinkDuration, blinkIterations);
 
             var masterPlans = new List<AbstractIntervalAction>();
             #region Regular Line
@@ -444,7 +444,7 @@ namespace Plugin.Common.Slot.Slot.Slot76
                                 linesTime = wildActivator.AnimationDuration(icon.Reel, firstWild.Line, firstWild.DrawableIndex, WildActivator.CycleAnimation);
                             }
                         }
-                        masterPlans.Add(Line.StartAnimationOnIcon(engine, icon.Reel, icon.Line, FastString.Make("repeated")));
+                        masterPlans.Add(ActionPlans.Line.StartAnimationOnIcon(engine, icon.Reel, icon.Line, FastString.Make("repeated")));
                     }
                     else if(wildActivator != null)
                     {
@@ -461,7 +461,7 @@ namespace Plugin.Common.Slot.Slot.Slot76
 
                 foreach (var icon in animationData[j].IconsBatch)
                 {
-                    masterPlans.Add(Line.StopAnimationOnIcon(engine, icon.Reel, icon.Line, "repeated"));
+                    masterPlans.Add(ActionPlans.Line.StopAnimationOnIcon(engine, icon.Reel, icon.Line, "repeated"));
                 }
 
                 masterPlans.Add(renderer.ClearLines());

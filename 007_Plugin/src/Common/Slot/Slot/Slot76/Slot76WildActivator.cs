@@ -1,6 +1,5 @@
 using ReelsEngine;
 using ReelsEngine.BaseGame;
-using ReelsEngine.BaseGame.Actions;
 using System.Collections.Generic;
 using Evtero;
 using Evtero.Actions;

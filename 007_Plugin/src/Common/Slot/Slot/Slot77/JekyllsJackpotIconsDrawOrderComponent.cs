@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Evtero;
-using Evtero.Logic;
 using Plugin.Common.Slot.Components;
 using ReelsEngine.BaseGame;
 using ReelsEngine.ReelsSceneObjects;

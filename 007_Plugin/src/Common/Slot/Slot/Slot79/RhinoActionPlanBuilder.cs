@@ -4,7 +4,8 @@ using Evtero;
 using Evtero.Actions;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
-using ReelsEngine.BaseGame.ActionPlans;
+using static ReelsEngine.BaseGame.ActionPlans;
+using Line = ReelsEngine.BaseGame.ReelNetAPI.Line;
 using ReelsEngine.BaseGame.Config;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.Lines;
@@ -43,7 +44,7 @@ namespace Plugin.Common.Slot.Slot.Slot79
             // repeat.
             return new ParallelAction(
                 new RepeatAction(new ParallelAction(wildAnimation, 
-                    Line.StartLineAnimations(engine, lineRenderer, data, animationName, blinkDuration, config.BlinkIterations,
+                    ActionPlans.Line.StartLineAnimations(engine, lineRenderer, data, animationName, blinkDuration, config.BlinkIterations,
                 WildIcons, WildEnumerator, viewReels, wildActivator))), 
                 Sounds.StartLineSound(engine, data, animationName, blinkDuration, config.BlinkIterations, sounds, WildIcons,
                     WildEnumerator, viewReels, wildActivator));
@@ -65,7 +66,7 @@ namespace Plugin.Common.Slot.Slot.Slot79
             // The win sound starts before the line animation and is stopped after it ends.
             actions.Add(Sounds.Play(sounds.GetWinSound()));
             actions.Add(new ParallelAction(wildAnimation, 
-                Line.StartLineAnimations(engine, lineRenderer, data, animationName, blinkDuration, config.BlinkIterations,
+                ActionPlans.Line.StartLineAnimations(engine, lineRenderer, data, animationName, blinkDuration, config.BlinkIterations,
                     WildIcons, WildEnumerator, viewReels, wildActivator)));
             actions.Add(Sounds.Stop(sounds.GetWinSound()));
 
@@ -102,7 +103,7 @@ namespace Plugin.Common.Slot.Slot.Slot79
             
             return new ParallelAction(Sounds.Stop(sounds.GetStartSpinSound()), 
                 new ParallelAction(wildAnimation, 
-                Line.StartLineAnimations(engine, lineRenderer, data, animationName, blinkDuration, config.BlinkIterations,
+                ActionPlans.Line.StartLineAnimations(engine, lineRenderer, data, animationName, blinkDuration, config.BlinkIterations,
                     WildIcons, WildEnumerator, viewReels, wildActivator)),
                 Sounds.StartLineSound(engine, data, animationName, blinkDuration, config.BlinkIterations, sounds, WildIcons,
                     WildEnumerator, viewReels, wildActivator));

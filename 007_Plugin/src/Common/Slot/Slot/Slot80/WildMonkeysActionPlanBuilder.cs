@@ -6,6 +6,7 @@ using ReelsEngine.BaseGame.Config;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.Lines;
 using ReelsEngine.ReelsSceneObjects;
+using Evtero.Actions;
 
 namespace Plugin.Common.Slot.Slot.Slot80
 {

@@ -16,6 +16,7 @@ using Plugin.Common.Slot.Footer;
 using Evtero.Entities;
 using Evtero;
 using Evtero.Scene;
+using ReelsEngine.BaseGame;
 
 namespace Plugin.Common.Slot.Slot.Slot80
 {

@@ -1,11 +1,9 @@
-using BrivaRix.Common.Extensions;
 using ReelsEngine.BaseGame.GameStateMachine;
 using ReelsEngine.BaseGame.GameStateMachine.States;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using Evtero;
 using Evtero.Scene;
 using Plugin.Common.Slot.Footer;
-using SlotXLib;
 using Slots.Common;
 
 namespace Plugin.Common.Slot.Slot.Slot80

@@ -1,5 +1,4 @@
 using Evtero;
-using ReelsEngine.BaseGame.GameStateMachine.Infra;
 using ReelsEngine.BaseGame.GameStateMachine.States;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using Plugin.Common.Slot.Events;

@@ -1,23 +1,18 @@
 using System.Threading.Tasks;
-using Common.Utils.Logger;
 using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Entities;
-using Evtero.Effects;
 using Evtero.SceneV2;
 using Evtero.SceneV2.Widgets;
 using Evtero.Scene;
 using ReelsEngine;
-using ReelsEngine.Animations;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.BaseGame;
 using ReelsEngine.Components;
-using ReelsEngine.DefaultComponents;
 using ReelsEngine.ReelsSceneObjects;
 using ReelsEngine.Systems;
-using ReelsEngine.Utils;
 
 namespace Plugin.Common.Slot.Slot.Slot80
 {

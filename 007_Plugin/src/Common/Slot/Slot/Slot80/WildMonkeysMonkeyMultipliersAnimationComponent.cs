@@ -1,8 +1,6 @@
-using Common.Utils.Logger;
 using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Content;
-using Evtero.Effects;
 using Evtero.Entities;
 using Evtero.Scene;
 using Plugin.Common.Slot.Components;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Common.Utils;
 using Evtero;
 using Evtero.Actions;
 using Evtero.Content;

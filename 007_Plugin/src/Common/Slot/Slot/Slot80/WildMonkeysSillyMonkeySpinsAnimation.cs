@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Common.Utils.Logger;
 using BrivaRix.Common.Utils;
 using Evtero;
-using Evtero.Effects;
 using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Entities;
@@ -13,13 +11,11 @@ using Index = Evtero.Entities.Index;
 using Evtero.Scene;
 using Evtero.SceneV2;
 using ReelsEngine;
-using ReelsEngine.Animations;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.BaseGame;
 using ReelsEngine.Components;
 using ReelsEngine.ReelsSceneObjects;
 using ReelsEngine.Systems;
-using ReelsEngine.Utils;
 
 namespace Plugin.Common.Slot.Slot.Slot80
 {

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Evtero;
 using Evtero.Content;
 using Evtero.Scene;
-using Evtero.Utilities;
 using Plugin.Common.Minigame;
 
 namespace Plugin.Common.Slot.Slot.Slot81

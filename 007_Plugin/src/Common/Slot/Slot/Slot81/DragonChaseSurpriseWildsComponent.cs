@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using BrivaRix.Common.UI;
 using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Actions;
@@ -24,7 +23,6 @@ using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.Components;
 using Slots.Common;
 using Slots.Common.Plugin.Model;
-using Slots.Common.Sounds;
 using Slots.Common.Utils;
 
 namespace Plugin.Common.Slot.Slot.Slot81

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using BrivaRix.Common.Audio;
 using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Actions;

@@ -9,8 +9,6 @@ using Plugin.Common.Slot.Factory.Components;
 using ReelsEngine.BaseGame;
 using Evtero.Scene;
 using ReelsEngine.BaseGame.ReelNetAPI;
-using SlotTools.Common.Events.ExternalEvents;
-using SlotTools.Common.Events.ServiceEvents;
 
 namespace Plugin.Common.Slot.Slot.Slot83
 {

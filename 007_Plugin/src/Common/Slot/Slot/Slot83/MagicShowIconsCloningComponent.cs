@@ -9,18 +9,14 @@ using Plugin.Common.Slot.Events;
 using Plugin.Common.Slot.Slot.Slot83.Respin;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
-using ReelsEngine.BaseGame.ActionPlans;
+using static ReelsEngine.BaseGame.ActionPlans;
+using Line = ReelsEngine.BaseGame.ReelNetAPI.Line;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.Components;
-using ReelsEngine.Extensions;
-using ReelsEngine.Graph;
-using ReelsEngine.Graph.Environment;
-using ReelsEngine.Models;
 using Evtero;
 using Evtero.Actions;
 using Evtero.Entities;
 using Index = Evtero.Entities.Index;
-using Evtero.Extensions;
 using Evtero.Scene;
 using Evtero.States;
 using Slots.Common;
@@ -517,7 +513,7 @@ namespace Plugin.Common.Slot.Slot.Slot83
                 actions.Add(_utils.TwinkAction);
                 var winAction = _actionPlanBuilder.BuildCustomLinesAnimation(spinResponse.WinLines, spinResponse.ViewReels);
                 actions.Add(winAction);
-                actions.Add(Line.ClearLines(_gameEnvironment.LineRenderObject));
+                actions.Add(ActionPlans.Line.ClearLines(_gameEnvironment.LineRenderObject));
                 actions.Add(new FuncAction(async () =>
                 {
                     if (_cancellationTokenSource.Token.IsCancellationRequested)
@@ -600,7 +596,7 @@ namespace Plugin.Common.Slot.Slot.Slot83
                     Respin.WinLines,
                     Respin.ViewReels);
                 actions.Add(winAction);
-                actions.Add(Line.ClearLines(_gameEnvironment.LineRenderObject));
+                actions.Add(ActionPlans.Line.ClearLines(_gameEnvironment.LineRenderObject));
                 actions.Add(new FuncAction(() => _gameStateMachine.Resume()));
             }
 

@@ -1,6 +1,7 @@
 using System.Linq;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.ReelNetAPI;
+using Evtero.Actions;
 
 namespace Plugin.Common.Slot.Slot.Slot83
 {

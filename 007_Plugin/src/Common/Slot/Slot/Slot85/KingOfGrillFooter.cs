@@ -30,7 +30,7 @@ namespace Plugin.Common.Slot.Slot.Slot85
         public override void ToIdleStop()
         {
             _isSpin = false;
-            ehn.ToEnabledStop();
+            _spinButtonView.ToEnabledStop();
 
             foreach (var control in _controls)
             {

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Evtero;
 using Evtero.Scene;
 using Evtero.SceneV2;
-using Evtero.Styles;
 using Slots.Common.Utils;
 using BrivaRix.Common.Utils;
 using Evtero.Actions;

@@ -11,7 +11,6 @@ using ReelsEngine.ReelsSceneObjects;
 using Slots.Common;
 using Slots.Common.Plugin.Model;
 using ReelsEngine.BaseGame;
-using Evtero.Scene.Controls;
 using Plugin.Common.Slot;
 using Plugin.Common.Slot.Components;
 

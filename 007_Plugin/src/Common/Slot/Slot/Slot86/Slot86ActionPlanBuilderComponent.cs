@@ -1,5 +1,4 @@
 using ReelsEngine.BaseGame;
-using ReelsEngine.BaseGame.SpinActionPlan;
 using Slots.Common.Plugin.Model;
 using ReelsEngine.BaseGame.GameStateMachine;
 using ReelsEngine.BaseGame.ReelNetAPI;

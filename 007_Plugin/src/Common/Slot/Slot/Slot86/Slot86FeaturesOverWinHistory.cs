@@ -11,8 +11,6 @@ using Slots.Common;
 using Slots.Common.Plugin.Model;
 using XLog;
 using Plugin.Common.Slot.EnvironmentComponents;
-using Slots.Common.Interfaces;
-using Evtero.Mathematics;
 
 namespace Plugin.Common.Slot.Slot.Slot86
 {

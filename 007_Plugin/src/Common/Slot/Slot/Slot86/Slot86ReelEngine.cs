@@ -1,19 +1,11 @@
 using System;
 using Evtero;
 using Evtero.Entities;
-using Evtero.Extensions;
-using Evtero.FrameAction;
-using Evtero.Input.Queues;
-using Evtero.PostProcessing;
-using Evtero.Render;
 using Evtero.Scene;
-using Evtero.Workflow;
 using ReelsEngine;
 using ReelsEngine.Components;
 using ReelsEngine.ReelsSceneObjects;
 using ReelsEngine.Systems;
-using ReelsEngine.Systems.UpdateRenderSystem;
-using Evtero.Scene.ModelComponents;
 
 namespace Plugin.Common.Slot.Slot.Slot86
 {

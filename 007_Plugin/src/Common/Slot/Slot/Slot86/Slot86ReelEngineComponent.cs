@@ -1,12 +1,10 @@
 using Evtero;
-using Evtero.BaseGame;
 using Evtero.Content;
 using Evtero.Scene;
 using Evtero.SceneV2;
 using Evtero.SceneV2.Resource;
 using ReelsEngine;
 using ReelsEngine.ReelsSceneObjects;
-using Evtero.Logger;
 using Plugin.Common.Slot.EnvironmentComponents;
 using Plugin.Common.Slot.Slot.Slot68;
 

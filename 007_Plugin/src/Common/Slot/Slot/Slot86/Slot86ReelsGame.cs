@@ -2,10 +2,8 @@ using ReelsEngine;
 using Slots.Common.Plugin.Model;
 using ReelsEngine.BaseGame.Config;
 using System;
-using ReelsEngine.Balance.Message;
 using Slots.Common;
 using System.Collections.Generic;
-using Slots.Common.Plugin.Handler;
 using Evtero.Actions;
 using ReelsEngine.BaseGame;
 

@@ -6,7 +6,6 @@ using Evtero.Events;
 using Evtero.Scene;
 using Evtero.States;
 using Evtero.SceneV2;
-using Evtero.Sound;
 using ReelsEngine.BaseGame;
 using Evtero.SceneV2.Resource;
 using Plugin.Common.Slot.Footer;

@@ -4,7 +4,6 @@ using Evtero.Actions;
 using Evtero.Scene;
 using Slots.Common.Plugin.Model;
 using BrivaRix.Common.Utils;
-using Plugin.Common.Slot.Common.Slot.SpecialSymbols;
 using Plugin.Common.Slot.ReelEngineExtentions;
 using ReelsEngine;
 using Plugin.Common.Slot.Components;

@@ -4,7 +4,6 @@ using Evtero.Entities;
 using ReelsEngine;
 using ReelsEngine.ReelsSceneObjects;
 using ReelsEngine.Systems;
-using ReelsEngine.Utils;
 
 namespace Plugin.Common.Slot.Slot.Slot86
 {

@@ -7,7 +7,6 @@ using ReelsEngine;
 using ReelsEngine.Components;
 using Evtero.Actions;
 using XLog;
-using Evtero.Media;
 
 namespace Plugin.Common.Slot.Slot.Slot87
 {

@@ -8,7 +8,6 @@ using Index = Evtero.Entities.Index;
 using Evtero.Scene;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
-using ReelsEngine.BaseGame.GameStateMachine.ResponseEvents;
 using ReelsEngine.Components;
 using Slots.Common.Plugin.Model;
 using XLog;

@@ -5,7 +5,6 @@ using Slots.Common.Plugin.Model;
 using ReelsEngine.BaseGame;
 using Evtero;
 using ReelsEngine;
-using ReelsEngine.BaseGame.Components;
 using Evtero.Actions;
 using System.Xml.Linq;
 using Evtero.Entities;

@@ -22,7 +22,7 @@ namespace Plugin.Common.Slot.Slot.Slot91
             IEventAggregator eventAggregator)
         : base(footerSceneObject, autoSpinEnabled, maxBetEnabled, eventAggregator)
         {
-            (_autoSpinButtonView as Slot91AutoSpinButtonView).SetResponseWrapper(responseWrapper);
+            (_spinButtonView as Slot91AutoSpinButtonView).SetResponseWrapper(responseWrapper);
         }
 
         protected override SpinButtonView CreateAutoSpinButtonView(SceneObject sceneObject)
@@ -65,12 +65,12 @@ namespace Plugin.Common.Slot.Slot.Slot91
 
         public void ToIdleSkip()
         {
-            _autoSpinButtonView.ToEnabledSkip();
+            _spinButtonView.ToEnabledSkip();
         }
 
         public void ToBusySkip()
         {
-            _autoSpinButtonView.ToDisabledSkip();
+            _spinButtonView.ToDisabledSkip();
         }
     }
 }

@@ -1,5 +1,4 @@
 using Evtero.Actions;
-using Evtero.Reflection;
 using Evtero.Scene;
 using static Plugin.Common.Slot.Events.FooterEvents;
 using static Plugin.Common.Slot.Events.ReelsEvents;

@@ -1,5 +1,4 @@
 using ReelsEngine;
-using ReelsEngine.BaseGame.Components;
 using ReelsEngine.ReelsSceneObjects;
 using System.Collections.Generic;
 

@@ -26,7 +26,7 @@ namespace Plugin.Common.Slot.Slot.Slot94
         public override void ToSkip()
         {
             _isSpin = false;
-            ehn.ToEnabledSkip();
+            _spinButtonView.ToEnabledSkip();
             _maxLinesView.Enable(true);
         }
         #endregion

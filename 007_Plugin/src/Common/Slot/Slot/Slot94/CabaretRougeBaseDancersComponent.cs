@@ -15,8 +15,6 @@ using ReelsEngine.BaseGame.GameStateMachine;
 using ReelsEngine.BaseGame.GameStateMachine.States;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.Components;
-using ReelsEngine.Entities.Systems;
-using ReelsEngine.Entities.Systems.Engine;
 using BrivaRix.Common.Utils;
 using Plugin.Common.Minigame;
 using Plugin.Common.Slot.Components;

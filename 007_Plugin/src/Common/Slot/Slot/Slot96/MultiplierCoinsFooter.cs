@@ -1,8 +1,6 @@
 using Evtero.Scene;
 using Plugin.Common.Slot.Footer;
-using Calberel.Common.Slot;
 using ReelsEngine;
-using ReelsEngine.Graphics;
 using Slots.Common;
 
 namespace Plugin.Common.Slot.Slot.Slot96

@@ -1,7 +1,6 @@
 using Evtero.Scene;
 using Plugin.Common.Slot.Footer;
 using Plugin.Common.Slot.Slot.Slot96;
-using ReelsEngine.Common.Model.Slot;
 
 namespace Plugin.Common.Slot.Slot.Slot96
 {

@@ -2,7 +2,6 @@ using System.Linq;
 using Evtero.Scene;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.EnvironmentComponents;
-using Evtero.Scene.Factory.StateMachine;
 using ReelsEngine;
 
 namespace Plugin.Common.Slot.Slot.Slot96

@@ -2,12 +2,9 @@ using BrivaRix.Common.Utils;
 using Evtero.Scene;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.EnvironmentComponents;
-using Evtero.Scene.Factory.StateMachine;
 using static Plugin.Common.Slot.Events.ReelsEvents;
 using ReelsEngine.BaseGame.GameStateMachine;
-using ReelsEngine.BaseGame.GameStateMachine.States.MachineStates;
 using ReelsEngine.BaseGame.ReelNetAPI;
-using ReelsEngine.Sound;
 using Slots.Common;
 
 namespace Plugin.Common.Slot.Slot.Slot96

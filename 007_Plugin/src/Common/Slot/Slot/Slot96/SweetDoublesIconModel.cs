@@ -3,7 +3,6 @@ using Evtero;
 using Evtero.Actions;
 using Evtero.Scene;
 using ReelsEngine;
-using ReelsEngine.Actions;
 
 namespace Plugin.Common.Slot.Slot.Slot96
 {

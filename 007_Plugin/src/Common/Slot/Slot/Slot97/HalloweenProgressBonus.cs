@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using BrivaRix.Common.Utils;
 using Evtero;
-using Plugin.Common.Event.Net;
 using Plugin.Common.Slot.Components.PopupsComponents;
 using Plugin.Common.Slot.Components.ProgressPanel;
 using static Plugin.Common.Slot.Events.SlotEvents;

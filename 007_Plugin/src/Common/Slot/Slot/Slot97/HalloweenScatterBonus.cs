@@ -4,7 +4,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Evtero.Scene;
 using Plugin.Common.Slot.Components.ProgressPanel;
-using Plugin.Common.Slot.EnvironmentComponents.Minigames;
 using ReelsEngine.BaseGame;
 using Slots.Common;
 using Slots.Common.Plugin.Model;

@@ -11,8 +11,6 @@ using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.GameStateMachine;
 using ReelsEngine.BaseGame.GameStateMachine.States;
 using ReelsEngine.BaseGame.ReelNetAPI;
-using ReelsEngine.Graphics;
-using Slots.Common.CommonGraphics.FreeSpinState;
 using Slots.Common.Plugin;
 using Plugin.Common.Slot.Events;
 using Slots.Common.Plugin.Model;

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 
-using Plugin.Common.Slot.Common.Model;
 using Plugin.Common.Slot.Factory.Components;
 using Plugin.Common.Slot.Slot.Slot57;
 

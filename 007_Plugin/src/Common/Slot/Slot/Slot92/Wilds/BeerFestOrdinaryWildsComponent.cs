@@ -11,11 +11,9 @@ using Evtero.Entities;
 using Evtero.Scene;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.LongIcons;
-using Plugin.Common.Slot.Slot.Slot92.States;
 using ReelsEngine.BaseGame.GameStateMachine;
 using ReelsEngine.Components;
 using Slots.Common.Utils;
-using BrivaRix.Common.Utils.GameActivation;
 using static System.Linq.Enumerable;
 
 namespace Plugin.Common.Slot.Slot.Slot92.Wilds

@@ -4,7 +4,6 @@ using Evtero;
 using Plugin.Common.Slot.Slot.Slot92;
 using Evtero.Actions;
 using BrivaRix.Common.Utils;
-using BrivaRix.Common.Utils.GameActivation;
 using Evtero.Entities;
 using Evtero.Scene;
 using Plugin.Common.Slot.Components;

@@ -1,7 +1,6 @@
 using ReelsEngine.BaseGame.GameStateMachine;
 using ReelsEngine.BaseGame.GameStateMachine.Events;
 using ReelsEngine.BaseGame.GameStateMachine.Transitions.Infra;
-using ReelsEngine.BaseGame.GameStateMachine.StateMachines;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using Logger = Evtero.Logger.Logger;
 using Evtero.States;

@@ -1,0 +1,23 @@
+namespace Plugin.Common.Slot.RespinsSlot.Transitions
+{
+	using Evtero.States;
+	using ReelsEngine.BaseGame.GameStateMachine.Events;
+	using ReelsEngine.BaseGame.GameStateMachine.Transitions.Infra;
+	using ReelsEngine.BaseGame.ReelNetAPI;
+
+	/// <summary>
+	/// Respins ended with free spins left: the free spins go on.
+	/// </summary>
+	internal class EndRespinsToFreeSpin<TResponse> : ResponseTransition<TResponse> where TResponse : SpinResponse
+	{
+		public EndRespinsToFreeSpin(AbstractState targetState, ResponseHolder<TResponse> responseHolder)
+			: base(targetState, responseHolder)
+		{
+		}
+
+		protected override bool ResponseEventTest(ResponseEvent<TResponse> re)
+		{
+			return re.Response.FreeSpins.Count > 0 && !re.Response.FreeSpins.IsGift;
+		}
+	}
+}

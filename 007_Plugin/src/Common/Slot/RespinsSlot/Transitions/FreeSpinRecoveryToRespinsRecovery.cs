@@ -1,0 +1,23 @@
+namespace Plugin.Common.Slot.RespinsSlot.Transitions
+{
+	using Evtero.States;
+	using ReelsEngine.BaseGame.GameStateMachine.Events;
+	using ReelsEngine.BaseGame.GameStateMachine.Transitions.Infra;
+	using ReelsEngine.BaseGame.ReelNetAPI;
+
+	/// <summary>
+	/// Free spins restored in the middle of respins.
+	/// </summary>
+	internal class FreeSpinRecoveryToRespinsRecovery<TResponse> : ResponseTransition<TResponse> where TResponse : SpinResponse
+	{
+		public FreeSpinRecoveryToRespinsRecovery(AbstractState targetState, ResponseHolder<TResponse> responseHolder)
+			: base(targetState, responseHolder)
+		{
+		}
+
+		protected override bool ResponseEventTest(ResponseEvent<TResponse> re)
+		{
+			return re.Response.ReSpinCount > 0 && re.Response.FreeSpins.Count > 0 && !re.Response.FreeSpins.IsGift;
+		}
+	}
+}

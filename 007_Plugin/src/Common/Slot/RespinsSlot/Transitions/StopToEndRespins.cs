@@ -1,0 +1,23 @@
+namespace Plugin.Common.Slot.RespinsSlot.Transitions
+{
+	using Evtero.States;
+	using ReelsEngine.BaseGame.GameStateMachine.Events;
+	using ReelsEngine.BaseGame.GameStateMachine.Transitions.Infra;
+	using ReelsEngine.BaseGame.ReelNetAPI;
+
+	/// <summary>
+	/// After the last respin the respins end.
+	/// </summary>
+	internal class StopToEndRespins<TResponse> : ResponseTransition<TResponse> where TResponse : SpinResponse
+	{
+		public StopToEndRespins(AbstractState targetState, ResponseHolder<TResponse> responseHolder)
+			: base(targetState, responseHolder)
+		{
+		}
+
+		protected override bool ResponseEventTest(ResponseEvent<TResponse> re)
+		{
+			return re.Response.ReSpinCount == 0 && PreviousResponse != null && PreviousResponse.ReSpinCount > 0;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace ReelsEngine.BaseGame.GameStateMachine.Transitions.Infra
+{
+    public interface IResponseTransition<TResponse>
+    {
+        TResponse CurrentResponse { get; }
+
+        TResponse PreviousResponse { get; }
+    }
+}

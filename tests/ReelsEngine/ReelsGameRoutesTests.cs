@@ -1,0 +1,153 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Evtero;
+using ReelsEngine;
+using ReelsEngine.BaseGame;
+using ReelsEngine.BaseGame.ReelNetAPI;
+using ReelsEngine.BaseGame.SlotBehavior;
+using Xunit;
+
+namespace ReelsEngineTests
+{
+    /// <summary>
+    /// A spin pressed on a BaseReelsGame runs the reels and then follows its server responses.
+    /// </summary>
+    public class ReelsGameRoutesTests
+    {
+        private readonly ReelRig _rig = new ReelRig();
+        private readonly BaseReelsGame _game = new BaseReelsGame(new TestGameConfig(), 3);
+        private readonly Queue<SpinResponse> _responses = new Queue<SpinResponse>();
+        private readonly List<string> _entered = new List<string>();
+        private readonly List<string> _events = new List<string>();
+
+        public ReelsGameRoutesTests()
+        {
+            var logic = new BaseGameLogic(_rig.Pulse);
+            foreach (var state in logic.StateMachine.Children)
+            {
+                var name = state.Id.ToString();
+                state.Entered += () => _entered.Add(name);
+            }
+            var environment = new GameEnvironment(null, null)
+            {
+                ReelEngine = _rig.Engine,
+                IconEnumerator = _rig.Enumerator,
+                GameLogic = logic,
+                RegularSpinSoundModel = new NoSounds(),
+                FreeSpinSoundModel = new NoSounds(),
+                AbstractActionPlanBuilder = new BaseActionPlanBuilder(_rig.Engine, null, new LinesList(), "", null, null, null, new List<IconDescr>(), null),
+                BehaviorDescriptionProvider = new SlotBehaviorDescriptionProvider
+                {
+                    RegularSpinBehaviorDescription = SlotBehaviorDescription.RegularSpinExpandingWild,
+                    FreeSpinBehaviorDescription = SlotBehaviorDescription.FreeSpinExpandingWild,
+                    ReSpinBehaviorDescription = SlotBehaviorDescription.ReSpinNormalWild,
+                    AutoSpinBehaviorDescription = SlotBehaviorDescription.AutoSpinExpandingWild,
+                    ScatterBehaviorDescription = SlotBehaviorDescription.Scatter,
+                    BonusBehaviorDescription = SlotBehaviorDescription.Bonus
+                }
+            };
+
+            // The listeners the app's components would be: each lets the game go on at once.
+            _game.DoSpinRequestAsync += () => Task.FromResult(_responses.Dequeue());
+            _game.EndSpin += awaiter => { awaiter.AddRef(); awaiter.Release(); };
+            _game.EnterSlot += awaiter => { awaiter.AddRef(); awaiter.Release(); };
+            _game.IsGiftFreeSpinsGained += e => { e.Awaiter.AddRef(); e.Awaiter.Release(); };
+            _game.StartFreeSpins += e => { _events.Add("StartFreeSpins"); e.Awaiter.Release(); };
+            _game.EndFreeSpins += e => { _events.Add("EndFreeSpins"); e.Awaiter.Release(); };
+            _game.ReSpinStart += e => { _events.Add("ReSpinStart"); e.Awaiter.Release(); };
+            _game.EndReSpin += e => _events.Add("EndReSpin");
+            _game.Bonus += () => _events.Add("Bonus");
+            _game.OnUpdateBalance += (win, amount) => _events.Add("Balance " + win);
+
+            _game.StartGame(environment, new StartGameResponse
+            {
+                InitialReels = ReelRig.Rows(1),
+                SpinedReels = ReelRig.Rows(10),
+                SpinResponse = Response()
+            });
+        }
+
+        private static SpinResponse Response(long win = 0)
+        {
+            return new SpinResponse
+            {
+                ViewReels = new List<List<int>> { new List<int> { 3, 2, 1 }, new List<int> { 6, 5, 4 }, new List<int> { 9, 8, 7 } },
+                WinLines = new List<Line>(),
+                WinAmount = win
+            };
+        }
+
+        /// <summary>
+        /// Spins with the responses and returns the states entered until the game is idle again
+        /// (or rests in the bonus).
+        /// </summary>
+        private List<string> Spin(params SpinResponse[] responses)
+        {
+            foreach (var response in responses)
+            {
+                _responses.Enqueue(response);
+            }
+            _entered.Clear();
+            _game.DoSpin();
+            Assert.True(_rig.RunUntil(() => _responses.Count == 0
+                && (ReelsStates.ActiveStateIs(_game.GameLogic, ReelsStates.Idle) || ReelsStates.ActiveStateIs(_game.GameLogic, ReelsStates.Bonus))));
+            return _entered;
+        }
+
+        [Fact]
+        public void RegularSpinStopsOnTheResponseAndGoesBackToIdle()
+        {
+            var route = Spin(Response(win: 40));
+
+            Assert.Equal(new[] { "MakeRequest", "Stopping", "NextProcess", "RegularSpin", "Idle" }, route);
+            Assert.Equal(new[] { "Balance 40" }, _events);
+            Assert.Equal(9, _rig.Engine.GetStopedIconIndex(2, 0));
+        }
+
+        [Fact]
+        public void FreeSpinsStartPlayOnTheirOwnAndEnd()
+        {
+            var award = Response();
+            award.IsScatter = true;
+            award.ScatterType = "FREE_SPINS";
+            award.CurrentFreeSpins = award.TotalFreeSpins = 1;
+
+            var route = Spin(award, Response());
+
+            Assert.Equal(new[]
+            {
+                "MakeRequest", "Stopping", "NextProcess", "StartFreeSpin", "FreeSpin",
+                "MakeRequest", "Stopping", "NextProcess", "RegularSpin", "EndFreeSpin", "Idle"
+            }, route);
+            Assert.Equal(new[] { "Balance 0", "StartFreeSpins", "Balance 0", "EndFreeSpins" }, _events);
+        }
+
+        [Fact]
+        public void ReSpinsRunUntilTheResponseHasNoneLeft()
+        {
+            var reSpins = Response();
+            reSpins.ReSpinCount = 3;
+
+            var route = Spin(reSpins, Response());
+
+            Assert.Equal(new[]
+            {
+                "MakeRequest", "Stopping", "NextProcess", "StartReSpin", "ReSpin",
+                "MakeRequest", "Stopping", "NextProcess", "EndReSpin", "Idle"
+            }, route);
+            Assert.Equal(new[] { "Balance 0", "ReSpinStart", "Balance 0", "EndReSpin" }, _events);
+        }
+
+        [Fact]
+        public void BonusResponseOpensTheBonus()
+        {
+            var bonus = Response();
+            bonus.IsBonus = true;
+
+            var route = Spin(bonus);
+
+            Assert.Equal(new[] { "MakeRequest", "Stopping", "NextProcess", "Bonus" }, route);
+            Assert.Equal(new[] { "Balance 0", "Bonus" }, _events);
+        }
+    }
+}
