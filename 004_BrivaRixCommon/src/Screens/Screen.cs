@@ -12,7 +12,6 @@ using Slots.Common;
 using Slots.Common.Exceptions;
 using Slots.Common.Helpers;
 using Slots.Common.Navigation;
-using Slots.Common.Web;
 using BrivaRix.Common.Screens.Popups;
 
 namespace BrivaRix.Common.Screens

@@ -1,7 +1,6 @@
 using Evtero;
 using Evtero.Scene;
 using Slots.Common;
-using Slots.Common.Lobby.Model.Players;
 using System.Threading.Tasks;
 using BrivaRix.Common.Stages.Header;
 using BrivaRix.Common.Stages.Lobby;

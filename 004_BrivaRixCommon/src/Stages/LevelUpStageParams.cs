@@ -1,13 +1,7 @@
 using BrivaRix.Common.GDPR;
 using Slots.Common.Lobby.Model.UserInfo;
 using BrivaRix.Common.Managers.TotalRewardSocial;
-using Slots.Common.Analytics.Reporting.Model.AdWorks;
-using Slots.Common.InternetManager;
-using Slots.Common.Lobby.Model.Stash;
-using Slots.Common.SB;
 using Plugin;
-using Slots.Common.Lobby.Model.Settings;
-using Slots.Common.Lobby.Network;
 using Plugin.Common;
 
 namespace BrivaRix.Common.Stages

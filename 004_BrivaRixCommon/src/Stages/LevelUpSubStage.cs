@@ -15,22 +15,14 @@ using BrivaRix.Common.Screens.Popups.LevelUp;
 using BrivaRix.Common.Screens.Popups.Theme;
 using Evtero;
 using Slots.Common;
-using Slots.Common.Analytics.Reporting.Model.AdWorks;
 using Slots.Common.Events;
-using Slots.Common.InternetManager;
 using Slots.Common.Lobby;
 using Slots.Common.Helpers;
 using Slots.Common.Lobby.Model.Bonus;
 using Slots.Common.Network.ApiRequests;
-using Slots.Common.SB;
-using Slots.Common.Lobby.Model.Stash;
-using Slots.Common.Lobby.Network;
-using Slots.Common.Messaging;
-using Slots.Common.Synchronisation;
 using Slots.Common.Authentication.SocialNetwork;
 using XLog;
 using Plugin.Common;
-using Slots.Common.Authentication.SocialNetwork.Facebook;
 
 using Slots.Common.Helpers.Extentions;
 

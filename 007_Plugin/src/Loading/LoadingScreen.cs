@@ -8,7 +8,6 @@ using Evtero.Video;
 using Plugin.Common;
 using Slots.Common;
 using XLog;
-using AbstractSceneObject = Evtero.Scene.AbstractSceneObject;
 using ProgressBar = Evtero.Scene.Widgets.ProgressBar;
 using SceneObject = Evtero.Scene.SceneObject;
 

@@ -15,7 +15,6 @@ using Slots.Android;
 using Slots.Common;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;
-using Debug = Evtero.Debug;
 
 namespace Plugin.MiniGame
 {

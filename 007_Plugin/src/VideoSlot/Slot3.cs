@@ -13,7 +13,6 @@ using Slots.Common;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;
 using Content = Evtero.Content;
-using Color = Evtero.Graphics.Color;
 
 namespace Plugin.VideoSlot
 {

@@ -8,7 +8,6 @@ using Evtero.Scene;
 using Content = Evtero.Content;
 using Slots.Common.Plugin.Model;
 using Slots.Common;
-using Color = Evtero.Graphics.Color;
 using Plugin.Common;
 
 namespace Plugin.VideoSlot

@@ -10,5 +10,10 @@ namespace Evtero.Graphics
 		public int Height;
 
 		public int Stencil;
+
+		public Size Size
+		{
+			get { return new Size(Width, Height); }
+		}
 	}
 }

@@ -22,12 +22,16 @@ namespace Evtero.Graphics
 		public GraphicsDevice(Rectangle coordinateSystem)
 		{
 			CoordinateSystem = coordinateSystem;
+			// The device is made at the display's size, so that size is the display mode.
+			GraphicsAdapter = new GraphicsAdapter(new DisplayMode { Width = coordinateSystem.Width, Height = coordinateSystem.Height });
 			Status = GraphicsDeviceStatus.Normal;
 		}
 
 		public GraphicsDeviceStatus Status { get; private set; }
 
 		public Rectangle CoordinateSystem { get; set; }
+
+		public IGraphicsAdapter GraphicsAdapter { get; private set; }
 
 		public Texture2D[] Textures
 		{

@@ -18,7 +18,9 @@ namespace Evtero.Graphics
 
 		GraphicsDeviceStatus Status { get; }
 
-		Rectangle CoordinateSystem { get; }
+		Rectangle CoordinateSystem { get; set; }
+
+		IGraphicsAdapter GraphicsAdapter { get; }
 
 		Texture2D[] Textures { get; }
 

@@ -14,9 +14,7 @@ namespace BrivaRix.Common.Managers.Rooms
     using Screens.Lobby.Rooms;
     using Screens.Popups;
     using ScenePath;
-    using Slots.Common.CrashReport;
     using Slots.Common.Lobby;
-    using Slots.Common.LuaGameInfo;
     using Client.Common;
     using XLog;
     using Evtero.SceneV2.Nodes.Resources;

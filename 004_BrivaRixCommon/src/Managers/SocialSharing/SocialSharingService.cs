@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using Core.WebCommunication.WebRequests;
 using BrivaRix.Common.Stages.Lobby.Gift;
 using Slots.Common;
 using Slots.Common.Authentication.SocialNetwork;

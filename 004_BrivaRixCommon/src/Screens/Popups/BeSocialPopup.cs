@@ -6,10 +6,7 @@ using Evtero.Events;
 using Evtero.Scene;
 using Evtero.SceneV2.Widgets;
 using Slots.Common.Authentication.SocialNetwork;
-using Slots.Common.Events.EventData;
 using Slots.Common.Exceptions;
-using Slots.Common.Facebook;
-using Slots.Common.Slottpot.Facebook;
 using Slots.Common.Utils;
 
 namespace BrivaRix.Common.Screens.Popups

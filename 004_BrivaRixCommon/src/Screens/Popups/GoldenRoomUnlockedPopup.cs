@@ -3,7 +3,6 @@ using Evtero.Content;
 using Evtero.SceneV2.Widgets;
 using Slots.Common;
 using Slots.Common.Analytics;
-using Slots.Common.TimeManagement;
 using Evtero.Scene;
 using TextSceneObject = Evtero.Scene.TextSceneObject;
 

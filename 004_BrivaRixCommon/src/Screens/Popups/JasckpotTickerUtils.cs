@@ -5,7 +5,6 @@ using Evtero;
 using Evtero.MVC;
 using Evtero.SceneV2.Widgets;
 using Slots.Common;
-using Slots.Common.Protocol.Action.ActionModel.Slot_Game;
 using Slots.Common.Screens.Lobby;
 using Slots.Common.Utils;
 

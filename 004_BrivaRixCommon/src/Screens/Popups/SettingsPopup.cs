@@ -9,7 +9,6 @@ using BrivaRix.Common.Utils;
 using Slots.Common;
 using Slots.Common.Analytics;
 using Slots.Common.Authentication.SocialNetwork;
-using Slots.Common.Elements;
 using Slots.Common.Plugin;
 using Slots.Common.Utils;
 using Button = Evtero.SceneV2.Widgets.Button;

@@ -7,7 +7,6 @@ namespace BrivaRix.Common.Screens.Popups {
 	using Evtero.SceneV2.Widgets;
 	using Evtero.Content;
 	using Slots.Common;
-	using Core.Model.Server.Container.TotalReward;
 	using Evtero.Events;
 
 	/// <summary>

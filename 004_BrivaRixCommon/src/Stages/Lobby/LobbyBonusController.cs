@@ -22,7 +22,6 @@ using Slots.Common.Helpers;
 using Slots.Common.Lobby;
 using Slots.Common.Lobby.Model.Bonus;
 using Slots.Common.Lobby.Model.Bonus.Info;
-using Slots.Common.Lobby.Model.Login;
 using Slots.Common.Network;
 using XLog;
 
@@ -44,7 +43,7 @@ namespace BrivaRix.Common.Stages.Lobby
         private readonly IGameSession _gameSession;
         private readonly ApplicationEventsAggregator _applicationEventsAggregator;
         private readonly ISocialService _socialService;
-        private readonly SuperBonus _superBonus;
+        private readonly Bonuses.SuperBonus _superBonus;
         private readonly IFeaturesChecker _featuresChecker;
 
         private IBottomPanel _bottomPanel;
@@ -59,7 +58,7 @@ namespace BrivaRix.Common.Stages.Lobby
             ApplicationEventsAggregator applicationEventsAggregator,
             ISocialService socialService,
             IFeaturesChecker featuresChecker,
-            SuperBonus superBonus
+            Bonuses.SuperBonus superBonus
             )
         {
             _stageManager = stageManager;

@@ -29,7 +29,6 @@ using Plugin.Common.Slot.Events;
 using static Plugin.Common.Slot.Events.BetEvents;
 using Slots.Common;
 using Slots.Common.Analytics;
-using Slots.Common.Analytics.CrashReporting;
 using Slots.Common.Analytics.EventStreaming;
 using Slots.Common.Analytics.EventStreaming.Enums;
 using Slots.Common.Analytics.EventStreaming.Payments;

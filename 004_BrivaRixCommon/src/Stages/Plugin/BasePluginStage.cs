@@ -47,7 +47,7 @@ namespace BrivaRix.Common.Stages.Plugin
         protected readonly IComponentManager _componentManager;
         protected readonly TrsController _totalRewardController;
         protected readonly GameSession GameSession;
-        protected readonly FeaturesChecker _featuresChecker;
+        protected readonly FeaturesChecker.FeaturesChecker _featuresChecker;
         protected readonly ApplicationEventsAggregator _applicationEventsAggregator;
         protected readonly ViewContextImpl _screen;
         protected readonly PluginRequestFacade _pluginRequestFacade;
@@ -71,7 +71,7 @@ namespace BrivaRix.Common.Stages.Plugin
             IContentManager commonContentManager,
             NavigationStackService navigationStackService,
             LobbyService lobbyService,
-            FeaturesChecker featuresChecker,
+            FeaturesChecker.FeaturesChecker featuresChecker,
             ApplicationEventsAggregator applicationEventsAggregator,
             StageFactory stageFactory,
             ScreenFactory screenFactory,

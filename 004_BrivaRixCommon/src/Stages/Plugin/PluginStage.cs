@@ -63,7 +63,7 @@ namespace BrivaRix.Common.Stages.Plugin
     {
         private const string BACK_TO_LOBBY = "BackToLobby.ogg";
 
-        private readonly SoundManager _soundManager;
+        private readonly Slots.Common.SoundManager _soundManager;
 
         public GameSubType CurrentGame
         {
@@ -143,7 +143,7 @@ namespace BrivaRix.Common.Stages.Plugin
             RequestFacade requestFacade,
             IApplicationMarketplace applicationMarketplace,
             UserSettings userSettings,
-            SoundManager soundManager,
+            Slots.Common.SoundManager soundManager,
             ApplicationEventsAggregator applicationEventsAggregator,
             IDeviceInfo deviceInfo,
             IStageManager stageManager,

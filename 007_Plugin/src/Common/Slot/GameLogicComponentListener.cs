@@ -13,7 +13,6 @@ using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.BaseGame.SlotBehavior;
 using Slots.Common;
 using XLog;
-using EmitSoundRequest = Plugin.Common.Slot.Events.AudioEvents.EmitSoundRequest;
 using static Plugin.Common.Slot.Events.PaytableEvents;
 
 namespace Plugin.Common.Slot

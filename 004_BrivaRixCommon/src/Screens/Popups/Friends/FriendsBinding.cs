@@ -32,7 +32,7 @@ namespace BrivaRix.Common.Screens.Popups.Friends
             _contentManager = contentManager;
         }
 
-        protected override void SetDataOverride(FriendsItem friendItem, ScoreboardEntryData score, Index idx)
+        protected override void SetDataOverride(FriendsItem friendItem, ScoreboardEntryData score, Evtero.MVC.Index idx)
         {
             // Must run before any click can reach the row, or the lookup in CreateSceneItem's
             // handlers throws KeyNotFoundException.

@@ -24,7 +24,7 @@ namespace BrivaRix.Common.Screens.Popups.Friends
             _contentManager = contentManager;
         }
 
-        protected override void SetDataOverride(FriendsPickerItem friendItem, CheckboxItem<SocialNetworkFriend> score, Index idx)
+        protected override void SetDataOverride(FriendsPickerItem friendItem, CheckboxItem<SocialNetworkFriend> score, Evtero.MVC.Index idx)
         {
             SpriteFrameSheet frameSheet = GetWebImage(idx);
             friendItem.SetData(score, frameSheet, idx);

@@ -56,7 +56,7 @@ namespace BrivaRix.Common.Screens.Popups.Friends
         /// Sets the checkbox from the model each time, since the reused row still shows the
         /// previous friend's check.
         /// </summary>
-        public void SetData(CheckboxItem<SocialNetworkFriend> friendModel, SpriteFrameSheet spriteFrameSheet, Index idx)
+        public void SetData(CheckboxItem<SocialNetworkFriend> friendModel, SpriteFrameSheet spriteFrameSheet, Evtero.MVC.Index idx)
         {
             _friendModel = friendModel;
             _nameText.SetTrimmedText(friendModel.Data.GetFistName());

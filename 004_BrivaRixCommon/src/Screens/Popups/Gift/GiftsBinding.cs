@@ -24,7 +24,7 @@ namespace BrivaRix.Common.Screens.Popups.Gift
             _contentManager = contentManager;
         }
 
-        protected override void SetDataOverride(GiftItem giftItem, GiftData coupon, Index idx)
+        protected override void SetDataOverride(GiftItem giftItem, GiftData coupon, Evtero.MVC.Index idx)
         {
             giftItem.SetData(coupon, GetWebImage(idx), idx);
         }

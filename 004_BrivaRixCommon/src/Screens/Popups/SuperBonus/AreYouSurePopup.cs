@@ -4,8 +4,6 @@ using Evtero.SceneV2;
 using Evtero.SceneV2.Widgets;
 using Slots.Common.Analytics;
 using Slots.Common.Analytics.EventStreaming;
-using Slots.Common.Scene;
-using Slots.Common.Screens.Popups;
 using Slots.Common.Utils;
 
 

@@ -2,8 +2,6 @@ using Evtero;
 using Evtero.Content;
 using Evtero.Scene;
 using Evtero.SceneV2.Widgets;
-using Slots.Common.Scene;
-using Slots.Common.Screens.Popups;
 using System;
 
 namespace BrivaRix.Common.Screens.Popups.SuperBonus

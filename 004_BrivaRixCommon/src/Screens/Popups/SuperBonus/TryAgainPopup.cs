@@ -2,8 +2,6 @@ using Evtero;
 using Evtero.Content;
 using Evtero.Scene;
 using Evtero.SceneV2.Widgets;
-using Slots.Common.Scene;
-using Slots.Common.Screens.Popups;
 
 namespace BrivaRix.Common.Screens.Popups.SuperBonus
 {

@@ -16,7 +16,6 @@ using Slots.Common.Network;
 using Evtero;
 using Core;
 using ReelsEngine;
-using Slots.Common.EventStreaming;
 using System.Collections.Generic;
 using BrivaRix.Common.Screens.Popups;
 using BrivaRix.Common.Screens.DailyBonus;

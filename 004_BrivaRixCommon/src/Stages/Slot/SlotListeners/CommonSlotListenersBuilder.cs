@@ -10,7 +10,7 @@ using BrivaRix.Common.Stages.Panels;
 using BrivaRix.Common.Managers.SocialSharing;
 using BrivaRix.Common.Screens.Popups;
 using static BrivaRix.Common.Static;
-using Evtero.Services;
+using Slots.Common;
 using Evtero.Scene;
 
 namespace BrivaRix.Common.Stages.Slot.SlotListeners

@@ -6,7 +6,6 @@ using Evtero;
 using Plugin.Common.Slot;
 using ReelsEngine.BaseGame;
 using Slots.Common;
-using Slots.Common.ListenerProvider;
 using System;
 using BrivaRix.Common.Stages.Slot.Popups;
 

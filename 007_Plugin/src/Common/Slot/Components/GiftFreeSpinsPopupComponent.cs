@@ -21,7 +21,6 @@ namespace Plugin.Common.Slot.Components
     using Slots.Common;
     using Slots.Common.Plugin.Model;
     using VideoSlot;
-    using Plugin.VideoSlot;
 
     /// <summary>
     /// Displays a pop-up with number of awarded free spins in gift spins.
@@ -36,7 +35,7 @@ namespace Plugin.Common.Slot.Components
         private BaseReelsGame _reelsGame; 
         private SceneObject FreeSpinsBg;
         private SceneObject _scene;
-        private GameFeatureManager _gameFeatureManager;
+        private Plugin.VideoSlot.GameFeatureManager _gameFeatureManager;
 
         /// <summary>
         /// Initializes this component.

@@ -15,7 +15,6 @@ using ReelsEngine.BaseGame.ReelNetAPI;
 using Line = ReelsEngine.BaseGame.ReelNetAPI.Line;
 using Slots.Common.Exceptions;
 using XLog;
-using Utils = Plugin.VideoSlot.Utils;
 
 namespace Plugin.Common.Slot.MultiEngine
 {

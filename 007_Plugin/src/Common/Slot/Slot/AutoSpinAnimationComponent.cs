@@ -3,7 +3,6 @@ using Plugin.Common.NameConventions;
 using Plugin.Common.Slot.Footer;
 using Plugin.Common.Slot.Slot.Slot57;
 using System;
-using Action = ReelsEngine.Action;
 
 namespace Plugin.Common.Slot.Slot
 {

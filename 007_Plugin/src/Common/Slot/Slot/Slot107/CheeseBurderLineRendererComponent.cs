@@ -4,8 +4,6 @@ using Plugin.Common.Slot.Slot;
 using Evtero;
 using ReelsEngine;
 using ReelsEngine.ReelsSceneObjects;
-using DewModel = ReelsEngine.DewReelsGame.DewModel;
-using DewModelContainer = ReelsEngine.DewReelsGame.DewModelContainer;
 
 
 namespace Plugin.Common.Slot.Slot.Slot107

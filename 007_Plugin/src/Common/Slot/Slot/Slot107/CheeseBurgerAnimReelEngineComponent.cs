@@ -10,8 +10,6 @@ using ReelsEngine;
 using ReelsEngine.BaseGame.GameStateMachine.States;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.Components;
-using DewModel = ReelsEngine.DewReelsGame.DewModel;
-using DewModelContainer = ReelsEngine.DewReelsGame.DewModelContainer;
 
 
 namespace Plugin.Common.Slot.Slot.Slot107

@@ -3,8 +3,6 @@ using Plugin.Common.Slot.MultiEngine;
 using Plugin.Common.Slot.Slot;
 using Evtero;
 using ReelsEngine;
-using DewModel = ReelsEngine.DewReelsGame.DewModel;
-using DewModelContainer = ReelsEngine.DewReelsGame.DewModelContainer;
 
 
 namespace Plugin.Common.Slot.Slot.Slot107

@@ -7,8 +7,6 @@ using ReelsEngine;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.Config;
 using ReelsEngine.Components;
-using DewModel = ReelsEngine.DewReelsGame.DewModel;
-using DewModelContainer = ReelsEngine.DewReelsGame.DewModelContainer;
 
 
 namespace Plugin.Common.Slot.Slot.Slot108

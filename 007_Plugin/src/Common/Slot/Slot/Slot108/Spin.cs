@@ -7,8 +7,6 @@ using ReelsEngine;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.Config;
 using ReelsEngine.Components;
-using DewModel = ReelsEngine.DewReelsGame.DewModel;
-using DewModelContainer = ReelsEngine.DewReelsGame.DewModelContainer;
 using Plugin.Common.Slot.Slot.Slot94;
 
 namespace Plugin.Common.Slot.Slot.Slot108

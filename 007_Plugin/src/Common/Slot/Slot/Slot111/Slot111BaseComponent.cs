@@ -9,7 +9,6 @@ using ReelsEngine.BaseGame;
 using ReelsEngine.Components;
 
 using Slots.Common.Plugin.Model;
-using Timer = ReelsEngine.Timer;
 
 namespace Plugin.Common.Slot.Slot.Slot111
 {

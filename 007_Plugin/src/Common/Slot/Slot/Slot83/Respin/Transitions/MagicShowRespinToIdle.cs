@@ -2,7 +2,6 @@ using ReelsEngine.BaseGame.GameStateMachine;
 using ReelsEngine.BaseGame.GameStateMachine.Events;
 using ReelsEngine.BaseGame.GameStateMachine.Transitions.Infra;
 using ReelsEngine.BaseGame.ReelNetAPI;
-using Logger = Evtero.Logger.Logger;
 using Evtero.States;
 
 namespace Plugin.Common.Slot.Slot.Slot83.Respin.Transitions

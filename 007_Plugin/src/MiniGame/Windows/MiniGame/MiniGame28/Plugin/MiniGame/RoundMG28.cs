@@ -29,7 +29,6 @@ using Slots.Common;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;
 using SMEditor.App.AutoGenerate;
-using Image = Evtero.Scene.Image;
 
 #endregion
 
