@@ -41,8 +41,9 @@ namespace BrivaRix.Common
         {
             base.Initialize();
 
-            var container = _bootstrapper.Build(this);
+            var container = _bootstrapper.CreateContainer(this);
             Static.Initialize(this, container, _bootstrapper.DeviceInfo);
+            DeveloperTools.Dev.Initialize(container.Resolve<DeveloperTools.IGameDevTools>());
             _lifecycleManager = container.Resolve<LifecycleManager>();
             var stageManager = container.Resolve<IStageManager>();
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Evtero;
-using Evtero.Caching;
 using Evtero.Content;
 using Evtero.Storage;
 using Slots.Common;

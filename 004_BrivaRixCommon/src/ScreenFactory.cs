@@ -26,7 +26,6 @@ using BrivaRix.Common.Screens.Popups.ServerSelection;
 using BrivaRix.Common.Screens.Popups.SuperBonus;
 using BrivaRix.Common.Screens.Popups.TotalRewardSocial;
 using BrivaRix.Common.Screens.SuperBonus;
-using BrivaRix.Common.SpecialOffers;
 using Evtero;
 using Evtero.Content;
 using Slots.Common;

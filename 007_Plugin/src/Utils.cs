@@ -61,7 +61,7 @@ namespace Plugin
         /// Returns the container itself if it is a sound object, otherwise the first sound object
         /// found under it, or null when the container is null or holds none.
         /// </summary>
-        public static BaseSoundSceneObject GetSound(SceneObject container)
+        public static BaseSoundSceneObject GetSound(this SceneObject container)
         {
             if (container == null)
             {
@@ -87,7 +87,7 @@ namespace Plugin
         /// types plus the interfaces the old effect implements. That keeps existing behaviour, such
         /// as colour modulation, working under the new animation.
         /// </summary>
-        public static AbstractIntervalAction BuildAction(SceneObject targetScObj, Animation targetAnimation, ActionBuilder actionBuilder, Evtero.Game game)
+        public static AbstractIntervalAction BuildAction(this SceneObject targetScObj, Animation targetAnimation, ActionBuilder actionBuilder, Evtero.Game game)
         {
             var resp = actionBuilder.BuildActionAndEffectTypes(targetScObj, targetAnimation);
             if (targetScObj.Effect != null)
@@ -139,7 +139,7 @@ namespace Plugin
         /// Real widget buttons are hooked through their Up event and keep their own touch area. Any
         /// other object is made touchable over its full model size and hooked through Touch.
         /// </summary>
-        public static void BuildButton(SceneObject btn, Action touch = null, bool autoUnsubscribe = false)
+        public static void BuildButton(this SceneObject btn, Action touch = null, bool autoUnsubscribe = false)
         {
             var trueBtn = btn as Evtero.Scene.Widgets.AbstractButton;
             if (trueBtn != null)
@@ -462,7 +462,7 @@ namespace Plugin
         /// Position and scale are copied into new vectors, so later changes to the model do not
         /// alter the saved state.
         /// </summary>
-        public static GeometricState BackupState(SceneObject sceneObj)
+        public static GeometricState BackupState(this SceneObject sceneObj)
         {
             var model = sceneObj.Model;
             return new GeometricState
@@ -474,7 +474,7 @@ namespace Plugin
                        };
         }
 
-        public static void RestoreState(SceneObject sceneObj, GeometricState state)
+        public static void RestoreState(this SceneObject sceneObj, GeometricState state)
         {
             var model = sceneObj.Model;
             // Restores the saved values, so restoring one state onto several objects gives them
@@ -703,7 +703,30 @@ namespace Plugin
 
         #endregion
 
-        public static SceneObject CenterScene(SceneObject scene, Evtero.Game game)
+        /// <summary>
+        /// Runs action once, duration ms from now, on context. When owner is an IDisposableExt
+        /// that is disposed by then, the action is skipped.
+        /// </summary>
+        public static System.Timers.Timer BuildDelayedAction(Action action, double duration, System.Threading.SynchronizationContext context, object owner = null)
+        {
+            var timer = new System.Timers.Timer(duration);
+            timer.SynchronizingObject = new Evtero.NotPCLCompliant.SynchronizingObject(context);
+            timer.AutoReset = false;
+            timer.Elapsed += (s, a) =>
+            {
+                timer.Dispose();
+                var disposable = owner as IDisposableExt;
+                if (disposable != null && disposable.IsDisposed)
+                {
+                    return;
+                }
+                action();
+            };
+            timer.Start();
+            return timer;
+        }
+
+        public static SceneObject CenterScene(this SceneObject scene, Evtero.Game game = null)
         {
             var oldPos = scene.Model.Position;
             // A zero-width scene borrows the width of its first child; it throws if the scene has
@@ -720,7 +743,7 @@ namespace Plugin
             return scene;
         }
 
-        public static SceneObject CenterSceneFullPosition(SceneObject scene, Evtero.Game game)
+        public static SceneObject CenterSceneFullPosition(this SceneObject scene, Evtero.Game game = null)
         {
             var oldPos = scene.Model.Position;
             // Y is centred without adding CoordinateSystem.Top, unlike X, which adds Left.
@@ -744,7 +767,7 @@ namespace Plugin
                    ((float)source.Width / source.Height < 1.63);
         }
 
-        public static void FixSlotCoordinateSystemPosition(SceneObject so)
+        public static void FixSlotCoordinateSystemPosition(this SceneObject so)
         {
             if (NeedFixPosition)
             {

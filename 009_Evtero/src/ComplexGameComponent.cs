@@ -128,6 +128,14 @@ namespace Evtero
             return result;
         }
 
+        /// <summary>
+        /// Adds the matches to result, in tree order.
+        /// </summary>
+        public void FindByType<T>(List<T> result) where T : class
+        {
+            Collect(result, default(FastString), false);
+        }
+
         void Collect<T>(List<T> result, FastString id, bool matchId) where T : class
         {
             var all = components.All;

@@ -169,7 +169,7 @@ namespace Evtero
             return s;
         }
 
-        public DrawableGameComponent Remove(DrawableGameComponent s, ComponentRemoveMode mode)
+        public DrawableGameComponent Remove(DrawableGameComponent s, ComponentRemoveMode mode = ComponentRemoveMode.None)
         {
             // Unlike InternalRemove, an absent component returns null instead of throwing.
             if (Contains(s))
@@ -190,7 +190,7 @@ namespace Evtero
             return normalScenes.Count > 0 ? normalScenes[normalScenes.Count - 1].Item1 : null;
         }
 
-        public DrawableGameComponent RemoveTop(ComponentRemoveMode mode)
+        public DrawableGameComponent RemoveTop(ComponentRemoveMode mode = ComponentRemoveMode.None)
         {
             // Returns the removed component, or null when the stack is empty.
             var s = Top();

@@ -9,6 +9,11 @@ namespace Evtero
             return FastString.Make(value);
         }
 
+        public static FastString Make(this string value)
+        {
+            return FastString.Make(value);
+        }
+
         /// <summary>
         /// The member's name, as enum.ToString() gives it.
         /// </summary>

@@ -16,6 +16,7 @@ namespace Evtero
         {
             Platform = platform;
             Components = new GameComponentCollection<GameComponent>();
+            Services = new ServiceContainer();
             TimeScale = 1;
             RenderSupport = new RenderSupport(platform.GraphicsDevice);
             EffectRegistrator = new EffectRegistrator(RenderSupport);
@@ -23,6 +24,11 @@ namespace Evtero
         }
 
         public IPlatform Platform { get; private set; }
+
+        /// <summary>
+        /// Services the game's parts look up by type.
+        /// </summary>
+        public ServiceContainer Services { get; private set; }
 
         public IGraphicsDevice GraphicsDevice
         {

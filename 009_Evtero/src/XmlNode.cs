@@ -112,6 +112,17 @@ namespace Evtero
             }
         }
 
+        /// <summary>
+        /// Takes that child element out of this one.
+        /// </summary>
+        public void Remove(XmlNode child)
+        {
+            if (child._element.Parent == _element)
+            {
+                child._element.Remove();
+            }
+        }
+
         public override string ToString()
         {
             return _element.ToString();

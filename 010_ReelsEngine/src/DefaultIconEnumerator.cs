@@ -122,7 +122,7 @@ namespace ReelsEngine
             winTapes[reel][line] = winIndex;
         }
 
-        public void SetMappedWinIndex(int reel, int line, uint enumerationId)
+        public virtual void SetMappedWinIndex(int reel, int line, uint enumerationId)
         {
             if (mappedWinIndex[reel] == null)
             {

@@ -9,7 +9,10 @@ namespace ReelsEngine
 
         void Start(int reelNum, int iconPosition, int iconIndex, int animationNum);
 
-        void Stop(int reelNum, int iconPosition, int iconIndex, int animationNum);
+        /// <summary>
+        /// Without arguments (-1 each) it stops whatever it plays.
+        /// </summary>
+        void Stop(int reelNum = -1, int iconPosition = -1, int iconIndex = -1, int animationNum = -1);
 
         float AnimationDuration(int reelNumber, int iconPosition, int iconIndex, int animationNumber);
 

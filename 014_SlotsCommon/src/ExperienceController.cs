@@ -23,7 +23,7 @@ namespace Slots.Common
         /// <summary>
         /// Experience of a bet: bet times the multiplier the server gave for it.
         /// </summary>
-        public void Add(long bet, double multiplier)
+        public void Add(double bet, double multiplier)
         {
             CurrentExperience += (long)(bet * multiplier);
         }

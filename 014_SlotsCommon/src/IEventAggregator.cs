@@ -21,5 +21,18 @@ namespace Slots.Common
         void SendMessageAsync(object message, Func<Action, Task> marshal);
 
         void SendMessageAsync<T>() where T : new();
+
+        /// <summary>
+        /// The typed send: delivers at once, or through marshal when one is given.
+        /// </summary>
+        void SendMessage<T>(T message, Func<Action, Task> marshal = null)
+        {
+            EventAggregatorExtensions.SendMessage(this, message, marshal);
+        }
+
+        void SendMessageAsync<T>(T message)
+        {
+            EventAggregatorExtensions.SendMessageAsync(this, message);
+        }
     }
 }

@@ -88,19 +88,19 @@ namespace Slots.Common
             return Start(new SoundPlayer(_platform, GetResource(name)), loop);
         }
 
-        public AbstractPlayer CreateStreamedSound(string name)
+        public StreamingPlayer CreateStreamedSound(string name)
         {
             return new StreamingPlayer(_platform, GetResource(name).CreateDecoder());
         }
 
-        public AbstractPlayer PlayStreamedSound(string name, bool loop = false)
+        public StreamingPlayer PlayStreamedSound(string name, bool loop = false)
         {
             StopStreamedSound(name);
             if (!_userSettings.SoundsEnabled)
             {
                 return null;
             }
-            var player = Start(CreateStreamedSound(name), loop);
+            var player = (StreamingPlayer)Start(CreateStreamedSound(name), loop);
             _streamed[name] = player;
             return player;
         }

@@ -39,6 +39,7 @@ using BrivaRix.Common.Stages.Lobby.SuperBonus;
 using BrivaRix.Common.Stages.MGAP;
 using BrivaRix.Common.Stages.MysteryGift;
 using BrivaRix.Common.Stages.PayToReplay;
+using BrivaRix.Common.Stages.PersonalOffers;
 using BrivaRix.Common.Stages.Slot;
 using Evtero;
 using Slots.Common;
@@ -54,6 +55,11 @@ using Slots.Common.Lobby;
 using Slots.Common.Lobby.Model.Bonus;
 using Slots.Common.Lobby.Model.Contests.Response;
 using Slots.Common.Network;
+using Slots.Common.Analytics.EventStreaming;
+using Slots.Common.Machines;
+using Slots.Common.Payments;
+using Slots.Common.RemoteAssets;
+using Slots.Common.Utils;
 using Slots.Common.Plugin;
 using Core.Http;
 using Core.Network;
@@ -98,7 +104,7 @@ namespace BrivaRix.Common.Bootstrapper
         /// The app's services first, then the platform's (which may override them), then the install
         /// is tracked.
         /// </summary>
-        public IContainer Build(BrivaRixGame game)
+        public IContainer CreateContainer(BrivaRixGame game)
         {
             Log.Info(string.Format("Building the container for {0} ({1})", GetPlatformName(), GetPlatformType()));
             EventAggregator = new EventAggregator(game.Platform.GameThreadEnvironment);
@@ -180,7 +186,7 @@ namespace BrivaRix.Common.Bootstrapper
             builder.RegisterType<SocialSharingService>().AsSelf().As<ISocialSharingService>().SingleInstance();
             builder.RegisterType<SocialNetworkRewardController>().SingleInstance();
             builder.RegisterType<LeaderboardManager>().SingleInstance();
-            builder.RegisterType<MgapChecker>().SingleInstance();
+            builder.RegisterType<MgapBonus.MgapChecker>().SingleInstance();
             builder.RegisterType<UserAvatarLoader>().AsSelf().As<IUserAvatarLoader>().SingleInstance();
             builder.RegisterType<PaymentPagesManager>().SingleInstance();
             builder.RegisterType<TooltipController>().SingleInstance();
@@ -226,6 +232,18 @@ namespace BrivaRix.Common.Bootstrapper
             builder.RegisterType<MachineUnlockedSubStage>();
             builder.RegisterType<DepositBoxSubStage>();
             builder.RegisterType<DepositBoxVideoSubStage>();
+            builder.RegisterType<PersonalOfferSubStage>();
+            builder.RegisterType<DeveloperTools.GameDevTools>().As<DeveloperTools.IGameDevTools>().SingleInstance();
+            builder.RegisterType<PersonalOffersService>().SingleInstance();
+            builder.RegisterType<BonusServiceFacade>().SingleInstance();
+            builder.RegisterType<PersonalOffersTriggersScheduler>().SingleInstance();
+            builder.RegisterType<CompatibilityManager>().SingleInstance();
+            builder.RegisterType<VirtualKeyboardController>().SingleInstance();
+            builder.RegisterType<RemoteAssetsManager>().SingleInstance();
+            builder.RegisterType<DownloadAssetsController>().AsSelf().As<ISpecialAssetsManager>().SingleInstance();
+            builder.RegisterType<EventStreamWritersFactory>().As<IEventStreamWritersFactory>().SingleInstance();
+            builder.RegisterType<PaymentStorage>().As<IPaymentStorage>().SingleInstance();
+            builder.RegisterType<PurchaseValidator>().As<IPurchaseValidator>().SingleInstance();
 
             // The services that talk to the game's server.
             builder.Register(c => new RequestConveyor(new ApiRequestManager(new DtoFormatter(), c.Resolve<HttpService>(), c.Resolve<IUriResolver>())) { Steps = new IRequestConveyorStep[] { new RepeatRequestConveyorStep(c.Resolve<IClientHttpSettings>(), c.Resolve<INetworkStatusMonitor>()) } }).As<IRequestConveyor>().SingleInstance();

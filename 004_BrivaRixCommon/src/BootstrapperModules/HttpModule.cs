@@ -13,6 +13,8 @@ namespace BrivaRix.Common.BootstrapperModules
     using Core.Http.Dev;
     using Core.Network;
 
+    using Slots.Common;
+
     public static class HttpModule
     {
         public static void Load(ContainerBuilder container)

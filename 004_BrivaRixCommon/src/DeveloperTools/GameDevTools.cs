@@ -6,7 +6,6 @@ namespace BrivaRix.Common.DeveloperTools
     using BrivaRix.Common.Managers.DepositBox;
     using BrivaRix.Common.Screens;
     using BrivaRix.Common.Stages;
-    using BrivaRix.Common.Stages.Boot;
     using BrivaRix.Common.Stages.Lobby;
     using Core;
     using Slots.Common.Authentication;
@@ -75,7 +74,7 @@ namespace BrivaRix.Common.DeveloperTools
             {
                 // The global overlay stays up during the cheat request and the bonus flow, and is
                 // removed when the using block ends even if an exception escapes.
-                using (global::Static.OverlayManager.ShowGlobalOverlay())
+                using (Static.OverlayManager.ShowGlobalOverlay())
                 {
                     try
                     {

@@ -6,8 +6,6 @@ namespace BrivaRix.Common.Managers
 
     using BrivaRix.Common.Screens;
     using BrivaRix.Common.Screens.Popups.FacebookReward;
-    using BrivaRix.Common.Screens.Popups.FacebookReward.Data;
-    using BrivaRix.Common.Screens.Prefabs;
 
     using Slots.Common;
     using Slots.Common.Lobby;

@@ -6,7 +6,6 @@ using Slots.Common.Events;
 using Slots.Common.Lobby.Model;
 using Slots.Common.Lobby.Model.Bonus;
 using Slots.Common.Notifications;
-using Slots.Common.Notifications.Messages;
 using Slots.Common.Utils;
 
 namespace BrivaRix.Common.Notifications

@@ -182,6 +182,26 @@ namespace BrivaRix.Common.Screens
 
         #endregion
 
+        /// <summary>
+        /// A service of the game, null when none is registered for T.
+        /// </summary>
+        protected T GetService<T>() where T : class
+        {
+            return Game.Services.GetService<T>();
+        }
+
+        /// <summary>
+        /// Disposes a screen that no scene holds any more; one still placed in a scene is left to
+        /// it.
+        /// </summary>
+        protected static void ReleaseReference(Screen screen)
+        {
+            if (screen != null && screen.SceneObject.SceneParent == null)
+            {
+                screen.Dispose();
+            }
+        }
+
         protected virtual bool PreserveAspectRation
         {
             get { return false; }

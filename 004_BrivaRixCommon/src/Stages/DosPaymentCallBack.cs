@@ -2,7 +2,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Slots.Common.Lobby.Model.Payments;
 using BrivaRix.Common.Screens.Popups;
-using BrivaRix.Common.Screens.Popups.Theme;
 using BrivaRix.Common.Screens.Popups.SuperBonus;
 using Evtero;
 using Slots.Common.Payments;

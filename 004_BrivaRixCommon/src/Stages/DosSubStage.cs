@@ -4,7 +4,7 @@ using BrivaRix.Common.Managers.TotalRewardSocial;
 using BrivaRix.Common.Payment;
 using BrivaRix.Common.Screens;
 using BrivaRix.Common.Screens.Overlay;
-using BrivaRix.Common.StateMachines.DOS.Enums;
+using BrivaRix.Common.Stages.DOS.Enums;
 using BrivaRix.Common.Stages.DOS;
 using BrivaRix.Common.Stages.DOS.DosStates;
 using Evtero;
@@ -17,7 +17,6 @@ using Slots.Common.Network.ApiRequests;
 using Slots.Common.Plugin;
 using BrivaRix.Common.Screens.DOS;
 using BrivaRix.Common.Screens.Popups;
-using BrivaRix.Common.Screens.Popups.Theme;
 using XLog;
 
 // ReSharper disable InconsistentNaming

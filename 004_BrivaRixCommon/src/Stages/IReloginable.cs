@@ -2,7 +2,6 @@ using Evtero;
 using Evtero.Scene;
 using Slots.Common;
 using System.Threading.Tasks;
-using BrivaRix.Common.Stages.Header;
 using BrivaRix.Common.Stages.Lobby;
 
 namespace BrivaRix.Common.Stages

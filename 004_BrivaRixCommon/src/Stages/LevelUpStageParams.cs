@@ -1,4 +1,3 @@
-using BrivaRix.Common.GDPR;
 using Slots.Common.Lobby.Model.UserInfo;
 using BrivaRix.Common.Managers.TotalRewardSocial;
 using Plugin;

@@ -1,18 +1,9 @@
 using System;
 using System.Security.Authentication;
-using BrivaRix.Common.GDPR;
-using BrivaRix.Common.Lobby.Model.Platform;
-using BrivaRix.Common.Lobby.Model.Settings;
 using BrivaRix.Common.Managers.TotalRewardSocial;
-using BrivaRix.Common.Managers.TotalRewardSocial.TrsProducts;
-using BrivaRix.Common.Managers.TotalRewardSocial.TrsProducts.TrsActions;
-using BrivaRix.Common.Network;
-using BrivaRix.Common.Platform;
 using BrivaRix.Common.Screens;
 using BrivaRix.Common.Screens.Overlay;
-using BrivaRix.Common.Screens.Popups.ActivationBonus;
 using BrivaRix.Common.Screens.Popups.LevelUp;
-using BrivaRix.Common.Screens.Popups.Theme;
 using Evtero;
 using Slots.Common;
 using Slots.Common.Events;
@@ -24,7 +15,6 @@ using Slots.Common.Authentication.SocialNetwork;
 using XLog;
 using Plugin.Common;
 
-using Slots.Common.Helpers.Extentions;
 
 namespace BrivaRix.Common.Stages
 {

@@ -37,5 +37,13 @@ namespace BrivaRix.Common.Utils
             // least one permission.
             return await socialService.RequestPermsWithPopup(popupRequest, await socialService.CheckPermissions(requestPerms));
         }
+
+        /// <summary>
+        /// A friend's name as shown in lists: the first name, then the last name when there is one.
+        /// </summary>
+        public static string GetFriendFullName(this string firstName, string lastName)
+        {
+            return string.IsNullOrEmpty(lastName) ? firstName : firstName + " " + lastName;
+        }
     }
 }

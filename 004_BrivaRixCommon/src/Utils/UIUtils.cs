@@ -34,7 +34,7 @@ namespace BrivaRix.Common.Utils
         /// <summary>
         /// A null sprite leaves the table without a scroll bar.
         /// </summary>
-        public static void CreateScrollBar(TableView table, ISprite sprite)
+        public static void CreateScrollBar(TableView table, ISprite sprite = null)
         {
             try
             {
@@ -75,7 +75,7 @@ namespace BrivaRix.Common.Utils
         /// Picks a badge width state from the digit count: hidden for 0, then one, two, or three or
         /// more digits.
         /// </summary>
-        public static void SetTipCount(SceneObject tip, TextSceneObject numberTextbox, Int32 count)
+        public static void SetTipCount(this SceneObject tip, TextSceneObject numberTextbox, Int32 count)
         {
             if (count == 0)
             {

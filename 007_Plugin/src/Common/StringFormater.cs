@@ -3,14 +3,14 @@ using Slots.Common.Utils;
 
 namespace Plugin.Common
 {
-    public class StringFormater
+    public static class StringFormater
     {
-        public static string StringSeparatedByCommaFromNumber(int v)
+        public static string StringSeparatedByCommaFromNumber(this int v)
         {
             return v.ToCommaSeparatedString();
         }
 
-        public static string StringSeparatedByCommaFromNumber(double v)
+        public static string StringSeparatedByCommaFromNumber(this double v)
         {
             return v.ToCommaSeparatedString();
         }

@@ -8,6 +8,7 @@ namespace Plugin.MiniGame
 	using Evtero;
 	using Evtero.Actions;
 	using Evtero.Content;
+	using Evtero.Events;
 	using Evtero.Scene;
 	using Evtero.SceneV2;
 	using Evtero.SceneV2.Resource;

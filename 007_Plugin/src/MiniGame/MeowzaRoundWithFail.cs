@@ -20,6 +20,8 @@ namespace Plugin.MiniGame
     class MeowzaRoundWithFail : Round
     {
         const float FlyActionDuration = 600.0f;
+        // How long the last win stays on screen before the game finishes, as in the other pick games.
+        public const double WAIN_ANIM_TIME = 2000;
 
         const string TotalAmountTextName = "totalwin_txt";
         const string MouseObjectName = "mouse";

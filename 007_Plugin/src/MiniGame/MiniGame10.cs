@@ -11,7 +11,6 @@ using Evtero.Scene.Widgets;
 using Plugin.Common;
 using Plugin.MiniGame;
 using Newtonsoft.Json;
-using Slots.Android;
 using Slots.Common;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;

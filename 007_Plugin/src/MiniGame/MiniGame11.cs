@@ -228,7 +228,7 @@ namespace Plugin.MiniGame {
 				return null;
 			}
 			foreach (var itemWinSound in m_itemWinSounds) {
-				if (itemWinSound != null && itemWinSound.State == PlayerState.STOP) {
+				if (itemWinSound != null && itemWinSound.State == PlayerState.Stopped) {
 					return itemWinSound;
 				}
 			}

@@ -11,7 +11,6 @@ using Plugin.Common.Minigame.MiniGame13;
 using Slots.Common;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;
-using ReelsEngine.Android.Collections;
 using SmartMiniGameV2 = Plugin.Common.Minigame.SmartMiniGameV2;
 
 namespace Plugin.MiniGame

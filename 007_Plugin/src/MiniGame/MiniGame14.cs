@@ -206,7 +206,7 @@ namespace Plugin.MiniGame
 				                                            string.Format(PATTERN_ANIMATION_STEPS,i + 1, countStepsThisTime)));
 				AbstractIntervalAction actionSteps = new ParallelAction(actionsRight);
 				
-				AddActivator(new ActionActivator(m_game, new ParallelAction(actionRoad, actionSteps)), addAtLast: true);		
+				AddActivator(new ActionActivator(m_game, new ParallelAction(actionRoad, actionSteps)), true);		
 			}
 		}
 		
@@ -476,7 +476,7 @@ namespace Plugin.MiniGame
 		            // The road first moves one step past the stored progress, then flashes the lit
 		            // parts three times. The start request is sent only after all of that has
 		            // finished.
-		            var finishAction = new SequenceAction(new[]
+		            var finishAction = new SequenceAction(new AbstractIntervalAction[]
 		{
 		new ParallelAction(actionRoad, actionSteps),
 		new RepeatAction(new ParallelAction(actionsLight), 3)
@@ -492,7 +492,7 @@ namespace Plugin.MiniGame
 		                    SendSubgameStartRequest(selection);
 		                }
 		            };
-		            AddActivator(new ActionActivator(m_game, finishAction), addAtLast: true);
+		            AddActivator(new ActionActivator(m_game, finishAction), true);
 		        }
 		        else
 		        {

@@ -62,6 +62,15 @@ namespace Plugin.MiniGame
             }
             ((MiniGameOld)MiniGameEngine).LoadRound(_currentRoundIndex, _roundMessageContext);
         }
+        /// <summary>
+        /// The restore messages replayed by Start, and the round they start in.
+        /// </summary>
+        protected override INextRoundMessage CreateRestoreMessages(BonusLevelResponse bonusMessage)
+        {
+            _customRestoreMessages = GetRestoreMessages(bonusMessage).ToList();
+            return new MinigameEngine.Core.Messaging.NextRoundMessage(_currentRoundIndex, _roundMessageContext);
+        }
+
         public override void Start()
         {
             var oldEngine = MiniGameEngine as MiniGameOld;

@@ -428,7 +428,7 @@ namespace Plugin.MiniGame {
         BuildDelayedAction(() => this.ShowFinishScreen(result), delay);
       }
       else {
-        FireCloseRequest(new CloseRequestEventArgs());
+        FireCloseRequest(new CloseRequestEventArgs(false));
       }
     }
 
@@ -588,7 +588,7 @@ namespace Plugin.MiniGame {
       }
 
       finishScene.FindById<SceneObject>(this.ResConfig.finalPopupBackButton).TouchUp += (o, t1, t2) => {
-        var args = new CloseRequestEventArgs();
+        var args = new CloseRequestEventArgs(false);
         // Sharing happens only when the player leaves the checkbox ticked; the close args then
         // carry the shared flag.
         if ((checkbox != null && checkbox.Down) || (checkboxSceneV2 != null && checkboxSceneV2.Down))
@@ -714,7 +714,7 @@ namespace Plugin.MiniGame {
       }
       else {
         // Back during play forces a close; back on the finish screen is a normal close.
-        FireCloseRequest(new CloseRequestEventArgs() { IsForceClose = (m_popupOpened != PopupOpened.Finish) });
+        FireCloseRequest(new CloseRequestEventArgs(false) { IsForceClose = (m_popupOpened != PopupOpened.Finish) });
         return true;
       }
     }
@@ -998,6 +998,13 @@ namespace Plugin.MiniGame {
       Closed,
       Start,
       Finish
+    }
+
+    /// <summary>
+    /// Game ids of the bonus game patterns; pattern 1 is the plain bonus game (game 1).
+    /// </summary>
+    protected static class PattentType {
+      public const int Pattent1 = MinigameType.BonusGame;
     }
   }
 }

@@ -5,7 +5,6 @@ using System.Linq;
 using ValvoRix.Infrastructure.Helpers;
 using ValvoRix.Infrastructure.Sound;
 using BrivaRix.Common.Utils;
-using Microsoft.Xna.Framework;
 using Evtero;
 using Evtero.Actions;
 using Evtero.Content;
@@ -691,9 +690,9 @@ namespace Plugin.MiniGame
 
         private void PrepareLevel1()
         {
-            foreach (SceneObject sceneObject in m_itemsNeedToDimming)
+            foreach (SceneObject dimmedObject in m_itemsNeedToDimming)
             {
-                sceneObject.StateMachine.PostEvent(new ParamEvent<FastString>("dim_static"));
+                dimmedObject.StateMachine.PostEvent(new ParamEvent<FastString>("dim_static"));
             }
             m_itemsNeedToDimming.Clear();
 

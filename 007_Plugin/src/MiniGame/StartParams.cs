@@ -29,6 +29,14 @@ namespace Plugin.MiniGame
 
 
         /// <summary>
+        /// The player has won when anything was won.
+        /// </summary>
+        public FinishResult(double totalWin, double initialBet)
+            : this(totalWin, initialBet, totalWin > 0)
+        {
+        }
+
+        /// <summary>
         /// isLooped defaults to true when the caller does not give it.
         /// </summary>
         public FinishResult(double totalWin, double initialBet, bool isWinning, bool isLooped = true)

@@ -2,6 +2,7 @@ using System;
 using Evtero;
 using Evtero.Entities;
 using ReelsEngine.Components;
+using ReelsEngine.Systems;
 using Plugin.Common.Slot.Slot.Slot57;
 using ReelsEngine.ReelsSceneObjects;
 using Vector2D = Evtero.Vector2D;

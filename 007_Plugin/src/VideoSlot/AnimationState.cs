@@ -6,6 +6,8 @@ namespace Plugin.VideoSlot
 	public enum AnimationState
 	{
 		flip,
-		Wild
+		Wild,
+		CurveBottomRight,
+		CurveBottomLeft
 	}
 }

@@ -3,9 +3,8 @@ using Evtero.Actions;
 
 namespace Plugin.VideoSlot
 {
-    interface IBeforeLinesAnimationAction : ITempoAction
+    partial interface IBeforeLinesAnimationAction : ITempoAction
     {
-        void Finish();
     }
 
     /// <summary>

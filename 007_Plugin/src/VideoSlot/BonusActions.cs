@@ -3,9 +3,8 @@ using Evtero.Actions;
 
 namespace Plugin.VideoSlot
 {
-    interface IBonusAction : ITempoAction
+    partial interface IBonusAction : ITempoAction
     {
-        void Finish();
     }
 
     /// <summary>

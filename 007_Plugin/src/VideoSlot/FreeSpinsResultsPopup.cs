@@ -9,6 +9,7 @@ namespace Plugin.VideoSlot {
 	using Slots.Common;
 	using Windows.Plugins.Plugin;
 	using Plugin.Common;
+	using Slots.Flash;
 
 	/// <summary>
 	/// Free spins popup.

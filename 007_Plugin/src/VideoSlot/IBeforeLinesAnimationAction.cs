@@ -3,7 +3,7 @@ namespace Plugin.VideoSlot
 	/// <summary>
 	/// Lets scatter win animations report back to the code that started them.
 	/// </summary>
-	public interface IBeforeLinesAnimationAction
+	public partial interface IBeforeLinesAnimationAction
 	{
 		/// <summary>
 		/// Метод должен вызываться тогда, когда анимация выигрышной скаттер комбинации завершит свою работу. 

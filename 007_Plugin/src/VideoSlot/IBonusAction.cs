@@ -3,7 +3,7 @@ namespace Plugin.VideoSlot
 	/// <summary>
 	/// Lets bonus win animations report back to the code that started them.
 	/// </summary>
-	public interface IBonusAction
+	public partial interface IBonusAction
 	{
 		/// <summary>
 		/// Метод должен вызываться тогда, когда анимация выигрышной бонус комбинации завершит свою работу. 

@@ -3,7 +3,7 @@ namespace Plugin.VideoSlot
 	/// <summary>
 	/// Handed to StartScatterAnimation, and Finish must be called when the animation ends.
 	/// </summary>
-	public interface IScattterAction
+	public partial interface IScattterAction
 	{
 		/// <summary>
 		/// Метод должен вызываться тогда, когда анимация выигрышной скаттер комбинации завершит свою работу. 

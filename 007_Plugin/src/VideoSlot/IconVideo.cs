@@ -4,6 +4,7 @@ namespace Plugin.VideoSlot {
 	using Evtero.Graphics;
 	using Evtero.Scene;
 	using Evtero.Video;
+	using Evtero.AudioPlayers;
 
 	/// <summary>
 	/// Icon video.

@@ -4,7 +4,6 @@ using Evtero.SceneV2.Widgets;
 using Evtero.Content;
 using Evtero.Input;
 using Evtero.Events;
-using Evtero.Gui;
 using Slots.Flash;
 using Slots.Common;
 using Evtero.States;

@@ -3,9 +3,8 @@ using Evtero.Actions;
 
 namespace Plugin.VideoSlot
 {
-    interface IScattterAction : ITempoAction
+    partial interface IScattterAction : ITempoAction
     {
-        void Finish();
     }
   
     /// <summary>

@@ -279,7 +279,7 @@ namespace Plugin.VideoSlot
                                         betManager.FeatureValue,
                                         GameId,
                                         m_subGameId,
-                                        BonusAction.SELECT_INDEX),
+                                        Slots.Common.Plugin.Model.BonusAction.SELECT_INDEX),
                                  CancellationToken);
                 OnScatterResult(response);
             }

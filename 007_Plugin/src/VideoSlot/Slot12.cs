@@ -617,7 +617,7 @@ namespace Plugin.VideoSlot
 							sounds.PlayStreamedSound("free_spins_cannon_fire", false);
 							m_freeSpinsBlastVideo.Model.Position = videoPos;
 							//hack: need update updateTransformation
-							m_freeSpinsBlastVideo.Model.CalculateWorldParams(m_freeSpinsBlastVideo.Parent.Model);
+							m_freeSpinsBlastVideo.Model.CalculateWorldParams(m_freeSpinsBlastVideo.SceneParent.Model);
 							m_freeSpinsBlastVideo.Visible = true;
 						};
 						videoAction.Done += delegate

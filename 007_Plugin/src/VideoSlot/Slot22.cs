@@ -102,10 +102,10 @@ namespace Plugin.VideoSlot
 			Vector2D pos = model.Position - new Vector2D(model.Origin) + new Vector2D(model.Size.Width * 0.5f, model.Size.Height * 0.5f);
 
 
-			var videoScatter = new VideoSceneObject(m_game, m_scatterContentMngr) { VideoName = Configuration.GetValue(Plugin.ConfigurationSectionType.ScatterMap, "scatter_video") };
+			var videoScatter = new VideoSceneObject(m_game, m_scatterContentMngr) { VideoName = Configuration.GetValue(Plugin.Windows.Plugins.Plugin.ConfigurationSectionType.ScatterMap, "scatter_video") };
 			videoScatter.VideoPlayer.Loop = false;
 			videoScatter.Initialize();
-			var videoScatterLooped = new VideoSceneObject(m_game, m_scatterContentMngr) { VideoName = Configuration.GetValue(Plugin.ConfigurationSectionType.ScatterMap, "scatter_video_looped") };
+			var videoScatterLooped = new VideoSceneObject(m_game, m_scatterContentMngr) { VideoName = Configuration.GetValue(Plugin.Windows.Plugins.Plugin.ConfigurationSectionType.ScatterMap, "scatter_video_looped") };
 			videoScatterLooped.VideoPlayer.Loop = true;
 			videoScatterLooped.Initialize();
 
@@ -138,7 +138,7 @@ namespace Plugin.VideoSlot
 
 
 			//setup main scatter text
-			var winText = new TextSceneObject(m_game, m_scatterContentMngr, Configuration.GetValue(Plugin.ConfigurationSectionType.ScatterMap, "scatterSpinsFont"));
+			var winText = new TextSceneObject(m_game, m_scatterContentMngr, Configuration.GetValue(Plugin.Windows.Plugins.Plugin.ConfigurationSectionType.ScatterMap, "scatterSpinsFont"));
 			winText.Model.Position = pos;
 			winText.TextLineRenderer.HorizontalAlignment = HAlignment.Center;
 			winText.TextLineRenderer.VerticalAlignment = VAlignment.Center;

@@ -94,7 +94,7 @@ namespace Plugin.VideoSlot
 			Vector2D pos = model.Position - new Vector2D(model.Origin) + new Vector2D(model.Size.Width * 0.5f, model.Size.Height * 0.5f);
 
 
-			var videoScatter = new VideoSceneObject(m_game, m_scatterContentMngr) { VideoName = Configuration.GetValue(Plugin.ConfigurationSectionType.ScatterMap, "scatter_video") };
+			var videoScatter = new VideoSceneObject(m_game, m_scatterContentMngr) { VideoName = Configuration.GetValue(Plugin.Windows.Plugins.Plugin.ConfigurationSectionType.ScatterMap, "scatter_video") };
 			videoScatter.VideoPlayer.Loop = false;
 			videoScatter.Initialize();
 

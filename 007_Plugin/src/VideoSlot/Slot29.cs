@@ -252,7 +252,7 @@ namespace Plugin.VideoSlot
 			if (StackVideo == null) return;
 
 			// Detached, not disposed, so only MainVideo is disposed here.
-			Scene.RemoveChild(StackVideo, ComponentRemoveMode.Detach);
+			Scene.RemoveChild(StackVideo, Evtero.ComponentRemoveMode.Detach);
 
 			if (StackVideo.MainVideo != null)
 				StackVideo.MainVideo.Dispose();

@@ -86,7 +86,7 @@ namespace Plugin.VideoSlot
             foreach (var index in AnticipationIndexes)
             {
                 var anticipationReel = new List<int>(AnticipationIndexes.Count);
-                for (int j = 0; j < IconsCount; j++)
+                for (int j = 0; j < Slot.IconsCount; j++)
                 {
                     // viewReels is indexed by row first, then by reel.
                     var row = viewReels[j];

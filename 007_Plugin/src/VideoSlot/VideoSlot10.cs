@@ -3,22 +3,16 @@ using System.Collections.Generic;
 using System.IO;
 using ValvoRix.Infrastructure.Sound;
 using ValvoRix.Infrastructure.State;
-using Plugin.Backup;
 using Plugin.MiniGame;
-using Plugin.ReelsEngineAdapter;
 using Slots.Common;
 using Slots.Common.Plugin;
 using Evtero;
 using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Graphics;
-using Evtero.Resource;
 using Evtero.Scene;
 using Evtero.Scene.Resource;
-using Evtero.TimeLine.Resource;
 using System.Threading;
-using Evtero.Tween;
-using Evtero.Utilities;
 using Evtero.Video;
 
 namespace Plugin.VideoSlot

@@ -305,7 +305,7 @@ namespace Plugin.VideoSlot
                                 () => _gameService.BonusActionAsync<ScatterMiniGameMessage>(item,
                                     featureManager.LinesCount, featureManager.BetId,
                                     featureManager.FeatureValue, GameId,
-                                    m_subGameId, BonusAction.PICK_OBJECT), CancellationToken);
+                                    m_subGameId, Slots.Common.Plugin.Model.BonusAction.PICK_OBJECT), CancellationToken);
                 this.OnFreeSpinsSelectionResult(item, selectionResult);
             }
             catch (OperationCanceledException)

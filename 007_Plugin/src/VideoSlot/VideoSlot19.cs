@@ -10,6 +10,7 @@ namespace Plugin.VideoSlot
     using Evtero.Scene;
     using Evtero.SceneV2;
     using Evtero.Video;
+    using Evtero.AudioPlayers;
     using Slots.Common;
     using Slots.Common.Plugin;
     using Slots.Common.Utils;

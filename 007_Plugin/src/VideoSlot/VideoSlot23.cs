@@ -27,9 +27,9 @@ namespace Plugin.VideoSlot
             Utils.SetVisibility(this.m_scatterObj, false);
         }
 
-        protected override Slots.Common.Plugin.Slot CreateSlot(Slots.Common.SlotsGame game, Evtero.Content.IContentManager commonContentManager)
+        protected override Slot CreateSlot(Slots.Common.SlotsGame game, Evtero.Content.IContentManager commonContentManager)
         {
-            Slots.Common.Plugin.Slot23 slot = new Slots.Common.Plugin.Slot23(game, commonContentManager);
+            Slot23 slot = new Slot23(game, commonContentManager);
             slot.ScatterAnimationStarted += new Action(this.OnScatterAnimationStarted);
             slot.ScatterAnimationFinished += new Action(this.OnScatterAnimationFinished);
             return slot;
@@ -53,7 +53,7 @@ namespace Plugin.VideoSlot
         {
         }
 
-        protected override void OnStartScatterProcessing(Slots.Common.Plugin.IScattterAction action)
+        protected override void OnStartScatterProcessing(IScattterAction action)
         {
             PackageInfo packageInfo = new PackageInfo(this.GetGameCommonPacakgeName() + ".zip", "slot/sounds");
             this.m_scatterSoundManager = BaseSoundManager.Manager(this.m_game, StateType.VideoSlot, packageInfo);
@@ -65,7 +65,7 @@ namespace Plugin.VideoSlot
             base.Pause(pause);
             if (this.m_slot != null)
             {
-                ((Slots.Common.Plugin.Slot23) this.m_slot).Pause(pause);
+                ((Slot23) this.m_slot).Pause(pause);
             }
         }
 
@@ -74,7 +74,7 @@ namespace Plugin.VideoSlot
         /// Any other count hides the formula. For example, a 1800 win with 4 entries shows "1,800 =
         /// 12 x 150".
         /// </summary>
-        protected override void ScatterFinished(object sender, Slots.Common.Plugin.ScatterFinishedEventArgs e)
+        protected override void ScatterFinished(object sender, ScatterFinishedEventArgs e)
         {
             base.ScatterFinished(sender, e);
             TextSceneObject object2 = this.m_popupScene.FindById<TextSceneObject>("formula_text");
@@ -143,8 +143,8 @@ namespace Plugin.VideoSlot
         {
             if (this.m_slot != null)
             {
-                ((Slots.Common.Plugin.Slot23) this.m_slot).ScatterAnimationStarted -= new Action(this.OnScatterAnimationStarted);
-                ((Slots.Common.Plugin.Slot23) this.m_slot).ScatterAnimationFinished -= new Action(this.OnScatterAnimationFinished);
+                ((Slot23) this.m_slot).ScatterAnimationStarted -= new Action(this.OnScatterAnimationStarted);
+                ((Slot23) this.m_slot).ScatterAnimationFinished -= new Action(this.OnScatterAnimationFinished);
             }
             base.Destroy();
         }

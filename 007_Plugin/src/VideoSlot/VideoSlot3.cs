@@ -149,7 +149,7 @@ namespace Plugin.VideoSlot
                         betManager.FeatureValue,
                         GameId,
                         m_subGameId,
-                        BonusAction.PickScatter,
+                        Slots.Common.Plugin.Model.BonusAction.PickScatter,
                         Slots.Common.Network.ApiRequests.ApiRequest.Cheat.None),
                          CancellationToken);
                      OnScatterResult(res, action);                                      

@@ -1,3 +1,4 @@
+using Evtero;
 using Evtero.Scene;
 using Plugin.Common;
 using Slots.Common;

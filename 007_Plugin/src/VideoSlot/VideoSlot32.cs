@@ -1,3 +1,4 @@
+using Evtero;
 using Evtero.Scene;
 using Slots.Common;
 using Slots.Common.DeviceInfo;

@@ -7,11 +7,9 @@ namespace Plugin.VideoSlot {
     using Evtero.Scene;
     using Evtero.Scene.Resource;
     using Evtero.Scene.Widgets;
-    using Evtero.Settings;
     using Newtonsoft.Json.Linq;
     using Plugin.Common;
     using Slots.Common;
-    using Slots.Common.Handlers;
     using Slots.Common.Helpers;
     using Slots.Common.Plugin;
     using Slots.Common.Plugin.Model;

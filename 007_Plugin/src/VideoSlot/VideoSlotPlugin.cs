@@ -39,6 +39,7 @@ using EventArgs = System.EventArgs;
 using String = System.String;
 using Thread = System.Threading.Thread;
 using Slots.Common.Lobby.Model.Games;
+using Slots.Flash;
 
 namespace Plugin.VideoSlot
 {
@@ -995,7 +996,7 @@ namespace Plugin.VideoSlot
 
             scene.DrawOrder = int.MaxValue;
 			sprite.DrawOrder = scene.DrawOrder - 1;
-		    Utils.BuildButton(sprite, null, false);
+		    Utils.BuildButton(sprite, (Action)null, false);
 		    m_dimSprite = sprite;
 
             Evtero.ContextMarshaller.Marshal(m_game, () =>
@@ -1152,7 +1153,7 @@ namespace Plugin.VideoSlot
         private void SwitchFreeSpinsState()
         {
             var prevState = _freeSpinsState;
-            _freeSpinsState = m_spinResult.freeSpins == m_spinResult.giftFreeSpins ? FreeSpinsState.Gifts : FreeSpinsState.Mixed;
+            _freeSpinsState = m_spinResult.freeSpins == m_spinResult.giftFreeSpins ? FreeSpinsState.Gifts : FreeSpinsState.FreeSpinsDuringGiftFreeSpins;
 
             if (prevState != _freeSpinsState)
             {

@@ -9,6 +9,9 @@ namespace Plugin.VideoSlot
 		Spin,
 		FreeSpin,
 		None,
-		AutoSpin
+		AutoSpin,
+		Init,
+		Respin,
+		Start
 	}
 }

@@ -138,7 +138,7 @@ namespace Plugin.VideoSlot
             var def = m_contentManagerDouble.Load<SceneResource>("slot/double/scene.object", null);
             var scene = sceneBuilder.BuildSceneObject<SceneObject>((Evtero.FastString)"root", def);
 
-            Utils.BuildButton(scene, null, false);
+            Utils.BuildButton(scene, (Action)null, false);
 
             // Red button
             var red = scene.FindById<AbstractButton>("red");

@@ -18,6 +18,11 @@ namespace Evtero.Actions
             get { return Elapsed; }
         }
 
+        /// <summary>
+        /// How fast the action runs: each step's time is multiplied by it (1 by default).
+        /// </summary>
+        public float TimeScale { get; set; } = 1f;
+
         public AbstractIntervalAction WithDuration(float duration)
         {
             Duration = duration;
@@ -36,6 +41,7 @@ namespace Evtero.Actions
             {
                 return;
             }
+            elapsedTime *= TimeScale;
             Elapsed += elapsedTime;
             Update(Elapsed, elapsedTime);
             // Update may already have ended the action.

@@ -22,6 +22,11 @@ namespace Evtero.Actions
             _times = times;
         }
 
+        public RepeatAction(AbstractIntervalAction action, uint times)
+            : this(action, (int)times)
+        {
+        }
+
         /// <summary>
         /// All runs together unless set; negative (endless) without a count.
         /// </summary>

@@ -157,6 +157,19 @@ namespace Evtero.Content
 			}
 		}
 
+		public void UnLoad()
+		{
+			List<string> names;
+			lock (_assets)
+			{
+				names = new List<string>(_assets.Keys);
+			}
+			foreach (string name in names)
+			{
+				UnLoad(name);
+			}
+		}
+
 		/// <summary>
 		/// Resolves relativeName against the folder of assetName: "fonts/a.fnt" and "a.png" give
 		/// "fonts/a.png".
@@ -180,15 +193,7 @@ namespace Evtero.Content
 				return;
 			}
 			_isDisposed = true;
-			List<string> names;
-			lock (_assets)
-			{
-				names = new List<string>(_assets.Keys);
-			}
-			foreach (string name in names)
-			{
-				UnLoad(name);
-			}
+			UnLoad();
 			IDisposable storage = Storage as IDisposable;
 			if (storage != null)
 			{

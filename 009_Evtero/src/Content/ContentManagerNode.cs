@@ -71,6 +71,14 @@ namespace Evtero.Content
 			}
 		}
 
+		public void UnLoad()
+		{
+			foreach (IContentManager content in Contents())
+			{
+				content.UnLoad();
+			}
+		}
+
 		public void Dispose()
 		{
 			foreach (IContentManager content in Contents())

@@ -13,5 +13,10 @@ namespace Evtero.Content
 		Stream OpenStream(string name);
 
 		void UnLoad(string name);
+
+		/// <summary>
+		/// Unloads every loaded resource.
+		/// </summary>
+		void UnLoad();
 	}
 }

@@ -5,7 +5,7 @@ namespace Evtero.Entities
     /// <summary>
     /// The slot of a component name in an Engine (see Engine.GetComponentIndex).
     /// </summary>
-    public struct Index : IEquatable<Index>
+    public class Index : IEquatable<Index>
     {
         public Index(int value)
         {
@@ -16,7 +16,7 @@ namespace Evtero.Entities
 
         public bool Equals(Index other)
         {
-            return Value == other.Value;
+            return other != null && Value == other.Value;
         }
 
         public override bool Equals(object obj)

@@ -4,7 +4,7 @@ namespace Evtero.Graphics
 	/// One frame of a sprite sheet, drawn as a quad. With DimensionSource.Frame the quad takes the
 	/// frame's own size; otherwise the size given to Draw.
 	/// </summary>
-	public class Sprite
+	public class Sprite : Evtero.MVC.ISprite
 	{
 		public SpriteFrameSheet SpriteFrameSheet { get; set; }
 

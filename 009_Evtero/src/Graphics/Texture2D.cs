@@ -18,6 +18,11 @@ namespace Evtero.Graphics
 
 		public SurfaceFormat Format { get; private set; }
 
+		/// <summary>
+		/// Whether the colours are already multiplied by alpha; picks the blend state drawers use.
+		/// </summary>
+		public bool PremultipliedAlpha { get; set; }
+
 		public Size Size
 		{
 			get { return new Size(Width, Height); }

@@ -27,6 +27,11 @@ namespace Evtero.MVC
             OnDataChanged(null, null, role);
         }
 
+        public void Invalidate()
+        {
+            Invalidate(0);
+        }
+
         /// <summary>
         /// Removes rows; false when the model cannot.
         /// </summary>
@@ -38,6 +43,11 @@ namespace Evtero.MVC
             }
             Invalidate(0);
             return true;
+        }
+
+        public bool RemoveRow(int row)
+        {
+            return RemoveRows(row, 1);
         }
 
         protected virtual bool DoRemoveRows(int startRow, int count)

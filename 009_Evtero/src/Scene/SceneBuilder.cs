@@ -70,9 +70,9 @@ namespace Evtero.Scene
         /// Builds the object of that key or id with everything below it; null when the resource
         /// holds no such object or it is not a T.
         /// </summary>
-        public T BuildSceneObject<T>(FastString id, SceneResourceV2 resource) where T : SceneObject
+        public T BuildSceneObject<T>(FastString sceneId, SceneResourceV2 resource) where T : SceneObject
         {
-            return BuildSceneObject<T>(resource.Find(id.String), resource);
+            return BuildSceneObject<T>(resource.Find(sceneId.String), resource);
         }
 
         public T BuildSceneObject<T>(SceneObjectResource objectResource, SceneResourceV2 resource) where T : SceneObject

@@ -126,6 +126,28 @@ namespace Evtero.Scene
         }
 
         /// <summary>
+        /// The size of the model.
+        /// </summary>
+        public Size Size
+        {
+            get { return model.Size; }
+            set { model.Size = value; }
+        }
+
+        /// <summary>
+        /// The model the object's image takes its colour from; in this engine the object's model.
+        /// </summary>
+        public SceneObjectModel ImageModel
+        {
+            get { return model; }
+        }
+
+        protected SceneObjectModel imageModel
+        {
+            get { return model; }
+        }
+
+        /// <summary>
         /// The parent when it is a scene object.
         /// </summary>
         public SceneObject SceneParent
@@ -163,6 +185,11 @@ namespace Evtero.Scene
         public object Tag { get; set; }
 
         public bool IsTouchable { get; set; }
+
+        /// <summary>
+        /// While set, this object and its children take no events.
+        /// </summary>
+        public bool BlockEvents { get; set; }
 
         /// <summary>
         /// The area, in the object's own space, that takes touches; when empty the model's size is
@@ -265,6 +292,18 @@ namespace Evtero.Scene
         }
 
         /// <summary>
+        /// As SetSingleChild, with the child placed at position.
+        /// </summary>
+        public void SetSingleChild(SceneObject child, ComponentRemoveMode mode, Vector2D position)
+        {
+            SetSingleChild(child, mode);
+            if (child != null)
+            {
+                child.Model.Position = position;
+            }
+        }
+
+        /// <summary>
         /// Takes the object out of its parent (nothing else happens to it).
         /// </summary>
         public void RemoveFromParent()
@@ -305,6 +344,14 @@ namespace Evtero.Scene
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// The scene object of that id anywhere below this one; null when there is none.
+        /// </summary>
+        public SceneObject FindById(FastString id)
+        {
+            return FindById<SceneObject>(id);
         }
 
         /// <summary>
@@ -399,6 +446,16 @@ namespace Evtero.Scene
             }
             UpdateSelf(time);
             base.Update(time);
+        }
+
+        /// <summary>
+        /// Updates an object drawn outside its parent's children as if it were one: its model takes
+        /// parentModel as its parent (the image model's colour comes with it), then it updates.
+        /// </summary>
+        public void Update(GameTime time, SceneObjectModel parentModel, SceneObjectModel parentImageModel, SceneObjectModel parentTouchModel = null)
+        {
+            model.Parent = parentModel;
+            Update(time);
         }
 
         protected virtual void UpdateSelf(GameTime time)
@@ -504,6 +561,11 @@ namespace Evtero.Scene
         /// </summary>
         public virtual void SendEvent(Event e)
         {
+            if (BlockEvents)
+            {
+                return;
+            }
+
             for (int i = 0; i < _eventFilters.Count; i++)
             {
                 if (_eventFilters[i].FilterEvent(this, e))
@@ -726,6 +788,14 @@ namespace Evtero.Scene
         /// <summary>
         /// The actions of that name of this object and of every object below it, run together.
         /// </summary>
+        /// <summary>
+        /// The actions of the default (empty) name.
+        /// </summary>
+        public ParallelAction CollectParallelAction()
+        {
+            return CollectParallelAction("");
+        }
+
         public ParallelAction CollectParallelAction(FastString name)
         {
             var actions = new List<AbstractIntervalAction>();

@@ -110,6 +110,23 @@ namespace Evtero.Scene
         }
 
         /// <summary>
+        /// Draws the text into a box of that size placed in world space as given.
+        /// </summary>
+        public bool Draw(Vector2D position, Vector2D origin, float angle, Vector2D scale, Color color, Size size, SpriteBatchManager manager)
+        {
+            var model = new SceneObjectModel
+            {
+                Position = position,
+                Origin = origin,
+                Angle = angle,
+                Scale = scale,
+                Color = color,
+                Size = size
+            };
+            return Draw(model, manager);
+        }
+
+        /// <summary>
         /// Draws the text into the model's box; returns whether any glyph was drawn.
         /// </summary>
         public bool Draw(SceneObjectModel model, SpriteBatchManager manager)

@@ -1,10 +1,12 @@
+using System;
+
 namespace Evtero.Video
 {
 	/// <summary>
 	/// Decodes the frames of one clip. It is shared by reference count: each holder calls
-	/// AddReference, and Release when done.
+	/// AddReference, and Release when done; Dispose frees it for all.
 	/// </summary>
-	public interface IVideoDecoder
+	public interface IVideoDecoder : IDisposable
 	{
 		VideoDescription Description { get; }
 

@@ -50,5 +50,10 @@ namespace Evtero.Video
 		{
 			System.Threading.Interlocked.Decrement(ref _references);
 		}
+
+		public void Dispose()
+		{
+			_references = 0;
+		}
 	}
 }

@@ -281,6 +281,11 @@ namespace ReelsEngine.BaseGame
 
         public static class Sounds
         {
+            public static AbstractIntervalAction Delay(float duration)
+            {
+                return ActionPlans.Delay(duration);
+            }
+
             public static AbstractIntervalAction Play(BaseSoundSceneObject sound)
             {
                 return new FuncAction(() => ActionPlans.Play(sound));
@@ -322,13 +327,13 @@ namespace ReelsEngine.BaseGame
             /// The sounds along StartLineAnimations: the win sound while all lines show, then each
             /// step's icon sound for as long as the step blinks.
             /// </summary>
-            public static AbstractIntervalAction StartLineSound(ReelEngine engine, AnimationLinesData animationData, FastString animation, float blinkDuration, int blinkIterations, IReelSoundModel sounds, List<IconDescr> wildIcons, IWildEnumerator wildEnumerator, List<List<int>> viewReels, IReelAnimationActivator wildActivator = null)
+            public static AbstractIntervalAction StartLineSound(ReelEngine engine, AnimationLinesData data, FastString animation, float blinkDuration, int blinkIterations, IReelSoundModel sounds, List<IconDescr> wilds, IWildEnumerator wildEnum, List<List<int>> viewReels, IReelAnimationActivator wildActivator = null)
             {
                 var actions = new List<AbstractIntervalAction>();
                 var stepDuration = blinkDuration * blinkIterations;
-                for (int i = 0; i < animationData.Count; i++)
+                for (int i = 0; i < data.Count; i++)
                 {
-                    var item = animationData[i];
+                    var item = data[i];
                     if (i == 0)
                     {
                         if (item.LinesBatch.Count > 0)
@@ -340,7 +345,7 @@ namespace ReelsEngine.BaseGame
                         }
                         continue;
                     }
-                    var icon = item.IconsBatch.FirstOrDefault(p => wildIcons == null || wildIcons.All(wild => wild.IconIndex != p.DrawableIndex))
+                    var icon = item.IconsBatch.FirstOrDefault(p => wilds == null || wilds.All(wild => wild.IconIndex != p.DrawableIndex))
                                ?? item.IconsBatch.FirstOrDefault();
                     var iconSound = icon != null ? engine.IconModel.GetIconSound(icon.DrawableIndex) : null;
                     actions.Add(Play(iconSound));

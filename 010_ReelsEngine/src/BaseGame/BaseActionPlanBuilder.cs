@@ -28,6 +28,7 @@ namespace ReelsEngine.BaseGame
         protected readonly IReelAnimationActivator wildActivator;
         protected readonly IReelAnimationActivator featureActivator;
         protected readonly int reelCount;
+        protected readonly PolylineExcluder lineExcluder = new PolylineExcluder();
 
         #endregion
 

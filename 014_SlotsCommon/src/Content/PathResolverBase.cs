@@ -1,3 +1,5 @@
+using Evtero;
+
 namespace Slots.Common.Content
 {
     /// <summary>

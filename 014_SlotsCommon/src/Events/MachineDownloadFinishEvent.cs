@@ -1,14 +1,12 @@
-using System.Collections.Generic;
-
 namespace Slots.Common.Events
 {
     public class MachineDownloadFinishEvent
     {
-        public MachineDownloadFinishEvent(List<int> gameIds)
+        public MachineDownloadFinishEvent(int[] gameIds)
         {
             GameIds = gameIds;
         }
 
-        public List<int> GameIds { get; private set; }
+        public int[] GameIds { get; private set; }
     }
 }

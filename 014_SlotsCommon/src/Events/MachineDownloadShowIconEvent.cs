@@ -1,14 +1,12 @@
-using System.Collections.Generic;
-
 namespace Slots.Common.Events
 {
     public class MachineDownloadShowIconEvent
     {
-        public MachineDownloadShowIconEvent(List<int> gameIds)
+        public MachineDownloadShowIconEvent(int[] gameIds)
         {
             GameIds = gameIds;
         }
 
-        public List<int> GameIds { get; private set; }
+        public int[] GameIds { get; private set; }
     }
 }

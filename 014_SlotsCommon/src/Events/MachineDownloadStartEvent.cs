@@ -1,14 +1,12 @@
-using System.Collections.Generic;
-
 namespace Slots.Common.Events
 {
     public class MachineDownloadStartEvent
     {
-        public MachineDownloadStartEvent(List<int> gameIds)
+        public MachineDownloadStartEvent(int[] gameIds)
         {
             GameIds = gameIds;
         }
 
-        public List<int> GameIds { get; private set; }
+        public int[] GameIds { get; private set; }
     }
 }

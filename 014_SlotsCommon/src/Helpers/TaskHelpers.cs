@@ -20,6 +20,40 @@ namespace Slots.Common.Helpers
         }
 
         /// <summary>
+        /// The task's result, or OperationCanceledException as soon as the token is cancelled
+        /// (the task itself runs on).
+        /// </summary>
+        public static async Task<T> WithCancellation<T>(this Task<T> task, CancellationToken cancellationToken)
+        {
+            var cancelled = new TaskCompletionSource<bool>();
+            using (cancellationToken.Register(() => cancelled.TrySetResult(true)))
+            {
+                if (task != await Task.WhenAny(task, cancelled.Task).ConfigureAwait(false))
+                {
+                    throw new OperationCanceledException(cancellationToken);
+                }
+            }
+            return await task.ConfigureAwait(false);
+        }
+
+        /// <summary>
+        /// The task's result, or null when it fails with TException.
+        /// </summary>
+        public static async Task<T> ReturnNullOnException<T, TException>(this Task<T> task)
+            where T : class
+            where TException : Exception
+        {
+            try
+            {
+                return await task.ConfigureAwait(false);
+            }
+            catch (TException)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
         /// A task that ends with the event's first value (cancelled with the token); the handler
         /// is removed again either way.
         /// </summary>

@@ -56,7 +56,7 @@ namespace GameServer
                         fromLevel = 1,
                         toLevel = int.MaxValue,
                         jackpot = _jackpot,
-                        passedEligibilityThreshold = me != null && me.value >= EligibilityThreshold,
+                        passedEligibilityThreshold = _scores.Count(s => s.Value >= EligibilityThreshold),
                         ttf = SecondsLeft(),
                         subContestId = _instanceId,
                         duration = (long)Duration.TotalSeconds
@@ -81,9 +81,10 @@ namespace GameServer
                     ttf = SecondsLeft(),
                     eligibilityTh = EligibilityThreshold,
                     name = Name,
-                    passedEligibilityThreshold = me.value >= EligibilityThreshold,
+                    passedEligibilityThreshold = _scores.Count(s => s.Value >= EligibilityThreshold),
                     subContestId = _instanceId,
-                    jackpot = _jackpot
+                    jackpot = _jackpot,
+                    duration = (long)Duration.TotalSeconds
                 },
                 highScores = ranked.Take(HighScoresShown).ToList(),
                 prizesDistribution = PrizeShares.Select((share, rank) => Prize(rank)).ToList(),

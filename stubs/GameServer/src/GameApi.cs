@@ -490,7 +490,8 @@ namespace GameServer
                 bonusType = bonus.bonusType,
                 bonusValue = bonus.bonusValue,
                 bonusOperationStatus = "SUCCESSFUL",
-                bonusInfo = HourlyBonus(user).bonusInfo
+                bonusInfo = HourlyBonus(user).bonusInfo,
+                balance = user.Balance
             };
         }
 
@@ -674,7 +675,7 @@ namespace GameServer
         private object BonusAction(User user, ApiRequest.BonusStep request)
         {
             var bonus = OpenBonus(user, request);
-            if (request.action == Slots.Common.Network.ApiRequests.BonusAction.NORMAL || request.action == Slots.Common.Network.ApiRequests.BonusAction.REPLAY_START)
+            if (request.action == Slots.Common.Plugin.Model.BonusAction.NORMAL || request.action == Slots.Common.Plugin.Model.BonusAction.REPLAY_START)
             {
                 return bonus.State();
             }

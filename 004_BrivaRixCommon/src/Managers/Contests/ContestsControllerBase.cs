@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using BrivaRix.Common.Logic.Plugins;
 using BrivaRix.Common.Managers.Plugins;
 using BrivaRix.Common.Screens;
 using BrivaRix.Common.Screens.Popups.Contests;

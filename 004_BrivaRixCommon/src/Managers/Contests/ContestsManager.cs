@@ -20,7 +20,6 @@ namespace BrivaRix.Common.Managers.Contests
 	using Slots.Common.Lobby;
 	using Slots.Common.Lobby.Model.Contests.Response;
 	using XLog;
-	using Static = Autofac.StaticContainer;
 
 	public class ContestsManager : IListener<AuthenticationStateChangedEvent>, IContestsManager
 	{

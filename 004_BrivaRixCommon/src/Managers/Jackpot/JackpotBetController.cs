@@ -1,7 +1,6 @@
 using BrivaRix.Common.FeaturesChecker;
 using static Plugin.Common.Slot.Events.BetEvents;
 using Plugin.VideoSlot;
-using Plugin.VideoSlot.Features.FeatureBase;
 using Slots.Common;
 
 namespace BrivaRix.Common.Managers.Jackpot

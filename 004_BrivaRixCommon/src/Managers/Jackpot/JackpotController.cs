@@ -190,7 +190,7 @@ namespace BrivaRix.Common.Managers.Jackpot
 				return await ShowAssetsNotReadyPopup();
 			}
 
-			return new EligibilityStageResult(maxBet: 0);
+			return new EligibilityStageResult(bet: 0);
 		}
 
 		private async System.Threading.Tasks.Task<EligibilityStageResult> ShowEligibilityPopup(int machineId, int level)

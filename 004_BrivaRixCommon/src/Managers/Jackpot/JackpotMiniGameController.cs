@@ -57,8 +57,7 @@ namespace BrivaRix.Common.Managers.Jackpot
             _lobbyService = lobbyService;
             _overlayManager = overlayManager;
 
-            // The listener is registered with the extra true flag.
-            _eventAggregator.AddListener(this, true);
+            _eventAggregator.AddListener(this);
         }
 
         public void Dispose()
@@ -68,7 +67,7 @@ namespace BrivaRix.Common.Managers.Jackpot
 
         /// <summary>
         /// The compensation game is always shown first. The jackpot game follows only for a real
-        /// jackpot win (Invalid) or an x25 result. Coins are credited after both, and the token is
+        /// jackpot win (Empty) or an x25 result. Coins are credited after both, and the token is
         /// then marked invalid.
         /// </summary>
         private async Task RunGame()
@@ -79,7 +78,7 @@ namespace BrivaRix.Common.Managers.Jackpot
 
             await ShowCompensationMinigame(winAmount, winInfo, prizeValues);
 
-            if (winInfo.WinType == WinType.Invalid || winInfo.WinType == WinType.x25)
+            if (winInfo.WinType == WinType.Empty || winInfo.WinType == WinType.x25)
                 await ShowJackpotMinigame(winInfo);
 
             UpdateUserInfo((long)winAmount);
@@ -144,14 +143,14 @@ namespace BrivaRix.Common.Managers.Jackpot
             if (_createMiniGameResponse == null)
                 return new JackpotWinInfo[0];
 
-            // Choices come from the first step only. The jackpot option maps to Invalid; every
+            // Choices come from the first step only. The jackpot option maps to Empty; every
             // other option's value is cast directly to a WinType.
             var values = _createMiniGameResponse.mini_game.steps.First().options;
 
             var result = new JackpotWinInfo[values.Count()];
             for (int i = 0; i < values.Count(); i++)
             {
-                var winType = (WinType)(values[i].type == WIN_TYPE ? (int)WinType.Invalid : (int)values[i].value);
+                var winType = (WinType)(values[i].type == WIN_TYPE ? (int)WinType.Empty : (int)values[i].value);
                 result[i] = new JackpotWinInfo(winType, "", 0, 0);
             }
 
@@ -195,7 +194,7 @@ namespace BrivaRix.Common.Managers.Jackpot
                 winOption = step.options.FirstOrDefault(option => option.option_id == winId);
             }
             var type = _playMiniGameResponse.Data.mini_game_result_type == WIN_TYPE ?
-                                                                                    (int)WinType.Invalid :
+                                                                                    (int)WinType.Empty :
                                                                                     (int)winOption.value;
 
             // Falls back to the total win amount when the option carries no prize of its own.

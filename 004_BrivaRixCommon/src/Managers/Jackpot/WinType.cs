@@ -4,7 +4,8 @@ namespace BrivaRix.Common.Managers.Jackpot
 
     /// <summary>
     /// The numbers carry meaning: JP is 0 and each xNN member equals its multiplier, for example
-    /// x25 is 25.
+    /// x25 is 25. Empty (no multiplier: the jackpot itself was won) is -1, so it sorts last among
+    /// the names.
     /// </summary>
     public enum WinType
     {
@@ -17,6 +18,7 @@ namespace BrivaRix.Common.Managers.Jackpot
         x10 = 10,
         x12 = 12,
         x15 = 15,
-        x25 = 25
+        x25 = 25,
+        Empty = -1
     }
 }

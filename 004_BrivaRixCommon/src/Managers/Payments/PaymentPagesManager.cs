@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Evtero;
+using Evtero.Content;
 using Slots.Common;
 using Slots.Common.Cache;
 using Slots.Common.Content;

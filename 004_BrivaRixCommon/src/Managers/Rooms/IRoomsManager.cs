@@ -4,8 +4,6 @@ namespace BrivaRix.Common.Managers.Rooms
     using System.Threading.Tasks;
     using Evtero.Scene;
     using Evtero.SceneV2.Widgets;
-    using Evtero.SceneV2.Widgets.Define;
-    using Slots.Common.Helpers.Logging;
     using Slots.Common.Lobby.Model;
     using Slots.Common.Lobby.Model.Games;
     using Screens;
@@ -13,14 +11,8 @@ namespace BrivaRix.Common.Managers.Rooms
     using Evtero.Graphics;
     using Screens.Lobby.Rooms;
     using Screens.Popups;
-    using ScenePath;
     using Slots.Common.Lobby;
-    using Client.Common;
     using XLog;
-    using Evtero.SceneV2.Nodes.Resources;
-    using Screens.LuaGameInfo;
-    using Evtero.Font;
-    using Lobby;
     using Screens.Lobby;
 
     /// <summary>

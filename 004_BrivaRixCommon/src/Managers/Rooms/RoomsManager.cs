@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using BrivaRix.Common.Hypertext;
 using BrivaRix.Common.Managers.Plugins;
 using BrivaRix.Common.Screens;
 using BrivaRix.Common.Screens.Lobby;
@@ -38,7 +37,7 @@ namespace BrivaRix.Common.Managers.Rooms
         public SceneObject MarketingAreaHolder { get { return _lobbyRoomBuilder.MarketingAreaHolder; } }
         
         public RoomsManager(Game game, ResourceManager resourceManager, CacheManager streamManager, LobbyService lobbyService,
-            RequestFacade requestFacade, PluginsManager pluginsManager, IDynamicConfig dynamicConfig)
+            RequestFacade requestFacade, PluginsManager pluginsManager, DynamicConfig dynamicConfig)
         {
             _lobbyService = lobbyService;
             _requestFacade = requestFacade;

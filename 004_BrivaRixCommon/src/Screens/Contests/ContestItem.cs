@@ -222,7 +222,7 @@ namespace BrivaRix.Common.Screens.Contests
 
         private void AddIcon(SceneObject root, int i, int gameSubTypeId)
         {
-            var icon = _iconFactory.CreateIcon(gameSubTypeId, GameIconLocation.Contest, _isDisabled, locked:true);
+            var icon = _iconFactory.CreateIcon(gameSubTypeId, GameIconLocation.Contest, _isDisabled, addOverlays: true);
             // A subtype the factory cannot build is skipped, leaving its placeholder empty.
             if (icon == null)
             {

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using BrivaRix.Common.Resources.SVG;
 using Evtero;
 using Evtero.Content;
 using Evtero.Scene;

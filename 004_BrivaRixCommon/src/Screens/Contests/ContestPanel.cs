@@ -5,7 +5,6 @@ using Evtero;
 using Evtero.Content;
 using Evtero.Scene;
 using Evtero.SceneV2;
-using Evtero.SceneV2.Layouts;
 using Evtero.SceneV2.Resource;
 using Slots.Common.Lobby.Model.Contests.Response;
 using Slots.Common.Navigation;
@@ -76,6 +75,11 @@ namespace BrivaRix.Common.Screens.Contests
       DisposeIfNotNull(_contentManager);
     }
 
+    private static void DisposeIfNotNull(System.IDisposable disposable)
+    {
+      disposable.DisposeIfNotNull();
+    }
+
     public void SwitchToState(State state)
     {
       // Repeating the current state keeps the existing panel and its data instead of rebuilding
@@ -85,7 +89,6 @@ namespace BrivaRix.Common.Screens.Contests
       // The old panel is disposed before the new one is built, so its scene and handler reference
       // are released even if the new state yields no panel.
       DisposeIfNotNull(_state);
-      state = State.Coming;
       switch ((state))
       {
         case State.Coming:
@@ -124,7 +127,7 @@ namespace BrivaRix.Common.Screens.Contests
           _sceneObject.RemoveAllChildren();
           _sceneObject.AddChild(_state.SceneObject);
           _sceneObject.Model.Size = _state.SceneObject.Model.Size;
-          _state.SceneObject.Update(GameTime.Zero, _sceneObject.Model, _sceneObject.ImageModel, null);
+          _state.SceneObject.Update(GameTime.Zero);
         });
     }
 

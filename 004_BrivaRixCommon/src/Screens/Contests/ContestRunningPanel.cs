@@ -12,7 +12,6 @@ namespace BrivaRix.Common.Screens.Contests
     using System.Linq;
     using Common.FeaturesChecker;
     using Common.Managers.Contests;
-    using Common.Popups;
     using Common.Screens.Contests.Data;
     using Common.Screens.Contests.History;
     using Common.Screens.Contests.Prizes;
@@ -21,10 +20,6 @@ namespace BrivaRix.Common.Screens.Contests
     using Common.Screens.Popups;
     using Common.Utils;
     using Slots.Common.DeviceInfo;
-    using Evtero.SceneV2.Action;
-    using Evtero.Service.Sound;
-    using Evtero.SM.Composite;
-    using Evtero.SM.Node;
     using Slots.Common;
     using Slots.Common.Lobby.Model.Contests.Response;
     using Slots.Common.Utils;

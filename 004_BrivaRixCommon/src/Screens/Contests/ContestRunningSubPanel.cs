@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Caesarslots.Common.Screens.Contests.Rank;
+using BrivaRix.Common.Screens.Contests.Rank;
 using BrivaRix.Common.Screens.Contests.Data;
 using BrivaRix.Common.Screens.Contests.Rank;
 using BrivaRix.Common.Screens.Popups;

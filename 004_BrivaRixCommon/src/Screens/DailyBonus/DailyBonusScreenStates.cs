@@ -1,4 +1,3 @@
-using Slots.Common.Screens;
 using Slots.Common.Helpers;
 
 namespace BrivaRix.Common.Screens.DailyBonus

@@ -3,16 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 
 using BrivaRix.Common.Managers.Jackpot;
-using BrivaRix.Common.Screens.Popups.Managers;
 using BrivaRix.Common.Screens.Popups;
 using BrivaRix.Common.Utils;
-using BrivaRix.Common.Utils.Localization;
 
 using Evtero;
 using Evtero.Content;
 using Evtero.Scene;
 using Evtero.SceneV2;
-using Evtero.SceneV2.Input;
 using Evtero.SceneV2.Resource;
 using Evtero.SceneV2.Widgets;
 using Evtero.Events;

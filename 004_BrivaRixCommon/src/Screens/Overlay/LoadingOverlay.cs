@@ -20,7 +20,7 @@ namespace BrivaRix.Common.Screens.Overlay
     /// <summary>
     /// Hỗ trợ quản lý việc hiện màn hình chờ trong toàn game khi có một hoạt động lâu dài (loading hình).
     /// </summary>
-    public class LoadingOverlayManager : ILoadingOverlayManager, IDisposable
+    public class LoadingOverlayManager : ILoadingOverlayManager, ILoadingOverlayFactory, IDisposable
     {
         /// <summary>
         /// Loader overlays are pooled, with room for two. Nested calls stack them, and only the
@@ -39,6 +39,8 @@ namespace BrivaRix.Common.Screens.Overlay
         public LoadingOverlayManager(BrivaRixGame game)
         {
             _game = game;
+            // Screens find the overlay factory among the game's services.
+            _game.Services.AddService<ILoadingOverlayFactory>(() => this);
         }
 
         /// <summary>
@@ -134,6 +136,14 @@ namespace BrivaRix.Common.Screens.Overlay
             screen.Load();
             
             return screen;
+        }
+
+        /// <summary>
+        /// Every kind of overlay is the same loader screen.
+        /// </summary>
+        public LoadingOverlay Create(OverlayPriority priority)
+        {
+            return CreateNew();
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using BrivaRix.Common.Screens.SceneConstructors;
 using BrivaRix.Common.Utils;
+using Evtero;
 using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;

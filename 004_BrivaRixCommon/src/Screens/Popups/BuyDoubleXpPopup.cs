@@ -1,6 +1,5 @@
 using BrivaRix.Common.Utils;
 using Evtero.Scene;
-using SceneInnerPopups;
 using Evtero.SceneV2.Widgets;
 using Slots.Common.Lobby.Model.Payments;
 using Slots.Common.Utils;

@@ -1,5 +1,4 @@
 using Evtero.Scene;
-using SceneInnerPopups;
 using Evtero.SceneV2.Widgets;
 using Slots.Common.Lobby.Model.Payments;
 using System;
@@ -53,7 +52,7 @@ namespace BrivaRix.Common.Screens.Popups
 			_tryBtn.Clicked += () => { DoClose(PayToReplayPopupResult.BuyReplayBonusGame); };
 			_closeBtn.Clicked += () => { DoClose(PayToReplayPopupResult.Close); };
 			// The result is chosen from the checkbox state at click time, not at Initialize.
-			_backBtn.Clicked += () => { DoClose(_shareCheckbox.Down ? PayToReplayPopupResult.BuyReplayBonusGameAndShare : PayToReplayPopupResult.BuyReplayBonusGame); };
+			_backBtn.Clicked += () => { DoClose(_shareCheckbox.Down ? PayToReplayPopupResult.CloseAndShare : PayToReplayPopupResult.Close); };
 		}
 	
 		public BuyPayToReplayPopup(IContentManager contentManager)

@@ -1,5 +1,4 @@
 using Evtero.Scene;
-using SceneInnerPopups;
 using Evtero.SceneV2.Widgets;
 using Evtero.Content;
 using Evtero;

@@ -1,5 +1,4 @@
 using Evtero.Scene;
-using SceneInnerPopups;
 using Evtero.SceneV2.Widgets;
 using BrivaRix.Common.Managers.TotalRewardSocial;
 using BrivaRix.Common.Utils;

@@ -1,5 +1,3 @@
-using Evtero.Common;
-using Evtero.Common.Logging;
 using Evtero.SceneV2.Widgets;
 using Evtero.Content;
 using Evtero;

@@ -5,7 +5,6 @@ using Evtero;
 using Evtero.MVC;
 using Evtero.SceneV2.Widgets;
 using Slots.Common;
-using Slots.Common.Screens.Lobby;
 using Slots.Common.Utils;
 
 namespace BrivaRix.Common.Screens.Popups

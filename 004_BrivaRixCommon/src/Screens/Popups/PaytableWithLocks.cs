@@ -1,4 +1,5 @@
 namespace BrivaRix.Common.Screens.Popups {
+	using Evtero;
 	using Evtero.Content;
 	using Evtero.Scene;
 	using Utils;

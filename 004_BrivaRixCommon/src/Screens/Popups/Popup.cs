@@ -20,7 +20,7 @@ namespace BrivaRix.Common.Screens.Popups
         protected Popup(string path, string sceneName, IHierarchicContentManager commonContentManager = null) : base(path, sceneName, commonContentManager)
         { }
 
-        protected Button Close;
+        protected Button _closePopupButton;
 
         protected override void OnInitialized()
         {
@@ -28,11 +28,11 @@ namespace BrivaRix.Common.Screens.Popups
 
             // Optional: a scene without "CloseBtn" gets no close wiring. This assumes that any
             // "CloseBtn" found is a Button.
-            Close = (Button)_sceneObject.FindById("CloseBtn");
-            if (Close != null)
+            _closePopupButton = (Button)_sceneObject.FindById("CloseBtn");
+            if (_closePopupButton != null)
             {
-                _soundManager.Subscribe(Close);
-                Close.Clicked += OnClosePopupCliked;
+                _soundManager.Subscribe(_closePopupButton);
+                _closePopupButton.Clicked += OnClosePopupCliked;
             }
 
             // Runs after the base initialization so the scene models exist when they are

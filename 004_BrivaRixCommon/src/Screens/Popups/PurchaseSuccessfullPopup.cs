@@ -5,9 +5,7 @@ using Evtero.Scene;
 using Slots.Common.Utils;
 using Evtero.SceneV2.Widgets;
 using System.Collections.Generic;
-using Evtero.SceneV2.Material;
 using BrivaRix.Common.Utils;
-using BrivaRix.Common.Screens.WidgetHelpers;
 
 namespace BrivaRix.Common.Screens.Popups
 {

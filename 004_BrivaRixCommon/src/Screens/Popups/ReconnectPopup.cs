@@ -2,11 +2,9 @@ using System;
 using BrivaRix.Common.Screens.Popups;
 using Evtero;
 using Evtero.Scene;
-using Evtero.SceneV2.Material.ScreenEffects;
 using BrivaRix.Common.Utils;
 using Evtero.SceneV2.Widgets;
 using Evtero.Content;
-using BrivaRix.Common.Screens.WidgetHelpers;
 
 namespace BrivaRix.Common.Screens.Popups
 {

@@ -4,7 +4,6 @@ using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;
 using Evtero.SceneV2.Widgets;
-using BrivaRix.Common.Protocol.Action.ActionModel.User_Balance;
 using BrivaRix.Common.Utils;
 using Slots.Common;
 using Slots.Common.Analytics;

@@ -8,7 +8,6 @@ namespace BrivaRix.Common.Screens.Popups {
 	using Evtero.Scene;
 	using Evtero.States;
 	using Evtero.Actions;
-	using Evtero.Resolution;
 
 	/// <summary>
 	/// Popup announcing free spins. Init must run after InitializeComponents, since it reads the
@@ -29,8 +28,8 @@ namespace BrivaRix.Common.Screens.Popups {
 		public StartFreeSpinsPopup(IContentManager popupContentManager, string scene) : base(popupContentManager, scene) { }
 
 		protected override void InitializeComponents() {
-			_freeSpinTexts = _sceneObject.FindAllById<TextSceneObject>(FastString.Make(Plugin.Common.NameConventions.NameConvention.StartFreeSpinsPopup.FreeSpinsCountText));
-			_startBtn = _sceneObject.FindById<SceneObject>(FastString.Make(Plugin.Common.NameConventions.NameConvention.StartFreeSpinsPopup.StartButton));
+			_freeSpinTexts = _sceneObject.FindAllById<TextSceneObject>(FastString.Make(global::Plugin.Common.NameConventions.NameConvention.StartFreeSpinsPopup.FreeSpinsCountText));
+			_startBtn = _sceneObject.FindById<SceneObject>(FastString.Make(global::Plugin.Common.NameConventions.NameConvention.StartFreeSpinsPopup.StartButton));
 		}
 
 		public override void OnShow() {

@@ -7,7 +7,6 @@ namespace BrivaRix.Common.Screens.Popups {
 	using Evtero.Actions;
 	using Evtero.Input;
 	using Evtero.Events;
-	using Evtero.Resolution;
 
 	/// <summary>
 	/// Popup announcing re-spins; mirrors StartFreeSpinsPopup, with the branch chosen by the

@@ -7,7 +7,6 @@ namespace BrivaRix.Common.Screens.Popups {
 	using Evtero.Actions;
 	using Evtero.Input;
 	using Evtero.Events;
-	using Evtero.Resolution;
 
 	/// <summary>
 	/// Popup that plays one named animation state and closes with true once its enter action

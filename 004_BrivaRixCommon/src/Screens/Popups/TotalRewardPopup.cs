@@ -1,7 +1,6 @@
 namespace BrivaRix.Common.Screens.Popups {
 	using Evtero;
 	using Evtero.MVC;
-	using Slots.Common.Attributes;
 	using Evtero.Scene;
 	using Evtero.States;
 	using Evtero.SceneV2.Widgets;

@@ -3,7 +3,6 @@ namespace BrivaRix.Common.Screens.Popups {
 	using Evtero.Content;
 	using Evtero.MVC;
 	using Evtero.Scene;
-	using Slots.Common.Attributes;
 	using Evtero.SceneV2.Widgets;
 	using Slots.Common.Utils;
 

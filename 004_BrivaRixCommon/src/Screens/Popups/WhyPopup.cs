@@ -6,8 +6,6 @@ namespace BrivaRix.Common.Screens.Popups
 	using Evtero.Scene;
 	using Evtero.SceneV2.Resource;
 	using Evtero.SceneV2.Widgets;
-	using Evtero.SceneV2.Builder;
-	using Slots.Common.Attributes;
 	using Slots.Common.Utils;
 	using Evtero.Content;
 	using Evtero.SceneV2;

@@ -21,6 +21,12 @@ namespace BrivaRix.Common.Screens.Popups {
 			_dataList = SplitEnumerable(dataList, columns).ToList();
 		}
 
+		/// <summary>
+		/// Two columns, as the friends picker lays its items out.
+		/// </summary>
+		public WrapSimpleListModel(IList<T> dataList) : this(dataList, 2) {
+		}
+
 		public override int RowsCount { get { return _rowsCount; } }
 		public override int ColumnsCount { get { return _columns; } }
 

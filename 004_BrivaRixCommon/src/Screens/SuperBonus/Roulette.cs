@@ -18,7 +18,7 @@ namespace BrivaRix.Common.Screens.SuperBonus
 		readonly SceneObjectModel _ball;
 
 		readonly ParticleSceneObject _ballParticles;
-		readonly Numeric _ballProgress;
+		readonly Evtero.Scene.Widgets.NumericModel _ballProgress;
 
 		public float OuterAngle
 		{
@@ -49,7 +49,7 @@ namespace BrivaRix.Common.Screens.SuperBonus
 
 		public Roulette(SceneObjectModel bigCircle, SceneObjectModel littleCircle, SceneObjectModel bigShadow,
 						SceneObjectModel centerShadow, SceneObjectModel centerWheel, SceneObjectModel ball, SceneObject soBall,
-						Numeric ballProgress)
+						Evtero.Scene.Widgets.NumericModel ballProgress)
 		{
 			_bigCircle = bigCircle;
 			_littleCircle = littleCircle;

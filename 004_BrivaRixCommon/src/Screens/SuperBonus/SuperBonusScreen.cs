@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Evtero;
 using Evtero.Content;
 using Evtero.Events;
-using Evtero.Extensions;
 using Evtero.Scene;
 using Evtero.SceneV2.Widgets;
 using Evtero.States;

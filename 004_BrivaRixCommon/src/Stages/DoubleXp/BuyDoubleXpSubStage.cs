@@ -6,7 +6,6 @@ using BrivaRix.Common.Managers.TotalRewardSocial;
 using BrivaRix.Common.Payment;
 using BrivaRix.Common.Screens;
 using BrivaRix.Common.Screens.Popups;
-using BrivaRix.Common.Tutorial;
 using Evtero;
 using Slots.Common;
 using Slots.Common.Analytics;

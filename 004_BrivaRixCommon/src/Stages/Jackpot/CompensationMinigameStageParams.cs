@@ -1,4 +1,3 @@
-using BrivaRix.Common.Jackpot;
 using BrivaRix.Common.Managers.Jackpot;
 
 namespace BrivaRix.Common.Stages.Jackpot

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using BrivaRix.Common.Jackpot;
 using BrivaRix.Common.Managers.Jackpot;
 using BrivaRix.Common.Screens.Jackpot;
 using BrivaRix.Common.Screens.Overlay;
@@ -37,7 +36,7 @@ namespace BrivaRix.Common.Stages.Jackpot
                 _compensationMinigameScreen.InitializeReel(Parameters.ReelValues, Parameters.WinInfo);
                 _compensationMinigameScreen.MinigameFinished += CompleteStage;
             }
-            await Parent.Screen.ShowModal(_compensationMinigameScreen, StageCompletionSource.Task, null, duck: 0.75f);
+            await Parent.Screen.ShowModal(_compensationMinigameScreen, StageCompletionSource.Task, null, fade: 0.75f);
 
             // Completes after the modal closes as well, in case MinigameFinished never fired.
             CompleteStage();

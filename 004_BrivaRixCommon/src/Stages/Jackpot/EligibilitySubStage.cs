@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Evtero;
-using Evtero.Linq;
 using Slots.Common;
 using Slots.Common.Lobby.Model.Payments;
 using Slots.Common.Navigation;

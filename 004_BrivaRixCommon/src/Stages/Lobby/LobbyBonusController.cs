@@ -6,12 +6,10 @@ using Autofac;
 using BrivaRix.Common.Bonuses;
 using BrivaRix.Common.FeaturesChecker;
 using BrivaRix.Common.Managers;
-using BrivaRix.Common.Monitoring;
 using BrivaRix.Common.Screens;
 using BrivaRix.Common.Screens.Lobby;
 using BrivaRix.Common.Screens.Panels;
 using BrivaRix.Common.Screens.Popups;
-using BrivaRix.Common.Stages.Lobby.EventArgsHolders;
 using Core;
 using Evtero;
 using ReelsEngine;
@@ -88,7 +86,7 @@ namespace BrivaRix.Common.Stages.Lobby
         {
             switch (_bonusType)
             {
-                case BonusType.Hourly:
+                case BonusType.HourlyBonus:
                     ProcessHourlyBonusAsync();
                     break;
                 default:
@@ -100,7 +98,7 @@ namespace BrivaRix.Common.Stages.Lobby
         {
             switch (_bonusType)
             {
-                case BonusType.Hourly:
+                case BonusType.HourlyBonus:
                     ReloadHourlyBonus();
                     break;
                 default:
@@ -112,7 +110,7 @@ namespace BrivaRix.Common.Stages.Lobby
         {
             switch (_bonusType)
             {
-                case BonusType.Hourly:
+                case BonusType.HourlyBonus:
                     ReloadHourlyBonusExplicit();
                     break;
                 default:
@@ -124,7 +122,7 @@ namespace BrivaRix.Common.Stages.Lobby
         {
             switch (_bonusType)
             {
-                case BonusType.Hourly:
+                case BonusType.HourlyBonus:
                     CollectHourlyBonus(bonusId);
                     break;
                 default:

@@ -6,7 +6,6 @@ using BrivaRix.Common.FeaturesChecker;
 using BrivaRix.Common.Managers;
 using BrivaRix.Common.Managers.Contests;
 using BrivaRix.Common.Managers.Plugins;
-using BrivaRix.Common.Monitoring;
 using BrivaRix.Common.Screens;
 using BrivaRix.Common.Screens.Lobby;
 using BrivaRix.Common.Screens.Popups;

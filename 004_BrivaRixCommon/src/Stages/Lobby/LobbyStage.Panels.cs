@@ -14,6 +14,7 @@ using BrivaRix.Common.Stages.Panels;
 using Evtero;
 using Slots.Common;
 using Slots.Common.Authentication.Flow;
+using Slots.Common.Analytics.EventStreaming;
 using Slots.Common.Analytics.EventStreaming.Enums;
 using Slots.Common.DeviceInfo;
 using Slots.Common.Lobby;

@@ -23,6 +23,7 @@ using Slots.Common;
 using Slots.Common.Authentication.Flow;
 using Slots.Common.Cache;
 using Slots.Common.DeviceInfo;
+using Slots.Common.Helpers;
 using Slots.Common.Lobby;
 using Slots.Common.Lobby.Model;
 using Slots.Common.Lobby.Model.Games;

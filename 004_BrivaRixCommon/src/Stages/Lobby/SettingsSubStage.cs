@@ -219,9 +219,9 @@ namespace BrivaRix.Common.Stages.Lobby
 
                     if (sendTokenResult.Success)
                     {
-                        // An already used token keeps the user in the restore popup instead of
+                        // An invalid email keeps the user in the restore popup instead of
                         // completing the stage.
-                        if (sendTokenResult.Result == SendTokenResult.AlreadyUsed)
+                        if (sendTokenResult.Result == SendTokenResult.InvalidEmail)
                         {
                             _accountRestorePopup.NotifyInvalidToken();
                             return;

@@ -5,10 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;
 using System.Threading.Tasks;
-using BrivaRix.Common.Analytics.CrashReporting;
-using BrivaRix.Common.EventStreaming;
 using BrivaRix.Common.FeaturesChecker;
-using BrivaRix.Common.Helpers;
 using BrivaRix.Common.Managers;
 using BrivaRix.Common.Managers.AccountRestoration;
 using BrivaRix.Common.Managers.DepositBox;
@@ -41,10 +38,10 @@ using Slots.Common.Lobby;
 using Slots.Common.Lobby.Model.Payments;
 using Slots.Common.Lobby.Model.PersonalOffers;
 using Slots.Common.Lobby.Model.UserInfo;
+using FeatureStatus = Slots.Common.Lobby.Model.UserInfo.FeatureStatus;
 using Slots.Common.Payments;
 using Slots.Common.Utils;
 using XLog;
-using XLog.Utils;
 
 #endregion
 
@@ -205,9 +202,9 @@ namespace BrivaRix.Common.Stages.Panels
         /// width, y is 0) and is removed after about 4000 ms. Because the method is async void,
         /// exceptions after the first await are not seen by the caller.
         /// </summary>
-        public async void ShowToast(string line0, string line1 = null, FastString state = null)
+        public async void ShowToast(string line0, string line1 = null, FastString state = default(FastString))
         {
-            state      = state ?? ShareToast.State.Show;
+            state      = state == default(FastString) ? ShareToast.State.Show : state;
             var toast  = new ShareToast(_topPanel.Screen.ContentManager);
             toast.Load();
             toast.SceneObject.Model.Position = new Vector2D(Static.Game.GraphicsDevice.CoordinateSystem.Width, 0);
@@ -613,7 +610,7 @@ namespace BrivaRix.Common.Stages.Panels
             };
             
             BlockingActionQueue.Instance.AddAction(new BlockingActionCommand(() => BuyCoinsInternal(tranFunnelId, transactionSource),
-                    BlockingActionCommandType.TopPanelControllerBase_BuyCoins, () => { return Stage.IsCompleted; }, BlockingActionPriorityType.Low, isForcePriority: false)
+                    BlockingActionCommandType.TopPanelControllerBase_BuyCoins, () => { return Stage.IsCompleted; }, BlockingActionPriorityType.Low)
                     {Result = completionHandler});
 
             await completionSource.Task;

@@ -6,7 +6,6 @@ using BrivaRix.Common.Payment;
 using BrivaRix.Common.Screens;
 using BrivaRix.Common.Screens.Popups;
 using BrivaRix.Common.Stages;
-using BrivaRix.Common.Stages.Settings;
 using Plugin;
 using Plugin.Common.Minigame;
 using Plugin.MiniGame;
@@ -66,7 +65,7 @@ namespace BrivaRix.Common.Stages.PayToReplay
                 if (paymentServiceInit)
                 {
                     var popup = await ScreenFactory.SomethingWentWrong();
-                    await Parent.Screen.ShowModal(popup, scalePriority: 0.85f);
+                    await Parent.Screen.ShowModal(popup, fade: 0.85f);
 
                     CompleteBuyProductStage(new PayToReplaySubStageResult(true, false));
                     // Returning here skips the completion at the end of the method, so the stage
@@ -76,7 +75,7 @@ namespace BrivaRix.Common.Stages.PayToReplay
                 try
                 {
                     _closePopupCts = new CancellationTokenSource();
-                    var result = await Parent.Screen.ShowModal(_popup, _closePopupCts.Token, scalePriority: 0.85f);
+                    var result = await Parent.Screen.ShowModal(_popup, _closePopupCts.Token, fade: 0.85f);
                     switch (result)
                     {
                         case PayToReplayPopupResult.Close:

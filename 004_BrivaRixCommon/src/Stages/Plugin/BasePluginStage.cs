@@ -9,8 +9,6 @@ using BrivaRix.Common.Screens.Popups;
 using BrivaRix.Common.Stages.Lobby;
 using BrivaRix.Common.Stages.MysteryGift;
 using BrivaRix.Common.Stages.Panels;
-using BrivaRix.Common.Stages.SlotMachine;
-using BrivaRix.Common.Validators;
 using Evtero;
 using Evtero.Content;
 using Plugin;

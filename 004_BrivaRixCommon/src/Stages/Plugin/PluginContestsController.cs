@@ -189,7 +189,8 @@ namespace BrivaRix.Common.Stages.Plugin
 				b.Dispose();
 			}
 			_gameIcons.Clear();
-			_contestPanel.DisposeIfNotNull();
+			if (_contestPanel != null)
+				_contestPanel.Dispose();
 		}
 
 		private async void UpdateContests()
@@ -319,7 +320,7 @@ namespace BrivaRix.Common.Stages.Plugin
 			{
 				_contestPanel.SwitchToState(_contestsManager.IsLimitedByLevel
 					? ContestPanel.State.LevelLimitation
-					: ContestPanel.State.Closed);
+					: ContestPanel.State.None);
 			}
 			else if (_gameSession.AuthenticationState == AuthenticationState.Registered)
 			{
@@ -723,7 +724,7 @@ namespace BrivaRix.Common.Stages.Plugin
 				new BlockingActionCommand(async () =>
 				{
 					await ShowWelcomePopupWrapper(dto);
-				}, type: BlockingActionCommandType.PluginContestsController_ShowWelcomePopup));
+				}, commandType: BlockingActionCommandType.PluginContestsController_ShowWelcomePopup));
 		}
 
 		private void UpdateWelcomePopup(ContestInfoResponseDto dto)

@@ -713,7 +713,7 @@ namespace BrivaRix.Common.Stages.Plugin
                     case ExtraWinType.MegaWin:
                         popup = await _screenFactory.MegaWinPopup().WithCancellation(CancellationToken);
                         break;
-                    case ExtraWinType.FiveOfKind:
+                    case ExtraWinType.FiveOfKinde:
                         popup = await _screenFactory.FiveOfKindePopup().WithCancellation(CancellationToken);
                         break;
                 }
@@ -749,7 +749,7 @@ namespace BrivaRix.Common.Stages.Plugin
             {
                 var response = await _requestFacade.CallAndRepeatWhileFails(() => _lobbyService.GetUserInfoAsync(), Screen, CancellationToken);
                 var xpMultiplier = response.userInfo.GetFeature<XPMultiplier>();
-                if (xpMultiplier != null && xpMultiplier.Status == FeatureStatus.AvailableToReceive)
+                if (xpMultiplier != null && xpMultiplier.Status == Slots.Common.Lobby.Model.UserInfo.FeatureStatus.AvailableToReceive)
                 {
                     GameSession.DoubleXpFree = true;
                     Analytics.Instance.FreeDoubleXpReceived(GameSession.CurrentLevel);

@@ -1,11 +1,8 @@
 using Evtero;
 using Slots.Common;
 using BrivaRix.Common.Stages.Lobby;
-using BrivaRix.Common.Handlers.Network;
 using BrivaRix.Common.Screens.Popups;
-using BrivaRix.Common.Screens.PluginStage;
 using BrivaRix.Common.Screens.Plugin;
-using BrivaRix.Common.Stages.Factories;
 using XLog;
 
 namespace BrivaRix.Common.Stages.Plugin

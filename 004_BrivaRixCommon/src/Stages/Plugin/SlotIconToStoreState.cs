@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using BrivaRix.Common.Screens;
 using Slots.Common;
 using BrivaRix.Common.Screens.Popups;
-using BrivaRix.Common.Stages.Factories;
 using System.Threading;
 using System.Linq;
 using BrivaRix.Common.Managers.Plugins;

@@ -2,7 +2,6 @@ using Slots.Common.Lobby.Model.Games;
 using System.Threading.Tasks;
 using BrivaRix.Common.Screens.Popups;
 using BrivaRix.Common.Screens;
-using BrivaRix.Common.Stages.Factories;
 using Slots.Common.Machines;
 using System.Threading;
 using BrivaRix.Common.Managers.Plugins;

@@ -11,7 +11,6 @@ using BrivaRix.Common.Managers.Contests;
 using BrivaRix.Common.Managers.Jackpot;
 using BrivaRix.Common.Managers.Rooms;
 using BrivaRix.Common.Managers.Plugins;
-using BrivaRix.Common.Screens.Loaders;
 using BrivaRix.Common.Screens.Popups;
 using BrivaRix.Common.Stages.Plugin;
 using BrivaRix.Common.Stages.Panels;
@@ -21,7 +20,6 @@ using BrivaRix.Common.Screens;
 using BrivaRix.Common.Screens.Slot;
 using BrivaRix.Common.Managers;
 using BrivaRix.Common.Managers.Payments;
-using BrivaRix.Common.Screens.Common;
 using BrivaRix.Common.Managers.SocialSharing;
 using BrivaRix.Common.Managers.TotalRewardSocial;
 using Plugin;
@@ -40,7 +38,6 @@ using Slots.Common.Events;
 using Slots.Common.Helpers;
 using Slots.Common.Machines;
 using Slots.Common.Navigation;
-using Slots.Common.Lobby.Coupons;
 using Slots.Common.Plugin.Model;
 using Slots.Common.Analytics.EventStreaming;
 using Slots.Common.Analytics.EventStreaming.Enums;
@@ -278,7 +275,7 @@ namespace BrivaRix.Common.Stages.Slot
             MgapBonus mgap,
             IBonus dosBonus,
             Slots.Common.Authentication.SocialNetwork.ISocialService socialService,
-            MachineUnlockManager machineUnlockManager,
+            IMachineUnlockManager machineUnlockManager,
             Slots.Common.DeviceInfo.IKeyValueStorage storage,
             JackpotMiniGameController jackpotMiniGameController
             )
@@ -454,15 +451,15 @@ namespace BrivaRix.Common.Stages.Slot
                 // overlap other queued dialogs. The command is considered finished once this stage
                 // completes.
                 BrivaRix.Common.Stages.Lobby.BlockingActionQueue.Instance.AddAction(new BrivaRix.Common.Stages.Lobby.BlockingActionCommand(
-                    action: async () =>
+                    actionToExecute: async () =>
                     {
                         if (await _mgap.IsBonusAvailable)
                             await _mgap.TryCollect<StageResultWithException>(this);
                     },
                     commandType: BrivaRix.Common.Stages.Lobby.BlockingActionCommandType.SlotStage_OnRun_MGAP,
-                    wellCreator: () => IsCompleted,
-                    priorityType: BrivaRix.Common.Stages.Lobby.BlockingActionPriorityType.Normal,
-                    isDialog: true));
+                    isCompleted: () => IsCompleted,
+                    priority: BrivaRix.Common.Stages.Lobby.BlockingActionPriorityType.Normal,
+                    isUnique: true));
             }
             catch (OperationCanceledException e)
             {
@@ -627,15 +624,15 @@ namespace BrivaRix.Common.Stages.Slot
                 return;
 
             BrivaRix.Common.Stages.Lobby.BlockingActionQueue.Instance.AddAction(new BrivaRix.Common.Stages.Lobby.BlockingActionCommand(
-                action: async () =>
+                actionToExecute: async () =>
                 {
                     if (await _mgap.IsBonusAvailable)
                         await CollectMGAP();
                 },
                 commandType: BrivaRix.Common.Stages.Lobby.BlockingActionCommandType.SlotStage_CollectMGAPEvent,
-                wellCreator: () => IsCompleted,
-                priorityType: BrivaRix.Common.Stages.Lobby.BlockingActionPriorityType.Normal,
-                isDialog: true));
+                isCompleted: () => IsCompleted,
+                priority: BrivaRix.Common.Stages.Lobby.BlockingActionPriorityType.Normal,
+                isUnique: true));
         }
 
         public void Handle(TopPanelVisible message)
@@ -680,7 +677,7 @@ namespace BrivaRix.Common.Stages.Slot
         /// thread. The cancellation token is checked before each step, so a stage that finishes
         /// midway never gets the mini-game scene attached.
         /// </summary>
-        private async Task LaunchBonus(ReelsEngine.Awaiter awaiter, IPlugin minigame, MiniGame.StartParams startParams)
+        private async Task LaunchBonus(ReelsEngine.Awaiter awaiter, IPlugin minigame, global::Plugin.MiniGame.StartParams startParams)
         {
             var ct = CancellationToken;
             await Task.Run(() =>
@@ -716,6 +713,14 @@ namespace BrivaRix.Common.Stages.Slot
                     awaiter.Release();
                 };
 
+                // The bonus game is held until it closes, so back, sharing and unload reach it.
+                _bonusGame = minigame as IBonusGamePlugin;
+                if (_bonusGame != null)
+                {
+                    _bonusGame.CloseRequest += BonusCloseRequest;
+                    _bonusGame.ShareBonusGame += OnShareBonusGame;
+                }
+
                 minigame.Start();
             });
         }
@@ -726,9 +731,9 @@ namespace BrivaRix.Common.Stages.Slot
             _bonusGame.ShareBonusGame -= OnShareBonusGame;
 
             SharingBase sharingBase;
-            // Shares of type None use the standard bonus text. Any other type carries a custom
+            // Shares of type Default use the standard bonus text. Any other type carries a custom
             // title, description and image.
-            if (e.BonusShareType != BonusShareType.None)
+            if (e.BonusShareType != BonusShareType.Default)
             {
                 sharingBase = new CustomBonusGameSharing(this._pluginsFactory.GetSlotName(e.GameId), e.WinAmount, e.GameId,
                     e.PostTitle, e.Description, e.ImageName);
@@ -752,6 +757,32 @@ namespace BrivaRix.Common.Stages.Slot
             _currentSlot.InitializeResourceComponents();
             _screen.SceneObject.AddChild(_currentSlot);
             SlotScreen.SceneObjectLocker = new SceneObjectLocker(_currentSlot);
+        }
+
+        /// <summary>
+        /// Stops, detaches and destroys the open bonus game, if any; errors are logged.
+        /// </summary>
+        private void DestroyBonus()
+        {
+            var bonusGame = _bonusGame;
+            if (bonusGame == null)
+                return;
+
+            _bonusGame = null;
+            try
+            {
+                bonusGame.CloseRequest -= BonusCloseRequest;
+                bonusGame.ShareBonusGame -= OnShareBonusGame;
+                bonusGame.WillBeDestroyed();
+                bonusGame.Stop();
+                _screen.SceneObject.RemoveChild(bonusGame.Scene, ComponentRemoveMode.None);
+                bonusGame.Unload();
+                bonusGame.Destroy();
+            }
+            catch (Exception e)
+            {
+                Log.Error("Something went wrong during bonus destroy", e);
+            }
         }
 
         /// <summary>
@@ -780,7 +811,7 @@ namespace BrivaRix.Common.Stages.Slot
                     popup.Dispose();
             }
         }
-        private async Task ProcessBonusGame(MiniGame.StartParams startParams, ReelsEngine.Awaiter<bool> awaiter)
+        private async Task ProcessBonusGame(global::Plugin.MiniGame.StartParams startParams, ReelsEngine.Awaiter<bool> awaiter)
         {
             IPlugin miniGame = null;
 
@@ -881,15 +912,15 @@ namespace BrivaRix.Common.Stages.Slot
             };
 
             BrivaRix.Common.Stages.Lobby.BlockingActionQueue.Instance.AddAction(new BrivaRix.Common.Stages.Lobby.BlockingActionCommand(
-                action: async () =>
+                actionToExecute: async () =>
                 {
                     if (await _dosBonus.IsBonusAvailable)
                         result = await StartDOS();
                 },
                 commandType: BrivaRix.Common.Stages.Lobby.BlockingActionCommandType.SlotStage_Handle_StartDOSEvent,
-                wellCreator: () => IsCompleted,
-                priorityType: BrivaRix.Common.Stages.Lobby.BlockingActionPriorityType.Low,
-                isDialog: true) { Result = resultAction });
+                isCompleted: () => IsCompleted,
+                priority: BrivaRix.Common.Stages.Lobby.BlockingActionPriorityType.Low,
+                isUnique: true) { Result = resultAction });
 
             await source.Task;
 
@@ -936,48 +967,17 @@ namespace BrivaRix.Common.Stages.Slot
         }
 
         /// <summary>
-        /// Showing normal mode always ends the stage, even if the work is cancelled. The message's
-        /// completion source is always set to cancelled rather than to a result.
+        /// Shows the event's scene over the slot until its sender completes the completion source
+        /// (or the stage ends); back presses are taken while it is open.
         /// </summary>
         public async void Handle(ShowNormalEvent message)
         {
             try
             {
-                _currentSlot.ShowNormalMode();
-                var startParams = message.StartParams;
-
-                // Если удалось проверить то что мы расходимся с сервером по уровню 
-                // (например сервер более высокий уровень возвращает), 
-                // то заменяем фактический уровень на уровень сервера 
-                var realUser = GameSession.UserLevel;
-                var oldLevel = GameSession.CurrentLevel;
-
-                if (realUser != null)
-                {
-                    GameSession.SyncUserLevel(realUser.levelNumber, realUser.levelExperience);
-                    Log.WarnFormat("Synchronized user level with local level from command string: {0}. Previous level {1}", realUser.levelNumber, oldLevel);
-                }
-
-                //grab reward
-                if (startParams != null)
-                {
-                    var parameters = new SlotEndRoundParams
-                    {
-                        bet = startParams.bet,
-                        isFreespinRound = startParams.isFreespinRound,
-                        rewardAmount = startParams.winAmount,
-                        roundId = startParams.roundId,
-                        totalWinAmount = startParams.winAmount
-                    };
-                    _currentSlot.OnReceiveShowNormalData(parameters);
-                }
+                await Screen.ShowNormal(new SceneObjectHolder(message.Scene),
+                    message.TaskCompletionSource.Task.WithCancellation(CancellationToken), null, message.Fade);
             }
             catch (OperationCanceledException) { }
-            finally
-            {
-                message.TaskCompletionSource.SetCanceled();
-                FinishStage();
-            }
         }
 
         private async void OnFreeXpBigWinReceived(ReelsEngine.Awaiter awaiter)
@@ -1032,12 +1032,12 @@ namespace BrivaRix.Common.Stages.Slot
 
                 switch (winType)
                 {
-                    case ExtraWinType.Big:
+                    case ExtraWinType.BigWin:
                         {
                             popup = await _screenFactory.BigWinPopup().WithCancellation(CancellationToken);
                             break;
                         }
-                    case ExtraWinType.Mega:
+                    case ExtraWinType.MegaWin:
                         {
                             popup = await _screenFactory.MegaWinPopup().WithCancellation(CancellationToken);
                             break;

@@ -1,4 +1,5 @@
 using System;
+using MinigameEngine.Infrastructure.Interface;
 using MinigameEngine.Infrastructure.Messaging;
 
 namespace MinigameEngine.Infrastructure.Configuration
@@ -6,7 +7,7 @@ namespace MinigameEngine.Infrastructure.Configuration
 	/// <summary>
 	/// The touchable items of a round: raises OnTouch for a pick and keeps the round's selection.
 	/// </summary>
-	public interface IButtonsComponent
+	public interface IButtonsComponent : IRoundComponent
 	{
 		event EventHandler<SelectionEventArgs> OnTouch;
 

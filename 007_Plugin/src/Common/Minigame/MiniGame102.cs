@@ -8,7 +8,6 @@ using Evtero;
 using Evtero.Actions;
 using Evtero.Scene;
 using MinigameEngine.Core.Messaging;
-using MinigameEngine.Infrastructure.Constants;
 using MinigameEngine.Infrastructure.Messaging;
 using ReelsEngine.BaseGame;
 using Slots.Common.Plugin;

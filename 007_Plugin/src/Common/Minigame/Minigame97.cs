@@ -376,7 +376,7 @@ namespace Plugin.Common.Minigame
                         {
                             continue;
                         }
-                        ParticleSceneObject[] particles = MiniGameEngine.CurrentRound.Scene.FindById<SceneObject>(id).FindByType<ParticleSceneObject>();
+                        var particles = MiniGameEngine.CurrentRound.Scene.FindById<SceneObject>(id).FindByType<ParticleSceneObject>();
                         foreach (ParticleSceneObject particle in particles)
                         {
                             particle.Reset();

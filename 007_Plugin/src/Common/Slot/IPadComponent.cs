@@ -18,9 +18,9 @@ namespace Plugin.Common.Slot {
             _offset = offset;
         }
 
-        public IPadComponent(Vector2D offset, Vector2D scale)
+        public IPadComponent(Vector2D position, Vector2D scale)
         {
-          _offset = offset;
+          _offset = position;
           _scale = scale;
         }
         

@@ -17,7 +17,7 @@ namespace Plugin.Common.Slot
 		{
 			// A new provider is created on every call and gets the ExpandedWilds list as it stands
 			// at that moment.
-			_lineModelProvider = new Slot.Common.LineModel.LongIconsLineModelProvider(ExpandedWilds);
+			_lineModelProvider = new Plugin.Common.Slot.Common.LineModel.LongIconsLineModelProvider(ExpandedWilds);
 			return _lineModelProvider.Create(scene, contentManager, ResourceConvention);
 		}
 

@@ -46,7 +46,7 @@ namespace Plugin.Common.Slot
 		/// These three fields are left unset by the constructor and are filled in later.
 		/// </summary>
 		public AbstractCheatArea CheatArea;
-		public VideoSlot.GameFeatureManager BetManager;
+		public Plugin.VideoSlot.GameFeatureManager BetManager;
 		public SceneObject FooterScene;
 
 		public MachineEnvironment(Slot.LoadContext context, ResponseConverter respConverter) : base(context.Game, respConverter)

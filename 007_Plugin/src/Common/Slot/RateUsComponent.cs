@@ -1,6 +1,7 @@
 using System;
 using Plugin.Common.Slot.Events;
 using ReelsEngine;
+using Slots.Common;
 using Slots.Common.Plugin.Model;
 
 namespace Plugin.Common.Slot

@@ -19,6 +19,7 @@ using Plugin.Common.Slot.MultiEngine;
 using Plugin.Common.Slot.Slot;
 using Plugin.Common.Slot.Slot.Slot57;
 using Plugin.Common.Slot.Slot.Slot75;
+using Plugin.Common.Slot.Slot.Slot83;
 using Plugin.Common.Slot.Slot.Slot86;
 using Plugin.Common.Slot.Slot.Slot98;
 using Plugin.Common.Slot.Slot.Slot111;

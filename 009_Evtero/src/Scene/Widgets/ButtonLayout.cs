@@ -6,10 +6,24 @@ namespace Evtero.Scene.Widgets
     public class ButtonLayout
     {
         private readonly SceneObject _owner;
+        private int _currentState;
 
         public ButtonLayout(SceneObject owner)
         {
             _owner = owner;
+        }
+
+        /// <summary>
+        /// The index of the layer shown; setting it shows that layer and hides the others.
+        /// </summary>
+        public int CurrentState
+        {
+            get { return _currentState; }
+            set
+            {
+                _currentState = value;
+                Show((ButtonState)value);
+            }
         }
 
         /// <summary>

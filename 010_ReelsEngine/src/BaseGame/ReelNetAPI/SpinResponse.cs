@@ -26,7 +26,7 @@ namespace ReelsEngine.BaseGame.ReelNetAPI
         public int FreeSpinsMultiplier { get; set; }
         public long FreeSpinsAmount { get; set; }
         public long WinAmount { get; set; }
-        public double CollapsingWinAmount { get; set; }
+        public long CollapsingWinAmount { get; set; }
         public bool IsCollapsing { get; set; }
         public List<CollapsedIcon> PreviousCollapsedIcons { get; set; }
         public int ReSpinCount { get; set; }

@@ -2,6 +2,16 @@ namespace Slots.Common.Authentication.SocialNetwork
 {
     public enum SharingEvent
     {
-        SuperBonus
+        SuperBonus,
+        DailyBonus,
+        LevelUp,
+        FiveInRow,
+        MegaWin,
+        Scatter,
+        BonusGame,
+        ContestWin,
+        FreeSpins,
+        Promo,
+        ProgressBonus
     }
 }

@@ -7,6 +7,7 @@ namespace Slots.Common.Authentication.SocialNetwork
         public string LastName { get; set; }
         public string Country { get; set; }
         public int GameFriendsCount { get; set; }
+        public string Email { get; set; }
 
         public string GetFistName()
         {

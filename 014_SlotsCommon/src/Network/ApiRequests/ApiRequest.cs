@@ -1,3 +1,5 @@
+using Slots.Common.Plugin.Model;
+
 namespace Slots.Common.Network.ApiRequests
 {
     public static class ApiRequest

@@ -37,7 +37,7 @@ namespace Slots.Common.Plugin.Model
         public int freeSpinModeId { get; set; }
         public int randomEventMultiplier { get; set; }
         public bool collapsing { get; set; }
-        public double collapsingWinAmount { get; set; }
+        public long collapsingWinAmount { get; set; }
         public List<List<int>> extraIconsStatus { get; set; }
         public int increasingFreeSpinMultiplier { get; set; }
         public int lastScatterChoose { get; set; }

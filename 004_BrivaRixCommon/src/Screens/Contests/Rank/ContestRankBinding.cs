@@ -1,11 +1,12 @@
 using System;
-using Caesarslots.Common.Screens.Contests.Rank;
+using BrivaRix.Common.Screens.Contests.Rank;
 using BrivaRix.Common.Screens.Contests.Data;
 using BrivaRix.Common.Screens.Popups;
 using Evtero;
 using Evtero.Content;
 using Evtero.Graphics;
 using Evtero.MVC;
+using Index = Evtero.MVC.Index;
 using Evtero.Scene;
 using Evtero.SceneV2.Widgets;
 using It = BrivaRix.Common.Screens.Contests.Data.ContestRankItemData;

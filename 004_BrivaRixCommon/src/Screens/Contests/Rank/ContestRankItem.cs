@@ -7,7 +7,6 @@ using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Content;
 using Evtero.Graphics;
-using Evtero.Graphics.Drawing;
 using Evtero.Scene;
 using Evtero.SceneV2.Widgets;
 using Slots.Common.Helpers;

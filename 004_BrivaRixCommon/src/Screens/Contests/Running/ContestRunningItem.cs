@@ -1,5 +1,5 @@
 using System;
-using Caesarslots.Common.Screens.Contests.Rank;
+using BrivaRix.Common.Screens.Contests.Rank;
 using BrivaRix.Common.Screens.Contests.Data;
 using BrivaRix.Common.Screens.Popups;
 using BrivaRix.Common.Utils;

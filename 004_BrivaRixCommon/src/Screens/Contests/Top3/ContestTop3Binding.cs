@@ -1,4 +1,4 @@
-using Caesarslots.Common.Screens.Contests.Rank;
+using BrivaRix.Common.Screens.Contests.Rank;
 using BrivaRix.Common.Screens.Contests.Data;
 using BrivaRix.Common.Screens.Popups;
 using Evtero.Content;

@@ -24,10 +24,33 @@ namespace BrivaRix.Common.Screens.Popups.Friends
             _contentManager = contentManager;
         }
 
+        /// <summary>
+        /// The rows subscribe their own checkboxes to the sound manager.
+        /// </summary>
+        public FriendsPickerBinding(SlotsGame game, IContentManager contentManager, SoundManager soundManager)
+            : this(game, contentManager)
+        {
+        }
+
+        /// <summary>
+        /// While locked, the rows take no touches.
+        /// </summary>
+        public bool IsLocked { get; set; }
+
+        /// <summary>
+        /// While not visible, the rows are hidden.
+        /// </summary>
+        public bool IsVisible { get; set; } = true;
+
         protected override void SetDataOverride(FriendsPickerItem friendItem, CheckboxItem<SocialNetworkFriend> score, Evtero.MVC.Index idx)
         {
             SpriteFrameSheet frameSheet = GetWebImage(idx);
             friendItem.SetData(score, frameSheet, idx);
+            foreach (var view in friendItem.Views)
+            {
+                view.IsTouchable = !IsLocked;
+                view.Visible = IsVisible;
+            }
         }
 
         protected override FriendsPickerItem CreateSceneItem()

@@ -13,7 +13,6 @@ using Evtero.Scene;
 using Evtero.SceneV2;
 using Evtero.SceneV2.Resource;
 using Evtero.SceneV2.Widgets;
-using ReelsEngine.Common;
 using Slots.Common.Authentication.SocialNetwork;
 using XLog;
 using Size = Evtero.Size;

@@ -21,6 +21,7 @@ using Slots.Common.Utils;
 using Evtero.SceneV2.Widgets;
 using ButtonState = Evtero.SceneV2.Widgets.AbstractButton.State;
 using Evtero.MVC;
+using Index = Evtero.MVC.Index;
 
 namespace BrivaRix.Common.Screens.Popups.Gift
 {
@@ -118,12 +119,39 @@ namespace BrivaRix.Common.Screens.Popups.Gift
         {
             foreach (GiftData gift in _model.Where(g => g.SenderId == senderId))
             {
-                // Clears only the CanSend flag and leaves other state bits such as CanCollect
+                // Clears only the CanGiftBack flag and leaves other state bits such as CanCollect
                 // unchanged; every gift from that sender is updated, not just the first.
-                gift.State &= ~GiftState.CanSend;
+                gift.State &= ~GiftState.CanGiftBack;
             }
 
             Repaint();
+        }
+
+        /// <summary>
+        /// The first call builds the model, binding and list in the list slot; later calls show
+        /// the new gifts in them.
+        /// </summary>
+        private void ShowCouponsList(List<GiftData> coupons)
+        {
+            _currentCoupons.Clear();
+            _currentCoupons.AddRange(coupons);
+            if (_model == null)
+            {
+                _model = new SimpleListModel<GiftData>(_currentCoupons);
+                _binding = new GiftsBinding(_contentManager);
+                _binding.AddReference();
+                _binding.Model = _model;
+                _binding.CollectClicked += (gift, state) => CollectClicked.Invoke(gift, state);
+                _giftList = UIUtils.CreateList(_binding, _placeItem.TouchableArea.Size);
+                _giftList.AddReference();
+                UIUtils.CreateScrollBar(_giftList, _slider.Sprite);
+            }
+            else
+            {
+                _model.Update(_currentCoupons);
+                _binding.Reset();
+            }
+            _placeItem.SetSingleChild(_giftList, ComponentRemoveMode.KEEP);
         }
 
         public void Repaint()

@@ -4,7 +4,6 @@ using Evtero.Events;
 using Evtero.Scene;
 using Evtero.SceneV2.Widgets;
 using Evtero.States;
-using Evtero.Utils;
 
 namespace BrivaRix.Common.Screens.Popups.MysteryGift
 {

@@ -5,7 +5,6 @@ using Evtero.Events;
 using Evtero.Scene;
 using Evtero.SceneV2.Widgets;
 using Evtero.States;
-using Evtero.Utils;
 using Plugin.Common;
 
 namespace BrivaRix.Common.Screens.Popups.MysteryGift

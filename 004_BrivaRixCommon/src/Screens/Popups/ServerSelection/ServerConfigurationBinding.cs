@@ -2,7 +2,6 @@ using Evtero;
 using Evtero.Content;
 using Evtero.MVC;
 using Evtero.Scene;
-using Evtero.SceneV2.Widgets.Legacy;
 
 namespace BrivaRix.Common.Screens.Popups.ServerSelection
 {

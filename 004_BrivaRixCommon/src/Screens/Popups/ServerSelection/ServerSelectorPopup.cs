@@ -5,7 +5,6 @@ using BrivaRix.Common.Screens.Popups;
 using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Content;
-using Evtero.Math;
 using Evtero.Scene;
 using Evtero.SceneV2.Widgets;
 

@@ -4,7 +4,6 @@ namespace BrivaRix.Common.Screens.Popups.TotalRewardSocial
 	using Evtero.Events;
 	using Evtero.Scene;
 	using Evtero.SceneV2.Widgets;
-	using Slots.Common.Attributes;
 	using Evtero.Content;
 
 	/// <summary>

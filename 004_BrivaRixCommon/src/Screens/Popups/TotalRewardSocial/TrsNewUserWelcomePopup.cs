@@ -6,8 +6,6 @@ using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;
 using Evtero.SceneV2.Widgets;
-using Evtero.SceneV2.Widgets.Legacy;
-using Evtero.SceneV2.Widgets.Legacy.Generics;
 
 namespace BrivaRix.Common.Screens.Popups.TotalRewardSocial
 {

@@ -2,7 +2,6 @@
 
 using System;
 using System.Threading.Tasks;
-using BrivaRix.Common.OverlayDecorator;
 using Slots.Common.Lobby.Model.DOS;
 
 #endregion

@@ -7,6 +7,7 @@ using Slots.Common.Analytics.EventStreaming;
 using Slots.Common.Analytics.EventStreaming.Enums;
 using Slots.Common.Analytics.EventStreaming.Events;
 using Slots.Common.Analytics.EventStreaming.Payments;
+using UserAction = BrivaRix.Common.Stages.DOS.Enums.UserAction;
 using Slots.Common.Lobby.Model.Payments;
 using Slots.Common.Payments;
 

@@ -1,9 +1,11 @@
 using System;
 using System.Threading.Tasks;
+using BrivaRix.Common.Screens;
 using BrivaRix.Common.Screens.Overlay;
 using BrivaRix.Common.Utils;
 using Slots.Common;
 using Slots.Common.Analytics;
+using Analytics = Slots.Common.Analytics;
 using Slots.Common.Analytics.EventStreaming;
 using Slots.Common.Authentication.Flow;
 using Slots.Common.Authentication.SocialNetwork;
@@ -233,7 +235,7 @@ namespace BrivaRix.Common.Stages.Lobby.DailyBonus
 
             // Returns true only when the player agrees in the upsell popup; analytics records both
             // the shown and the granted events.
-            bool result = await _dailyBonusScreen.ShowModal(popup, duck: 0.35f);
+            bool result = await _dailyBonusScreen.ShowModal(popup, fade: 0.35f);
 
             if (result)
             {

@@ -322,7 +322,7 @@ namespace BrivaRix.Common.Stages.Lobby.Gift
                 // A collected cash gift stays visible for 5 seconds, presumably while its coin
                 // animation plays, then is removed; a reload or stage cancel during the wait
                 // aborts the removal through the linked token.
-                if (giftData.CouponType == CouponType.Cash && giftData.State == GiftState.Empty)
+                if (giftData.CouponType == CouponType.Cash && giftData.State == GiftState.None)
                 {
                     await GameTimer.Wait(5000, CancellationTokenSource
                         .CreateLinkedTokenSource(_reloadingCancellation.Token, CancellationToken).Token);
@@ -349,7 +349,7 @@ namespace BrivaRix.Common.Stages.Lobby.Gift
                 giftData.State &= ~GiftState.CanCollect;
                 if (giftCollectState.HasFlag(GiftItem.GiftCollectState.GiftBack))
                 {
-                    giftData.State &= ~GiftState.CanSendBack;
+                    giftData.State &= ~GiftState.CanGiftBack;
                 }
 
                 SafeCallResult<GiftCollectionResult> collectionResult;
@@ -367,7 +367,7 @@ namespace BrivaRix.Common.Stages.Lobby.Gift
                         _giftManager.CollectCompensationAsync(giftData.BonusID));
                 }
 
-                if (!collectionResult.Success || collectionResult.Result.ResultType != CollectResult.Success)
+                if (!collectionResult.Success || collectionResult.Result.ResultType != GiftCollectionResultType.Success)
                 {
                     _popup.DisplayError("The gift could not be", "collected at the moment.");
                     return Unit.Nothing;
@@ -378,7 +378,7 @@ namespace BrivaRix.Common.Stages.Lobby.Gift
                     // Bonus-managed items add their own value; friend cash gifts all add the
                     // level's fixed gift amount.
                     _gameSession.AddToCoins(giftData.BonusServiceManaged
-                        ? giftData.BonusValue
+                        ? (long)giftData.BonusValue
                         : _gameSession.UserLevel.coinsGiftTotalAmount);
                 }
 
@@ -390,9 +390,9 @@ namespace BrivaRix.Common.Stages.Lobby.Gift
                 try
                 {
                     // A failed send-back is ignored so the collect result still stands; the
-                    // CanSendBack flag and sent-to record change only on success.
+                    // CanGiftBack flag and sent-to record change only on success.
                     await _giftManager.SendGiftAsync(giftData.CouponType, giftData.RawCoupon.senderSnId);
-                    giftData.State &= ~GiftState.CanSendBack;
+                    giftData.State &= ~GiftState.CanGiftBack;
                     _popup.RegisterSentCouponTo(giftData.SenderId);
                 }
                 catch (AppException) { }
@@ -488,7 +488,7 @@ namespace BrivaRix.Common.Stages.Lobby.Gift
                     RawCoupon = c,
                     Name = c.senderFirstName.GetFriendFullName(c.senderLastName),
                     CouponType = (CouponType)c.giftTypeId,
-                    State = c.isGiftBackAllowed == 1 ? GiftState.CanCollect | GiftState.CanSendBack : GiftState.CanCollect,
+                    State = c.isGiftBackAllowed == 1 ? GiftState.CanCollect | GiftState.CanGiftBack : GiftState.CanCollect,
                     SenderId = c.senderSnId
                 }).ToList();
             }

@@ -11,6 +11,8 @@ using Slots.Common.Lobby.Model.InApp;
 using Slots.Common.Lobby.Model.Payments;
 using Slots.Common.Utils;
 using Evtero;
+using Evtero.Content;
+using Evtero.Graphics;
 using Evtero.Scene;
 using Evtero.SceneV2.Widgets;
 

@@ -5,7 +5,6 @@ using BrivaRix.Common.FeaturesChecker;
 using BrivaRix.Common.Managers.TotalRewardSocial;
 using BrivaRix.Common.Payment;
 using BrivaRix.Common.Screens;
-using BrivaRix.Common.Screens.MainGame;
 using BrivaRix.Common.Screens.Overlay;
 using BrivaRix.Common.Screens.Popups.SuperBonus;
 using BrivaRix.Common.Screens.SuperBonus;

@@ -7,6 +7,7 @@ using Evtero;
 using Plugin.Common.Slot;
 using Plugin.Common.Slot.Events;
 using ReelsEngine;
+using ReelsEngine.BaseGame;
 using Slots.Common;
 using Slots.Common.Helpers;
 

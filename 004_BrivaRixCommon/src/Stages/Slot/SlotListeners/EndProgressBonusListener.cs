@@ -8,6 +8,7 @@ using Evtero.Scene;
 using Plugin.Common.Slot;
 using Plugin.Common.Slot.Events;
 using ReelsEngine;
+using ReelsEngine.BaseGame;
 using Slots.Common;
 using Slots.Common.Helpers;
 

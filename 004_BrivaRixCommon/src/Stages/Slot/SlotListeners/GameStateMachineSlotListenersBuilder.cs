@@ -5,6 +5,7 @@ using BrivaRix.Common.Stages.Panels;
 using Evtero;
 using Plugin.Common.Slot;
 using ReelsEngine;
+using ReelsEngine.BaseGame;
 using Slots.Common;
 
 namespace BrivaRix.Common.Stages.Slot.SlotListeners

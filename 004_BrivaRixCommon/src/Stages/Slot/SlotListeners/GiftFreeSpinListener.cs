@@ -5,6 +5,7 @@ using BrivaRix.Common.Screens.Popups;
 using Evtero;
 using Plugin.Common.Slot;
 using ReelsEngine;
+using ReelsEngine.BaseGame;
 using ReelsEngine.EventArgs.FreeSpins;
 using Slots.Common;
 using Slots.Common.Helpers;

@@ -1,3 +1,4 @@
+using System;
 using System.Threading;
 using System.Threading.Tasks;
 using BrivaRix.Common.Screens;
@@ -10,6 +11,7 @@ using Plugin.Common.NameConventions;
 using Plugin.Common.Slot;
 using Plugin.Common.Slot.Events;
 using ReelsEngine;
+using ReelsEngine.BaseGame;
 using ReelsEngine.EventArgs.FreeSpins;
 using Slots.Common;
 using Slots.Common.Helpers;
@@ -47,14 +49,14 @@ namespace BrivaRix.Common.Stages.Slot.SlotListeners
             // awaits the awaiter, so the handler waits with everyone else.
             awaiter.AddRef();
 
-            if (ResponseWrapper.CurrentSpinsState == SpinsState.BonusFreeSpin ||
-                ResponseWrapper.CurrentSpinsState == SpinsState.GiftFreeSpin)
+            if (ResponseWrapper.CurrentSpinsState == SpinsState.StartFreeSpins ||
+                ResponseWrapper.CurrentSpinsState == SpinsState.StartGifts)
             {
                 // PopupIsOpened is sent here, and DoStartFreeSpinLogic sends it again, so the
                 // bonus path sends PopupIsOpened and PopupIsClosed twice each.
                 _eventAggregator.SendMessage<SlotEvents.PopupIsOpened>();
 
-                if (ResponseWrapper.CurrentSpinsState == SpinsState.BonusFreeSpin)
+                if (ResponseWrapper.CurrentSpinsState == SpinsState.StartFreeSpins)
                 {
                     await DoStartFreeSpinLogic(awaiter);
                 }
@@ -68,7 +70,7 @@ namespace BrivaRix.Common.Stages.Slot.SlotListeners
             {
                 // In states other than bonus, gift or ordinary spin, the background is left
                 // untouched and only the awaiter is released.
-                if (ResponseWrapper.CurrentSpinsState == SpinsState.OrdinarySpin)
+                if (ResponseWrapper.CurrentSpinsState == SpinsState.Gifts)
                 {
                     PrepareGiftFreeSpin();
                 }
@@ -96,7 +98,7 @@ namespace BrivaRix.Common.Stages.Slot.SlotListeners
         {
             // Changes the state to FreeSpin before the popup, so a second IsGiftFreeSpins event
             // for the same spin will not take the bonus branch again.
-            ResponseWrapper.CurrentSpinsState = SpinsState.FreeSpin;
+            ResponseWrapper.CurrentSpinsState = SpinsState.FreeSpins;
 
             _eventAggregator.SendMessage<SlotEvents.PopupIsOpened>();
             GiftsFreeSpinsGained(awaiter,

@@ -36,7 +36,7 @@ namespace BrivaRix.Common.Stages.Slot.SlotListeners
             {
                 // Sent and released in finally so a cancelled or failed popup still unblocks play;
                 // skipping the release would stall the slot on this win.
-                _eventAggregator.SendMessage<Plugin.Common.Slot.Events.SlotEvents.PopupIsClosed>();
+                _eventAggregator.SendMessage<global::Plugin.Common.Slot.Events.SlotEvents.PopupIsClosed>();
                 message.Awaiter.Release();
             }
         }

@@ -5,6 +5,7 @@ using static Plugin.Common.Slot.Events.SlotEvents;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using Slots.Common;
+using Slots.Common.Helpers;
 using System;
 using System.Threading;
 using BrivaRix.Common.Screens;

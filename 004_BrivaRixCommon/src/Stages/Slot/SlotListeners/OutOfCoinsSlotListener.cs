@@ -6,7 +6,6 @@ using ReelsEngine.BaseGame;
 using Slots.Common;
 using Slots.Common.Analytics.EventStreaming.Enums;
 using Slots.Common.Payments;
-using Slots.Common.Purchases;
 using System;
 using System.Threading;
 using BrivaRix.Common.Screens;
@@ -15,7 +14,7 @@ using BrivaRix.Common.Stages.Panels;
 
 namespace BrivaRix.Common.Stages.Slot.SlotListeners
 {
-    internal class OutOfCoinsSlotListener : AbstractFreeSpinListenerListener, IListener<OutOfCoinsPopup>
+    internal class OutOfCoinsSlotListener : AbstractFreeSpinListenerListener, IListener<global::Plugin.Common.Slot.Events.SlotEvents.OutOfCoinsPopup>
     {
         private readonly ApplicationEventsAggregator _applicationEventsAggregator;
         private TopPanelControllerBase _topPanelController;
@@ -38,7 +37,7 @@ namespace BrivaRix.Common.Stages.Slot.SlotListeners
         /// A null Action selects the running-out popup; otherwise the insufficient-funds popup can
         /// rerun the bet through it.
         /// </summary>
-        public void Handle(OutOfCoinsPopup message)
+        public void Handle(global::Plugin.Common.Slot.Events.SlotEvents.OutOfCoinsPopup message)
         {
             if (message.Action == null)
             {

@@ -1,26 +1,17 @@
 using System.Threading;
-using BrivaRix.Common.Payments;
 using BrivaRix.Common.Screens;
 using BrivaRix.Common.Screens.Popups;
 using BrivaRix.Common.Stages.Panels;
-using Common;
-using BrivaRix.Common.Unity;
 using Evtero;
 using Plugin.Common.Slot;
-using Plugin.Common.Slot.Manager;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using Slots.Common;
 using Slots.Common.Analytics.EventStreaming;
 using Slots.Common.Analytics.EventStreaming.Enums;
 using Slots.Common.Analytics.EventStreaming.Payments;
-using Slots.Common.ApiCommunication.WarriorsDatabaseApi.Requests.Internal.PurchaseHunt;
-using Slots.Common.Flow;
 using Slots.Common.Helpers;
 using Slots.Common.Payments;
-using Slots.Common.Purchases;
-using Slots.PluginsFramework;
-using TestClickThis.Unity;
 using UniqueId = System.Int32;
 
 namespace BrivaRix.Common.Stages.Slot.SlotListeners

@@ -2,14 +2,12 @@ using System;
 using System.Threading;
 using BrivaRix.Common.Screens;
 using BrivaRix.Common.Screens.Popups;
-using BrivaRix.Common.Stages.Slot.SlotListeners.MobilePrizeListeners;
 using Evtero;
 using Plugin.Common.Slot;
 using static Plugin.Common.Slot.Events.ExtraWinEvents;
 using static Plugin.Common.Slot.Events.SlotEvents;
 using ReelsEngine.BaseGame;
 using Slots.Common;
-using BrivaRix.Common.Screens.Popups.MobilePrizePops;
 using BrivaRix.Common.Managers.SocialSharing;
 using Slots.Common.Helpers;
 

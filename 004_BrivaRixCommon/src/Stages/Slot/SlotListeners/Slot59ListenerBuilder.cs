@@ -3,7 +3,6 @@ using static BrivaRix.Common.Static;
 using BrivaRix.Common.Screens;
 using BrivaRix.Common.Screens.Popups;
 using BrivaRix.Common.Stages.Panels;
-using BrivaRix.Common.Stages.Slot.SlotListeners.MobilePrizeListeners;
 using Evtero;
 using Plugin.Common.Slot;
 using ReelsEngine.BaseGame;
@@ -35,14 +34,14 @@ namespace BrivaRix.Common.Stages.Slot.SlotListeners
             EndOfFreeSpinConfig.NeedCenterOverSlot = false;
             // Vertical centring only on iPad, worked out once when the builder is built, so other
             // devices keep the default position.
-            EndOfFreeSpinConfig.NeedCenterVertical = DeviceScreen.IsIPad;
+            EndOfFreeSpinConfig.NeedCenterVertical = Static.DeviceScreen.IsIPad;
             EndOfFreeSpinConfig.Fade = 0.8f;
 
             StartOfFreeSpinConfig.NeedCenterOverSlot = false;
-            StartOfFreeSpinConfig.NeedCenterVertical = DeviceScreen.IsIPad;
+            StartOfFreeSpinConfig.NeedCenterVertical = Static.DeviceScreen.IsIPad;
             StartOfFreeSpinConfig.Fade = 0.8f;
 
-            PaytableConfig.NeedCenterVertical = DeviceScreen.IsIPad;
+            PaytableConfig.NeedCenterVertical = Static.DeviceScreen.IsIPad;
             PaytableConfig.Fade = 0.8f;
         }
 

@@ -9,7 +9,7 @@ namespace BrivaRix.Common.Stages.Slot.SlotListeners
     using Evtero.Events;
 
     using global::Plugin.Common.Slot;
-    using global::Plugin.Common.Slot.Events.SlotEvents;
+    using static global::Plugin.Common.Slot.Events.SlotEvents;
 
     using ReelsEngine.BaseGame;
 

@@ -10,14 +10,12 @@ namespace BrivaRix.Common.Stages.Slot.SlotListeners
 
     using global::Plugin.Common.Slot;
     using global::Plugin.Common.Slot.Events;
-    using global::Plugin.Common.Slot.Events.SlotEvents;
+    using static global::Plugin.Common.Slot.Events.SlotEvents;
 
     using ReelsEngine.BaseGame;
-    using ReelsEngine.Game.Scene;
     using ReelsEngine.EventArgs.FreeSpins;
     using ReelsEngine.EventArgs.ReSpins;
     using Slots.Common;
-    using Slots.Common.DataAccess.Views;
 
     using BrivaRix.Common.Screens;
     using BrivaRix.Common.Stages.Panels;

@@ -7,7 +7,6 @@ using Plugin.Common.Slot;
 using ReelsEngine.BaseGame;
 using Slots.Common;
 using System;
-using BrivaRix.Common.Stages.Slot.Popups;
 
 namespace BrivaRix.Common.Stages.Slot.SlotListeners
 {

@@ -1,20 +1,16 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using BrivaRix.Common.Fragments;
 using BrivaRix.Common.Managers.SocialSharing;
 using BrivaRix.Common.Screens;
 using BrivaRix.Common.Screens.Popups;
 using Evtero;
 using Evtero.Scene;
-using Evtero.Type;
 using Plugin.Common.Slot;
 using Plugin.Common.Slot.Events;
 using ReelsEngine.BaseGame;
 using ReelsEngine.EventArgs.FreeSpins;
-using ReelsEngine.Extensions;
 using Slots.Common;
-using Slots.Common.Extensions;
 using Slots.Common.Helpers;
 using Size = System.Drawing.Size;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using BrivaRix.Common.Fragments;
 using BrivaRix.Common.Managers.SocialSharing;
 using BrivaRix.Common.Screens;
 using BrivaRix.Common.Screens.Popups;
@@ -12,7 +11,6 @@ using Plugin.Common.Slot.Events;
 using ReelsEngine.BaseGame;
 using ReelsEngine.EventArgs.ReSpins;
 using Slots.Common;
-using Slots.Common.Extensions;
 using Slots.Common.Helpers;
 using Size = System.Drawing.Size;
 

@@ -4,17 +4,13 @@ using System.Threading.Tasks;
 using BrivaRix.Common.Managers.SocialSharing;
 using BrivaRix.Common.Screens;
 using BrivaRix.Common.Screens.Popups;
-using BrivaRix.Common.Util.Extensions;
 using Evtero;
 using Evtero.Scene;
 using Plugin.Common.Slot;
 using Plugin.Common.Slot.Events;
 using ReelsEngine.BaseGame;
-using ReelsEngine.Extensions;
 using Slots.Common;
-using Slots.Common.Extensions;
 using Slots.Common.Helpers;
-using Evtero.Type;
 using Size = System.Drawing.Size;
 
 namespace BrivaRix.Common.Stages.Slot.SlotListeners

@@ -22,7 +22,7 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
             m_stateMachineExecute = stateMachineExecute;
         }
 
-        public void AddToQueue(Action action, ActionType actionType)
+        public void AddToQueue(Action action, ActionType actionType = ActionType.Default)
         {
             m_queue.Enqueue(new Tuple<Action, AbstractAction, ActionType>(action, null, actionType));
             Start();

@@ -20,7 +20,7 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
     /// Pick round where an unpicked item with a negative value is shown at the end with an extra
     /// picks overlay.
     /// </summary>
-    public class RoundWithPicks : Round
+    public abstract class RoundWithPicks : Round
     {
         protected int FakePicksAvailable;
         private string AdditionalStateName;

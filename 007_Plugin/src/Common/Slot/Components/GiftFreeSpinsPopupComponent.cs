@@ -1,7 +1,6 @@
 namespace Plugin.Common.Slot.Components
 {
     using BrivaRix.Common.Utils;
-    using MachineEngine.Extensions;
     using Evtero;
     using Evtero.Entities;
     using Evtero.Events;

@@ -14,7 +14,7 @@ using Plugin.Common.Slot.Components;
 using ReelsEngine;
 using Slots.Common.Network.ApiRequests;
 using SceneType = Evtero.SceneV2.Resource.SceneResource;
-using SlotsUtils = Plugin.Common.Minigame.Utils;
+using SlotsUtils = Plugin.Utils;
 using XLog;
 
 namespace Plugin.Common.Slot.CustomCheat

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Evtero;
 using Evtero.Actions;
+using Evtero.Scene;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using static ReelsEngine.BaseGame.ActionPlans;

@@ -8,7 +8,6 @@ using Evtero.Content;
 using Evtero.Events;
 using Evtero.Scene;
 using Evtero.SceneV2;
-using Evtero.SceneV2.Localization;
 using Evtero.SceneV2.Resource;
 using Evtero.SceneV2.Widgets;
 using Evtero.Storage;
@@ -27,7 +26,6 @@ using ReelsEngine.EventArgs.FreeSpins;
 using Slots.Common;
 using Slots.Common.Utils;
 using Event = Evtero.Events.Event;
-using BrivaRix.Common.Information;
 using Slots.Common.Events;
 using Plugin.Common.Slot.Common;
 using Plugin.Common.Slot.Footer.AutoSpin;
@@ -607,7 +605,7 @@ namespace Plugin.Common.Slot.Footer
 
         public virtual void Handle(Plugin.Common.Slot.Events.SlotEvents.Win message)
         {
-            _footer.SetWin(message.Count, message.FreeSpinsAmount);
+            _footer.SetWin(message.Count, (long)message.FreeSpinsAmount);
         }
 
         public virtual void Handle(LinesChanged message)

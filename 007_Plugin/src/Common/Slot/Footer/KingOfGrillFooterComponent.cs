@@ -83,7 +83,7 @@ namespace Plugin.Common.Slot.Footer
             }
 			else
 			{
-				_footer.SetWin(message.Count, message.FreeSpinsAmount);
+				_footer.SetWin(message.Count, (long)message.FreeSpinsAmount);
 			}
         }
 

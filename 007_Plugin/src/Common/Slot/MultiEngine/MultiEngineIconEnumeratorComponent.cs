@@ -68,7 +68,7 @@ namespace Plugin.Common.Slot.MultiEngine
 
 			// The initial reels cover the whole field; each set's mapping cuts its own window out
 			// of them.
-			var lineReels = GetInitialReels.ToLineReel();
+			var lineReels = ReelsProbe.ToLineReel(GetInitialReels);
 
 			for (int i = 0; i < environment.EnginesCount; i++)
 			{
@@ -83,7 +83,7 @@ namespace Plugin.Common.Slot.MultiEngine
 				// Inactive sets get CreateFakeInitialReels, which returns an empty grid unless a
 				// subclass overrides it.
 				_iconEnumerators[i].SetInitialReels(_responseHolder.IsActiveEngines[i]
-					? mapping.ExtractSubViewReels(lineReels).ToLineReel() :
+					? ReelsProbe.ToLineReel(mapping.ExtractSubViewReels(lineReels)) :
 						CreateFakeInitialReels(i, mapping.Bounds.Width, mapping.Bounds.Height));
 			}
 		}

@@ -2,7 +2,7 @@ using System.Collections.ObjectModel;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.Config;
 
-using GameInfo = Slots.Common.Plugin.GameInfo;
+using GameInfo = Plugin.Common.Slot.GameInfo;
 
 namespace Plugin.Common.Slot.MultiEngine
 {

@@ -79,6 +79,14 @@ namespace Plugin.Common.Slot.ReelEngineExtentions
 			}
 		}
 		/// <summary>
+		/// The substitute is drawn with the icon itself.
+		/// </summary>
+		public static void SubstituteEntity(this ReelEngine engine, int reelIndex, int lineIndex, int drawbleId)
+		{
+			SubstituteEntity(engine, reelIndex, lineIndex, drawbleId, drawbleId);
+		}
+
+		/// <summary>
 		/// Skips when an entity with the substitute marker and drawbleId already sits at this cell;
 		/// the new entity is drawn with substituteId instead.
 		/// </summary>

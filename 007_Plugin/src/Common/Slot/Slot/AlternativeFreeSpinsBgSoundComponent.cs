@@ -39,7 +39,7 @@ namespace Plugin.Common.Slot.Slot
         private readonly string[] _freeSpinSoundNames;
         protected bool IsAutoSpins = false;
 
-        public AlternativeFreeSpinsBgSoundComponent(string playSoundState, string stopSoundState, string[] freeSpinSoundNames)
+        public AlternativeFreeSpinsBgSoundComponent(string playSoundState, string stopSoundState, params string[] freeSpinSoundNames)
         {
             _playSoundState = playSoundState;
             _stopSoundState = stopSoundState;

@@ -138,7 +138,7 @@ namespace Plugin.Common.Slot.Slot
 		public override void ProcessEnvironment(MachineEnvironment environment)
 		{
 			_reelConfig = environment.ReelEngine.ReelConfig;
-			_iconRendererObject = environment.IconRenderObject;
+			_iconRendererObject = (SceneObject)environment.IconRenderObject;
 		}
 
 		public override void Load(LoadContext context)

@@ -7,5 +7,6 @@ namespace Slots.Common.Lobby.Model.Bonus
         public long bonusValue { get; set; }
         public string bonusOperationStatus { get; set; }
         public SpinResultSuperBonusInfo bonusInfo { get; set; }
+        public long balance { get; set; }
     }
 }

@@ -14,5 +14,15 @@ namespace Slots.Common.Lobby.Model.Games
         public RoomType roomType { get; set; }
         public bool newGame { get; set; }
         public int roomId { get; set; }
+
+        /// <summary>
+        /// The game's place in its room.
+        /// </summary>
+        public int index { get; set; }
+
+        /// <summary>
+        /// True when the game can be played in the free-spin lobby.
+        /// </summary>
+        public bool IsFreeSpinEnabled { get; set; }
     }
 }

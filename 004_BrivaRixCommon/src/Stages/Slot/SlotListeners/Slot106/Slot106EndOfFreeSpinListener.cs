@@ -3,7 +3,6 @@ using Evtero;
 using Plugin.Common.Slot;
 using ReelsEngine.BaseGame;
 using ReelsEngine.EventArgs.FreeSpins;
-using ReelsEngine.Extensions;
 using Slots.Common;
 using System;
 using System.Threading;

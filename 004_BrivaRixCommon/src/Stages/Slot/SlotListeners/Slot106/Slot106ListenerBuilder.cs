@@ -1,11 +1,8 @@
 using BrivaRix.Common.Screens;
-using BrivaRix.Common.Stages.Slot.Popups.TokenTray;
-using BrivaRix.Common.Stages.Slot.PromoBonus;
 using Evtero;
 using Plugin.Common.Slot;
 using ReelsEngine.BaseGame;
 using Slots.Common;
-using Slots.Common.ListenerProvider;
 using System.Threading;
 
 namespace BrivaRix.Common.Stages.Slot.SlotListeners.Slot106

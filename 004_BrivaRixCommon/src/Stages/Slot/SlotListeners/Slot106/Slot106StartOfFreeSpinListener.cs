@@ -3,9 +3,7 @@ using Evtero;
 using Plugin.Common.Slot;
 using ReelsEngine.BaseGame;
 using ReelsEngine.EventArgs.FreeSpins;
-using ReelsEngine.Extensions;
 using Slots.Common;
-using Slots.Common.Extensions;
 using System;
 using System.Threading;
 

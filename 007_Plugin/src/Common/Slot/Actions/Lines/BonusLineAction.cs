@@ -5,7 +5,6 @@ using Evtero;
 using Evtero.Actions;
 using Evtero.Scene;
 using Plugin.Common.Slot.Actions.Sounds;
-using Plugin.Common.Slot.Common.Scene;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.Config;

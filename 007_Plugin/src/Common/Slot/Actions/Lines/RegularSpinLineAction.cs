@@ -6,7 +6,6 @@ using Evtero.Graphics;
 using Evtero.Scene;
 using Plugin.Common.Slot.Actions.Skip;
 using Plugin.Common.Slot.Actions.Sounds;
-using Plugin.Common.Slot.Common.Scene;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.Config;

@@ -3,7 +3,6 @@ using Evtero;
 using Evtero.Actions;
 using Evtero.Scene;
 using Plugin.Common.Slot.Actions.Skip;
-using Plugin.Common.Slot.Common.Scene;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.Config;
@@ -29,7 +28,7 @@ namespace Plugin.Common.Slot.Actions.Lines
             ISpinConfig config,
             FastString animation,
             AnimationLinesDataItem animationData,
-            FastString singleAnimName = null)
+            FastString? singleAnimName = null)
             : base(engine, winLines, lineModel, lineRenderer, config, animation)
         {
             _animationData = animationData;

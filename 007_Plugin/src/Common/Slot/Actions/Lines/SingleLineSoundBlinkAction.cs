@@ -4,7 +4,6 @@ using Evtero;
 using Evtero.Actions;
 using Evtero.Scene;
 using Plugin.Common.Slot.Actions.Sounds;
-using Plugin.Common.Slot.Common.Scene;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.Config;
@@ -35,7 +34,7 @@ namespace Plugin.Common.Slot.Actions.Lines
             FastString animation,
             AnimationLinesDataItem animationData,
             IEnumerable<int> wildIcons,
-            FastString singleAnimName = null)
+            FastString? singleAnimName = null)
             : base(engine, winLines, lineModel, lineRenderer, config, animation, animationData, singleAnimName)
         {
             // With no symbols, Sound stays null.

@@ -65,7 +65,7 @@ namespace Plugin.Common.Slot.Common.SuperStack
     /// <summary>
     /// Adds the response multiplier to the base description.
     /// </summary>
-    public class SuperStackDescription : VideoSlot.SuperStackDescription
+    public class SuperStackDescription : Plugin.VideoSlot.SuperStackDescription
     {
         public int Multiplier;
     }

@@ -47,6 +47,14 @@ namespace Plugin.Common.Slot.Components.ProgressPanel
 			}
 		}
 
+		/// <summary>
+		/// The icons of one id, as the spin result's own lookup reads.
+		/// </summary>
+		public static List<IconIndex> FindIcons(this SpinResult spinResult, int icon)
+		{
+			return FindIcons(spinResult, x => x == icon);
+		}
+
 		public static List<IconIndex> FindIcons(SpinResult spinResult, List<int> icons)
 		{
 			return FindIcons(spinResult, icons.Contains);

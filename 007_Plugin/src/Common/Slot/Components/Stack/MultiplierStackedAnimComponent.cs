@@ -5,7 +5,6 @@ using Evtero.Entities;
 using Evtero.Events;
 using Evtero.Scene;
 using static Plugin.Common.Slot.Events.SlotEvents;
-using Plugin.Common.Slot.MultySlot.Events;
 using Plugin.Common.Slot.ReelEngineExtentions;
 using Plugin.Common.Slot.Slot;
 using ReelsEngine;

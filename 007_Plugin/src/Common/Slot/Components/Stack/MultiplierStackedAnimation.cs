@@ -2,7 +2,6 @@ using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Content;
 using Evtero.Entities;
-using Evtero.Entities.Particles;
 using Evtero.Scene;
 using Evtero.SceneV2;
 using Plugin.Common.Slot.ReelEngineExtentions;

@@ -5,6 +5,7 @@ using Plugin.Common.Slot.ReferenceAnticipators;
 using Plugin.Common.Slot.RespinsSlot;
 using Plugin.Common.Slot.Slot;
 using Plugin.Common.Slot.Slot.Slot100;
+using Plugin.Common.Slot.Slot.Slot102;
 using Plugin.Common.Slot.SlotEventSenders;
 using Plugin.VideoSlot;
 using ReelsEngine;

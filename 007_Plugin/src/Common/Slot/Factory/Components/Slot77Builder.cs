@@ -10,6 +10,7 @@ using Plugin.VideoSlot;
 using Slots.Common;
 using Slots.Common.Plugin.Model;
 using Plugin.Common.Slot.Footer;
+using ReelsEngine;
 
 namespace Plugin.Common.Slot.Factory.Components
 {

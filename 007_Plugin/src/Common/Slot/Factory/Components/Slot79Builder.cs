@@ -10,6 +10,7 @@ using Plugin.VideoSlot;
 using ReelsEngine;
 using Plugin.Common.Slot.Footer;
 using Slots.Common;
+using Slots.Common.Plugin.Model;
 
 namespace Plugin.Common.Slot.Factory.Components
 {

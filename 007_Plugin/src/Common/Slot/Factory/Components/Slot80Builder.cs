@@ -54,7 +54,7 @@ namespace Plugin.Common.Slot.Factory.Components
 
         protected override void BuildStartSlotAnimationComponent()
         {
-            _components.Add(new StartSlotStateMachineAnimationComponent("sound", muteAtStart: false));
+            _components.Add(new StartSlotStateMachineAnimationComponent("sound", false));
         }
 
         protected override void BuildExperienceAndEvenSendersComponents()

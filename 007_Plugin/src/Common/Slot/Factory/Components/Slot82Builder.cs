@@ -59,7 +59,7 @@ namespace Plugin.Common.Slot.Factory.Components
 
         protected override void BuildStartSlotAnimationComponent()
         {
-            _components.Add(new StartSlotAnimationComponent("sound", muteAtStart: false));
+            _components.Add(new StartSlotAnimationComponent("sound", false));
         }
     }
 }

@@ -72,7 +72,7 @@ namespace Plugin.Common.Slot.Factory.Components
 
         protected override void BuildStartSlotAnimationComponent()
         {
-            _components.Add(new Slot86StartSlotAnimationComponent("anim", muteAtStart: false));
+            _components.Add(new Slot86StartSlotAnimationComponent("anim", false));
         }
 
         protected override FooterComponent BuildFooterComponent()

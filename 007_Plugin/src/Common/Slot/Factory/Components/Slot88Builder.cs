@@ -31,7 +31,7 @@ namespace Plugin.Common.Slot.Factory.Components
 
         protected override void BuildStartSlotAnimationComponent()
         {
-            _components.Add(new StartSlotAnimationComponent(audioSwitcher: "sound", muteAtStart: false));
+            _components.Add(new StartSlotAnimationComponent("sound", false));
         }
 
         protected override void BuildActionPlanBuilderComponent()

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
-using ReelsEngine.Buffers;
-using ReelsEngine.Icons;
 
 namespace Plugin.Common.Slot.Slot.Slot100
 {

@@ -1,4 +1,5 @@
 using BrivaRix.Common.Utils;
+using Evtero;
 using Evtero.Scene;
 
 namespace Plugin.Common.Slot.Slot.Slot106

@@ -8,7 +8,6 @@ using Evtero.Scene;
 using Plugin.Common.Slot.Common.SuperStack;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
-using ReelsEngine.BaseGame.Actions;
 using ReelsEngine.BaseGame.Config;
 using ReelsEngine.BaseGame.GameStateMachine;
 using ReelsEngine.BaseGame.ReelNetAPI;

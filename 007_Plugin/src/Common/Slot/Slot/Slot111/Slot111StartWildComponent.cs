@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using BrivaRix.Common.Model;
 using JetBrains.Annotations;
 using Evtero.Scene;
 using Plugin.Common.Slot.Common.SuperStack;
@@ -9,9 +8,6 @@ using Plugin.Common.Slot.Footer;
 using Plugin.Common.Slot.Slot.Slot111;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
-using ReelsEngine.Interfaces;
-using ReelsEngine.Tester.GameStateMachine;
-using ReelsEngine.Wild;
 using IGraphicsSlotParams = Plugin.Common.Slot.IGraphicsSlotParams;
 using Plugin.Common.Slot.EnvironmentComponents;
 

@@ -54,7 +54,7 @@ namespace Plugin.Common.Slot.Slot.Slot65
 		/// Uses only the first child of the holder; null when the holder is null, empty or its
 		/// first child is not a SceneObject.
 		/// </summary>
-		public static SceneObject GetMusketeer(SceneObject holder)
+		public static SceneObject GetMusketeer(this SceneObject holder)
 		{
 			if (holder == null || holder.Components.All.Count == 0)
 			{

@@ -1,14 +1,12 @@
 using System.Collections.Generic;
 using Evtero;
 using Evtero.Actions;
-using Evtero.Components;
 using Evtero.Scene;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.Footer;
 using Plugin.Common.Slot.ReelEngineExtentions;
 using ReelsEngine;
 using ReelsEngine.EventArgs.FreeSpins;
-using ReelsEngine.Interfaces;
 using Slots.Common;
 using FreeSpins = ReelsEngine.EventArgs.FreeSpins;
 

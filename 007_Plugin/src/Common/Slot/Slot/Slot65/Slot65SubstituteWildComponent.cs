@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Evtero;
 using Evtero.Actions;
-using Evtero.Components;
 using Evtero.Entities;
 using Evtero.Scene;
 using Plugin.Common.Slot.Components;
@@ -10,7 +9,6 @@ using Plugin.Common.Slot.Footer;
 using Plugin.Common.Slot.ReelEngineExtentions;
 using ReelsEngine;
 using ReelsEngine.EventArgs.FreeSpins;
-using ReelsEngine.Interfaces;
 using Slots.Common;
 using FreeSpins = ReelsEngine.EventArgs.FreeSpins;
 

@@ -89,7 +89,8 @@ namespace Plugin.Common.Slot.Slot.Slot67
                                                       config.SymbolReels,
                                                       viewReels,
                                                       anticipationConfig,
-                                                      sounds),
+                                                      sounds,
+                                                      anticipationConfig.AnticipationIcons[0]),
                     
                     Sounds.FadeStop(sounds.GetStartSpinSound()), 
                 }, true); 
@@ -109,7 +110,8 @@ namespace Plugin.Common.Slot.Slot.Slot67
                                             config,
                                             spinConfig,
                                             anticipatorActivator,
-                                            sounds
+                                            sounds,
+                                            config.AnticipationIcons[0]
                                          ),                     
                     Sounds.FadeStop(sounds.GetStartSpinSound())                    
                 }, true);

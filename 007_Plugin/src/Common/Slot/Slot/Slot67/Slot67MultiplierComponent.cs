@@ -1,6 +1,7 @@
 using BrivaRix.Common.Utils;
 using Evtero;
 using Evtero.Actions;
+using Evtero.Events;
 using Evtero.Scene;
 using ReelsEngine;
 using Slots.Common.Plugin.Model;

@@ -1,6 +1,5 @@
 using System;
 using Evtero;
-using Evtero.Particle;
 using Evtero.Scene;
 using Plugin.Common.Slot.EnvironmentComponents;
 using Plugin.Common.Slot.Components;

@@ -4,7 +4,6 @@ using Evtero.Scene;
 using Evtero.SceneV2;
 
 using Plugin.Common.Slot.Components.Stack;
-using Plugin.Common.Slot.Logic;
 
 using ReelsEngine.BaseGame.ReelNetAPI;
 

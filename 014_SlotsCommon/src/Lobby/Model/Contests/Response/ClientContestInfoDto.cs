@@ -5,8 +5,9 @@ namespace Slots.Common.Lobby.Model.Contests.Response
         public double ttf { get; set; }
         public double eligibilityTh { get; set; }
         public string name { get; set; }
-        public bool passedEligibilityThreshold { get; set; }
+        public long passedEligibilityThreshold { get; set; }
         public int subContestId { get; set; }
         public double jackpot { get; set; }
+        public long duration { get; set; }
     }
 }

@@ -9,7 +9,7 @@ namespace Slots.Common.Lobby.Model.Contests.Response
         public int fromLevel { get; set; }
         public int toLevel { get; set; }
         public double jackpot { get; set; }
-        public bool passedEligibilityThreshold { get; set; }
+        public long passedEligibilityThreshold { get; set; }
         public double ttf { get; set; }
         public int subContestId { get; set; }
         public long duration { get; set; }

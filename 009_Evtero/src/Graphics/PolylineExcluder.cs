@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Evtero;
 using Evtero.Graphics;
 
-namespace Plugin.Common.Slot.Common.Scene
+namespace Evtero.Graphics
 {
     /// <summary>
     /// Cuts out of a win line the part that runs over a symbol, so the line does not cross the

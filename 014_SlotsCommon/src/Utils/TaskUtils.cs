@@ -1,0 +1,15 @@
+using System.Threading.Tasks;
+
+namespace Slots.Common.Utils
+{
+    public static class TaskUtils
+    {
+        /// <summary>
+        /// A task that has already completed.
+        /// </summary>
+        public static Task CompletedTask
+        {
+            get { return Task.CompletedTask; }
+        }
+    }
+}

@@ -1,0 +1,159 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using Evtero;
+using Evtero.Actions;
+using Evtero.Scene;
+using Evtero.SceneV2.Widgets;
+using Evtero.States;
+using MinigameEngine.Core;
+using MinigameEngine.Core.Configuration;
+using MinigameEngine.Core.Messaging;
+using MinigameEngine.Infrastructure.Interface;
+using MinigameEngine.Infrastructure.Messaging;
+using Xunit;
+
+namespace MiniGameTests
+{
+    /// <summary>
+    /// A mini-game read from its config.xml and run by MiniGameEngine: a pick, the server's reply,
+    /// the move to the last round and the end of the game.
+    /// </summary>
+    public class MiniGameEngineTests
+    {
+        private const string Config =
+            "<minigame>" +
+            "<round name=\"pick\" type=\"Background\" scene=\"pick\" sceneAlign=\"AutoAlign\">" +
+            "<component name=\"items\" type=\"Button\" elementId=\"items\"/>" +
+            "<linkedState Name=\"Win\"><paralleldata><data type=\"ComponentAction\" elementId=\"{currentSelectedId}\" eventId=\"open\"/></paralleldata></linkedState>" +
+            "</round>" +
+            "<round name=\"final\" type=\"Popup\" scene=\"final\" sceneAlign=\"AutoAlign\">" +
+            "<component name=\"collect\" type=\"Button\"/>" +
+            "</round>" +
+            "</minigame>";
+
+        private readonly Game _game = new Game(DispatchProxy.Create<IPlatform, NoCalls>());
+        private readonly SceneObject _root;
+        private readonly Scenes _scenes;
+
+        public MiniGameEngineTests()
+        {
+            _root = new SceneObject(_game, null);
+            _scenes = new Scenes(_game);
+        }
+
+        [Fact]
+        public void APickAndItsReplyLeadToTheLastRoundWhoseTouchEndsTheGame()
+        {
+            var config = new XmlMiniGameConfigurationReader(new MemoryStream(Encoding.UTF8.GetBytes(Config))).Read();
+            var engine = new MiniGameEngine(_root, config, null, DispatchProxy.Create<ICommonService, NoCalls>(), _scenes);
+            var picks = new List<int>();
+            var ready = new List<MessageResult>();
+            IGameMessage ended = null;
+            engine.OnUserSelection += (s, e) => picks.Add(e.Index);
+            engine.OnRoundReady += (s, e) => ready.Add(e.RoundContext.Result);
+            engine.OnGameEnded += (s, e) => ended = e;
+
+            var start = new NextRoundMessage(0, new RoundMessage());
+            engine.LoadRound(start);
+            engine.Start(start);
+            var pick = _scenes.Built["pick"];
+            Assert.Contains(pick, _root.Components.All);
+            Button("item1", pick).DoClick();
+            Button("item1", pick).DoClick();
+            Assert.Equal(new[] { 1 }, picks);
+
+            // The reply's pick runs its step; the next round waits until that step is done.
+            engine.ProceedMessage(new RoundMessage(MessageResult.Win) { SelectionArgs = new SelectionEventArgs(1) });
+            engine.ProceedMessage(new NextRoundMessage(1, new RoundMessage { IsShare = true }));
+            Assert.True(engine.IsBusy);
+            Assert.Equal("open", Button("item1", pick).StateMachine.ActiveStates[0].Id.String);
+            Assert.Equal(new List<string> { "item1" }, engine.GetSelectionInfo(0).AllSelectedId);
+            Pulse(250);
+
+            Assert.Equal(new[] { MessageResult.Win }, ready);
+            Assert.Equal(1, engine.CurrentRoundIndex);
+            Assert.DoesNotContain(pick, _root.Components.All);
+            Assert.Equal(new[] { pick }, _scenes.Cleared);
+            Assert.Null(ended);
+
+            Button("collect", _scenes.Built["final"]).DoClick();
+            Assert.NotNull(ended);
+            Assert.True(ended.IsShare);
+        }
+
+        private static Button Button(string id, SceneObject scene)
+        {
+            return scene.FindById<Button>(id);
+        }
+
+        private void Pulse(int milliseconds)
+        {
+            _game.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(milliseconds)));
+        }
+
+        /// <summary>
+        /// Round scenes built in code: "pick" holds two items with idle and open states, "final"
+        /// one collect button.
+        /// </summary>
+        private class Scenes : IResourceManager
+        {
+            private readonly Game _game;
+
+            public Scenes(Game game)
+            {
+                _game = game;
+            }
+
+            public Dictionary<string, SceneObject> Built { get; } = new Dictionary<string, SceneObject>();
+
+            public List<SceneObject> Cleared { get; } = new List<SceneObject>();
+
+            public SceneObject LoadScene(string sceneFile, string key = "root")
+            {
+                var scene = new SceneObject(_game, null) { Id = key };
+                if (sceneFile == "pick")
+                {
+                    var items = new SceneObject(_game, null) { Id = "items" };
+                    foreach (var id in new[] { "item0", "item1" })
+                    {
+                        var item = new Button(_game, null) { Id = id, StateMachine = new StateMachine(_game) };
+                        var idle = new State { Id = "idle" };
+                        var open = new State { Id = "open", EnterAction = new EmptyAction { Duration = 200 } };
+                        idle.AddTransition(new ParamEventTransition<FastString>("open", open));
+                        item.StateMachine.AddState(idle);
+                        item.StateMachine.AddState(open);
+                        item.StateMachine.InitialState = idle;
+                        item.StateMachine.Start();
+                        items.AddChild(item);
+                    }
+                    scene.AddChild(items);
+                }
+                else
+                {
+                    scene.AddChild(new Button(_game, null) { Id = "collect" });
+                }
+                Built[sceneFile] = scene;
+                return scene;
+            }
+
+            public void Clear(SceneObject scene)
+            {
+                Cleared.Add(scene);
+            }
+        }
+
+        /// <summary>
+        /// No device and no screen here: every member answers null.
+        /// </summary>
+        public class NoCalls : DispatchProxy
+        {
+            protected override object Invoke(MethodInfo targetMethod, object[] args)
+            {
+                return null;
+            }
+        }
+    }
+}
