@@ -1,3 +1,7 @@
+using Evtero.Content;
+using Evtero.Scene;
+using Evtero.Scene.Resource;
+
 namespace Plugin
 {
 	/// <summary>
@@ -16,6 +20,24 @@ namespace Plugin
 		public static string GetGameCommonPacakgeName(this IPlugin plugin)
 		{
 			return plugin.GetPackageName() + "_common";
+		}
+
+		/// <summary>
+		/// On a tablet screen a bonus game gets a border over the footer strip below its scene,
+		/// built from the game's common package; elsewhere none. Returns the content manager the
+		/// border loads from, which the caller disposes, or null when no border was added.
+		/// </summary>
+		public static IContentManager AddIPadFooterBorder(this IPlugin plugin)
+		{
+			if (!Utils.IsIPad || plugin.Scene == null)
+			{
+				return null;
+			}
+			var game = plugin.Scene.Game;
+			var contentManager = CompositeContentManager.Build(game, plugin.Scene.ContentManager, plugin.GetGameCommonPacakgeName());
+			var border = new SceneBuilder().BuildScene(game, contentManager, contentManager.Load<SceneResource>("footer_border.object"));
+			plugin.Scene.AddChild(border);
+			return contentManager;
 		}
 	}
 }

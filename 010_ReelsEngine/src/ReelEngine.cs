@@ -237,9 +237,17 @@ namespace ReelsEngine
         /// </summary>
         public virtual void Start(int reelIndex, Vector2D velocity, float time)
         {
+            OnReelStarted(reelIndex);
+            commandSystem.StartReel(reelIndex, CalculateVelocityInFrames(velocity), CalculateFrames(time));
+        }
+
+        /// <summary>
+        /// Counts the reel as spinning until OnReelStoped.
+        /// </summary>
+        protected void OnReelStarted(int reelIndex)
+        {
             _acceleratingReels.Add(reelIndex);
             _spinningReels.Add(reelIndex);
-            commandSystem.StartReel(reelIndex, CalculateVelocityInFrames(velocity), CalculateFrames(time));
         }
 
         /// <summary>

@@ -15,7 +15,9 @@ namespace ReelsEngine
         protected readonly List<Symbol> _symbols;
         protected readonly Func<int, int> _correctFunction;
 
-        private readonly int[][] _symbolReels;
+        // The reels (in groups) that symbols wider than one reel may take; the runs here are
+        // mapped reel by reel.
+        protected readonly int[][] _symbolReels;
         private readonly TallIconRuns _runs;
         // Per reel, the cells of a symbol cut off at the top of the win tape, from the cell just
         // above the top line upward.
@@ -42,16 +44,10 @@ namespace ReelsEngine
         }
 
         /// <summary>
-        /// The spun strips wrap, so a symbol may run over a strip's end. Symbol reels given to the
-        /// constructor (one strip per reel) take the place of the spun reels.
+        /// The spun strips wrap, so a symbol may run over a strip's end.
         /// </summary>
         public override void SetSpinedReels(List<List<int>> spinedReels)
         {
-            if (_symbolReels != null && _symbolReels.Length > 0)
-            {
-                spinedReels = Enumerable.Range(0, _symbolReels.Min(reel => reel.Length))
-                    .Select(line => _symbolReels.Select(reel => reel[line]).ToList()).ToList();
-            }
             base.SetSpinedReels(_symbols.Count > 0 ? _runs.MapLines(spinedReels, reelCount, true) : spinedReels);
         }
 

@@ -171,11 +171,12 @@ namespace Slots.Common
         }
 
         /// <summary>
-        /// The content path of a sound's name.
+        /// The content path of a sound's name: the app names its sounds with their extension
+        /// ("Bonus.ogg"), in the sounds folder the content manager reads.
         /// </summary>
         protected virtual string GetFileName(string name)
         {
-            return string.Format("sounds/{0}.ogg", name);
+            return name;
         }
 
         private SoundResource GetResource(string name)

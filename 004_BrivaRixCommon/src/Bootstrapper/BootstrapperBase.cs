@@ -42,6 +42,7 @@ using BrivaRix.Common.Stages.PayToReplay;
 using BrivaRix.Common.Stages.PersonalOffers;
 using BrivaRix.Common.Stages.Slot;
 using Evtero;
+using Evtero.Content;
 using Slots.Common;
 using Slots.Common.Config;
 using Slots.Common.DeviceInfo;
@@ -134,7 +135,7 @@ namespace BrivaRix.Common.Bootstrapper
         private void RegisterServices(ContainerBuilder builder, BrivaRixGame game)
         {
             builder.RegisterInstance(EventAggregator).As<EventAggregator>().As<IEventAggregator>();
-            builder.RegisterInstance(game).As<BrivaRixGame>().As<SlotsGame>().As<Game>().ExternallyOwned();
+            builder.RegisterInstance(game).As<BrivaRixGame>().As<SlotsGame>().As<Game>().As<IFramePulse>().ExternallyOwned();
             builder.RegisterInstance(game.Platform).As<IPlatform>().ExternallyOwned();
             builder.RegisterInstance(game.ComponentManager).As<IComponentManager>().ExternallyOwned();
             builder.RegisterInstance(DeviceInfo).As<IDeviceInfo>();
@@ -142,8 +143,9 @@ namespace BrivaRix.Common.Bootstrapper
             // What Static.Initialize resolves.
             builder.RegisterType<DeviceEnvironment>().SingleInstance();
             builder.RegisterType<LoadingOverlayManager>().As<ILoadingOverlayManager>().SingleInstance();
-            builder.RegisterType<SoundManager>().SingleInstance();
-            builder.RegisterType<ResourceManager>().As<ResourceManager>().As<IResourceManager>().SingleInstance();
+            builder.Register(c => new SoundManager(c.Resolve<IPlatform>(), c.Resolve<ResourceManager>().SoundsContentManager, c.Resolve<UserSettings>())).SingleInstance();
+            builder.RegisterType<ResourceManager>().As<ResourceManager>().As<IResourceManager>()
+                .OnActivated(e => e.Instance.SetSpecialAssetsManager(e.Context.Resolve<ISpecialAssetsManager>())).SingleInstance();
             builder.RegisterType<NavigationStackService>().SingleInstance();
             builder.RegisterType<Dispatch>().SingleInstance();
             builder.RegisterType<DeeplinkController>().SingleInstance();
@@ -172,7 +174,7 @@ namespace BrivaRix.Common.Bootstrapper
             builder.RegisterType<PluginPreloader>();
             builder.RegisterType<PluginsManager>().AsSelf().As<IPluginsManager>().SingleInstance();
             builder.RegisterType<ContestsManager>().AsSelf().As<IContestsManager>().SingleInstance();
-            builder.RegisterType<InAppManager>().SingleInstance();
+            builder.RegisterType<InAppManager>().OnActivated(e => SubscribeToEvents(e.Instance)).SingleInstance();
             builder.RegisterType<JackpotController>().SingleInstance();
             builder.RegisterType<MgapBonus>().OnActivated(e => SubscribeToEvents(e.Instance)).SingleInstance();
             builder.RegisterType<DosBonus>().As<IBonus>().OnActivated(e => SubscribeToEvents(e.Instance)).SingleInstance();
@@ -186,7 +188,7 @@ namespace BrivaRix.Common.Bootstrapper
             builder.RegisterType<SocialSharingService>().AsSelf().As<ISocialSharingService>().SingleInstance();
             builder.RegisterType<SocialNetworkRewardController>().SingleInstance();
             builder.RegisterType<LeaderboardManager>().SingleInstance();
-            builder.RegisterType<MgapBonus.MgapChecker>().SingleInstance();
+            builder.RegisterType<MgapBonus.MgapChecker>().OnActivated(e => SubscribeToEvents(e.Instance)).SingleInstance();
             builder.RegisterType<UserAvatarLoader>().AsSelf().As<IUserAvatarLoader>().SingleInstance();
             builder.RegisterType<PaymentPagesManager>().SingleInstance();
             builder.RegisterType<TooltipController>().SingleInstance();
@@ -194,7 +196,7 @@ namespace BrivaRix.Common.Bootstrapper
             builder.RegisterType<CoinsAnimator>().SingleInstance();
             builder.RegisterType<JackpotTopPanelController>().SingleInstance();
             builder.RegisterType<JackpotMiniGameController>().SingleInstance();
-            builder.RegisterType<DepositBoxController>().SingleInstance();
+            builder.RegisterType<DepositBoxController>().OnActivated(e => SubscribeToEvents(e.Instance)).SingleInstance();
             builder.RegisterType<BasePaymentPageProvider>().SingleInstance();
             builder.RegisterType<BasePaymentSystem>().SingleInstance();
             builder.RegisterType<PaymentAbstractFactory>().SingleInstance();
@@ -236,10 +238,19 @@ namespace BrivaRix.Common.Bootstrapper
             builder.RegisterType<DeveloperTools.GameDevTools>().As<DeveloperTools.IGameDevTools>().SingleInstance();
             builder.RegisterType<PersonalOffersService>().SingleInstance();
             builder.RegisterType<BonusServiceFacade>().SingleInstance();
+            // Listens to the bonus and pause events from the start; nothing else asks for it.
+            builder.RegisterType<Notifications.LocalNotificationsScheduler>().OnActivated(e => SubscribeToEvents(e.Instance)).SingleInstance().AutoActivate();
             builder.RegisterType<PersonalOffersTriggersScheduler>().SingleInstance();
             builder.RegisterType<CompatibilityManager>().SingleInstance();
             builder.RegisterType<VirtualKeyboardController>().SingleInstance();
             builder.RegisterType<RemoteAssetsManager>().SingleInstance();
+            builder.RegisterType<MachineManager>().As<IMachineManager>().SingleInstance();
+            builder.RegisterType<global::Plugin.Common.PluginFactory>().AsSelf().As<IPluginFactory>().SingleInstance();
+            builder.RegisterType<global::Plugin.Common.Slot.SlotGameFactory>().SingleInstance();
+            // The game stages read the package's common folder; the icon factory is the screen
+            // factory's current one.
+            builder.Register(c => c.Resolve<ResourceManager>().CommonContentManager).As<IHierarchicContentManager>().As<IContentManager>().ExternallyOwned();
+            builder.Register(c => c.Resolve<ScreenFactory>().GetGameIconFactory()).As<IGameIconFactory>().ExternallyOwned();
             builder.RegisterType<DownloadAssetsController>().AsSelf().As<ISpecialAssetsManager>().SingleInstance();
             builder.RegisterType<EventStreamWritersFactory>().As<IEventStreamWritersFactory>().SingleInstance();
             builder.RegisterType<PaymentStorage>().As<IPaymentStorage>().SingleInstance();

@@ -200,14 +200,13 @@ namespace BrivaRix.Common.Screens
         }
 
         /// <summary>
-        /// The lobby shows the loyalty button in the left corner, a game shows the back button.
+        /// The lobby layout has the loyalty button in the left corner, a game's the back button.
         /// </summary>
         public void SwitchToState(State state)
         {
             var isLobby = state == State.Lobby;
             _root.PostStateMachineEvent(isLobby ? States.LOBBY : States.PLUGIN);
             _backBtn.Visible = !isLobby;
-            _trsBtn.Visible = isLobby;
         }
 
         /// <summary>

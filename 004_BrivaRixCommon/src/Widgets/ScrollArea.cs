@@ -88,6 +88,14 @@ namespace BrivaRix.Common.Widgets
             Plugin.Utils.AddMouseWheelHandler(OnMouseWheelScroll);
         }
 
+        /// <summary>
+        /// An area of the given size whose content brings its own content manager.
+        /// </summary>
+        public ScrollArea(Game game, Size size) : this(game, (IContentManager)null)
+        {
+            Model.Size = size;
+        }
+
         private void OnMouseWheelScroll(int delta)
         {
             float KMouseScrollAmount = 0.3f;
@@ -144,6 +152,34 @@ namespace BrivaRix.Common.Widgets
         public SceneObject Container
         {
             get { return _container; }
+        }
+
+        /// <summary>
+        /// The size of the scrolled content; each frame it follows the bounds of the content's
+        /// children again.
+        /// </summary>
+        public Size ContentSize
+        {
+            get { return _container.Model.Size; }
+            set { _container.Model.Size = value; }
+        }
+
+        public void AddContent(SceneObject content)
+        {
+            _container.AddChild(content);
+        }
+
+        public void RemoveContent(SceneObject content, ComponentRemoveMode mode)
+        {
+            _container.RemoveChild(content, mode);
+        }
+
+        /// <summary>
+        /// Scrolls horizontally to the offset's X, as ScrollTo(float) does.
+        /// </summary>
+        public void ScrollTo(Vector2D offset, bool withAnimation)
+        {
+            ScrollTo(offset.X, withAnimation);
         }
 
         /// <summary>

@@ -255,6 +255,8 @@ namespace MinigameEngine.Core
 				}
 			}
 
+			// A step still running in the round left reports to nobody now.
+			_isBusy = false;
 			Subscribe(round);
 			_isStopped = false;
 			RaiseEvent(OnRoundLoaded, EventArgs.Empty);

@@ -59,6 +59,11 @@ namespace Plugin.BonusGame9
 			get { return m_scene; }
 		}
 
+		public string ContentPath
+		{
+			get { return Path; }
+		}
+
 		/// <summary>
 		/// One slot list per prize box, sized 3, 4, 5 and 6. A -1 marks a free slot, any other
 		/// value is a to_box animation variant already used by that box.

@@ -15,6 +15,11 @@ namespace Plugin.MiniGame
         public int StartRound;
         public bool IsReplayBonusGame;
         public string GamePicUrlPattern;
+
+        // The round that ends with the bonus, handed back with ShowNormalEvent.
+        public bool isFreespinRound;
+        public long winAmount;
+        public long roundId;
     }
 
     /// <summary>

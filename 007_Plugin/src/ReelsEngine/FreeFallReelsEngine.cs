@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Evtero;
 using Evtero.Entities;
 using ReelsEngine.Components;
@@ -6,6 +7,7 @@ using ReelsEngine.Systems;
 using Plugin.Common.Slot.Slot.Slot57;
 using ReelsEngine.ReelsSceneObjects;
 using Vector2D = Evtero.Vector2D;
+using Index = Evtero.Entities.Index;
 
 namespace ReelsEngine
 {
@@ -16,6 +18,12 @@ namespace ReelsEngine
 	internal class FreeFallReelsEngine : ReelsEngine.ReelEngine
 	{
         private readonly EntityHelper _entityHelper;
+        private DropSystem _dropSystem;
+
+        /// <summary>
+        /// An entity landed on its line after StopEntity.
+        /// </summary>
+        public event Action<Entity> EntityStoped;
 
 		public FreeFallReelsEngine(
             Game game,
@@ -91,6 +99,38 @@ namespace ReelsEngine
             _entityHelper.MoveEntityTo(entity, toLine, CalculateVelocityInFrames(velocity));
         }
 
+        /// <summary>
+        /// The entity of the line speeds up to the velocity (per second) within the time
+        /// (milliseconds) and falls out of the reel; it is then parked above the reel and
+        /// EntityAccelerated is raised.
+        /// </summary>
+        public void StartEntity(int reelIndex, int lineIndex, Vector2D velocity, float time)
+        {
+            OnReelStarted(reelIndex);
+            accelerationSystem.StartEntity(reelIndex, lineIndex, CalculateVelocityInFrames(velocity), time * InternalConfig.FPS / 1000);
+        }
+
+        /// <summary>
+        /// The entity of the line falls from above the reel onto its line with the icon.
+        /// </summary>
+        public void StopEntity(int reelIndex, int lineIndex, int drawableIndex)
+        {
+            _dropSystem.Drop(reelIndex, lineIndex, drawableIndex);
+        }
+
+        private void OnEntityLanded(Entity entity, int reel, int line, bool isReelStopped)
+        {
+            entityCache[reel, line] = entity;
+            if (EntityStoped != null)
+            {
+                EntityStoped(entity);
+            }
+            if (isReelStopped)
+            {
+                OnReelStoped(reel);
+            }
+        }
+
         // Создает систему продолжения ускорения
         protected virtual AfterAccelerationSystem CreateAfterAccelerationSystem()
         {
@@ -128,6 +168,139 @@ namespace ReelsEngine
 
             brakingCalculationSystem.Unregister();
             braking.Register();
+
+            // Symbols do not wrap round a free-fall reel: they fall out and are dropped in anew.
+            placmentSystem.Unregister();
+            _dropSystem = new DropSystem(this) { UpdateOrder = 610 };
+            _dropSystem.Register();
+        }
+
+        /// <summary>
+        /// Takes the entities that fall out of the bottom of the reel off (the after-acceleration
+        /// system then parks them above the reel), and drops the stopped ones onto their lines.
+        /// </summary>
+        private class DropSystem : AbstractSystem
+        {
+            private readonly FreeFallReelsEngine _owner;
+            private readonly Index _reelIndex;
+            private readonly Index _lineIndex;
+            private readonly Index _positionIndex;
+            private readonly Index _velocityIndex;
+            private readonly Index _maxVelocityIndex;
+            private readonly Index _relocatedIndex;
+            private readonly Index _drawIndex;
+            private readonly IArrayHolder<Entity> _icons;
+            private readonly Dictionary<Entity, int> _dropping = new Dictionary<Entity, int>();
+            private readonly List<Entity> _fallen = new List<Entity>();
+            private readonly HashSet<Entity> _parked = new HashSet<Entity>();
+
+            public DropSystem(FreeFallReelsEngine owner) : base(owner.EntitiesEngine)
+            {
+                _owner = owner;
+                var engine = owner.EntitiesEngine;
+                _reelIndex = engine.GetComponentIndex(ComponentNames.ReelIndex);
+                _lineIndex = engine.GetComponentIndex(ComponentNames.LineIndex);
+                _positionIndex = engine.GetComponentIndex(ComponentNames.Position);
+                _velocityIndex = engine.GetComponentIndex(ComponentNames.Velocity);
+                _maxVelocityIndex = engine.GetComponentIndex(ComponentNames.MaxVelocity);
+                _relocatedIndex = engine.GetComponentIndex(ComponentNames.RelocatedFlag);
+                _drawIndex = engine.GetComponentIndex(ComponentNames.DrawableIndex);
+                _icons = engine.GetEntities(engine.GetFilterByIndex(_reelIndex, _lineIndex, _positionIndex, _drawIndex));
+            }
+
+            private float SymbolHeight
+            {
+                get { return _owner.InternalConfig.SymbolSize.Y; }
+            }
+
+            private int HiddenLines
+            {
+                get { return (int)(Math.Abs(_owner.InternalConfig.Offset.Y) / SymbolHeight); }
+            }
+
+            public void Drop(int reel, int line, int drawableIndex)
+            {
+                foreach (var entity in _icons.Array)
+                {
+                    if (entity.Get<int>(_reelIndex) != reel || entity.Get<int>(_lineIndex) != line || _dropping.ContainsKey(entity))
+                    {
+                        continue;
+                    }
+                    _fallen.Remove(entity);
+                    _parked.Remove(entity);
+                    entity.AddComponent(ComponentNames.RelocatedFlag, 0);
+                    entity.Set(_drawIndex, drawableIndex);
+                    var velocity = entity.Get(_maxVelocityIndex);
+                    entity.AddComponent(ComponentNames.Velocity, velocity != null ? (Vector2D)velocity : new Vector2D(0f, SymbolHeight / 4));
+                    _dropping.Add(entity, line);
+                    return;
+                }
+            }
+
+            public override void Update(GameTime time)
+            {
+                // The after-acceleration system has parked the entities fallen last frame.
+                foreach (var entity in _fallen)
+                {
+                    entity.Set(_relocatedIndex, 0);
+                    _parked.Add(entity);
+                }
+                _fallen.Clear();
+
+                var bottom = (_owner.InternalConfig.LineCount - HiddenLines) * SymbolHeight;
+                var landed = new List<Entity>();
+                foreach (var entity in _icons.Array)
+                {
+                    var position = entity.Get<Vector2D>(_positionIndex);
+                    int line;
+                    if (_dropping.TryGetValue(entity, out line))
+                    {
+                        var target = (line - HiddenLines) * SymbolHeight;
+                        if (position.Y >= target)
+                        {
+                            entity.Set(_positionIndex, new Vector2D(position.X, target));
+                            entity.Set(_velocityIndex, Vector2D.Zero);
+                            landed.Add(entity);
+                        }
+                        continue;
+                    }
+                    var velocity = entity.Get(_velocityIndex);
+                    var relocated = entity.Get(_relocatedIndex);
+                    if (velocity != null && ((Vector2D)velocity).Y > 0 && position.Y >= bottom && relocated != null && (int)relocated == 0)
+                    {
+                        entity.Set(_velocityIndex, Vector2D.Zero);
+                        entity.Set(_relocatedIndex, 1);
+                        _fallen.Add(entity);
+                    }
+                }
+
+                foreach (var entity in landed)
+                {
+                    var reel = entity.Get<int>(_reelIndex);
+                    var line = _dropping[entity];
+                    _dropping.Remove(entity);
+                    _owner.OnEntityLanded(entity, reel, line, IsReelStopped(reel));
+                }
+            }
+
+            private bool IsReelStopped(int reel)
+            {
+                foreach (var entity in _icons.Array)
+                {
+                    if (entity.Get<int>(_reelIndex) != reel)
+                    {
+                        continue;
+                    }
+                    var velocity = entity.Get(_velocityIndex);
+                    var relocated = entity.Get(_relocatedIndex);
+                    if (_dropping.ContainsKey(entity) || _parked.Contains(entity) || (velocity != null && !Vector2D.Zero.Equals((Vector2D)velocity))
+                        || (relocated != null && (int)relocated != 0))
+                    {
+                        return false;
+                    }
+                }
+                return true;
+            }
         }
 	}
 }

@@ -17,6 +17,16 @@ namespace Evtero.Graphics
 		/// </summary>
 		public bool Draw(Vector2D position, Vector2D origin, float angle, Vector2D scale, Color color, Size size, SpriteBatchManager batch)
 		{
+			Matrix2D transform = Matrix2D.CreateRotation(angle);
+			Matrix2D.Scale(ref transform, scale.X, scale.Y);
+			return Draw(position, origin, transform, color, size, batch);
+		}
+
+		/// <summary>
+		/// Drawn with the transform (rotation, skew and scale) given.
+		/// </summary>
+		public bool Draw(Vector2D position, Vector2D origin, Matrix2D transform, Color color, Size size, SpriteBatchManager batch)
+		{
 			if (SpriteFrameSheet == null || Frame < 0 || Frame >= SpriteFrameSheet.frameCount)
 			{
 				return false;
@@ -28,8 +38,6 @@ namespace Evtero.Graphics
 			float sy = frame.Dimension.Height != 0 ? dimension.Height * frame.inverseHeight : 0f;
 			RectangleF destination = new RectangleF(frame.offset.X * sx, frame.offset.Y * sy,
 				frame.sourceRectangle.Width * sx, frame.sourceRectangle.Height * sy);
-			Matrix2D transform = Matrix2D.CreateRotation(angle);
-			Matrix2D.Scale(ref transform, scale.X, scale.Y);
 			destination.X += position.X;
 			destination.Y += position.Y;
 			batch.Draw(SpriteFrameSheet.texture, destination, frame.sourceRectangle, origin, transform, color);

@@ -779,6 +779,14 @@ namespace Evtero.Scene
         /// <summary>
         /// The action of that name of this object; null when there is none.
         /// </summary>
+        /// <summary>
+        /// The action of the default (empty) name.
+        /// </summary>
+        public AbstractIntervalAction GetAction()
+        {
+            return GetAction("");
+        }
+
         public AbstractIntervalAction GetAction(FastString name)
         {
             AbstractIntervalAction action;

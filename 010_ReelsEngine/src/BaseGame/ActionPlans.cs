@@ -141,6 +141,35 @@ namespace ReelsEngine.BaseGame
             }
 
             /// <summary>
+            /// A re-spin starts as a spin does, once the anticipations left by the spin that gave
+            /// it are stopped.
+            /// </summary>
+            public static AbstractIntervalAction ReSpinStart(ReelEngine engine, int startDelay, Vector2D velocity, int accelerationDuration, IAnticipationConfig config, IList<IReelAnimationActivator> anticipatorActivators)
+            {
+                return new SequenceAction(
+                    new FuncAction(() => StopAnticipations(anticipatorActivators)),
+                    SpinStart(engine, startDelay, velocity, accelerationDuration));
+            }
+
+            /// <summary>
+            /// A re-spin stops as a regular spin does, and the anticipations it played end with it.
+            /// </summary>
+            public static AbstractIntervalAction ReSpinStop(ReelEngine engine, int stopDelay, List<List<int>> viewReels, IReelSoundModel sounds, IList<IReelAnimationActivator> anticipatorActivators)
+            {
+                return new SequenceAction(
+                    RegularSpinStop(engine, stopDelay, viewReels, sounds),
+                    new FuncAction(() => StopAnticipations(anticipatorActivators)));
+            }
+
+            private static void StopAnticipations(IList<IReelAnimationActivator> anticipatorActivators)
+            {
+                foreach (var activator in anticipatorActivators)
+                {
+                    activator.Stop();
+                }
+            }
+
+            /// <summary>
             /// Runs the action for each reel in turn, delay apart.
             /// </summary>
             public static AbstractIntervalAction ReelAction(int reelsCount, int delay, Action<int> action)

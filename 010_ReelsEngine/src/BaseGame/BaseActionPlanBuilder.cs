@@ -203,9 +203,23 @@ namespace ReelsEngine.BaseGame
                 }
             }
             data.Add(special);
-            return new ParallelAction(
+            var startWilds = new List<AbstractIntervalAction>();
+            var stopWilds = new List<AbstractIntervalAction>();
+            BuildWildAnimations(viewReels, winLines, data, startWilds, stopWilds, special);
+            return new SequenceAction(MakeScatterSequenceActions(viewReels, config, sounds, startWilds, stopWilds, data));
+        }
+
+        /// <summary>
+        /// The wilds start, the lines and their sounds play together, the wilds stop.
+        /// </summary>
+        protected virtual List<AbstractIntervalAction> MakeScatterSequenceActions(List<List<int>> viewReels, ISpinConfig config, IReelSoundModel sounds, List<AbstractIntervalAction> startWilds, List<AbstractIntervalAction> stopWilds, AnimationLinesData data)
+        {
+            var actions = new List<AbstractIntervalAction>(startWilds);
+            actions.Add(new ParallelAction(
                 ActionPlans.Line.StartLineAnimations(engine, lineRenderer, data, animationName, config.BlinkDuration, config.BlinkIterations, WildIcons, WildEnumerator, viewReels, wildActivator),
-                ActionPlans.Sounds.StartLineSound(engine, data, animationName, config.BlinkDuration, config.BlinkIterations, sounds, WildIcons, WildEnumerator, viewReels, wildActivator));
+                ActionPlans.Sounds.StartLineSound(engine, data, animationName, config.BlinkDuration, config.BlinkIterations, sounds, WildIcons, WildEnumerator, viewReels, wildActivator)));
+            actions.AddRange(stopWilds);
+            return actions;
         }
 
         private AnimationLinesData MakeLinesData(List<Line> winLines, List<List<int>> viewReels)

@@ -22,6 +22,17 @@ namespace Slots.Common.Utils
         }
 
         /// <summary>
+        /// A straight move to where another object stands.
+        /// </summary>
+        public static Task MoveAsync(this SceneObject sceneObject, SceneObject target, float duration)
+        {
+            var move = new MoveToObject(sceneObject, target);
+            move.WithInterpolateFunction(Vector2D.LinearInterpolation);
+            move.Duration = duration;
+            return RunAsync(sceneObject, move);
+        }
+
+        /// <summary>
         /// A move along the quadratic Bezier curve from start to end with the control point.
         /// </summary>
         public static Task QuadraticBezierMoveAsync(this SceneObject sceneObject, float duration, Vector2D start, Vector2D control, Vector2D end)

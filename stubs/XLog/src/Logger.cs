@@ -64,6 +64,11 @@ namespace XLog
             Log(LogLevel.Warn, category, message, ex);
         }
 
+        public void WarnFormat(string format, params object[] args)
+        {
+            Log(LogLevel.Warn, 0, string.Format(format, args), null);
+        }
+
         public void Error(string message, Exception ex = null)
         {
             Log(LogLevel.Error, 0, message, ex);

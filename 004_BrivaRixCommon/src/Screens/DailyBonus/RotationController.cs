@@ -12,7 +12,7 @@ namespace BrivaRix.Common.Screens.DailyBonus
     /// Spins the wheel object, deflects the lug when a sector boundary passes it, and stops on a
     /// requested sector with an eased slow-down.
     /// </summary>
-    public class RotationController
+    public class RotationController : IDisposable
     {
         private readonly IRotateable _sectorsObject;
         private readonly IRotateable _lugObject;
@@ -35,13 +35,26 @@ namespace BrivaRix.Common.Screens.DailyBonus
         /// <summary>
         /// With 15 sectors each sector spans 24 degrees and half a sector 12 degrees.
         /// </summary>
-        private const float SectorAngle = 360f / SectorsCount;
-        private const float HalfSectorAngle = SectorAngle / 2f;
+        private readonly float SectorAngle = 360f / SectorsCount;
+        private readonly float HalfSectorAngle = 360f / SectorsCount / 2f;
+
+        /// <summary>
+        /// Wheel angle (mod 360) at which sector 0 stands under the lug; sector i stands there at
+        /// this angle minus i sectors.
+        /// </summary>
+        private readonly float _lugOffsetAngle = 360;
+        private readonly IFramePulse _pulser;
+        private Animator _animator;
 
         /// <summary>
         /// Initialised to an empty handler so it can be raised without a null check.
         /// </summary>
         public event Action CollidedWithLug = () => { };
+
+        /// <summary>
+        /// Raised when the slow-down starts, with its duration in ms.
+        /// </summary>
+        public event Action<float> Stopping = t => { };
 
         private float _currentSpeed;
         private GameTime _currentGameTime;
@@ -57,13 +70,45 @@ namespace BrivaRix.Common.Screens.DailyBonus
         }
 
         /// <summary>
+        /// A wheel of sectorsCount sectors whose lug (may be null) stands at lugOffsetAngle, driven
+        /// by the frames of game; it has no blinking sector.
+        /// </summary>
+        public RotationController(IRotateable sectorsObject, IRotateable lugObject, int sectorsCount, float lugOffsetAngle, IFramePulse game)
+        {
+            _sectorsObject = sectorsObject;
+            _lugObject = lugObject;
+            SectorAngle = 360f / sectorsCount;
+            HalfSectorAngle = SectorAngle / 2f;
+            _lugOffsetAngle = lugOffsetAngle;
+            _pulser = game;
+        }
+
+        /// <summary>
+        /// Puts the wheel at rest on sectorToStop at once (a restored wheel that already stopped).
+        /// </summary>
+        public void SetStoppedSector(int sectorToStop)
+        {
+            _sectorsObject.Angle = (_lugOffsetAngle - SectorAngle * sectorToStop) % 360;
+            if (_blinkingSectorObject != null)
+            {
+                _blinkingSectorObject.Angle = 360 - _sectorsObject.Angle;
+            }
+        }
+
+        private Animator CreateAnimator()
+        {
+            _animator = _pulser != null ? new Animator(_pulser) : new Animator();
+            return _animator;
+        }
+
+        /// <summary>
         /// Fire-and-forget: speeds up from 0 to MaxVelocity over AccelerationDuration, then spins
         /// at constant speed until StopAsync cancels the token.
         /// </summary>
         public async void Start()
         {
             _cancellationTokenSource = new CancellationTokenSource();
-            using (var animator = new Animator()) {
+            using (var animator = CreateAnimator()) {
                 // The lambda stores each interpolated speed in _currentSpeed before adding it, so
                 // Update sees the live speed during the speed-up.
                 _acceleratingTask = animator.CustomInterpolationAsync(AccelerationDuration, 0, MaxVelocity, v => _sectorsObject.Angle += _currentSpeed = v, MathHelper.LinearInterpolation, Tweeners.Quad.EaseInOnUnitInterval);
@@ -71,7 +116,7 @@ namespace BrivaRix.Common.Screens.DailyBonus
                 await _acceleratingTask;
             }
 
-            using (var animator = new Animator()) { 
+            using (var animator = CreateAnimator()) { 
                 _currentSpeed = MaxVelocity;
                 await animator.InfiniteDiscreteAnimation(MaxVelocity, v => _sectorsObject.Angle += v, _cancellationTokenSource.Token);                
             }
@@ -94,7 +139,7 @@ namespace BrivaRix.Common.Screens.DailyBonus
                 // We don't know where we are accelerating, therefore, let there be an angular difference between 
                 // our angle and the sector rotated to the lug
                 // distance = MinBreakingTurnoverCount full turns + difference
-                var angle = 360 - SectorAngle * sectorToStop + 360 * MinBreakingTurnoverCount - _sectorsObject.Angle;
+                var angle = _lugOffsetAngle - SectorAngle * sectorToStop + 360 * MinBreakingTurnoverCount - _sectorsObject.Angle;
 
                 // So, d — our angle need to turn, 
                 //     v0 — our current speed,
@@ -112,8 +157,9 @@ namespace BrivaRix.Common.Screens.DailyBonus
                 var divider = (float)System.Math.Sqrt(2) / 1.88562f;
                 // The result is the duration passed to the ease-out animation.
                 var deceleratingDuration = t * divider;
+                Stopping(deceleratingDuration);
 
-                using (var animator = new Animator()) {
+                using (var animator = CreateAnimator()) {
                     float previousAngle = 0;
                     // Interpolates to the absolute end angle of the current angle plus the full
                     // distance, so the wheel lands with the chosen sector at the lug.
@@ -131,7 +177,10 @@ namespace BrivaRix.Common.Screens.DailyBonus
                 _currentSpeed = 0;
                 // Negating the wheel angle turns the highlight back to the sector now under the
                 // lug.
-                _blinkingSectorObject.Angle = 360 - _sectorsObject.Angle;
+                if (_blinkingSectorObject != null)
+                {
+                    _blinkingSectorObject.Angle = 360 - _sectorsObject.Angle;
+                }
             }
             catch (NullReferenceException) {
                 // The message lists which references were null, so the reported failure shows the
@@ -170,7 +219,7 @@ namespace BrivaRix.Common.Screens.DailyBonus
         public void Update(GameTime time)
         {
             _currentGameTime = time;
-            if (_currentSpeed > 0) {
+            if (_currentSpeed > 0 && _lugObject != null) {
                 // A hit is registered when the angle passed a sector boundary, at half-sector
                 // offsets, within the last step's movement. Example: at angle 37 with speed 6, (37
                 // - 12) % 24 = 1 <= 6, so it collides.
@@ -185,6 +234,30 @@ namespace BrivaRix.Common.Screens.DailyBonus
                         _lugObject.Angle += LugResistence * (float)time.ElapsedTime.TotalMilliseconds;
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// Update for a frame pulse of elapsedTime ms.
+        /// </summary>
+        public void Update(float elapsedTime)
+        {
+            Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(elapsedTime)));
+        }
+
+        /// <summary>
+        /// Ends the spinning and any slow-down under way.
+        /// </summary>
+        public void Dispose()
+        {
+            _currentSpeed = 0;
+            if (_cancellationTokenSource != null)
+            {
+                _cancellationTokenSource.Cancel();
+            }
+            if (_animator != null)
+            {
+                _animator.Dispose();
             }
         }
     }

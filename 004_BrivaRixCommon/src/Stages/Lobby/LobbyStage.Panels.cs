@@ -222,6 +222,7 @@ namespace BrivaRix.Common.Stages.Lobby
                 _bottomPanel.OpenFriendsClick += lobbyStage.OpenFriendsClick;
                 _bottomPanel.PlaySuperBonusClick += lobbyStage.PlaySuperBonusClick;
                 _bottomPanel.SnConnectClick += OnSnConnectClick;
+                lobbyStage._giftManager.Updated += UpdateGiftCounter;
                 IsPanelVisible = true;
                 UpdateGiftCounter();
             }
@@ -256,6 +257,7 @@ namespace BrivaRix.Common.Stages.Lobby
                 _bottomPanel.OpenFriendsClick -= _lobbyStage.OpenFriendsClick;
                 _bottomPanel.PlaySuperBonusClick -= _lobbyStage.PlaySuperBonusClick;
                 _bottomPanel.SnConnectClick -= OnSnConnectClick;
+                _lobbyStage._giftManager.Updated -= UpdateGiftCounter;
                 IsPanelVisible = false;
                 _bottomPanel.Deinitialize();
                 _lobbyStage = null;
@@ -267,8 +269,8 @@ namespace BrivaRix.Common.Stages.Lobby
             }
 
             /// <summary>
-            /// The indicator counts the gifts waiting on the server; a failed request leaves it as
-            /// it is.
+            /// The indicator counts the gifts waiting on the server, again whenever the gift manager
+            /// reloads them; a failed request leaves it as it is.
             /// </summary>
             public async void UpdateGiftCounter()
             {

@@ -299,7 +299,8 @@ namespace BrivaRix.Common.Stages.Lobby
         #region Start-up popups
 
         /// <summary>
-        /// Shows the daily bonus wheel when the next daily bonus is due.
+        /// Shows the daily bonus wheel when the next daily bonus is due, and shares the win when
+        /// the player asked for it.
         /// </summary>
         public async Task ProcessDailyBonus()
         {
@@ -310,8 +311,13 @@ namespace BrivaRix.Common.Stages.Lobby
                 return;
             }
 
-            await ShowSubStage<DailyBonusStageParams, DailyBonusSubStageResult>(StageFactory.DailyBonusSubStage(),
+            var result = await ShowSubStage<DailyBonusStageParams, DailyBonusSubStageResult>(StageFactory.DailyBonusSubStage(),
                 new DailyBonusStageParams(dailyBonus, userInfo));
+            if (result != null && result.Success && result.ShareInSocialNetwork
+                && await TryShare(new DailyBonusSharing(result.BonusAmount)) == BonusSharingResult.ReloginedToSocialNetwork)
+            {
+                return;
+            }
             _lobbyBonusController.ReloadBonus();
         }
 
@@ -508,7 +514,12 @@ namespace BrivaRix.Common.Stages.Lobby
 
         private async Task PlaySuperBonus()
         {
-            await _superBonus.TryCollect<SuperBonusSubStageResult>(this, CancellationToken);
+            var result = await _superBonus.TryCollect<SuperBonusSubStageResult>(this, CancellationToken);
+            if (result != null && result.Success && result.ShareInSocialNetwork
+                && await TryShare(new SuperBonusSharing(result.BonusAmount)) == BonusSharingResult.ReloginedToSocialNetwork)
+            {
+                return;
+            }
             _lobbyBonusController.ReloadBonus();
         }
 

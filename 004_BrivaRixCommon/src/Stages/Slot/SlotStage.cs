@@ -967,17 +967,48 @@ namespace BrivaRix.Common.Stages.Slot
         }
 
         /// <summary>
-        /// Shows the event's scene over the slot until its sender completes the completion source
-        /// (or the stage ends); back presses are taken while it is open.
+        /// Showing normal mode always ends the stage, even if the work is cancelled. The message's
+        /// completion source is always set to cancelled rather than to a result.
         /// </summary>
         public async void Handle(ShowNormalEvent message)
         {
             try
             {
-                await Screen.ShowNormal(new SceneObjectHolder(message.Scene),
-                    message.TaskCompletionSource.Task.WithCancellation(CancellationToken), null, message.Fade);
+                _currentSlot.ShowNormalMode();
+                var startParams = message.StartParams;
+
+                // Если удалось проверить то что мы расходимся с сервером по уровню 
+                // (например сервер более высокий уровень возвращает), 
+                // то заменяем фактический уровень на уровень сервера 
+                var realUser = GameSession.UserLevel;
+                var oldLevel = GameSession.CurrentLevel;
+
+                if (realUser != null)
+                {
+                    GameSession.SyncUserLevel(realUser.level, GameSession.ExperienceController.CurrentExperience);
+                    Log.WarnFormat("Synchronized user level with local level from command string: {0}. Previous level {1}", realUser.level, oldLevel);
+                }
+
+                //grab reward
+                if (startParams != null)
+                {
+                    var parameters = new SlotEndRoundParams
+                    {
+                        bet = startParams.Bet,
+                        isFreespinRound = startParams.isFreespinRound,
+                        rewardAmount = startParams.winAmount,
+                        roundId = startParams.roundId,
+                        totalWinAmount = startParams.winAmount
+                    };
+                    _currentSlot.OnReceiveShowNormalData(parameters);
+                }
             }
             catch (OperationCanceledException) { }
+            finally
+            {
+                message.TaskCompletionSource.SetCanceled();
+                FinishStage();
+            }
         }
 
         private async void OnFreeXpBigWinReceived(ReelsEngine.Awaiter awaiter)

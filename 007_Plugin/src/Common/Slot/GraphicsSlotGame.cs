@@ -764,6 +764,22 @@ namespace Plugin.Common.Slot
             PointsChanged.SafeInvoke(win);
         }
 
+        /// <summary>
+        /// The footer leaves free-spin (gift) mode.
+        /// </summary>
+        public void ShowNormalMode()
+        {
+            _footerComponent.SetFreeSpinsMode(false);
+        }
+
+        /// <summary>
+        /// The round's reward is credited as a win from the stage.
+        /// </summary>
+        public void OnReceiveShowNormalData(SlotEndRoundParams parameters)
+        {
+            OnUpdateBalanceFromStage(parameters.rewardAmount);
+        }
+
         public void SetFreeSpinsFromBonus(int countFreeSpins)
         {
             ReelsGame.SetCountFreeSpins(countFreeSpins);

@@ -17,7 +17,6 @@ namespace Slots.Flash
 	{
 		protected readonly SceneObject m_scene;
 		protected readonly bool m_isV2scene;
-		protected readonly SceneObject m_container;
 		private readonly PopupConfig m_config;
 		private string m_nameSound = String.Empty;
 
@@ -27,11 +26,14 @@ namespace Slots.Flash
 		/// </summary>
 		public event Action<CloseReason> Close;
 
+		/// <summary>
+		/// The scene is loaded through the given content manager. The container is the owner's
+		/// popups container; the owner adds Scene to its scene itself.
+		/// </summary>
 		public Popup(SlotsGame game, IContentManager commonContentManager, PopupConfig config, SceneObject container) :
 			base(game)
 		{
 			m_config = config;
-			m_container = container;
 			m_isV2scene = config.IsV2Scene;
 			m_scene = BuildScene(game, commonContentManager, config);
 			if (m_scene != null)

@@ -36,10 +36,5 @@ namespace Slots.Common.Authentication.SocialNetwork
             var space = Name.IndexOf(' ');
             return space > 0 ? Name.Substring(0, space) : Name;
         }
-
-        public override string ToString()
-        {
-            return $"SocialNetworkFriend(Id: {Id}, Name: {Name})";
-        }
     }
 }

@@ -119,5 +119,18 @@ namespace Slots.Common.Plugin.Model
         {
             return GetAdditionalValue<List<T>>(key, null);
         }
+
+        /// <summary>
+        /// Run on a restored state before its icons, values and additional values are read: a
+        /// state saved with no additional values gets an empty set, since the callers look keys up
+        /// in it directly.
+        /// </summary>
+        public void GameRestoreHack()
+        {
+            if (additionalValues == null)
+            {
+                additionalValues = new Dictionary<string, object>();
+            }
+        }
     }
 }

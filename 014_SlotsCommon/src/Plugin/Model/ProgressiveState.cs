@@ -4,6 +4,7 @@ namespace Slots.Common.Plugin.Model
 {
     public class ProgressiveState
     {
+        public int id { get; set; }
         public List<ProgressiveCheckpoint> checkpoints { get; set; }
         public int currentProgress { get; set; }
         public int progressiveSize { get; set; }

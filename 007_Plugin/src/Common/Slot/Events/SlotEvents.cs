@@ -62,6 +62,10 @@ namespace Plugin.Common.Slot.Events
             /// Not set by the constructor, so it stays null unless assigned afterwards.
             /// </summary>
             public SharingMessage SharingMessage;            
+            /// <summary>
+            /// The bonus that ends here, if any; the stage hands its round's win on to the slot.
+            /// </summary>
+            public StartParams StartParams;
 
             /// <summary>
             /// Defaults give a 0.35 fade and a show that starts from the center.

@@ -25,6 +25,14 @@ namespace Plugin.Common.Slot.Slot
         public Action<SceneObject> OnAnimDone;
         public Action<SceneObject> OnAnimStart;
 
+        /// <summary>
+        /// Icon ids the features look for on the reels.
+        /// </summary>
+        public enum Symbols
+        {
+            Bonus = 1
+        }
+
         public SlotFeatureHolder(string holderSceneName, SceneObject scene, IContentManager cm, SceneBuilder sceneBuilder)
         {
             _holderSceneName = holderSceneName;

@@ -65,7 +65,7 @@ namespace SMEditor.App.AutoGenerate
     /// <param name="parameters">Параметры выполняемого действия.</param>
     /// <param name="dynamicActions">Словарь динамических действий.</param>
     /// <param name="element">Элемент, вызвавший выполнение (опционально).</param>
-    public void Execute(SceneObject scene, string methodName, object[] parameters, Dictionary<string, AbstractAction> dynamicActions, object element)
+    public void Execute(SceneObject scene, string methodName, object[] parameters, Dictionary<string, AbstractAction> dynamicActions = null, object element = null)
     {
       // Executers from a previous run are disposed first so their Done handlers detach. A new call
       // replaces a run still in progress and never raises its end event.

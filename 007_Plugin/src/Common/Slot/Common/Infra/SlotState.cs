@@ -14,5 +14,9 @@ namespace Plugin.Common.Slot.Common.Infra
 		Regular = 1 << 0,
         RegularFreespins = 1 << 1,
         GiftFreespins = 1 << 2,
+        /// <summary>
+        /// A double-or-nothing round after a win; the free-spin bits are not set during it.
+        /// </summary>
+        Gamble = 1 << 3,
 	}
 }

@@ -47,8 +47,8 @@ namespace Plugin.Common.Slot.Factory.Components
 
         public override GameFeatureManager BuildFeatureManager(int gameSubTypeId, StartGameResponse startGame, Slots.Common.GameSession gameSession)
         {
-            // The manager is built with one line and then raised to its maximum line count.
-            BetManager manager = new BetManager(gameSubTypeId, startGame, gameSession, EventAggregator, linesCount: 1);
+            // The manager is built with a line step of one and then raised to its maximum line count.
+            BetManager manager = new BetManager(gameSubTypeId, startGame, gameSession, EventAggregator, 1);
             manager.SetLinesCount(manager.MaxLinesCount);
             // Static-lines mode is set after the line count, so every spin plays MaxLinesCount
             // lines.
@@ -63,7 +63,7 @@ namespace Plugin.Common.Slot.Factory.Components
 
         protected override void BuildActionPlanBuilderComponent()
         {
-            _components.Add(new Slot84FreeFallActionPlanBuilderComponent(MAX_RANDOM_VOICES_INDEX, useCutIconsLogic: false));
+            _components.Add(new Slot84FreeFallActionPlanBuilderComponent(MAX_RANDOM_VOICES_INDEX, false));
         }
 
         /// <summary>

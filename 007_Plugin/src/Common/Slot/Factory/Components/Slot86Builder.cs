@@ -99,7 +99,7 @@ namespace Plugin.Common.Slot.Factory.Components
             _components.Add(new Slot86WildActivatorComponent(
                 this.GetSlotParameters().SlotColumns,
                 this.GetSlotParameters().WildIcons,
-                freeSpinsMultiplier: 1,
+                1,
                 new List<int>() { 1, 2, 3 },
                 setFullReelCallBack
             ));
@@ -107,8 +107,8 @@ namespace Plugin.Common.Slot.Factory.Components
 
         public override GameFeatureManager BuildFeatureManager(int gameSubTypeId, StartGameResponse startGame, Slots.Common.GameSession gameSession)
         {
-            // Ten lines are passed to the bet manager, and no static mode is set here.
-            BetManager manager = new BetManager(gameSubTypeId, startGame, gameSession, EventAggregator, linesCount: 10);
+            // A line step of ten is passed to the bet manager, and no static mode is set here.
+            BetManager manager = new BetManager(gameSubTypeId, startGame, gameSession, EventAggregator, 10);
             return manager;
         }
 

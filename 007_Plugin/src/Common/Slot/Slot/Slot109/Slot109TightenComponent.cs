@@ -689,7 +689,7 @@ namespace Plugin.Common.Slot.Slot.Slot109
 		private void StartStikyProcess(MovingData data)
 		{
 			bool canCreateSticky;
-			if (MachineEnvironment.SlotState.State == SpinState.Gamble)
+			if (MachineEnvironment.SlotState.State == Plugin.Common.Slot.Common.Infra.SlotState.Gamble)
 			{
 				canCreateSticky = IsFreeSpinsState() && !data.IsSticky;
 			}
@@ -731,7 +731,7 @@ namespace Plugin.Common.Slot.Slot.Slot109
 
 			bool allFreeSpins;
 
-			if (MachineEnvironment.SlotState.State == SpinState.Gamble)
+			if (MachineEnvironment.SlotState.State == Plugin.Common.Slot.Common.Infra.SlotState.Gamble)
 			{
 				allFreeSpins = IsFreeSpinsState();
 			}

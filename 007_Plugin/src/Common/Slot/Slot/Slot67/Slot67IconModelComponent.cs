@@ -20,7 +20,7 @@ namespace Plugin.Common.Slot.Slot.Slot67
                 _slotParams.ResourceConvention.StaticIconNamePattern,
                 _slotParams.ResourceConvention.AnimIconNamePattern);
             return new Slot67IconModel(_icons, _scene, convention, _slotParams.SuperSymbols,
-                _slotParams.SlotRows, new List<int>{0}, _sceneBuilder, new[] { _slotParams.ResourceConvention.AnimationName });
+                _slotParams.SlotRows, new List<int>{0}, _sceneBuilder, new Evtero.FastString[] { _slotParams.ResourceConvention.AnimationName });
         }
     }
 }

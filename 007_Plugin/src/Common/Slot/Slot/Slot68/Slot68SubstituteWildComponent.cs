@@ -70,7 +70,7 @@ namespace Plugin.Common.Slot.Slot.Slot68
 
         const int FLY_DURATION = 500;     
 
-        public override void ProcessEnvironment(Plugin.Slots.Plugin.Common.ReelEngine.MachineEnvironment environment)
+        public override void ProcessEnvironment(MachineEnvironment environment)
         {
             base.ProcessEnvironment(environment);
 

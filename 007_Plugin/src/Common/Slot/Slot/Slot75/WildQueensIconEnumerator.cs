@@ -44,6 +44,11 @@ namespace Plugin.Common.Slot.Slot.Slot75
 			return GetCorrectedTape(reel, index, _enumerator.GetNext);
 		}
 
+		public int GetInitial(int reel, uint index)
+		{
+			return GetCorrectedTape(reel, index, _enumerator.GetInitial);
+		}
+
 		#endregion Other public methods
 
 		#region Other private methods

@@ -21,7 +21,7 @@ namespace Plugin.Common.Slot.Slot.Slot81
 		{
 			var dragonUtils = DragonChaseUtils.Create();
 			dragonUtils.CheckForWilds(_responseWrapper.SpinResult);
-			if (dragonUtils.DragonMode == DragonsMode.None && !dragonUtils.IsStartFreeDragon)
+			if (dragonUtils.DragonMode == DragonsFreeSpinsMode.None && !dragonUtils.IsStartFreeDragon)
 			{
 				MachineEnvironment.EventAggregator.SendMessageAsync<Decelerate>();
 			}

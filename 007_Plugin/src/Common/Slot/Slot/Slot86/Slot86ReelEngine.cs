@@ -50,7 +50,7 @@ namespace Plugin.Common.Slot.Slot.Slot86
 					uint enumerationIndex = (uint)(InternalConfig.LineCount - lineIndex - 1);
 					// Indices inside the configured line count take the initial symbol and the
 					// rest take the next one from the enumerator.
-					int drawImageIndex = (((ulong)enumerationIndex) < config.LineCount) ?
+					int drawImageIndex = (enumerationIndex < config.LineCount) ?
 						iconEnumerator.GetInitial(stringIndex, enumerationIndex) :
 						iconEnumerator.GetNext(stringIndex, enumerationIndex);
 

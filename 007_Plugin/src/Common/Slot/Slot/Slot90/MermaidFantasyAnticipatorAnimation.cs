@@ -47,7 +47,7 @@ namespace Plugin.Common.Slot.Slot.Slot90
                 // Records the position of this reel's stop delay so it can be replaced with the
                 // longer anticipation delay.
                 var lastAct = actions.Count;
-                actions.Add(ReelsEngine.BaseGame.ActionPlans.ActionPlans.Delay(spinConfig.SpinStopDelay));
+                actions.Add(ReelsEngine.BaseGame.ActionPlans.Delay(spinConfig.SpinStopDelay));
                 actions.Add(MermaidFantasyUtils.GetReelWildsDelay(closureReel));
                 actions.Add(new FuncAction(() => engine.Stop(closureReel, viewReels[closureReel]), true));
                 // The acceleration step is inserted here so that it runs right after this reel's
@@ -65,7 +65,7 @@ namespace Plugin.Common.Slot.Slot.Slot90
                         if (winIcons[closureAnticipator] >=
                             config.MinIconsForWin[0] - 1)
                         {
-                            actions[lastAct] =ReelsEngine.BaseGame.ActionPlans.ActionPlans.Delay(config.ContinueDurationAnticipating);
+                            actions[lastAct] =ReelsEngine.BaseGame.ActionPlans.Delay(config.ContinueDurationAnticipating);
                         }
                         if (viewReels[i].Contains(config.AnticipationIcons[j]))
                         {

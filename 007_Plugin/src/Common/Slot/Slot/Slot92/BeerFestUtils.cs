@@ -2,13 +2,13 @@ using ReelsEngine.BaseGame.ReelNetAPI;
 
 namespace Plugin.Common.Slot.Slot.Slot92
 {
-    class BeerFestUtils
+    static class BeerFestUtils
     {
         /// <summary>
         /// A response with no free spins is None, whatever its mode id. Unknown ids also map to
         /// None.
         /// </summary>
-        public static BeerFestFreeSpinsType GetFreeSpinsType(SpinResponse response)
+        public static BeerFestFreeSpinsType GetFreeSpinsType(this SpinResponse response)
         {
             if (response.TotalFreeSpins == 0)
             {

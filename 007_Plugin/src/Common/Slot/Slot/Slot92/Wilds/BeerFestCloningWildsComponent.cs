@@ -5,6 +5,7 @@ using Plugin.Common.Slot.Slot.Slot92;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using BrivaRix.Common.Utils;
 using Evtero.Entities;
+using Evtero.Scene;
 using Plugin.Common.Slot.Components;
 using Plugin.Common.Slot.LongIcons;
 using Slots.Common.Utils;

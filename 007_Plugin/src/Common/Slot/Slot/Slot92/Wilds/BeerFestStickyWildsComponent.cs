@@ -119,7 +119,7 @@ namespace Plugin.Common.Slot.Slot.Slot92.Wilds
                     return;
                 }
 
-                int drawId = entity.Get(_drawIdx);
+                int drawId = entity.Get<int>(_drawIdx);
 
                 // A stopped entity carrying the wild long-icon index plus one belongs to the cell
                 // below the head of the long icon, so the head is looked up one row above.
@@ -132,7 +132,7 @@ namespace Plugin.Common.Slot.Slot.Slot92.Wilds
                         return;
                     }
 
-                    drawId = entity.Get(_drawIdx);
+                    drawId = entity.Get<int>(_drawIdx);
                 }
 
                 // Only the head of a wild long icon is queued for the transformation animation;
