@@ -50,6 +50,7 @@ using Slots.Common.Navigation;
 using Slots.Common.API.Model.Jackpot;
 using Slots.Common.Authentication;
 using Slots.Common.Authentication.Flow;
+using Slots.Common.Authentication.SocialNetwork;
 using Slots.Common.Cache;
 using Slots.Common.Events.Jackpot;
 using Slots.Common.Lobby;
@@ -279,6 +280,9 @@ namespace BrivaRix.Common.Bootstrapper
                 })
                 .Named<Func<HttpClient>>("WithDebugTraceHandler");
             SocialNetworkModule.Register(builder);
+            // No social network SDK is wired into this client: the sign-in stand-in, nobody signed
+            // in. Registered last, so it is the ISocialService the module's registration resolves.
+            builder.RegisterType<NoSocialNetworkService>().As<ISocialService>().SingleInstance();
         }
     }
 }

@@ -31,12 +31,13 @@ namespace Slots.Common.Lobby
         }
 
         /// <summary>
-        /// Also keeps the user info in the session.
+        /// Also keeps the user info, level and coins in the session.
         /// </summary>
         public async Task<GetUserInfoResponse> GetUserInfoAsync()
         {
             var response = await _requestManager.MakeRequest<GetUserInfoResponse>(RpcAddresses.GetUserInfo, new ApiRequest.Base());
             _gameSession.UserInfo = response.userInfo;
+            _gameSession.UpdateData(response.userLevel, response.userStatus);
             return response;
         }
 

@@ -42,6 +42,8 @@ namespace AndroidHost
             Environment.SetEnvironmentVariable("HOME", files);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(files, ".config"));
             Directory.CreateDirectory(Path.Combine(files, ".config"));
+            // .NET reads the personal folder (Android's files/) as the XDG documents folder.
+            File.WriteAllText(Path.Combine(files, ".config", "user-dirs.dirs"), "XDG_DOCUMENTS_DIR=\"" + files + "\"\n");
         }
 
         public Application Application { get; private set; }
