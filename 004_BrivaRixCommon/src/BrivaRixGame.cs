@@ -53,7 +53,7 @@ namespace BrivaRix.Common
                 initialized();
             }
 
-            Log.Info("Game initialized, loading the first stage");
+            Log.Info("Game initialized, entering the pre-lobby stage");
             stageManager.ReloadGame();
         }
 

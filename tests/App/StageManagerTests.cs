@@ -180,7 +180,7 @@ namespace AppTests
     internal class ScriptedLobby : LobbyStage, IScripted
     {
         public ScriptedLobby() : base(null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null,
-            null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null)
+            null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null)
         {
         }
 

@@ -110,6 +110,7 @@ namespace BrivaRix.Common.Bootstrapper
         {
             Log.Info(string.Format("Building the container for {0} ({1})", GetPlatformName(), GetPlatformType()));
             EventAggregator = new EventAggregator(game.Platform.GameThreadEnvironment);
+            UserStausEventModel.Aggregator = EventAggregator;
 
             var builder = new ContainerBuilder();
             RegisterServices(builder, game);

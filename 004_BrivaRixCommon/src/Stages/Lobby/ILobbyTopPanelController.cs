@@ -18,5 +18,6 @@ namespace BrivaRix.Common.Stages.Lobby
         void Unload();
 		void AttachView(LobbyStage lobbyStage);
 		void ShowBackButton();
+		void InitJackpotPanel(int gameSubTypeId);
 	}
 }

@@ -17,9 +17,11 @@ using BrivaRix.Common.Stages.BuyMachine;
 using BrivaRix.Common.Stages.Lobby.DailyBonus;
 using BrivaRix.Common.Stages.Lobby.Gift;
 using BrivaRix.Common.Stages.Lobby.SuperBonus;
+using BrivaRix.Common.Stages.MysteryGift;
 using BrivaRix.Common.Stages.Plugin;
 using Evtero;
 using Slots.Common;
+using Slots.Common.Analytics.EventStreaming;
 using Slots.Common.Authentication.Flow;
 using Slots.Common.Cache;
 using Slots.Common.DeviceInfo;
@@ -38,7 +40,7 @@ namespace BrivaRix.Common.Stages.Lobby
     /// one by one through BlockingActionQueue; a tap on an icon completes the stage with a start
     /// slot or start plugin result.
     /// </summary>
-    public partial class LobbyStage : GameStageBase<LobbyStageParams>, ILobbyStage
+    public partial class LobbyStage : GameStageBase<LobbyStageParams>, ILobbyStage, IListener<CollectMGAPEvent>
     {
         private readonly IComponentManager _componentManager;
         private readonly NavigationStackService _navigationStackService;
@@ -65,6 +67,10 @@ namespace BrivaRix.Common.Stages.Lobby
         private readonly IEventAggregator _eventAggregator;
         private InApp.MarketingArea _marketingArea;
         private readonly InApp.InAppMessageHandler _inAppMessageHandler;
+        private readonly Payment.IPaymentFacade _paymentFacade;
+        private readonly PersonalOffersService _personalOffersService;
+        private readonly UserSettings _userSettings;
+        private MysteryGiftCallWrapper _mysteryGiftCallWrapper;
 
         private ILobbyScreen _lobbyScreen;
         private ILobbyTopPanelController _topPanelController;
@@ -105,7 +111,10 @@ namespace BrivaRix.Common.Stages.Lobby
             SocialNetworkRewardController socialNetworkRewardController,
             FeaturesChecker.IFeaturesChecker featuresChecker,
             IKeyValueStorage storage,
-            IEventAggregator eventAggregator)
+            IEventAggregator eventAggregator,
+            Payment.IPaymentFacade paymentFacade,
+            PersonalOffersService personalOffersService,
+            UserSettings userSettings)
             : base(stageFactory, screenFactory, authenticationFlowFacade, socialSharingService, pluginsManager, pluginsFactory,
                 machineManager, applicationMarketplace, requestFacade, machineUnlockedManager)
         {
@@ -131,6 +140,9 @@ namespace BrivaRix.Common.Stages.Lobby
             _featuresChecker = featuresChecker;
             _storage = storage;
             _eventAggregator = eventAggregator;
+            _paymentFacade = paymentFacade;
+            _personalOffersService = personalOffersService;
+            _userSettings = userSettings;
             _inAppMessageHandler.GetEmailPermission += UpdateEmailPermission;
         }
 
@@ -162,6 +174,7 @@ namespace BrivaRix.Common.Stages.Lobby
             _navigationStackService.RegisterView(_lobbyScreen);
 
             _topPanelController = StageFactory.LobbyTopPanelController(this);
+            _topPanelController.ShowTrButton();
             var bottomPanel = _screenFactory.BottomPanel();
             _bottomPanelController = StageFactory.BottomPanelController(this, bottomPanel);
             _lobbyBonusController = StageFactory.LobbyBonusController(bottomPanel, _lobbyScreen, CancellationToken);
@@ -172,11 +185,16 @@ namespace BrivaRix.Common.Stages.Lobby
             _lobbyScreen.ExtraRoomClicked += LobbyScreenOnExtraRoomClicked;
             _goldenRoomManager.HandleLobbyOpen();
             _lobbyScreen.JackpotIconsStickerController.UpdateStikers();
+            // Declining the gift leaves the player in the lobby, where a game stage would return.
+            _mysteryGiftCallWrapper = new MysteryGiftCallWrapper(_componentManager, _gameSession, _screenFactory, StageFactory, this, () => { }, _featuresChecker, CancellationToken);
+            _eventAggregator.AddListener(this);
         }
 
         protected override void OnUnload()
         {
             Log.Debug("Unloading LobbyStage...");
+            _eventAggregator.RemoveListener(this);
+            _mysteryGiftCallWrapper.Dispose();
             _lobbyScreen.GameClicked -= LobbyScreenOnGameClicked;
             _lobbyScreen.GoldenRoomClicked -= LobbyScreenOnGoldenRoomClicked;
             _lobbyScreen.ExtraRoomClicked -= LobbyScreenOnExtraRoomClicked;
@@ -209,18 +227,24 @@ namespace BrivaRix.Common.Stages.Lobby
         {
             _lobbyBonusController.SetHourlyBonusAsync();
             OpenStartRoom();
+            InitTopPanelWidgets();
             ShowMarketingArea();
             if (Parameters.Scroll == LobbyScrollLocation.Contests)
             {
                 _lobbyScreen.ScrollToContests(false);
             }
 
+            AddAction(RestorePurchases, BlockingActionCommandType.LobbyStage_OnRun_PaymentService, BlockingActionPriorityType.High);
             AddAction(ProcessDailyBonus, BlockingActionCommandType.LobbyStage_OnRun_DailyBonus, BlockingActionPriorityType.High);
             AddAction(RecoverSuperBonus, BlockingActionCommandType.LobbyStage_OnRun_SuperBonus, BlockingActionPriorityType.High);
             AddAction(RecoverDos, BlockingActionCommandType.LobbyStage_OnRun_DosRecovery, BlockingActionPriorityType.High);
             AddAction(CollectSocialNetworkReward, BlockingActionCommandType.LobbyStage_OnRun_SocialNetworkReward, BlockingActionPriorityType.Normal);
             AddAction(CollectMgap, BlockingActionCommandType.LobbyStage_OnRun_MGAP, BlockingActionPriorityType.Normal);
             AddAction(ShowInApps, BlockingActionCommandType.LobbyStage_OnRun_InApp, BlockingActionPriorityType.Normal);
+            AddAction(_personalOffersService.Reload, BlockingActionCommandType.LobbyStage_OnRun_InitializePersonalOffers, BlockingActionPriorityType.Normal);
+            AddAction(() => { _mysteryGiftCallWrapper.CheckLevel(); return _mysteryGiftCallWrapper.CheckForRunMysteryGift(); },
+                BlockingActionCommandType.LobbyStage_OnRun_CheckForRunMysteryGift, BlockingActionPriorityType.Normal);
+            AddAction(ShowPurchaseRestoredPopup, BlockingActionCommandType.LobbyStage_OnRun_ShowPurchaseRestoredPopup, BlockingActionPriorityType.Low);
             AddAction(() => { _lobbyContestsController.ShowWelcomeContestsPopup(); return Task.FromResult(true); },
                 BlockingActionCommandType.LobbyStage_OnRun_ShowWelcomeContestsPopup, BlockingActionPriorityType.Low);
             AddAction(ShowWelcomeFlow, BlockingActionCommandType.LobbyStage_OnRun_WelcomeFlow, BlockingActionPriorityType.Low);
@@ -252,6 +276,22 @@ namespace BrivaRix.Common.Stages.Lobby
                 {
                     await OpenRoom(roomName);
                 }
+            }
+            catch (OperationCanceledException)
+            {
+            }
+        }
+
+        /// <summary>
+        /// The deposit box and the jackpot bar of the shared top panel; no machine is open, so the
+        /// jackpot bar left from a game is hidden.
+        /// </summary>
+        private async void InitTopPanelWidgets()
+        {
+            try
+            {
+                await _topPanelController.InitDepositBox(!_isBackToLobby, isLobbyStage: true);
+                _topPanelController.InitJackpotPanel(0);
             }
             catch (OperationCanceledException)
             {
@@ -340,12 +380,47 @@ namespace BrivaRix.Common.Stages.Lobby
             }
         }
 
+        /// <summary>
+        /// Purchases kept from an interrupted payment are validated again; the payment service
+        /// reports each one restored.
+        /// </summary>
+        private async Task RestorePurchases()
+        {
+            var userDbId = _gameSession.SessionInfo.userDbId;
+            if (_paymentFacade.IsNeedRestore(userDbId))
+            {
+                await _paymentFacade.Restore(userDbId);
+            }
+        }
+
+        /// <summary>
+        /// A purchase restored while another user played is announced when its own user is back.
+        /// </summary>
+        private async Task ShowPurchaseRestoredPopup()
+        {
+            var userDbIds = _userSettings.ShowPurchaseRestoreUserDbIds;
+            if (!userDbIds.Contains(_gameSession.SessionInfo.userDbId))
+            {
+                return;
+            }
+
+            var popup = await _screenFactory.PurchaseRestoredPopup().WithCancellation(CancellationToken);
+            await Screen.ShowModal<bool>(popup);
+            userDbIds.Remove(_gameSession.SessionInfo.userDbId);
+            _userSettings.ShowPurchaseRestoreUserDbIds = userDbIds;
+        }
+
         private async Task CollectMgap()
         {
             if (await _mgap.IsBonusAvailable)
             {
                 await _mgap.TryCollect<StageResultWithException>(this, CancellationToken);
             }
+        }
+
+        public void Handle(CollectMGAPEvent message)
+        {
+            AddAction(CollectMgap, BlockingActionCommandType.LobbyStage_CollectMGAPEvent, BlockingActionPriorityType.Normal);
         }
 
         /// <summary>

@@ -63,6 +63,7 @@ namespace BrivaRix.Common.Stages.Panels
         IListener<TooltipDisabledEvent>,
         IListener<BetInfoChanged>,
         IListener<DepositBoxOnTheWayEvent>,
+        IListener<UserStatusMessage>,
         ITopPanelController,
         IDisposable
     {
@@ -908,7 +909,7 @@ namespace BrivaRix.Common.Stages.Panels
             }
 
             // A purchase restored for a different user id is not credited here. The id is stored
-            // once, with no duplicates, in user settings, presumably to be shown later.
+            // once, with no duplicates, in user settings, shown when the lobby runs next.
             if (message.PaymentInfo.UserDbId != _gameSession.SessionInfo.userDbId) //package restored from previous user
             {
                 var userDbIds = _userSettings.ShowPurchaseRestoreUserDbIds;
@@ -993,6 +994,14 @@ namespace BrivaRix.Common.Stages.Panels
                 return ShowPersonalOffer(message.GameOffer, BuyActionSource.AutoPopup);
             }
             return TaskHelpers.CompletedTask;
+        }
+
+        /// <summary>
+        /// A slot shows the balance it names while its win is still being counted out.
+        /// </summary>
+        public void Handle(UserStatusMessage message)
+        {
+            _topPanel.UpdateCoins(message.Balance);
         }
 
         private void AllCoinsAnimationsCompleted()
