@@ -24,7 +24,9 @@ namespace SlotsCommonTests.Services
     /// <summary>
     /// The services through the request pipeline against the game server stand-in
     /// (stubs/GameServer), one test per family.
+    /// Runs in the App collection: the app started there sets the static EventStream too.
     /// </summary>
+    [Collection("App")]
     public class ServicesTests : IDisposable
     {
         private readonly GameServer.Server _server = new GameServer.Server(TextWriter.Null, new Random(7));

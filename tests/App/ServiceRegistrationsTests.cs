@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using BrivaRix.Common;
+using Slots.Common;
+using Slots.Common.API.Model.Jackpot;
+using Slots.Common.Authentication.Flow;
+using Slots.Common.Authentication.Model;
+using Slots.Common.DeviceInfo;
+using Slots.Common.Lobby;
+using Slots.Common.Lobby.Model.Contests.Response;
+using Slots.Common.Network;
+using Slots.Common.Plugin;
+using Slots.Common.Plugin.Model;
+using Xunit;
+
+namespace AppTests
+{
+    /// <summary>
+    /// The server's services as the started app's container wires them, against the game server
+    /// stand-in started where the app's dynamic config points (servers:game_server_url).
+    /// </summary>
+    [Collection("App")]
+    public class ServiceRegistrationsTests
+    {
+        public ServiceRegistrationsTests(AppFixture app)
+        {
+        }
+
+        [Fact]
+        public async Task EachServiceFamilyReachesTheServer()
+        {
+            var server = new GameServer.Server(TextWriter.Null, new Random(7));
+            server.Start(new Uri(Static.Get<IUriResolver>().BasePath).Port);
+            try
+            {
+                var session = Static.Get<GameSession>();
+                Static.Get<UserSettings>().AuthenticationGuid = Guid.NewGuid().ToString();
+                Assert.IsType<SuccessfullLoginResult>(await Static.Get<AuthenticationFlowFacade>().LoginWithAsync(CredentialType.Anonymous));
+                Assert.Equal(AuthenticationState.LoggedIn, session.AuthenticationState);
+
+                var lobby = Static.Get<LobbyService>();
+                var games = Static.Get<GameService>();
+                var user = await lobby.GetUserInfoAsync();
+                var machine = (await lobby.GetGamesInfoAsync()).games[0].subGames.First(g => g.levelTypeId <= user.userLevel.level);
+                var start = await games.StartGameAsync(machine.gameTypeId, machine.gameSubTypeId);
+                var bet = start.availableBets.First(b => b.levelId <= user.userLevel.level);
+                var spin = await games.SpinAsync<SpinGameResponse>(start.linesCount, bet.id, (int)bet.value, machine.gameTypeId, machine.gameSubTypeId, null);
+                var balance = user.userStatus.balance - spin.totalbet + spin.totalWin;
+                Assert.Equal(balance, (await lobby.GetUserInfoAsync()).userStatus.balance);
+
+                var bonuses = Static.Get<BonusService>();
+                var collected = await bonuses.CollectUserBonusAsync((await bonuses.CreateMysteryGiftBonusAsync()).bonus.bonusId);
+                Assert.Equal(balance + collected.bonusValue, (await lobby.GetUserInfoAsync()).userStatus.balance);
+
+                Assert.NotNull(await Static.Get<ContestService>().GetContestSettings());
+                Assert.NotNull(await Static.Get<JackpotApi>().GetJackpots());
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+    }
+}
