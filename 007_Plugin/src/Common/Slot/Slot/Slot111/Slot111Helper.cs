@@ -5,8 +5,6 @@ namespace Plugin.Common.Slot.Slot.Slot111
 {
     internal static class Slot111Helper
     {
-        public const string START_BONUS_STRING = "START_BONUS_GAME";
-
         /// <summary>
         /// Ids above this one are the progressive icons; the restored reels never show them.
         /// </summary>
@@ -20,25 +18,12 @@ namespace Plugin.Common.Slot.Slot.Slot111
         }
 
         /// <summary>
-        /// True when one of the first progressive state's checkpoints asks to start the bonus game.
+        /// True when one of the first progressive state's checkpoints asks to start the bonus game,
+        /// the same rule as Slot 86's.
         /// </summary>
         public static bool IsProgressiveGameReceived(List<ProgressiveState> states)
         {
-            if (states == null || states.Count == 0)
-                return false;
-
-            var checkpoints = states[0].checkpoints;
-            if (checkpoints == null)
-                return false;
-
-            for (int j = 0; j < checkpoints.Count; ++j)
-            {
-                if (checkpoints[j].winType == START_BONUS_STRING)
-                {
-                    return true;
-                }
-            }
-            return false;
+            return Slot86.Slot86Helper.IsProgressiveGameReceived(states);
         }
 
         /// <summary>
