@@ -15,6 +15,13 @@ namespace GameServer
     /// </summary>
     public class EventCollector
     {
+        // The types of the event classes that take theirs in the constructor (MonetizationDialogEvent,
+        // PaymentPageEvent), as the app's EventStreamPaymentsWriter names them.
+        private static readonly string[] ConstructedEventTypes =
+        {
+            "monetization_dialog_impression", "monetization_dialog_user_action", "payment_page_impression", "payment_page_user_action"
+        };
+
         private readonly List<JObject> _events = new List<JObject>();
 
         /// <summary>
@@ -43,7 +50,7 @@ namespace GameServer
                         version = "1",
                         base_percent = 100,
                         base_info = new Dictionary<string, object>(),
-                        events = EventTypes().Select(type => new Dictionary<string, object> { { "event_type", type } }).ToArray()
+                        events = EventTypes().Concat(ConstructedEventTypes).Select(type => new Dictionary<string, object> { { "event_type", type } }).ToArray()
                     });
                 case "collect":
                     var batch = JArray.Parse(body);

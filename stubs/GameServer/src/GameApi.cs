@@ -54,6 +54,9 @@ namespace GameServer
         private const long RestoreCodeUsed = -56;
         private const long RestoreCodeInvalid = -57;
         private const long RestoreSameDevice = -58;
+        // The login's own errorCode (in its data) for an old client.
+        private const int UpdateAvailable = 1;
+        private const int UpdateRequired = 2;
 
         private readonly Dictionary<string, Func<string, object>> _routes = new Dictionary<string, Func<string, object>>();
         private readonly object _lock = new object();
@@ -77,6 +80,18 @@ namespace GameServer
         /// Where the server writes what it would send by mail (account restoration codes).
         /// </summary>
         public Action<string> Mail = text => { };
+
+        /// <summary>
+        /// A login from a client_version below MinVersion must update (its errorCode 2, no session);
+        /// below LatestVersion it may (errorCode 1). Null: no such version.
+        /// </summary>
+        public Version MinVersion;
+        public Version LatestVersion;
+
+        /// <summary>
+        /// While on, every request is answered with the maintenance code.
+        /// </summary>
+        public bool Maintenance;
 
         public GameApi(Random random)
         {
@@ -113,7 +128,7 @@ namespace GameServer
                 return null;
             });
             Route<ApiRequest.Token>(RpcAddresses.RestoreAccount, RestoreAccount);
-            Route<ApiRequest.Base>(RpcAddresses.CheckMaintenance, (user, r) => null);
+            _routes[RpcAddresses.CheckMaintenance.RpcMethod] = body => null;
 
             Route<ApiRequest.Base>(RpcAddresses.GetUserInfo, (user, r) => UserInfo(user));
             Route<ApiRequest.Base>(RpcAddresses.GetGamesInfo, (user, r) => _games.GamesInfo());
@@ -177,12 +192,12 @@ namespace GameServer
                 depositBoxUserData = new DepositBoxUserData { coins = user.DepositBox, cap = DepositBoxCap }
             });
             Route<ApiRequest.Base>(RpcAddresses.GetMysteryGiftLevel, (user, r) => new MysteryGiftLevelResponse { level = user.Level });
-            // The stand-in keeps no in-app campaigns, bought super bonus respins or DOS games.
-            Route<ApiRequest.Base>(RpcAddresses.GetInAppMessages, (user, r) => new MessageResponse { messages = new List<MessageItem>() });
+            Route<ApiRequest.Base>(RpcAddresses.GetInAppMessages, (user, r) => new MessageResponse { messages = user.Messages });
+            // The stand-in keeps no bought super bonus respins or DOS games.
             Route<ApiRequest.Base>(RpcAddresses.GetBonusRecoveryInfo, (user, r) => new BonusRecoveryInfoResponse());
             Route<ApiRequest.Base>(RpcAddresses.DosCheckRecovery, (user, r) => new DOSRecoveryResponse());
             Route<ApiRequest.UserIds>(RpcAddresses.GetHighScores, (user, r) => _users.HighScores(r.user_sn_ids)
-                .Select(u => new UserHighscoreItem { userSnId = u.SnId, level = u.Level }).ToArray());
+                .Select(u => new UserHighscoreItem { userSnId = u.SnId, level = u.Level, firstName = u.FirstName, lastName = u.LastName }).ToArray());
 
             Route<ApiRequest.Base>(RpcAddresses.GetContestSettings, (user, r) => new ContestsSettingsResponse
             {
@@ -198,7 +213,7 @@ namespace GameServer
             Route<ApiRequest.Minigame>(RpcAddresses.PlayJackpotMinigame, (user, r) => _jackpot.Play(_random, user, r.mini_game_id, r.version));
 
             Route<ApiRequest.Base>(RpcAddresses.GetCoupons, (user, r) => _gifts.Inbox(user));
-            Route<ApiRequest.CreateCoupon>(RpcAddresses.CreateCoupon, (user, r) => _gifts.Create(user, r.gift_type_id));
+            Route<ApiRequest.CreateCoupon>(RpcAddresses.CreateCoupon, (user, r) => _gifts.Create(user, r.gift_type_id, r.promo));
             Route<ApiRequest.Named>(RpcAddresses.CreateCouponEvent, (user, r) => _gifts.Create(user, (int)CouponType.Cash));
             Route<ApiRequest.CouponAction>(RpcAddresses.SendCoupon, (user, r) =>
             {
@@ -249,7 +264,11 @@ namespace GameServer
             Func<string, object> route;
             object data = null;
             errorCode = 0;
-            if (!_routes.TryGetValue(method, out route))
+            if (Maintenance)
+            {
+                errorCode = ServerError.Maintenance;
+            }
+            else if (!_routes.TryGetValue(method, out route))
             {
                 errorCode = ServerError.UnknownRequest;
             }
@@ -295,7 +314,8 @@ namespace GameServer
         #region Users
 
         /// <summary>
-        /// Logs in to the user of the device's guid, a new one the first time.
+        /// Logs in to the user of the device's guid, a new one the first time; an old client is told
+        /// to update (see MinVersion).
         /// </summary>
         private LoginResponse Login(ApiRequest.Login request)
         {
@@ -303,11 +323,18 @@ namespace GameServer
             {
                 throw new ServerError(ServerError.BadRequest, "login without a guid");
             }
+            Version version;
+            Version.TryParse(request.client_version, out version);
+            if (version < MinVersion)
+            {
+                return new LoginResponse { errorCode = UpdateRequired };
+            }
             bool created;
             var user = _users.Login(request.guid, out created);
             _clientTypes.Add(request.client_type_id);
             return new LoginResponse
             {
+                errorCode = version < LatestVersion ? UpdateAvailable : 0,
                 sessionInfo = new SessionInfo { userDbId = user.Id, sessionId = user.SessionId, userSnId = user.SnId },
                 isNewUser = created
             };

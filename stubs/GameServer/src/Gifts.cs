@@ -8,7 +8,8 @@ namespace GameServer
     /// <summary>
     /// Gift coupons between players: a coupon is created by its sender, sent to other players'
     /// inboxes (by their social ids), collected from the inbox and then gained, which pays its
-    /// coins. Refusals carry the app's coupon error codes.
+    /// coins. A promo coupon (shared as a link) is collected by its token, once by each other player.
+    /// Refusals carry the app's coupon error codes.
     /// </summary>
     public class Gifts
     {
@@ -21,21 +22,27 @@ namespace GameServer
         private readonly Dictionary<User, List<Coupon>> _inboxes = new Dictionary<User, List<Coupon>>();
         private readonly Dictionary<User, List<Coupon>> _collected = new Dictionary<User, List<Coupon>>();
         private readonly HashSet<string> _gained = new HashSet<string>();
+        private readonly HashSet<string> _promos = new HashSet<string>();
         private readonly Dictionary<User, HashSet<string>> _receiversToday = new Dictionary<User, HashSet<string>>();
         private DateTime _today = DateTime.UtcNow.Date;
 
-        public CouponMessage Create(User sender, int giftTypeId)
+        public CouponMessage Create(User sender, int giftTypeId, bool promo = false)
         {
             var coupon = new Coupon
             {
                 senderSnId = sender.SnId,
                 senderFirstName = sender.FirstName,
+                senderLastName = sender.LastName,
                 giftTypeId = giftTypeId,
                 isGiftBackAllowed = 1,
                 couponToken = Guid.NewGuid().ToString("N"),
                 giftTypeValue = (CoinsPerSenderLevel * sender.Level).ToString()
             };
             _created[coupon.couponToken] = coupon;
+            if (promo)
+            {
+                _promos.Add(coupon.couponToken);
+            }
             return new CouponMessage { couponTypeId = giftTypeId, coupon = coupon };
         }
 
@@ -71,6 +78,11 @@ namespace GameServer
         {
             var inbox = List(_inboxes, user);
             var found = inbox.FirstOrDefault(c => coupon != null && c.couponToken == coupon.couponToken);
+            if (found == null && coupon != null && coupon.couponToken != null && _promos.Contains(coupon.couponToken)
+                && _created[coupon.couponToken].senderSnId != user.SnId && !List(_collected, user).Any(c => c.couponToken == coupon.couponToken))
+            {
+                inbox.Add(found = _created[coupon.couponToken]);
+            }
             if (found == null)
             {
                 throw new ServerError(List(_collected, user).Any(c => coupon != null && c.couponToken == coupon.couponToken) ? AlreadyCollected : UnknownCoupon, "coupon not in the inbox");

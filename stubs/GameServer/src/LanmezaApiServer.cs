@@ -7,8 +7,9 @@ namespace GameServer
 {
     /// <summary>
     /// The Lanmeza API (Lanmeza.Common.Api.LanmezaApi, BASE_API_URL = <server>/lanmeza/): each
-    /// access token seen is one Lanmeza user; its contacts are the other users, and messages go
-    /// to a known user's inbox. Replies carry the API's status codes.
+    /// access token seen is one Lanmeza user; its contacts are the other users (who have the app)
+    /// and a few people of its own who don't, and messages go to a known user's inbox. Replies
+    /// carry the API's status codes.
     /// </summary>
     public class LanmezaApiServer
     {
@@ -16,12 +17,15 @@ namespace GameServer
         private const int NotAuthenticated = 5;
         private const int InvalidDestination = 9;
         private const int BadParameters = 11;
+        private const int ContactsWithoutTheApp = 2;
 
         private class LanmezaUser
         {
             public string Id;
             public string Name;
             public readonly List<JObject> Inbox = new List<JObject>();
+            // The user's contacts who don't have the app.
+            public readonly List<LanmezaUser> Outside = new List<LanmezaUser>();
         }
 
         private readonly Dictionary<string, LanmezaUser> _byToken = new Dictionary<string, LanmezaUser>();
@@ -42,6 +46,10 @@ namespace GameServer
                     var number = _byToken.Count + 1;
                     user = new LanmezaUser { Id = "lz" + number, Name = "Lanmeza player " + number };
                     _byToken[token] = user;
+                    for (var i = 1; i <= ContactsWithoutTheApp; i++)
+                    {
+                        user.Outside.Add(new LanmezaUser { Id = user.Id + "-c" + i, Name = "Contact " + i + " of " + user.Name });
+                    }
                 }
 
                 switch (method)
@@ -51,11 +59,15 @@ namespace GameServer
                     case "get_contacts":
                         var book = _byToken.Values.Where(u => u != user)
                             .ToDictionary(u => u.Id, u => new { u.Name, Photo = (string)null, Language = "en", Has = true });
+                        foreach (var contact in user.Outside)
+                        {
+                            book[contact.Id] = new { contact.Name, Photo = (string)null, Language = "en", Has = false };
+                        }
                         return JsonConvert.SerializeObject(new { status = Success, AppAddressBook = book });
                     case "on_active_user":
                         return Status(Success);
                     case "send_message":
-                        var dest = _byToken.Values.FirstOrDefault(u => u.Id == (string)request["dest"]);
+                        var dest = _byToken.Values.Concat(user.Outside).FirstOrDefault(u => u.Id == (string)request["dest"]);
                         if (dest == null)
                         {
                             return Status(InvalidDestination);

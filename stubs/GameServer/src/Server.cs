@@ -2,8 +2,10 @@
 // requests the app's own services send (Slots.Common.Network.RpcAddresses) from their inputs and
 // its own state - users, coins, spins, bonus games - and stands in as well for the event-streaming
 // collector (/events/), the Lanmeza API (/lanmeza/) and HockeyApp's crash upload (/api/2/apps/).
+// POST /maintenance/on (or /off) switches the game server's maintenance.
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -22,6 +24,7 @@ namespace GameServer
         private const string EventsPath = "/events/";
         private const string LanmezaPath = "/lanmeza/";
         private const string HockeyAppPath = "/api/2/apps/";
+        private const string MaintenancePath = "/maintenance/";
 
         private readonly HttpListener _listener = new HttpListener();
         // The feature checker's address below the game server's base path, as the app's config has it.
@@ -57,6 +60,14 @@ namespace GameServer
         public HockeyAppServer HockeyApp
         {
             get { return _hockeyApp; }
+        }
+
+        /// <summary>
+        /// The game server's methods and settings (versions, maintenance).
+        /// </summary>
+        public GameApi Api
+        {
+            get { return _gameApi; }
         }
 
         /// <summary>
@@ -131,6 +142,12 @@ namespace GameServer
                     reply = _hockeyApp.Answer(path.Substring(HockeyAppPath.Length), body, out status);
                     outcome = status.ToString();
                 }
+                else if (path.StartsWith(MaintenancePath))
+                {
+                    _gameApi.Maintenance = path == MaintenancePath + "on";
+                    reply = "{\"maintenance\":" + (_gameApi.Maintenance ? "true" : "false") + "}";
+                    outcome = reply;
+                }
                 else if (path == _featureCheckerPath)
                 {
                     reply = _gameApi.AvailableFeatures(body);
@@ -143,11 +160,22 @@ namespace GameServer
                     outcome = "errorCode " + errorCode;
                 }
 
-                _log.WriteLine("{0:HH:mm:ss.fff} {1} {2} -> {3}", DateTime.Now, request.HttpMethod, path, outcome);
+                // Compressed as the request accepts, deflate (zlib format, as HTTP means it) first.
+                var accepted = request.Headers["Accept-Encoding"] ?? string.Empty;
+                var encoding = accepted.Contains("deflate") ? "deflate" : accepted.Contains("gzip") ? "gzip" : null;
+                _log.WriteLine("{0:HH:mm:ss.fff} {1} {2} -> {3}{4}", DateTime.Now, request.HttpMethod, path, outcome, encoding != null ? " (" + encoding + ")" : "");
                 response.StatusCode = status;
                 response.ContentType = "application/json";
                 var bytes = Encoding.UTF8.GetBytes(reply ?? string.Empty);
-                response.OutputStream.Write(bytes, 0, bytes.Length);
+                if (encoding != null)
+                {
+                    response.AddHeader("Content-Encoding", encoding);
+                }
+                using (var output = encoding == "deflate" ? new ZLibStream(response.OutputStream, CompressionLevel.Fastest)
+                    : encoding == "gzip" ? new GZipStream(response.OutputStream, CompressionLevel.Fastest) : response.OutputStream)
+                {
+                    output.Write(bytes, 0, bytes.Length);
+                }
             }
             catch (Exception e)
             {

@@ -10,6 +10,7 @@ namespace GameServer
         // The codes the app's RequestManager reads (Slots.Common.Network.RpcAddresses).
         public const long SessionExpired = -1100;
         public const long SessionTaken = -1101;
+        public const long Maintenance = -1200;
         public const long AccountRestored = -1300;
         // Any other code reaches the app as its ApiRequestException.
         public const long UnknownRequest = -1;

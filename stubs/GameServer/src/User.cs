@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Slots.Common.Lobby.Model.Bonus;
+using Slots.Common.Lobby.Model.InApp;
 using Slots.Common.Plugin.Model;
 
 namespace GameServer
@@ -13,6 +14,7 @@ namespace GameServer
         public long Id;
         public string SnId;
         public string FirstName;
+        public string LastName;
         public string SessionId;
         public long Balance;
         public int Level = 1;
@@ -34,6 +36,21 @@ namespace GameServer
         /// The last spin on each machine (by game sub type id), which start_game gives back.
         /// </summary>
         public readonly Dictionary<int, SpinResult> LastSpins = new Dictionary<int, SpinResult>();
+
+        /// <summary>
+        /// The in-app messages shown to the user, one of each action the app handles, seeded at
+        /// sign-up: an offer's action data is the coin pack it sells (1-based), the marketing area's
+        /// the id of the message it opens.
+        /// </summary>
+        public readonly List<MessageItem> Messages = new List<MessageItem>
+        {
+            new MessageItem { messageId = 1, Type = MessageItem.MessageType.OFFER, Action = MessageItem.MessageAction.OpenPaymentPage, actionData = "3", Formation = MessageItem.MessageFormation.TypeD, url = "inapp/offer.png" },
+            new MessageItem { messageId = 2, Type = MessageItem.MessageType.MCAMarketing, Action = MessageItem.MessageAction.OpenPaymentPage, actionData = "1", url = "inapp/mca.png" },
+            new MessageItem { messageId = 3, Type = MessageItem.MessageType.SITE_BUILDER, Action = MessageItem.MessageAction.SecondMessage, actionData = "1", url = "inapp/marketing.png" },
+            new MessageItem { messageId = 4, Type = MessageItem.MessageType.CUSTOM, Action = MessageItem.MessageAction.OpenLink, ActionData = MessageItem.MessageActionData.OpenPaymentPage, actionData = "payment_page", url = "inapp/link.png" },
+            new MessageItem { messageId = 5, Type = MessageItem.MessageType.CUSTOM, Action = MessageItem.MessageAction.GetEmailPermission, actionData = "newsletter", url = "inapp/email.png" },
+            new MessageItem { messageId = 6, Type = MessageItem.MessageType.SALES_TIME_CHANGE, Action = MessageItem.MessageAction.Undefined, actionData = string.Empty, url = "inapp/sales.png" }
+        };
 
         public string RateAction;
         public double DepositBox;

@@ -32,7 +32,8 @@ namespace GameServer
                 {
                     Id = _lastId,
                     SnId = "guest" + _lastId,
-                    FirstName = "Player " + _lastId,
+                    FirstName = "Player",
+                    LastName = _lastId.ToString(),
                     Balance = StartingCoins
                 };
                 _byGuid[guid] = user;
