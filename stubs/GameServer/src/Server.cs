@@ -2,7 +2,7 @@
 // requests the app's own services send (Slots.Common.Network.RpcAddresses) from their inputs and
 // its own state - users, coins, spins, bonus games - and stands in as well for the event-streaming
 // collector (/events/), the Lanmeza API (/lanmeza/) and HockeyApp's crash upload (/api/2/apps/).
-// POST /maintenance/on (or /off) switches the game server's maintenance.
+// A request to /maintenance/on (or /off) switches the game server's maintenance.
 using System;
 using System.IO;
 using System.IO.Compression;
