@@ -35,6 +35,15 @@ namespace Slots.Common
             }
         }
 
+        /// <summary>
+        /// Every listener is held by a strong reference until it is removed, so this adds it as
+        /// AddListener(listener) does.
+        /// </summary>
+        public void AddListener(object listener, bool holdStrongReference)
+        {
+            AddListener(listener);
+        }
+
         public void RemoveListener(object listener)
         {
             lock (_listeners)

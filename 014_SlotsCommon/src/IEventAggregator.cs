@@ -10,6 +10,8 @@ namespace Slots.Common
     {
         void AddListener(object listener);
 
+        void AddListener(object listener, bool holdStrongReference);
+
         void RemoveListener(object listener);
 
         void SendMessage(object message);

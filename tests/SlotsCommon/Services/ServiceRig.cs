@@ -122,6 +122,7 @@ namespace SlotsCommonTests.Services
         public readonly System.Collections.Generic.List<object> Messages = new System.Collections.Generic.List<object>();
 
         public void AddListener(object listener) { }
+        public void AddListener(object listener, bool holdStrongReference) { }
         public void RemoveListener(object listener) { }
         public void SendMessage(object message) { Messages.Add(message); }
         public void SendMessage<T>() where T : new() { SendMessage(new T()); }

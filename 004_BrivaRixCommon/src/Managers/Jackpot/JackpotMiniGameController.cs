@@ -57,7 +57,8 @@ namespace BrivaRix.Common.Managers.Jackpot
             _lobbyService = lobbyService;
             _overlayManager = overlayManager;
 
-            _eventAggregator.AddListener(this);
+            // The listener is registered with the extra true flag.
+            _eventAggregator.AddListener(this, true);
         }
 
         public void Dispose()
@@ -67,7 +68,7 @@ namespace BrivaRix.Common.Managers.Jackpot
 
         /// <summary>
         /// The compensation game is always shown first. The jackpot game follows only for a real
-        /// jackpot win (Empty) or an x25 result. Coins are credited after both, and the token is
+        /// jackpot win (Invalid) or an x25 result. Coins are credited after both, and the token is
         /// then marked invalid.
         /// </summary>
         private async Task RunGame()
@@ -78,7 +79,7 @@ namespace BrivaRix.Common.Managers.Jackpot
 
             await ShowCompensationMinigame(winAmount, winInfo, prizeValues);
 
-            if (winInfo.WinType == WinType.Empty || winInfo.WinType == WinType.x25)
+            if (winInfo.WinType == WinType.Invalid || winInfo.WinType == WinType.x25)
                 await ShowJackpotMinigame(winInfo);
 
             UpdateUserInfo((long)winAmount);
@@ -143,14 +144,14 @@ namespace BrivaRix.Common.Managers.Jackpot
             if (_createMiniGameResponse == null)
                 return new JackpotWinInfo[0];
 
-            // Choices come from the first step only. The jackpot option maps to Empty; every
+            // Choices come from the first step only. The jackpot option maps to Invalid; every
             // other option's value is cast directly to a WinType.
             var values = _createMiniGameResponse.mini_game.steps.First().options;
 
             var result = new JackpotWinInfo[values.Count()];
             for (int i = 0; i < values.Count(); i++)
             {
-                var winType = (WinType)(values[i].type == WIN_TYPE ? (int)WinType.Empty : (int)values[i].value);
+                var winType = (WinType)(values[i].type == WIN_TYPE ? (int)WinType.Invalid : (int)values[i].value);
                 result[i] = new JackpotWinInfo(winType, "", 0, 0);
             }
 
@@ -194,7 +195,7 @@ namespace BrivaRix.Common.Managers.Jackpot
                 winOption = step.options.FirstOrDefault(option => option.option_id == winId);
             }
             var type = _playMiniGameResponse.Data.mini_game_result_type == WIN_TYPE ?
-                                                                                    (int)WinType.Empty :
+                                                                                    (int)WinType.Invalid :
                                                                                     (int)winOption.value;
 
             // Falls back to the total win amount when the option carries no prize of its own.

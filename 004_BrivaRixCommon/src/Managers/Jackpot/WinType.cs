@@ -4,8 +4,8 @@ namespace BrivaRix.Common.Managers.Jackpot
 
     /// <summary>
     /// The numbers carry meaning: JP is 0 and each xNN member equals its multiplier, for example
-    /// x25 is 25. Empty (no multiplier: the jackpot itself was won) is -1, so it sorts last among
-    /// the names.
+    /// x25 is 25. Invalid (no multiplier: the jackpot itself was won) is -1; the compensation screen
+    /// calls it Empty.
     /// </summary>
     public enum WinType
     {
@@ -19,6 +19,7 @@ namespace BrivaRix.Common.Managers.Jackpot
         x12 = 12,
         x15 = 15,
         x25 = 25,
-        Empty = -1
+        Invalid = -1,
+        Empty = Invalid
     }
 }
