@@ -1,6 +1,7 @@
-// The two classes here stand twice: the copies that build are
-// Common/Slot/Slot/Slot100/JackAndBeanRespinFeatureAnimation.cs and JackAndBeanRespinsAnimationBuilder.cs
-// (the ones JackAndBeanRespinsAnimationComponent uses); this file is left out of the build.
+// Left out of the build: its two classes stand in Plugin.Common.Slot.RespinsSlot, with other bodies
+// than the Slot100 classes of the same names (Common/Slot/Slot/Slot100/), and they need FeatureAnimation,
+// SequenceRespinAnimationBuilder, JabActionsFactory and IFeatureResponsParser, which the tree lacks.
+// Nothing calls them. Its third class, JackAndBeanRespinsAnimationComponent, builds from Slot100/.
 using Evtero.Actions;
 using Plugin.Common.Slot.RespinsSlot;
 using Plugin.Common.Slot.Slot.Slot100;
