@@ -9,7 +9,7 @@ namespace AndroidHost
     {
         public static int Main(string[] args)
         {
-            var dataDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "AndroidHost", Host.PackageName);
+            var dataDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "AndroidHost", Host.PackageName);
             var host = new Host(dataDir, Path.Combine(AppContext.BaseDirectory, "Assets"));
             Console.CancelKeyPress += (sender, e) =>
             {

@@ -33,7 +33,7 @@ namespace Com.Galmeria
             lock (Configuration)
             {
                 Java.Lang.Object value;
-                return !Configuration.TryGetValue(key, out value) || !(value is Java.Lang.Boolean) || ((Java.Lang.Boolean)value).BooleanValue();
+                return !Configuration.TryGetValue(key, out value) || !(value is Java.Lang.Boolean) || ((Java.Lang.Boolean)value).Value;
             }
         }
 
@@ -57,7 +57,7 @@ namespace Com.Galmeria
 
         public static void SetReady(Java.Lang.Boolean ready)
         {
-            Ready = ready != null && ready.BooleanValue();
+            Ready = ready != null && ready.Value;
         }
 
         public static void SetConfiguration(string key, Java.Lang.Object value)

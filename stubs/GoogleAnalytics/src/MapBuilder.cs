@@ -34,7 +34,7 @@ namespace Com.Google.Analytics.Tracking.Android
 
         public static MapBuilder CreateException(string exceptionDescription, Java.Lang.Boolean fatal)
         {
-            return new MapBuilder().Put("&t", "exception").Put("&exd", exceptionDescription).Put("&exf", fatal != null && fatal.BooleanValue() ? "1" : "0");
+            return new MapBuilder().Put("&t", "exception").Put("&exd", exceptionDescription).Put("&exf", fatal != null && fatal.Value ? "1" : "0");
         }
 
         public static MapBuilder CreateSocial(string network, string action, string target)

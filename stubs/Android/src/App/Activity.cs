@@ -133,11 +133,6 @@ namespace Android.App
             OnDestroy();
         }
 
-        internal void PerformNewIntent(Intent intent)
-        {
-            OnNewIntent(intent);
-        }
-
         internal void PerformActivityResult(int requestCode, Result resultCode, Intent data)
         {
             OnActivityResult(requestCode, resultCode, data);

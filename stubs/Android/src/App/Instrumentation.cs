@@ -71,10 +71,5 @@ namespace Android.App
         {
             activity.PerformDestroy();
         }
-
-        public void CallActivityOnNewIntent(Activity activity, Intent intent)
-        {
-            activity.PerformNewIntent(intent);
-        }
     }
 }

@@ -18,11 +18,6 @@ namespace Java.Lang
             return value ? True : False;
         }
 
-        public bool BooleanValue()
-        {
-            return Value;
-        }
-
         public override string ToString()
         {
             return Value ? "true" : "false";
