@@ -48,14 +48,29 @@ namespace AppTests
                 var bet = start.availableBets.First(b => b.levelId <= user.userLevel.level);
                 var spin = await games.SpinAsync<SpinGameResponse>(start.linesCount, bet.id, (int)bet.value, machine.gameTypeId, machine.gameSubTypeId, null);
                 var balance = user.userStatus.balance - spin.totalbet + spin.totalWin;
-                Assert.Equal(balance, (await lobby.GetUserInfoAsync()).userStatus.balance);
+                var after = await lobby.GetUserInfoAsync();
+                Assert.Equal(balance, after.userStatus.balance);
+                Assert.Same(after.userInfo, session.UserInfo);
 
                 var bonuses = Static.Get<BonusService>();
-                var collected = await bonuses.CollectUserBonusAsync((await bonuses.CreateMysteryGiftBonusAsync()).bonus.bonusId);
+                var gift = (await bonuses.CreateMysteryGiftBonusAsync()).bonus;
+                Assert.Contains((await bonuses.GetUserBonusesAsync()).userBonuses, b => b.bonusId == gift.bonusId);
+                var collected = await bonuses.CollectUserBonusAsync(gift.bonusId);
                 Assert.Equal(balance + collected.bonusValue, (await lobby.GetUserInfoAsync()).userStatus.balance);
+                Assert.DoesNotContain((await bonuses.GetUserBonusesAsync()).userBonuses, b => b.bonusId == gift.bonusId);
 
-                Assert.NotNull(await Static.Get<ContestService>().GetContestSettings());
-                Assert.NotNull(await Static.Get<JackpotApi>().GetJackpots());
+                // The server runs one contest and one jackpot of three pools over every machine.
+                var contests = Static.Get<ContestService>();
+                Assert.Equal(1, (await contests.GetContestSettings()).contestsAvailableFromLevel);
+                var contest = Assert.Single(await contests.GetContestsAsync(session.CurrentLevel, machine.gameSubTypeId));
+                Assert.Contains(machine.gameSubTypeId, contest.contestListEntity.gameSubtypeId);
+                var jackpots = await Static.Get<JackpotApi>().GetJackpots();
+                var jackpot = Assert.Single(jackpots.jackpots);
+                var info = Assert.Single(jackpots.static_data.JackpotsInfo);
+                Assert.Equal(jackpot.jackpot_id, info.jackpot_id);
+                Assert.Equal(new long[] { 1, 2, 3 }, jackpot.pools.Select(p => p.pool_id));
+                Assert.Equal(new long[] { 1, 2, 3 }, info.PoolsInfo.Select(p => p.pool_id));
+                Assert.Contains(info.MachinesInfo, m => m.machine_id == machine.gameSubTypeId);
             }
             finally
             {

@@ -6,24 +6,32 @@ using System.Text;
 using Evtero;
 using Evtero.Actions;
 using Evtero.Scene;
+using Evtero.SceneV2.Widgets;
 using Evtero.States;
+using MinigameEngine.Core;
+using MinigameEngine.Core.Configuration;
 using MinigameEngine.Core.Messaging;
 using MinigameEngine.Infrastructure.Configuration;
 using MinigameEngine.Infrastructure.Executor;
 using MinigameEngine.Infrastructure.Executor.Container;
 using MinigameEngine.Infrastructure.Executor.OnceExecute;
+using MinigameEngine.Infrastructure.Interface;
 using MinigameEngine.Infrastructure.Messaging;
 using Xunit;
 
 namespace MinigameEngineTests
 {
     /// <summary>
-    /// Round scripts (execute sections) run by MiniGameExecute through the executor containers.
+    /// A mini-game read from its config.xml and run by MiniGameEngine (a pick, the server's reply
+    /// and its counters, the move to the last round and the end of the game), and the executor
+    /// containers that round steps are made of.
     /// </summary>
     public class MinigameEngineTests
     {
-        private const string Round0 =
-            "<round>" +
+        private const string Config =
+            "<minigame>" +
+            "<round name=\"pick\" type=\"Background\" scene=\"pick\" sceneAlign=\"AutoAlign\">" +
+            "<component name=\"items\" type=\"Button\" elementId=\"items\"/>" +
             "<linkedState Name=\"Win\">" +
             "<paralleldata><data type=\"ComponentAction\" elementId=\"{currentSelectedId}\" eventId=\"open\"/></paralleldata>" +
             "<paralleldata>" +
@@ -31,89 +39,72 @@ namespace MinigameEngineTests
             "<data type=\"CounterAction\" elementId=\"win\" endValue=\"{TotalWin}\" duration=\"300\"/>" +
             "</paralleldata>" +
             "</linkedState>" +
-            "</round>";
+            "</round>" +
+            "<round name=\"final\" type=\"Popup\" scene=\"final\" sceneAlign=\"AutoAlign\">" +
+            "<component name=\"collect\" type=\"Button\"/>" +
+            "</round>" +
+            "</minigame>";
 
-        private const string Round1 =
-            "<round>" +
-            "<linkedState Name=\"StartAnimation\">" +
-            "<paralleldata><data type=\"ComponentAction\" elementId=\"root\"><properties><property name=\"Visible\" value=\"True\"/></properties></data></paralleldata>" +
-            "</linkedState>" +
-            "<linkedState Name=\"FinishAnimation\">" +
-            "<paralleldata><data type=\"EmptyAction\" duration=\"100\"/></paralleldata>" +
-            "<paralleldata><data type=\"ComponentAction\" elementId=\"{notSelectedId}\" eventId=\"open\"/></paralleldata>" +
-            "</linkedState>" +
-            "</round>";
-
-        private readonly Game _game = new Game(DispatchProxy.Create<IPlatform, NoPlatform>());
-        private readonly SceneObject _scene;
+        private readonly Game _game = new Game(DispatchProxy.Create<IPlatform, NoCalls>());
+        private readonly SceneObject _root;
+        private readonly Scenes _scenes;
 
         public MinigameEngineTests()
         {
-            _scene = new SceneObject(_game, null) { Id = "root", Visible = false };
-            _scene.AddChild(new TextSceneObject(_game, null) { Id = "win", Text = "10" });
-            foreach (var id in new[] { "item0", "item1" })
-            {
-                var item = new SceneObject(_game, null) { Id = id, StateMachine = new StateMachine(_game) };
-                var idle = new State { Id = "idle" };
-                var open = new State { Id = "open", EnterAction = new EmptyAction { Duration = 200 } };
-                idle.AddTransition(new ParamEventTransition<FastString>("open", open));
-                open.AddTransition(new ParamEventTransition<FastString>("idle", idle));
-                item.StateMachine.AddState(idle);
-                item.StateMachine.AddState(open);
-                item.StateMachine.InitialState = idle;
-                item.StateMachine.Start();
-                item.AddChild(new TextSceneObject(_game, null) { Id = "valuetext", Text = "" });
-                _scene.AddChild(item);
-            }
+            _root = new SceneObject(_game, null);
+            _scenes = new Scenes(_game);
         }
 
         [Fact]
-        public void MessagesDriveARoundToTheNextRoundAndToItsEnd()
+        public void APickAndItsReplyLeadToTheLastRoundWhoseTouchEndsTheGame()
         {
-            var config = new MiniGameConfiguration();
-            config.Rounds.Add(new RoundConfiguration { Name = "pick", ExecuteSection = Parse(Round0) });
-            config.Rounds.Add(new RoundConfiguration { Name = "final", ExecuteSection = Parse(Round1) });
-            var ended = new List<object>();
+            var config = new XmlMiniGameConfigurationReader(new MemoryStream(Encoding.UTF8.GetBytes(Config))).Read();
+            var engine = new MiniGameEngine(_root, config, null, DispatchProxy.Create<ICommonService, NoCalls>(), _scenes);
+            var picks = new List<int>();
+            var ready = new List<MessageResult>();
+            IGameMessage ended = null;
+            engine.OnUserSelection += (s, e) => picks.Add(e.Index);
+            engine.OnRoundReady += (s, e) => ready.Add(e.RoundContext.Result);
+            engine.OnGameEnded += (s, e) => ended = e;
 
-            var round = new MiniGameExecute(config.Rounds[0].ExecuteSection);
-            round.OnExecuteEnded += (s, e) => ended.Add(e.Element);
-            var win = new RoundMessage(MessageResult.Win) { SelectedValue = 40, TotalWin = 50 };
-            win.SetValue("currentSelectedId", "item0");
-            // A result without a step of its name runs nothing.
-            Assert.False(round.Execute(_scene, MessageResult.Lose.ToString(), win));
-            Assert.True(round.Execute(_scene, win.Result.ToString(), win));
+            var start = new NextRoundMessage(0, new RoundMessage());
+            engine.LoadRound(start);
+            engine.Start(start);
+            var pick = _scenes.Built["pick"];
+            Assert.Contains(pick, _root.Components.All);
+            Button("item1", pick).DoClick();
+            Button("item1", pick).DoClick();
+            Assert.Equal(new[] { 1 }, picks);
 
-            Assert.Equal("open", Item("item0").StateMachine.ActiveStates[0].Id.String);
-            Pulse(100);
-            Assert.Equal("", Text("item0.valuetext"));
+            // The reply's pick runs its step; the next round waits until that step is done.
+            engine.ProceedMessage(new RoundMessage(MessageResult.Win) { SelectionArgs = new SelectionEventArgs(1), SelectedValue = 40, TotalWin = 50 });
+            engine.ProceedMessage(new NextRoundMessage(1, new RoundMessage { IsShare = true }));
+            Assert.True(engine.IsBusy);
+            Assert.Equal("open", Button("item1", pick).StateMachine.ActiveStates[0].Id.String);
+            Assert.Equal(new List<string> { "item1" }, engine.GetSelectionInfo(0).AllSelectedId);
             // The counters start once the state's enter action is done, and end together.
-            Pulse(150);
-            Pulse(150);
-            Assert.Empty(ended);
-            Pulse(200);
-            Assert.Equal("40", Text("item0.valuetext"));
-            Assert.Equal("50", Text("win"));
-            Assert.Equal(new object[] { "Win" }, ended);
-
-            INextRoundMessage next = new NextRoundMessage(1, new RoundMessage(MessageResult.StartAnimation));
-            var nextRound = new MiniGameExecute(config.Rounds[next.RoundIndex].ExecuteSection);
-            nextRound.OnExecuteEnded += (s, e) => ended.Add(e.Element);
-            Assert.True(nextRound.Execute(_scene, next.RoundMessage.Result.ToString(), next.RoundMessage));
-            Assert.True(_scene.Visible);
-            Assert.Equal(new object[] { "Win", "StartAnimation" }, ended);
-
-            var finish = new RoundMessage(MessageResult.FinishAnimation);
-            finish.SetValue("notSelectedId", new List<string> { "item1" });
-            Assert.True(nextRound.Execute(_scene, finish.Result.ToString(), finish));
-            Pulse(150);
-            Assert.Equal("open", Item("item1").StateMachine.ActiveStates[0].Id.String);
             Pulse(250);
-            Assert.Equal(new object[] { "Win", "StartAnimation", "FinishAnimation" }, ended);
+            Assert.Equal(0, engine.CurrentRoundIndex);
+            Pulse(150);
+            Pulse(200);
+            Assert.Equal("40", Text(pick, "item1.valuetext"));
+            Assert.Equal("50", Text(pick, "win"));
+
+            Assert.Equal(new[] { MessageResult.Win }, ready);
+            Assert.Equal(1, engine.CurrentRoundIndex);
+            Assert.DoesNotContain(pick, _root.Components.All);
+            Assert.Equal(new[] { pick }, _scenes.Cleared);
+            Assert.Null(ended);
+
+            Button("collect", _scenes.Built["final"]).DoClick();
+            Assert.NotNull(ended);
+            Assert.True(ended.IsShare);
         }
 
         [Fact]
         public void ContainersFromXmlSetStatesAndFormattedPropertiesPerElement()
         {
+            var scene = _scenes.LoadScene("pick");
             var message = new RoundMessage();
             message.SetValue("allId", new List<string> { "item0", "item1" });
             message.SetValue("labels", new List<string> { "item0.valuetext", "win" });
@@ -122,13 +113,13 @@ namespace MinigameEngineTests
             // One event id and one value stand for every listed element.
             var states = Load("<data type=\"ComponentAction\" elementId=\"{allId}\" eventId=\"open\">" +
                               "<properties><property name=\"IsTouchable\" value=\"False\"/></properties></data>");
-            var executors = new List<IOnceExecute>(states.GetExecutor(_scene, message, null));
+            var executors = new List<IOnceExecute>(states.GetExecutor(scene, message, null));
             Assert.Single(executors);
             bool done = false;
             executors[0].Done += (s, e) => done = true;
             executors[0].Start();
-            Assert.Equal("open", Item("item1").StateMachine.ActiveStates[0].Id.String);
-            Assert.False(Item("item0").IsTouchable);
+            Assert.Equal("open", Button("item1", scene).StateMachine.ActiveStates[0].Id.String);
+            Assert.False(Button("item0", scene).IsTouchable);
             Assert.False(done);
             Pulse(250);
             Assert.True(done);
@@ -136,12 +127,12 @@ namespace MinigameEngineTests
             // Values pair with elements by index and go through the data format.
             var texts = Load("<data type=\"ComponentAction\" elementId=\"{labels}\">" +
                              "<properties><property name=\"Text\" value=\"{values}\" dataFormat=\"X{0}\"/></properties></data>");
-            foreach (var executor in texts.GetExecutor(_scene, message, null))
+            foreach (var executor in texts.GetExecutor(scene, message, null))
             {
                 executor.Start();
             }
-            Assert.Equal("X2", Text("item0.valuetext"));
-            Assert.Equal("X5", Text("win"));
+            Assert.Equal("X2", Text(scene, "item0.valuetext"));
+            Assert.Equal("X5", Text(scene, "win"));
 
             Assert.Throws<ArgumentException>(() => Load("<data><properties><property name=\"Text\" value=\"1\"/><property name=\"Text\" value=\"2\"/></properties></data>"));
         }
@@ -149,19 +140,22 @@ namespace MinigameEngineTests
         private static IExecuteContainer Load(string xml)
         {
             var container = ExecuteFactory.CreateContainer(ExecuteType.ComponentAction);
-            container.Load(Parse(xml));
+            using (var document = Xml.Load(new MemoryStream(Encoding.UTF8.GetBytes(xml))))
+            {
+                container.Load(document.Root);
+            }
             container.IsInitial = true;
             return container;
         }
 
-        private SceneObject Item(string id)
+        private static Button Button(string id, SceneObject scene)
         {
-            return _scene.FindById<SceneObject>(id);
+            return scene.FindById<Button>(id);
         }
 
-        private string Text(string path)
+        private static string Text(SceneObject scene, string path)
         {
-            SceneObject found = _scene;
+            SceneObject found = scene;
             foreach (var id in path.Split('.'))
             {
                 found = found.FindById<SceneObject>(id);
@@ -174,18 +168,63 @@ namespace MinigameEngineTests
             _game.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(milliseconds)));
         }
 
-        private static XmlNode Parse(string xml)
+        /// <summary>
+        /// Round scenes built in code: "pick" holds two items with idle and open states and value
+        /// texts, and a win text; "final" one collect button.
+        /// </summary>
+        private class Scenes : IResourceManager
         {
-            using (var document = Xml.Load(new MemoryStream(Encoding.UTF8.GetBytes(xml))))
+            private readonly Game _game;
+
+            public Scenes(Game game)
             {
-                return document.Root;
+                _game = game;
+            }
+
+            public Dictionary<string, SceneObject> Built { get; } = new Dictionary<string, SceneObject>();
+
+            public List<SceneObject> Cleared { get; } = new List<SceneObject>();
+
+            public SceneObject LoadScene(string sceneFile, string key = "root")
+            {
+                var scene = new SceneObject(_game, null) { Id = key };
+                if (sceneFile == "pick")
+                {
+                    var items = new SceneObject(_game, null) { Id = "items" };
+                    foreach (var id in new[] { "item0", "item1" })
+                    {
+                        var item = new Button(_game, null) { Id = id, StateMachine = new StateMachine(_game) };
+                        var idle = new State { Id = "idle" };
+                        var open = new State { Id = "open", EnterAction = new EmptyAction { Duration = 200 } };
+                        idle.AddTransition(new ParamEventTransition<FastString>("open", open));
+                        item.StateMachine.AddState(idle);
+                        item.StateMachine.AddState(open);
+                        item.StateMachine.InitialState = idle;
+                        item.StateMachine.Start();
+                        item.AddChild(new TextSceneObject(_game, null) { Id = "valuetext", Text = "" });
+                        items.AddChild(item);
+                    }
+                    scene.AddChild(items);
+                    scene.AddChild(new TextSceneObject(_game, null) { Id = "win", Text = "10" });
+                }
+                else
+                {
+                    scene.AddChild(new Button(_game, null) { Id = "collect" });
+                }
+                Built[sceneFile] = scene;
+                return scene;
+            }
+
+            public void Clear(SceneObject scene)
+            {
+                Cleared.Add(scene);
             }
         }
 
         /// <summary>
-        /// No device here: every platform member answers null.
+        /// No device and no screen here: every member answers null.
         /// </summary>
-        public class NoPlatform : DispatchProxy
+        public class NoCalls : DispatchProxy
         {
             protected override object Invoke(MethodInfo targetMethod, object[] args)
             {

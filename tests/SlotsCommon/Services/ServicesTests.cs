@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using ApiCommunication.Exceptions;
@@ -15,15 +14,13 @@ using Slots.Common.Exceptions;
 using Slots.Common.Lobby;
 using Slots.Common.Lobby.Model.Contests.Response;
 using Slots.Common.Network;
-using Slots.Common.Plugin;
-using Slots.Common.Plugin.Model;
 using Xunit;
 
 namespace SlotsCommonTests.Services
 {
     /// <summary>
-    /// The services through the request pipeline against the game server stand-in
-    /// (stubs/GameServer), one test per family.
+    /// The request pipeline against the game server stand-in (stubs/GameServer) where the app's
+    /// own container is not needed (tests/App runs each service family through it).
     /// Runs in the App collection: the app started there sets the static EventStream too.
     /// </summary>
     [Collection("App")]
@@ -75,53 +72,6 @@ namespace SlotsCommonTests.Services
                 Assert.False(second.IsNewUser);
                 Assert.Equal(userId, again.Session.SessionInfo.userDbId);
             }
-        }
-
-        [Fact]
-        public async Task SpinMovesTheBalanceByBetAndWin()
-        {
-            await LoginAsync();
-            var lobby = new LobbyService(_rig.Requests, _rig.Session);
-            var games = new GameService(_rig.Requests);
-
-            var before = await lobby.GetUserInfoAsync();
-            var machine = (await lobby.GetGamesInfoAsync()).games[0].subGames.First(g => g.levelTypeId <= before.userLevel.level);
-            var start = await games.StartGameAsync(machine.gameTypeId, machine.gameSubTypeId);
-            var bet = start.availableBets.First(b => b.levelId <= before.userLevel.level);
-
-            var spin = await games.SpinAsync<SpinGameResponse>(start.linesCount, bet.id, (int)bet.value, machine.gameTypeId, machine.gameSubTypeId, null);
-            var after = await lobby.GetUserInfoAsync();
-
-            Assert.Equal(before.userStatus.balance - spin.totalbet + spin.totalWin, after.userStatus.balance);
-            Assert.NotNull(_rig.Session.UserInfo);
-        }
-
-        [Fact]
-        public async Task CollectedBonusIsAddedToTheBalance()
-        {
-            await LoginAsync();
-            var lobby = new LobbyService(_rig.Requests, _rig.Session);
-            var bonuses = new BonusService(_rig.Requests, _rig.Session);
-
-            var gift = (await bonuses.CreateMysteryGiftBonusAsync()).bonus;
-            Assert.Contains((await bonuses.GetUserBonusesAsync()).userBonuses, b => b.bonusId == gift.bonusId);
-            var before = (await lobby.GetUserInfoAsync()).userStatus.balance;
-
-            var collected = await bonuses.CollectUserBonusAsync(gift.bonusId);
-
-            Assert.Equal(before + collected.bonusValue, (await lobby.GetUserInfoAsync()).userStatus.balance);
-            Assert.DoesNotContain((await bonuses.GetUserBonusesAsync()).userBonuses, b => b.bonusId == gift.bonusId);
-        }
-
-        [Fact]
-        public async Task ContestsAndJackpotsAreRead()
-        {
-            await LoginAsync();
-            var contests = new ContestService(_rig.Requests);
-
-            Assert.NotNull(await contests.GetContestSettings());
-            Assert.NotNull(await contests.GetContestsAsync(_rig.Session.CurrentLevel, 1));
-            Assert.NotNull(await new JackpotApi(_rig.Requests).GetJackpots());
         }
 
         [Fact]
