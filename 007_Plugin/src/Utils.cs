@@ -92,7 +92,7 @@ namespace Plugin
             var resp = actionBuilder.BuildActionAndEffectTypes(targetScObj, targetAnimation);
             if (targetScObj.Effect != null)
             {
-                var existiedTypes = targetScObj.Effect.Effects;
+                var existiedTypes = targetScObj.Effect.GetImplementedInterfaces();
                 // The animation's types come first and the old effect's interfaces follow, e.g. 2
                 // new types and 3 old ones fill a 5-slot array.
                 var types = new Type[existiedTypes.Length + resp.Item2.Length];

@@ -62,7 +62,7 @@ namespace Slots.Android
 			}
 
 			// Every non-Wifi type, including Ethernet or Bluetooth, is reported as Cellular.
-			return ni.Type != ConnectivityType.Wifi ? NetworkConnection.Cellular : NetworkConnection.WiFi;
+			return ni.Type != ConnectivityType.Wifi ? NetworkConnection.Cellular : NetworkConnection.Wifi;
 		}
 
 		private void OnChanged()

@@ -290,7 +290,7 @@ namespace Plugin.VideoSlot
             }
 
             m_scatterSoundManager.Play("scatter_welcome", false, false);
-            m_scatterSoundManager.Play("bg_music", looped: true);
+            m_scatterSoundManager.Play("bg_music", looped: true, dontPause: false);
         }
         
         // --

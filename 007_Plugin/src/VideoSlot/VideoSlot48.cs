@@ -163,7 +163,7 @@ namespace Plugin.VideoSlot
             if (m_scatterSoundManager != null)
             {
                 m_scatterSoundManager.Stop("bg_music");
-                m_scatterSoundManager.Play("item", looped: false);
+                m_scatterSoundManager.Play("item", loop: false);
             }
         }
 

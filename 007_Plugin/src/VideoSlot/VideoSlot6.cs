@@ -41,7 +41,7 @@ namespace Plugin.VideoSlot
                                                                              "slot/scatter/sounds"));
             // The scatter music plays once without looping, and ScatterFinished stops it before
             // the finishing sound.
-            m_scatterSoundManager.Play("bg_music", looped: false);
+            m_scatterSoundManager.Play("bg_music", loop: false);
             base.OnStartScatterProcessing(action);
         }
 
@@ -54,14 +54,14 @@ namespace Plugin.VideoSlot
         {
             if (m_scatterSoundManager != null)
             {
-                m_scatterSoundManager.Play("item", looped: false);
+                m_scatterSoundManager.Play("item", loop: false);
             }
         }
 
         protected override void ScatterFinished(object sender, ScatterFinishedEventArgs e)
         {
             m_scatterSoundManager.Stop("bg_music");
-            m_scatterSoundManager.Play("scatter_finish", looped: false);
+            m_scatterSoundManager.Play("scatter_finish", loop: false);
             base.ScatterFinished(sender, e);
         }
 

@@ -18,6 +18,11 @@ namespace Evtero.Graphics
 
 		public Type[] Effects { get; private set; }
 
+		public Type[] GetImplementedInterfaces()
+		{
+			return Effects;
+		}
+
 		protected IGraphicsDevice Device
 		{
 			get { return RenderSupport.Device; }

@@ -206,6 +206,14 @@ namespace Evtero.Scene
 
         #region Children
 
+        /// <summary>
+        /// Adds a scene under this object, as AddChild does.
+        /// </summary>
+        public void AddSceneAsChild(SceneObject scene)
+        {
+            AddChild(scene);
+        }
+
         public void AddChild(SceneObject child)
         {
             if (child.Parent != null)

@@ -4,6 +4,8 @@ namespace Core.Network
     {
         None,
         WiFi,
-        Cellular
+        Cellular,
+        // The Android connection manager's name for WiFi.
+        Wifi = WiFi
     }
 }

@@ -18,7 +18,7 @@ namespace BrivaRix.Common.Screens.SuperBonus
 		readonly SceneObjectModel _ball;
 
 		readonly ParticleSceneObject _ballParticles;
-		readonly Evtero.Scene.Widgets.NumericModel _ballProgress;
+		readonly Numeric _ballProgress;
 
 		public float OuterAngle
 		{
@@ -49,7 +49,7 @@ namespace BrivaRix.Common.Screens.SuperBonus
 
 		public Roulette(SceneObjectModel bigCircle, SceneObjectModel littleCircle, SceneObjectModel bigShadow,
 						SceneObjectModel centerShadow, SceneObjectModel centerWheel, SceneObjectModel ball, SceneObject soBall,
-						Evtero.Scene.Widgets.NumericModel ballProgress)
+						Numeric ballProgress)
 		{
 			_bigCircle = bigCircle;
 			_littleCircle = littleCircle;

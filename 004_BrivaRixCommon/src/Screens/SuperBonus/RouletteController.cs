@@ -49,7 +49,7 @@ namespace BrivaRix.Common.Screens.SuperBonus
 
         public RouletteController(SceneObject scene, SceneObjectModel bigCircle, SceneObjectModel littleCircle, SceneObjectModel bigShadow,
             SceneObjectModel centerShadow, SceneObjectModel centerWheel, SceneObjectModel ball, SceneObject soBall,
-            Evtero.Scene.Widgets.NumericModel ballProgress, Vector2D ballStartPosition)
+            Numeric ballProgress, Vector2D ballStartPosition)
         {
             _roulette = new Roulette(bigCircle, littleCircle, bigShadow, centerShadow, centerWheel, ball, soBall, ballProgress);
             _ballStartPosition = ballStartPosition;

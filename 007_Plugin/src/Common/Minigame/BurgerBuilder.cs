@@ -228,7 +228,7 @@ namespace Plugin.Common.Minigame
                     _lastIngredientId = string.Format(INGREDIENT_PATTERN, _step++);
                     prize.Id = _lastIngredientId;
                     prize.PostStateMachineEvent(STATIC_STATE);
-                    scene.FindByUniqueId(_lastHolder).AddChild(prize);
+                    scene.FindByUniqueId(_lastHolder).AddSceneAsChild(prize);
 
                     // Each ingredient becomes the holder for the next one, so the stack is a chain
                     // of nested holders. The order of additions therefore matters.

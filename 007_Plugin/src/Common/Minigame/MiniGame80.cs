@@ -402,7 +402,7 @@ namespace Plugin.Common.Minigame
                                       new FuncAction(() => particle.PostStateMachineEvent(ANIM_STATE), true),
                                       new FuncAction(() => flySound.PostStateMachineEvent(ON_STATE), true),
 
-                                      new MoveFromToObject(particle, item, totalWin)
+                                      new MoveFromToObjectAction(particle, item, totalWin)
                                           .WithInterpolateFunction((a, b, c) => a + (b - a) * c)
                                           .WithDuration(itemAnimDuration * 0.75f),
                                       new FuncAction(() => particle.PostStateMachineEvent(DEFAULT_STATE), true),

@@ -7,7 +7,7 @@ namespace Evtero.Scene.Widgets
     /// </summary>
     public class ProgressBar : SceneObject
     {
-        private readonly NumericModel _numeric = new NumericModel();
+        private readonly Numeric _numeric = new Numeric();
         private SpriteFrameSheet _sheet;
 
         public ProgressBar(Game game, Content.IContentManager contentManager)
@@ -15,7 +15,7 @@ namespace Evtero.Scene.Widgets
         {
         }
 
-        public NumericModel Numeric
+        public Numeric Numeric
         {
             get { return _numeric; }
         }

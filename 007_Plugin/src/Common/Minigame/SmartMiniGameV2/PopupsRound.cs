@@ -385,7 +385,7 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
 
         private void DimScene(SceneObject container, int drawOrder)
         {
-            var fade = new Evtero.Scene.FadeSceneObject(m_game, m_contentManager, 0.5f);
+            var fade = new Slots.Common.Utils.FadeSceneObject(m_game, m_contentManager, 0.5f);
             fade.DrawOrder = drawOrder;
             container.AddChild(fade);
         }

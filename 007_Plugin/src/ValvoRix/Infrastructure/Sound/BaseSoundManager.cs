@@ -33,6 +33,7 @@ namespace ValvoRix.Infrastructure.Sound
 		private Dictionary<string, Sound> _songs = new Dictionary<string, Sound>();
 		private Dictionary<string, Sound> _effects = new Dictionary<string, Sound>();
 		private readonly List<Sound> _pausedSounds = new List<Sound>();
+		private readonly HashSet<Sound> _unpausedSounds = new HashSet<Sound>();
 		private bool _isLoaded;
 
 		public event Action OnSoundOptionsChanged;
@@ -126,6 +127,7 @@ namespace ValvoRix.Infrastructure.Sound
 			_songs.Clear();
 			_effects.Clear();
 			_pausedSounds.Clear();
+			_unpausedSounds.Clear();
 			_isLoaded = false;
 		}
 
@@ -136,7 +138,7 @@ namespace ValvoRix.Infrastructure.Sound
 		{
 			if (pause)
 			{
-				foreach (var sound in AllSounds.Where(sound => sound.IsPlaying))
+				foreach (var sound in AllSounds.Where(sound => sound.IsPlaying && !_unpausedSounds.Contains(sound)))
 				{
 					sound.Pause();
 					_pausedSounds.Add(sound);
@@ -162,12 +164,18 @@ namespace ValvoRix.Infrastructure.Sound
 
 		/// <summary>
 		/// A sound already playing goes on, unless the call or its description forces a restart.
+		/// A sound played with dontPause keeps playing while the manager is paused.
 		/// </summary>
-		public Sound Play(string soundName, bool looped = false, bool forcePlay = false)
+		public Sound Play(string soundName, bool looped = false, bool forcePlay = false, bool dontPause = false)
 		{
 			var sound = LoadSound(soundName);
 			if (sound == null || !IsSoundEnabled)
 				return sound;
+
+			if (dontPause)
+				_unpausedSounds.Add(sound);
+			else
+				_unpausedSounds.Remove(sound);
 
 			if (sound.IsPlaying)
 			{
@@ -178,6 +186,11 @@ namespace ValvoRix.Infrastructure.Sound
 
 			sound.Play(looped || sound.Looped);
 			return sound;
+		}
+
+		public Sound Play(string soundName, bool loop)
+		{
+			return Play(soundName, loop, false);
 		}
 
 		public IEnumerable<Sound> Play(params string[] sounds)

@@ -16,7 +16,8 @@ namespace ValvoRix.Infrastructure.Sound
 
 		Sound LoadSound(string soundName);
 
-		Sound Play(string soundName, bool looped = false, bool forcePlay = false);
+		Sound Play(string soundName, bool looped = false, bool forcePlay = false, bool dontPause = false);
+		Sound Play(string soundName, bool loop);
 		StreamingPlayer CreateStreamedSound(string soundName);
 
 		void Stop(string soundName);

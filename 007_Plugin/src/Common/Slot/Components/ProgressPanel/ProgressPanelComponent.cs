@@ -15,7 +15,8 @@ namespace Plugin.Common.Slot.Components.ProgressPanel
 	/// </summary>
 	internal class ProgressPanelComponent : EnvironmentComponent
 	{
-		protected readonly ProgressPanel Panel;
+		// The panel, under the name the Elvis panel component calls it.
+		protected readonly ProgressPanel hjr;
 		private readonly SlotBonus _progressBonus;
 
 		protected ResponseWrapper ResponseWrapper;
@@ -23,7 +24,7 @@ namespace Plugin.Common.Slot.Components.ProgressPanel
 
 		protected ProgressPanelComponent(ProgressPanel progressPanel, SlotBonus progressBonus)
 		{
-			Panel = progressPanel;
+			hjr = progressPanel;
 			_progressBonus = progressBonus;
 		}
 
@@ -70,7 +71,7 @@ namespace Plugin.Common.Slot.Components.ProgressPanel
 
 		public override void ProcessEnvironment(MachineEnvironment environment)
 		{
-			Panel.Initialize(environment.SlotScene, environment);
+			hjr.Initialize(environment.SlotScene, environment);
 		}
 
 		public override void Initialize()
@@ -78,7 +79,7 @@ namespace Plugin.Common.Slot.Components.ProgressPanel
 			_progressBonus.Initialize();
 			var state = ProgressiveState;
 			if (state != null)
-				Panel.InitProgress(state);
+				hjr.InitProgress(state);
 		}
 
 		public override void Subscribe()
@@ -114,7 +115,7 @@ namespace Plugin.Common.Slot.Components.ProgressPanel
 
 			try
 			{
-				await Panel.UpdateProgress(state, SpinResult);
+				await hjr.UpdateProgress(state, SpinResult);
 				if (IsProgressFull(state))
 					RunBonus();
 			}
@@ -151,7 +152,7 @@ namespace Plugin.Common.Slot.Components.ProgressPanel
 				return;
 
 			state.currentProgress = 0;
-			Panel.InitProgress(state);
+			hjr.InitProgress(state);
 		}
 	}
 }

@@ -55,12 +55,12 @@ namespace Plugin.Common.Slot.Slot.Slot110.ProgressPanel
 
         private void UnlockPanel(SpinResponse spinResponse)
         {
-            Panel.Unlock();
+            hjr.Unlock();
         }
 
         private void PanelLock(SpinResponse spinResponse)
         {
-            Panel.Lock();
+            hjr.Lock();
         }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace Plugin.Common.Slot.Slot.Slot110.ProgressPanel
 
         public void Handle(SkipEvents.Triggered message)
         {
-            Panel.SkipAnimation();
+            hjr.SkipAnimation();
         }
     }
 }

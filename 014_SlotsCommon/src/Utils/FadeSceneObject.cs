@@ -1,7 +1,9 @@
+using Evtero;
 using Evtero.Content;
 using Evtero.Graphics;
+using Evtero.Scene;
 
-namespace Evtero.Scene
+namespace Slots.Common.Utils
 {
     /// <summary>
     /// A black veil of the given opacity (Fade, 0 to 1) over its box, or over the whole screen

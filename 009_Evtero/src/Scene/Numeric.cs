@@ -1,18 +1,18 @@
 using System;
 
-namespace Evtero.Scene.Widgets
+namespace Evtero.Scene
 {
     /// <summary>
     /// A value between a minimum and a maximum, as progress bars and sliders show it. The value is
     /// kept inside the range.
     /// </summary>
-    public class NumericModel
+    public class Numeric
     {
         private float _min;
         private float _max = 1;
         private float _value;
 
-        public event Action<NumericModel> Changed;
+        public event Action<Numeric> Changed;
 
         public float Min
         {
