@@ -88,6 +88,14 @@ namespace BrivaRix.Common.Screens.Popups
 			_sceneObject.PostStateMachineEvent(stateStatic.Id);
 		}
 		
+		/// <summary>
+		/// Releases the popup's scene.
+		/// </summary>
+		public void Release()
+		{
+			SceneObject.Release();
+		}
+
 		protected override void OnClosePopupCliked()
 		{
 			// The result is true only when a checkbox exists and is ticked.

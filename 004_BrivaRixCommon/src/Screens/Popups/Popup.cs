@@ -20,7 +20,14 @@ namespace BrivaRix.Common.Screens.Popups
         protected Popup(string path, string sceneName, IHierarchicContentManager commonContentManager = null) : base(path, sceneName, commonContentManager)
         { }
 
-        protected Button _closePopupButton;
+        protected Button Close;
+
+        // The close button under the name the popups of a result type use (their Close is the
+        // result event).
+        protected Button _closePopupButton
+        {
+            get { return Close; }
+        }
 
         protected override void OnInitialized()
         {
@@ -28,11 +35,11 @@ namespace BrivaRix.Common.Screens.Popups
 
             // Optional: a scene without "CloseBtn" gets no close wiring. This assumes that any
             // "CloseBtn" found is a Button.
-            _closePopupButton = (Button)_sceneObject.FindById("CloseBtn");
-            if (_closePopupButton != null)
+            Close = (Button)_sceneObject.FindById("CloseBtn");
+            if (Close != null)
             {
-                _soundManager.Subscribe(_closePopupButton);
-                _closePopupButton.Clicked += OnClosePopupCliked;
+                _soundManager.Subscribe(Close);
+                Close.Clicked += OnClosePopupCliked;
             }
 
             // Runs after the base initialization so the scene models exist when they are

@@ -71,7 +71,7 @@ namespace BrivaRix.Common.Stages.Slot.SlotListeners
 				// The popup may be null if loading was cancelled or failed before assignment.
 				if (animPopup != null)
 				{
-					animPopup.SceneObject.Release();
+					animPopup.Release();
 					animPopup.Dispose();
 				}
 				// Released last so the spin flow resumes only after the popup is released and

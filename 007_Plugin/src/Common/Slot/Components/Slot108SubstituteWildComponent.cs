@@ -414,7 +414,7 @@ namespace Plugin.Common.Slot.Components
         public override void Unload(LoadContext context)
         {
             _responseWrapper = null;
-            _drawableIndex = default(Index);
+            _drawableIndex = null;
             _game = null;
             _reelEngine = null;
             _reelsGame = null;
