@@ -247,8 +247,8 @@ namespace BrivaRix.Common.Bootstrapper
             builder.RegisterType<VirtualKeyboardController>().SingleInstance();
             builder.RegisterType<RemoteAssetsManager>().SingleInstance();
             builder.RegisterType<MachineManager>().As<IMachineManager>().SingleInstance();
-            builder.RegisterType<global::Plugin.Common.PluginFactory>().AsSelf().As<IPluginFactory>().SingleInstance();
-            builder.RegisterType<global::Plugin.Common.Slot.SlotGameFactory>().SingleInstance();
+            // One factory, the slot-game one, for the stages that take the plugin factory and for the slot stage.
+            builder.RegisterType<global::Plugin.Common.Slot.SlotGameFactory>().AsSelf().As<global::Plugin.Common.PluginFactory>().As<IPluginFactory>().SingleInstance();
             // The game stages read the package's common folder; the icon factory is the screen
             // factory's current one.
             builder.Register(c => c.Resolve<ResourceManager>().CommonContentManager).As<IHierarchicContentManager>().As<IContentManager>().ExternallyOwned();
