@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using Slots.Common.Events;
 using Slots.Common.Lobby.Model.DepositBox;
 using Slots.Common.Lobby.Model.DOS;
 using Slots.Common.Network;
@@ -14,10 +15,15 @@ namespace Slots.Common.Plugin
     public class GameService
     {
         private readonly RequestManager _requestManager;
+        private readonly IEventAggregator _eventAggregator;
 
-        public GameService(RequestManager requestManager)
+        /// <summary>
+        /// Without an aggregator (a service built on its own) spins tell no listener.
+        /// </summary>
+        public GameService(RequestManager requestManager, IEventAggregator eventAggregator = null)
         {
             _requestManager = requestManager;
+            _eventAggregator = eventAggregator;
         }
 
         public Task<StartGameResponse> StartGameAsync(int gameTypeId, int gameSubTypeId)
@@ -30,10 +36,14 @@ namespace Slots.Common.Plugin
             return _requestManager.MakeRequest<StartGameResponse>(RpcAddresses.CancelBonusRestore, Game(gameTypeId, gameSubTypeId));
         }
 
-        public Task<T> SpinAsync<T>(int linesCount, int betId, int featureValue, int gameTypeId, int gameSubTypeId,
+        /// <summary>
+        /// Each spin's reply also goes to the SpinResponseEvent listeners (jackpot token, deposit
+        /// box, double-or-nothing), on the game thread, so their faults don't fail the spin.
+        /// </summary>
+        public async Task<T> SpinAsync<T>(int linesCount, int betId, int featureValue, int gameTypeId, int gameSubTypeId,
             MultiplierData multiplierData, ApiRequest.Cheat cheat = ApiRequest.Cheat.None) where T : class
         {
-            return _requestManager.MakeRequest<T>(RpcAddresses.Spin, new ApiRequest.Spin
+            var response = await _requestManager.MakeRequest<T>(RpcAddresses.Spin, new ApiRequest.Spin
             {
                 lines = linesCount,
                 bet_id = betId,
@@ -43,6 +53,11 @@ namespace Slots.Common.Plugin
                 multiplier = multiplierData,
                 cheat = CheatName(cheat)
             });
+            if (_eventAggregator != null)
+            {
+                _eventAggregator.SendMessageAsync(new SpinResponseEvent(response as SpinGameResponse));
+            }
+            return response;
         }
 
         public Task<T> BonusActionAsync<T>(int selection, int linesCount, int betId, int coinValue, int gameTypeId, int gameSubTypeId,
