@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
@@ -10,6 +11,7 @@ using ApiCommunication.API.Infra.Conveyor;
 using Core.Http;
 using Evtero;
 using Evtero.FileSystem;
+using Evtero.Graphics;
 using Evtero.Storage;
 using Slots.Common;
 using Slots.Common.Authentication.Flow;
@@ -27,7 +29,8 @@ namespace PluginTests
     /// <summary>
     /// A player logged in to the game server stand-in through the app's request pipeline, whose
     /// HttpClient keeps each request body it sends; and a SlotsGame whose assets are a folder
-    /// holding empty machine packages and empty reel configs ("{}": the engine's defaults).
+    /// holding empty machine packages and empty reel configs ("{}": the engine's defaults) for
+    /// every machine id, over a 1136x640 screen.
     /// </summary>
     public sealed class PluginRig : IDisposable
     {
@@ -66,7 +69,10 @@ namespace PluginTests
 
         public static SlotsGame CreateGame()
         {
-            return new SlotsGame(Stand.Create<IPlatform>("FileSystem", Stand.Create<IFileSystem>("AssetStorage", new FileStorage(Assets.Value))));
+            var platform = Stand.Create<IPlatform>("FileSystem", Stand.Create<IFileSystem>("AssetStorage", new FileStorage(Assets.Value)));
+            // The screen the machines lay out on (DeviceScreen), as the app's platform has it.
+            ((Stand)(object)platform).Values["get_GraphicsDevice"] = new GraphicsDevice(new Rectangle(0, 0, 1136, 640));
+            return new SlotsGame(platform);
         }
 
         /// <summary>
@@ -99,7 +105,7 @@ namespace PluginTests
             Directory.CreateDirectory(folder);
             using (var zip = ZipFile.Open(Path.Combine(folder, "game_common.zip"), ZipArchiveMode.Create))
             {
-                foreach (var name in new[] { "default_config", "game_config_4", "game_config_38", "game_config_49", "game_config_107", "game_config_111" })
+                foreach (var name in new[] { "default_config" }.Concat(Enumerable.Range(1, 111).Select(id => "game_config_" + id)))
                 {
                     using (var writer = new StreamWriter(zip.CreateEntry("slot/nre/" + name + ".json").Open()))
                     {

@@ -54,8 +54,9 @@ namespace Plugin.Common.Slot.Factory.Components
 
         /// <summary>
         /// The footer is built first, so every later step can hand FooterComponent on. The
-        /// experience and event senders come before the wild activator and the action plan
-        /// builder, which may take components made there.
+        /// extra wins come before the experience and event senders, which may place a component
+        /// ahead of the first runner (Slot85Builder); those come before the wild activator and the
+        /// action plan builder, which may take components made there.
         /// </summary>
         public virtual void BuildComponents(SlotsGame game)
         {
@@ -76,10 +77,10 @@ namespace Plugin.Common.Slot.Factory.Components
             BuildGameLogicComponent();
             BuildGameLogicComponentListener();
             BuildAnticipatorsActivatorComponent();
+            BuildExtraWinComponents();
             BuildExperienceAndEvenSendersComponents();
             BuildWildActivatorComponent();
             BuildActionPlanBuilderComponent();
-            BuildExtraWinComponents();
             BuildStartSlotAnimationComponent();
             BuildScatterGameComponent();
             BuildBonusGameComponent();
