@@ -10,6 +10,7 @@ namespace Plugin.Common.Slot
 		public string ScatterInfo { get; private set; }
 		public int IconId { get; private set; }
 		public string ConformationButton { get; private set; }
+		public string StopButtonBlockImg { get; private set; }
 		public ScatterType(bool isTouchable, int iconId, string scatterInfo, string conformationButton) : this(isTouchable, iconId, scatterInfo)
 		{			
 			ConformationButton = conformationButton;
@@ -18,6 +19,16 @@ namespace Plugin.Common.Slot
 		public ScatterType(bool isTouchable, int iconId, string scatterInfo) : this(isTouchable, iconId)
 		{
 			ScatterInfo = scatterInfo;
+		}
+
+		/// <summary>
+		/// The form Slot63Builder calls by name (ordered apart from the scatter info one): the
+		/// touchable flag, the icon, and the footer image that covers the stop button while the
+		/// scatter game runs.
+		/// </summary>
+		public ScatterType(int scatterId, bool isConvertTypeInt, string stopButtonBlockImg) : this(isConvertTypeInt, scatterId)
+		{
+			StopButtonBlockImg = stopButtonBlockImg;
 		}
 
 		public ScatterType(bool isTouchable, int iconId)

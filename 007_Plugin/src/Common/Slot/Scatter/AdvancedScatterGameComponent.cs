@@ -31,6 +31,8 @@ namespace Plugin.Common.Slot.Scatter
 
         private ScatterInfo _selectedScatterInfo;
 
+        private SceneObject _stopButtonBlock;
+
         public AdvancedScatterGameComponent(ScatterType scatterType, bool onCenter = false, float fade = 0.35f)
             : base(scatterType)
         {
@@ -62,6 +64,17 @@ namespace Plugin.Common.Slot.Scatter
                 this._scatterGame.ScatterGameEnded += OnScatterGameEnded;                
             }
 
+            // The footer image named by the scatter type covers the stop button until the round ends.
+            if (_scatterType.StopButtonBlockImg != null)
+            {
+                this._stopButtonBlock = MachineEnvironment.FooterScene.FindById<SceneObject>(_scatterType.StopButtonBlockImg);
+            }
+
+            if (this._stopButtonBlock != null)
+            {
+                this._stopButtonBlock.Visible = true;
+            }
+
             _taskCompletionSource = new TaskCompletionSource<bool>();
 
             if (this._onCenter)
@@ -89,6 +102,7 @@ namespace Plugin.Common.Slot.Scatter
 
             _selectedScatterInfo = null;
             _conformationButton = null;
+            _stopButtonBlock = null;
 
             base.Unload(context);
         }
@@ -137,6 +151,11 @@ namespace Plugin.Common.Slot.Scatter
                 this._scatterGame.ScatterGameEnded -= OnScatterGameEnded;
             }
             
+
+            if (this._stopButtonBlock != null)
+            {
+                this._stopButtonBlock.Visible = false;
+            }
 
             // The game is disposed before the popup is released and before the free spin request
             // is made.

@@ -48,8 +48,9 @@ namespace Plugin.Common.Slot.Factory.Components
 
         protected override void BuildScatterGameComponent()
         {
-            // Touchable scatter, icon 1.
-            var scatter = new ScatterType(true, 1);
+            // Scatter id 1, converted from int, blocks the start button image while the scatter
+            // game runs.
+            var scatter = new ScatterType(isConvertTypeInt: true, scatterId: 1, stopButtonBlockImg: "start_button");
             // The scatter game is centred and fades the slot to 0.9.
             _components.Add(new AdvancedScatterGameComponent(scatter, true, 0.9f));
         }
