@@ -59,6 +59,10 @@ namespace BrivaRix.Common
                     var popup = await _screenFactory.DeeplinkBonusPopup((long)result.Amount, result.CouponType);
                     await stage.Screen.ShowModal(popup);
                 }
+                else
+                {
+                    await stage.Screen.ShowModal(await _screenFactory.DeeplinkBonusErrorPopup("The gift could not be collected."));
+                }
                 return true;
             }
 

@@ -1,8 +1,8 @@
-using System;
+using Core;
 
 namespace Slots.Common.Exceptions
 {
-    public class AccountRestoredOnAnotherDeviceException : Exception
+    public class AccountRestoredOnAnotherDeviceException : AppException
     {
         public AccountRestoredOnAnotherDeviceException() : base("The account was restored on another device")
         {

@@ -1,8 +1,8 @@
-using System;
+using Core;
 
 namespace Slots.Common.Exceptions
 {
-    public class MaintenanceModeException : Exception
+    public class MaintenanceModeException : AppException
     {
         public MaintenanceModeException() : base("The server is in maintenance mode")
         {

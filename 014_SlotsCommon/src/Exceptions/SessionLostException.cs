@@ -1,8 +1,9 @@
 using System;
+using Core;
 
 namespace Slots.Common.Exceptions
 {
-    public class SessionLostException : Exception
+    public class SessionLostException : AppException
     {
         public SessionLostException(string message, long errorCode, bool isCritical, Exception inner = null) : base(message, inner)
         {

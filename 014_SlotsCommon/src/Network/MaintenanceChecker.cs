@@ -35,6 +35,11 @@ namespace Slots.Common.Network
             {
                 return true;
             }
+            catch (SessionLostException)
+            {
+                // The server answered without the maintenance code; the caller's retry restores the session.
+                return false;
+            }
         }
     }
 }

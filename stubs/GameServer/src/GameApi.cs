@@ -295,21 +295,24 @@ namespace GameServer
         #region Users
 
         /// <summary>
-        /// Logs in to the user of the device's guid, a new one the first time.
+        /// Logs in to the user of the social network id, else of the device's guid; a new one the first time.
         /// </summary>
         private LoginResponse Login(ApiRequest.Login request)
         {
-            if (string.IsNullOrEmpty(request.guid))
+            if (string.IsNullOrEmpty(request.sn_user_id ?? request.guid))
             {
                 throw new ServerError(ServerError.BadRequest, "login without a guid");
             }
             bool created;
-            var user = _users.Login(request.guid, out created);
+            var user = _users.Login(request.sn_user_id ?? request.guid, out created);
             _clientTypes.Add(request.client_type_id);
+            // On a social network login, the device's own account (its guid's) may join this one (Merge).
+            var device = request.sn_user_id != null ? _users.ByGuid(request.guid) : null;
             return new LoginResponse
             {
                 sessionInfo = new SessionInfo { userDbId = user.Id, sessionId = user.SessionId, userSnId = user.SnId },
-                isNewUser = created
+                isNewUser = created,
+                mergeResultInfo = device != null && device != user ? new MergeResultInfo { experience = device.Experience } : null
             };
         }
 

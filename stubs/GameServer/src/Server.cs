@@ -1,9 +1,11 @@
 // A plain stand-in of the game's server (the real one can't be had), on 127.0.0.1: it answers the
 // requests the app's own services send (Slots.Common.Network.RpcAddresses) from their inputs and
 // its own state - users, coins, spins, bonus games - and stands in as well for the event-streaming
-// collector (/events/), the Lanmeza API (/lanmeza/) and HockeyApp's crash upload (/api/2/apps/).
+// collector (/events/), the Lanmeza API (/lanmeza/), HockeyApp's crash upload (/api/2/apps/) and shared
+// gift links (/gifts). Replies are deflated for a client that accepts it.
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -22,6 +24,7 @@ namespace GameServer
         private const string EventsPath = "/events/";
         private const string LanmezaPath = "/lanmeza/";
         private const string HockeyAppPath = "/api/2/apps/";
+        private const string GiftsPath = "/gifts";
 
         private readonly HttpListener _listener = new HttpListener();
         // The feature checker's address below the game server's base path, as the app's config has it.
@@ -131,6 +134,14 @@ namespace GameServer
                     reply = _hockeyApp.Answer(path.Substring(HockeyAppPath.Length), body, out status);
                     outcome = status.ToString();
                 }
+                else if (path == GiftsPath)
+                {
+                    // A shared gift link opens the app with the link's parameters (its coupon token).
+                    response.RedirectLocation = "wildluckcasino://gift" + request.Url.Query;
+                    status = 302;
+                    reply = string.Empty;
+                    outcome = "302";
+                }
                 else if (path == _featureCheckerPath)
                 {
                     reply = _gameApi.AvailableFeatures(body);
@@ -147,6 +158,17 @@ namespace GameServer
                 response.StatusCode = status;
                 response.ContentType = "application/json";
                 var bytes = Encoding.UTF8.GetBytes(reply ?? string.Empty);
+                if ((request.Headers["Accept-Encoding"] ?? string.Empty).Contains("deflate"))
+                {
+                    // Deflate over HTTP is zlib-wrapped (RFC 1950).
+                    var compressed = new MemoryStream();
+                    using (var zlib = new ZLibStream(compressed, CompressionLevel.Optimal))
+                    {
+                        zlib.Write(bytes, 0, bytes.Length);
+                    }
+                    bytes = compressed.ToArray();
+                    response.AddHeader("Content-Encoding", "deflate");
+                }
                 response.OutputStream.Write(bytes, 0, bytes.Length);
             }
             catch (Exception e)

@@ -78,6 +78,18 @@ namespace Slots.Common.Analytics.EventStreaming
             return _service.Configure(url, null, () => new HttpClient());
         }
 
+        /// <summary>
+        /// The logged-in user's id, which the config's user-id ranges are checked against.
+        /// </summary>
+        public static void SetUserId(long userId)
+        {
+            var service = _service;
+            if (service != null)
+            {
+                service.SetVariable("user_id", userId.ToString(CultureInfo.InvariantCulture));
+            }
+        }
+
         public static void PostEvent(ESEventBase e)
         {
             var service = _service;

@@ -1,4 +1,6 @@
 using System.Threading.Tasks;
+using Slots.Common.Analytics;
+using Slots.Common.Analytics.EventStreaming;
 using Slots.Common.Authentication.Model;
 using Slots.Common.Authentication.SocialNetwork;
 using Slots.Common.DeviceInfo;
@@ -22,9 +24,10 @@ namespace Slots.Common.Authentication.Flow
         private readonly IDeviceInfo _deviceInfo;
         private readonly IIdService _idService;
         private readonly IEventAggregator _eventAggregator;
+        private readonly ISocialService _socialService;
 
         public AuthenticationFlowFacade(RequestManager requestManager, GameSession gameSession, UserSettings userSettings,
-            IDeviceInfo deviceInfo, IIdService idService, IEventAggregator eventAggregator)
+            IDeviceInfo deviceInfo, IIdService idService, IEventAggregator eventAggregator, ISocialService socialService = null)
         {
             _requestManager = requestManager;
             _gameSession = gameSession;
@@ -32,26 +35,44 @@ namespace Slots.Common.Authentication.Flow
             _deviceInfo = deviceInfo;
             _idService = idService;
             _eventAggregator = eventAggregator;
+            // Without a social network, nobody signs in.
+            _socialService = socialService ?? new NoSocialNetworkService();
         }
 
         public Task<LoginFlowResult> PreLoginFlowAsync()
         {
             if (string.IsNullOrWhiteSpace(_userSettings.AuthenticationGuid))
             {
-                return Task.FromResult<LoginFlowResult>(new ChooseCredentialsResult { Coins = _gameSession.FacebookRewardCoins });
+                // A player who signed in with the social network before has no anonymous id.
+                return Task.FromResult<LoginFlowResult>(new ChooseCredentialsResult
+                {
+                    Coins = _gameSession.FacebookRewardCoins,
+                    IsReturningUser = _userSettings.SocialNetworkUserInfo != null
+                });
             }
             return LoginWithAsync(CredentialType.Anonymous);
         }
 
         public async Task<LoginFlowResult> LoginWithAsync(CredentialType credentialType)
         {
+            SocialNetworkUserInfo snUserInfo = null;
             if (credentialType == CredentialType.Facebook)
             {
-                // No social network sign-in is wired into this client.
-                throw new AuthenticationFlowException("Social network login is not available");
+                try
+                {
+                    snUserInfo = await _socialService.Login();
+                }
+                catch (SocialNetworkException e)
+                {
+                    // Nobody signed in: the player is asked how to log in again.
+                    throw new AuthenticationFlowException(e.Message);
+                }
+                _userSettings.SocialNetworkUserInfo = snUserInfo;
             }
 
-            var response = await _requestManager.MakeRequest<LoginResponse>(RpcAddresses.Login, CreateLoginRequest());
+            var request = CreateLoginRequest();
+            request.sn_user_id = snUserInfo != null ? snUserInfo.Id : null;
+            var response = await _requestManager.MakeRequest<LoginResponse>(RpcAddresses.Login, request);
             if (response.errorCode == UpdateRequiredCode)
             {
                 return new ClientOutOfDateResult { UpdateIsRequired = true, Response = response };
@@ -59,7 +80,13 @@ namespace Slots.Common.Authentication.Flow
 
             _gameSession.SessionInfo = response.sessionInfo;
             SetState(AuthenticationState.LoggedIn);
+            EventStream.SetUserId(response.sessionInfo.userDbId);
             _eventAggregator.SendMessageAsync(new AuthenticationSessionChangedEvent(response.sessionInfo));
+            if (response.mergeResultInfo != null)
+            {
+                // The device's own account can join this one (MergeAsync).
+                return new MergeFlowResult { Response = response, IsMergeAvailable = true, MergeResultInfo = response.mergeResultInfo, SnUserInfo = snUserInfo };
+            }
             return new SuccessfullLoginResult(AuthenticationState.LoggedIn) { Response = response, IsNewUser = response.isNewUser };
         }
 

@@ -16,6 +16,12 @@ namespace Slots.Common.Authentication.SocialNetwork
 
         bool IsSharingEnabled();
 
+        /// <summary>
+        /// Signs the player in to the network and gives their profile; fails with
+        /// SocialNetworkException when nobody signs in.
+        /// </summary>
+        Task<SocialNetworkUserInfo> Login();
+
         Task RequestNewPermissions(List<string> permissions);
 
         Task<bool> IsPermissionsGranted(List<string> permissions);

@@ -9,7 +9,7 @@ namespace Slots.Common.Authentication.SocialNetwork
     /// <summary>
     /// Plain stand-in for the social network SDK: no social network sign-in is wired into this
     /// client, so nobody is signed in. Nothing is shared, no permission is granted, the friend
-    /// lists are empty, and a post, gift or invite fails with SocialNetworkException.
+    /// lists are empty, and a sign-in, post, gift or invite fails with SocialNetworkException.
     /// </summary>
     public class NoSocialNetworkService : ISocialService
     {
@@ -40,6 +40,11 @@ namespace Slots.Common.Authentication.SocialNetwork
         public bool IsSharingEnabled()
         {
             return false;
+        }
+
+        public Task<SocialNetworkUserInfo> Login()
+        {
+            return Task.FromException<SocialNetworkUserInfo>(new SocialNetworkException("Not signed in to a social network"));
         }
 
         /// <summary>

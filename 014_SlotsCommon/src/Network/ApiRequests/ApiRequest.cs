@@ -49,6 +49,7 @@ namespace Slots.Common.Network.ApiRequests
             public int client_type_id { get; set; }
             public string client_version { get; set; }
             public Slots.Common.Authentication.Model.InstallationTrackingParametersRequestPart tracking { get; set; }
+            public string sn_user_id { get; set; }
         }
 
         public class AuthProperties : Base

@@ -17,6 +17,7 @@ using Core.Storage;
 using Microsoft.Win32.SafeHandles;
 using Newtonsoft.Json;
 using Slots.Common;
+using Slots.Common.Config;
 
 namespace SYDENOR.Common.Crashes
 {
@@ -125,7 +126,8 @@ namespace SYDENOR.Common.Crashes
             {
                 CrashSending(crash.StackTrace);
 
-                await Send(string.Format(EndpointUrl, _appIdentifier), request).ConfigureAwait(false);
+                // The address comes from the app's dynamic config ("servers:hockeyapp_url") when it names one.
+                await Send(string.Format(new DynamicConfig().GetValueAsString("servers:hockeyapp_url") ?? EndpointUrl, _appIdentifier), request).ConfigureAwait(false);
 
                 CrashSent(crash.StackTrace);
 
