@@ -18,6 +18,12 @@ namespace GameServer
         private readonly List<JObject> _events = new List<JObject>();
 
         /// <summary>
+        /// Event types the config asks only of users whose id's last two digits fall in the range
+        /// (min, max): its user_id_range.
+        /// </summary>
+        public readonly Dictionary<string, int[]> UserIdRanges = new Dictionary<string, int[]>();
+
+        /// <summary>
         /// The events collected so far, oldest first.
         /// </summary>
         public List<JObject> Events
@@ -43,7 +49,9 @@ namespace GameServer
                         version = "1",
                         base_percent = 100,
                         base_info = new Dictionary<string, object>(),
-                        events = EventTypes().Select(type => new Dictionary<string, object> { { "event_type", type } }).ToArray()
+                        events = EventTypes().Select(type => UserIdRanges.ContainsKey(type)
+                            ? new Dictionary<string, object> { { "event_type", type }, { "user_id_range", new { min = UserIdRanges[type][0], max = UserIdRanges[type][1] } } }
+                            : new Dictionary<string, object> { { "event_type", type } }).ToArray()
                     });
                 case "collect":
                     var batch = JArray.Parse(body);
