@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Threading.Tasks;
+using ApiCommunication.Network;
 using BrivaRix.Common;
 using BrivaRix.Common.Managers.Gifts;
 using BrivaRix.Common.Screens;
@@ -15,15 +16,17 @@ using Slots.Common.Authentication.SocialNetwork;
 using Slots.Common.Config;
 using Slots.Common.DeviceInfo;
 using Slots.Common.Events;
+using Slots.Common.Exceptions;
 using Slots.Common.Lobby;
 using Slots.Common.Lobby.Model.Gifts;
+using Slots.Common.Lobby.Model.UserInfo;
 using Slots.Common.Network;
 using Xunit;
 
 namespace AppTests
 {
     /// <summary>
-    /// Signing in and deep links, through the started app's container against the game server
+    /// Signing in, sessions and deep links, through the started app's container against the game server
     /// stand-in where the app's dynamic config points.
     /// </summary>
     [Collection("App")]
@@ -72,6 +75,26 @@ namespace AppTests
             Assert.NotEqual(device, merge.Response.sessionInfo.userDbId);
             await auth.MergeAsync();
             Assert.Equal(merge.Response.sessionInfo.userDbId, (await _auth.LoginWithAsync(CredentialType.Anonymous)).Response.sessionInfo.userDbId);
+        }
+
+        [Fact]
+        public async Task MaintenanceEndsWhenTheServerAnswersWithALostSession()
+        {
+            // A session the server does not know: the maintenance check is answered with a lost session.
+            Static.Get<GameSession>().SessionInfo = new SessionInfo { sessionId = "gone", userDbId = 1 };
+            var facade = new RequestFacade(Fake<IStageManager>.Of((method, args) => null), Fake<IScreenFactory>.Of((method, args) => null),
+                Static.Get<RequestManager>(), _settings, Static.Get<MaintenanceChecker>(), Fake<INetworkConnectionManager>.Of((method, args) => null));
+            var calls = 0;
+
+            Assert.Equal(42, await facade.CallAndRepeatWhileFails(async () =>
+            {
+                await Task.Yield();
+                if (calls++ == 0)
+                {
+                    throw new MaintenanceModeException();
+                }
+                return 42;
+            }, Fake<IViewContext>.Of((method, args) => null)));
         }
 
         [Fact]
