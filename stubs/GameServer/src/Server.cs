@@ -1,8 +1,8 @@
 // A plain stand-in of the game's server (the real one can't be had), on 127.0.0.1: it answers the
 // requests the app's own services send (Slots.Common.Network.RpcAddresses) from their inputs and
 // its own state - users, coins, spins, bonus games - and stands in as well for the event-streaming
-// collector (/events/), the Lanmeza API (/lanmeza/) and HockeyApp's crash upload (/api/2/apps/).
-// A request to /maintenance/on (or /off) switches the game server's maintenance.
+// collector (/events/), the Lanmeza API (/lanmeza/), HockeyApp's crash upload (/api/2/apps/) and shared
+// gift links (/gifts). A request to /maintenance/on (or /off) switches the game server's maintenance.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -25,6 +25,7 @@ namespace GameServer
         private const string LanmezaPath = "/lanmeza/";
         private const string HockeyAppPath = "/api/2/apps/";
         private const string MaintenancePath = "/maintenance/";
+        private const string GiftsPath = "/gifts";
 
         private readonly HttpListener _listener = new HttpListener();
         // The feature checker's address below the game server's base path, as the app's config has it.
@@ -147,6 +148,14 @@ namespace GameServer
                     _gameApi.Maintenance = path == MaintenancePath + "on";
                     reply = "{\"maintenance\":" + (_gameApi.Maintenance ? "true" : "false") + "}";
                     outcome = reply;
+                }
+                else if (path == GiftsPath)
+                {
+                    // A shared gift link opens the app with the link's parameters (its coupon token).
+                    response.RedirectLocation = "wildluckcasino://gift" + request.Url.Query;
+                    status = 302;
+                    reply = string.Empty;
+                    outcome = "302";
                 }
                 else if (path == _featureCheckerPath)
                 {
