@@ -175,7 +175,7 @@ namespace BrivaRix.Common.Bootstrapper
             builder.RegisterType<LobbyPreloader>();
             builder.RegisterType<PluginPreloader>();
             builder.RegisterType<PluginsManager>().AsSelf().As<IPluginsManager>().SingleInstance();
-            builder.RegisterType<ContestsManager>().AsSelf().As<IContestsManager>().SingleInstance();
+            builder.RegisterType<ContestsManager>().AsSelf().As<IContestsManager>().OnActivated(e => SubscribeToEvents(e.Instance)).SingleInstance();
             builder.RegisterType<InAppManager>().OnActivated(e => SubscribeToEvents(e.Instance)).SingleInstance();
             builder.RegisterType<JackpotController>().SingleInstance();
             builder.RegisterType<MgapBonus>().OnActivated(e => SubscribeToEvents(e.Instance)).SingleInstance();

@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using Slots.Common.Events;
 using Slots.Common.Lobby.Model.Bonus;
 using Slots.Common.Lobby.Model.Bonus.Info;
 using Slots.Common.Network;
@@ -13,21 +14,30 @@ namespace Slots.Common.Lobby
     {
         private readonly RequestManager _requestManager;
         private readonly GameSession _gameSession;
+        private readonly IEventAggregator _eventAggregator;
 
-        public BonusService(RequestManager requestManager, GameSession gameSession)
+        /// <summary>
+        /// Without an event aggregator no one hears of loaded or collected bonuses.
+        /// </summary>
+        public BonusService(RequestManager requestManager, GameSession gameSession, IEventAggregator eventAggregator = null)
         {
             _requestManager = requestManager;
             _gameSession = gameSession;
+            _eventAggregator = eventAggregator;
         }
 
-        public Task<UserBonusesResponse> GetUserBonusesAsync()
+        public async Task<UserBonusesResponse> GetUserBonusesAsync()
         {
-            return _requestManager.MakeRequest<UserBonusesResponse>(RpcAddresses.GetUserBonuses, new ApiRequest.Base());
+            var response = await _requestManager.MakeRequest<UserBonusesResponse>(RpcAddresses.GetUserBonuses, new ApiRequest.Base());
+            _eventAggregator?.SendMessageAsync(new UserBonusesLoadedEvent(response));
+            return response;
         }
 
-        public Task<CollectBonusResponse> CollectUserBonusAsync(int bonusId, string bonusType = "")
+        public async Task<CollectBonusResponse> CollectUserBonusAsync(int bonusId, string bonusType = "")
         {
-            return _requestManager.MakeRequest<CollectBonusResponse>(RpcAddresses.CollectUserBonus, new ApiRequest.CollectBonus { bonus_id = bonusId, bonus_type = bonusType });
+            var response = await _requestManager.MakeRequest<CollectBonusResponse>(RpcAddresses.CollectUserBonus, new ApiRequest.CollectBonus { bonus_id = bonusId, bonus_type = bonusType });
+            _eventAggregator?.SendMessageAsync(new UserBonusCollectedEvent(response));
+            return response;
         }
 
         public Task<CreateBonusResponse> CreateMysteryGiftBonusAsync()

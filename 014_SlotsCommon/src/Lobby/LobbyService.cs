@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Slots.Common.Authentication.SocialNetwork;
+using Slots.Common.Events;
 using Slots.Common.Lobby.Model;
 using Slots.Common.Lobby.Model.Admin;
 using Slots.Common.Lobby.Model.Bonus;
@@ -23,21 +24,27 @@ namespace Slots.Common.Lobby
     {
         private readonly RequestManager _requestManager;
         private readonly GameSession _gameSession;
+        private readonly IEventAggregator _eventAggregator;
 
-        public LobbyService(RequestManager requestManager, GameSession gameSession)
+        /// <summary>
+        /// Without an event aggregator no one hears of the loaded user info.
+        /// </summary>
+        public LobbyService(RequestManager requestManager, GameSession gameSession, IEventAggregator eventAggregator = null)
         {
             _requestManager = requestManager;
             _gameSession = gameSession;
+            _eventAggregator = eventAggregator;
         }
 
         /// <summary>
-        /// Also keeps the user info, level and coins in the session.
+        /// Also keeps the user info, level and coins in the session, and tells the listeners.
         /// </summary>
         public async Task<GetUserInfoResponse> GetUserInfoAsync()
         {
             var response = await _requestManager.MakeRequest<GetUserInfoResponse>(RpcAddresses.GetUserInfo, new ApiRequest.Base());
             _gameSession.UserInfo = response.userInfo;
             _gameSession.UpdateData(response.userLevel, response.userStatus);
+            _eventAggregator?.SendMessageAsync(new UserInfoLoadedEvent(response));
             return response;
         }
 

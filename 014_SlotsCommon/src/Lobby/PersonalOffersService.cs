@@ -2,6 +2,8 @@ using System;
 using System.Threading.Tasks;
 using Slots.Common.Events;
 using Slots.Common.Lobby.Model.PersonalOffers;
+using Slots.Common.Network;
+using Slots.Common.Network.ApiRequests;
 
 namespace Slots.Common.Lobby
 {
@@ -11,10 +13,12 @@ namespace Slots.Common.Lobby
     public class PersonalOffersService
     {
         private readonly GameSession _gameSession;
+        private readonly RequestManager _requestManager;
 
-        public PersonalOffersService(GameSession gameSession)
+        public PersonalOffersService(GameSession gameSession, RequestManager requestManager)
         {
             _gameSession = gameSession;
+            _requestManager = requestManager;
         }
 
         public event Func<ActiveOfferChangedEvent, Task> ActiveOfferChanged;
@@ -33,22 +37,29 @@ namespace Slots.Common.Lobby
         }
 
         /// <summary>
-        /// Drops the active offer once its end time has passed, and tells the listeners.
+        /// Loads the player's offer from the server (one whose end time has passed counts as none),
+        /// keeps its end time in the session, and tells the listeners.
         /// </summary>
         public async Task Reload()
         {
-            if (ActiveGameOffer == null || _gameSession.PersonalOfferEndTime > DateTime.Now)
+            var offer = await _requestManager.MakeRequest<GameOffer>(RpcAddresses.GetPersonalOffer, new ApiRequest.Base());
+            if (offer != null && offer.endTime <= DateTime.Now)
+            {
+                offer = null;
+            }
+            if (offer == null && ActiveGameOffer == null)
             {
                 return;
             }
 
-            ActiveGameOffer = null;
+            ActiveGameOffer = offer;
+            _gameSession.PersonalOfferEndTime = offer != null ? offer.endTime : DateTime.MinValue;
             var handlers = ActiveOfferChanged;
             if (handlers != null)
             {
                 foreach (Func<ActiveOfferChangedEvent, Task> handler in handlers.GetInvocationList())
                 {
-                    await handler(new ActiveOfferChangedEvent(null, false));
+                    await handler(new ActiveOfferChangedEvent(offer, false));
                 }
             }
         }

@@ -72,6 +72,8 @@ namespace Slots.Common.Network
         public static readonly RpcAddress CollectMgap = Post("lobby/collect_mgap.do");
         // ApiRequest.UserIds (empty: the leaderboard) -> Lobby.Model.Admin.UserHighscoreItem[]
         public static readonly RpcAddress GetHighScores = Post("lobby/get_high_scores.do");
+        // ApiRequest.Base -> Lobby.Model.PersonalOffers.GameOffer, or no data when the player has none
+        public static readonly RpcAddress GetPersonalOffer = Post("lobby/get_personal_offer.do").WithExpectNullData();
 
         #endregion
 

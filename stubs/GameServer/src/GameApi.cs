@@ -134,6 +134,7 @@ namespace GameServer
                 return new CreateBonusResponse { bonus = gift };
             });
             Route<ApiRequest.Named>(RpcAddresses.GetPaymentPage, (user, r) => PaymentPage(user, r.name));
+            Route<ApiRequest.Base>(RpcAddresses.GetPersonalOffer, (user, r) => PersonalOffer.Of(user));
 
             Route<ApiRequest.Named>(RpcAddresses.GetSuperBonusInfo, (user, r) => new SuperBonusInfoResponse
             {

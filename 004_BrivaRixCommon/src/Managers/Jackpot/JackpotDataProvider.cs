@@ -70,7 +70,7 @@ namespace BrivaRix.Common.Managers.Jackpot
         public JackpotInfoDto[] JackpotInfo
         {
             // Goes through StaticData, so it never throws on missing static data, though
-            // JackpotsInfo itself may still be null if the payload left it out.
+            // JackpotsInfo itself is null if the payload sends it as null.
             get { return StaticData.JackpotsInfo; }
         }
 

@@ -29,6 +29,7 @@ using Slots.Common.Helpers;
 using Slots.Common.Lobby;
 using Slots.Common.Lobby.Model;
 using Slots.Common.Lobby.Model.Games;
+using Slots.Common.Lobby.Model.Gifts;
 using Slots.Common.Lobby.Model.InApp;
 using Slots.Common.Machines;
 using Slots.Common.Navigation;
@@ -75,6 +76,7 @@ namespace BrivaRix.Common.Stages.Lobby
         private ILobbyScreen _lobbyScreen;
         private ILobbyTopPanelController _topPanelController;
         private Panels.IBottomPanelController _bottomPanelController;
+        private IBottomPanel _bottomPanel;
         private LobbyBonusController _lobbyBonusController;
         private ILobbyContestsController _lobbyContestsController;
         private bool _isBackToLobby;
@@ -144,6 +146,8 @@ namespace BrivaRix.Common.Stages.Lobby
             _personalOffersService = personalOffersService;
             _userSettings = userSettings;
             _inAppMessageHandler.GetEmailPermission += UpdateEmailPermission;
+            _inAppMessageHandler.GiveCoupon += CollectCoupon;
+            _inAppMessageHandler.OpenPaymentPage += OpenPaymentPage;
         }
 
         public override IViewContext Screen
@@ -176,6 +180,7 @@ namespace BrivaRix.Common.Stages.Lobby
             _topPanelController = StageFactory.LobbyTopPanelController(this);
             _topPanelController.ShowTrButton();
             var bottomPanel = _screenFactory.BottomPanel();
+            _bottomPanel = bottomPanel;
             _bottomPanelController = StageFactory.BottomPanelController(this, bottomPanel);
             _lobbyBonusController = StageFactory.LobbyBonusController(bottomPanel, _lobbyScreen, CancellationToken);
             _lobbyContestsController = StageFactory.LobbyContestsController(_lobbyScreen);
@@ -339,8 +344,8 @@ namespace BrivaRix.Common.Stages.Lobby
         #region Start-up popups
 
         /// <summary>
-        /// Shows the daily bonus wheel when the next daily bonus is due, and shares the win when
-        /// the player asked for it.
+        /// Shows the daily bonus wheel when the next daily bonus is due, flies the win into the
+        /// balance as the hourly bonus's is, and shares it when the player asked for it.
         /// </summary>
         public async Task ProcessDailyBonus()
         {
@@ -353,6 +358,10 @@ namespace BrivaRix.Common.Stages.Lobby
 
             var result = await ShowSubStage<DailyBonusStageParams, DailyBonusSubStageResult>(StageFactory.DailyBonusSubStage(),
                 new DailyBonusStageParams(dailyBonus, userInfo));
+            if (result != null && result.Success)
+            {
+                _bottomPanel.StartBonusCollecting((int)result.BonusAmount, _gameSession);
+            }
             if (result != null && result.Success && result.ShareInSocialNetwork
                 && await TryShare(new DailyBonusSharing(result.BonusAmount)) == BonusSharingResult.ReloginedToSocialNetwork)
             {
@@ -652,6 +661,20 @@ namespace BrivaRix.Common.Stages.Lobby
         public void UpdateEmailPermission(string obj)
         {
             Log.Info("Email permission: " + obj);
+        }
+
+        /// <summary>
+        /// The coupon an in-app message gives is collected as a gift.
+        /// </summary>
+        public async void CollectCoupon(string couponToken)
+        {
+            var result = await _giftManager.CollectGiftAsync(new Coupon { couponToken = couponToken });
+            Log.Info("In-app coupon collected: " + result.ResultType);
+        }
+
+        public void OpenPaymentPage(ulong? tranFunnelId)
+        {
+            _topPanelController.BuyCoins(tranFunnelId);
         }
 
         public override void Resume()

@@ -107,17 +107,10 @@ namespace BrivaRix.Common.Screens.Popups.Gift
                 case CouponType.Cash:
                     var amount = gift.BonusServiceManaged ? gift.BonusValue : gift.UserLevelInfo.coinsGiftTotalAmount;
                     return amount.ToCommaSeparatedString() + " coins";
-                case CouponType.Free:
-                case CouponType.Coin:
-                    return "Free coins";
-                case CouponType.Granted:
                 case CouponType.FreeSpins:
-                case CouponType.FreeSpin:
                     return "Free spins";
                 case CouponType.MysteryGift:
                     return "Mystery gift";
-                case CouponType.Mini_Games:
-                    return "Mini game";
                 default:
                     return "Gift";
             }

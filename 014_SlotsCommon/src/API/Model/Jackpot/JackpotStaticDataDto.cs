@@ -2,6 +2,9 @@ namespace Slots.Common.API.Model.Jackpot
 {
     public class JackpotStaticDataDto
     {
-        public JackpotInfoDto[] JackpotsInfo { get; set; }
+        /// <summary>
+        /// Empty, not null, when no jackpot data came.
+        /// </summary>
+        public JackpotInfoDto[] JackpotsInfo { get; set; } = new JackpotInfoDto[0];
     }
 }
