@@ -1,0 +1,163 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Autofac;
+using BrivaRix.Common;
+using BrivaRix.Common.Bonuses;
+using BrivaRix.Common.FeaturesChecker;
+using BrivaRix.Common.Managers.Contests;
+using BrivaRix.Common.Managers.Gifts;
+using BrivaRix.Common.Managers.Jackpot;
+using BrivaRix.Common.Notifications;
+using BrivaRix.Common.Stages.Lobby;
+using BrivaRix.Common.Stages.Lobby.InApp;
+using Slots.Common;
+using Slots.Common.API.Model.Jackpot;
+using Slots.Common.DeviceInfo;
+using Slots.Common.Events;
+using Slots.Common.Lobby;
+using Slots.Common.Lobby.Model.Gifts;
+using Slots.Common.Lobby.Model.InApp;
+using Slots.Common.Notifications;
+using Xunit;
+
+namespace AppTests
+{
+    /// <summary>
+    /// The lobby's jobs (jackpot, contests, bonuses, gifts, in-app messages) as the started app's
+    /// container wires them, against the game server stand-in. The screens themselves can't open
+    /// (no scene files are shipped).
+    /// </summary>
+    [Collection("App")]
+    public class LobbyJobsTests
+    {
+        public LobbyJobsTests(AppFixture app)
+        {
+        }
+
+        [Fact]
+        public async Task JackpotPoolsAreReadLiveAndNoDataMeansNoJackpotMachine()
+        {
+            using (var server = new StandInServer())
+            {
+                await server.LogIn(Guid.NewGuid().ToString());
+                var jackpots = new JackpotDataProvider();
+                jackpots.Initialize(await Static.Get<JackpotApi>().GetJackpots());
+                var machine = jackpots.GetMachineIds()[0];
+
+                Assert.All(jackpots.GetJackpotPoolsByMachineId(machine), pool => Assert.Equal(PoolStatus.Active, pool.Status));
+                Assert.True(jackpots.GetPoolPrizeForMachine(machine) > 0);
+
+                // As when the jackpot request fails or the feature is off (JackpotController).
+                jackpots.Initialize(null);
+                Assert.False(jackpots.IsMachineWithJackpot(machine));
+            }
+        }
+
+        [Fact]
+        public async Task ContestsForgetThePreviousPlayerOnANewLogin()
+        {
+            using (var server = new StandInServer())
+            {
+                await server.LogIn(Guid.NewGuid().ToString());
+                var contests = Static.Get<IContestsManager>();
+                var history = await contests.GetWinHistoryAsync();
+                Assert.Same(history, await contests.GetWinHistoryAsync());
+
+                await server.LogIn(Guid.NewGuid().ToString());
+                Assert.NotSame(history, await contests.GetWinHistoryAsync());
+            }
+        }
+
+        [Fact]
+        public async Task LoadedUserInfoReachesItsListeners()
+        {
+            using (var server = new StandInServer())
+            {
+                await server.LogIn(Guid.NewGuid().ToString());
+
+                // MgapBonus queues the user info's mini games after purchase and then drops them.
+                Static.Get<MgapBonus>();
+                var info = await Static.Get<LobbyService>().GetUserInfoAsync();
+                await Static.Get<Dispatch>().ToGameThreadAsync(() => { });
+                Assert.Null(info.userInfo.mgapInfo);
+            }
+        }
+
+        [Fact(Skip = "Needs the stand-in's feature checker to report HourlyAndSuperBonus (61) on; it reports none yet")]
+        public async Task HourlyBonusReminderIsSetFromTheCollectedAndLoadedBonus()
+        {
+            using (var server = new StandInServer())
+            {
+                await server.LogIn(Guid.NewGuid().ToString());
+                var events = Static.Get<IEventAggregator>();
+                var dispatch = Static.Get<Dispatch>();
+
+                // The reminder is set for when the hourly bonus is due again, and sent once the
+                // game is paused.
+                var scheduled = TimeSpan.Zero;
+                var processor = Fake<INotificationProcessor>.Of((method, args) =>
+                {
+                    if (method.Name == "ScheduleNotification")
+                    {
+                        scheduled = (TimeSpan)args[1];
+                    }
+                    return null;
+                });
+                var scheduler = new LocalNotificationsScheduler(Static.Get<UserSettings>(), processor, Static.Get<FeaturesChecker>());
+                events.AddListener(scheduler);
+                try
+                {
+                    await Static.Get<FeaturesChecker>().LoadFeatureStatuses();
+                    var bonuses = Static.Get<BonusService>();
+                    var hourly = (await bonuses.GetUserBonusesAsync()).userBonuses.First(b => b.bonusType == "SPECIAL_BONUS");
+                    await bonuses.CollectUserBonusAsync(hourly.bonusId);
+                    await dispatch.ToGameThreadAsync(() => events.SendMessage(new GamePausedEvent()));
+                    Assert.InRange(scheduled, TimeSpan.FromMinutes(59), TimeSpan.FromMinutes(60));
+
+                    scheduled = TimeSpan.Zero;
+                    await bonuses.GetUserBonusesAsync();
+                    await dispatch.ToGameThreadAsync(() => events.SendMessage(new GamePausedEvent()));
+                    Assert.InRange(scheduled, TimeSpan.FromMinutes(59), TimeSpan.FromMinutes(60));
+                }
+                finally
+                {
+                    events.RemoveListener(scheduler);
+                }
+            }
+        }
+
+        [Fact]
+        public async Task GiftsFromTheFriendsScreenArriveAsShownTypesAndAnInAppCouponIsCollected()
+        {
+            using (var server = new StandInServer())
+            {
+                var receiverGuid = Guid.NewGuid().ToString();
+                var receiver = (await server.LogIn(receiverGuid)).SessionInfo.userSnId;
+                await server.LogIn(Guid.NewGuid().ToString());
+                // As FriendsSubStage sends them.
+                await Static.Get<IGiftManager>().SendGiftAsync(CouponType.Coin, receiver);
+                await Static.Get<IGiftManager>().SendGiftAsync(CouponType.FreeSpin, receiver);
+
+                await server.LogIn(receiverGuid);
+                var lobby = Static.Get<LobbyService>();
+                var inbox = await lobby.GetCouponsAsync();
+                // Types the receiver's GiftManager shows.
+                Assert.Equal(new[] { (int)CouponType.Chips, (int)CouponType.Mini_Games }, inbox.Select(c => c.giftTypeId));
+
+                // The lobby collects the coupon an in-app message gives when it is tapped.
+                var handler = Static.Get<InAppMessageHandler>();
+                Static.Get<ILifetimeScope>().BeginLifetimeScope(b => b.RegisterInstance(handler)).Resolve<LobbyStage>();
+                var balance = (await lobby.GetUserInfoAsync()).userStatus.balance;
+                handler.HandleMessage(new MessageItem { Action = MessageItem.MessageAction.GetCoupon, actionData = inbox[0].couponToken }, null);
+                var expected = balance + long.Parse(inbox[0].giftTypeValue);
+                for (var i = 0; i < 100 && balance != expected; i++)
+                {
+                    await Task.Delay(50);
+                    balance = (await lobby.GetUserInfoAsync()).userStatus.balance;
+                }
+                Assert.Equal(expected, balance);
+            }
+        }
+    }
+}

@@ -1,0 +1,75 @@
+using System;
+using System.Threading.Tasks;
+using BrivaRix.Common;
+using BrivaRix.Common.Payment;
+using Slots.Common;
+using Slots.Common.Events;
+using Slots.Common.Lobby;
+using Slots.Common.Lobby.Model.Payments;
+using Slots.Common.Payments;
+using Xunit;
+
+namespace AppTests
+{
+    /// <summary>
+    /// Purchases and personal offers as the started app's container wires them, against the game
+    /// server stand-in.
+    /// </summary>
+    [Collection("App")]
+    public class PurchaseAndOfferTests
+    {
+        public PurchaseAndOfferTests(AppFixture app)
+        {
+        }
+
+        [Fact]
+        public async Task AnUnpaidCoinPurchaseIsReadAsCancelledByEachBuyer()
+        {
+            using (var server = new StandInServer())
+            {
+                await server.LogIn(Guid.NewGuid().ToString());
+
+                // The store stand-in answers unpaid, as when the buyer backs out.
+                var payment = await Static.Get<IPaymentFacade>().Buy(ProductType.Coins, new CoinsCurrencyInfo { cost = 1.99, quantity = 19900, quantityWithDiscount = 19900 },
+                    TransactionSource.ClassicRoom, PaymentType.IAP, null);
+
+                // The names BuyCoinsSubStage, BuyMachineSubStage, PayToReplaySubStage and DosBuyState read.
+                Assert.Equal(PaymentStatusV2.PurchaseCanceled, payment.Status);
+                Assert.Equal(PaymentStatusV2.USER_CANCEL, payment.Status);
+                Assert.Equal(PaymentStatusV2.DeferredByUser, payment.Status);
+                Assert.NotEqual(PaymentStatusV2.Error, payment.Status);
+            }
+        }
+
+        [Fact]
+        public async Task ReloadLoadsThePlayersOfferFromTheServer()
+        {
+            using (var server = new StandInServer())
+            {
+                var session = await server.LogIn(Guid.NewGuid().ToString());
+                var offers = Static.Get<PersonalOffersService>();
+                ActiveOfferChangedEvent changed = null;
+                Func<ActiveOfferChangedEvent, Task> listener = e =>
+                {
+                    changed = e;
+                    return Task.CompletedTask;
+                };
+                offers.ActiveOfferChanged += listener;
+                try
+                {
+                    await offers.Reload();
+                }
+                finally
+                {
+                    offers.ActiveOfferChanged -= listener;
+                }
+
+                // What PersonalOfferPopup shows and the top panel's sale countdown reads.
+                var offer = offers.ActiveGameOffer;
+                Assert.True(offer.coins > 0 && offer.cost > 0 && offer.endTime > DateTime.Now);
+                Assert.Equal(offer.endTime, session.PersonalOfferEndTime);
+                Assert.Same(offer, changed.GameOffer);
+            }
+        }
+    }
+}
