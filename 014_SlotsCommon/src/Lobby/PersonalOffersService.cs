@@ -38,11 +38,20 @@ namespace Slots.Common.Lobby
 
         /// <summary>
         /// Loads the player's offer from the server (one whose end time has passed counts as none),
-        /// keeps its end time in the session, and tells the listeners.
+        /// keeps its end time in the session, and tells the listeners; a failed load keeps the
+        /// offer as it was.
         /// </summary>
         public async Task Reload()
         {
-            var offer = await _requestManager.MakeRequest<GameOffer>(RpcAddresses.GetPersonalOffer, new ApiRequest.Base());
+            GameOffer offer;
+            try
+            {
+                offer = await _requestManager.MakeRequest<GameOffer>(RpcAddresses.GetPersonalOffer, new ApiRequest.Base());
+            }
+            catch (Exception)
+            {
+                return;
+            }
             if (offer != null && offer.endTime <= DateTime.Now)
             {
                 offer = null;

@@ -664,12 +664,16 @@ namespace BrivaRix.Common.Stages.Lobby
         }
 
         /// <summary>
-        /// The coupon an in-app message gives is collected as a gift.
+        /// The coupon an in-app message gives is collected as a gift; a lost session, maintenance or
+        /// no connection get the lobby's usual recovery.
         /// </summary>
         public async void CollectCoupon(string couponToken)
         {
-            var result = await _giftManager.CollectGiftAsync(new Coupon { couponToken = couponToken });
-            Log.Info("In-app coupon collected: " + result.ResultType);
+            var result = await _requestFacade.SafeCall(() => _giftManager.CollectGiftAsync(new Coupon { couponToken = couponToken }), Screen);
+            if (result.Success)
+            {
+                Log.Info("In-app coupon collected: " + result.Result.ResultType);
+            }
         }
 
         public void OpenPaymentPage(ulong? tranFunnelId)
