@@ -13,6 +13,8 @@ namespace GameServer
         private const int ItemsPerRound = 5;
         private const int MaxItemMultiplier = 5;
         public const int Rounds = 3;
+        private const string LossCheat = "round1_loss";
+        private const string WinCheat = "NormalWin";
 
         public int GameSubTypeId;
         public long TotalBet;
@@ -28,12 +30,19 @@ namespace GameServer
             return Response(new List<int>(), -1, 0);
         }
 
-        public BonusLevelResponse Pick(Random random, int selection)
+        /// <summary>
+        /// A pick; the app's cheats round1_loss and NormalWin make the picked item worth 0 or more.
+        /// </summary>
+        public BonusLevelResponse Pick(Random random, int selection, string cheat)
         {
             var icons = new List<int>();
             for (var i = 0; i < Math.Max(ItemsPerRound, selection + 1); i++)
             {
                 icons.Add(random.Next(MaxItemMultiplier + 1));
+            }
+            if (cheat == LossCheat || cheat == WinCheat)
+            {
+                icons[Math.Max(selection, 0)] = cheat == LossCheat ? 0 : 1 + random.Next(MaxItemMultiplier);
             }
             var levelAmount = icons[Math.Max(selection, 0)] * TotalBet;
             Round++;

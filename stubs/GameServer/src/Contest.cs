@@ -8,7 +8,8 @@ namespace GameServer
     /// <summary>
     /// The running contest, on every machine: a player's score is what they win in it, a share of
     /// each bet fills its jackpot, and when its hour is over the best three share the jackpot and
-    /// the next one starts.
+    /// the next one starts. Times go in milliseconds, ranks from 0 (-1: not in it), as the app reads
+    /// them; ended contests still answer their standings.
     /// </summary>
     public class Contest
     {
@@ -18,13 +19,21 @@ namespace GameServer
         private const double JackpotRate = 0.01;
         private const double EligibilityThreshold = 1;
         private const int HighScoresShown = 10;
+        private const int FromLevel = 1;
+        private const int NotInIt = -1;
 
-        private readonly Dictionary<User, double> _scores = new Dictionary<User, double>();
+        private class Instance
+        {
+            public int Id;
+            public DateTime End;
+            public double Jackpot;
+            public readonly Dictionary<User, double> Scores = new Dictionary<User, double>();
+        }
+
+        private readonly Dictionary<int, Instance> _instances = new Dictionary<int, Instance>();
         private readonly Dictionary<User, List<WinningHistoryItemDto>> _winnings = new Dictionary<User, List<WinningHistoryItemDto>>();
         private readonly List<int> _machineIds;
-        private int _instanceId;
-        private DateTime _end;
-        private double _jackpot;
+        private Instance _current;
 
         public Contest(IEnumerable<int> machineIds)
         {
@@ -35,61 +44,75 @@ namespace GameServer
         public void AddSpin(User user, long totalBet, long win)
         {
             Update();
-            _jackpot += totalBet * JackpotRate;
+            _current.Jackpot += totalBet * JackpotRate;
             double score;
-            _scores.TryGetValue(user, out score);
-            _scores[user] = score + win;
+            _current.Scores.TryGetValue(user, out score);
+            _current.Scores[user] = score + win;
         }
 
-        public List<ContestUserListDto> List(User user)
+        /// <summary>
+        /// The running contest, if it is open to the level.
+        /// </summary>
+        public List<ContestUserListDto> List(User user, int level)
         {
             Update();
-            var me = Ranked().FirstOrDefault(u => u.userSnId == user.SnId);
-            return new List<ContestUserListDto>
+            var list = new List<ContestUserListDto>();
+            if (level < FromLevel)
             {
-                new ContestUserListDto
+                return list;
+            }
+            var me = Ranked(_current).FirstOrDefault(u => u.userSnId == user.SnId);
+            list.Add(new ContestUserListDto
+            {
+                contestListEntity = new ContestListEntity
                 {
-                    contestListEntity = new ContestListEntity
-                    {
-                        gameSubtypeId = _machineIds,
-                        name = Name,
-                        fromLevel = 1,
-                        toLevel = int.MaxValue,
-                        jackpot = _jackpot,
-                        passedEligibilityThreshold = _scores.Count(s => s.Value >= EligibilityThreshold),
-                        ttf = SecondsLeft(),
-                        subContestId = _instanceId,
-                        duration = (long)Duration.TotalSeconds
-                    },
-                    rank = me != null ? me.rank : 0,
-                    prize = me != null ? Prize(me.rank - 1) : 0
-                }
-            };
+                    gameSubtypeId = _machineIds,
+                    name = Name,
+                    fromLevel = FromLevel,
+                    toLevel = int.MaxValue,
+                    jackpot = _current.Jackpot,
+                    passedEligibilityThreshold = Passed(_current),
+                    ttf = MillisecondsLeft(_current),
+                    subContestId = _current.Id,
+                    duration = (long)Duration.TotalMilliseconds
+                },
+                rank = me != null ? me.rank : NotInIt,
+                prize = me != null ? Prize(_current, me.rank) : 0
+            });
+            return list;
         }
 
-        public ContestInfoResponseDto Info(User user)
+        /// <summary>
+        /// The standings of the contest instance (running or ended) on the machine.
+        /// </summary>
+        public ContestInfoResponseDto Info(User user, int instanceId, long gameSubTypeId, int level)
         {
             Update();
-            var ranked = Ranked();
+            Instance contest;
+            if (!_instances.TryGetValue(instanceId, out contest) || !_machineIds.Contains((int)gameSubTypeId) || level < FromLevel)
+            {
+                throw new ServerError(ServerError.BadRequest, "no contest " + instanceId + " on machine " + gameSubTypeId + " at level " + level);
+            }
+            var ranked = Ranked(contest);
             var me = ranked.FirstOrDefault(u => u.userSnId == user.SnId)
-                ?? new UserInfoDto { userSnId = user.SnId, firstName = user.FirstName, rank = ranked.Count + 1 };
+                ?? new UserInfoDto { userSnId = user.SnId, firstName = user.FirstName, rank = NotInIt };
             return new ContestInfoResponseDto
             {
                 userInfoDto = me,
                 clientContestInfoDto = new ClientContestInfoDto
                 {
-                    ttf = SecondsLeft(),
+                    ttf = MillisecondsLeft(contest),
                     eligibilityTh = EligibilityThreshold,
                     name = Name,
-                    passedEligibilityThreshold = _scores.Count(s => s.Value >= EligibilityThreshold),
-                    subContestId = _instanceId,
-                    jackpot = _jackpot,
-                    duration = (long)Duration.TotalSeconds
+                    passedEligibilityThreshold = Passed(contest),
+                    subContestId = contest.Id,
+                    jackpot = contest.Jackpot,
+                    duration = (long)Duration.TotalMilliseconds
                 },
                 highScores = ranked.Take(HighScoresShown).ToList(),
-                prizesDistribution = PrizeShares.Select((share, rank) => Prize(rank)).ToList(),
-                prevUsers = ranked.Where(u => u.rank == me.rank - 1).ToList(),
-                nextUsers = ranked.Where(u => u.rank == me.rank + 1).ToList()
+                prizesDistribution = PrizeShares.Select((share, rank) => Prize(contest, rank)).ToList(),
+                prevUsers = ranked.Where(u => me.rank != NotInIt && u.rank == me.rank - 1).ToList(),
+                nextUsers = ranked.Where(u => me.rank != NotInIt && u.rank == me.rank + 1).ToList()
             };
         }
 
@@ -100,25 +123,33 @@ namespace GameServer
             return _winnings.TryGetValue(user, out winnings) ? winnings : new List<WinningHistoryItemDto>();
         }
 
-        private double Prize(int rank)
+        private static double Prize(Instance contest, int rank)
         {
-            return rank >= 0 && rank < PrizeShares.Length ? Math.Floor(_jackpot * PrizeShares[rank]) : 0;
+            return rank >= 0 && rank < PrizeShares.Length ? Math.Floor(contest.Jackpot * PrizeShares[rank]) : 0;
         }
 
-        private double SecondsLeft()
+        private static int Passed(Instance contest)
         {
-            return Math.Max(0, (_end - DateTime.UtcNow).TotalSeconds);
+            return contest.Scores.Count(s => s.Value >= EligibilityThreshold);
         }
 
-        private List<UserInfoDto> Ranked()
+        private static double MillisecondsLeft(Instance contest)
         {
-            var ranked = _scores.OrderByDescending(s => s.Value).ToList();
+            return Math.Max(0, (contest.End - DateTime.UtcNow).TotalMilliseconds);
+        }
+
+        /// <summary>
+        /// The players who passed the eligibility threshold, best first, ranked from 0.
+        /// </summary>
+        private static List<UserInfoDto> Ranked(Instance contest)
+        {
+            var ranked = contest.Scores.Where(s => s.Value >= EligibilityThreshold).OrderByDescending(s => s.Value).ToList();
             var best = ranked.Count > 0 ? ranked[0].Value : 0;
             return ranked.Select((s, i) => new UserInfoDto
             {
                 userSnId = s.Key.SnId,
                 firstName = s.Key.FirstName,
-                rank = i + 1,
+                rank = i,
                 value = s.Value,
                 NormalizedValue = best > 0 ? s.Value / best : 0
             }).ToList();
@@ -129,15 +160,14 @@ namespace GameServer
         /// </summary>
         private void Update()
         {
-            if (DateTime.UtcNow < _end)
+            if (DateTime.UtcNow < _current.End)
             {
                 return;
             }
-            var ranked = _scores.Where(s => s.Value >= EligibilityThreshold).OrderByDescending(s => s.Value).Take(PrizeShares.Length).ToList();
-            for (var rank = 0; rank < ranked.Count; rank++)
+            foreach (var place in Ranked(_current).Take(PrizeShares.Length))
             {
-                var user = ranked[rank].Key;
-                var prize = (long)Prize(rank);
+                var user = _current.Scores.Keys.First(u => u.SnId == place.userSnId);
+                var prize = (long)Prize(_current, place.rank);
                 user.Balance += prize;
                 if (!_winnings.ContainsKey(user))
                 {
@@ -146,10 +176,10 @@ namespace GameServer
                 _winnings[user].Add(new WinningHistoryItemDto
                 {
                     amount = prize,
-                    contestInstanceId = _instanceId,
-                    contestEndTs = new DateTimeOffset(_end).ToUnixTimeMilliseconds(),
+                    contestInstanceId = _current.Id,
+                    contestEndTs = new DateTimeOffset(_current.End).ToUnixTimeMilliseconds(),
                     gameSubType = _machineIds,
-                    rank = rank + 1
+                    rank = place.rank + 1
                 });
             }
             StartNext();
@@ -157,10 +187,8 @@ namespace GameServer
 
         private void StartNext()
         {
-            _instanceId++;
-            _scores.Clear();
-            _jackpot = 0;
-            _end = DateTime.UtcNow + Duration;
+            _current = new Instance { Id = _instances.Count + 1, End = DateTime.UtcNow + Duration };
+            _instances[_current.Id] = _current;
         }
     }
 }

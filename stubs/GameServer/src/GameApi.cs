@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Web;
 using ApiCommunication.Network;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -54,6 +55,24 @@ namespace GameServer
         private const long RestoreCodeUsed = -56;
         private const long RestoreCodeInvalid = -57;
         private const long RestoreSameDevice = -58;
+
+        // The app's FeatureType ids the stand-in runs: PayToUnlockMachine 13, AccountRestoration 17,
+        // PersonalOfferFeature 20, SaContests 21, MachineManagement 22, NewRateUsTriggers 31,
+        // PayToReplayBonusGame 42, AutoSpin 45, MegaWin 46, BigWin 53, FiveOfKind 54,
+        // SuperBonusRespin 55, HourlyAndSuperBonus 61, TRS 67, MiniGameAfterPurchase 72, GoldenRoom 75,
+        // MysteryGiftGroupB 85 (not its other group, C), Jackpot 159, JackpotEligibility 162, DOS 300,
+        // DepositBox 302, DoubleXpOnMaxBetIndicator 316. Off: the tutorial and the asset packages
+        // (SpecialAssets, DownloadableAssets), which need files the stand-in has not.
+        private static readonly HashSet<int> OnFeatures = new HashSet<int>
+        {
+            13, 17, 20, 21, 22, 31, 42, 45, 46, 53, 54, 55, 61, 67, 72, 75, 85, 159, 162, 300, 302, 316
+        };
+        // What the payment pages sell besides coins, and the double XP bought.
+        private const double XpMultiplierPrice = 2.99;
+        private const int XpMultiplierMinutes = 60;
+        private const double UnlockPricePerLevel = 0.99;
+        private const double DosPrice = 0.99;
+        private const double OtherPrice = 1.99;
 
         private readonly Dictionary<string, Func<string, object>> _routes = new Dictionary<string, Func<string, object>>();
         private readonly object _lock = new object();
@@ -177,10 +196,14 @@ namespace GameServer
                 depositBoxUserData = new DepositBoxUserData { coins = user.DepositBox, cap = DepositBoxCap }
             });
             Route<ApiRequest.Base>(RpcAddresses.GetMysteryGiftLevel, (user, r) => new MysteryGiftLevelResponse { level = user.Level });
-            // The stand-in keeps no in-app campaigns, bought super bonus respins or DOS games.
+            // The stand-in keeps no in-app campaigns or bought super bonus respins.
             Route<ApiRequest.Base>(RpcAddresses.GetInAppMessages, (user, r) => new MessageResponse { messages = new List<MessageItem>() });
             Route<ApiRequest.Base>(RpcAddresses.GetBonusRecoveryInfo, (user, r) => new BonusRecoveryInfoResponse());
-            Route<ApiRequest.Base>(RpcAddresses.DosCheckRecovery, (user, r) => new DOSRecoveryResponse());
+            Route<ApiRequest.Base>(RpcAddresses.DosCheckRecovery, (user, r) => new DOSRecoveryResponse { recovery = user.Dos != null });
+            Route<ApiRequest.Base>(RpcAddresses.DosStart, DosStart);
+            Route<ApiRequest.DosBet>(RpcAddresses.DosBet, (user, r) => OpenDos(user).Bet(_random, r.card_type, r.cheat));
+            Route<ApiRequest.Base>(RpcAddresses.DosCollect, (user, r) => EndDos(user, true));
+            Route<ApiRequest.Base>(RpcAddresses.DosClose, (user, r) => EndDos(user, false));
             Route<ApiRequest.UserIds>(RpcAddresses.GetHighScores, (user, r) => _users.HighScores(r.user_sn_ids)
                 .Select(u => new UserHighscoreItem { userSnId = u.SnId, level = u.Level }).ToArray());
 
@@ -190,8 +213,8 @@ namespace GameServer
                 availableInSa = true,
                 contestsAvailableFromLevel = 1
             });
-            Route<ApiRequest.Contest>(RpcAddresses.GetContestsList, (user, r) => _contest.List(user));
-            Route<ApiRequest.Contest>(RpcAddresses.GetContestInfo, (user, r) => _contest.Info(user));
+            Route<ApiRequest.Contest>(RpcAddresses.GetContestsList, (user, r) => _contest.List(user, r.level));
+            Route<ApiRequest.Contest>(RpcAddresses.GetContestInfo, (user, r) => _contest.Info(user, r.contest_instance_id, r.game_sub_type_id, r.level));
             Route<ApiRequest.Base>(RpcAddresses.GetContestWinnings, (user, r) => _contest.Winnings(user));
             Route<ApiRequest.Base>(RpcAddresses.GetJackpots, (user, r) => _jackpot.Jackpots());
             Route<ApiRequest.Token>(RpcAddresses.CreateJackpotMinigame, (user, r) => _jackpot.CreateMiniGame(user, r.token));
@@ -275,12 +298,14 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The feature checker (a form of wanted_features, session_id, user_id): the stand-in
-        /// offers none of the optional features, so it reports none as on.
+        /// The feature checker (a form of wanted_features, session_id, user_id): of the features
+        /// asked for, those the stand-in runs are on.
         /// </summary>
         public string AvailableFeatures(string form)
         {
-            return JsonConvert.SerializeObject(new { resultCode = 0, result = new object[0] });
+            var wanted = (HttpUtility.ParseQueryString(form ?? string.Empty)["wanted_features"] ?? string.Empty).Split(',');
+            var on = wanted.Select(id => int.TryParse(id, out var featureId) ? featureId : 0).Where(OnFeatures.Contains);
+            return JsonConvert.SerializeObject(new { resultCode = 0, result = on.Select(id => new { featureId = id, developerMode = false }) });
         }
 
         private void Route<T>(RpcAddress address, Func<User, T, object> handler) where T : ApiRequest.Base
@@ -386,7 +411,9 @@ namespace GameServer
                     timeTillNextDailyBonus = SecondsTill(user.NextDailyBonusTicks),
                     dailyBonusCounter = user.DailyBonusCounter,
                     dailyBonusMultiplier = 1,
-                    mgapInfo = new MgapInfo { transactions = new List<int>() }
+                    mgapInfo = new MgapInfo { transactions = new List<int>() },
+                    // Double XP is bought through the store, which answers unpaid: it stays off.
+                    features = new Dictionary<string, JObject> { { typeof(XPMultiplier).Name, JObject.FromObject(new XPMultiplier { Status = FeatureStatus.Off }) } }
                 },
                 userLevel = UserLevel(user),
                 userStatus = new UserStatus { balance = user.Balance }
@@ -528,21 +555,40 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The coin packs on sale (the IAP page), more coins per dollar the higher the level; the
-        /// stand-in sells nothing else. Buying goes through the store, which here answers unpaid.
+        /// The offers of a payment page: coin packs (IAP), more coins per dollar the higher the
+        /// level; double XP; each machine above the user's level; an undo or a buy-back of the coins
+        /// lost in double-or-nothing; a bonus replay, a super bonus respin, the deposit box. Buying
+        /// goes through the store, which here answers unpaid.
         /// </summary>
         private PaymentPage PaymentPage(User user, string paymentType)
         {
-            var offers = new List<JObject>();
+            var offers = new List<object>();
             if (paymentType == PaymentType.IAP.ToString())
             {
                 for (var i = 0; i < PackPrices.Length; i++)
                 {
                     var coins = Math.Round(PackPrices[i] * CoinsPerDollar * (1 + user.Level / 10.0));
-                    offers.Add(JObject.FromObject(new CoinsCurrencyInfo { cost = PackPrices[i], quantity = coins, quantityWithDiscount = coins, isDefault = i == PackPrices.Length / 2 }));
+                    offers.Add(new CoinsCurrencyInfo { cost = PackPrices[i], quantity = coins, quantityWithDiscount = coins, isDefault = i == PackPrices.Length / 2 });
                 }
             }
-            return new PaymentPage { trsMultiplier = 1, currencyInfos = offers };
+            else if (paymentType == PaymentType.BuyXPMultiplier.ToString())
+            {
+                offers.Add(new XPMultiplierCurrencyInfo { cost = XpMultiplierPrice, durationInMinutes = XpMultiplierMinutes });
+            }
+            else if (paymentType == PaymentType.UnlockMachine.ToString())
+            {
+                offers.AddRange(_games.GamesInfo().games[0].subGames.Where(g => g.readyForUnlockByMoney && g.levelTypeId > user.Level)
+                    .Select(g => new UnlockMachineCurrencyInfo { gameSubTypeId = g.gameSubTypeId, cost = UnlockPricePerLevel * (g.levelTypeId - user.Level) }));
+            }
+            else if (paymentType == PaymentType.Dos.ToString() || paymentType == PaymentType.ExtraRounds.ToString())
+            {
+                offers.Add(new DosCurrencyInfo { cost = DosPrice, quantity = user.Dos != null ? user.Dos.Stake : 0 });
+            }
+            else if (paymentType != null && Enum.IsDefined(typeof(PaymentType), paymentType))
+            {
+                offers.Add(new CurrencyInfoBase { cost = OtherPrice });
+            }
+            return new PaymentPage { trsMultiplier = 1, currencyInfos = offers.Select(JObject.FromObject).ToList() };
         }
 
         #endregion
@@ -599,20 +645,28 @@ namespace GameServer
             {
                 throw new ServerError(ServerError.BadRequest, "a bonus game is open on machine " + user.Bonus.GameSubTypeId);
             }
-            var totalBet = request.lines * bet.value;
+            // The line bet: the open bet whose value the app sends as the feature value (in gift
+            // spins, the gift's bet), else the bet's; times the bet multiplier where one is sent.
+            // Free spins and respins cost nothing.
+            SpinResult previous;
+            user.LastSpins.TryGetValue(machine.Id, out previous);
+            var featureBet = _games.Bets().FirstOrDefault(b => b.value == request.feature_value && b.levelId <= user.Level) ?? bet;
+            var lineBet = request.multiplier != null ? bet.value * Math.Max(1, request.multiplier.betMultiplierValue) : featureBet.value;
+            var totalBet = Machine.IsFree(previous) ? 0 : request.lines * lineBet;
             if (user.Balance < totalBet)
             {
                 throw new ServerError(ServerError.NotEnoughCoins, "balance " + user.Balance + " below the bet " + totalBet);
             }
 
             user.Balance -= totalBet;
-            var result = machine.Spin(_random, request.lines, bet);
+            var result = machine.Spin(_random, request.lines, bet, lineBet, previous, request.cheat);
+            result.betMultiplier = request.multiplier != null ? new Bet { id = request.multiplier.betMultiplierId, value = request.multiplier.betMultiplierValue } : null;
             user.Balance += result.winAmount;
             user.LastSpins[machine.Id] = result;
             user.GambleMachineId = result.winAmount > 0 ? machine.Id : 0;
             user.DepositBox = Math.Min(DepositBoxCap, user.DepositBox + totalBet * DepositBoxRate);
             _contest.AddSpin(user, totalBet, result.winAmount);
-            var jackpotToken = _jackpot.AddBet(_random, user, totalBet);
+            var jackpotToken = _jackpot.AddBet(_random, user, totalBet, request.cheat);
             if (result.bonus)
             {
                 user.Bonus = new BonusGame { GameSubTypeId = machine.Id, TotalBet = totalBet };
@@ -626,6 +680,7 @@ namespace GameServer
                 rewards = AddExperience(user, totalBet),
                 experienceMultiplier = 1,
                 depositBoxBalance = user.DepositBox,
+                dosEnabled = result.winAmount > 0 && !result.scatter,
                 jackpotToken = jackpotToken,
                 spinTs = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()
             };
@@ -646,6 +701,42 @@ namespace GameServer
                 user.GambleMachineId = 0;
             }
             return user.Don != null && user.Don.GameSubTypeId == machine.Id ? user.Don.Response() : new UserDonResponse();
+        }
+
+        /// <summary>
+        /// Reopens the user's double-or-nothing game, or stakes the last spin's win (taken from the
+        /// coins) in a new one.
+        /// </summary>
+        private DOSStartResponse DosStart(User user, ApiRequest.Base request)
+        {
+            if (user.Dos == null)
+            {
+                if (user.GambleMachineId == 0)
+                {
+                    throw new ServerError(ServerError.BadRequest, "no win to double");
+                }
+                var win = user.LastSpins[user.GambleMachineId].winAmount;
+                user.Balance -= win;
+                user.Dos = new DosGame(win);
+                user.GambleMachineId = 0;
+            }
+            return user.Dos.Start();
+        }
+
+        private DosGame OpenDos(User user)
+        {
+            if (user.Dos == null)
+            {
+                throw new ServerError(ServerError.BadRequest, "no double-or-nothing game open");
+            }
+            return user.Dos;
+        }
+
+        private DOSCollectResponse EndDos(User user, bool collect)
+        {
+            user.Balance += OpenDos(user).Payout(collect);
+            user.Dos = null;
+            return new DOSCollectResponse();
         }
 
         private DonGame OpenDon(User user, ApiRequest.Game request)
@@ -679,7 +770,7 @@ namespace GameServer
             {
                 return bonus.State();
             }
-            var response = bonus.Pick(_random, request.selection);
+            var response = bonus.Pick(_random, request.selection, request.cheat);
             CloseBonus(user);
             return response;
         }

@@ -28,6 +28,18 @@ namespace GameServer
             94, 96, 97, 98, 99, 100, 101, 102, 103, 104, 105, 106, 107, 108, 109, 110, 111
         };
 
+        // The machines whose bonus game the app holds (PluginFactory's mini games): only these open one.
+        private static readonly HashSet<int> BonusGameIds = new HashSet<int>
+        {
+            1, 2, 3, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20, 22, 23, 24, 25, 26, 27, 28,
+            30, 31, 32, 33, 34, 35, 36, 39, 41, 43, 45, 55, 56, 58, 60, 63, 65, 68, 69, 75, 76, 80, 81, 83,
+            85, 86, 91, 92, 97, 100, 101, 102, 103, 104, 105, 106, 107
+        };
+
+        // The app versions every machine runs on.
+        private const string MinAppVersion = "1.0";
+        private const string MaxAppVersion = "99.0";
+
         // Bet values and the level each is open from; ids are 1-based.
         private static readonly long[] BetValues = { 10, 20, 50, 100, 200, 500, 1000, 2000 };
         private static readonly int[] BetLevels = { 1, 1, 1, 2, 3, 5, 8, 10 };
@@ -41,7 +53,7 @@ namespace GameServer
         {
             foreach (var id in PluginSlotIds.Concat(SlotGameIds).OrderBy(id => id))
             {
-                _machines[id] = new Machine(id);
+                _machines[id] = new Machine(id, BonusGameIds.Contains(id));
             }
         }
 
@@ -67,19 +79,29 @@ namespace GameServer
         }
 
         /// <summary>
-        /// A room for each room type the machines have, holding its machines.
+        /// A room for each room type the machines have, holding its machines, named as the app's
+        /// RoomName has them.
         /// </summary>
         public List<Room> Rooms()
         {
             return GamesInfo().games[0].subGames.GroupBy(g => g.roomType).Select(room => new Room
             {
-                id = (int)room.Key + 1,
-                name = room.Key.ToString(),
+                id = RoomId(room.Key),
+                name = (room.Key == RoomType.Free ? RoomName.Lobby : room.Key == RoomType.Golden ? RoomName.GoldenRoom : RoomName.Games).ToString(),
                 typeId = room.Key,
                 configuration = room.Select(g => new RoomConfiguration { subGameId = g.gameSubTypeId, level = g.levelTypeId }).ToList()
             }).ToList();
         }
 
+        private static int RoomId(RoomType type)
+        {
+            return (int)type + 1;
+        }
+
+        /// <summary>
+        /// The first machines are free, the last ones make the golden room, the rest the games room;
+        /// any machine above the first level may be unlocked by paying.
+        /// </summary>
         public GetGamesInfoResponse GamesInfo()
         {
             var subGames = _machines.Keys.Select((id, i) => new GameSubType
@@ -87,8 +109,12 @@ namespace GameServer
                 gameSubTypeId = id,
                 gameTypeId = SlotsGameTypeId,
                 levelTypeId = 1 + i / MachinesPerLevel,
-                roomType = i < MachinesPerLevel ? RoomType.Free : RoomType.Standard
+                roomType = i < MachinesPerLevel ? RoomType.Free : i >= _machines.Count - MachinesPerLevel ? RoomType.Golden : RoomType.Standard,
+                minAppVersion = MinAppVersion,
+                maxAppVersion = MaxAppVersion,
+                readyForUnlockByMoney = i >= MachinesPerLevel
             }).ToList();
+            subGames.ForEach(g => g.roomId = RoomId(g.roomType));
             return new GetGamesInfoResponse
             {
                 games = new List<GameType> { new GameType { id = SlotsGameTypeId, name = "Slots", subGames = subGames } }

@@ -8,8 +8,9 @@ namespace GameServer
 {
     /// <summary>
     /// The progressive jackpot over every machine: each pool starts at its seed and grows by its
-    /// rate of every bet. Now and then a spin earns a token for the jackpot mini game, whose one
-    /// pick pays a multiple of that spin's bet or, rarely, a pool (which then starts again).
+    /// rate of every bet. Now and then (or on the app's Jackpot cheat) a spin earns a token for the
+    /// jackpot mini game, whose one pick pays a multiple of that spin's bet or, rarely, a pool the
+    /// bet was eligible for (which then starts again).
     /// </summary>
     public class Jackpot
     {
@@ -20,11 +21,18 @@ namespace GameServer
         // The codes JackpotController reads.
         private const long MiniGameNotFound = 36004;
         private const long MiniGameVersionConflict = 36006;
-        private static readonly string[] PoolNames = { "MINI", "MAJOR", "GRAND" };
-        private static readonly double[] PoolSeeds = { 10000, 100000, 1000000 };
-        private static readonly double[] PoolRates = { 0.005, 0.003, 0.002 };
+        // The pools as the app's JackpotPoolName knows them, lowest first.
+        private static readonly string[] PoolNames = { "Minor", "Major", "Grand", "Super", "Ultimate" };
+        private static readonly double[] PoolSeeds = { 10000, 100000, 1000000, 5000000, 20000000 };
+        private static readonly double[] PoolRates = { 0.005, 0.003, 0.002, 0.001, 0.0005 };
         // One pick in this many wins each pool.
-        private static readonly int[] PoolOdds = { 50, 500, 5000 };
+        private static readonly int[] PoolOdds = { 50, 500, 5000, 20000, 100000 };
+        // Eligibility: each pool is open to a total bet of at least its step times the player's
+        // level band (bands of LevelsPerScreen levels), one screen per band.
+        private static readonly double[] PoolBetSteps = { 100, 200, 500, 1000, 2000 };
+        private const int LevelsPerScreen = 10;
+        private const int Screens = 10;
+        private const string JackpotCheat = "Jackpot";
         // The bet multiples on offer (the app's WinType values).
         private static readonly int[] Multipliers = { 1, 2, 3, 5, 7, 10, 12, 15, 25 };
 
@@ -32,6 +40,7 @@ namespace GameServer
         {
             public User User;
             public long TotalBet;
+            public int Level;
             public JackpotMinigameDto Dto;
         }
 
@@ -49,18 +58,18 @@ namespace GameServer
         /// <summary>
         /// Feeds the pools; returns the mini game token the spin earned, or null.
         /// </summary>
-        public string AddBet(Random random, User user, long totalBet)
+        public string AddBet(Random random, User user, long totalBet, string cheat)
         {
             for (var i = 0; i < _prizes.Length; i++)
             {
                 _prizes[i] += totalBet * PoolRates[i];
             }
-            if (random.Next(TokenOdds) != 0)
+            if (random.Next(TokenOdds) != 0 && cheat != JackpotCheat)
             {
                 return null;
             }
             var token = Guid.NewGuid().ToString("N");
-            _tokens[token] = new MiniGame { User = user, TotalBet = totalBet };
+            _tokens[token] = new MiniGame { User = user, TotalBet = totalBet, Level = user.Level };
             return token;
         }
 
@@ -97,7 +106,8 @@ namespace GameServer
             }
             _miniGames.Remove(miniGameId);
             var options = game.Dto.steps[0].options;
-            var pool = Enumerable.Range(0, PoolOdds.Length).Reverse().FirstOrDefault(i => random.Next(PoolOdds[i]) == 0, -1);
+            var pool = Enumerable.Range(0, PoolOdds.Length).Reverse()
+                .FirstOrDefault(i => game.TotalBet >= EligibleBet(game.Level, i) && random.Next(PoolOdds[i]) == 0, -1);
             JackpotMinigameOption picked;
             double win;
             if (pool >= 0)
@@ -122,6 +132,21 @@ namespace GameServer
             };
         }
 
+        private static double EligibleBet(int level, int pool)
+        {
+            return PoolBetSteps[pool] * (1 + Math.Min(Screens - 1, (level - 1) / LevelsPerScreen));
+        }
+
+        private static JackpotEligibilityScreenDto[] EligibilityScreens()
+        {
+            return Enumerable.Range(0, Screens).Select(i => new JackpotEligibilityScreenDto
+            {
+                from_level = 1 + i * LevelsPerScreen,
+                to_level = i == Screens - 1 ? int.MaxValue : (i + 1) * LevelsPerScreen,
+                bets = PoolNames.Select((name, pool) => EligibleBet(1 + i * LevelsPerScreen, pool)).ToArray()
+            }).ToArray();
+        }
+
         public JackpotsDto Jackpots()
         {
             return new JackpotsDto
@@ -141,7 +166,7 @@ namespace GameServer
                         new JackpotInfoDto
                         {
                             jackpot_id = JackpotId,
-                            MachinesInfo = _machineIds.Select(id => new JackpotMachineInfoDto { machine_id = id }).ToArray(),
+                            MachinesInfo = _machineIds.Select(id => new JackpotMachineInfoDto { machine_id = id, eligibility_screens = EligibilityScreens() }).ToArray(),
                             PoolsInfo = PoolNames.Select((name, i) => new JackpotPoolInfoDto { pool_id = i + 1, pool_name = name }).ToArray()
                         }
                     }

@@ -1,13 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Slots.Common.Lobby.Model.Games;
 using Slots.Common.Plugin.Model;
 
 namespace GameServer
 {
     /// <summary>
-    /// One slot machine: its icons (0..IconCount-1, the last one the bonus icon), a reel strip per
-    /// reel drawn from them, 5 reels of 3 rows and 20 paylines.
+    /// One slot machine: its icons (0..IconCount-1, the last three the wild, the scatter and the
+    /// bonus icon), a reel strip per reel drawn from them, 5 reels of 3 rows and 20 paylines.
     /// </summary>
     public class Machine
     {
@@ -16,7 +17,19 @@ namespace GameServer
         public const int IconCount = 10;
         private const int StripLength = 32;
         private const int BonusIcon = IconCount - 1;
+        private const int ScatterIcon = IconCount - 2;
+        private const int WildIcon = IconCount - 3;
         private const int BonusReelsForBonus = 3;
+        private const int ScattersForFreeSpins = 3;
+        private const int FreeSpinsPerScatter = 10;
+        private const int ReSpinsPerTwoScatters = 3;
+        private const string FreeSpinsScatter = "FREE_SPINS";
+        // The app's cheat names (ApiRequest.Cheat) for the outcomes the stand-in deals.
+        private static readonly string[] BonusCheats = { "BonusGame" };
+        private static readonly string[] FreeSpinCheats = { "FreeSpins", "Feature" };
+        private const string GiftCheat = "GiftBonusGame";
+        private const string AllWildsCheat = "JacksonAllWildCards";
+        private const string NoWildsCheat = "JacksonWildNowhereToBeFound";
 
         /// <summary>
         /// Each payline as the row it crosses on each reel; line ids are 1-based.
@@ -36,11 +49,13 @@ namespace GameServer
         private static readonly long[] PayByCount = { 10, 40, 200 };
 
         public readonly int Id;
+        public readonly bool HasBonusGame;
         public readonly List<List<int>> Strips = new List<List<int>>();
 
-        public Machine(int id)
+        public Machine(int id, bool hasBonusGame)
         {
             Id = id;
+            HasBonusGame = hasBonusGame;
             // Each machine's strips are its own but the same on every run.
             var random = new Random(id);
             for (var reel = 0; reel < Reels; reel++)
@@ -64,7 +79,7 @@ namespace GameServer
             var items = new List<PayTableItem>();
             for (var icon = 0; icon < IconCount; icon++)
             {
-                items.Add(new PayTableItem { id = icon, name = icon == BonusIcon ? "bonus" : "icon" + icon });
+                items.Add(new PayTableItem { id = icon, name = icon == BonusIcon ? "bonus" : icon == ScatterIcon ? "scatter" : icon == WildIcon ? "wild" : "icon" + icon });
             }
             return items;
         }
@@ -83,13 +98,15 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Stops each reel at random and pays every played line whose first three or more icons
-        /// from the left are equal; a bonus icon on each of the first three reels opens the bonus game.
+        /// Stops each reel at random (or as the cheat names) and pays every played line whose first
+        /// three or more icons from the left are equal, a wild standing for any icon after the first.
+        /// A bonus icon on each of the first three reels opens the bonus game (where the app has
+        /// one), three scatters anywhere give free spins, two give respins; a spin after one that left
+        /// free spins or respins is itself one of them.
         /// </summary>
-        public SpinResult Spin(Random random, int lines, Bet bet)
+        public SpinResult Spin(Random random, int lines, Bet bet, long lineBet, SpinResult previous, string cheat)
         {
             var view = new List<List<int>>();
-            var bonusReels = 0;
             foreach (var strip in Strips)
             {
                 var stop = random.Next(strip.Count);
@@ -98,12 +115,27 @@ namespace GameServer
                 {
                     reel.Add(strip[(stop + row) % strip.Count]);
                 }
-                // Counts the reels from the left that each show a bonus icon.
-                if (bonusReels == view.Count && reel.Contains(BonusIcon))
-                {
-                    bonusReels++;
-                }
                 view.Add(reel);
+            }
+            Cheat(view, cheat);
+
+            // Counts the reels from the left that each show a bonus icon.
+            var bonusReels = 0;
+            while (bonusReels < Reels && view[bonusReels].Contains(BonusIcon))
+            {
+                bonusReels++;
+            }
+            var scatters = view.Sum(reel => reel.Count(icon => icon == ScatterIcon));
+            var wilds = new List<object>();
+            for (var reel = 0; reel < Reels; reel++)
+            {
+                for (var row = 0; row < Rows; row++)
+                {
+                    if (view[reel][row] == WildIcon)
+                    {
+                        wilds.Add(row * Reels + reel);
+                    }
+                }
             }
 
             var winLines = new List<WinLineResult>();
@@ -113,15 +145,15 @@ namespace GameServer
                 var rows = Paylines[line];
                 var first = view[0][rows[0]];
                 var count = 1;
-                while (count < Reels && view[count][rows[count]] == first)
+                while (count < Reels && (view[count][rows[count]] == first || view[count][rows[count]] == WildIcon))
                 {
                     count++;
                 }
-                if (count < 3 || first == BonusIcon)
+                if (count < 3 || first == BonusIcon || first == ScatterIcon)
                 {
                     continue;
                 }
-                var win = (first + 1) * PayByCount[count - 3] * bet.value;
+                var win = (first + 1) * PayByCount[count - 3] * lineBet;
                 var positions = new List<int>();
                 for (var reel = 0; reel < count; reel++)
                 {
@@ -131,7 +163,23 @@ namespace GameServer
                 winAmount += win;
             }
 
-            var bonus = bonusReels >= BonusReelsForBonus;
+            var inFreeSpins = previous != null && previous.freeSpins > 0;
+            var freeSpins = inFreeSpins ? previous.freeSpins - 1 : 0;
+            var totalFreeSpins = freeSpins > 0 ? previous.totalFreeSpins : 0;
+            var giftFreeSpins = freeSpins > 0 ? Math.Min(previous.giftFreeSpins, freeSpins) : 0;
+            var freeSpinsAmount = inFreeSpins ? previous.freeSpinsAmount + winAmount : 0;
+            var scatter = scatters >= ScattersForFreeSpins;
+            if (scatter)
+            {
+                freeSpins += FreeSpinsPerScatter;
+                totalFreeSpins += FreeSpinsPerScatter;
+            }
+            if (cheat == GiftCheat)
+            {
+                freeSpins = totalFreeSpins = giftFreeSpins = FreeSpinsPerScatter;
+            }
+            var reSpins = previous != null && previous.reSpinCount > 0 ? previous.reSpinCount - 1 : scatters == ScattersForFreeSpins - 1 ? ReSpinsPerTwoScatters : 0;
+            var bonus = HasBonusGame && bonusReels >= BonusReelsForBonus;
             return new SpinResult
             {
                 viewReels = view,
@@ -139,9 +187,52 @@ namespace GameServer
                 winAmount = winAmount,
                 bonus = bonus,
                 minigameId = bonus ? Id : 0,
+                scatter = scatter,
+                scatterType = scatter ? FreeSpinsScatter : null,
+                freeSpins = freeSpins,
+                totalFreeSpins = totalFreeSpins,
+                giftFreeSpins = giftFreeSpins,
+                freeSpinsAmount = freeSpinsAmount,
+                reSpinCount = reSpins,
+                wildIconInfo = new WildIconInfo { wildIds = wilds },
                 bet = bet,
                 linesCount = lines
             };
+        }
+
+        /// <summary>
+        /// A spin after one that left free spins or respins costs nothing.
+        /// </summary>
+        public static bool IsFree(SpinResult previous)
+        {
+            return previous != null && (previous.freeSpins > 0 || previous.reSpinCount > 0);
+        }
+
+        /// <summary>
+        /// Sets the icons an outcome the app's cheats name needs: bonus icons on the first three
+        /// reels, three scatters, wilds everywhere or nowhere.
+        /// </summary>
+        private static void Cheat(List<List<int>> view, string cheat)
+        {
+            for (var reel = 0; reel < Reels; reel++)
+            {
+                for (var row = 0; row < Rows; row++)
+                {
+                    var icon = view[reel][row];
+                    if (cheat == AllWildsCheat || (cheat == NoWildsCheat && icon == WildIcon))
+                    {
+                        view[reel][row] = cheat == AllWildsCheat ? WildIcon : (icon + 1) % WildIcon;
+                    }
+                    else if (row == 0 && reel < BonusReelsForBonus && Array.IndexOf(BonusCheats, cheat) >= 0)
+                    {
+                        view[reel][row] = BonusIcon;
+                    }
+                    else if (row == 1 && reel < ScattersForFreeSpins && Array.IndexOf(FreeSpinCheats, cheat) >= 0)
+                    {
+                        view[reel][row] = ScatterIcon;
+                    }
+                }
+            }
         }
     }
 }

@@ -43,6 +43,7 @@ namespace GameServer
         /// </summary>
         public int GambleMachineId;
         public DonGame Don;
+        public DosGame Dos;
 
         /// <summary>
         /// The open bonus game, or null.

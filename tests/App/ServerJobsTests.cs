@@ -1,0 +1,205 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using BrivaRix.Common;
+using BrivaRix.Common.Bonuses;
+using BrivaRix.Common.FeaturesChecker;
+using BrivaRix.Common.Managers.Contests;
+using BrivaRix.Common.Managers.Jackpot;
+using BrivaRix.Common.Managers.Plugins;
+using BrivaRix.Common.Managers.Rooms;
+using BrivaRix.Common.Payment;
+using Plugin.Common.Slot;
+using Plugin.Common.Slot.ReelNetAPI;
+using Slots.Common;
+using Slots.Common.Authentication.Flow;
+using Slots.Common.Authentication.Model;
+using Slots.Common.DeviceInfo;
+using Slots.Common.Events;
+using Slots.Common.Lobby;
+using Slots.Common.Lobby.Model;
+using Slots.Common.Lobby.Model.Payments;
+using Slots.Common.Lobby.Model.UserInfo;
+using Slots.Common.Network;
+using Slots.Common.Network.ApiRequests;
+using Slots.Common.Payments;
+using Slots.Common.Plugin;
+using Slots.Common.Plugin.Model;
+using Xunit;
+using FeatureStatus = Slots.Common.Lobby.Model.UserInfo.FeatureStatus;
+
+namespace AppTests
+{
+    /// <summary>
+    /// The lobby's, contests', jackpot's, double-or-nothing's and spins' jobs as the started app's
+    /// own classes run them, against the game server stand-in on the app's configured address, for a
+    /// new user each.
+    /// </summary>
+    [Collection("App")]
+    public class ServerJobsTests
+    {
+        public ServerJobsTests(AppFixture app)
+        {
+        }
+
+        private static async Task WithNewUser(Func<Task> job)
+        {
+            var server = new GameServer.Server(TextWriter.Null, new Random(11));
+            server.Start(new Uri(Static.Get<IUriResolver>().BasePath).Port);
+            try
+            {
+                Static.Get<UserSettings>().AuthenticationGuid = Guid.NewGuid().ToString();
+                Assert.IsType<SuccessfullLoginResult>(await Static.Get<AuthenticationFlowFacade>().LoginWithAsync(CredentialType.Anonymous));
+                await Static.Get<FeaturesChecker>().LoadFeatureStatuses();
+                await Static.Get<LobbyService>().GetUserInfoAsync();
+                Static.Get<PluginsManager>().SetGamesInfo(await Static.Get<LobbyService>().GetGamesInfoAsync());
+                await job();
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public Task LobbyOpensEachMachineInItsRoomWithTheFeaturesOn()
+        {
+            return WithNewUser(async () =>
+            {
+                var plugins = Static.Get<PluginsManager>();
+                var slots = Static.Get<SlotGameFactory>();
+                Assert.All(plugins.Games, g => Assert.True(Static.Get<IPluginFactory>().IsSlotSupported(g) || slots.IsSlotSupported(g), "machine " + g.gameSubTypeId));
+                Assert.True(plugins.IsGameSupported(1));
+                Assert.False(plugins.NeedApplicationUpdate(plugins.GetGameInfo(1)));
+                Assert.True(plugins.GetGoldenRoomLevel() > 1);
+
+                var rooms = Static.Get<IRoomsManager>();
+                Assert.True(await rooms.UpdateRoomsInfo(null));
+                Assert.Equal(new[] { RoomName.Lobby, RoomName.Games, RoomName.GoldenRoom }, rooms.GetRoomNames());
+                Assert.Equal(RoomName.GoldenRoom, rooms.GetRoomNameByRoomId(plugins.GetRoomIdForGame(plugins.Games.Last().gameSubTypeId)));
+
+                var features = Static.Get<FeaturesChecker>();
+                Assert.True(new[] { FeatureType.DOS, FeatureType.Jackpot, FeatureType.SaContests, FeatureType.DepositBox, FeatureType.GoldenRoom, FeatureType.MysteryGiftGroupB }.All(features.IsEnabled));
+                Assert.False(features.IsEnabled(FeatureType.MysteryGiftGroupC));
+                Assert.Equal(FeatureStatus.Off, Static.Get<GameSession>().UserInfo.GetFeature<XPMultiplier>().Status);
+            });
+        }
+
+        [Fact]
+        public Task PaymentPagesHoldTheOffersTheirStagesRead()
+        {
+            return WithNewUser(async () =>
+            {
+                var payments = Static.Get<IPaymentFacade>();
+                Func<PaymentType, Task<PaymentPage>> page = type => payments.GetPaymentPage(type, null, CancellationToken.None);
+                var xp = (await page(PaymentType.BuyXPMultiplier)).GetCurrencyInfos<XPMultiplierCurrencyInfo>().Single();
+                Assert.True(xp.cost > 0 && xp.durationInMinutes > 0);
+                var locked = Static.Get<PluginsManager>().Games.First(g => g.readyForUnlockByMoney);
+                Assert.Contains((await page(PaymentType.UnlockMachine)).GetCurrencyInfos<UnlockMachineCurrencyInfo>(), o => o.gameSubTypeId == locked.gameSubTypeId && o.cost > 0);
+                Assert.True((await page(PaymentType.Dos)).GetCurrencyInfos<DosCurrencyInfo>()[0].cost > 0);
+                Assert.True((await page(PaymentType.BonusPurchase)).GetCurrencyInfos<PayToReplayCurrencyInfo>()[0].cost > 0);
+                Assert.True((await page(PaymentType.SbrAdditionRespin)).GetCurrencyInfos<CurrencyInfoBase>()[0].cost > 0);
+                Assert.True((await page(PaymentType.DepositBox)).GetCurrencyInfos<DepositBoxCurrencyInfo>()[0].cost > 0);
+            });
+        }
+
+        [Fact]
+        public Task ContestListsWithItsTimeLeftAndNoRankForANewPlayer()
+        {
+            return WithNewUser(async () =>
+            {
+                var contests = Static.Get<ContestsManager>();
+                await contests.UpdateAsync();
+                var running = contests.GetRunningContest(Static.Get<PluginsManager>().GetGameInfo(1));
+                Assert.NotNull(running);
+                Assert.InRange(running.contestListEntity.ttf, TimeSpan.FromMinutes(59).TotalMilliseconds, running.contestListEntity.duration);
+                Assert.Equal(-1, running.rank);
+                var info = await contests.GetContestsInfoAsync(1, running.contestListEntity.subContestId, CancellationToken.None);
+                Assert.Equal(-1, info.userInfoDto.rank);
+                await Assert.ThrowsAnyAsync<Exception>(() => contests.GetContestsInfoAsync(1, running.contestListEntity.subContestId + 1, CancellationToken.None));
+            });
+        }
+
+        [Fact]
+        public Task JackpotPoolsReadActiveUnderTheirNames()
+        {
+            return WithNewUser(async () =>
+            {
+                var jackpot = Static.Get<JackpotController>();
+                var updated = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+                Action onUpdated = () => updated.TrySetResult(true);
+                jackpot.JackpotUpdated += onUpdated;
+                jackpot.Initialize();
+                await updated.Task.WaitAsync(TimeSpan.FromSeconds(10));
+                jackpot.JackpotUpdated -= onUpdated;
+
+                var pools = jackpot.JackpotDataProvider.GetJackpotPoolsByMachineId(1);
+                Assert.Equal(new[] { JackpotPoolName.Minor, JackpotPoolName.Major, JackpotPoolName.Grand, JackpotPoolName.Super, JackpotPoolName.Ultimate }, pools.Select(p => p.Name));
+                Assert.All(pools, p => Assert.Equal(PoolStatus.Active, p.Status));
+                Assert.Equal(5, jackpot.JackpotDataProvider.GetEligibilityBetsByMachineAndLevel(1, 1).Count);
+            });
+        }
+
+        [Fact]
+        public Task DoubleOrNothingPlaysARoundOnASpinsWin()
+        {
+            return WithNewUser(async () =>
+            {
+                var games = Static.Get<GameService>();
+                var lobby = Static.Get<LobbyService>();
+                // Machine 4 has no bonus game in the app, so no spin opens one.
+                var start = await games.StartGameAsync(1, 4);
+                var bet = start.availableBets[0];
+                SpinGameResponse spin;
+                do
+                {
+                    spin = await games.SpinAsync<SpinGameResponse>(start.linesCount, bet.id, (int)bet.value, 1, 4, null);
+                }
+                while (spin.totalWin == 0 || spin.spinResult.scatter);
+                var dos = Static.Get<System.Collections.Generic.IEnumerable<IBonus>>().OfType<DosBonus>().Single();
+                dos.Handle(new SpinResponseEvent(spin));
+                Assert.True(await dos.IsBonusAvailable);
+
+                var balance = (await lobby.GetUserInfoAsync()).userStatus.balance;
+                var round = await games.StartDOSGameAsync();
+                Assert.Equal(spin.totalWin, round.originalWinAmount);
+                Assert.True(await dos.IsNeedRecovery);
+                var bet1 = await games.BetDOSGame("RED", ApiRequest.Cheat.DOS_ALWAYS);
+                Assert.True(bet1.userWin);
+                Assert.Contains(bet1.chosenCard, new[] { "HEARTS", "DIAMONDS" });
+                await games.CollectDOS();
+                Assert.Equal(balance + spin.totalWin, (await lobby.GetUserInfoAsync()).userStatus.balance);
+                Assert.False(await dos.IsNeedRecovery);
+            });
+        }
+
+        [Fact]
+        public Task SpinsOpenOnlyTheClientsBonusesAndHonourTheCheats()
+        {
+            return WithNewUser(async () =>
+            {
+                var games = Static.Get<GameService>();
+                var lobby = Static.Get<LobbyService>();
+                Func<int, ApiRequest.Cheat, Task<SpinGameResponse>> spin = async (machine, cheat) =>
+                {
+                    var start = await games.StartGameAsync(1, machine);
+                    return await games.SpinAsync<SpinGameResponse>(start.linesCount, start.availableBets[0].id, (int)start.availableBets[0].value, 1, machine, null, cheat);
+                };
+                Assert.False((await spin(4, ApiRequest.Cheat.BonusGame)).spinResult.bonus);
+                var bonus = (await spin(1, ApiRequest.Cheat.BonusGame)).spinResult;
+                Assert.True(bonus.bonus && Static.Get<IPluginFactory>().IsBonusGameSupported(bonus.minigameId));
+                await games.BonusActionAsync<BonusLevelResponse>(0, 20, 1, 10, 1, 1, BonusAction.PICK_OBJECT, ApiRequest.Cheat.round1_loss);
+
+                var freeSpins = SpinResponseProvider.ToInternalSpinRespone(await spin(2, ApiRequest.Cheat.FreeSpins));
+                Assert.True(freeSpins.IsScatter && freeSpins.FreeSpins.IsBegin);
+                Assert.Equal(10, freeSpins.FreeSpins.Count);
+                var balance = (await lobby.GetUserInfoAsync()).userStatus.balance;
+                var free = await spin(2, ApiRequest.Cheat.None);
+                Assert.Equal(9, free.spinResult.freeSpins);
+                Assert.Equal(balance + free.totalWin, (await lobby.GetUserInfoAsync()).userStatus.balance);
+            });
+        }
+    }
+}
