@@ -196,7 +196,7 @@ namespace GameServer
                 depositBoxUserData = new DepositBoxUserData { coins = user.DepositBox, cap = DepositBoxCap }
             });
             Route<ApiRequest.Base>(RpcAddresses.GetMysteryGiftLevel, (user, r) => new MysteryGiftLevelResponse { level = user.Level });
-            // The stand-in keeps no in-app campaigns or bought super bonus respins.
+            // The stand-in keeps no in-app campaigns, bought super bonus respins or DOS games.
             Route<ApiRequest.Base>(RpcAddresses.GetInAppMessages, (user, r) => new MessageResponse { messages = new List<MessageItem>() });
             Route<ApiRequest.Base>(RpcAddresses.GetBonusRecoveryInfo, (user, r) => new BonusRecoveryInfoResponse());
             Route<ApiRequest.Base>(RpcAddresses.DosCheckRecovery, (user, r) => new DOSRecoveryResponse { recovery = user.Dos != null });
