@@ -197,8 +197,15 @@ namespace AppTests
                 Assert.Equal(10, freeSpins.FreeSpins.Count);
                 var balance = (await lobby.GetUserInfoAsync()).userStatus.balance;
                 var free = await spin(2, ApiRequest.Cheat.None);
-                Assert.Equal(9, free.spinResult.freeSpins);
+                Assert.Equal(0, free.totalbet);
                 Assert.Equal(balance + free.totalWin, (await lobby.GetUserInfoAsync()).userStatus.balance);
+
+                Assert.Equal("MINI_GAME", (await spin(3, ApiRequest.Cheat.Feature)).spinResult.scatterType);
+                var pick = new ScatterGameResponseProvider().ConvertObject(
+                    await games.BonusActionAsync<ScatterMiniGameMessage>(1, 20, 1, 10, 1, 3, BonusAction.SELECT_INDEX));
+                var picked = await spin(3, ApiRequest.Cheat.None);
+                Assert.Equal(0, picked.totalbet);
+                Assert.True(picked.spinResult.totalFreeSpins >= pick.ScatterInfos[pick.Choose].FreeSpinCount);
             });
         }
     }

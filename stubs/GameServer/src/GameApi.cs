@@ -760,11 +760,18 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Starting (or replaying the start of) the bonus answers its state; any other action is a
-        /// pick.
+        /// A scatter's pick, when the machine's last spin opened one; else starting (or replaying
+        /// the start of) the bonus answers its state, and any other action is a pick.
         /// </summary>
         private object BonusAction(User user, ApiRequest.BonusStep request)
         {
+            SpinResult last;
+            user.LastSpins.TryGetValue(request.game_sub_type_id, out last);
+            var pick = user.Bonus == null ? Machine.PickScatter(_random, last, request.selection) : null;
+            if (pick != null)
+            {
+                return pick;
+            }
             var bonus = OpenBonus(user, request);
             if (request.action == Slots.Common.Plugin.Model.BonusAction.NORMAL || request.action == Slots.Common.Plugin.Model.BonusAction.REPLAY_START)
             {

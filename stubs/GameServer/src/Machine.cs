@@ -24,9 +24,12 @@ namespace GameServer
         private const int FreeSpinsPerScatter = 10;
         private const int ReSpinsPerTwoScatters = 3;
         private const string FreeSpinsScatter = "FREE_SPINS";
+        private const string PickScatterType = "MINI_GAME";
+        private static readonly int[] PickFreeSpins = { 5, 10, 15 };
         // The app's cheat names (ApiRequest.Cheat) for the outcomes the stand-in deals.
-        private static readonly string[] BonusCheats = { "BonusGame" };
-        private static readonly string[] FreeSpinCheats = { "FreeSpins", "Feature" };
+        private const string BonusCheat = "BonusGame";
+        private const string FreeSpinsCheat = "FreeSpins";
+        private const string PickCheat = "Feature";
         private const string GiftCheat = "GiftBonusGame";
         private const string AllWildsCheat = "JacksonAllWildCards";
         private const string NoWildsCheat = "JacksonWildNowhereToBeFound";
@@ -101,8 +104,8 @@ namespace GameServer
         /// Stops each reel at random (or as the cheat names) and pays every played line whose first
         /// three or more icons from the left are equal, a wild standing for any icon after the first.
         /// A bonus icon on each of the first three reels opens the bonus game (where the app has
-        /// one), three scatters anywhere give free spins, two give respins; a spin after one that left
-        /// free spins or respins is itself one of them.
+        /// one), three scatters anywhere give free spins, more open a pick of them (PickScatter), two
+        /// give respins; a spin after one that left free spins or respins is itself one of them.
         /// </summary>
         public SpinResult Spin(Random random, int lines, Bet bet, long lineBet, SpinResult previous, string cheat)
         {
@@ -169,7 +172,8 @@ namespace GameServer
             var giftFreeSpins = freeSpins > 0 ? Math.Min(previous.giftFreeSpins, freeSpins) : 0;
             var freeSpinsAmount = inFreeSpins ? previous.freeSpinsAmount + winAmount : 0;
             var scatter = scatters >= ScattersForFreeSpins;
-            if (scatter)
+            var pick = scatters > ScattersForFreeSpins;
+            if (scatter && !pick)
             {
                 freeSpins += FreeSpinsPerScatter;
                 totalFreeSpins += FreeSpinsPerScatter;
@@ -188,7 +192,7 @@ namespace GameServer
                 bonus = bonus,
                 minigameId = bonus ? Id : 0,
                 scatter = scatter,
-                scatterType = scatter ? FreeSpinsScatter : null,
+                scatterType = pick ? PickScatterType : scatter ? FreeSpinsScatter : null,
                 freeSpins = freeSpins,
                 totalFreeSpins = totalFreeSpins,
                 giftFreeSpins = giftFreeSpins,
@@ -209,28 +213,58 @@ namespace GameServer
         }
 
         /// <summary>
+        /// The pick a MINI_GAME scatter opens: of the free-spin offers, in an order of its own, the
+        /// player's pick is given to the last spin (so the next spins are free); null when no pick
+        /// is open.
+        /// </summary>
+        public static ScatterMiniGameMessage PickScatter(Random random, SpinResult last, int selection)
+        {
+            if (last == null || !last.scatter || last.scatterType != PickScatterType)
+            {
+                return null;
+            }
+            var offers = PickFreeSpins.OrderBy(n => random.Next()).ToList();
+            var choose = Math.Min(Math.Max(selection, 0), offers.Count - 1);
+            last.scatterType = FreeSpinsScatter;
+            last.freeSpins += offers[choose];
+            last.totalFreeSpins += offers[choose];
+            return new ScatterMiniGameMessage
+            {
+                choose = choose,
+                possibleWins = new List<long>(),
+                fatures = offers.Select((n, i) => new ScatterMiniGameFeatures { id = i, freeSpins = n, betMultiplier = 1, freeSpinsMultiplier = 1 }).ToList()
+            };
+        }
+
+        /// <summary>
         /// Sets the icons an outcome the app's cheats name needs: bonus icons on the first three
-        /// reels, three scatters, wilds everywhere or nowhere.
+        /// reels, three scatters (four for the pick), wilds everywhere or nowhere.
         /// </summary>
         private static void Cheat(List<List<int>> view, string cheat)
         {
+            var scatters = cheat == FreeSpinsCheat ? ScattersForFreeSpins : cheat == PickCheat ? ScattersForFreeSpins + 1 : 0;
             for (var reel = 0; reel < Reels; reel++)
             {
                 for (var row = 0; row < Rows; row++)
                 {
                     var icon = view[reel][row];
-                    if (cheat == AllWildsCheat || (cheat == NoWildsCheat && icon == WildIcon))
+                    if (cheat == AllWildsCheat)
                     {
-                        view[reel][row] = cheat == AllWildsCheat ? WildIcon : (icon + 1) % WildIcon;
+                        icon = WildIcon;
                     }
-                    else if (row == 0 && reel < BonusReelsForBonus && Array.IndexOf(BonusCheats, cheat) >= 0)
+                    else if (row == 1 && reel < scatters)
                     {
-                        view[reel][row] = BonusIcon;
+                        icon = ScatterIcon;
                     }
-                    else if (row == 1 && reel < ScattersForFreeSpins && Array.IndexOf(FreeSpinCheats, cheat) >= 0)
+                    else if ((cheat == NoWildsCheat && icon == WildIcon) || (scatters > 0 && icon == ScatterIcon))
                     {
-                        view[reel][row] = ScatterIcon;
+                        icon = (icon + 1) % WildIcon;
                     }
+                    else if (cheat == BonusCheat && row == 0 && reel < BonusReelsForBonus)
+                    {
+                        icon = BonusIcon;
+                    }
+                    view[reel][row] = icon;
                 }
             }
         }
