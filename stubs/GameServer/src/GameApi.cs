@@ -304,7 +304,7 @@ namespace GameServer
         public string AvailableFeatures(string form)
         {
             var wanted = (HttpUtility.ParseQueryString(form ?? string.Empty)["wanted_features"] ?? string.Empty).Split(',');
-            var on = wanted.Select(id => int.TryParse(id, out var featureId) ? featureId : 0).Where(OnFeatures.Contains);
+            var on = OnFeatures.Where(id => wanted.Contains(id.ToString()));
             return JsonConvert.SerializeObject(new { resultCode = 0, result = on.Select(id => new { featureId = id, developerMode = false }) });
         }
 
