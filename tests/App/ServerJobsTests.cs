@@ -135,10 +135,12 @@ namespace AppTests
                 await updated.Task.WaitAsync(TimeSpan.FromSeconds(10));
                 jackpot.JackpotUpdated -= onUpdated;
 
-                var pools = jackpot.JackpotDataProvider.GetJackpotPoolsByMachineId(1);
+                // Machine 1 (a free one) opens from the lobby without the eligibility screen.
+                Assert.Equal(0L, (await jackpot.TryToShowEligibility(1, 1)).Bet);
+                var pools = jackpot.JackpotDataProvider.GetJackpotPoolsByMachineId(7);
                 Assert.Equal(new[] { JackpotPoolName.Minor, JackpotPoolName.Major, JackpotPoolName.Grand, JackpotPoolName.Super, JackpotPoolName.Ultimate }, pools.Select(p => p.Name));
                 Assert.All(pools, p => Assert.Equal(PoolStatus.Active, p.Status));
-                Assert.Equal(5, jackpot.JackpotDataProvider.GetEligibilityBetsByMachineAndLevel(1, 1).Count);
+                Assert.Equal(5, jackpot.JackpotDataProvider.GetEligibilityBetsByMachineAndLevel(7, 1).Count);
             });
         }
 

@@ -101,7 +101,7 @@ namespace GameServer
         {
             _random = random;
             _contest = new Contest(_games.MachineIds);
-            _jackpot = new Jackpot(_games.MachineIds);
+            _jackpot = new Jackpot(_games.JackpotMachineIds);
 
             _routes[RpcAddresses.Login.RpcMethod] = body => Login(JsonConvert.DeserializeObject<ApiRequest.Login>(body));
             Route<ApiRequest.Login>(RpcAddresses.Merge, Merge);
@@ -666,7 +666,7 @@ namespace GameServer
             user.GambleMachineId = result.winAmount > 0 ? machine.Id : 0;
             user.DepositBox = Math.Min(DepositBoxCap, user.DepositBox + totalBet * DepositBoxRate);
             _contest.AddSpin(user, totalBet, result.winAmount);
-            var jackpotToken = _jackpot.AddBet(_random, user, totalBet, request.cheat);
+            var jackpotToken = _jackpot.AddBet(_random, user, machine.Id, totalBet, request.cheat);
             if (result.bonus)
             {
                 user.Bonus = new BonusGame { GameSubTypeId = machine.Id, TotalBet = totalBet };

@@ -62,6 +62,15 @@ namespace GameServer
             get { return _machines.Keys; }
         }
 
+        /// <summary>
+        /// The machines past the free ones carry the jackpot (so the free ones open without its
+        /// eligibility screen).
+        /// </summary>
+        public IEnumerable<int> JackpotMachineIds
+        {
+            get { return GamesInfo().games[0].subGames.Where(g => g.roomType != RoomType.Free).Select(g => g.gameSubTypeId); }
+        }
+
         public Machine Find(int gameTypeId, int gameSubTypeId)
         {
             Machine machine;

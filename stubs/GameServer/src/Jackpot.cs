@@ -7,10 +7,10 @@ using Slots.Common.Events.Jackpot;
 namespace GameServer
 {
     /// <summary>
-    /// The progressive jackpot over every machine: each pool starts at its seed and grows by its
-    /// rate of every bet. Now and then (or on the app's Jackpot cheat) a spin earns a token for the
-    /// jackpot mini game, whose one pick pays a multiple of that spin's bet or, rarely, a pool the
-    /// bet was eligible for (which then starts again).
+    /// The progressive jackpot over its machines: each pool starts at its seed and grows by its
+    /// rate of every bet on them. Now and then (or on the app's Jackpot cheat) a spin earns a token
+    /// for the jackpot mini game, whose one pick pays a multiple of that spin's bet or, rarely, a
+    /// pool the bet was eligible for (which then starts again).
     /// </summary>
     public class Jackpot
     {
@@ -56,10 +56,15 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Feeds the pools; returns the mini game token the spin earned, or null.
+        /// Feeds the pools from a bet on one of the jackpot's machines; returns the mini game token
+        /// the spin earned, or null.
         /// </summary>
-        public string AddBet(Random random, User user, long totalBet, string cheat)
+        public string AddBet(Random random, User user, int machineId, long totalBet, string cheat)
         {
+            if (!_machineIds.Contains(machineId))
+            {
+                return null;
+            }
             for (var i = 0; i < _prizes.Length; i++)
             {
                 _prizes[i] += totalBet * PoolRates[i];
