@@ -23,19 +23,19 @@ namespace PluginTests
         }
 
         [Fact]
-        public void ReelsTurnIntoRowsAndTheWinComesAlong()
+        public void RowsTurnIntoReelsAndTheWinComesAlong()
         {
             var response = Convert(
-                "\"viewReels\": [[1,2,3],[4,5,6],[7,8,9],[10,11,12],[13,14,15]]," +
-                "\"winLines\": [{ \"lineId\": 4, \"icons\": [1,4,7,10,13], \"winAmount\": 500, \"stackedMultiplier\": 3 }]," +
+                "\"viewReels\": [[1,2,3,4,5],[6,7,8,9,10],[11,12,13,14,15]]," +
+                "\"winLines\": [{ \"lineId\": 4, \"icons\": [5,6,7,8,9], \"winAmount\": 500, \"stackedMultiplier\": 3 }]," +
                 "\"winAmount\": 500, \"linesCount\": 20, \"bet\": { \"id\": 2, \"value\": 20 }," +
                 "\"scatter\": true, \"scatterType\": \"FREE_SPINS\", \"freeSpins\": 10, \"totalFreeSpins\": 10," +
                 "\"wildIconInfo\": { \"wildIds\": [3, 9] }," +
                 "\"superStacks\": [{ \"positions\": [0,5], \"leadIconId\": 7, \"multiplier\": 0 }, { \"positions\": [2], \"leadIconId\": 8, \"multiplier\": 2 }]",
                 "\"winType\": \"BIG\", \"experienceMultiplier\": 2,");
 
-            Assert.Equal(new[] { 1, 4, 7, 10, 13 }, response.ViewReels[0]);
-            Assert.Equal(new[] { 3, 6, 9, 12, 15 }, response.ViewReels[2]);
+            Assert.Equal(new[] { 1, 6, 11 }, response.ViewReels[0]);
+            Assert.Equal(new[] { 5, 10, 15 }, response.ViewReels[4]);
             var line = Assert.Single(response.WinLines);
             Assert.Equal(4, line.LineIndex);
             Assert.Equal(500, line.WinAmount);

@@ -18,7 +18,7 @@ namespace ReelsEngineTests
             rig.Engine.ReelStoped += reel => stopped.Add(reel);
             rig.Engine.SlotsStoped += () => slotsStopped = true;
 
-            for (int reel = 0; reel < ReelRig.Size; reel++)
+            for (int reel = 0; reel < ReelRig.Reels; reel++)
             {
                 rig.Engine.Start(reel, new Vector2D(0, 1800), 200);
             }
@@ -34,19 +34,21 @@ namespace ReelsEngineTests
             {
                 new List<int> { 7, 8, 9 },
                 new List<int> { 4, 5, 5 },
-                new List<int> { 1, 2, 3 }
+                new List<int> { 1, 2, 3 },
+                new List<int> { 10, 11, 12 },
+                new List<int> { 13, 14, 15 }
             };
-            for (int reel = 0; reel < ReelRig.Size; reel++)
+            for (int reel = 0; reel < ReelRig.Reels; reel++)
             {
                 rig.Engine.Stop(reel, viewReels[reel]);
             }
             Assert.True(rig.RunUntil(() => slotsStopped));
             rig.Frame();
 
-            Assert.Equal(new[] { 0, 1, 2 }, stopped.OrderBy(r => r));
-            for (int reel = 0; reel < ReelRig.Size; reel++)
+            Assert.Equal(new[] { 0, 1, 2, 3, 4 }, stopped.OrderBy(r => r));
+            for (int reel = 0; reel < ReelRig.Reels; reel++)
             {
-                for (int line = 0; line < ReelRig.Size; line++)
+                for (int line = 0; line < ReelRig.Rows; line++)
                 {
                     Assert.Equal(viewReels[reel][line], rig.Engine.GetStopedIconIndex(reel, line));
                     // The drawn icon sits in its cell, at rest on whole pixels.

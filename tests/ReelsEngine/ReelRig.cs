@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Evtero;
 using Evtero.Scene;
 using ReelsEngine;
@@ -10,33 +11,34 @@ using ReelsEngine.ReelsSceneObjects;
 namespace ReelsEngineTests
 {
     /// <summary>
-    /// A 3 x 3 reel engine of 100-pixel icons at 60 frames a second, driven frame by frame.
+    /// A 5 reels x 3 rows engine of 100-pixel icons at 60 frames a second, driven frame by frame.
     /// </summary>
     internal class ReelRig
     {
-        public const int Size = 3;
+        public const int Reels = 5;
+        public const int Rows = 3;
 
         public readonly ManualFramePulse Pulse = new ManualFramePulse();
         public readonly IconsList Icons = new IconsList();
-        public readonly DefaultIconEnumerator Enumerator = new DefaultIconEnumerator(Size, Size);
+        public readonly DefaultIconEnumerator Enumerator = new DefaultIconEnumerator(Reels, Rows);
         public readonly ReelEngine Engine;
         private uint _frame;
 
         public ReelRig()
         {
-            // Initial icons 1..9 by rows, spun icons 10..19.
-            Enumerator.SetInitialReels(Rows(1));
-            Enumerator.SetSpinedReels(Rows(10));
-            var config = new DefaultReelsConfig(Vector2D.Zero, new Vector2D(300, 300), new Vector2D(100, 100), Size, Size);
+            // Initial icons 1..15 by rows, spun icons 20..34.
+            Enumerator.SetInitialReels(ByRows(1));
+            Enumerator.SetSpinedReels(ByRows(20));
+            var config = new DefaultReelsConfig(Vector2D.Zero, new Vector2D(Reels * 100, Rows * 100), new Vector2D(100, 100), Reels, Rows);
             Engine = new ReelEngine(null, Icons, new IconsList(), new NoIcons(), config, Enumerator);
         }
 
-        public static List<List<int>> Rows(int first)
+        public static List<List<int>> ByRows(int first)
         {
             var rows = new List<List<int>>();
-            for (int row = 0; row < Size; row++)
+            for (int row = 0; row < Rows; row++)
             {
-                rows.Add(new List<int> { first + row * Size, first + row * Size + 1, first + row * Size + 2 });
+                rows.Add(Enumerable.Range(first + row * Reels, Reels).ToList());
             }
             return rows;
         }

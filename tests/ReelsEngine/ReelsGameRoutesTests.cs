@@ -1,10 +1,13 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Evtero;
+using Plugin.Common.Slot.ReelNetAPI;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using ReelsEngine.BaseGame.SlotBehavior;
+using Slots.Common.Lobby.Model.Games;
+using SpinResult = Slots.Common.Plugin.Model.SpinResult;
 using Xunit;
 
 namespace ReelsEngineTests
@@ -12,6 +15,7 @@ namespace ReelsEngineTests
     /// <summary>
     /// A spin pressed on a BaseReelsGame runs the reels and then follows its server responses.
     /// </summary>
+    [Collection("Spin conversions")]
     public class ReelsGameRoutesTests
     {
         private readonly ReelRig _rig = new ReelRig();
@@ -61,20 +65,18 @@ namespace ReelsEngineTests
 
             _game.StartGame(environment, new StartGameResponse
             {
-                InitialReels = ReelRig.Rows(1),
-                SpinedReels = ReelRig.Rows(10),
+                InitialReels = ReelRig.ByRows(1),
+                SpinedReels = ReelRig.ByRows(20),
                 SpinResponse = Response()
             });
         }
 
-        private static SpinResponse Response(long win = 0)
+        /// <summary>
+        /// The server's spin result with the given rows, converted as the slot games convert it.
+        /// </summary>
+        private static SpinResponse Response(long win = 0, List<List<int>> rows = null)
         {
-            return new SpinResponse
-            {
-                ViewReels = new List<List<int>> { new List<int> { 3, 2, 1 }, new List<int> { 6, 5, 4 }, new List<int> { 9, 8, 7 } },
-                WinLines = new List<Line>(),
-                WinAmount = win
-            };
+            return SpinResponseProvider.ToInternalSpinRespone(new SpinResult { viewReels = rows ?? ReelRig.ByRows(1), winAmount = win, bet = new Bet() });
         }
 
         /// <summary>
@@ -95,13 +97,21 @@ namespace ReelsEngineTests
         }
 
         [Fact]
-        public void RegularSpinStopsOnTheResponseAndGoesBackToIdle()
+        public void RegularSpinStopsOnTheDealtSymbolsAndGoesBackToIdle()
         {
-            var route = Spin(Response(win: 40));
+            // The server deals one list per row, each across the 5 reels.
+            var dealt = ReelRig.ByRows(40);
+            var route = Spin(Response(40, dealt));
 
             Assert.Equal(new[] { "MakeRequest", "Stopping", "NextProcess", "RegularSpin", "Idle" }, route);
             Assert.Equal(new[] { "Balance 40" }, _events);
-            Assert.Equal(9, _rig.Engine.GetStopedIconIndex(2, 0));
+            for (int reel = 0; reel < ReelRig.Reels; reel++)
+            {
+                for (int row = 0; row < ReelRig.Rows; row++)
+                {
+                    Assert.Equal(dealt[row][reel], _rig.Engine.GetStopedIconIndex(reel, row));
+                }
+            }
         }
 
         [Fact]

@@ -5,7 +5,7 @@ namespace ReelsEngine.BaseGame.ReelNetAPI
 {
     /// <summary>
     /// One spin's result as the reels game reads it; the server's spin result is converted into it.
-    /// ViewReels holds one list per row.
+    /// ViewReels holds one list per reel, top row first.
     /// </summary>
     public class SpinResponse
     {
