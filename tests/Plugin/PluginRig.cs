@@ -112,7 +112,7 @@ namespace PluginTests
             {
                 writer.Write("{ \"gameConfigs\": [ {}, {} ] }");
             }
-            foreach (var package in new[] { "game", "game4" })
+            foreach (var package in new[] { "game", "game4", "game38" })
             {
                 ZipFile.Open(Path.Combine(folder, package + ".zip"), ZipArchiveMode.Create).Dispose();
             }
