@@ -84,7 +84,7 @@ namespace AppTests
             }
         }
 
-        [Fact(Skip = "Needs the stand-in's feature checker to report HourlyAndSuperBonus (61) on; it reports none yet")]
+        [Fact]
         public async Task HourlyBonusReminderIsSetFromTheCollectedAndLoadedBonus()
         {
             using (var server = new StandInServer())

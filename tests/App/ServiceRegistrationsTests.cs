@@ -59,7 +59,7 @@ namespace AppTests
                 Assert.Equal(balance + collected.bonusValue, (await lobby.GetUserInfoAsync()).userStatus.balance);
                 Assert.DoesNotContain((await bonuses.GetUserBonusesAsync()).userBonuses, b => b.bonusId == gift.bonusId);
 
-                // The server runs one contest and one jackpot of three pools over every machine.
+                // The server runs one contest over every machine and one jackpot of five pools over the machines past the free ones.
                 var contests = Static.Get<ContestService>();
                 Assert.Equal(1, (await contests.GetContestSettings()).contestsAvailableFromLevel);
                 var contest = Assert.Single(await contests.GetContestsAsync(session.CurrentLevel, machine.gameSubTypeId));
@@ -68,9 +68,9 @@ namespace AppTests
                 var jackpot = Assert.Single(jackpots.jackpots);
                 var info = Assert.Single(jackpots.static_data.JackpotsInfo);
                 Assert.Equal(jackpot.jackpot_id, info.jackpot_id);
-                Assert.Equal(new long[] { 1, 2, 3 }, jackpot.pools.Select(p => p.pool_id));
-                Assert.Equal(new long[] { 1, 2, 3 }, info.PoolsInfo.Select(p => p.pool_id));
-                Assert.Contains(info.MachinesInfo, m => m.machine_id == machine.gameSubTypeId);
+                Assert.Equal(new long[] { 1, 2, 3, 4, 5 }, jackpot.pools.Select(p => p.pool_id));
+                Assert.Equal(new long[] { 1, 2, 3, 4, 5 }, info.PoolsInfo.Select(p => p.pool_id));
+                Assert.DoesNotContain(info.MachinesInfo, m => m.machine_id == machine.gameSubTypeId);
             }
             finally
             {

@@ -213,7 +213,7 @@ namespace GameServer
             });
             Route<ApiRequest.Base>(RpcAddresses.GetMysteryGiftLevel, (user, r) => new MysteryGiftLevelResponse { level = user.Level });
             Route<ApiRequest.Base>(RpcAddresses.GetInAppMessages, (user, r) => new MessageResponse { messages = user.Messages });
-            // The stand-in keeps no bought super bonus respins or DOS games.
+            // The stand-in keeps no bought super bonus respins.
             Route<ApiRequest.Base>(RpcAddresses.GetBonusRecoveryInfo, (user, r) => new BonusRecoveryInfoResponse());
             Route<ApiRequest.Base>(RpcAddresses.DosCheckRecovery, (user, r) => new DOSRecoveryResponse { recovery = user.Dos != null });
             Route<ApiRequest.Base>(RpcAddresses.DosStart, DosStart);
@@ -649,7 +649,7 @@ namespace GameServer
             return new StartGameResponse
             {
                 lastSpinResult = lastSpin,
-                reelsToSpin = machine.Strips,
+                reelsToSpin = Machine.ByRow(machine.Strips),
                 bonusGameCompleted = !bonusOpen,
                 bonusLevel = bonusOpen ? user.Bonus.Round : 0,
                 payTable = machine.PayTable(),

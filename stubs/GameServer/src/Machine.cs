@@ -72,6 +72,15 @@ namespace GameServer
             }
         }
 
+        /// <summary>
+        /// Reels (one list per reel, top row first) as the app's spin results hold them: one list per
+        /// row, top row first, listing the reels from the left.
+        /// </summary>
+        public static List<List<int>> ByRow(List<List<int>> reels)
+        {
+            return Enumerable.Range(0, reels[0].Count).Select(row => reels.Select(reel => reel[row]).ToList()).ToList();
+        }
+
         public static int MaxLines
         {
             get { return Paylines.Length; }
@@ -97,7 +106,7 @@ namespace GameServer
             {
                 view.Add(strip.GetRange(0, Rows));
             }
-            return new SpinResult { viewReels = view, winLines = new List<WinLineResult>(), bet = bet, linesCount = lines };
+            return new SpinResult { viewReels = ByRow(view), winLines = new List<WinLineResult>(), bet = bet, linesCount = lines };
         }
 
         /// <summary>
@@ -186,7 +195,7 @@ namespace GameServer
             var bonus = HasBonusGame && bonusReels >= BonusReelsForBonus;
             return new SpinResult
             {
-                viewReels = view,
+                viewReels = ByRow(view),
                 winLines = winLines,
                 winAmount = winAmount,
                 bonus = bonus,
