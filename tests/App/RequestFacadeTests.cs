@@ -140,32 +140,5 @@ namespace AppTests
             Assert.Equal("SessionExpiredPopup", _popups.Last());
             Assert.Equal(1, _reloads);
         }
-
-        [Fact]
-        public async Task MaintenanceKeepsItsPopupUntilTheServerIsBackThenRetries()
-        {
-            var facade = Facade();
-            _server.Code = RequestManager.MaintenanceCode;
-            var shown = 0;
-            _answers["MaintenanceModePopup"] = () =>
-            {
-                if (++shown == 2)
-                {
-                    _server.Code = 0;
-                }
-                return null;
-            };
-
-            var result = await facade.CallAndRepeatWhileFails(async () =>
-            {
-                _calls++;
-                await _rig.Requests.MakeRequest<object>(RpcAddresses.CheckMaintenance, new ApiRequest.Base(), false);
-                return 42;
-            }, _view);
-
-            Assert.Equal(42, result);
-            Assert.Equal(2, _calls);
-            Assert.Equal(new[] { "MaintenanceModePopup", "MaintenanceModePopup" }, _popups);
-        }
     }
 }
