@@ -69,8 +69,7 @@ namespace AppTests
             return WithNewUser(async () =>
             {
                 var plugins = Static.Get<PluginsManager>();
-                var slots = Static.Get<SlotGameFactory>();
-                Assert.All(plugins.Games, g => Assert.True(Static.Get<IPluginFactory>().IsSlotSupported(g) || slots.IsSlotSupported(g), "machine " + g.gameSubTypeId));
+                Assert.All(plugins.Games, g => Assert.True(Static.Get<IPluginFactory>().IsSlotSupported(g), "machine " + g.gameSubTypeId));
                 Assert.True(plugins.IsGameSupported(1));
                 Assert.False(plugins.NeedApplicationUpdate(plugins.GetGameInfo(1)));
                 Assert.True(plugins.GetGoldenRoomLevel() > 1);
