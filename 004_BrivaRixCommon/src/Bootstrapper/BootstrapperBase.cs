@@ -156,7 +156,7 @@ namespace BrivaRix.Common.Bootstrapper
             builder.RegisterType<TrsController>().As<TrsController>().As<ITrsController>().SingleInstance();
 
             // The game's lifecycle and the stages up to the pre-lobby.
-            builder.RegisterType<DynamicConfig>().SingleInstance();
+            builder.RegisterType<DynamicConfig>().AsSelf().As<IDynamicConfig>().SingleInstance();
             builder.RegisterType<RequestManager>().SingleInstance();
             builder.RegisterType<LifecycleManager>().SingleInstance();
             builder.RegisterType<DebugDisplay>().As<IDebugDisplay>().SingleInstance();

@@ -9,7 +9,7 @@ namespace Slots.Common.Config
     /// The settings shipped with the app (dynamic_config.json next to it): for each stage (Prod,
     /// QA ...) a set of "section:key" values. Values are read from the selected stage.
     /// </summary>
-    public class DynamicConfig
+    public class DynamicConfig : IDynamicConfig
     {
         public const string FileName = "dynamic_config.json";
         private const string DefaultStage = "Prod";

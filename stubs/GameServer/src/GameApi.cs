@@ -400,7 +400,7 @@ namespace GameServer
 
         private UserLevel UserLevel(User user)
         {
-            return new UserLevel { level = user.Level, nextLevelExperience = NextLevelExperience(user), nextLevelReward = LevelReward(user.Level + 1) };
+            return new UserLevel { level = user.Level, levelExperience = user.Experience, nextLevelExperience = NextLevelExperience(user), nextLevelReward = LevelReward(user.Level + 1) };
         }
 
         private GetUserInfoResponse UserInfo(User user)

@@ -37,7 +37,7 @@ namespace BrivaRix.Common.Managers.Rooms
         public SceneObject MarketingAreaHolder { get { return _lobbyRoomBuilder.MarketingAreaHolder; } }
         
         public RoomsManager(Game game, ResourceManager resourceManager, CacheManager streamManager, LobbyService lobbyService,
-            RequestFacade requestFacade, PluginsManager pluginsManager, DynamicConfig dynamicConfig)
+            RequestFacade requestFacade, PluginsManager pluginsManager, IDynamicConfig dynamicConfig)
         {
             _lobbyService = lobbyService;
             _requestFacade = requestFacade;

@@ -89,6 +89,7 @@ namespace BrivaRix.Common.Screens.Contests
       // The old panel is disposed before the new one is built, so its scene and handler reference
       // are released even if the new state yields no panel.
       DisposeIfNotNull(_state);
+      state = State.Coming;
       switch ((state))
       {
         case State.Coming:
@@ -127,7 +128,7 @@ namespace BrivaRix.Common.Screens.Contests
           _sceneObject.RemoveAllChildren();
           _sceneObject.AddChild(_state.SceneObject);
           _sceneObject.Model.Size = _state.SceneObject.Model.Size;
-          _state.SceneObject.Update(GameTime.Zero);
+          _state.SceneObject.Update(GameTime.Zero, _sceneObject.Model, _sceneObject.ImageModel, null);
         });
     }
 

@@ -985,8 +985,8 @@ namespace BrivaRix.Common.Stages.Slot
 
                 if (realUser != null)
                 {
-                    GameSession.SyncUserLevel(realUser.level, GameSession.ExperienceController.CurrentExperience);
-                    Log.WarnFormat("Synchronized user level with local level from command string: {0}. Previous level {1}", realUser.level, oldLevel);
+                    GameSession.SyncUserLevel(realUser.levelNumber, realUser.levelExperience);
+                    Log.WarnFormat("Synchronized user level with local level from command string: {0}. Previous level {1}", realUser.levelNumber, oldLevel);
                 }
 
                 //grab reward

@@ -22,11 +22,11 @@ namespace Plugin.Common.Slot
 		}
 
 		/// <summary>
-		/// The form Slot63Builder calls by name (ordered apart from the scatter info one): the
-		/// touchable flag, the icon, and the footer image that covers the stop button while the
-		/// scatter game runs.
+		/// The form Slot63, 65 and 66 call by name (ordered apart from the scatter info one): the
+		/// touchable flag, the icon, and the footer image, if any, that covers the stop button
+		/// while the scatter game runs.
 		/// </summary>
-		public ScatterType(int scatterId, bool isConvertTypeInt, string stopButtonBlockImg) : this(isConvertTypeInt, scatterId)
+		public ScatterType(int scatterId, bool isConvertTypeInt, string stopButtonBlockImg = null) : this(isConvertTypeInt, scatterId)
 		{
 			StopButtonBlockImg = stopButtonBlockImg;
 		}

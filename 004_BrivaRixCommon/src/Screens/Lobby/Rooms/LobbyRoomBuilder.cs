@@ -34,7 +34,7 @@ namespace BrivaRix.Common.Screens.Lobby.Rooms
         private SceneObject _roomsPlaceholder;
         private SceneObject _marketingAreaHolder;
 
-        public LobbyRoomBuilder(IContentManager contentManager, CacheManager streamManager, SceneBuilder sceneBuilder, DynamicConfig dynamicConfig)
+        public LobbyRoomBuilder(IContentManager contentManager, CacheManager streamManager, SceneBuilder sceneBuilder, IDynamicConfig dynamicConfig)
         {
             _contentManager = contentManager;
             _streamManager = streamManager;

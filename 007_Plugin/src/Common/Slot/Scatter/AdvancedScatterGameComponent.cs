@@ -33,11 +33,27 @@ namespace Plugin.Common.Slot.Scatter
 
         private SceneObject _stopButtonBlock;
 
+        private readonly float? _horizontalPosition;
+
+        private readonly bool _isShowFromCenter = true;
+
         public AdvancedScatterGameComponent(ScatterType scatterType, bool onCenter = false, float fade = 0.35f)
             : base(scatterType)
         {
             this._onCenter = onCenter;
             this._fade = fade;
+        }
+
+        /// <summary>
+        /// The form the expanding scatter machines call by name (ordered apart from the one above):
+        /// the game is placed at the given share of the free horizontal range and, when expanding,
+        /// is shown growing from the centre.
+        /// </summary>
+        public AdvancedScatterGameComponent(ScatterType scatter, float horizontalPosition, bool isExpandingScatter)
+            : this(scatter)
+        {
+            this._horizontalPosition = horizontalPosition;
+            this._isShowFromCenter = isExpandingScatter;
         }
 
         protected override void OnStartScatter(List<List<int>> viewReels)
@@ -82,8 +98,14 @@ namespace Plugin.Common.Slot.Scatter
                 Utils.CenterSceneFullPosition(this._scatterGame.Scene, null);
             }
 
+            if (this._horizontalPosition.HasValue)
+            {
+                var model = Utils.CenterSceneFullPosition(this._scatterGame.Scene, null).Model;
+                model.Position = new Evtero.Vector2D((Utils.CoordinateSystem.Width - model.Size.Width) * this._horizontalPosition.Value + Utils.CoordinateSystem.Left, model.Position.Y);
+            }
+
             MachineEnvironment.EventAggregator.SendMessageAsync(
-                new SlotEvents.ShowNormalEvent(this._scatterGame.Scene, _taskCompletionSource, this._fade, true));
+                new SlotEvents.ShowNormalEvent(this._scatterGame.Scene, _taskCompletionSource, this._fade, this._isShowFromCenter));
 
             // Start runs last, after the scene is queued for display and all handlers are
             // attached.

@@ -51,8 +51,8 @@ namespace Plugin.Common.Slot.Factory.Components
             // Scatter id 1, converted from int, blocks the start button image while the scatter
             // game runs.
             var scatter = new ScatterType(isConvertTypeInt: true, scatterId: 1, stopButtonBlockImg: "start_button");
-            // The scatter game is centred and fades the slot to 0.9.
-            _components.Add(new AdvancedScatterGameComponent(scatter, true, 0.9f));
+            // The scatter expands and is placed at 0.9 of the horizontal range.
+            _components.Add(new AdvancedScatterGameComponent(scatter, isExpandingScatter: true, horizontalPosition: 0.9f));
         }
 
         protected override void BuildIPadComponent(SlotsGame game)

@@ -52,7 +52,10 @@ namespace Plugin.Common.Slot.Factory.Components
 
         protected override void BuildScatterGameComponent()
         {
-            _components.Add(new AdvancedScatterGameComponent(new ScatterType(true, 1), true, 0.7f));
+            _components.Add(new AdvancedScatterGameComponent(
+                scatter: new ScatterType(isConvertTypeInt: true, scatterId: 1),
+                 isExpandingScatter: true,
+                horizontalPosition: 0.7f));
         }
 
         public override GameFeatureManager BuildFeatureManager(int gameSubTypeId, Slots.Common.Plugin.Model.StartGameResponse startGame, GameSession gameSession)

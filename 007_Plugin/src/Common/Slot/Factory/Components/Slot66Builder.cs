@@ -26,8 +26,11 @@ namespace Plugin.Common.Slot.Factory.Components
 
         protected override void BuildScatterGameComponent()
         {
-            // Touchable scatter, icon 1; the game is centred and fades the slot to 0.7.
-            _components.Add(new AdvancedScatterGameComponent(new ScatterType(true, 1), true, 0.7f));
+            // Scatter id 1 expands and is placed at 0.7 of the horizontal range.
+            _components.Add(new AdvancedScatterGameComponent(
+                scatter: new ScatterType(isConvertTypeInt: true, scatterId: 1),
+                isExpandingScatter: true,
+                horizontalPosition: 0.7f));
         }
 
         public override GameFeatureManager BuildFeatureManager(
