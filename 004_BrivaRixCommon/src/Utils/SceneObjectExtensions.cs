@@ -33,5 +33,13 @@ namespace BrivaRix.Common.Utils
             }
             return null;
         }
+
+        /// <summary>
+        /// Posts the state machine event of that name to the object.
+        /// </summary>
+        public static void PostStateMachineEvent(SceneObject sceneObject, string state)
+        {
+            sceneObject.PostStateMachineEvent(state);
+        }
     }
 }

@@ -9,6 +9,6 @@ namespace ReelsEngine.BaseGame.ReelNetAPI
     {
         public int LineIndex { get; set; }
         public List<int> IconsIndexes { get; set; }
-        public double WinAmount { get; set; }
+        public long WinAmount { get; set; }
     }
 }

@@ -5,13 +5,13 @@ namespace ReelsEngine.EventArgs.FreeSpins
     /// </summary>
     public class Recovery
     {
-        public Recovery(bool isNextSpinWillBeGift, int currentFreeSpins, int totalFreeSpins, long freeSpinsAmount,
+        public Recovery(bool isNextSpinWillBeGift, int currentFreeSpins, int totalFreeSpins, double freeSpinsAmount,
             int freeSpinModeId, int increasingFreeSpinMultiplier)
         {
             IsNextSpinWillBeGift = isNextSpinWillBeGift;
             CurrentFreeSpins = currentFreeSpins;
             TotalFreeSpins = totalFreeSpins;
-            FreeSpinsAmount = freeSpinsAmount;
+            FreeSpinsAmount = (long)freeSpinsAmount;
             FreeSpinModeId = freeSpinModeId;
             IncreasingFreeSpinMultiplier = increasingFreeSpinMultiplier;
         }

@@ -6,7 +6,7 @@ namespace Slots.Common.Plugin.Model
     {
         public int lineId { get; set; }
         public List<int> icons { get; set; }
-        public double winAmount { get; set; }
+        public long winAmount { get; set; }
         public bool scatter { get; set; }
         public bool bonus { get; set; }
         public bool wild { get; set; }

@@ -194,7 +194,7 @@ namespace Plugin.Common.Slot.ScatterGameSelector
 
             this.MachineEnvironment.EventAggregator.SendMessageAsync(new FreeSpinEvents.UpdateCount(totalFreeSpinsCount, totalFreeSpinsCount, 0));
             this.MachineEnvironment.EventAggregator.SendMessageAsync(
-                new FreeSpinEvents.Recovery(false, totalFreeSpinsCount, totalFreeSpinsCount, 0, gameSelected.SelectedInfo.Id, 0));
+                new FreeSpinEvents.Recovery(false, totalFreeSpinsCount, totalFreeSpinsCount, 0d, gameSelected.SelectedInfo.Id, 0));
 
             this._gameStateMachine.DoStart(response);
         }

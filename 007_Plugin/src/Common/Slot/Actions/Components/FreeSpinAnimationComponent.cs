@@ -17,24 +17,24 @@ namespace Plugin.Common.Slot.Actions.Components
 			base.Initialize();
 			// Stopping during free spins picks its config and sounds from whether the free-spin
 			// run was interrupted.
-			GameStateMachine.MakeRequestToStopFreeSpin.SetLazyAnimation(MakeRequestToStopFreeSpinsAnimation);
-			GameStateMachine.MakeRequestToStopBeginFreeSpin.SetLazyAnimation(CreateMakeRequestToStopBeginFreeSpinAnimation);
-			GameStateMachine.MakeRequestToStopBeginGift.SetLazyAnimation(r => CreateSlotStopAction(r, MachineEnvironment.GameConfig.GiftSpinConfig, MachineEnvironment.FreeSpinSoundModel));
-			GameStateMachine.MakeRequestToStopGift.SetLazyAnimation(r => CreateSlotStopAction(r, MachineEnvironment.GameConfig.GiftSpinConfig, MachineEnvironment.FreeSpinSoundModel));
+			GameStateMachine.MakeRequestToStopFreeSpin<SpinResponse>().SetLazyAnimation(MakeRequestToStopFreeSpinsAnimation);
+			GameStateMachine.MakeRequestToStopBeginFreeSpin<SpinResponse>().SetLazyAnimation(CreateMakeRequestToStopBeginFreeSpinAnimation);
+			GameStateMachine.MakeRequestToStopBeginGift<SpinResponse>().SetLazyAnimation(r => CreateSlotStopAction(r, MachineEnvironment.GameConfig.GiftSpinConfig, MachineEnvironment.FreeSpinSoundModel));
+			GameStateMachine.MakeRequestToStopGift<SpinResponse>().SetLazyAnimation(r => CreateSlotStopAction(r, MachineEnvironment.GameConfig.GiftSpinConfig, MachineEnvironment.FreeSpinSoundModel));
 			// This registers the same gift stop factory a second time on the same transition.
-			GameStateMachine.MakeRequestToStopGift.SetLazyAnimation(r => CreateSlotStopAction(r, MachineEnvironment.GameConfig.GiftSpinConfig, MachineEnvironment.FreeSpinSoundModel));
+			GameStateMachine.MakeRequestToStopGift<SpinResponse>().SetLazyAnimation(r => CreateSlotStopAction(r, MachineEnvironment.GameConfig.GiftSpinConfig, MachineEnvironment.FreeSpinSoundModel));
 			GameStateMachine.FreeSpinToMakeRequest.SetLazyAnimation(() => CreateStartSpinAnimation(MachineEnvironment.GameConfig.FreeSpinConfig));
 			GameStateMachine.GiftSpinToMakeRequest.SetLazyAnimation(() => CreateStartSpinAnimation(MachineEnvironment.GameConfig.GiftSpinConfig));
-			GameStateMachine.StopToFreeSpin.SetLazyAnimation(CreateFreeSpinAnimation);
-			GameStateMachine.StopToEndFreeSpin.SetLazyAnimation(CreateFreeSpinAnimation);
-			GameStateMachine.StopToBeginGiftSpin.SetLazyAnimation(CreateFreeSpinAnimation);
-			GameStateMachine.StopToGiftSpin.SetLazyAnimation(CreateGiftFreeSpinAnimation);
-			GameStateMachine.StopToEndGiftFreeSpin.SetLazyAnimation(CreateGiftFreeSpinAnimation);
+			GameStateMachine.StopToFreeSpin<SpinResponse>().SetLazyAnimation(CreateFreeSpinAnimation);
+			GameStateMachine.StopToEndFreeSpin<SpinResponse>().SetLazyAnimation(CreateFreeSpinAnimation);
+			GameStateMachine.StopToBeginGiftSpin<SpinResponse>().SetLazyAnimation(CreateFreeSpinAnimation);
+			GameStateMachine.StopToGiftSpin<SpinResponse>().SetLazyAnimation(CreateGiftFreeSpinAnimation);
+			GameStateMachine.StopToEndGiftFreeSpin<SpinResponse>().SetLazyAnimation(CreateGiftFreeSpinAnimation);
 
 			// Entering free spins from a regular stop or from a bonus both show the scatter win
 			// first.
-			GameStateMachine.StopToBeginFreeSpin.SetLazyAnimation(CreateScatterAnimation);
-			GameStateMachine.BonusToBeginFreeSpin.SetLazyAnimation(CreateScatterAnimation);
+			GameStateMachine.StopToBeginFreeSpin<SpinResponse>().SetLazyAnimation(CreateScatterAnimation);
+			GameStateMachine.BonusToBeginFreeSpin<SpinResponse>().SetLazyAnimation(CreateScatterAnimation);
 			// The end-of-free-spins popup is queued lazily, so FreeSpinEndComponent is only
 			// touched when the state is entered.
 			GameStateMachine.EndOfFreeSpins.EnterAction = new NoWinLineTooltips.GCFriendlyLazyAction(() => FreeSpinEndComponent.AddPopupAction());

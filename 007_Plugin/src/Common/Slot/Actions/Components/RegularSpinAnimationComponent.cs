@@ -24,15 +24,15 @@ namespace Plugin.Common.Slot.Actions.Components
 		{
 			base.Initialize();
 			GameStateMachine.IdleToMakeRequest.SetLazyAnimation(CreateStartSpinAction);
-			GameStateMachine.MakeRequestToStopRegularSpin.SetLazyAnimation(CreateSlotStopAction);
-			GameStateMachine.RegularSpinToIdle.SetLazyAnimation(r => GetLineAniamtion(r, GetRegularSoundModel()));
+			GameStateMachine.MakeRequestToStopRegularSpin<SpinResponse>().SetLazyAnimation(CreateSlotStopAction);
+			GameStateMachine.RegularSpinToIdle<SpinResponse>().SetLazyAnimation(r => GetLineAniamtion(r, GetRegularSoundModel()));
 
 			// Captured by both lambdas below so the immediate-stop transition replays the wait
 			// built when MakeRequest was entered; it stays null until that state has been entered
 			// once.
 			AbstractIntervalAction waitForStopAction = null;
 			GameStateMachine.MakeRequest.EnterAction = new FuncAction(() => waitForStopAction = ReelsEngine.BaseGame.ActionPlans.Spin.WaitForSlotStop(MachineEnvironment.ReelEngine));
-			GameStateMachine.ImmediatelyStopToStop.SetLazyAnimation(() => waitForStopAction);
+			GameStateMachine.ImmediatelyStopToStop<SpinResponse>().SetLazyAnimation(() => waitForStopAction);
 
 			// Icon index lists are computed once here and shared with every line animation built
 			// later.

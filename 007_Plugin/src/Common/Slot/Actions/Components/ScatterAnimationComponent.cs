@@ -17,9 +17,9 @@ namespace Plugin.Common.Slot.Actions.Components
 		public override void Initialize()
 		{
 			base.Initialize();
-			GameStateMachine.MakeRequestToStopScatter.SetLazyAnimation(CheckAnticipationsBehavior);
-			GameStateMachine.StopToScatter.SetLazyAnimation(BuildScatterLineAnimation);
-			GameStateMachine.BonusToScatter.SetLazyAnimation(BuildScatterLineAnimation);
+			GameStateMachine.MakeRequestToStopScatter<SpinResponse>().SetLazyAnimation(CheckAnticipationsBehavior);
+			GameStateMachine.StopToScatter<SpinResponse>().SetLazyAnimation(BuildScatterLineAnimation);
+			GameStateMachine.BonusToScatter<SpinResponse>().SetLazyAnimation(BuildScatterLineAnimation);
 		}
 
 		/// <summary>

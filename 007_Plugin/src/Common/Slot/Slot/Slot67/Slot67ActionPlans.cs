@@ -293,7 +293,7 @@ namespace Plugin.Common.Slot.Slot.Slot67
                 var icon = (engine.IconModel.Icon(bonusIconId).Components.All[0] as SceneObject);
                 if (icon != null)
                 {
-                    icon.PostStateMachineEvent(state);
+                    BrivaRix.Common.Utils.SceneObjectExtensions.PostStateMachineEvent(icon, state);
                 }
                 if (sounds != null)
                 {

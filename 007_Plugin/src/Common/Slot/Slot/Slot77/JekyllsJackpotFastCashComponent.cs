@@ -62,7 +62,7 @@ namespace Plugin.Common.Slot.Slot.Slot77
                 {
                     // The single icon index, taken modulo the reel count, gives the column whose
                     // displayed value becomes the line's win amount.
-                    _icons[line.IconsIndexes[0] % current.ViewReels.Count].SetValue((long)line.WinAmount);
+                    _icons[line.IconsIndexes[0] % current.ViewReels.Count].SetValue(line.WinAmount);
                 }
             }
         }

@@ -58,8 +58,8 @@ namespace Plugin.Common.Slot.Slot.Slot89
             // other win is added afterwards.
             var firstPart = winLines.Where(line => line.LineIndex == 0 && line.IconsIndexes.Count == 1).ToList();
             var secondPart = winLines.Where(line => (line.LineIndex != 0 || !(line.IconsIndexes.Count == 1))).ToList();
-            long winAmount1 = (long)firstPart.Sum(x => x.WinAmount);
-            long winAmount2 = (long)secondPart.Sum(x => x.WinAmount);
+            long winAmount1 = firstPart.Sum(x => x.WinAmount);
+            long winAmount2 = secondPart.Sum(x => x.WinAmount);
             // The footer shows the first part's win, then the running total once the first
             // animation finishes.
             var setFirstWin = new FuncAction(() => SetWin(winAmount1), true);

@@ -223,7 +223,7 @@ namespace Plugin.Common.Slot.Slot.Slot93
             var resetReelActions = new List<AbstractIntervalAction>();
             var stopReelActions = new List<AbstractIntervalAction>();
 
-            var sum = (long)newWinLines.Sum(x => x.WinAmount);
+            var sum = newWinLines.Sum(x => x.WinAmount);
             var giantIconSize = this._slot93FeatureComponent.GetGiantIconSize(newViewReels);
             var hasGiantIcon = !string.IsNullOrEmpty(giantIconSize);
             // Only the first bangReelCount reels are restarted, taken from reel 0 upward, and not
