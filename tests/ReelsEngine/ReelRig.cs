@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Evtero;
+using Evtero.Actions;
 using Evtero.Scene;
 using ReelsEngine;
 using ReelsEngine.BaseGame.Config;
@@ -86,8 +87,8 @@ namespace ReelsEngineTests
     internal class LinesList : IReelsLinesObject
     {
         public List<ColoringLine> DrawableLines { get; } = new List<ColoringLine>();
-        public void AddLinesToDraw(IEnumerable<ColoringLine> lines) => DrawableLines.AddRange(lines);
-        public void ClearLines() => DrawableLines.Clear();
+        public AbstractIntervalAction AddLinesToDraw(IEnumerable<ColoringLine> lines) => new FuncAction(() => DrawableLines.AddRange(lines));
+        public AbstractIntervalAction ClearLines() => new FuncAction(() => DrawableLines.Clear());
     }
 
     internal class TestSpinConfig : ISpinConfig

@@ -244,12 +244,12 @@ namespace ReelsEngine.BaseGame
 
             public static AbstractIntervalAction ClearLines(IReelsLinesObject renderer)
             {
-                return new FuncAction(() => renderer.ClearLines());
+                return renderer.ClearLines();
             }
 
             public static AbstractIntervalAction AddLinesToDraw(IReelsLinesObject renderer, List<ColoringLine> lines)
             {
-                return new FuncAction(() => renderer.AddLinesToDraw(lines));
+                return renderer.AddLinesToDraw(lines);
             }
 
             public static AbstractIntervalAction StartAnimationOnIcon(ReelEngine engine, int reel, int line, FastString animation)

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Evtero.Actions;
 using ReelsEngine.Lines;
 
 namespace ReelsEngine.ReelsSceneObjects
@@ -10,8 +11,14 @@ namespace ReelsEngine.ReelsSceneObjects
     {
         List<ColoringLine> DrawableLines { get; }
 
-        void AddLinesToDraw(IEnumerable<ColoringLine> lines);
+        /// <summary>
+        /// The action that adds the lines to those drawn.
+        /// </summary>
+        AbstractIntervalAction AddLinesToDraw(IEnumerable<ColoringLine> lines);
 
-        void ClearLines();
+        /// <summary>
+        /// The action that clears the lines drawn.
+        /// </summary>
+        AbstractIntervalAction ClearLines();
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Evtero;
+using Evtero.Actions;
 using Evtero.Content;
 using Evtero.Graphics;
 using Evtero.Scene;
@@ -27,14 +28,14 @@ namespace ReelsEngine.ReelsSceneObjects
             get { return _drawableLines; }
         }
 
-        public void AddLinesToDraw(IEnumerable<ColoringLine> lines)
+        public AbstractIntervalAction AddLinesToDraw(IEnumerable<ColoringLine> lines)
         {
-            _drawableLines.AddRange(lines);
+            return new FuncAction(() => _drawableLines.AddRange(lines));
         }
 
-        public void ClearLines()
+        public AbstractIntervalAction ClearLines()
         {
-            _drawableLines.Clear();
+            return new FuncAction(() => _drawableLines.Clear());
         }
     }
 }

@@ -298,7 +298,7 @@ namespace Plugin.Common.Slot.Slot.Slot76
             #region Regular Line
             if (animationData[0].LinesBatch.Count > 0)
             {
-                masterPlans.Add(ActionPlans.Line.AddLinesToDraw(renderer, animationData[0].LinesBatch));
+                masterPlans.Add(renderer.AddLinesToDraw(animationData[0].LinesBatch));
                 if (wildActivator != null && animationData[0].Wilds.Count > 0)
                 {
                     // Determine first wild icon position
@@ -454,7 +454,7 @@ namespace Plugin.Common.Slot.Slot.Slot76
 
                 #region linesAnims + wild stop
 
-                masterPlans.Add(ActionPlans.Line.AddLinesToDraw(renderer, animationData[j].LinesBatch));
+                masterPlans.Add(renderer.AddLinesToDraw(animationData[j].LinesBatch));
                 // A zero time means no animation set the length, so the plain blink runs its own
                 // length.
                 masterPlans.Add(linesTime > 0f ? new TimedAction(linesBlink, linesTime) : linesBlink);
@@ -464,7 +464,7 @@ namespace Plugin.Common.Slot.Slot.Slot76
                     masterPlans.Add(ActionPlans.Line.StopAnimationOnIcon(engine, icon.Reel, icon.Line, "repeated"));
                 }
 
-                masterPlans.Add(ActionPlans.Line.ClearLines(renderer));
+                masterPlans.Add(renderer.ClearLines());
 
                 #endregion
             }
