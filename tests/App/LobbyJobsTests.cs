@@ -13,11 +13,15 @@ using BrivaRix.Common.Stages.Lobby;
 using BrivaRix.Common.Stages.Lobby.InApp;
 using Slots.Common;
 using Slots.Common.API.Model.Jackpot;
+using Slots.Common.Authentication.Flow;
+using Slots.Common.Authentication.Model;
+using Slots.Common.Authentication.SocialNetwork;
 using Slots.Common.DeviceInfo;
 using Slots.Common.Events;
 using Slots.Common.Lobby;
 using Slots.Common.Lobby.Model.Gifts;
 using Slots.Common.Lobby.Model.InApp;
+using Slots.Common.Network;
 using Slots.Common.Notifications;
 using Xunit;
 
@@ -132,17 +136,22 @@ namespace AppTests
         {
             using (var server = new StandInServer())
             {
-                var receiverGuid = Guid.NewGuid().ToString();
-                var receiver = (await server.LogIn(receiverGuid)).SessionInfo.userSnId;
-                await server.LogIn(Guid.NewGuid().ToString());
+                // The receiver signs in with a social network (none is wired in here) where the sender is a friend.
+                var receiverSnUser = new SocialNetworkUserInfo { Id = "sn-" + Guid.NewGuid().ToString("N") };
+                string sender = null;
+                var social = Fake<ISocialService>.Of((method, args) => method.Name == "Login" ? receiverSnUser
+                    : method.Name == "GetFriends" ? new[] { new SocialNetworkFriend(null) { Id = sender } } : (object)null);
+                var auth = new AuthenticationFlowFacade(Static.Get<RequestManager>(), Static.Get<GameSession>(), Static.Get<UserSettings>(),
+                    Static.Get<IDeviceInfo>(), Static.Get<IIdService>(), Static.Get<IEventAggregator>(), social);
+                var receiver = (await auth.LoginWithAsync(CredentialType.Facebook)).Response.sessionInfo.userSnId;
+                sender = (await server.LogIn(Guid.NewGuid().ToString())).SessionInfo.userSnId;
                 // As FriendsSubStage sends them.
                 await Static.Get<IGiftManager>().SendGiftAsync(CouponType.Coin, receiver);
                 await Static.Get<IGiftManager>().SendGiftAsync(CouponType.FreeSpin, receiver);
 
-                await server.LogIn(receiverGuid);
+                await auth.LoginWithAsync(CredentialType.Facebook);
                 var lobby = Static.Get<LobbyService>();
-                var inbox = await lobby.GetCouponsAsync();
-                // Types the receiver's GiftManager shows.
+                var inbox = await new GiftManager(Static.Get<UserSettings>(), lobby, social, Static.Get<BonusService>(), Static.Get<GameSession>()).GetGiftsAsync();
                 Assert.Equal(new[] { (int)CouponType.Chips, (int)CouponType.Mini_Games }, inbox.Select(c => c.giftTypeId));
 
                 // The lobby collects the coupon an in-app message gives when it is tapped.

@@ -38,6 +38,11 @@ namespace AppTests
                 Assert.Equal(PaymentStatusV2.USER_CANCEL, payment.Status);
                 Assert.Equal(PaymentStatusV2.DeferredByUser, payment.Status);
                 Assert.NotEqual(PaymentStatusV2.Error, payment.Status);
+
+                // A product the store already holds: BuyMachineSubStage reads it as bought.
+                var store = Fake<IPurchaseService>.Of((method, args) => method.Name == "IsInitialized" || method.Name == "IsPurchased" ? (object)true : null);
+                var owned = await new PaymentServiceOps(Static.Get<ILobbyService>(), null, null, store, null, null, null).Buy(new PaymentInfo(), null);
+                Assert.Equal(PaymentStatusV2.ALREADY_PURCHASED, owned.Status);
             }
         }
 

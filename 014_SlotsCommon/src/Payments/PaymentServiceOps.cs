@@ -94,7 +94,8 @@ namespace Slots.Common.Payments
         }
 
         /// <summary>
-        /// Ends Completed, Cancelled or Failed (with the error); never Pending.
+        /// Ends Completed, Cancelled, ALREADY_PURCHASED (the store holds the product) or Failed (with the
+        /// error); never Pending.
         /// </summary>
         public async Task<PaymentInfo> Buy(PaymentInfo paymentInfo, ulong? tranFunnelId)
         {
@@ -130,7 +131,7 @@ namespace Slots.Common.Payments
             }
             else if (paymentInfo.Status != PaymentStatusV2.Cancelled)
             {
-                paymentInfo.Status = PaymentStatusV2.Failed;
+                paymentInfo.Status = paymentInfo.Error == PaymentError.ProductAlreadyOwned ? PaymentStatusV2.ALREADY_PURCHASED : PaymentStatusV2.Failed;
             }
 
             if (paymentInfo.Status == PaymentStatusV2.Completed)

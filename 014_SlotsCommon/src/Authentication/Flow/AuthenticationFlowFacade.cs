@@ -79,7 +79,8 @@ namespace Slots.Common.Authentication.Flow
             }
 
             _gameSession.SessionInfo = response.sessionInfo;
-            SetState(AuthenticationState.LoggedIn);
+            // A social login is the Authenticated state its readers (gifts, friends, leaderboard) wait for.
+            SetState(snUserInfo != null ? AuthenticationState.Authenticated : AuthenticationState.LoggedIn);
             EventStream.SetUserId(response.sessionInfo.userDbId);
             _eventAggregator.SendMessageAsync(new AuthenticationSessionChangedEvent(response.sessionInfo));
             if (response.mergeResultInfo != null)
