@@ -169,8 +169,9 @@ namespace AppTests
         public async Task RepliesComeCompressedWhenTheClientAcceptsThem()
         {
             Assert.IsType<SuccessfullLoginResult>(await LoginAsNewPlayer());
+            // As the pre-lobby reads the app's settings (http:compression_enabled).
+            await Static.Get<GlobalClientSettings>().Initialize();
             var settings = Static.Get<GlobalClientSettings>().CoreHttpSettings;
-            settings.IsCompressionEnabled = true;
             try
             {
                 Assert.Equal(GameServer.Users.StartingCoins, (await Static.Get<LobbyService>().GetUserInfoAsync()).userStatus.balance);

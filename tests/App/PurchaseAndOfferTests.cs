@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using BrivaRix.Common;
 using BrivaRix.Common.Payment;
+using BrivaRix.Common.Stages;
 using Slots.Common;
 using Slots.Common.Events;
 using Slots.Common.Lobby;
@@ -39,10 +40,12 @@ namespace AppTests
                 Assert.Equal(PaymentStatusV2.DeferredByUser, payment.Status);
                 Assert.NotEqual(PaymentStatusV2.Error, payment.Status);
 
-                // A product the store already holds: BuyMachineSubStage reads it as bought.
+                // A product the store already holds: BuyMachineSubStage reads it as bought, and the
+                // purchase's status step has no error to show.
                 var store = Fake<IPurchaseService>.Of((method, args) => method.Name == "IsInitialized" || method.Name == "IsPurchased" ? (object)true : null);
                 var owned = await new PaymentServiceOps(Static.Get<ILobbyService>(), null, null, store, null, null, null).Buy(new PaymentInfo(), null);
                 Assert.Equal(PaymentStatusV2.ALREADY_PURCHASED, owned.Status);
+                await new PurchaseFinalProcessor(null, Static.Get<GameSession>(), null, null).ProcessPaymentStatus(null, owned);
             }
         }
 

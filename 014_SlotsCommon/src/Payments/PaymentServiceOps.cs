@@ -94,8 +94,8 @@ namespace Slots.Common.Payments
         }
 
         /// <summary>
-        /// Ends Completed, Cancelled, ALREADY_PURCHASED (the store holds the product) or Failed (with the
-        /// error); never Pending.
+        /// Ends Completed, Cancelled, ALREADY_PURCHASED (the store holds the product; no error) or Failed
+        /// (with the error); never Pending.
         /// </summary>
         public async Task<PaymentInfo> Buy(PaymentInfo paymentInfo, ulong? tranFunnelId)
         {
@@ -129,9 +129,15 @@ namespace Slots.Common.Payments
                 _paymentStorage.Save(paymentInfo);
                 await Complete(paymentInfo);
             }
+            else if (paymentInfo.Error == PaymentError.ProductAlreadyOwned)
+            {
+                // Not a failure: BuyMachineSubStage counts it as bought, the others as not bought (no popup).
+                paymentInfo.Status = PaymentStatusV2.ALREADY_PURCHASED;
+                paymentInfo.Error = PaymentError.NoError;
+            }
             else if (paymentInfo.Status != PaymentStatusV2.Cancelled)
             {
-                paymentInfo.Status = paymentInfo.Error == PaymentError.ProductAlreadyOwned ? PaymentStatusV2.ALREADY_PURCHASED : PaymentStatusV2.Failed;
+                paymentInfo.Status = PaymentStatusV2.Failed;
             }
 
             if (paymentInfo.Status == PaymentStatusV2.Completed)
