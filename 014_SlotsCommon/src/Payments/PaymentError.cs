@@ -19,16 +19,18 @@ namespace Slots.Common.Payments
         InProgress,
         PaymentPending,
         GooglePlayStoreOldVersion,
-        SessionVerificationFailed,
-        TokenVerificationFailed,
         VerificationFailed,
+        // The server refused the purchase: DosBuyState reads it under this name.
+        SessionVerificationFailed = VerificationFailed,
+        TokenVerificationFailed,
         VerificationFailedWithNoInfo,
         ReceiptSendingFailed,
         InvalidTransaction,
         SendReceiptFailure,
         GameResultsSendingFailed,
-        ServiceUnavailable,
         ProductAlreadyOwned,
-        Other
+        // The store failed: the buyers' popup step (BuyProductStageHelper) reads these as Generic.
+        ServiceUnavailable = Generic,
+        Other = Generic
     }
 }
