@@ -169,8 +169,9 @@ namespace AppTests
         public async Task RepliesComeCompressedWhenTheClientAcceptsThem()
         {
             Assert.IsType<SuccessfullLoginResult>(await LoginAsNewPlayer());
+            // As the pre-lobby does, from the shipped dynamic config.
+            await Static.Get<GlobalClientSettings>().Initialize();
             var settings = Static.Get<GlobalClientSettings>().CoreHttpSettings;
-            settings.IsCompressionEnabled = true;
             try
             {
                 Assert.Equal(GameServer.Users.StartingCoins, (await Static.Get<LobbyService>().GetUserInfoAsync()).userStatus.balance);

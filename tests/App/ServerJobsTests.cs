@@ -153,12 +153,17 @@ namespace AppTests
                 // Machine 4 has no bonus game in the app, so no spin opens one.
                 var start = await games.StartGameAsync(1, 4);
                 var bet = start.availableBets[0];
-                SpinGameResponse spin;
-                do
+                Func<Task<SpinGameResponse>> winningSpin = async () =>
                 {
-                    spin = await games.SpinAsync<SpinGameResponse>(start.linesCount, bet.id, (int)bet.value, 1, 4, null);
-                }
-                while (spin.totalWin == 0 || spin.spinResult.scatter);
+                    SpinGameResponse won;
+                    do
+                    {
+                        won = await games.SpinAsync<SpinGameResponse>(start.linesCount, bet.id, (int)bet.value, 1, 4, null);
+                    }
+                    while (won.totalWin == 0 || won.spinResult.scatter);
+                    return won;
+                };
+                var spin = await winningSpin();
                 var dos = Static.Get<System.Collections.Generic.IEnumerable<IBonus>>().OfType<DosBonus>().Single();
                 dos.Handle(new SpinResponseEvent(spin));
                 Assert.True(await dos.IsBonusAvailable);
@@ -173,6 +178,20 @@ namespace AppTests
                 await games.CollectDOS();
                 Assert.Equal(balance + spin.totalWin, (await lobby.GetUserInfoAsync()).userStatus.balance);
                 Assert.False(await dos.IsNeedRecovery);
+
+                // A round lost after three won offers double XP for the minutes its reward value
+                // names (DosScreen parses them); collecting it turns double XP on.
+                await winningSpin();
+                await games.StartDOSGameAsync();
+                for (var won = 0; won < 3; won++)
+                {
+                    await games.BetDOSGame("BLACK", ApiRequest.Cheat.DOS_ALWAYS);
+                }
+                var lost = (await games.BetDOSGame("BLACK", ApiRequest.Cheat.DOS_REVERSE)).loseOption;
+                Assert.Equal("DOUBLE_XP", lost.loseType);
+                Assert.True(int.Parse(lost.rewardValue) > 0);
+                await games.CollectDOS();
+                Assert.Equal(FeatureStatus.On, (await lobby.GetUserInfoAsync()).userInfo.GetFeature<XPMultiplier>().Status);
             });
         }
 
@@ -189,6 +208,9 @@ namespace AppTests
                     return await games.SpinAsync<SpinGameResponse>(start.linesCount, start.availableBets[0].id, (int)start.availableBets[0].value, 1, machine, null, cheat);
                 };
                 Assert.False((await spin(4, ApiRequest.Cheat.BonusGame)).spinResult.bonus);
+                // A multiplier machine's total bet, as its GameFeatureManager counts it: the lines (its
+                // bet's value) times the multiplier.
+                Assert.Equal(10 * 3, (await games.SpinAsync<SpinGameResponse>(10, 1, 10, 1, 5, new MultiplierData { betMultiplierId = 1, betMultiplierValue = 3 })).totalbet);
                 var bonus = (await spin(1, ApiRequest.Cheat.BonusGame)).spinResult;
                 Assert.True(bonus.bonus && Static.Get<IPluginFactory>().IsBonusGameSupported(bonus.minigameId));
                 await games.BonusActionAsync<BonusLevelResponse>(0, 20, 1, 10, 1, 1, BonusAction.PICK_OBJECT, ApiRequest.Cheat.round1_loss);
@@ -196,6 +218,9 @@ namespace AppTests
                 var freeSpins = SpinResponseProvider.ToInternalSpinRespone(await spin(2, ApiRequest.Cheat.FreeSpins));
                 Assert.True(freeSpins.IsScatter && freeSpins.FreeSpins.IsBegin);
                 Assert.Equal(10, freeSpins.FreeSpins.Count);
+                // VideoSlot3 asks for the pick of every scatter; this one shows the free spins given.
+                var shown = await games.BonusActionAsync<ScatterMiniGameMessage>(0, 20, 1, 10, 1, 2, BonusAction.PickScatter);
+                Assert.Equal(10, shown.fatures[shown.choose].freeSpins);
                 var balance = (await lobby.GetUserInfoAsync()).userStatus.balance;
                 var free = await spin(2, ApiRequest.Cheat.None);
                 Assert.Equal(0, free.totalbet);

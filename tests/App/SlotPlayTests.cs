@@ -73,6 +73,7 @@ namespace AppTests
                 }
                 Assert.True(spin.depositBoxBalance > 0);
                 Assert.Equal(spin.depositBoxBalance, box.Balance);
+                Assert.Equal(spin.depositBoxBalance, (await games.GetDepositBoxData()).depositBoxUserData.coins);
                 Assert.Equal(1, heard.Count);
             }
             finally

@@ -8,7 +8,8 @@ namespace GameServer
     /// Double-or-nothing (DOS) on a spin's win: each round the player bets a colour and a card is
     /// drawn (the app's cheats DOS_ALWAYS / DOS_REVERSE make the guess right / wrong). A right guess
     /// doubles the stake; a wrong one loses it and offers what the round it was lost in names: some
-    /// coins back, double XP, an undo or a buy-back (both bought).
+    /// coins back (its reward value the percentage), double XP (the minutes), an undo or a buy-back
+    /// (both bought).
     /// </summary>
     public class DosGame
     {
@@ -17,6 +18,8 @@ namespace GameServer
         private static readonly string[] Suits = { "SPADES", "CLUBS", "HEARTS", "DIAMONDS" };
         private static readonly string[] LoseTypes = { "COINS", "UNDO", "BUY_BACK", "DOUBLE_XP" };
         private const string CoinsLoss = "COINS";
+        public const string DoubleXpLoss = "DOUBLE_XP";
+        public const int DoubleXpMinutes = 30;
         private const string Red = "RED";
         private const double CoinsBackShare = 0.1;
 
@@ -60,7 +63,8 @@ namespace GameServer
             }
             else
             {
-                Lost = new LoseOption { loseType = LoseTypes[Round % LoseTypes.Length], coinsReward = (long)(OriginalWin * CoinsBackShare) };
+                var loseType = LoseTypes[Round % LoseTypes.Length];
+                Lost = new LoseOption { loseType = loseType, coinsReward = (long)(OriginalWin * CoinsBackShare), rewardValue = (loseType == DoubleXpLoss ? DoubleXpMinutes : CoinsBackShare * 100).ToString() };
             }
             return new DosBetResponse { userWin = win, chosenCard = card, loseOption = Lost };
         }

@@ -62,13 +62,16 @@ namespace GameServer
         // The app's FeatureType ids the stand-in runs: PayToUnlockMachine 13, AccountRestoration 17,
         // PersonalOfferFeature 20, SaContests 21, MachineManagement 22, NewRateUsTriggers 31,
         // PayToReplayBonusGame 42, AutoSpin 45, MegaWin 46, BigWin 53, FiveOfKind 54,
-        // SuperBonusRespin 55, HourlyAndSuperBonus 61, TRS 67, MiniGameAfterPurchase 72, GoldenRoom 75,
-        // MysteryGiftGroupB 85 (not its other group, C), Jackpot 159, JackpotEligibility 162, DOS 300,
-        // DepositBox 302, DoubleXpOnMaxBetIndicator 316. Off: the tutorial and the asset packages
-        // (SpecialAssets, DownloadableAssets), which need files the stand-in has not.
+        // SuperBonusRespin 55, HourlyAndSuperBonus 61, TrButtonAnimation 66, TRS 67,
+        // MiniGameAfterPurchase 72, GoldenRoom 75, MysteryGiftGroupB 85 (not its other group, C),
+        // HouseBonus 88, Jackpot 159, JackpotEligibility 162, DOS 300, DepositBox 302,
+        // DoubleXpOnMaxBetIndicator 316, HyperPowerIndicator 330, BiggerAndBetterIndicators 337.
+        // Off: the classic payment page's other variant (NewPaymentPage, and TrsRebranding, which
+        // only it reads: the pages carry no new background) and the asset packages (SpecialAssets,
+        // DownloadableAssets), which need files the stand-in has not; no job reads the rest.
         private static readonly HashSet<int> OnFeatures = new HashSet<int>
         {
-            13, 17, 20, 21, 22, 31, 42, 45, 46, 53, 54, 55, 61, 67, 72, 75, 85, 159, 162, 300, 302, 316
+            13, 17, 20, 21, 22, 31, 42, 45, 46, 53, 54, 55, 61, 66, 67, 72, 75, 85, 88, 159, 162, 300, 302, 316, 330, 337
         };
         // What the payment pages sell besides coins, and the double XP bought.
         private const double XpMultiplierPrice = 2.99;
@@ -443,16 +446,27 @@ namespace GameServer
                     dailyBonusCounter = user.DailyBonusCounter,
                     dailyBonusMultiplier = 1,
                     mgapInfo = new MgapInfo { transactions = new List<int>() },
-                    // Double XP is bought through the store, which answers unpaid: it stays off.
-                    features = new Dictionary<string, JObject> { { typeof(XPMultiplier).Name, JObject.FromObject(new XPMultiplier { Status = FeatureStatus.Off }) } }
+                    // Double XP is bought through the store, which answers unpaid; a lost
+                    // double-or-nothing game may give it for a while.
+                    features = new Dictionary<string, JObject> { { typeof(XPMultiplier).Name, JObject.FromObject(new XPMultiplier
+                    {
+                        Status = DoubleXp(user) ? FeatureStatus.On : FeatureStatus.Off,
+                        timeToEnd = SecondsTill(user.DoubleXpEndTicks) * 1000
+                    }) } }
                 },
                 userLevel = UserLevel(user),
                 userStatus = new UserStatus { balance = user.Balance }
             };
         }
 
+        private static bool DoubleXp(User user)
+        {
+            return user.DoubleXpEndTicks > DateTime.UtcNow.Ticks;
+        }
+
         /// <summary>
-        /// The bet adds to the experience; each level reached pays its reward.
+        /// The bet adds to the experience (twice while double XP runs); each level reached pays its
+        /// reward.
         /// </summary>
         private LevelRewards AddExperience(User user, long amount)
         {
@@ -677,12 +691,12 @@ namespace GameServer
                 throw new ServerError(ServerError.BadRequest, "a bonus game is open on machine " + user.Bonus.GameSubTypeId);
             }
             // The line bet: the open bet whose value the app sends as the feature value (in gift
-            // spins, the gift's bet), else the bet's; times the bet multiplier where one is sent.
-            // Free spins and respins cost nothing.
+            // spins, the gift's bet), else the bet's; where a bet multiplier is sent, its value (the
+            // app then sends the bet's value as the lines). Free spins and respins cost nothing.
             SpinResult previous;
             user.LastSpins.TryGetValue(machine.Id, out previous);
             var featureBet = _games.Bets().FirstOrDefault(b => b.value == request.feature_value && b.levelId <= user.Level) ?? bet;
-            var lineBet = request.multiplier != null ? bet.value * Math.Max(1, request.multiplier.betMultiplierValue) : featureBet.value;
+            var lineBet = request.multiplier != null ? Math.Max(1, request.multiplier.betMultiplierValue) : featureBet.value;
             var totalBet = Machine.IsFree(previous) ? 0 : request.lines * lineBet;
             if (user.Balance < totalBet)
             {
@@ -708,8 +722,8 @@ namespace GameServer
                 totalWin = result.winAmount,
                 totalbet = totalBet,
                 isWinning = result.winAmount > 0,
-                rewards = AddExperience(user, totalBet),
-                experienceMultiplier = 1,
+                rewards = AddExperience(user, totalBet * (DoubleXp(user) ? 2 : 1)),
+                experienceMultiplier = DoubleXp(user) ? 2 : 1,
                 depositBoxBalance = user.DepositBox,
                 dosEnabled = result.winAmount > 0 && !result.scatter,
                 jackpotToken = jackpotToken,
@@ -765,7 +779,12 @@ namespace GameServer
 
         private DOSCollectResponse EndDos(User user, bool collect)
         {
-            user.Balance += OpenDos(user).Payout(collect);
+            var dos = OpenDos(user);
+            user.Balance += dos.Payout(collect);
+            if (collect && dos.Lost != null && dos.Lost.loseType == DosGame.DoubleXpLoss)
+            {
+                user.DoubleXpEndTicks = (DateTime.UtcNow + TimeSpan.FromMinutes(DosGame.DoubleXpMinutes)).Ticks;
+            }
             user.Dos = null;
             return new DOSCollectResponse();
         }

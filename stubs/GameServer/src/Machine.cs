@@ -223,20 +223,24 @@ namespace GameServer
 
         /// <summary>
         /// The pick a MINI_GAME scatter opens: of the free-spin offers, in an order of its own, the
-        /// player's pick is given to the last spin (so the next spins are free); null when no pick
-        /// is open.
+        /// player's pick is given to the last spin (so the next spins are free); a FREE_SPINS
+        /// scatter's pick shows the free spins it gave; null when the last spin had no scatter.
         /// </summary>
         public static ScatterMiniGameMessage PickScatter(Random random, SpinResult last, int selection)
         {
-            if (last == null || !last.scatter || last.scatterType != PickScatterType)
+            if (last == null || !last.scatter)
             {
                 return null;
             }
-            var offers = PickFreeSpins.OrderBy(n => random.Next()).ToList();
+            var given = last.scatterType != PickScatterType;
+            var offers = given ? new List<int> { last.freeSpins } : PickFreeSpins.OrderBy(n => random.Next()).ToList();
             var choose = Math.Min(Math.Max(selection, 0), offers.Count - 1);
-            last.scatterType = FreeSpinsScatter;
-            last.freeSpins += offers[choose];
-            last.totalFreeSpins += offers[choose];
+            if (!given)
+            {
+                last.scatterType = FreeSpinsScatter;
+                last.freeSpins += offers[choose];
+                last.totalFreeSpins += offers[choose];
+            }
             return new ScatterMiniGameMessage
             {
                 choose = choose,

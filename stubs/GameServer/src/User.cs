@@ -25,6 +25,7 @@ namespace GameServer
         public long NextSpecialBonusTicks;
         public int SpecialBonusesCollected;
         public int LastBonusId;
+        public long DoubleXpEndTicks;
 
         /// <summary>
         /// Bonuses waiting to be collected (mystery gifts, the super bonus), besides the hourly
