@@ -18,6 +18,7 @@ using Slots.Common.Authentication.Flow;
 using Slots.Common.Authentication.Model;
 using Slots.Common.DeviceInfo;
 using Slots.Common.Events;
+using Slots.Common.Events.Jackpot;
 using Slots.Common.Lobby;
 using Slots.Common.Lobby.Model;
 using Slots.Common.Lobby.Model.Payments;
@@ -140,6 +141,16 @@ namespace AppTests
                 Assert.Equal(new[] { JackpotPoolName.Minor, JackpotPoolName.Major, JackpotPoolName.Grand, JackpotPoolName.Super, JackpotPoolName.Ultimate }, pools.Select(p => p.Name));
                 Assert.All(pools, p => Assert.Equal(PoolStatus.Active, p.Status));
                 Assert.Equal(5, jackpot.JackpotDataProvider.GetEligibilityBetsByMachineAndLevel(7, 1).Count);
+
+                // A spin on the Jackpot cheat earns the mini game (JackpotMiniGameController's calls):
+                // its pick names one of the game's options and pays its win.
+                var token = (await Static.Get<GameService>().SpinAsync<SpinGameResponse>(20, 1, 10, 1, 7, null, ApiRequest.Cheat.Jackpot)).jackpotToken;
+                var api = Static.Get<IJackpotMinigameApi>();
+                var game = await api.CreateMinigame(token);
+                var balance = (await Static.Get<LobbyService>().GetUserInfoAsync()).userStatus.balance;
+                var play = (await api.PlayMinigame(game.mini_game_id, game.mini_game.version)).Data;
+                Assert.Contains(game.mini_game.steps[0].options, o => o.option_id == play.result.Last());
+                Assert.Equal(balance + (long)play.win_amount, (await Static.Get<LobbyService>().GetUserInfoAsync()).userStatus.balance);
             });
         }
 
