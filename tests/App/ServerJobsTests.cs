@@ -194,7 +194,7 @@ namespace AppTests
                 // names (DosScreen parses them); collecting it turns double XP on.
                 await winningSpin();
                 await games.StartDOSGameAsync();
-                for (var won = 0; won < 3; won++)
+                for (var i = 0; i < 3; i++)
                 {
                     await games.BetDOSGame("BLACK", ApiRequest.Cheat.DOS_ALWAYS);
                 }
