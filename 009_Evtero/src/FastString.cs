@@ -77,6 +77,11 @@ namespace Evtero
             return new FastString(a.String + b);
         }
 
+        public static FastString operator +(FastString a, int b)
+        {
+            return new FastString(a.String + b);
+        }
+
         public static bool operator ==(FastString a, FastString b)
         {
             return a._id == b._id;

@@ -134,7 +134,7 @@ namespace ReelsEngine
                         // state machine.
                         iconObject.StateMachine.PostEvent(new ParamEvent<FastString>("default"));
                         iconObject.StateMachine.PostEvent(new ParamEvent<FastString>(animationName));
-                        iconObject.StateMachine.PostEvent(new ParamEvent<FastString>(animationName + ("_" + iconIndex)));
+                        iconObject.StateMachine.PostEvent(new ParamEvent<FastString>(animationName + "_" + iconIndex));
                     }
                 }
 
@@ -192,7 +192,7 @@ namespace ReelsEngine
                         if (icon != null)
                         {
                             var state = icon.StateMachine.FindStateById<State>(animationName)
-                                     ?? icon.StateMachine.FindStateById<State>(animationName + ("_" + iconIndex));
+                                     ?? icon.StateMachine.FindStateById<State>(animationName + "_" + iconIndex);
                             if (state != null)
                             {
                                 // Assumes a found state has an enter action.

@@ -186,7 +186,7 @@ namespace BrivaRix.Common.Bootstrapper
             builder.RegisterType<SuperBonus>().SingleInstance();
             builder.RegisterType<RoomsManager>().As<IRoomsManager>().SingleInstance();
             builder.RegisterType<AccountRestorationManager>().SingleInstance();
-            builder.RegisterType<MachineUnlockManager>().As<IMachineUnlockManager>().SingleInstance();
+            builder.RegisterType<MachineUnlockManager>().AsSelf().As<IMachineUnlockManager>().SingleInstance();
             builder.RegisterType<SocialSharingService>().AsSelf().As<ISocialSharingService>().SingleInstance();
             builder.RegisterType<SocialNetworkRewardController>().SingleInstance();
             builder.RegisterType<LeaderboardManager>().SingleInstance();
@@ -253,7 +253,7 @@ namespace BrivaRix.Common.Bootstrapper
             // factory's current one.
             builder.Register(c => c.Resolve<ResourceManager>().CommonContentManager).As<IHierarchicContentManager>().As<IContentManager>().ExternallyOwned();
             builder.Register(c => c.Resolve<ScreenFactory>().GetGameIconFactory()).As<IGameIconFactory>().ExternallyOwned();
-            builder.RegisterType<DownloadAssetsController>().AsSelf().As<ISpecialAssetsManager>().SingleInstance();
+            builder.RegisterType<DownloadAssetsController>().AsSelf().As<ISpecialAssetsManager>().As<Slots.Common.RemoteAssets.FeaturesUpdater>().SingleInstance();
             builder.RegisterType<EventStreamWritersFactory>().As<IEventStreamWritersFactory>().SingleInstance();
             builder.RegisterType<PaymentStorage>().As<IPaymentStorage>().SingleInstance();
             builder.RegisterType<PurchaseValidator>().As<IPurchaseValidator>().SingleInstance();

@@ -17,7 +17,7 @@ namespace Slots.Common
     /// the address set as "servers:remote_assets_url"; without that setting nothing is downloaded
     /// and the features wait for their packages.
     /// </summary>
-    public class DownloadAssetsController : ISpecialAssetsManager
+    public class DownloadAssetsController : FeaturesUpdater, ISpecialAssetsManager
     {
         private const string RemoteAssetsUrlKey = "servers:remote_assets_url";
         private const string SpecialAssetsPackageName = "package_ny.zip";
@@ -85,7 +85,7 @@ namespace Slots.Common
         /// <summary>
         /// Takes the features that are on from the last loaded feature statuses.
         /// </summary>
-        public void InitFeatures()
+        public override void InitFeatures()
         {
             _enabledFeatures = FeaturePackages.Where(p => _featuresChecker.IsEnabled(p.Value)).Select(p => p.Key).ToList();
         }
@@ -94,7 +94,7 @@ namespace Slots.Common
         /// Downloads, one after the other, the packages of the features that are on and not yet
         /// stored; PackageReady tells the features after each.
         /// </summary>
-        public async void UpdateFeatures()
+        public override async void UpdateFeatures()
         {
             if (_updating)
             {

@@ -50,7 +50,7 @@ namespace BrivaRix.Common.Stages.PreLobby
         private readonly Slots.Common.Lobby.PersonalOffersTriggersScheduler _personalOffersTriggersScheduler;
         private readonly Slots.Common.Lobby.PersonalOffersService _personalOffersService;
         private readonly GlobalClientSettings _globalClientSettings;
-        private readonly Slots.Common.DownloadAssetsController _featuresUpdater;
+        private readonly Slots.Common.RemoteAssets.FeaturesUpdater _featuresUpdater;
         private readonly IEventAggregator _eventAggregator;
 
         public PreLobbyStage(GoldenRoomManager goldenRoomManager, DeviceSpaceController deviceSpaceController,
@@ -59,7 +59,7 @@ namespace BrivaRix.Common.Stages.PreLobby
             UserSettings userSettings, ILateInitializer initializer, GiftManager gitManager,
             Slots.Common.Lobby.PersonalOffersTriggersScheduler personalOffersTriggersScheduler, Slots.Common.Lobby.PersonalOffersService personalOffersService,
              GlobalClientSettings globalClientSettings,
-            Slots.Common.DownloadAssetsController featuresUpdater, IEventAggregator eventAggregator)
+            Slots.Common.RemoteAssets.FeaturesUpdater featuresUpdater, IEventAggregator eventAggregator)
         {
             _goldenRoomManager = goldenRoomManager;
             _deviceSpaceController = deviceSpaceController;

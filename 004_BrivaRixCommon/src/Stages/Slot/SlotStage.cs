@@ -275,7 +275,7 @@ namespace BrivaRix.Common.Stages.Slot
             MgapBonus mgap,
             IBonus dosBonus,
             Slots.Common.Authentication.SocialNetwork.ISocialService socialService,
-            IMachineUnlockManager machineUnlockManager,
+            MachineUnlockManager machineUnlockManager,
             Slots.Common.DeviceInfo.IKeyValueStorage storage,
             JackpotMiniGameController jackpotMiniGameController
             )

@@ -135,7 +135,7 @@ namespace Plugin.Common.Slot
             // The reel engine calls back here for every spin request; Dispose detaches this
             // handler again.
             ReelsGame.DoSpinRequestAsync += DoSpinRequestAsync;
-            _componentBuilder.BuildComponents((SlotsGame)Game);
+            _componentBuilder.BuildComponents(Game);
 
             _footerComponent = _componentBuilder.FooterComponent;
 

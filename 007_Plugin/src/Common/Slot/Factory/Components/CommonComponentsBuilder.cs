@@ -53,6 +53,14 @@ namespace Plugin.Common.Slot.Factory.Components
         }
 
         /// <summary>
+        /// The slot game's scene hands its Game on; a slot always runs in a SlotsGame.
+        /// </summary>
+        public void BuildComponents(Evtero.Game game)
+        {
+            BuildComponents((SlotsGame)game);
+        }
+
+        /// <summary>
         /// The footer is built first, so every later step can hand FooterComponent on. The
         /// extra wins come before the experience and event senders, which may place a component
         /// ahead of the first runner (Slot85Builder); those come before the wild activator and the

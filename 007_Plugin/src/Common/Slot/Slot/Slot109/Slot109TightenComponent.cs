@@ -6,6 +6,7 @@ using Evtero;
 using Evtero.Actions;
 using Evtero.Entities;
 using Index = Evtero.Entities.Index;
+using SpinState = Plugin.Common.Slot.Common.Infra.SlotState;
 using Evtero.Scene;
 using Evtero.SceneV2.Resource;
 using Evtero.States;
@@ -689,7 +690,7 @@ namespace Plugin.Common.Slot.Slot.Slot109
 		private void StartStikyProcess(MovingData data)
 		{
 			bool canCreateSticky;
-			if (MachineEnvironment.SlotState.State == Plugin.Common.Slot.Common.Infra.SlotState.Gamble)
+			if (MachineEnvironment.SlotState.State == SpinState.Gamble)
 			{
 				canCreateSticky = IsFreeSpinsState() && !data.IsSticky;
 			}
@@ -731,7 +732,7 @@ namespace Plugin.Common.Slot.Slot.Slot109
 
 			bool allFreeSpins;
 
-			if (MachineEnvironment.SlotState.State == Plugin.Common.Slot.Common.Infra.SlotState.Gamble)
+			if (MachineEnvironment.SlotState.State == SpinState.Gamble)
 			{
 				allFreeSpins = IsFreeSpinsState();
 			}
