@@ -1,4 +1,5 @@
 using Evtero;
+using Slots.Common.Utils;
 
 namespace Slots.Common
 {

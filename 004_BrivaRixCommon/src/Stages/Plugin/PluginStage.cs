@@ -43,6 +43,8 @@ using Slots.Common.Navigation;
 using Slots.Common.Payments;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;
+using FeatureStatus = Slots.Common.Lobby.Model.UserInfo.FeatureStatus;
+using SoundManager = Slots.Common.SoundManager;
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -63,7 +65,7 @@ namespace BrivaRix.Common.Stages.Plugin
     {
         private const string BACK_TO_LOBBY = "BackToLobby.ogg";
 
-        private readonly Slots.Common.SoundManager _soundManager;
+        private readonly SoundManager _soundManager;
 
         public GameSubType CurrentGame
         {
@@ -143,7 +145,7 @@ namespace BrivaRix.Common.Stages.Plugin
             RequestFacade requestFacade,
             IApplicationMarketplace applicationMarketplace,
             UserSettings userSettings,
-            Slots.Common.SoundManager soundManager,
+            SoundManager soundManager,
             ApplicationEventsAggregator applicationEventsAggregator,
             IDeviceInfo deviceInfo,
             IStageManager stageManager,
@@ -749,7 +751,7 @@ namespace BrivaRix.Common.Stages.Plugin
             {
                 var response = await _requestFacade.CallAndRepeatWhileFails(() => _lobbyService.GetUserInfoAsync(), Screen, CancellationToken);
                 var xpMultiplier = response.userInfo.GetFeature<XPMultiplier>();
-                if (xpMultiplier != null && xpMultiplier.Status == Slots.Common.Lobby.Model.UserInfo.FeatureStatus.AvailableToReceive)
+                if (xpMultiplier != null && xpMultiplier.Status == FeatureStatus.AvailableToReceive)
                 {
                     GameSession.DoubleXpFree = true;
                     Analytics.Instance.FreeDoubleXpReceived(GameSession.CurrentLevel);

@@ -50,7 +50,7 @@ namespace BrivaRix.Common.Stages.Slot.SlotListeners
 				{
 					// Shifts down by half the gap between the screen height and the slot height,
 					// e.g. 720 and 600 give 60.
-					animPopup.SceneObject.Model.Position += new Evtero.Vector2D(0, (Static.DeviceScreen.SlotCoordinateSystem.Height - _currentSlot.Model.Size.Height) * 0.5f);
+					animPopup.SceneObject.Model.Position += new Evtero.Vector2D(0, (DeviceScreen.SlotCoordinateSystem.Height - _currentSlot.Model.Size.Height) * 0.5f);
 				}
 
 				animPopup.Init();

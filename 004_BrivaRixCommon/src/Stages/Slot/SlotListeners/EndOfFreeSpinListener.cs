@@ -77,7 +77,7 @@ namespace BrivaRix.Common.Stages.Slot.SlotListeners
                         // Adds half the gap between screen height and slot height. For example,
                         // (720 - 600) * 0.5 = 60 units down.
                         popup.SceneObject.Model.Position +=
-                            new Vector2D(0, (Static.DeviceScreen.SlotCoordinateSystem.Height - _currentSlot.Model.Size.Height) * 0.5f);
+                            new Vector2D(0, (DeviceScreen.SlotCoordinateSystem.Height - _currentSlot.Model.Size.Height) * 0.5f);
                     }
 
                     popup.Init(message.WinAmount, message.TotalFreeSpins);

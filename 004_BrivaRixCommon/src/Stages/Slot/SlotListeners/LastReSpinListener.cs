@@ -59,7 +59,7 @@ namespace BrivaRix.Common.Stages.Slot.SlotListeners
                     if (PopupConfig.NeedCenterVertical)
                     {
                         popup.SceneObject.Model.Position +=
-                            new Vector2D(0, (Static.DeviceScreen.SlotCoordinateSystem.Height - _currentSlot.Model.Size.Height) * 0.5f);
+                            new Vector2D(0, (DeviceScreen.SlotCoordinateSystem.Height - _currentSlot.Model.Size.Height) * 0.5f);
                     }
 
                     popup.Init(message.MaxReSpinAmount, message.ReSpinsAmount);

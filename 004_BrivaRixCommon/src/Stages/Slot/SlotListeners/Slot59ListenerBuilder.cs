@@ -34,14 +34,14 @@ namespace BrivaRix.Common.Stages.Slot.SlotListeners
             EndOfFreeSpinConfig.NeedCenterOverSlot = false;
             // Vertical centring only on iPad, worked out once when the builder is built, so other
             // devices keep the default position.
-            EndOfFreeSpinConfig.NeedCenterVertical = Static.DeviceScreen.IsIPad;
+            EndOfFreeSpinConfig.NeedCenterVertical = DeviceScreen.IsIPad;
             EndOfFreeSpinConfig.Fade = 0.8f;
 
             StartOfFreeSpinConfig.NeedCenterOverSlot = false;
-            StartOfFreeSpinConfig.NeedCenterVertical = Static.DeviceScreen.IsIPad;
+            StartOfFreeSpinConfig.NeedCenterVertical = DeviceScreen.IsIPad;
             StartOfFreeSpinConfig.Fade = 0.8f;
 
-            PaytableConfig.NeedCenterVertical = Static.DeviceScreen.IsIPad;
+            PaytableConfig.NeedCenterVertical = DeviceScreen.IsIPad;
             PaytableConfig.Fade = 0.8f;
         }
 

@@ -2,7 +2,7 @@ using System;
 using Evtero;
 using Evtero.Scene;
 
-namespace Slots.Common
+namespace Slots.Common.Utils
 {
     /// <summary>
     /// The screen layout: the art is made for ResourcesSize; the lobby and the slots are laid out in
