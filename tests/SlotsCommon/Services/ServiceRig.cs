@@ -27,13 +27,10 @@ namespace SlotsCommonTests.Services
         private readonly CancellationTokenSource _frames = new CancellationTokenSource();
         private readonly string _configPath;
 
-        public ServiceRig(string baseUrl, bool frames = true, string configPath = null)
+        public ServiceRig(string baseUrl, bool frames = true)
         {
-            _configPath = configPath ?? Path.GetTempFileName();
-            if (configPath == null)
-            {
-                File.WriteAllText(_configPath, "{ \"Prod\": { \"servers:game_server_url\": \"" + baseUrl + "\" } }");
-            }
+            _configPath = Path.GetTempFileName();
+            File.WriteAllText(_configPath, "{ \"Prod\": { \"servers:game_server_url\": \"" + baseUrl + "\" } }");
             Config = new DynamicConfig(_configPath);
             UriResolver = new TestUriResolver(Config);
             Session = new GameSession(new TestDeviceInfo());
@@ -57,7 +54,6 @@ namespace SlotsCommonTests.Services
             });
         }
 
-        public string ConfigPath { get { return _configPath; } }
         public DynamicConfig Config { get; private set; }
         public IUriResolver UriResolver { get; private set; }
         public GameSession Session { get; private set; }

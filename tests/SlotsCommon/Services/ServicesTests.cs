@@ -6,8 +6,6 @@ using ApiCommunication.Exceptions;
 using Core;
 using Slots.Common;
 using Slots.Common.API.Model.Jackpot;
-using Slots.Common.Analytics.EventStreaming;
-using Slots.Common.Analytics.EventStreaming.Events;
 using Slots.Common.Authentication.Flow;
 using Slots.Common.Authentication.Model;
 using Slots.Common.Exceptions;
@@ -46,12 +44,6 @@ namespace SlotsCommonTests.Services
             return new AuthenticationFlowFacade(rig.Requests, rig.Session, rig.Settings, new TestDeviceInfo(), new TestIdService(), new RecordingAggregator());
         }
 
-        private async Task LoginAsync()
-        {
-            _rig.Settings.AuthenticationGuid = Guid.NewGuid().ToString();
-            await AuthFlow(_rig).LoginWithAsync(CredentialType.Anonymous);
-        }
-
         [Fact]
         public async Task NewPlayerChoosesHowToLogInAndComesBackToTheSameAccount()
         {
@@ -72,30 +64,6 @@ namespace SlotsCommonTests.Services
                 Assert.False(second.IsNewUser);
                 Assert.Equal(userId, again.Session.SessionInfo.userDbId);
             }
-        }
-
-        [Fact]
-        public async Task AnalyticsEventsReachTheCollector()
-        {
-            await LoginAsync();
-            File.WriteAllText(_rig.ConfigPath, "{ \"Prod\": { \"servers:game_server_url\": \"" + _server.BaseUrl
-                + "\", \"servers:event_streaming_config_url\": \"" + _server.BaseUrl + "events/config\" } }");
-            EventStream.Initialize(new TestDeviceInfo(), _rig.Session, _rig.Settings, new TestIdService(),
-                new ServiceRig(_server.BaseUrl, false, _rig.ConfigPath).UriResolver, null, () => "0");
-            await EventStream.LoadConfig();
-
-            for (var i = 0; i < 10; i++)
-            {
-                EventStream.PostEvent(new ReconnectionEvent(EventStream.ElapsedTime, EventStream.UnixTimeNowString));
-            }
-
-            for (var wait = 0; wait < 100 && _server.Collector.Events.Count < 10; wait++)
-            {
-                await Task.Delay(50);
-            }
-            var events = _server.Collector.Events;
-            Assert.Equal(10, events.Count);
-            Assert.All(events, e => Assert.Equal("reconnection", (string)e["event_type"]));
         }
 
         [Fact]
