@@ -37,23 +37,18 @@ namespace AppTests
     public class AccountAndMessagesTests : IDisposable
     {
         private readonly StringWriter _log = new StringWriter();
+        private readonly StandInServer _standIn;
         private readonly GameServer.Server _server;
 
         public AccountAndMessagesTests(AppFixture app)
         {
-            _server = new GameServer.Server(_log, new Random(7));
-            _server.Start(new Uri(Static.Get<IUriResolver>().BasePath).Port);
+            _standIn = new StandInServer(_log);
+            _server = _standIn.Server;
         }
 
         public void Dispose()
         {
-            _server.Stop();
-        }
-
-        private static Task<LoginFlowResult> LoginAsNewPlayer()
-        {
-            Static.Get<UserSettings>().AuthenticationGuid = Guid.NewGuid().ToString();
-            return Static.Get<AuthenticationFlowFacade>().LoginWithAsync(CredentialType.Anonymous);
+            _standIn.Dispose();
         }
 
         [Fact]
@@ -62,17 +57,17 @@ namespace AppTests
             // The app is 1.0: below the latest version the login goes on with errorCode 1 (the soft
             // update popup), below the minimum it ends in the forced update.
             _server.Api.LatestVersion = new Version(1, 2);
-            var login = Assert.IsType<SuccessfullLoginResult>(await LoginAsNewPlayer());
+            var login = Assert.IsType<SuccessfullLoginResult>(await _standIn.TryLogIn(Guid.NewGuid().ToString()));
             Assert.Equal(1, login.Response.errorCode);
 
             _server.Api.MinVersion = new Version(1, 1);
-            Assert.True(Assert.IsType<ClientOutOfDateResult>(await LoginAsNewPlayer()).UpdateIsRequired);
+            Assert.True(Assert.IsType<ClientOutOfDateResult>(await _standIn.TryLogIn(Guid.NewGuid().ToString())).UpdateIsRequired);
         }
 
         [Fact]
         public async Task MaintenanceKeepsTheClientInItsRecoveryUntilItEnds()
         {
-            Assert.IsType<SuccessfullLoginResult>(await LoginAsNewPlayer());
+            await _standIn.LogIn(Guid.NewGuid().ToString());
             var popups = new List<string>();
             var screens = Fake<IScreenFactory>.Of((method, args) =>
             {
@@ -98,15 +93,17 @@ namespace AppTests
         [Fact]
         public async Task TheLeaderboardNamesThePlayers()
         {
-            Assert.IsType<SuccessfullLoginResult>(await LoginAsNewPlayer());
+            await _standIn.LogIn(Guid.NewGuid().ToString());
             var board = await Static.Get<LeaderboardManager>().GetLeaderboardAsync();
-            Assert.Contains(board, entry => entry.Name == "Player " + Static.Get<GameSession>().SessionInfo.userDbId);
+            // Ranked by level, placed from 1.
+            Assert.Equal(board.OrderByDescending(entry => entry.Level).Select(entry => entry.Id), board.Select(entry => entry.Id));
+            Assert.Equal(Enumerable.Range(1, board.Length), board.Select(entry => entry.Place));
         }
 
         [Fact]
         public async Task EachInAppMessageReachesItsHandler()
         {
-            Assert.IsType<SuccessfullLoginResult>(await LoginAsNewPlayer());
+            await _standIn.LogIn(Guid.NewGuid().ToString());
             var inApps = Static.Get<InAppManager>();
             var messages = await inApps.GetInAppsAsync();
             var handler = Static.Get<InAppMessageHandler>();
@@ -128,7 +125,7 @@ namespace AppTests
         [Fact]
         public async Task ThePaymentsWritersDialogAndPageEventsReachTheCollector()
         {
-            Assert.IsType<SuccessfullLoginResult>(await LoginAsNewPlayer());
+            await _standIn.LogIn(Guid.NewGuid().ToString());
             EventStream.Initialize(Static.Get<IDeviceInfo>(), Static.Get<GameSession>(), Static.Get<UserSettings>(), Static.Get<IIdService>(),
                 Static.Get<IUriResolver>(), null, () => "0");
             await EventStream.LoadConfig();
@@ -152,13 +149,13 @@ namespace AppTests
         public async Task APromoCouponIsCollectedOnceByEachOtherPlayer()
         {
             // As SocialSharingService creates the coupon its shared link carries.
-            Assert.IsType<SuccessfullLoginResult>(await LoginAsNewPlayer());
+            await _standIn.LogIn(Guid.NewGuid().ToString());
             var lobby = Static.Get<LobbyService>();
             var coupon = await lobby.CreateCouponAsync((await lobby.CreateCouponEventAsync(SharingEvent.MegaWin)).couponTypeId, true);
             var gifts = Static.Get<GiftManager>();
             Assert.Equal(GiftCollectionResultType.UnknownCoupon, (await gifts.CollectGiftAsync(new Coupon { couponToken = coupon.coupon.couponToken })).ResultType);
 
-            Assert.IsType<SuccessfullLoginResult>(await LoginAsNewPlayer());
+            await _standIn.LogIn(Guid.NewGuid().ToString());
             var collected = await gifts.CollectGiftAsync(new Coupon { couponToken = coupon.coupon.couponToken });
             Assert.Equal(GiftCollectionResultType.Success, collected.ResultType);
             Assert.Equal(GameServer.Users.StartingCoins + (double)collected.Amount, (await lobby.GetUserInfoAsync()).userStatus.balance);
@@ -168,7 +165,7 @@ namespace AppTests
         [Fact]
         public async Task RepliesComeCompressedWhenTheClientAcceptsThem()
         {
-            Assert.IsType<SuccessfullLoginResult>(await LoginAsNewPlayer());
+            await _standIn.LogIn(Guid.NewGuid().ToString());
             // As the pre-lobby reads the app's settings (http:compression_enabled).
             await Static.Get<GlobalClientSettings>().Initialize();
             var settings = Static.Get<GlobalClientSettings>().CoreHttpSettings;

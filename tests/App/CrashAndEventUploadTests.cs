@@ -22,16 +22,17 @@ namespace AppTests
     [Collection("App")]
     public class CrashAndEventUploadTests : IDisposable
     {
-        private readonly GameServer.Server _server = new GameServer.Server(TextWriter.Null, new Random(5));
+        private readonly StandInServer _standIn = new StandInServer();
+        private readonly GameServer.Server _server;
 
         public CrashAndEventUploadTests(AppFixture app)
         {
-            _server.Start(new Uri(Static.Get<IUriResolver>().BasePath).Port);
+            _server = _standIn.Server;
         }
 
         public void Dispose()
         {
-            _server.Stop();
+            _standIn.Dispose();
         }
 
         private static async Task WaitFor(Func<bool> condition)
@@ -58,8 +59,7 @@ namespace AppTests
             // The app's own wiring of the event stream (another test of the collection replaces it).
             EventStream.Initialize(Static.Get<IDeviceInfo>(), Static.Get<GameSession>(), Static.Get<UserSettings>(),
                 Static.Get<IIdService>(), Static.Get<IUriResolver>(), null, () => "0");
-            Static.Get<UserSettings>().AuthenticationGuid = Guid.NewGuid().ToString();
-            var id = (int)((await Static.Get<AuthenticationFlowFacade>().LoginWithAsync(CredentialType.Anonymous)).Response.sessionInfo.userDbId % 100);
+            var id = (int)((await _standIn.LogIn(Guid.NewGuid().ToString())).SessionInfo.userDbId % 100);
             _server.Collector.UserIdRanges["silent_login"] = new[] { id, id };
             await EventStream.LoadConfig();
 

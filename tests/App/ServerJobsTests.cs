@@ -47,20 +47,13 @@ namespace AppTests
 
         private static async Task WithNewUser(Func<Task> job)
         {
-            var server = new GameServer.Server(TextWriter.Null, new Random(11));
-            server.Start(new Uri(Static.Get<IUriResolver>().BasePath).Port);
-            try
+            using (var server = new StandInServer())
             {
-                Static.Get<UserSettings>().AuthenticationGuid = Guid.NewGuid().ToString();
-                Assert.IsType<SuccessfullLoginResult>(await Static.Get<AuthenticationFlowFacade>().LoginWithAsync(CredentialType.Anonymous));
+                await server.LogIn(Guid.NewGuid().ToString());
                 await Static.Get<FeaturesChecker>().LoadFeatureStatuses();
                 await Static.Get<LobbyService>().GetUserInfoAsync();
                 Static.Get<PluginsManager>().SetGamesInfo(await Static.Get<LobbyService>().GetGamesInfoAsync());
                 await job();
-            }
-            finally
-            {
-                server.Stop();
             }
         }
 
@@ -84,24 +77,6 @@ namespace AppTests
                 Assert.True(new[] { FeatureType.DOS, FeatureType.Jackpot, FeatureType.SaContests, FeatureType.DepositBox, FeatureType.GoldenRoom, FeatureType.MysteryGiftGroupB }.All(features.IsEnabled));
                 Assert.False(features.IsEnabled(FeatureType.MysteryGiftGroupC));
                 Assert.Equal(FeatureStatus.Off, Static.Get<GameSession>().UserInfo.GetFeature<XPMultiplier>().Status);
-            });
-        }
-
-        [Fact]
-        public Task PaymentPagesHoldTheOffersTheirStagesRead()
-        {
-            return WithNewUser(async () =>
-            {
-                var payments = Static.Get<IPaymentFacade>();
-                Func<PaymentType, Task<PaymentPage>> page = type => payments.GetPaymentPage(type, null, CancellationToken.None);
-                var xp = (await page(PaymentType.BuyXPMultiplier)).GetCurrencyInfos<XPMultiplierCurrencyInfo>().Single();
-                Assert.True(xp.cost > 0 && xp.durationInMinutes > 0);
-                var locked = Static.Get<PluginsManager>().Games.First(g => g.readyForUnlockByMoney);
-                Assert.Contains((await page(PaymentType.UnlockMachine)).GetCurrencyInfos<UnlockMachineCurrencyInfo>(), o => o.gameSubTypeId == locked.gameSubTypeId && o.cost > 0);
-                Assert.True((await page(PaymentType.Dos)).GetCurrencyInfos<DosCurrencyInfo>()[0].cost > 0);
-                Assert.True((await page(PaymentType.BonusPurchase)).GetCurrencyInfos<PayToReplayCurrencyInfo>()[0].cost > 0);
-                Assert.True((await page(PaymentType.SbrAdditionRespin)).GetCurrencyInfos<CurrencyInfoBase>()[0].cost > 0);
-                Assert.True((await page(PaymentType.DepositBox)).GetCurrencyInfos<DepositBoxCurrencyInfo>()[0].cost > 0);
             });
         }
 

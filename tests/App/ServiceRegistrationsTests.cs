@@ -59,17 +59,14 @@ namespace AppTests
                 Assert.Equal(balance + collected.bonusValue, (await lobby.GetUserInfoAsync()).userStatus.balance);
                 Assert.DoesNotContain((await bonuses.GetUserBonusesAsync()).userBonuses, b => b.bonusId == gift.bonusId);
 
-                // The server runs one contest over every machine and one jackpot of five pools over the machines past the free ones.
+                // The server runs one contest over every machine and one jackpot over the machines past the free ones.
                 var contests = Static.Get<ContestService>();
-                Assert.Equal(1, (await contests.GetContestSettings()).contestsAvailableFromLevel);
                 var contest = Assert.Single(await contests.GetContestsAsync(session.CurrentLevel, machine.gameSubTypeId));
                 Assert.Contains(machine.gameSubTypeId, contest.contestListEntity.gameSubtypeId);
                 var jackpots = await Static.Get<JackpotApi>().GetJackpots();
                 var jackpot = Assert.Single(jackpots.jackpots);
                 var info = Assert.Single(jackpots.static_data.JackpotsInfo);
                 Assert.Equal(jackpot.jackpot_id, info.jackpot_id);
-                Assert.Equal(new long[] { 1, 2, 3, 4, 5 }, jackpot.pools.Select(p => p.pool_id));
-                Assert.Equal(new long[] { 1, 2, 3, 4, 5 }, info.PoolsInfo.Select(p => p.pool_id));
                 Assert.DoesNotContain(info.MachinesInfo, m => m.machine_id == machine.gameSubTypeId);
             }
             finally

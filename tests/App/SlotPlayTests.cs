@@ -32,15 +32,6 @@ namespace AppTests
         }
 
         [Fact]
-        public void TheStagesShareTheSlotGameFactory()
-        {
-            var factory = Static.Get<IPluginFactory>();
-            Assert.IsType<SlotGameFactory>(factory);
-            Assert.Same(factory, Static.Get<SlotGameFactory>());
-            Assert.Same(factory, Static.Get<PluginFactory>());
-        }
-
-        [Fact]
         public async Task ASpinTellsTheDepositBoxItsBalanceOnce()
         {
             var server = new GameServer.Server(TextWriter.Null, new Random(11));

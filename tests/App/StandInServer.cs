@@ -17,17 +17,28 @@ namespace AppTests
     /// </summary>
     public sealed class StandInServer : IDisposable
     {
-        private readonly GameServer.Server _server = new GameServer.Server(TextWriter.Null, new Random(7));
+        public readonly GameServer.Server Server;
 
         public StandInServer()
+            : this(TextWriter.Null)
         {
-            _server.Start(new Uri(Static.Get<IUriResolver>().BasePath).Port);
+        }
+
+        public StandInServer(TextWriter log)
+        {
+            Server = new GameServer.Server(log, new Random(7));
+            Server.Start(new Uri(Static.Get<IUriResolver>().BasePath).Port);
+        }
+
+        public Task<LoginFlowResult> TryLogIn(string guid)
+        {
+            Static.Get<UserSettings>().AuthenticationGuid = guid;
+            return Static.Get<AuthenticationFlowFacade>().LoginWithAsync(CredentialType.Anonymous);
         }
 
         public async Task<GameSession> LogIn(string guid)
         {
-            Static.Get<UserSettings>().AuthenticationGuid = guid;
-            Assert.IsType<SuccessfullLoginResult>(await Static.Get<AuthenticationFlowFacade>().LoginWithAsync(CredentialType.Anonymous));
+            Assert.IsType<SuccessfullLoginResult>(await TryLogIn(guid));
             // The login's events are posted to the game thread; they have run once this has.
             await Static.Get<Dispatch>().ToGameThreadAsync(() => { });
             return Static.Get<GameSession>();
@@ -35,7 +46,7 @@ namespace AppTests
 
         public void Dispose()
         {
-            _server.Stop();
+            Server.Stop();
         }
     }
 }
