@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using ApiCommunication.Network;
@@ -12,10 +13,8 @@ using BrivaRix.Common.Stages.Transitions;
 using Slots.Common;
 using Slots.Common.Authentication.Flow;
 using Slots.Common.Authentication.Model;
-using Slots.Common.Authentication.SocialNetwork;
 using Slots.Common.Config;
 using Slots.Common.DeviceInfo;
-using Slots.Common.Events;
 using Slots.Common.Exceptions;
 using Slots.Common.Lobby;
 using Slots.Common.Lobby.Model.Gifts;
@@ -47,34 +46,35 @@ namespace AppTests
         }
 
         [Fact]
-        public async Task SocialSignInThatNobodyAnswersLeadsBackToTheCredentialsPrompt()
+        public async Task SocialSignInMergesTheDeviceAccountAndAFriendsGiftArrives()
         {
-            // As the pre-lobby's forced social login calls it: its AuthenticationFlowException catch
-            // leaves the player at the credentials prompt.
-            var error = await Assert.ThrowsAsync<AuthenticationFlowException>(() =>
-                Static.Get<RequestFacade>().CallAndRepeatWhileFails(() => _auth.LoginWithAsync(CredentialType.Facebook), null));
-            Assert.Equal("Not signed in to a social network", error.Message);
-
-            _settings.AuthenticationGuid = null;
-            _settings.SocialNetworkUserInfo = new SocialNetworkUserInfo { Id = "sn-1", FirstName = "Ann" };
-            Assert.True(Assert.IsType<ChooseCredentialsResult>(await _auth.PreLoginFlowAsync()).IsReturningUser);
-            _settings.SocialNetworkUserInfo = null;
-        }
-
-        [Fact]
-        public async Task SocialSignInOffersTheDeviceAccountToMerge()
-        {
+            var device = _settings.Guid;
+            var gifts = Static.Get<GiftManager>();
+            // A device that played anonymously signs in as the login screen calls it.
+            _settings.Guid = Guid.NewGuid().ToString();
             _settings.AuthenticationGuid = Guid.NewGuid().ToString();
-            var device = (await _auth.LoginWithAsync(CredentialType.Anonymous)).Response.sessionInfo.userDbId;
-            var signedIn = Fake<ISocialService>.Of((method, args) =>
-                method.Name == "Login" ? new SocialNetworkUserInfo { Id = "sn-" + Guid.NewGuid().ToString("N"), FirstName = "Ann" } : null);
-            var auth = new AuthenticationFlowFacade(Static.Get<RequestManager>(), Static.Get<GameSession>(), _settings,
-                Static.Get<IDeviceInfo>(), Static.Get<IIdService>(), Static.Get<IEventAggregator>(), signedIn);
-
-            var merge = Assert.IsType<MergeFlowResult>(await auth.LoginWithAsync(CredentialType.Facebook));
-            Assert.NotEqual(device, merge.Response.sessionInfo.userDbId);
-            await auth.MergeAsync();
+            var anonymous = (await _auth.LoginWithAsync(CredentialType.Anonymous)).Response.sessionInfo.userDbId;
+            var merge = Assert.IsType<MergeFlowResult>(await Static.Get<RequestFacade>().CallAndRepeatWhileFails(() => _auth.LoginWithAsync(CredentialType.Facebook), null));
+            Assert.Equal(AuthenticationState.Authenticated, Static.Get<GameSession>().AuthenticationState);
+            Assert.NotEqual(anonymous, merge.Response.sessionInfo.userDbId);
+            await _auth.MergeAsync();
             Assert.Equal(merge.Response.sessionInfo.userDbId, (await _auth.LoginWithAsync(CredentialType.Anonymous)).Response.sessionInfo.userDbId);
+            _settings.AuthenticationGuid = null;
+            Assert.True(Assert.IsType<ChooseCredentialsResult>(await _auth.PreLoginFlowAsync()).IsReturningUser);
+
+            // Another device's player finds them among their friends and sends a gift, as SendGiftController does.
+            var receiverDevice = _settings.Guid;
+            _settings.Guid = Guid.NewGuid().ToString();
+            var sender = (await _auth.LoginWithAsync(CredentialType.Facebook)).Response.sessionInfo.userSnId;
+            await gifts.ReloadFriendsForGift();
+            var friend = (await gifts.GetFriendsWithGiftStatusesAsync()).Single(f => f.Friend.Id == merge.SnUserInfo.Id && !f.HasReceivedGift);
+            await gifts.SendGiftAsync(CouponType.Coin, friend.Friend.Id);
+
+            _settings.Guid = receiverDevice;
+            await _auth.LoginWithAsync(CredentialType.Facebook);
+            await gifts.ReloadGifts();
+            Assert.Contains(await gifts.GetGiftsAsync(), c => c.senderSnId == sender);
+            _settings.Guid = device;
         }
 
         [Fact]

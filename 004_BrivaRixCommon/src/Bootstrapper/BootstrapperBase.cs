@@ -281,9 +281,9 @@ namespace BrivaRix.Common.Bootstrapper
                 })
                 .Named<Func<HttpClient>>("WithDebugTraceHandler");
             SocialNetworkModule.Register(builder);
-            // No social network SDK is wired into this client: the sign-in stand-in, nobody signed
-            // in. Registered last, so it is the ISocialService the module's registration resolves.
-            builder.RegisterType<NoSocialNetworkService>().As<ISocialService>().SingleInstance();
+            // No social network SDK is wired into this client: the sign-in stand-in, which signs in
+            // the device's profile. Registered last, so it is the ISocialService the module's registration resolves.
+            builder.RegisterType<DeviceSocialNetworkService>().As<ISocialService>().SingleInstance();
         }
     }
 }

@@ -360,6 +360,11 @@ namespace GameServer
             }
             bool created;
             var user = _users.Login(request.sn_user_id ?? request.guid, out created);
+            if (request.sn_user_id != null)
+            {
+                // A social network's player goes by their id there (gifts and high scores name them by it).
+                user.SnId = request.sn_user_id;
+            }
             _clientTypes.Add(request.client_type_id);
             // On a social network login, the device's own account (its guid's) may join this one (Merge).
             var device = request.sn_user_id != null ? _users.ByGuid(request.guid) : null;

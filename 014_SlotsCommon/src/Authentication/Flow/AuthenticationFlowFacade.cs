@@ -35,8 +35,8 @@ namespace Slots.Common.Authentication.Flow
             _deviceInfo = deviceInfo;
             _idService = idService;
             _eventAggregator = eventAggregator;
-            // Without a social network, nobody signs in.
-            _socialService = socialService ?? new NoSocialNetworkService();
+            // Without the app's social service, the device's stand-in signs in.
+            _socialService = socialService ?? new DeviceSocialNetworkService(userSettings, deviceInfo);
         }
 
         public Task<LoginFlowResult> PreLoginFlowAsync()
