@@ -60,12 +60,14 @@ namespace Slots.Common.Authentication.SocialNetwork
         public Task<SocialNetworkUserInfo> Login()
         {
             var id = _userSettings.Guid;
-            if (!_profiles.TryGetValue(id, out _signedIn))
+            SocialNetworkUserInfo profile;
+            if (!_profiles.TryGetValue(id, out profile))
             {
-                _signedIn = new SocialNetworkUserInfo { Id = id, FirstName = _deviceInfo.DeviceName };
-                _profiles[id] = _signedIn;
+                profile = new SocialNetworkUserInfo { Id = id, FirstName = _deviceInfo.DeviceName };
+                _profiles[id] = profile;
             }
-            return Task.FromResult(_signedIn);
+            _signedIn = profile;
+            return Task.FromResult(profile);
         }
 
         /// <summary>
