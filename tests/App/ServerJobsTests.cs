@@ -161,15 +161,15 @@ namespace AppTests
             {
                 var games = Static.Get<GameService>();
                 var lobby = Static.Get<LobbyService>();
-                // Machine 4 has no bonus game in the app, so no spin opens one.
-                var start = await games.StartGameAsync(1, 4);
+                // Machine 21 has no bonus game in the app, so no spin opens one.
+                var start = await games.StartGameAsync(1, 21);
                 var bet = start.availableBets[0];
                 Func<Task<SpinGameResponse>> winningSpin = async () =>
                 {
                     SpinGameResponse won;
                     do
                     {
-                        won = await games.SpinAsync<SpinGameResponse>(start.linesCount, bet.id, (int)bet.value, 1, 4, null);
+                        won = await games.SpinAsync<SpinGameResponse>(start.linesCount, bet.id, (int)bet.value, 1, 21, null);
                     }
                     while (won.totalWin == 0 || won.spinResult.scatter);
                     return won;
@@ -207,6 +207,43 @@ namespace AppTests
         }
 
         [Fact]
+        public Task BonusGamesOf40And50ArePlayedPickByPickAndPayTheirWin()
+        {
+            return WithNewUser(async () =>
+            {
+                var games = Static.Get<GameService>();
+                var lobby = Static.Get<LobbyService>();
+                var machines = (await lobby.GetGamesInfoAsync()).games[0].subGames;
+                foreach (var id in new[] { 40, 50 })
+                {
+                    var start = await games.StartGameAsync(1, id);
+                    var bet = start.availableBets[0];
+                    var spin = await games.SpinAsync<SpinGameResponse>(start.linesCount, bet.id, (int)bet.value, 1, id, null, ApiRequest.Cheat.BonusGame);
+                    Assert.True(spin.spinResult.bonus);
+                    // The bonus as the slot stage creates it. No bonus package or scene ships (its
+                    // loading screen stops there), so its requests go as its StartRequest and
+                    // SendSelectionRequest send them.
+                    var bonus = Static.Get<IPluginFactory>().CreateBonusGame(machines.Single(g => g.gameSubTypeId == id),
+                        new Plugin.MiniGame.StartParams { LinesCount = start.linesCount, Bet = bet, StartRound = spin.bonusLevel });
+                    Assert.Equal("MiniGame" + id, bonus.GetType().Name);
+                    Func<int, BonusAction, Task<BonusLevelResponse>> send = (selection, action) => games.BonusActionAsync<BonusLevelResponse>(
+                        selection, start.linesCount, bet.id, (int)bet.value, bonus.GameId, bonus.SubGameId, action, ApiRequest.Cheat.NormalWin);
+                    Assert.Equal("OPEN", (await send(spin.bonusLevel, BonusAction.NORMAL)).bonusState);
+                    var balance = (await lobby.GetUserInfoAsync()).userStatus.balance;
+                    BonusLevelResponse pick;
+                    var picks = 0;
+                    do
+                    {
+                        pick = await send(picks++, BonusAction.ROUND);
+                    }
+                    while (pick.bonusState != "CLOSED");
+                    Assert.True(picks > 1 && pick.totalWin > 0);
+                    Assert.Equal(balance + pick.totalWin, (await lobby.GetUserInfoAsync()).userStatus.balance);
+                }
+            });
+        }
+
+        [Fact]
         public Task SpinsOpenOnlyTheClientsBonusesAndHonourTheCheats()
         {
             return WithNewUser(async () =>
@@ -218,7 +255,7 @@ namespace AppTests
                     var start = await games.StartGameAsync(1, machine);
                     return await games.SpinAsync<SpinGameResponse>(start.linesCount, start.availableBets[0].id, (int)start.availableBets[0].value, 1, machine, null, cheat);
                 };
-                Assert.False((await spin(4, ApiRequest.Cheat.BonusGame)).spinResult.bonus);
+                Assert.False((await spin(21, ApiRequest.Cheat.BonusGame)).spinResult.bonus);
                 // A multiplier machine's total bet, as its GameFeatureManager counts it: the lines (its
                 // bet's value) times the multiplier.
                 Assert.Equal(10 * 3, (await games.SpinAsync<SpinGameResponse>(10, 1, 10, 1, 5, new MultiplierData { betMultiplierId = 1, betMultiplierValue = 3 })).totalbet);

@@ -57,7 +57,7 @@ namespace PluginTests
             Assert.False(_factory.IsSlotSupported(Game(3, maxAppVersion: null)));
             // No game for the id.
             Assert.False(_factory.IsSlotSupported(Game(37)));
-            Assert.False(_factory.IsBonusGameSupported(4));
+            Assert.False(_factory.IsBonusGameSupported(21));
             Assert.Throws<KeyNotFoundException>(() => _factory.CreateSlotGame(Game(37), null, null));
         }
     }
