@@ -2,7 +2,8 @@
 // requests the app's own services send (Slots.Common.Network.RpcAddresses) from their inputs and
 // its own state - users, coins, spins, bonus games - and stands in as well for the event-streaming
 // collector (/events/), the Lanmeza API (/lanmeza/), HockeyApp's crash upload (/api/2/apps/) and shared
-// gift links (/gifts). A request to /maintenance/on (or /off) switches the game server's maintenance.
+// gift links (/gifts), and serves the feature packages (/remote_assets/). A request to /maintenance/on
+// (or /off) switches the game server's maintenance.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -22,6 +23,7 @@ namespace GameServer
     public class Server
     {
         private const string EventsPath = "/events/";
+        private const string RemoteAssetsPath = "/remote_assets/";
         private const string LanmezaPath = "/lanmeza/";
         private const string HockeyAppPath = "/api/2/apps/";
         private const string MaintenancePath = "/maintenance/";
@@ -33,6 +35,7 @@ namespace GameServer
         private readonly TextWriter _log;
         private readonly GameApi _gameApi;
         private readonly EventCollector _collector = new EventCollector();
+        private readonly FeaturePackages _featurePackages = new FeaturePackages();
         private readonly LanmezaApiServer _lanmeza = new LanmezaApiServer();
         private readonly HockeyAppServer _hockeyApp = new HockeyAppServer();
 
@@ -128,9 +131,16 @@ namespace GameServer
                 string reply;
                 string outcome;
                 var status = 200;
+                byte[] package = null;
                 if (path.StartsWith(EventsPath))
                 {
                     reply = _collector.Answer(path.Substring(EventsPath.Length), body, BaseUrl + EventsPath.TrimStart('/'), out status);
+                    outcome = status.ToString();
+                }
+                else if (path.StartsWith(RemoteAssetsPath))
+                {
+                    package = _featurePackages.Answer(path.Substring(RemoteAssetsPath.Length), out status);
+                    reply = string.Empty;
                     outcome = status.ToString();
                 }
                 else if (path.StartsWith(LanmezaPath))
@@ -174,8 +184,8 @@ namespace GameServer
                 var encoding = accepted.Contains("deflate") ? "deflate" : accepted.Contains("gzip") ? "gzip" : null;
                 _log.WriteLine("{0:HH:mm:ss.fff} {1} {2} -> {3}{4}", DateTime.Now, request.HttpMethod, path, outcome, encoding != null ? " (" + encoding + ")" : "");
                 response.StatusCode = status;
-                response.ContentType = "application/json";
-                var bytes = Encoding.UTF8.GetBytes(reply ?? string.Empty);
+                response.ContentType = package != null ? "application/zip" : "application/json";
+                var bytes = package ?? Encoding.UTF8.GetBytes(reply ?? string.Empty);
                 if (encoding != null)
                 {
                     response.AddHeader("Content-Encoding", encoding);
