@@ -7,8 +7,12 @@ using BrivaRix.Common.Bonuses;
 using BrivaRix.Common.FeaturesChecker;
 using BrivaRix.Common.Managers.Contests;
 using BrivaRix.Common.Managers.Gifts;
+using BrivaRix.Common.Managers.DepositBox;
 using BrivaRix.Common.Managers.Jackpot;
+using BrivaRix.Common.Managers.Plugins;
 using BrivaRix.Common.Notifications;
+using BrivaRix.Common.Stages;
+using BrivaRix.Common.Stages.Jackpot;
 using BrivaRix.Common.Stages.Lobby;
 using BrivaRix.Common.Stages.Lobby.InApp;
 using Slots.Common;
@@ -23,6 +27,9 @@ using Slots.Common.Lobby.Model.Gifts;
 using Slots.Common.Lobby.Model.InApp;
 using Slots.Common.Network;
 using Slots.Common.Notifications;
+using Slots.Common.Plugin;
+using Slots.Common.Plugin.Model;
+using Slots.Common.RemoteAssets;
 using Xunit;
 
 namespace AppTests
@@ -55,6 +62,69 @@ namespace AppTests
                 // As when the jackpot request fails or the feature is off (JackpotController).
                 jackpots.Initialize(null);
                 Assert.False(jackpots.IsMachineWithJackpot(machine));
+            }
+        }
+
+        [Fact]
+        public async Task FeaturePackagesDownloadSoAJackpotMachineGoesToEligibilityAndTheDepositBoxFills()
+        {
+            using (var server = new StandInServer())
+            {
+                var session = await server.LogIn(Guid.NewGuid().ToString());
+                await Static.Get<FeaturesChecker>().LoadFeatureStatuses();
+                Static.Get<PluginsManager>().SetGamesInfo(await Static.Get<LobbyService>().GetGamesInfoAsync());
+                // As the pre-lobby starts them after its preload.
+                var packages = Static.Get<DownloadAssetsController>();
+                Static.Get<FeaturesUpdater>().InitFeatures();
+                Static.Get<FeaturesUpdater>().UpdateFeatures();
+                Func<bool> downloaded = () => packages.IsLocalFileValid("jackpot.zip") && packages.IsLocalFileValid("deposit_box.zip");
+                for (var wait = 0; wait < 200 && !downloaded(); wait++)
+                {
+                    await Task.Delay(20);
+                }
+                Assert.True(downloaded());
+
+                // The top panel starts the box with its widget (in its scene, not shipped); spins fill it
+                // and take the player to the next level.
+                var box = Static.Get<DepositBoxController>();
+                box.Initialize(null, false, false);
+                var games = Static.Get<GameService>();
+                var start = await games.StartGameAsync(1, 4);
+                SpinGameResponse spin;
+                do
+                {
+                    spin = await games.SpinAsync<SpinGameResponse>(start.linesCount, start.availableBets[0].id, (int)start.availableBets[0].value, 1, 4, null);
+                }
+                while (spin.rewards == null);
+                await Static.Get<LobbyService>().GetUserInfoAsync();
+                await Static.Get<Dispatch>().ToGameThreadAsync(() => { });
+                Assert.True(box.IsFeatureReady);
+                Assert.True(spin.depositBoxBalance > 0);
+                Assert.Equal(spin.depositBoxBalance, box.Balance);
+
+                // A click on a jackpot machine the player has reached shows its eligibility step on
+                // the current stage (a stand-in here: the step's screen has no scene).
+                object shown = null;
+                var stage = Fake<IStage>.Of((method, args) =>
+                {
+                    shown = method.Name == "ShowSubStage" ? args[0] : shown;
+                    return null;
+                });
+                using (var scope = Static.Get<ILifetimeScope>().BeginLifetimeScope(b =>
+                {
+                    b.RegisterType<JackpotController>();
+                    b.RegisterInstance(Fake<IStageManager>.Of((method, args) => method.Name == "get_CurrentStage" ? stage : null));
+                }))
+                {
+                    var jackpot = scope.Resolve<JackpotController>();
+                    var updated = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+                    jackpot.JackpotUpdated += () => updated.TrySetResult(true);
+                    jackpot.Initialize();
+                    await updated.Task.WaitAsync(TimeSpan.FromSeconds(10));
+                    var machine = jackpot.JackpotDataProvider.GetMachineIds().First(m => !Static.Get<PluginsManager>().IsLocked(m));
+                    await jackpot.TryToShowEligibility(machine, session.UserLevel.level);
+                    Assert.IsType<EligibilitySubStage>(shown);
+                }
             }
         }
 

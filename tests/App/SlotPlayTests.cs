@@ -46,7 +46,7 @@ namespace AppTests
             var server = new GameServer.Server(TextWriter.Null, new Random(11));
             server.Start(new Uri(Static.Get<IUriResolver>().BasePath).Port);
             var events = Static.Get<IEventAggregator>();
-            // The stand-in offers no optional feature and no deposit box package: this box has both.
+            // This box has the feature on and its package loaded, whatever the container's box has.
             var box = new DepositBoxController(null, null, null, null,
                 Fake<IResourceManager>.Of((m, a) => Fake<IHierarchicContentManager>.Of((n, b) => null)), null, events,
                 Fake<IFeaturesChecker>.Of((m, a) => true));
