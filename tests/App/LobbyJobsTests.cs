@@ -89,11 +89,11 @@ namespace AppTests
                 var box = Static.Get<DepositBoxController>();
                 box.Initialize(null, false, false);
                 var games = Static.Get<GameService>();
-                var start = await games.StartGameAsync(1, 4);
+                var start = await games.StartGameAsync(1, 21);
                 SpinGameResponse spin;
                 do
                 {
-                    spin = await games.SpinAsync<SpinGameResponse>(start.linesCount, start.availableBets[0].id, (int)start.availableBets[0].value, 1, 4, null);
+                    spin = await games.SpinAsync<SpinGameResponse>(start.linesCount, start.availableBets[0].id, (int)start.availableBets[0].value, 1, 21, null);
                 }
                 while (spin.rewards == null);
                 await Static.Get<LobbyService>().GetUserInfoAsync();
