@@ -5,17 +5,18 @@ namespace Evtero
 {
     /// <summary>
     /// Interned string: equal texts share one id, so comparing and hashing cost one int.
+    /// A null reference counts as the null text (id 0).
     /// </summary>
-    public struct FastString : IEquatable<FastString>
+    public class FastString : IEquatable<FastString>
     {
         static readonly Dictionary<string, int> _ids = new Dictionary<string, int>(StringComparer.Ordinal);
         static readonly List<string> _strings = new List<string>();
         static readonly object _lock = new object();
 
         public static readonly FastString Empty = Make(string.Empty);
-        public static readonly FastString Default = default(FastString);
+        public static readonly FastString Default = new FastString(null);
 
-        // Id 0 belongs to the default (null) value.
+        // Id 0 belongs to the null text.
         readonly int _id;
 
         public FastString(string value)
@@ -48,6 +49,16 @@ namespace Evtero
             }
         }
 
+        static int IdOf(FastString value)
+        {
+            return (object)value == null ? 0 : value._id;
+        }
+
+        static string TextOf(FastString value)
+        {
+            return (object)value == null ? null : value.String;
+        }
+
         static int Intern(string value)
         {
             if (value == null)
@@ -74,32 +85,33 @@ namespace Evtero
 
         public static FastString operator +(FastString a, string b)
         {
-            return new FastString(a.String + b);
+            return new FastString(TextOf(a) + b);
         }
 
         public static FastString operator +(FastString a, int b)
         {
-            return new FastString(a.String + b);
+            return new FastString(TextOf(a) + b);
         }
 
         public static bool operator ==(FastString a, FastString b)
         {
-            return a._id == b._id;
+            return IdOf(a) == IdOf(b);
         }
 
         public static bool operator !=(FastString a, FastString b)
         {
-            return a._id != b._id;
+            return IdOf(a) != IdOf(b);
         }
 
         public bool Equals(FastString other)
         {
-            return _id == other._id;
+            return _id == IdOf(other);
         }
 
         public override bool Equals(object obj)
         {
-            return obj is FastString && ((FastString)obj)._id == _id;
+            var other = obj as FastString;
+            return (object)other != null && other._id == _id;
         }
 
         public override int GetHashCode()

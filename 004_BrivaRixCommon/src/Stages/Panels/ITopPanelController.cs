@@ -23,7 +23,7 @@ namespace BrivaRix.Common.Stages.Panels
         /// <summary>
         /// Only line0 is required; the second line and state default to null.
         /// </summary>
-        void ShowToast(string line0, string line1 = null, FastString state = default(FastString));
+        void ShowToast(string line0, string line1 = null, FastString state = null);
         void Unload();
         void Update(GameTime time);
         /// <summary>

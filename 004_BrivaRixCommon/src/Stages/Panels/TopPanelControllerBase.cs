@@ -203,9 +203,9 @@ namespace BrivaRix.Common.Stages.Panels
         /// width, y is 0) and is removed after about 4000 ms. Because the method is async void,
         /// exceptions after the first await are not seen by the caller.
         /// </summary>
-        public async void ShowToast(string line0, string line1 = null, FastString state = default(FastString))
+        public async void ShowToast(string line0, string line1 = null, FastString state = null)
         {
-            state      = state == default(FastString) ? ShareToast.State.Show : state;
+            state      = state ?? ShareToast.State.Show;
             var toast  = new ShareToast(_topPanel.Screen.ContentManager);
             toast.Load();
             toast.SceneObject.Model.Position = new Vector2D(Static.Game.GraphicsDevice.CoordinateSystem.Width, 0);

@@ -28,7 +28,7 @@ namespace Plugin.Common.Slot.Actions.Lines
             ISpinConfig config,
             FastString animation,
             AnimationLinesDataItem animationData,
-            FastString? singleAnimName = null)
+            FastString singleAnimName = null)
             : base(engine, winLines, lineModel, lineRenderer, config, animation)
         {
             _animationData = animationData;

@@ -34,7 +34,7 @@ namespace Plugin.Common.Slot.Actions.Lines
             FastString animation,
             AnimationLinesDataItem animationData,
             IEnumerable<int> wildIcons,
-            FastString? singleAnimName = null)
+            FastString singleAnimName = null)
             : base(engine, winLines, lineModel, lineRenderer, config, animation, animationData, singleAnimName)
         {
             // With no symbols, Sound stays null.
