@@ -189,8 +189,7 @@ namespace BrivaRix.Common.Stages.Plugin
 				b.Dispose();
 			}
 			_gameIcons.Clear();
-			if (_contestPanel != null)
-				_contestPanel.Dispose();
+			_contestPanel.DisposeIfNotNull();
 		}
 
 		private async void UpdateContests()
