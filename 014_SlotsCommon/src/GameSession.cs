@@ -102,6 +102,14 @@ namespace Slots.Common
         }
 
         /// <summary>
+        /// A bonus's value, as the bonus service sends it; the fraction is dropped.
+        /// </summary>
+        public void AddToCoins(double amount)
+        {
+            AddToCoins((long)amount);
+        }
+
+        /// <summary>
         /// A slot's win or bet: the shown coins move, the server's balance already holds it.
         /// </summary>
         public void AddToCoinsFromSlot(long amount)

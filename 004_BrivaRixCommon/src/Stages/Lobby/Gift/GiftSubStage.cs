@@ -378,7 +378,7 @@ namespace BrivaRix.Common.Stages.Lobby.Gift
                     // Bonus-managed items add their own value; friend cash gifts all add the
                     // level's fixed gift amount.
                     _gameSession.AddToCoins(giftData.BonusServiceManaged
-                        ? (long)giftData.BonusValue
+                        ? giftData.BonusValue
                         : _gameSession.UserLevel.coinsGiftTotalAmount);
                 }
 
