@@ -102,7 +102,7 @@ namespace Slots.Android.Notifications
 
 			Context context = ApplicationContext;
 			// Notifications disabled after scheduling are still suppressed at delivery time.
-			var settings = new Slots.Common.DeviceInfo.UserSettings(new SettingsStorage(context, "UserSettings"));
+			var settings = new Slots.Common.DeviceInfo.UserSettings(new SettingsStorage(context, "UserSettings"), null, null);
 			if (!settings.NotificationsEnabled)
 			{
 				return;

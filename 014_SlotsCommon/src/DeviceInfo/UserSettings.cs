@@ -18,6 +18,15 @@ namespace Slots.Common.DeviceInfo
             _storage = storage;
         }
 
+        /// <summary>
+        /// The form a service started outside the app calls, with null for the last two; only the
+        /// storage is kept (the app's container builds the settings with the one above).
+        /// </summary>
+        public UserSettings(IKeyValueStorage storage, object unused0, object unused1)
+            : this(storage)
+        {
+        }
+
         public string Guid
         {
             get { return _storage.Get<string>("Guid"); }
