@@ -35,8 +35,6 @@ namespace Plugin.Common.Slot.Scatter
 
         private readonly float? _horizontalPosition;
 
-        private readonly bool _isShowFromCenter = true;
-
         public AdvancedScatterGameComponent(ScatterType scatterType, bool onCenter = false, float fade = 0.35f)
             : base(scatterType)
         {
@@ -46,14 +44,13 @@ namespace Plugin.Common.Slot.Scatter
 
         /// <summary>
         /// The form the expanding scatter machines call by name (ordered apart from the one above):
-        /// the game is placed at the given share of the free horizontal range and, when expanding,
-        /// is shown growing from the centre.
+        /// the game is placed at the given share of the free horizontal range. Like every scatter
+        /// game of this component it is shown growing from the centre, expanding or not.
         /// </summary>
         public AdvancedScatterGameComponent(ScatterType scatter, float horizontalPosition, bool isExpandingScatter)
             : this(scatter)
         {
             this._horizontalPosition = horizontalPosition;
-            this._isShowFromCenter = isExpandingScatter;
         }
 
         protected override void OnStartScatter(List<List<int>> viewReels)
@@ -105,7 +102,7 @@ namespace Plugin.Common.Slot.Scatter
             }
 
             MachineEnvironment.EventAggregator.SendMessageAsync(
-                new SlotEvents.ShowNormalEvent(this._scatterGame.Scene, _taskCompletionSource, this._fade, this._isShowFromCenter));
+                new SlotEvents.ShowNormalEvent(this._scatterGame.Scene, _taskCompletionSource, this._fade, true));
 
             // Start runs last, after the scene is queued for display and all handlers are
             // attached.
