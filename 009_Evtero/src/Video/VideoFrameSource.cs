@@ -38,10 +38,7 @@ namespace Evtero.Video
 					_decoder.Release();
 				}
 				_decoder = value;
-				if (_decoder != null)
-				{
-					_decoder.AddReference();
-				}
+				_decoder.AddReference();
 			}
 		}
 
@@ -105,10 +102,7 @@ namespace Evtero.Video
 				FreeTexture();
 				_device.DeviceReady -= OnDeviceReady;
 				_device.DeviceLost -= OnDeviceLost;
-				if (_decoder != null)
-				{
-					_decoder.Release();
-				}
+				_decoder.Release();
 				_decoder = null;
 			}
 		}
