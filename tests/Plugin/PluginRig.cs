@@ -57,7 +57,7 @@ namespace PluginTests
                 }
             });
             Game = CreateGame();
-            GameService = new GameService(Requests);
+            GameService = new GameService(Requests, new RecordingAggregator());
         }
 
         public Recorder Sent { get; } = new Recorder();
@@ -83,7 +83,7 @@ namespace PluginTests
             Settings.AuthenticationGuid = Guid.NewGuid().ToString();
             await new AuthenticationFlowFacade(Requests, Session, Settings, new TestDeviceInfo(), new TestIdService(), new RecordingAggregator())
                 .LoginWithAsync(CredentialType.Anonymous);
-            await new LobbyService(Requests, Session).GetUserInfoAsync();
+            await new LobbyService(Requests, Session, new RecordingAggregator()).GetUserInfoAsync();
         }
 
         public void Dispose()

@@ -80,7 +80,7 @@ namespace PluginTests
                 errors.Code = -57;
 
                 await Assert.ThrowsAsync<OperationCanceledException>(() => facade.CallAndRepeatWhileFails(
-                    () => new GameService(rig.Requests).SpinAsync<SpinGameResponse>(5, 1, 10, 1, 4, null)));
+                    () => new GameService(rig.Requests, new RecordingAggregator()).SpinAsync<SpinGameResponse>(5, 1, 10, 1, 4, null)));
                 Assert.Equal(1, told);
             }
         }

@@ -16,10 +16,7 @@ namespace Slots.Common.Lobby
         private readonly GameSession _gameSession;
         private readonly IEventAggregator _eventAggregator;
 
-        /// <summary>
-        /// Without an event aggregator no one hears of loaded or collected bonuses.
-        /// </summary>
-        public BonusService(RequestManager requestManager, GameSession gameSession, IEventAggregator eventAggregator = null)
+        public BonusService(RequestManager requestManager, GameSession gameSession, IEventAggregator eventAggregator)
         {
             _requestManager = requestManager;
             _gameSession = gameSession;
@@ -29,14 +26,14 @@ namespace Slots.Common.Lobby
         public async Task<UserBonusesResponse> GetUserBonusesAsync()
         {
             var response = await _requestManager.MakeRequest<UserBonusesResponse>(RpcAddresses.GetUserBonuses, new ApiRequest.Base());
-            _eventAggregator?.SendMessageAsync(new UserBonusesLoadedEvent(response));
+            _eventAggregator.SendMessageAsync(new UserBonusesLoadedEvent(response));
             return response;
         }
 
         public async Task<CollectBonusResponse> CollectUserBonusAsync(int bonusId, string bonusType = "")
         {
             var response = await _requestManager.MakeRequest<CollectBonusResponse>(RpcAddresses.CollectUserBonus, new ApiRequest.CollectBonus { bonus_id = bonusId, bonus_type = bonusType });
-            _eventAggregator?.SendMessageAsync(new UserBonusCollectedEvent(response));
+            _eventAggregator.SendMessageAsync(new UserBonusCollectedEvent(response));
             return response;
         }
 

@@ -26,10 +26,7 @@ namespace Slots.Common.Lobby
         private readonly GameSession _gameSession;
         private readonly IEventAggregator _eventAggregator;
 
-        /// <summary>
-        /// Without an event aggregator no one hears of the loaded user info.
-        /// </summary>
-        public LobbyService(RequestManager requestManager, GameSession gameSession, IEventAggregator eventAggregator = null)
+        public LobbyService(RequestManager requestManager, GameSession gameSession, IEventAggregator eventAggregator)
         {
             _requestManager = requestManager;
             _gameSession = gameSession;
@@ -44,7 +41,7 @@ namespace Slots.Common.Lobby
             var response = await _requestManager.MakeRequest<GetUserInfoResponse>(RpcAddresses.GetUserInfo, new ApiRequest.Base());
             _gameSession.UserInfo = response.userInfo;
             _gameSession.UpdateData(response.userLevel, response.userStatus);
-            _eventAggregator?.SendMessageAsync(new UserInfoLoadedEvent(response));
+            _eventAggregator.SendMessageAsync(new UserInfoLoadedEvent(response));
             return response;
         }
 

@@ -17,10 +17,7 @@ namespace Slots.Common.Plugin
         private readonly RequestManager _requestManager;
         private readonly IEventAggregator _eventAggregator;
 
-        /// <summary>
-        /// Without an aggregator (a service built on its own) spins tell no listener.
-        /// </summary>
-        public GameService(RequestManager requestManager, IEventAggregator eventAggregator = null)
+        public GameService(RequestManager requestManager, IEventAggregator eventAggregator)
         {
             _requestManager = requestManager;
             _eventAggregator = eventAggregator;
@@ -53,10 +50,7 @@ namespace Slots.Common.Plugin
                 multiplier = multiplierData,
                 cheat = CheatName(cheat)
             });
-            if (_eventAggregator != null)
-            {
-                _eventAggregator.SendMessageAsync(new SpinResponseEvent(response as SpinGameResponse));
-            }
+            _eventAggregator.SendMessageAsync(new SpinResponseEvent(response as SpinGameResponse));
             return response;
         }
 

@@ -108,7 +108,7 @@ namespace SlotsCommonTests.Services
         [Fact]
         public async Task ErrorCodesBecomeTheirExceptions()
         {
-            var lobby = new LobbyService(_rig.Requests, _rig.Session);
+            var lobby = new LobbyService(_rig.Requests, _rig.Session, new RecordingAggregator());
 
             _server.Code = RequestManager.SessionExpiredCode;
             Assert.False((await Assert.ThrowsAsync<SessionLostException>(() => lobby.GetUserInfoAsync())).IsCritical);
@@ -140,7 +140,7 @@ namespace SlotsCommonTests.Services
         {
             using (var rig = new ServiceRig("http://127.0.0.1:" + ServiceRig.FreePort() + "/"))
             {
-                await Assert.ThrowsAsync<NoResponseException>(() => new LobbyService(rig.Requests, rig.Session).GetUserInfoAsync());
+                await Assert.ThrowsAsync<NoResponseException>(() => new LobbyService(rig.Requests, rig.Session, new RecordingAggregator()).GetUserInfoAsync());
             }
         }
 
