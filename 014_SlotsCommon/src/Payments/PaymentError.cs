@@ -19,9 +19,6 @@ namespace Slots.Common.Payments
         InProgress,
         PaymentPending,
         GooglePlayStoreOldVersion,
-        VerificationFailed,
-        // The server refused the purchase: DosBuyState reads it under this name.
-        SessionVerificationFailed = VerificationFailed,
         TokenVerificationFailed,
         VerificationFailedWithNoInfo,
         ReceiptSendingFailed,
@@ -31,6 +28,10 @@ namespace Slots.Common.Payments
         ProductAlreadyOwned,
         // The store failed: the buyers' popup step (BuyProductStageHelper) reads these as Generic.
         ServiceUnavailable = Generic,
-        Other = Generic
+        Other = Generic,
+        // The server refused the purchase: the buyers' popup step reads it as Blocked (a failed
+        // purchase), DosBuyState under its other name.
+        VerificationFailed = Blocked,
+        SessionVerificationFailed = VerificationFailed
     }
 }
