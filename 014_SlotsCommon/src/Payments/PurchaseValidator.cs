@@ -36,7 +36,9 @@ namespace Slots.Common.Payments
                 using (var content = new FormUrlEncodedContent(fields))
                 using (var response = await client.PostAsync(_uriResolver.GetPaymentCallbackUri(), content))
                 {
-                    return response.IsSuccessStatusCode;
+                    // Read as the game server's other replies: the purchase is accepted with code 0.
+                    var reply = (GameServerReply<object>)new DtoFormatter().Deserialize(typeof(GameServerReply<object>), await response.Content.ReadAsStringAsync());
+                    return reply != null && reply.errorCode == 0;
                 }
             }
             catch (Exception e)
