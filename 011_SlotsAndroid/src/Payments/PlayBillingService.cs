@@ -1,9 +1,13 @@
-// A plain stand-in of Google Play's in-app billing (no Play store runs here): it connects, knows
-// no store prices and owns nothing; every purchase is answered unpaid, as when the buyer backs out
-// of the store's payment screen.
+// A plain stand-in of Google Play's in-app billing (no Play store runs here): it connects and knows
+// no store prices; every purchase is answered unpaid, as when the buyer backs out of the store's
+// payment screen, unless a test's own call sets Pays: a purchase is then paid (unsigned: there is
+// no Play key here) and owned until it is consumed.
+using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
+using Newtonsoft.Json.Linq;
 using Slots.Common.Payments;
 
 namespace Slots.Android.Payments
@@ -14,6 +18,7 @@ namespace Slots.Android.Payments
 
 		private readonly Activity _activity;
 		private readonly string _publicKey;
+		private readonly Dictionary<string, Purchase> _owned = new Dictionary<string, Purchase>();
 
 		public PlayBillingService(Activity activity, string publicKey)
 		{
@@ -22,6 +27,11 @@ namespace Slots.Android.Payments
 		}
 
 		public bool Initialized { get; private set; }
+
+		/// <summary>
+		/// Off: purchases are answered unpaid. Only a test sets it.
+		/// </summary>
+		public bool Pays { get; set; }
 
 		public bool Available
 		{
@@ -36,18 +46,27 @@ namespace Slots.Android.Payments
 
 		public Task<PurchaseResponse> PurchaseProduct(string productId, string developerPayload)
 		{
+			if (Pays)
+			{
+				var data = new JObject { { "productId", productId }, { "developerPayload", developerPayload }, { "purchaseToken", Guid.NewGuid().ToString("N") } };
+				var purchase = new Purchase("inapp", data.ToString(Newtonsoft.Json.Formatting.None), string.Empty);
+				_owned[productId] = purchase;
+				return Task.FromResult(new PurchaseResponse(ResponseCode.Ok, purchase, null));
+			}
 			Log.Info(string.Format("No Play store here: purchase of '{0}' (payload {1}) answered unpaid.", productId, developerPayload));
 			return Task.FromResult(new PurchaseResponse(ResponseCode.UserCancelled, null, null));
 		}
 
 		public Task<Purchase> FindPurchase(string productId)
 		{
-			return Task.FromResult<Purchase>(null);
+			Purchase purchase;
+			_owned.TryGetValue(productId, out purchase);
+			return Task.FromResult(purchase);
 		}
 
 		public Task<ResponseCode> ConsumePurchase(Purchase purchase)
 		{
-			return Task.FromResult(ResponseCode.ItemNotOwned);
+			return Task.FromResult(_owned.Remove(purchase.ProductId) ? ResponseCode.Ok : ResponseCode.ItemNotOwned);
 		}
 
 		public string GetPriceInStore(string productId)
