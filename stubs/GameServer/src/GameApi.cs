@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Globalization;
 using System.Linq;
 using System.Web;
 using ApiCommunication.Network;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Slots.Common.Authentication.Model;
+using Slots.Common.Config;
 using Slots.Common.Lobby.Model;
 using Slots.Common.Lobby.Model.Admin;
 using Slots.Common.Lobby.Model.Bonus;
@@ -21,6 +24,7 @@ using Slots.Common.Lobby.Model.Payments;
 using Slots.Common.Lobby.Model.UserInfo;
 using Slots.Common.Network;
 using Slots.Common.Network.ApiRequests;
+using Slots.Common.Payments;
 using Slots.Common.Plugin.Model;
 
 namespace GameServer
@@ -79,6 +83,8 @@ namespace GameServer
         private const double UnlockPricePerLevel = 0.99;
         private const double DosPrice = 0.99;
         private const double OtherPrice = 1.99;
+        // A mini game after purchase offers these rewards (in daily bonus units a level) and pays one.
+        private static readonly int[] MgapRewardUnits = { 1, 2, 5, 10 };
 
         private readonly Dictionary<string, Func<string, object>> _routes = new Dictionary<string, Func<string, object>>();
         private readonly object _lock = new object();
@@ -89,6 +95,8 @@ namespace GameServer
         private readonly Gifts _gifts = new Gifts();
         private readonly HashSet<int> _clientTypes = new HashSet<int>();
         private readonly Dictionary<string, RestoreCode> _restoreCodes = new Dictionary<string, RestoreCode>();
+        private readonly HashSet<string> _receipts = new HashSet<string>();
+        private int _lastTransactionId;
         private readonly Random _random;
 
         private class RestoreCode
@@ -172,6 +180,8 @@ namespace GameServer
             });
             Route<ApiRequest.Named>(RpcAddresses.GetPaymentPage, (user, r) => PaymentPage(user, r.name));
             Route<ApiRequest.Base>(RpcAddresses.GetPersonalOffer, (user, r) => PersonalOffer.Of(user));
+            // The store's payment callback, at the address the app's config gives it (a form, not JSON).
+            _routes[new DynamicConfig().GetValueAsString("servers:payment_callback_url_android")] = body => Purchase(HttpUtility.ParseQueryString(body));
 
             Route<ApiRequest.Named>(RpcAddresses.GetSuperBonusInfo, (user, r) => new SuperBonusInfoResponse
             {
@@ -204,11 +214,20 @@ namespace GameServer
                 }
                 return new OpenRoomMessage { configuration = room.configuration };
             });
-            // Mini games after purchase come with purchases, and the store stand-in answers unpaid.
+            // Mini games after purchase come with accepted purchases; each is collected once, and pays
+            // one of its rewards.
             Route<ApiRequest.Base>(RpcAddresses.GetMgapStatus, (user, r) => UserInfo(user).userInfo);
             Route<ApiRequest.Id>(RpcAddresses.CollectMgap, (user, r) =>
             {
-                throw new ServerError(ServerError.BadRequest, "no purchase " + r.id);
+                if (!user.MgapTransactions.Remove((int)r.id))
+                {
+                    throw new ServerError(ServerError.BadRequest, "no purchase " + r.id);
+                }
+                var rewards = MgapRewardUnits.Select(units => units * DailyBonusUnit * user.Level)
+                    .Select(coins => new MGapReward { rewardType = "COINS", coinsAmount = coins, rewardValue = coins.ToString(CultureInfo.InvariantCulture) }).ToList();
+                var win = _random.Next(rewards.Count);
+                user.Balance += rewards[win].coinsAmount;
+                return new CollectMGapMessage { rewards = rewards, winRewardIndex = win };
             });
             Route<ApiRequest.Base>(RpcAddresses.GetDepositBoxData, (user, r) => new DepositBoxDataResponse
             {
@@ -445,7 +464,7 @@ namespace GameServer
                     timeTillNextDailyBonus = SecondsTill(user.NextDailyBonusTicks),
                     dailyBonusCounter = user.DailyBonusCounter,
                     dailyBonusMultiplier = 1,
-                    mgapInfo = new MgapInfo { transactions = new List<int>() },
+                    mgapInfo = new MgapInfo { transactions = user.MgapTransactions },
                     // Double XP is bought through the store, which answers unpaid; a lost
                     // double-or-nothing game may give it for a while.
                     features = new Dictionary<string, JObject> { { typeof(XPMultiplier).Name, JObject.FromObject(new XPMultiplier
@@ -603,7 +622,7 @@ namespace GameServer
         /// The offers of a payment page: coin packs (IAP), more coins per dollar the higher the
         /// level; double XP; each machine above the user's level; an undo or a buy-back of the coins
         /// lost in double-or-nothing; a bonus replay, a super bonus respin, the deposit box. Buying
-        /// goes through the store, which here answers unpaid.
+        /// goes through the store, which here answers unpaid unless a test has it pay (see Purchase).
         /// </summary>
         private PaymentPage PaymentPage(User user, string paymentType)
         {
@@ -634,6 +653,32 @@ namespace GameServer
                 offers.Add(new CurrencyInfoBase { cost = OtherPrice });
             }
             return new PaymentPage { trsMultiplier = 1, currencyInfos = offers.Select(JObject.FromObject).ToList() };
+        }
+
+        /// <summary>
+        /// The store's payment callback (the store's signed data as the receipt, user_db_id and
+        /// product_name, which the app makes of the product type and its cost): a product on one of
+        /// the user's payment pages is accepted, once a receipt. A coin pack pays its coins, and each
+        /// accepted purchase leaves a mini game after purchase to collect.
+        /// </summary>
+        private object Purchase(NameValueCollection form)
+        {
+            var user = _users.All.FirstOrDefault(u => u.Id.ToString(CultureInfo.InvariantCulture) == form["user_db_id"]);
+            var product = form["product_name"];
+            var offers = user == null ? new List<JObject>() : Enum.GetNames(typeof(PaymentType)).SelectMany(page => PaymentPage(user, page).currencyInfos)
+                .Where(o => Enum.GetNames(typeof(ProductType)).Any(type => product == string.Format(CultureInfo.InvariantCulture, "{0}_{1}", type, (double)o["cost"]).ToLowerInvariant()))
+                .ToList();
+            if (offers.Count == 0 || string.IsNullOrEmpty(form["signed_data"]) || !_receipts.Add(form["signed_data"]))
+            {
+                throw new ServerError(ServerError.BadRequest, "purchase of " + product + " refused");
+            }
+            var pack = offers.FirstOrDefault(o => o["quantityWithDiscount"] != null);
+            if (product.StartsWith(ProductType.Coins.ToString().ToLowerInvariant() + "_") && pack != null)
+            {
+                user.Balance += (long)(double)pack["quantityWithDiscount"];
+            }
+            user.MgapTransactions.Add(++_lastTransactionId);
+            return null;
         }
 
         #endregion

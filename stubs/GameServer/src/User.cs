@@ -34,6 +34,11 @@ namespace GameServer
         public readonly List<Bonus> Bonuses = new List<Bonus>();
 
         /// <summary>
+        /// The transactions of accepted purchases whose mini game after purchase is not collected yet.
+        /// </summary>
+        public readonly List<int> MgapTransactions = new List<int>();
+
+        /// <summary>
         /// The last spin on each machine (by game sub type id), which start_game gives back.
         /// </summary>
         public readonly Dictionary<int, SpinResult> LastSpins = new Dictionary<int, SpinResult>();
