@@ -1,10 +1,16 @@
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using BrivaRix.Common;
+using BrivaRix.Common.Bonuses;
+using BrivaRix.Common.FeaturesChecker;
 using BrivaRix.Common.Payment;
+using BrivaRix.Common.Screens;
 using BrivaRix.Common.Stages;
+using Slots.Android.Payments;
 using Slots.Common;
 using Slots.Common.Events;
+using Slots.Common.Exceptions;
 using Slots.Common.Lobby;
 using Slots.Common.Lobby.Model.Payments;
 using Slots.Common.Payments;
@@ -46,6 +52,57 @@ namespace AppTests
                 var owned = await new PaymentServiceOps(Static.Get<ILobbyService>(), null, null, store, null, null, null).Buy(new PaymentInfo(), null);
                 Assert.Equal(PaymentStatusV2.ALREADY_PURCHASED, owned.Status);
                 await new PurchaseFinalProcessor(null, Static.Get<GameSession>(), null, null).ProcessPaymentStatus(null, owned);
+            }
+        }
+
+        [Fact]
+        public async Task APaidPurchaseIsCreditedWithItsMiniGameOnceAndAReusedOrBogusReceiptFails()
+        {
+            using (var server = new StandInServer())
+            {
+                var session = await server.LogIn(Guid.NewGuid().ToString());
+                await Static.Get<FeaturesChecker>().LoadFeatureStatuses();
+                var mgap = Static.Get<MgapBonus>();
+                var lobby = Static.Get<LobbyService>();
+                await lobby.GetUserInfoAsync();
+                var payments = Static.Get<IPaymentFacade>();
+                var pack = (await payments.GetPaymentPage(PaymentType.IAP, null, CancellationToken.None)).GetCurrencyInfos<CoinsCurrencyInfo>()[0];
+                var billing = (PlayBillingService)Static.Get<IPlayBillingService>();
+                billing.Pays = true;
+                try
+                {
+                    var coins = session.CurrentCoins;
+                    var payment = await payments.Buy(ProductType.Coins, pack, TransactionSource.ClassicRoom, PaymentType.IAP, null);
+                    Assert.Equal(PaymentStatusV2.Completed, payment.Status);
+                    Assert.Equal(coins + (long)pack.quantityWithDiscount, session.CurrentCoins);
+
+                    // Its mini game after purchase: queued from the user info, collected once.
+                    await Static.Get<Dispatch>().ToGameThreadAsync(() => { });
+                    Assert.True(await mgap.IsBonusAvailable);
+                    var transaction = Assert.Single((await lobby.GetMgapStatusAsync()).mgapInfo.transactions);
+                    var won = await lobby.CollectMGapAsync(transaction);
+                    Assert.True(won.rewards[won.winRewardIndex].coinsAmount > 0);
+                    await Assert.ThrowsAsync<ApiRequestException>(() => lobby.CollectMGapAsync(transaction));
+
+                    // The receipt sent again, and a paid product that no page sells, are refused; the
+                    // latter is shown as a failed purchase.
+                    Assert.False(await Static.Get<IPurchaseValidator>().Validate(payment, Static.Get<IPurchaseService>().GetVerificationData(payment)));
+                    var bogus = await payments.Buy(ProductType.Coins, new CoinsCurrencyInfo { cost = 0.01, quantity = 1000000, quantityWithDiscount = 1000000 },
+                        TransactionSource.ClassicRoom, PaymentType.IAP, null);
+                    Assert.Equal(PaymentStatusV2.Failed, bogus.Status);
+                    var shown = string.Empty;
+                    var screens = Fake<IScreenFactory>.Of((method, args) =>
+                    {
+                        shown = method.Name;
+                        return null;
+                    });
+                    await new PurchaseFinalProcessor(screens, session, null, null).ProcessPaymentStatus(Fake<IViewContext>.Of((method, args) => null), bogus);
+                    Assert.Equal("PurchaseFailedPopup", shown);
+                }
+                finally
+                {
+                    billing.Pays = false;
+                }
             }
         }
 
