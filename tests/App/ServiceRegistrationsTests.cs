@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using BrivaRix.Common;
@@ -7,7 +6,7 @@ using Slots.Common;
 using Slots.Common.API.Model.Jackpot;
 using Slots.Common.Authentication.Flow;
 using Slots.Common.Authentication.Model;
-using Slots.Common.DeviceInfo;
+using Slots.Common.Events;
 using Slots.Common.Lobby;
 using Slots.Common.Lobby.Model.Contests.Response;
 using Slots.Common.Network;
@@ -31,13 +30,11 @@ namespace AppTests
         [Fact]
         public async Task EachServiceFamilyReachesTheServer()
         {
-            var server = new GameServer.Server(TextWriter.Null, new Random(7));
-            server.Start(new Uri(Static.Get<IUriResolver>().BasePath).Port);
-            try
+            var heard = new Heard();
+            Static.Get<IEventAggregator>().AddListener(heard);
+            using (var server = new StandInServer())
             {
-                var session = Static.Get<GameSession>();
-                Static.Get<UserSettings>().AuthenticationGuid = Guid.NewGuid().ToString();
-                Assert.IsType<SuccessfullLoginResult>(await Static.Get<AuthenticationFlowFacade>().LoginWithAsync(CredentialType.Anonymous));
+                var session = await server.LogIn(Guid.NewGuid().ToString());
                 Assert.Equal(AuthenticationState.LoggedIn, session.AuthenticationState);
 
                 var lobby = Static.Get<LobbyService>();
@@ -47,6 +44,9 @@ namespace AppTests
                 var start = await games.StartGameAsync(machine.gameTypeId, machine.gameSubTypeId);
                 var bet = start.availableBets.First(b => b.levelId <= user.userLevel.level);
                 var spin = await games.SpinAsync<SpinGameResponse>(start.linesCount, bet.id, (int)bet.value, machine.gameTypeId, machine.gameSubTypeId, null);
+                // Once per answered spin, on the game thread.
+                await Static.Get<Dispatch>().ToGameThreadAsync(() => { });
+                Assert.Equal(1, heard.Count);
                 var balance = user.userStatus.balance - spin.totalbet + spin.totalWin;
                 var after = await lobby.GetUserInfoAsync();
                 Assert.Equal(balance, after.userStatus.balance);
@@ -69,9 +69,16 @@ namespace AppTests
                 Assert.Equal(jackpot.jackpot_id, info.jackpot_id);
                 Assert.DoesNotContain(info.MachinesInfo, m => m.machine_id == machine.gameSubTypeId);
             }
-            finally
+            Static.Get<IEventAggregator>().RemoveListener(heard);
+        }
+
+        private class Heard : IListener<SpinResponseEvent>
+        {
+            public int Count;
+
+            public void Handle(SpinResponseEvent message)
             {
-                server.Stop();
+                Count++;
             }
         }
     }
