@@ -11,7 +11,8 @@ namespace BrivaRix.Common
     /// <summary>
     /// The app's game. Initialize builds the container through the platform's bootstrapper, sets up
     /// the global services, tells the activity (Initialized) and starts the first stage; every frame
-    /// the lifecycle manager updates the stages and sends queued requests.
+    /// the lifecycle manager updates the stages and sends queued requests; it also hears the
+    /// activity's pause and resume.
     /// </summary>
     public class BrivaRixGame : SlotsGame
     {
@@ -63,6 +64,24 @@ namespace BrivaRix.Common
             if (_lifecycleManager != null)
             {
                 _lifecycleManager.Update(time);
+            }
+        }
+
+        public override void Pause()
+        {
+            base.Pause();
+            if (_lifecycleManager != null)
+            {
+                _lifecycleManager.GamePaused();
+            }
+        }
+
+        public override void Resume()
+        {
+            base.Resume();
+            if (_lifecycleManager != null)
+            {
+                _lifecycleManager.GameResumed();
             }
         }
 

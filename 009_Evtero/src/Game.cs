@@ -82,6 +82,20 @@ namespace Evtero
             _batchManager.Flush();
         }
 
+        /// <summary>
+        /// The platform's app went to the background (on Android, the activity's pause).
+        /// </summary>
+        public virtual void Pause()
+        {
+        }
+
+        /// <summary>
+        /// The platform's app came back to the foreground.
+        /// </summary>
+        public virtual void Resume()
+        {
+        }
+
         public void Marshal(Action action)
         {
             ContextMarshaller.Marshal(this, action);

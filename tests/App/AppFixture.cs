@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -24,6 +25,7 @@ namespace AppTests
         private readonly string _dataDir = Path.Combine(Path.GetTempPath(), "app-tests-" + Guid.NewGuid().ToString("N"));
         private readonly TaskCompletionSource<bool> _preLobby = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
         private readonly TaskCompletionSource<bool> _initialized = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+        private readonly ConcurrentQueue<Action<Host>> _hostCalls = new ConcurrentQueue<Action<Host>>();
         private readonly Thread _frames;
         private volatile bool _stopped;
 
@@ -53,6 +55,11 @@ namespace AppTests
                 }
                 for (var frame = 0; !_stopped; frame++)
                 {
+                    Action<Host> call;
+                    while (_hostCalls.TryDequeue(out call))
+                    {
+                        call(host);
+                    }
                     try
                     {
                         host.DrawFrame();
@@ -102,6 +109,28 @@ namespace AppTests
         public Task PreLobbyEntered
         {
             get { return _preLobby.Task; }
+        }
+
+        /// <summary>
+        /// Has the host call the app between two frames, on the game thread, as Android calls an
+        /// activity's lifecycle.
+        /// </summary>
+        public Task OnHost(Action<Host> call)
+        {
+            var done = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            _hostCalls.Enqueue(host =>
+            {
+                try
+                {
+                    call(host);
+                    done.SetResult(true);
+                }
+                catch (Exception e)
+                {
+                    done.SetException(e);
+                }
+            });
+            return done.Task;
         }
 
         public void Dispose()

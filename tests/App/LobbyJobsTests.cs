@@ -1,6 +1,10 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using AndroidHost;
 using Autofac;
 using BrivaRix.Common;
 using BrivaRix.Common.Bonuses;
@@ -23,6 +27,7 @@ using Slots.Common.Lobby.Model.Gifts;
 using Slots.Common.Lobby.Model.InApp;
 using Slots.Common.Network;
 using Slots.Common.Notifications;
+using Slots.Android.Notifications;
 using Xunit;
 
 namespace AppTests
@@ -35,8 +40,11 @@ namespace AppTests
     [Collection("App")]
     public class LobbyJobsTests
     {
+        private readonly AppFixture _app;
+
         public LobbyJobsTests(AppFixture app)
         {
+            _app = app;
         }
 
         [Fact]
@@ -128,6 +136,39 @@ namespace AppTests
                 {
                     events.RemoveListener(scheduler);
                 }
+            }
+        }
+
+        [Fact]
+        public async Task PausingTheActivitySchedulesTheBonusReminderAndResumingCancelsIt()
+        {
+            using (var server = new StandInServer())
+            {
+                await server.LogIn(Guid.NewGuid().ToString());
+                await Static.Get<FeaturesChecker>().LoadFeatureStatuses();
+                var bonuses = Static.Get<BonusService>();
+                await bonuses.CollectUserBonusAsync((await bonuses.GetUserBonusesAsync()).userBonuses.First(b => b.bonusType == "SPECIAL_BONUS").bonusId);
+                var dispatch = Static.Get<Dispatch>();
+                await dispatch.ToGameThreadAsync(() => { });
+
+                // What the alarm holds: the reminder's pending intent, with its message while it is
+                // scheduled and without once it is cancelled (AndroidNotificationProcessor).
+                Func<Host, Bundle> reminder = host => PendingIntent.GetService(host.Activity, AndroidNotificationProcessor.LocalNotificationId,
+                    new Intent(host.Activity, typeof(ReminderService)), 0).Intent.Extras;
+                var instrumentation = new Instrumentation();
+                Bundle paused = null;
+                Bundle resumed = null;
+                await _app.OnHost(host =>
+                {
+                    instrumentation.CallActivityOnPause(host.Activity);
+                    paused = reminder(host);
+                });
+                await _app.OnHost(host => instrumentation.CallActivityOnResume(host.Activity));
+                await dispatch.ToGameThreadAsync(() => { });
+                await _app.OnHost(host => resumed = reminder(host));
+
+                Assert.Equal("Collect Your Bonus", paused.GetString("Title"));
+                Assert.Null(resumed);
             }
         }
 

@@ -48,16 +48,23 @@ namespace Evtero.Android
         {
             base.OnResume();
             _view.OnResume();
+            if (Game != null)
+            {
+                Game.Resume();
+            }
         }
 
         /// <summary>
-        /// The view gives up its surface, and with it the GL context.
+        /// The view gives up its surface, and with it the GL context. The game hears of the pause
+        /// first; no frame runs while paused, so what it posted to the game thread runs now.
         /// </summary>
         protected override void OnPause()
         {
             _view.OnPause();
             if (Game != null)
             {
+                Game.Pause();
+                _platform.GameThread.RunPending();
                 _platform.Device.LoseContext();
             }
             base.OnPause();
