@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
 using Android.App;
@@ -11,6 +12,7 @@ using BrivaRix.Common.Bonuses;
 using BrivaRix.Common.FeaturesChecker;
 using BrivaRix.Common.Managers.Contests;
 using BrivaRix.Common.Managers.Gifts;
+using BrivaRix.Common.Managers.InApp;
 using BrivaRix.Common.Managers.Jackpot;
 using BrivaRix.Common.Notifications;
 using BrivaRix.Common.Stages.Lobby;
@@ -169,6 +171,36 @@ namespace AppTests
 
                 Assert.Equal("Collect Your Bonus", paused.GetString("Title"));
                 Assert.Null(resumed);
+            }
+        }
+
+        [Fact]
+        public async Task ASecondMessageReloadsTheInAppsAndAnMcaOfferOpensThePaymentPage()
+        {
+            using (var server = new StandInServer())
+            {
+                await server.LogIn(Guid.NewGuid().ToString());
+                var handler = Static.Get<InAppMessageHandler>();
+                var scope = Static.Get<ILifetimeScope>().BeginLifetimeScope(b =>
+                {
+                    b.RegisterInstance(handler);
+                    b.RegisterType<InAppManager>().InstancePerLifetimeScope();
+                });
+                scope.Resolve<LobbyStage>();
+                var inApps = scope.Resolve<InAppManager>();
+                var messages = (await Static.Get<LobbyService>().GetInAppMessagesAsync()).messages;
+
+                handler.HandleMessage(messages.Single(m => m.Action == MessageItem.MessageAction.SecondMessage), null);
+                for (var i = 0; i < 100 && inApps.MarketingArea == null; i++)
+                {
+                    await Task.Delay(50);
+                }
+                Assert.Equal(MessageItem.MessageType.SITE_BUILDER, inApps.MarketingArea.Type);
+
+                // The payment page opens from the top panel, which only a loaded lobby has (no scene
+                // files are shipped): the tap reaches the lobby's OpenPaymentPage and stops there.
+                var mca = Record.Exception(() => handler.HandleMessage(messages.Single(m => m.Type == MessageItem.MessageType.MCAMarketing), null));
+                Assert.Contains(new StackTrace(mca).GetFrames(), f => f.GetMethod().DeclaringType == typeof(LobbyStage) && f.GetMethod().Name == "OpenPaymentPage");
             }
         }
 

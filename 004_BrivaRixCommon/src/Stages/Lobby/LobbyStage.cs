@@ -148,6 +148,8 @@ namespace BrivaRix.Common.Stages.Lobby
             _inAppMessageHandler.GetEmailPermission += UpdateEmailPermission;
             _inAppMessageHandler.GiveCoupon += CollectCoupon;
             _inAppMessageHandler.OpenPaymentPage += OpenPaymentPage;
+            _inAppMessageHandler.OpenMcaPaymentPage += OpenPaymentPage;
+            _inAppMessageHandler.OpenInApp += tranFunnelId => ReloadInApps();
         }
 
         public override IViewContext Screen
