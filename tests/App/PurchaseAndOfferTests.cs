@@ -50,6 +50,22 @@ namespace AppTests
         }
 
         [Fact]
+        public async Task ABuyWithNoOfferFails()
+        {
+            using (var server = new StandInServer())
+            {
+                await server.LogIn(Guid.NewGuid().ToString());
+
+                // As PayToReplaySubStage buys when its payment page has no pay-to-replay offer.
+                var payment = await Static.Get<IPaymentFacade>().Buy(ProductType.Payment, null, TransactionSource.PaymentPopup, PaymentType.BonusPurchase, null);
+
+                // A failure the buyers' popup step (BuyProductStageHelper) shows as a failed purchase.
+                Assert.Equal(PaymentStatusV2.Failed, payment.Status);
+                Assert.Equal(PaymentError.InvalidCurrency, payment.Error);
+            }
+        }
+
+        [Fact]
         public async Task ReloadLoadsThePlayersOfferFromTheServer()
         {
             using (var server = new StandInServer())

@@ -81,6 +81,11 @@ namespace Slots.Common.Payments
         public Task<PaymentInfo> Buy(ProductType productType, CurrencyInfoBase cost, TransactionSource transactionSource, PaymentType paymentType,
             ClientType clientType, long userDbId, ulong? tranFunnelId)
         {
+            if (cost == null)
+            {
+                // The payment page had no offer for it: nothing to buy.
+                return Task.FromResult(new PaymentInfo { ProductType = productType, UserDbId = userDbId, Status = PaymentStatusV2.Failed, Error = PaymentError.InvalidCurrency });
+            }
             var paymentInfo = new PaymentInfo
             {
                 ProductType = productType,
