@@ -659,6 +659,14 @@ namespace GameServer
             {
                 lastSpin = machine.FirstView(Machine.MaxLines, bets[0]);
             }
+            if (user.GiftFreeSpins > 0 && !Machine.IsFree(lastSpin))
+            {
+                // The gift's free spins start here, at the machine's last bet.
+                lastSpin.freeSpins = lastSpin.totalFreeSpins = lastSpin.giftFreeSpins = user.GiftFreeSpins;
+                lastSpin.nextSpinWillBeGift = true;
+                user.LastSpins[machine.Id] = lastSpin;
+                user.GiftFreeSpins = 0;
+            }
             var bonusOpen = user.Bonus != null && user.Bonus.GameSubTypeId == machine.Id;
             return new StartGameResponse
             {

@@ -121,7 +121,8 @@ namespace GameServer
                 roomType = i < MachinesPerLevel ? RoomType.Free : i >= _machines.Count - MachinesPerLevel ? RoomType.Golden : RoomType.Standard,
                 minAppVersion = MinAppVersion,
                 maxAppVersion = MaxAppVersion,
-                readyForUnlockByMoney = i >= MachinesPerLevel
+                readyForUnlockByMoney = i >= MachinesPerLevel,
+                IsFreeSpinEnabled = true
             }).ToList();
             subGames.ForEach(g => g.roomId = RoomId(g.roomType));
             return new GetGamesInfoResponse

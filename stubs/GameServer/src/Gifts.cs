@@ -8,7 +8,7 @@ namespace GameServer
     /// <summary>
     /// Gift coupons between players: a coupon is created by its sender, sent to other players'
     /// inboxes (by their social ids), collected from the inbox and then gained, which pays its
-    /// coins. A promo coupon (shared as a link) is collected by its token, once by each other player.
+    /// coins (a free spins coupon: its gift free spins). A promo coupon (shared as a link) is collected by its token, once by each other player.
     /// Refusals carry the app's coupon error codes.
     /// </summary>
     public class Gifts
@@ -17,6 +17,7 @@ namespace GameServer
         private const long UnknownCoupon = 1001;
         private const long AlreadyCollected = 1007;
         private const long CoinsPerSenderLevel = 1000;
+        private const int FreeSpinsPerGift = 10;
 
         private readonly Dictionary<string, Coupon> _created = new Dictionary<string, Coupon>();
         private readonly Dictionary<User, List<Coupon>> _inboxes = new Dictionary<User, List<Coupon>>();
@@ -36,7 +37,7 @@ namespace GameServer
                 giftTypeId = giftTypeId,
                 isGiftBackAllowed = 1,
                 couponToken = Guid.NewGuid().ToString("N"),
-                giftTypeValue = (CoinsPerSenderLevel * sender.Level).ToString()
+                giftTypeValue = giftTypeId == (int)CouponType.FreeSpins ? FreeSpinsPerGift.ToString() : (CoinsPerSenderLevel * sender.Level).ToString()
             };
             _created[coupon.couponToken] = coupon;
             if (promo)
@@ -92,7 +93,7 @@ namespace GameServer
         }
 
         /// <summary>
-        /// A collected coupon pays its coins once.
+        /// A collected coupon pays its coins, or gives its free spins, once.
         /// </summary>
         public CouponMessage Gain(User user, Coupon coupon)
         {
@@ -105,7 +106,14 @@ namespace GameServer
             {
                 throw new ServerError(AlreadyCollected, "coupon already gained");
             }
-            user.Balance += long.Parse(found.giftTypeValue);
+            if (found.giftTypeId == (int)CouponType.FreeSpins)
+            {
+                user.GiftFreeSpins += int.Parse(found.giftTypeValue);
+            }
+            else
+            {
+                user.Balance += long.Parse(found.giftTypeValue);
+            }
             return new CouponMessage { couponTypeId = found.giftTypeId, coupon = found };
         }
 

@@ -205,6 +205,7 @@ namespace GameServer
                 freeSpins = freeSpins,
                 totalFreeSpins = totalFreeSpins,
                 giftFreeSpins = giftFreeSpins,
+                nextSpinWillBeGift = giftFreeSpins > 0,
                 freeSpinsAmount = freeSpinsAmount,
                 reSpinCount = reSpins,
                 wildIconInfo = new WildIconInfo { wildIds = wilds },

@@ -28,6 +28,11 @@ namespace GameServer
         public long DoubleXpEndTicks;
 
         /// <summary>
+        /// Gift free spins from coupons, waiting for the next machine the player starts.
+        /// </summary>
+        public int GiftFreeSpins;
+
+        /// <summary>
         /// Bonuses waiting to be collected (mystery gifts, the super bonus), besides the hourly
         /// SPECIAL_BONUS.
         /// </summary>
