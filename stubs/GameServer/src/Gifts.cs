@@ -8,8 +8,9 @@ namespace GameServer
     /// <summary>
     /// Gift coupons between players: a coupon is created by its sender, sent to other players'
     /// inboxes (by their social ids), collected from the inbox and then gained, which pays its
-    /// coins (a free spins coupon: its gift free spins). A promo coupon (shared as a link) is collected by its token, once by each other player.
-    /// Refusals carry the app's coupon error codes.
+    /// coins (a free spins coupon gives its gift free spins instead). A promo coupon (shared as a
+    /// link) is collected by its token, once by each other player. Refusals carry the app's coupon
+    /// error codes.
     /// </summary>
     public class Gifts
     {
