@@ -1,6 +1,11 @@
 using System;
+using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using AndroidHost;
 using Autofac;
 using BrivaRix.Common;
 using BrivaRix.Common.Bonuses;
@@ -8,6 +13,7 @@ using BrivaRix.Common.FeaturesChecker;
 using BrivaRix.Common.Managers.Contests;
 using BrivaRix.Common.Managers.Gifts;
 using BrivaRix.Common.Managers.DepositBox;
+using BrivaRix.Common.Managers.InApp;
 using BrivaRix.Common.Managers.Jackpot;
 using BrivaRix.Common.Managers.Plugins;
 using BrivaRix.Common.Notifications;
@@ -30,6 +36,7 @@ using Slots.Common.Notifications;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;
 using Slots.Common.RemoteAssets;
+using Slots.Android.Notifications;
 using Xunit;
 
 namespace AppTests
@@ -42,8 +49,11 @@ namespace AppTests
     [Collection("App")]
     public class LobbyJobsTests
     {
+        private readonly AppFixture _app;
+
         public LobbyJobsTests(AppFixture app)
         {
+            _app = app;
         }
 
         [Fact]
@@ -198,6 +208,69 @@ namespace AppTests
                 {
                     events.RemoveListener(scheduler);
                 }
+            }
+        }
+
+        [Fact]
+        public async Task PausingTheActivitySchedulesTheBonusReminderAndResumingCancelsIt()
+        {
+            using (var server = new StandInServer())
+            {
+                await server.LogIn(Guid.NewGuid().ToString());
+                await Static.Get<FeaturesChecker>().LoadFeatureStatuses();
+                var bonuses = Static.Get<BonusService>();
+                await bonuses.CollectUserBonusAsync((await bonuses.GetUserBonusesAsync()).userBonuses.First(b => b.bonusType == "SPECIAL_BONUS").bonusId);
+                var dispatch = Static.Get<Dispatch>();
+                await dispatch.ToGameThreadAsync(() => { });
+
+                // What the alarm holds: the reminder's pending intent, with its message while it is
+                // scheduled and without once it is cancelled (AndroidNotificationProcessor).
+                Func<Host, Bundle> reminder = host => PendingIntent.GetService(host.Activity, AndroidNotificationProcessor.LocalNotificationId,
+                    new Intent(host.Activity, typeof(ReminderService)), 0).Intent.Extras;
+                var instrumentation = new Instrumentation();
+                Bundle paused = null;
+                Bundle resumed = null;
+                await _app.OnHost(host =>
+                {
+                    instrumentation.CallActivityOnPause(host.Activity);
+                    paused = reminder(host);
+                });
+                await _app.OnHost(host => instrumentation.CallActivityOnResume(host.Activity));
+                await dispatch.ToGameThreadAsync(() => { });
+                await _app.OnHost(host => resumed = reminder(host));
+
+                Assert.Equal("Collect Your Bonus", paused.GetString("Title"));
+                Assert.Null(resumed);
+            }
+        }
+
+        [Fact]
+        public async Task ASecondMessageReloadsTheInAppsAndAnMcaOfferOpensThePaymentPage()
+        {
+            using (var server = new StandInServer())
+            {
+                await server.LogIn(Guid.NewGuid().ToString());
+                var handler = Static.Get<InAppMessageHandler>();
+                var scope = Static.Get<ILifetimeScope>().BeginLifetimeScope(b =>
+                {
+                    b.RegisterInstance(handler);
+                    b.RegisterType<InAppManager>().InstancePerLifetimeScope();
+                });
+                scope.Resolve<LobbyStage>();
+                var inApps = scope.Resolve<InAppManager>();
+                var messages = (await Static.Get<LobbyService>().GetInAppMessagesAsync()).messages;
+
+                handler.HandleMessage(messages.Single(m => m.Action == MessageItem.MessageAction.SecondMessage), null);
+                for (var i = 0; i < 100 && inApps.MarketingArea == null; i++)
+                {
+                    await Task.Delay(50);
+                }
+                Assert.Equal(MessageItem.MessageType.SITE_BUILDER, inApps.MarketingArea.Type);
+
+                // The payment page opens from the top panel, which only a loaded lobby has (no scene
+                // files are shipped): the tap reaches the lobby's OpenPaymentPage and stops there.
+                var mca = Record.Exception(() => handler.HandleMessage(messages.Single(m => m.Type == MessageItem.MessageType.MCAMarketing), null));
+                Assert.Contains(new StackTrace(mca).GetFrames(), f => f.GetMethod().DeclaringType == typeof(LobbyStage) && f.GetMethod().Name == "OpenPaymentPage");
             }
         }
 
