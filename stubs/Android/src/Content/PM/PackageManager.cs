@@ -1,16 +1,20 @@
-// A plain stand-in of the Android API (no Android runs here): knows the app installed here, and the
-// other apps the host (or a test) installs on this device.
+// A plain stand-in of the Android API (no Android runs here): knows the app installed here, the Google
+// services framework that every device of the app's Google build holds, and the other apps the host (or
+// a test) installs on this device.
 using System.Collections.Generic;
 
 namespace Android.Content.PM
 {
     public class PackageManager : Java.Lang.Object
     {
+        private const string GoogleServicesFramework = "com.google.android.gsf";
+
         private readonly List<PackageInfo> _installed = new List<PackageInfo>();
 
         public PackageManager(PackageInfo installed)
         {
             _installed.Add(installed);
+            _installed.Add(new PackageInfo { PackageName = GoogleServicesFramework });
         }
 
         public void Install(PackageInfo other)
