@@ -1,10 +1,21 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Threading.Channels;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
+using AppTests;
 using BrivaRix.Android;
 using BrivaRix.Android.Activities;
 using BrivaRix.Common;
+using BrivaRix.Common.FeaturesChecker;
+using BrivaRix.Common.Managers.TotalRewardSocial;
 using Core;
+using Slots.Common;
+using Slots.Common.Lobby;
+using Slots.Common.Plugin;
+using Slots.Common.Plugin.Model;
 using Xunit;
 
 namespace AndroidTests
@@ -42,6 +53,75 @@ namespace AndroidTests
                 Assert.True(queued.Task.Wait(5000));
                 Assert.Equal("tok-7", Assert.IsType<GiftDeeplinkItem>(queued.Task.Result).Token);
                 instrumentation.CallActivityOnDestroy(activity);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The reward widget (TRS) of the app the host started, on the reward SDK's stand-in and the game
+    /// server stand-in's reward data.
+    /// </summary>
+    [Collection("App")]
+    public class RewardWidgetTests
+    {
+        public RewardWidgetTests(AppFixture app)
+        {
+        }
+
+        private static async Task Spin(int machine, int bet)
+        {
+            var lobby = Static.Get<LobbyService>();
+            var games = Static.Get<GameService>();
+            var game = (await lobby.GetGamesInfoAsync()).games[0].subGames.Where(g => g.levelTypeId <= 1).ElementAt(machine);
+            var start = await games.StartGameAsync(game.gameTypeId, game.gameSubTypeId);
+            var value = start.availableBets[bet];
+            await games.SpinAsync<SpinGameResponse>(start.linesCount, value.id, (int)value.value, game.gameTypeId, game.gameSubTypeId, null);
+        }
+
+        [Fact]
+        public async Task TheRewardStatusFollowsThePlayersPlayAndItsPopupOpens()
+        {
+            using (var server = new StandInServer())
+            {
+                await server.LogIn(Guid.NewGuid().ToString());
+                await Static.Get<FeaturesChecker>().LoadFeatureStatuses();
+                var trs = Static.Get<ITrsController>();
+                var updates = Channel.CreateUnbounded<TrsStatusType?>();
+                Action<TrsStatusType?> heard = status => updates.Writer.TryWrite(status);
+                Func<Task<TrsStatusType?>> next = () => updates.Reader.ReadAsync(new CancellationTokenSource(5000).Token).AsTask();
+                trs.StatusUpdate += heard;
+                try
+                {
+                    // A new player has no reward data yet: TRS stays off.
+                    await Static.Get<Dispatch>().ToGameThreadAsync(trs.Initialize);
+                    Assert.Null(await next());
+                    Assert.False(trs.IsEnabled);
+
+                    await Spin(0, 0);
+                    await Static.Get<Dispatch>().ToGameThreadAsync(trs.Initialize);
+                    Assert.Equal(TrsStatusType.Bronze, await next());
+                    Assert.Equal(10, trs.GetStatusPointsForLevelup());
+
+                    // More play: the level-up's retrieve brings the new status (after the updates of the
+                    // data the start received).
+                    await Spin(1, 2);
+                    trs.HandleLevelUp();
+                    while (await next() != TrsStatusType.Silver)
+                    {
+                    }
+
+                    Intent opened = null;
+                    var host = (ContextImpl)((ContextWrapper)Application.Context).BaseContext;
+                    Action<Intent, int> starting = (intent, code) => opened = intent;
+                    host.ActivityStarting += starting;
+                    await trs.OpenTrsNativePopup();
+                    host.ActivityStarting -= starting;
+                    Assert.Equal("com.galsazo.one.reward.popup.OneRewardPopup", opened.Component);
+                }
+                finally
+                {
+                    trs.StatusUpdate -= heard;
+                }
             }
         }
     }

@@ -35,9 +35,9 @@ namespace AndroidHost
         {
             var info = new PackageInfo { PackageName = PackageName, VersionName = "1.0", VersionCode = 1 };
             _context = new ContextImpl(info, dataDir, assetsDir);
-            // No other app runs here: what the app asks another app to open is only reported.
+            // No other app or activity runs here: what the app asks to open is only reported.
             _context.ActivityStarting += (intent, requestCode) =>
-                Console.WriteLine("Host: the app asks to open " + intent.Action + " " + intent.DataString);
+                Console.WriteLine("Host: the app asks to open " + (intent.Action ?? intent.Component) + " " + intent.DataString);
             var files = _context.FilesDir.FullName;
             Environment.SetEnvironmentVariable("HOME", files);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(files, ".config"));

@@ -331,6 +331,24 @@ namespace GameServer
             return JsonConvert.SerializeObject(new { resultCode = 0, result = on.Select(id => new { featureId = id, developerMode = false }) });
         }
 
+        /// <summary>
+        /// The user of an open session, or null (the reward server's players).
+        /// </summary>
+        public User UserOfSession(string sessionId, long userId)
+        {
+            lock (_lock)
+            {
+                try
+                {
+                    return _users.BySession(sessionId, userId);
+                }
+                catch (ServerError)
+                {
+                    return null;
+                }
+            }
+        }
+
         private void Route<T>(RpcAddress address, Func<User, T, object> handler) where T : ApiRequest.Base
         {
             _routes[address.RpcMethod] = body =>

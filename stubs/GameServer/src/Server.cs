@@ -26,6 +26,7 @@ namespace GameServer
         private const string HockeyAppPath = "/api/2/apps/";
         private const string MaintenancePath = "/maintenance/";
         private const string GiftsPath = "/gifts";
+        private const string TrsPath = "/trs/";
 
         private readonly HttpListener _listener = new HttpListener();
         // The feature checker's address below the game server's base path, as the app's config has it.
@@ -35,6 +36,7 @@ namespace GameServer
         private readonly EventCollector _collector = new EventCollector();
         private readonly LanmezaApiServer _lanmeza = new LanmezaApiServer();
         private readonly HockeyAppServer _hockeyApp = new HockeyAppServer();
+        private readonly RewardServer _rewards;
 
         public Server()
             : this(Console.Out, new Random())
@@ -45,6 +47,7 @@ namespace GameServer
         {
             _log = TextWriter.Synchronized(log);
             _gameApi = new GameApi(random);
+            _rewards = new RewardServer(_gameApi);
             _gameApi.Mail = text => _log.WriteLine("{0:HH:mm:ss.fff} mail: {1}", DateTime.Now, text);
         }
 
@@ -156,6 +159,12 @@ namespace GameServer
                     status = 302;
                     reply = string.Empty;
                     outcome = "302";
+                }
+                else if (path.StartsWith(TrsPath))
+                {
+                    // The reward widget's server (RewardServer).
+                    reply = _rewards.Answer(System.Web.HttpUtility.ParseQueryString(request.Url.Query), out status);
+                    outcome = status.ToString();
                 }
                 else if (path == _featureCheckerPath)
                 {

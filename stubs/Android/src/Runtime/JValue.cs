@@ -32,9 +32,17 @@ namespace Android.Runtime
             _value = (long)handle;
         }
 
+        /// <summary>
+        /// An object with no Java peer is passed as a handle of its own.
+        /// </summary>
         public JValue(IJavaObject value)
         {
-            _value = value != null ? (long)value.Handle : 0;
+            _value = (long)JNIEnv.ToHandle(value);
+        }
+
+        internal long Value
+        {
+            get { return _value; }
         }
     }
 }

@@ -49,28 +49,40 @@ namespace Java.Lang
             }
         }
 
-        /// <summary>
-        /// The managed peer of a handle; a handle with none gets a new wrapper of T (through its
-        /// (IntPtr, JniHandleOwnership) constructor) when T is a class.
-        /// </summary>
-        public static T GetObject<T>(IntPtr handle, JniHandleOwnership transfer) where T : class, IJavaObject
+        internal static IJavaObject PeerOf(IntPtr handle)
         {
-            if (handle == IntPtr.Zero)
-            {
-                return null;
-            }
             IJavaObject peer;
             lock (Peers)
             {
                 Peers.TryGetValue(handle, out peer);
             }
-            if (peer == null && !typeof(T).IsAbstract)
+            return peer;
+        }
+
+        /// <summary>
+        /// The managed peer of a handle, or the managed object the handle stands for; a handle with
+        /// neither gets a new wrapper of T (through its (IntPtr, JniHandleOwnership) constructor) when T
+        /// is a class.
+        /// </summary>
+        public static T GetObject<T>(IntPtr handle, JniHandleOwnership transfer) where T : class, IJavaObject
+        {
+            return GetObject(handle, typeof(T)) as T;
+        }
+
+        internal static IJavaObject GetObject(IntPtr handle, Type type)
+        {
+            if (handle == IntPtr.Zero)
             {
-                var ctor = typeof(T).GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
+                return null;
+            }
+            var peer = PeerOf(handle) ?? JNIEnv.GetValue(handle, JniHandleOwnership.DoNotTransfer) as IJavaObject;
+            if (peer == null && !type.IsAbstract)
+            {
+                var ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
                     new[] { typeof(IntPtr), typeof(JniHandleOwnership) }, null);
                 peer = ctor != null ? (IJavaObject)ctor.Invoke(new object[] { handle, JniHandleOwnership.DoNotTransfer }) : null;
             }
-            return peer as T;
+            return peer;
         }
 
         public static T GetObject<T>(IntPtr jnienv, IntPtr handle, JniHandleOwnership transfer) where T : class, IJavaObject
