@@ -29,6 +29,15 @@ namespace AndroidTests
     {
     }
 
+    /// <summary>
+    /// The app the host starts, for tests that need it as the process's one application (the app reads
+    /// Application.Context): run alone, after the others, whose rigs make applications of their own.
+    /// </summary>
+    [CollectionDefinition("Started app, alone", DisableParallelization = true)]
+    public class StartedAppCollection : ICollectionFixture<AppFixture>
+    {
+    }
+
     [Collection("Launcher activity")]
     public class DeepLinkTests
     {
@@ -61,7 +70,7 @@ namespace AndroidTests
     /// The reward widget (TRS) of the app the host started, on the reward SDK's stand-in and the game
     /// server stand-in's reward data.
     /// </summary>
-    [Collection("App")]
+    [Collection("Started app, alone")]
     public class RewardWidgetTests
     {
         public RewardWidgetTests(AppFixture app)

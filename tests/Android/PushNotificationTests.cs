@@ -121,7 +121,7 @@ namespace AndroidTests
     /// <summary>
     /// The push inbox of the app the host started (its launcher activity in the foreground).
     /// </summary>
-    [Collection("App")]
+    [Collection("Started app, alone")]
     public class ForegroundPushTests
     {
         public ForegroundPushTests(AppFixture app)
