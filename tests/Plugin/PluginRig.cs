@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
-using System.IO.Compression;
-using System.Linq;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
@@ -22,19 +20,17 @@ using Slots.Common.Network;
 using Slots.Common.Plugin;
 using SlotsCommonTests.Services;
 using Stand = EngineTests.Content.ContentManagerTests.Stand;
-using ZipFile = System.IO.Compression.ZipFile;
 
 namespace PluginTests
 {
     /// <summary>
     /// A player logged in to the game server stand-in through the app's request pipeline, whose
-    /// HttpClient keeps each request body it sends; and a SlotsGame whose assets are a folder
-    /// holding empty machine packages and empty reel configs ("{}": the engine's defaults) for
-    /// every machine id, over a 1136x640 screen.
+    /// HttpClient keeps each request body it sends; and a SlotsGame whose assets are the app's own
+    /// (its reel configs and machine packages, as the host has them), over a 1136x640 screen.
     /// </summary>
     public sealed class PluginRig : IDisposable
     {
-        private static readonly Lazy<string> Assets = new Lazy<string>(WriteAssets);
+        private static readonly string Assets = Path.Combine(AppContext.BaseDirectory, "Assets");
         private readonly GameServer.Server _server = new GameServer.Server(TextWriter.Null, new Random(5));
         private readonly ServiceRig _services;
         private readonly CancellationTokenSource _frames = new CancellationTokenSource();
@@ -69,7 +65,7 @@ namespace PluginTests
 
         public static SlotsGame CreateGame()
         {
-            var platform = Stand.Create<IPlatform>("FileSystem", Stand.Create<IFileSystem>("AssetStorage", new FileStorage(Assets.Value)));
+            var platform = Stand.Create<IPlatform>("FileSystem", Stand.Create<IFileSystem>("AssetStorage", new FileStorage(Assets)));
             // The screen the machines lay out on (DeviceScreen), as the app's platform has it.
             ((Stand)(object)platform).Values["get_GraphicsDevice"] = new GraphicsDevice(new Rectangle(0, 0, 1136, 640));
             return new SlotsGame(platform);
@@ -91,38 +87,6 @@ namespace PluginTests
             _frames.Cancel();
             _services.Dispose();
             _server.Stop();
-        }
-
-        // 5 reels of 3 icons; the engine's defaults for the rest.
-        private const string DefaultConfig = "{ \"staticConfig\": { \"reels\": [[1,2,3],[1,2,3],[1,2,3],[1,2,3],[1,2,3]], \"spinFramerate\": 60 },"
-            + " \"anticipationParameters\": { \"anticipationIcons\": [], \"anticipationMinIconsForWin\": [] },"
-            + " \"regularSpin\": { \"directions\": [1,1,1,1,1] }, \"freeSpin\": { \"directions\": [1,1,1,1,1] },"
-            + " \"turboSpin\": { \"directions\": [1,1,1,1,1] }, \"giftSpin\": { \"directions\": [1,1,1,1,1] } }";
-
-        private static string WriteAssets()
-        {
-            var folder = Path.Combine(Path.GetTempPath(), "plugin-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            using (var zip = ZipFile.Open(Path.Combine(folder, "game_common.zip"), ZipArchiveMode.Create))
-            {
-                foreach (var name in new[] { "default_config" }.Concat(Enumerable.Range(1, 111).Select(id => "game_config_" + id)))
-                {
-                    using (var writer = new StreamWriter(zip.CreateEntry("slot/nre/" + name + ".json").Open()))
-                    {
-                        writer.Write(name == "default_config" ? DefaultConfig : "{}");
-                    }
-                }
-            }
-            using (var zip = ZipFile.Open(Path.Combine(folder, "game107_common.zip"), ZipArchiveMode.Create))
-            using (var writer = new StreamWriter(zip.CreateEntry("slot/game_config.json").Open()))
-            {
-                writer.Write("{ \"gameConfigs\": [ {}, {} ] }");
-            }
-            foreach (var package in new[] { "game", "game4", "game38" })
-            {
-                ZipFile.Open(Path.Combine(folder, package + ".zip"), ZipArchiveMode.Create).Dispose();
-            }
-            return folder;
         }
 
         /// <summary>

@@ -8,12 +8,11 @@ namespace GameServer
 {
     /// <summary>
     /// One slot machine: its icons (0..IconCount-1, the last three the wild, the scatter and the
-    /// bonus icon), a reel strip per reel drawn from them, 5 reels of 3 rows and 20 paylines.
+    /// bonus icon), a reel strip per reel drawn from them, the reels and rows of its reel config as the
+    /// app ships it (ReelConfigs) and 20 paylines (on the first three rows of the first five reels).
     /// </summary>
     public class Machine
     {
-        public const int Reels = 5;
-        public const int Rows = 3;
         public const int IconCount = 10;
         private const int StripLength = 32;
         private const int BonusIcon = IconCount - 1;
@@ -52,6 +51,8 @@ namespace GameServer
         private static readonly long[] PayByCount = { 10, 40, 200 };
 
         public readonly int Id;
+        public readonly int Reels;
+        public readonly int Rows;
         public readonly bool HasBonusGame;
         public readonly List<List<int>> Strips = new List<List<int>>();
 
@@ -59,6 +60,10 @@ namespace GameServer
         {
             Id = id;
             HasBonusGame = hasBonusGame;
+            // A reel shorter than the others is dealt as many rows; the app shows its own.
+            var heights = ReelConfigs.Heights(id);
+            Reels = heights.Length;
+            Rows = heights.Max();
             // Each machine's strips are its own but the same on every run.
             var random = new Random(id);
             for (var reel = 0; reel < Reels; reel++)
@@ -157,7 +162,7 @@ namespace GameServer
                 var rows = Paylines[line];
                 var first = view[0][rows[0]];
                 var count = 1;
-                while (count < Reels && (view[count][rows[count]] == first || view[count][rows[count]] == WildIcon))
+                while (count < Math.Min(Reels, rows.Length) && (view[count][rows[count]] == first || view[count][rows[count]] == WildIcon))
                 {
                     count++;
                 }
@@ -253,7 +258,7 @@ namespace GameServer
         /// Sets the icons an outcome the app's cheats name needs: bonus icons on the first three
         /// reels, three scatters (four for the pick), wilds everywhere or nowhere.
         /// </summary>
-        private static void Cheat(List<List<int>> view, string cheat)
+        private void Cheat(List<List<int>> view, string cheat)
         {
             var scatters = cheat == FreeSpinsCheat ? ScattersForFreeSpins : cheat == PickCheat ? ScattersForFreeSpins + 1 : 0;
             for (var reel = 0; reel < Reels; reel++)
