@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Plugin.Common.Slot;
 using Plugin.MiniGame;
 using Plugin.VideoSlot;
@@ -39,6 +40,11 @@ namespace PluginTests
             Assert.IsType<MultiplierSlotGame<BaseReelsGame>>(_factory.CreateSlotGame(Game(49), null, null));
             Assert.Equal("MultiEngineSlotGame`1", Made(107));
             Assert.Equal("Slot111SlotGame`1", Made(111));
+            // Every reels machine the stand-in lists is made on its reel config as the app ships it.
+            foreach (var id in new GameServer.Games().MachineIds.Where(id => _factory.ContainsSlotGame(Game(id))))
+            {
+                Assert.NotNull(_factory.CreateSlotGame(Game(id), null, null));
+            }
 
             // A bonus game by its slot's id, a progressive one by the slot's id and the bonus id.
             Assert.Equal("MiniGame86", _factory.CreateBonusGame(Game(86), new StartParams()).GetType().Name);

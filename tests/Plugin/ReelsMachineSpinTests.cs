@@ -12,6 +12,7 @@ using Plugin.Common.Slot;
 using Plugin.Common.Slot.Common.Infra;
 using Plugin.Common.Slot.Factory.Components;
 using Plugin.Common.Slot.Slot;
+using Plugin.VideoSlot;
 using ReelsEngine;
 using ReelsEngine.BaseGame;
 using ReelsEngine.BaseGame.ReelNetAPI;
@@ -24,14 +25,14 @@ using Xunit;
 namespace PluginTests
 {
     /// <summary>
-    /// Machine 38 (5 reels x 3 rows) spun through its slot game against the game server stand-in,
-    /// on the reels rig's engine in place of its scene.
+    /// Machines 4 (5 reels x 3 rows) and 38 (5 x 4) spun through their slot games against the game
+    /// server stand-in, each on its reel config as the app ships it and on a reels rig's engine of
+    /// that config's shape in place of its scene.
     /// </summary>
     [Collection("Spin conversions")]
     public class ReelsMachineSpinTests : IDisposable
     {
         private readonly PluginRig _rig = new PluginRig();
-        private readonly ReelRig _reels = new ReelRig();
 
         public void Dispose()
         {
@@ -42,36 +43,59 @@ namespace PluginTests
         public async Task ReelsStopOnTheDealtSymbolsAndTheWinIsPaid()
         {
             await _rig.LoginAsync();
-            var slot = new Machine(_rig, _reels);
-            await slot.StartAsync();
-
-            for (int spin = 0; ; spin++)
+            foreach (var (id, rows) in new[] { (4, 3), (38, 4) })
             {
-                Assert.True(spin < 200, "no win in 200 spins");
-                var coins = _rig.Session.CurrentCoins;
-                var before = slot.ResponseWrapper.SpinResult;
-                slot.Reels.DoSpin();
-                Assert.True(_reels.RunUntil(() => slot.ResponseWrapper.SpinResult != before
-                    && ReelsStates.ActiveStateIs(slot.Reels.GameLogic, ReelsStates.Idle)), "the reels did not come to rest");
+                var shipped = ReelsEngineConfigManager.GetConfig(_rig.Game, id);
+                Assert.Equal(rows, shipped.staticConfig.reelsHeight.Max());
+                var count = shipped.staticConfig.reelsHeight.Length;
+                var reels = new ReelRig(count, rows);
+                var slot = new Machine(_rig, id, new GameConfig(shipped, 640), reels);
+                await slot.StartAsync();
 
-                var dealt = slot.ResponseWrapper.SpinResult;
-                for (int reel = 0; reel < ReelRig.Reels; reel++)
+                for (int spin = 0; ; spin++)
                 {
-                    for (int row = 0; row < ReelRig.Rows; row++)
+                    Assert.True(spin < 200, "no win in 200 spins");
+                    var coins = _rig.Session.CurrentCoins;
+                    var before = slot.ResponseWrapper.SpinResult;
+                    var requests = Spins();
+                    // As the footer's spin does (SpinGameLogicComponentListener): the bet is taken
+                    // from the coins, then the reels spin.
+                    var bet = slot.GameFeatureManager.TotalFeatureValue;
+                    _rig.Session.AddToCoinsFromSlot(-bet);
+                    slot.Reels.DoSpin();
+                    Assert.True(reels.RunUntil(() => slot.ResponseWrapper.SpinResult != before
+                        && ReelsStates.ActiveStateIs(slot.Reels.GameLogic, ReelsStates.Idle)), "the reels did not come to rest");
+
+                    var dealt = slot.ResponseWrapper.SpinResult;
+                    Assert.Equal(rows, dealt.viewReels.Count);
+                    for (int reel = 0; reel < count; reel++)
                     {
-                        Assert.Equal(dealt.viewReels[row][reel], _reels.Engine.GetStopedIconIndex(reel, row));
+                        for (int row = 0; row < rows; row++)
+                        {
+                            Assert.Equal(dealt.viewReels[row][reel], reels.Engine.GetStopedIconIndex(reel, row));
+                        }
                     }
-                }
-                Assert.Equal(coins + dealt.winAmount, _rig.Session.CurrentCoins);
-                if (dealt.winAmount > 0)
-                {
-                    break;
+                    // A spin that gave respins or free spins goes on with them before the reels rest.
+                    if (Spins() == requests + 1)
+                    {
+                        Assert.Equal(bet, dealt.bet.value * dealt.linesCount);
+                        Assert.Equal(coins - bet + dealt.winAmount, _rig.Session.CurrentCoins);
+                        if (dealt.winAmount > 0)
+                        {
+                            break;
+                        }
+                    }
                 }
             }
         }
 
+        private int Spins()
+        {
+            return _rig.Sent.Requests.Count(r => r.Item1.EndsWith("game/spin.do"));
+        }
+
         /// <summary>
-        /// Machine 38 set up as its LoadScene does, less the scenes: the reels, lines and state
+        /// A machine set up as its LoadScene does, less the scenes: the reels, lines and state
         /// machine are the rig's, the rest the game's own.
         /// </summary>
         private class Machine : GraphicsSlotGame<BaseReelsGame>
@@ -79,8 +103,8 @@ namespace PluginTests
             private readonly PluginRig _rig;
             private readonly ReelRig _reels;
 
-            public Machine(PluginRig rig, ReelRig reels)
-                : base(new GameInfo(1, 38), rig.Game, new BaseReelsGame(new TestGameConfig()), rig.GameService, rig.Session,
+            public Machine(PluginRig rig, int id, GameConfig config, ReelRig reels)
+                : base(new GameInfo(1, id), rig.Game, new BaseReelsGame(config), rig.GameService, rig.Session,
                     new PluginRequestFacade(new RequestFacade(null, null, rig.Requests, rig.Settings, null, null), null),
                     null, new CommonComponentsBuilder(), new EventAggregator(null))
             {
@@ -103,7 +127,7 @@ namespace PluginTests
                     scene, new SlotStateProvider(), null, null, CancellationTokenSource, _eventAggregator);
                 CreateMachineEnviroment();
                 _gameEnviroment.CheatArea = new CheatArea(Game, new Size(100, 300), 5, _eventAggregator);
-                var lines = new PolylineSheet(Enumerable.Repeat(new PolylineData(new PolylineDataItem[0]), ReelRig.Reels * ReelRig.Rows));
+                var lines = new PolylineSheet(Enumerable.Repeat(new PolylineData(new PolylineDataItem[0]), 20));
                 _gameEnviroment.ReelEngine = _reels.Engine;
                 _gameEnviroment.IconEnumerator = _reels.Enumerator;
                 _gameEnviroment.GameLogic = new BaseGameLogic(_reels.Pulse);
@@ -117,6 +141,12 @@ namespace PluginTests
                 // The slot stage's listeners, which let each step go on at once.
                 ReelsGame.IsGiftFreeSpinsGained += e => { e.Awaiter.AddRef(); e.Awaiter.Release(); };
                 ReelsGame.EndSpin += awaiter => { awaiter.AddRef(); awaiter.Release(); };
+                ReelsGame.ReSpinStart += e => e.Awaiter.Release();
+                ReelsGame.LastReSpin += e => e.Awaiter.Release();
+                ReelsGame.StartFreeSpins += e => e.Awaiter.Release();
+                ReelsGame.EndFreeSpins += e => e.Awaiter.Release();
+                // As the scatter game does when it ends (its pick needs its scene).
+                ReelsGame.StartScatter += view => ReelsStates.GoTo(ReelsGame.GameLogic, ReelsStates.NextProcess);
                 ReelsGame.StartGame(_gameEnviroment, start);
             }
 

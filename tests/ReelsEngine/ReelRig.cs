@@ -12,7 +12,8 @@ using ReelsEngine.ReelsSceneObjects;
 namespace ReelsEngineTests
 {
     /// <summary>
-    /// A 5 reels x 3 rows engine of 100-pixel icons at 60 frames a second, driven frame by frame.
+    /// A 5 reels x 3 rows engine (or one of another shape) of 100-pixel icons at 60 frames a second,
+    /// driven frame by frame.
     /// </summary>
     internal class ReelRig
     {
@@ -21,27 +22,32 @@ namespace ReelsEngineTests
 
         public readonly ManualFramePulse Pulse = new ManualFramePulse();
         public readonly IconsList Icons = new IconsList();
-        public readonly DefaultIconEnumerator Enumerator = new DefaultIconEnumerator(Reels, Rows);
+        public readonly DefaultIconEnumerator Enumerator;
         public readonly ReelEngine Engine;
         private uint _frame;
 
-        public ReelRig()
+        public ReelRig() : this(Reels, Rows)
         {
-            // Initial icons 1..15 by rows, spun icons 20..34.
-            Enumerator.SetInitialReels(ByRows(1));
-            Enumerator.SetSpinedReels(ByRows(20));
-            var config = new DefaultReelsConfig(Vector2D.Zero, new Vector2D(Reels * 100, Rows * 100), new Vector2D(100, 100), Reels, Rows);
+        }
+
+        public ReelRig(int reels, int rows)
+        {
+            // Initial icons 1..15 by rows, spun icons 20..34 (for 5 x 3).
+            Enumerator = new DefaultIconEnumerator(reels, rows);
+            Enumerator.SetInitialReels(ByRows(1, reels, rows));
+            Enumerator.SetSpinedReels(ByRows(20, reels, rows));
+            var config = new DefaultReelsConfig(Vector2D.Zero, new Vector2D(reels * 100, rows * 100), new Vector2D(100, 100), reels, rows);
             Engine = new ReelEngine(null, Icons, new IconsList(), new NoIcons(), config, Enumerator);
         }
 
-        public static List<List<int>> ByRows(int first)
+        public static List<List<int>> ByRows(int first, int reels = Reels, int rows = Rows)
         {
-            var rows = new List<List<int>>();
-            for (int row = 0; row < Rows; row++)
+            var lines = new List<List<int>>();
+            for (int row = 0; row < rows; row++)
             {
-                rows.Add(Enumerable.Range(first + row * Reels, Reels).ToList());
+                lines.Add(Enumerable.Range(first + row * reels, reels).ToList());
             }
-            return rows;
+            return lines;
         }
 
         /// <summary>
