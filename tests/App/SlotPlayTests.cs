@@ -14,6 +14,7 @@ using Slots.Common.Authentication.Model;
 using Slots.Common.DeviceInfo;
 using Slots.Common.Events;
 using Slots.Common.Lobby;
+using Slots.Common.Lobby.Model.Games;
 using Slots.Common.Network;
 using Slots.Common.Plugin;
 using Slots.Common.Plugin.Model;
@@ -38,6 +39,8 @@ namespace AppTests
             Assert.IsType<SlotGameFactory>(factory);
             Assert.Same(factory, Static.Get<SlotGameFactory>());
             Assert.Same(factory, Static.Get<PluginFactory>());
+            // A reels machine is made on the reel config the app ships with its assets.
+            Assert.NotNull(((SlotGameFactory)factory).CreateSlotGame(new GameSubType { gameTypeId = 1, gameSubTypeId = 54 }, null, null));
         }
 
         [Fact]
