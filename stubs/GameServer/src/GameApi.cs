@@ -726,6 +726,8 @@ namespace GameServer
             if (!user.LastSpins.TryGetValue(machine.Id, out lastSpin))
             {
                 lastSpin = machine.FirstView(Machine.MaxLines, bets[0]);
+                // The lowest bet multiplier, x1: the multiplier machines read one from every start.
+                lastSpin.betMultiplier = new Bet { id = bets[0].id, value = 1 };
             }
             if (user.GiftFreeSpins > 0 && !Machine.IsFree(lastSpin))
             {
