@@ -637,7 +637,12 @@ namespace BrivaRix.Common.Stages.Lobby
             try
             {
                 var messages = await _inAppManager.GetInAppsAsync();
-                _inAppManager.UpdateMarketingArea(messages);
+                if (_inAppManager.UpdateMarketingArea(messages))
+                {
+                    _marketingArea.DisposeIfNotNull();
+                    _marketingArea = null;
+                    ShowMarketingArea();
+                }
             }
             catch (Core.AppException ex)
             {
