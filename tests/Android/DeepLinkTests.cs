@@ -133,5 +133,26 @@ namespace AndroidTests
                 }
             }
         }
+
+        [Fact]
+        public async Task APurchasesStatusPointsComeFromTheExchangeRateInThePlayersRecord()
+        {
+            using (var server = new StandInServer())
+            {
+                await server.LogIn(Guid.NewGuid().ToString());
+                await Static.Get<FeaturesChecker>().LoadFeatureStatuses();
+                await Spin(0, 0);
+                var trs = Static.Get<ITrsController>();
+                var started = new TaskCompletionSource<bool>();
+                Action heard = () => started.TrySetResult(true);
+                trs.Initialized += heard;
+                await Static.Get<Dispatch>().ToGameThreadAsync(trs.Initialize);
+                Assert.True(started.Task.Wait(5000));
+                trs.Initialized -= heard;
+
+                // The record's rate is 10 status points a dollar: a $4.99 purchase screen shows 49.
+                Assert.Equal(49, trs.GetStatusPointsAmountForPurchase(4.99));
+            }
+        }
     }
 }

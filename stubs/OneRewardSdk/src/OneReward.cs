@@ -2,7 +2,8 @@
 // registry serves it), given to its binding by the JNI stand-in: init fetches the player's record from
 // the rewards server it is given (retrieveOneRewardData fetches it again) and dispatches the SDK's
 // event to itself, "OneRewardEvent.received" or, when the server has no record, "OneRewardEvent.error";
-// a managed subclass's override hears it. openPopup opens the SDK's popup activity, which the host reports.
+// a managed subclass's override hears it. getExchangeRate gives the rate in the record. openPopup opens the
+// SDK's popup activity, which the host reports.
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -60,6 +61,16 @@ namespace OneRewardSdk
         public OneRewardResponseData GetOneRewardResponseData()
         {
             return _data;
+        }
+
+        /// <summary>
+        /// The rate in the record last fetched; none before a record arrives.
+        /// </summary>
+        [Register("getExchangeRate", "()Lcom/galsazo/one/reward/ExchangeRate;", "")]
+        public ExchangeRate GetExchangeRate()
+        {
+            var data = _data;
+            return data != null ? data.ExchangeRate : null;
         }
 
         /// <summary>

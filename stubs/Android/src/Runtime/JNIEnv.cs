@@ -30,6 +30,7 @@ namespace Android.Runtime
         {
             { "com/galsazo/one/reward/OneReward", "OneRewardSdk.OneReward, OneRewardSdk" },
             { "com/galsazo/one/reward/OneRewardResponseData", "OneRewardSdk.OneRewardResponseData, OneRewardSdk" },
+            { "com/galsazo/one/reward/ExchangeRate", "OneRewardSdk.ExchangeRate, OneRewardSdk" },
             { "com/galsazo/one/reward/models/StatusModel", "OneRewardSdk.StatusModel, OneRewardSdk" },
             { "com/galsazo/events/Event", "OneRewardSdk.Event, OneRewardSdk" }
         };
