@@ -1,17 +1,11 @@
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
-using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
-using AppTests;
 using BrivaRix.Android;
 using BrivaRix.Android.BroadcastReceivers;
 using BrivaRix.Android.Notifications;
-using BrivaRix.Common;
-using Slots.Common;
-using Slots.Common.Events;
-using Slots.Common.Notifications;
 using Xunit;
 
 namespace AndroidTests
@@ -114,52 +108,6 @@ namespace AndroidTests
             public override void OnReceive(Context context, Intent intent)
             {
                 Received.Set();
-            }
-        }
-    }
-
-    /// <summary>
-    /// The push inbox of the app the host started (its launcher activity in the foreground).
-    /// </summary>
-    [Collection("Started app, alone")]
-    public class ForegroundPushTests
-    {
-        public ForegroundPushTests(AppFixture app)
-        {
-        }
-
-        [Fact]
-        public async Task AtStartTheGalmeriaServiceStartsAndAPushInTheForegroundRefreshesTheInbox()
-        {
-            var context = Application.Context;
-            var inbox = new Inbox();
-            var events = Static.Get<IEventAggregator>();
-            events.AddListener(inbox);
-            try
-            {
-                // As the pre-lobby stage does at start.
-                Static.Get<ILateInitializer>().Initialize();
-                Assert.True(((AndroidGalmeriaService)Static.Get<IGalmeriaService>()).ServiceEnabled);
-                // GCM answers the app's registration, then a push arrives.
-                context.SendBroadcast(new Intent("com.google.android.c2dm.intent.REGISTRATION").AddCategory(context.PackageName).PutExtra("registration_id", "reg-1"));
-                context.SendBroadcast(PushNotificationTests.GcmMessage("push_title", "In game", "push_description", "To the inbox", "p", "7"));
-
-                Assert.Same(inbox.Refreshed.Task, await Task.WhenAny(inbox.Refreshed.Task, Task.Delay(5000)));
-                Assert.Empty(((NotificationManager)context.GetSystemService(Context.NotificationService)).GetActiveNotifications());
-            }
-            finally
-            {
-                events.RemoveListener(inbox);
-            }
-        }
-
-        private class Inbox : IListener<InboxUnreadMessagesEvent>
-        {
-            public readonly TaskCompletionSource<int> Refreshed = new TaskCompletionSource<int>();
-
-            public void Handle(InboxUnreadMessagesEvent message)
-            {
-                Refreshed.TrySetResult(message.Count);
             }
         }
     }

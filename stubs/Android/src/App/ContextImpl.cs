@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using Android.Content;
 using Android.Content.PM;
 using Android.Content.Res;
@@ -135,6 +136,15 @@ namespace Android.App
         /// </summary>
         public override ComponentName StartService(Intent service)
         {
+            if (service.Action == "com.google.android.c2dm.intent.REGISTER")
+            {
+                // The device's Google services framework answers a push registration (later, as it
+                // would once Google's servers have) with an id made on this device.
+                var answer = new Intent("com.google.android.c2dm.intent.REGISTRATION").AddCategory(PackageName)
+                    .PutExtra("registration_id", ReadOrCreateId("gcm_registration_id", 32));
+                Task.Run(() => SendBroadcast(answer));
+                return new ComponentName("com.google.android.gsf", null);
+            }
             var type = service.ComponentType ?? Components.FirstOrDefault(t => t.FullName == service.Component);
             if (type == null || !typeof(Service).IsAssignableFrom(type))
             {

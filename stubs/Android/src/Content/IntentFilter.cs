@@ -37,6 +37,11 @@ namespace Android.Content
             _actions.Add(action);
         }
 
+        public void AddCategory(string category)
+        {
+            _categories.Add(category);
+        }
+
         public bool HasAction(string action)
         {
             return _actions.Contains(action);
