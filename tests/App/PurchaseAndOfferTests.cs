@@ -107,6 +107,46 @@ namespace AppTests
         }
 
         [Fact]
+        public async Task AReceiptIsAcceptedOnlyForTheProductItNames()
+        {
+            using (var server = new StandInServer())
+            {
+                var session = await server.LogIn(Guid.NewGuid().ToString());
+                var payments = Static.Get<IPaymentFacade>();
+                var packs = (await payments.GetPaymentPage(PaymentType.IAP, null, CancellationToken.None)).GetCurrencyInfos<CoinsCurrencyInfo>();
+                // Unpaid buys, for the product names the app gives two packs.
+                var first = await payments.Buy(ProductType.Coins, packs[0], TransactionSource.ClassicRoom, PaymentType.IAP, null);
+                var second = await payments.Buy(ProductType.Coins, packs[1], TransactionSource.ClassicRoom, PaymentType.IAP, null);
+                // The store's purchase of the first pack, not yet sent: its data is refused as the
+                // second pack's receipt, as is a text that is no receipt, and accepted for its own.
+                var billing = (PlayBillingService)Static.Get<IPlayBillingService>();
+                billing.Pays = true;
+                var purchase = (await billing.PurchaseProduct(first.ProductName, "1")).Purchase;
+                billing.Pays = false;
+                try
+                {
+                    var validator = Static.Get<IPurchaseValidator>();
+                    var store = Static.Get<IPurchaseService>();
+                    second.PurchaseData = purchase.PurchaseData;
+                    Assert.False(await validator.Validate(second, store.GetVerificationData(second)));
+                    second.PurchaseData = "not-a-receipt";
+                    Assert.False(await validator.Validate(second, store.GetVerificationData(second)));
+                    var lobby = Static.Get<LobbyService>();
+                    await lobby.GetUserInfoAsync();
+                    var coins = session.CurrentCoins;
+                    first.PurchaseData = purchase.PurchaseData;
+                    Assert.True(await validator.Validate(first, store.GetVerificationData(first)));
+                    await lobby.GetUserInfoAsync();
+                    Assert.Equal(coins + (long)packs[0].quantityWithDiscount, session.CurrentCoins);
+                }
+                finally
+                {
+                    await billing.ConsumePurchase(purchase);
+                }
+            }
+        }
+
+        [Fact]
         public async Task ABuyWithNoOfferFails()
         {
             using (var server = new StandInServer())

@@ -1,3 +1,4 @@
+// Game server stand-in (see Server): the server's methods at the app's RPC addresses.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -681,8 +682,9 @@ namespace GameServer
         /// <summary>
         /// The store's payment callback (the store's signed data as the receipt, user_db_id and
         /// product_name, which the app makes of the product type and its cost): a product on one of
-        /// the user's payment pages is accepted, once a receipt. A coin pack pays its coins, and each
-        /// accepted purchase leaves a mini game after purchase to collect.
+        /// the user's payment pages is accepted, once a receipt and only by a receipt (the store's
+        /// purchase data) that names it. A coin pack pays its coins, and each accepted purchase leaves
+        /// a mini game after purchase to collect.
         /// </summary>
         private object Purchase(NameValueCollection form)
         {
@@ -691,7 +693,7 @@ namespace GameServer
             var offers = user == null ? new List<JObject>() : Enum.GetNames(typeof(PaymentType)).SelectMany(page => PaymentPage(user, page).currencyInfos)
                 .Where(o => Enum.GetNames(typeof(ProductType)).Any(type => product == string.Format(CultureInfo.InvariantCulture, "{0}_{1}", type, (double)o["cost"]).ToLowerInvariant()))
                 .ToList();
-            if (offers.Count == 0 || string.IsNullOrEmpty(form["signed_data"]) || !_receipts.Add(form["signed_data"]))
+            if (offers.Count == 0 || ReceiptProduct(form["signed_data"]) != product || !_receipts.Add(form["signed_data"]))
             {
                 throw new ServerError(ServerError.BadRequest, "purchase of " + product + " refused");
             }
@@ -702,6 +704,21 @@ namespace GameServer
             }
             user.MgapTransactions.Add(++_lastTransactionId);
             return null;
+        }
+
+        /// <summary>
+        /// The product a receipt names: the productId of the store's purchase data; null for no receipt.
+        /// </summary>
+        private static string ReceiptProduct(string receipt)
+        {
+            try
+            {
+                return string.IsNullOrEmpty(receipt) ? null : JObject.Parse(receipt).Value<string>("productId");
+            }
+            catch (JsonReaderException)
+            {
+                return null;
+            }
         }
 
         #endregion
