@@ -1,3 +1,4 @@
+// Game server stand-in (see Server): one slot machine's reels, spins and pays.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,8 +9,9 @@ namespace GameServer
 {
     /// <summary>
     /// One slot machine: its icons (0..IconCount-1, the last three the wild, the scatter and the
-    /// bonus icon), a reel strip per reel drawn from them, the reels and rows of its reel config as the
-    /// app ships it (ReelConfigs) and 20 paylines (on the first three rows of the first five reels).
+    /// bonus icon), a reel strip per reel drawn from them but the scatter (which the spins deal), the
+    /// reels and rows of its reel config as the app ships it (ReelConfigs) and 20 paylines (on the
+    /// first three rows of the first five reels).
     /// </summary>
     public class Machine
     {
@@ -22,6 +24,9 @@ namespace GameServer
         private const int ScattersForFreeSpins = 3;
         private const int FreeSpinsPerScatter = 10;
         private const int ReSpinsPerTwoScatters = 3;
+        // The scatters a spin deals on average, on a view of any shape: few enough that a round of
+        // free spins adds fewer spins by its own scatters than it plays, and so ends.
+        private const double ScattersPerView = 0.6;
         private const string FreeSpinsScatter = "FREE_SPINS";
         private const string PickScatterType = "MINI_GAME";
         private static readonly int[] PickFreeSpins = { 5, 10, 15 };
@@ -71,7 +76,8 @@ namespace GameServer
                 var strip = new List<int>();
                 for (var i = 0; i < StripLength; i++)
                 {
-                    strip.Add(random.Next(IconCount));
+                    var icon = random.Next(IconCount - 1);
+                    strip.Add(icon < ScatterIcon ? icon : icon + 1);
                 }
                 Strips.Add(strip);
             }
@@ -115,7 +121,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Stops each reel at random (or as the cheat names) and pays every played line whose first
+        /// Stops each reel at random, makes each cell a scatter at a chance of ScattersPerView in the
+        /// view's cells (or sets the icons as the cheat names) and pays every played line whose first
         /// three or more icons from the left are equal, a wild standing for any icon after the first.
         /// A bonus icon on each of the first three reels opens the bonus game (where the app has
         /// one), three scatters anywhere give free spins, more open a pick of them (PickScatter), two
@@ -124,13 +131,14 @@ namespace GameServer
         public SpinResult Spin(Random random, int lines, Bet bet, long lineBet, SpinResult previous, string cheat)
         {
             var view = new List<List<int>>();
+            var scatterChance = ScattersPerView / (Reels * Rows);
             foreach (var strip in Strips)
             {
                 var stop = random.Next(strip.Count);
                 var reel = new List<int>();
                 for (var row = 0; row < Rows; row++)
                 {
-                    reel.Add(strip[(stop + row) % strip.Count]);
+                    reel.Add(random.NextDouble() < scatterChance ? ScatterIcon : strip[(stop + row) % strip.Count]);
                 }
                 view.Add(reel);
             }
