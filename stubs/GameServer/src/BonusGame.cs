@@ -1,3 +1,4 @@
+// Game server stand-in (see Server): a machine's pick bonus game, as the server deals it.
 using System;
 using System.Collections.Generic;
 using Slots.Common.Plugin.Model;

@@ -1,3 +1,4 @@
+// Game server stand-in (see Server): the server's running contests and their standings.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,3 +1,4 @@
+// Game server stand-in (see Server): the server's double-or-nothing card game on a spin's win.
 using System;
 using System.Collections.Generic;
 using Slots.Common.Plugin.Model;

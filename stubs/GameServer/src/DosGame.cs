@@ -1,3 +1,4 @@
+// Game server stand-in (see Server): the server's double-or-nothing (DOS) rounds and the offers after a loss.
 using System;
 using System.Collections.Generic;
 using Slots.Common.Lobby.Model.DOS;

@@ -1,3 +1,4 @@
+// Stand-in of the event-streaming collector (see Server): serves its config and keeps the batches sent.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,3 +1,4 @@
+// Game server stand-in (see Server): the feature packages it serves, as empty zips (their scenes are not written).
 using System;
 using System.IO;
 using System.IO.Compression;

@@ -1,3 +1,4 @@
+// Game server stand-in (see Server): the machines and bets the server offers.
 using System.Collections.Generic;
 using System.Linq;
 using Slots.Common.Lobby.Model;

@@ -1,3 +1,4 @@
+// Game server stand-in (see Server): the server's gift coupons between players and shared promo links.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,3 +1,4 @@
+// Stand-in of HockeyApp's crash upload (see Server): keeps each crash sent.
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;

@@ -1,3 +1,4 @@
+// Game server stand-in (see Server): the server's progressive jackpot and its mini game.
 using System;
 using System.Collections.Generic;
 using System.Linq;

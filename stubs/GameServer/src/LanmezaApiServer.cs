@@ -1,3 +1,4 @@
+// Stand-in of the Lanmeza API server (see Server): its users, their contacts and messages.
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;

@@ -1,3 +1,4 @@
+// Game server stand-in (see Server): the personal offer the server makes a player.
 using System;
 using Slots.Common.Lobby.Model.PersonalOffers;
 

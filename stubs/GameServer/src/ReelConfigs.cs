@@ -1,3 +1,4 @@
+// Game server stand-in (see Server): the machines' reel shapes, read from the configs the app ships.
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json;

@@ -1,3 +1,4 @@
+// Game server stand-in (see Server): a refused request and the error code its reply carries.
 using System;
 
 namespace GameServer

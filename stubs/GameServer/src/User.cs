@@ -1,3 +1,4 @@
+// Game server stand-in (see Server): one player's record as the server keeps it.
 using System.Collections.Generic;
 using Slots.Common.Lobby.Model.Bonus;
 using Slots.Common.Lobby.Model.InApp;

@@ -1,3 +1,4 @@
+// Game server stand-in (see Server): the players the server knows and their sessions, kept in memory.
 using System;
 using System.Collections.Generic;
 using System.Linq;
