@@ -316,12 +316,13 @@ namespace BrivaRix.Common.Stages.Lobby
 
         /// <summary>
         /// The in-app message marked for the marketing area is shown inside the lobby; a tap on it
-        /// is handled like a tap on an in-app popup.
+        /// is handled like a tap on an in-app popup. Before the lobby screen is loaded (OnRun shows it then),
+        /// nothing is shown.
         /// </summary>
         private async void ShowMarketingArea()
         {
             var message = _inAppManager.MarketingArea;
-            if (message == null || _lobbyScreen.MarketingAreaHolder == null)
+            if (message == null || _lobbyScreen == null || _lobbyScreen.MarketingAreaHolder == null)
             {
                 return;
             }
