@@ -205,6 +205,7 @@ namespace BrivaRix.Common.Stages.Slot
         private SlotListenerProvider _slotListenerProvider;
 
         private IBonusGamePlugin _bonusGame;
+        private Slots.Common.Plugin.PluginFeatures _features;
 
         private Slots.Common.Authentication.SocialNetwork.ISocialService _socialService;
         private readonly Slots.Common.DeviceInfo.IKeyValueStorage _storage;
@@ -363,6 +364,7 @@ namespace BrivaRix.Common.Stages.Slot
                     IsNewRateUsTriggersEnabled = _featuresChecker.IsEnabled(BrivaRix.Common.FeaturesChecker.FeatureType.NewRateUsTriggers)
                 };
                 _currentSlot.SetParametrs(features, _socialService, _storage);
+                _features = features;
 
                 Subscribe();
                 // The top panel stays hidden during loading and is shown again after the slot and
@@ -680,6 +682,8 @@ namespace BrivaRix.Common.Stages.Slot
         private async Task LaunchBonus(ReelsEngine.Awaiter awaiter, IPlugin minigame, global::Plugin.MiniGame.StartParams startParams)
         {
             var ct = CancellationToken;
+            // As the plugin stage starts a plugin: the bonus sends its start request and builds its scene.
+            await minigame.CreateAsync(Static.Game, _commonContentManager, _contestController.ContestPanelSceneObject, _features, ct, _pluginRequestFacade, _socialService, _eventAggregator);
             await Task.Run(() =>
             {
                 ct.ThrowIfCancellationRequested();
