@@ -84,7 +84,7 @@ namespace BrivaRix.Android
                 _oneReward = new AndroidOneRewardWidget();
                 _oneReward.OnEvent += Pass;
             }
-            _oneReward.Init(trUrl, appKey, userId, sessionId, "USD", "Google");
+            _oneReward.Init(trUrl, appKey, userId, sessionId, currency, "Google");
             Logger.Debug($"InitWithUrl {trUrl}, {appKey}, {userId}, {sessionId}");
 
             return _iniTaskCompletionSource.Task;
