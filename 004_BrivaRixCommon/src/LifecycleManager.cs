@@ -50,15 +50,14 @@ namespace BrivaRix.Common
 		}
 
 		/// <summary>
-		/// If the config value is missing or not an integer, seconds stays 0. The reload threshold
-		/// then becomes zero, replacing the controller's 15-minute default.
+		/// If the config value is missing or not an integer, the controller's 15-minute default
+		/// is kept.
 		/// </summary>
 		private void Initialize()
 		{
 			int seconds;
-			int.TryParse(_dynamicConfig.GetValueAsString("other:ReloadAfterPauseTime"), out seconds);
-
-			_pauseResumeController.Initialize(TimeSpan.FromSeconds(seconds));
+			if (int.TryParse(_dynamicConfig.GetValueAsString("other:ReloadAfterPauseTime"), out seconds))
+				_pauseResumeController.Initialize(TimeSpan.FromSeconds(seconds));
 		}
 
 		/// <summary>

@@ -49,10 +49,17 @@ namespace BrivaRix.Common.Bonuses
                 _featuresChecker = featuresChecker;
                 _requestFacade = requestFacade;
                 
-                // If parsing fails, TryParse sets the field to 0 and the default is lost. A count
+                // If parsing fails, the default is kept. A count
                 // of 0 or 1 gives a single attempt, because the loop pre-decrements.
-                int.TryParse(_dynamicConfig.GetValueAsString("other:MGAPLoopTime"), out MgapLoopTime);
-                int.TryParse(_dynamicConfig.GetValueAsString("other:MGAPLoopCount"), out MgapLoopCount);
+                int parsedValue;
+                if (int.TryParse(_dynamicConfig.GetValueAsString("other:MGAPLoopTime"), out parsedValue))
+                {
+                    MgapLoopTime = parsedValue;
+                }
+                if (int.TryParse(_dynamicConfig.GetValueAsString("other:MGAPLoopCount"), out parsedValue))
+                {
+                    MgapLoopCount = parsedValue;
+                }
             }
 
             public async Task CheckMgap()
