@@ -63,7 +63,7 @@ namespace BrivaRix.Common.Bonuses
                 if (megaBonus.RecoveringNeeded && megaBonus.CurrentSuperBonus == null)
                     bonusType = "RESPIN_MEGABONUS";
                 else
-                    bonusType = megaBonus.CurrentSuperBonus.bonusType;
+                    bonusType = megaBonus.CurrentSuperBonus?.bonusType ?? "MEGA_BONUS";
 
                 // Retries until the info call succeeds or the token is cancelled.
                 var status = await _requestFacade.CallAndRepeatWhileFails(() => _bonusService.GetSuperBonusInfoAsync(bonusType), requestedStage.Screen, cancellationToken, true, true);
