@@ -336,6 +336,10 @@ namespace BrivaRix.Common.Managers.Contests
 
 				if (_awaitingPrizesContests.Count == 0)
 				{
+					if (_checkPrizesTimer != null)
+					{
+						_checkPrizesTimer.Elapsed -= CheckPrizes;
+					}
 					_checkPrizesTimer = null;
 				}
 			}
@@ -398,6 +402,7 @@ namespace BrivaRix.Common.Managers.Contests
 				}
 
 				var filteredCount = filtered.Count;
+				_dispatch.ToGameThread(() => {
 				for (var i = 0; i < filteredCount; i++)
 				{
 					var dto = filtered[i];
@@ -414,6 +419,7 @@ namespace BrivaRix.Common.Managers.Contests
 						contest.Prize = dto.prize;
 					}
 				}
+				});
 
 				_contests = filtered;
 
@@ -492,6 +498,7 @@ namespace BrivaRix.Common.Managers.Contests
 		{
 			var response = await _contestService.GetContestsInfoAsync(gameSubTypeId, contestInstanceId, _gameSession.CurrentLevel).WithCancellation(cancellationToken);
 
+			_dispatch.ToGameThread(() => {
 			if (response.userInfoDto != null && response.userInfoDto.rank != -1)
 			{
 				// A running contest creates an entry when missing; a finished one only updates an
@@ -516,6 +523,7 @@ namespace BrivaRix.Common.Managers.Contests
 					}
 				}
 			}
+			});
 
 			if (response.clientContestInfoDto != null)
 			{
@@ -635,6 +643,10 @@ namespace BrivaRix.Common.Managers.Contests
 			_contests.Clear();
 			_envolved.Clear();
 			_awaitingPrizesContests.Clear();
+			if (_checkPrizesTimer != null)
+			{
+				_checkPrizesTimer.Elapsed -= CheckPrizes;
+			}
 			_checkPrizesTimer = null;
 		}
 
