@@ -55,10 +55,11 @@ namespace BrivaRix.Common.Managers
                     context = _stageManager.CurrentStage.Screen;
                 }
 
-                // With no screen to show on, this returns without a popup. The loop in
-                // EnsureDeviceHasEnoughFreeSpace then checks again straight away.
+                // With no screen to show on, this waits a second and returns without a popup. The loop in
+                // EnsureDeviceHasEnoughFreeSpace then checks again.
                 if (context == null)
                 {
+                    await Task.Delay(1000, cancellationToken);
                     return;
                 }
                 
@@ -70,6 +71,10 @@ namespace BrivaRix.Common.Managers
             }
             catch (OperationCanceledException)
             {
+                if (cancellationToken.IsCancellationRequested)
+                {
+                    throw;
+                }
             }
         }
     }
