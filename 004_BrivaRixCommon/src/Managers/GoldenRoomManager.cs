@@ -107,14 +107,15 @@ namespace BrivaRix.Common.Managers
                 }
 
                 // Uses <= so the room stays unlocked on every level after the unlock one.
-                return _pluginsManager.GetGoldenRoomLevel() <= _gameSession.CurrentLevel;
+                var level = _pluginsManager.GetGoldenRoomLevel();
+                return level > 0 && level <= _gameSession.CurrentLevel;
             }
         }
 
         public void HandleLevelUp()
         {
             // Once the popup has been shown, later level-ups never request it again.
-            if (!_goldenRoomPopupIsShown && _pluginsManager.GetGoldenRoomLevel() <= _gameSession.CurrentLevel)
+            if (!_goldenRoomPopupIsShown && GoldenRoomUnlocked)
             {
                 _shouldShowPopupInLobby = true;
             }
