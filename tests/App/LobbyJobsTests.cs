@@ -21,6 +21,7 @@ using BrivaRix.Common.Stages;
 using BrivaRix.Common.Stages.Jackpot;
 using BrivaRix.Common.Stages.Lobby;
 using BrivaRix.Common.Stages.Lobby.InApp;
+using Plugin.Common.Slot.Events;
 using Slots.Common;
 using Slots.Common.API.Model.Jackpot;
 using Slots.Common.Authentication.Flow;
@@ -28,6 +29,7 @@ using Slots.Common.Authentication.Model;
 using Slots.Common.Authentication.SocialNetwork;
 using Slots.Common.DeviceInfo;
 using Slots.Common.Events;
+using Slots.Common.Events.Jackpot;
 using Slots.Common.Lobby;
 using Slots.Common.Lobby.Model.Gifts;
 using Slots.Common.Lobby.Model.InApp;
@@ -135,6 +137,39 @@ namespace AppTests
                     await jackpot.TryToShowEligibility(machine, session.UserLevel.level);
                     Assert.IsType<EligibilitySubStage>(shown);
                 }
+            }
+        }
+
+        [Fact]
+        public async Task AJackpotSpinsTokenCreatesOneMiniGameThoughBothStopEventsAskForIt()
+        {
+            using (var server = new StandInServer())
+            {
+                await server.LogIn(Guid.NewGuid().ToString());
+                await Static.Get<FeaturesChecker>().LoadFeatureStatuses();
+                var packages = Static.Get<DownloadAssetsController>();
+                Static.Get<FeaturesUpdater>().InitFeatures();
+                Static.Get<FeaturesUpdater>().UpdateFeatures();
+                for (var wait = 0; wait < 200 && !packages.IsLocalFileValid("jackpot.zip"); wait++)
+                {
+                    await Task.Delay(20);
+                }
+                Assert.True(Static.Get<JackpotController>().FeatureEnabledAndReady());
+
+                // The reels' Stop and the slot's SlotStoppedEvent both follow the spin; the create
+                // call is still pending when the second one comes.
+                var creates = 0;
+                var api = Fake<IJackpotMinigameApi>.Of((method, args) =>
+                {
+                    creates++;
+                    return new TaskCompletionSource<JackpotCreateMinigameResponse>().Task;
+                });
+                var minigames = new JackpotMiniGameController(Static.Get<JackpotController>(), api, null, null, null,
+                    Fake<IEventAggregator>.Of((method, args) => null), null, null, null);
+                minigames.Handle(new SpinResponseEvent(new SpinGameResponse { jackpotToken = "token" }));
+                minigames.Handle(new ReelsEvents.Stop());
+                minigames.Handle(new SlotEvents.SlotStoppedEvent());
+                Assert.Equal(1, creates);
             }
         }
 

@@ -89,15 +89,17 @@ namespace BrivaRix.Common.Managers.Jackpot
 
         /// <summary>
         /// async void because it is an event handler: exceptions here are not observed by the
-        /// caller. Both Stop and SlotStoppedEvent call it, but the token is cleared once the create
-        /// call succeeds, so only the first call proceeds.
+        /// caller. Both Stop and SlotStoppedEvent call it, but the token is cleared before the create
+        /// call, so only the first call proceeds.
         /// </summary>
         private async void PrepareAndRunMinigame()
         {
             if (_jackpotToken == null)
                 return;
 
-            await CreateMiniGame(_jackpotToken);
+            string jackpotToken = _jackpotToken;
+            _jackpotToken = null;
+            await CreateMiniGame(jackpotToken);
 
             // Creation failed or the feature was turned off, so nothing is shown and no token
             // event is sent.
@@ -209,21 +211,20 @@ namespace BrivaRix.Common.Managers.Jackpot
             try
             {
                 _createMiniGameResponse = await _jackpotMiniGameApi.CreateMinigame(jackpotToken);
-                // Cleared only on success. After a non-turn-off API error the token stays set, so
-                // the next stop event retries the create call.
-                _jackpotToken = null; //we dont use jackpot token up until user don't make next spin so remove it
             }
             catch (ApiCommunication.Exceptions.ApiResponseException ex)
             {
-                if (_jackpotController.JackpotIsTurnedOffError(ex.ErrorCode))
+                _createMiniGameResponse = null;
+                if (!_jackpotController.JackpotIsTurnedOffError(ex.ErrorCode))
                 {
-                    // Other API error codes leave the previous response in place.
-                    _createMiniGameResponse = null;
+                    // Other API error codes keep the token so the next stop event retries.
+                    if (_jackpotToken == null) _jackpotToken = jackpotToken;
                 }
             }
             catch (Core.NoResponseException)
             {
                 _createMiniGameResponse = null;
+                if (_jackpotToken == null) _jackpotToken = jackpotToken;
             }
         }
 
