@@ -186,12 +186,16 @@ namespace BrivaRix.Common.Managers.Jackpot
 
         public void Handle(SlotEvents.BonusFinished message)
         {
-            // When the jackpot is unavailable, the state stays InvisibleInBonusGame, which
-            // ChengeVisibility treats like any state that needs a refresh.
+            // When the jackpot is unavailable, the state returns to Invisible, which
+            // ChengeVisibility treats as a state that needs a refresh.
             if (IsJackpotAvailible)
             {
                 _topPanel.JackpotTopPanelChangeVilibility(true);
                 _currentState = JackpotPanelState.Visible;
+            }
+            else
+            {
+                _currentState = JackpotPanelState.Invisible;
             }
         }
 
