@@ -176,6 +176,7 @@ namespace BrivaRix.Common.Notifications
                 {
                     SyncDeviceTags();
                     SyncDeviceAlias();
+                    SyncDeviceCustomFields();
                 });
         }
 
@@ -409,6 +410,10 @@ namespace BrivaRix.Common.Notifications
         void IListener<InboxShowPendingRichEvent>.Handle(InboxShowPendingRichEvent message)
         {
             Refresh();
+            if (_serviceEnabled)
+            {
+                ShowPendingRichMessage();
+            }
         }
 
         void IListener<GameResumedEvent>.Handle(GameResumedEvent message)
