@@ -296,6 +296,7 @@ namespace BrivaRix.Common
 			}
 			catch (OperationCanceledException)
 			{
+				result = false;
 			}
 
 			// A refusal, or a popup cancelled before it returns, ends the caller's loop through
