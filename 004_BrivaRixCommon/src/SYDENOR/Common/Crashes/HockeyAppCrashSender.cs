@@ -27,7 +27,7 @@ namespace SYDENOR.Common.Crashes
         private const string SdkVersion = "2.2.2";
         private const string EndpointUrl = "https://sdk.hockeyapp.net/api/2/apps/{0}/crashes/";
         private const string UserAgentString = "Hockey/WinPCL";
-        private readonly object _senderLock = new object();
+        private readonly SemaphoreSlim _sendGate = new SemaphoreSlim(1, 1);
         private CrashCollector _crashCollector;
         private readonly string _appIdentifier;
         private readonly string _userAgentString;
@@ -56,7 +56,7 @@ namespace SYDENOR.Common.Crashes
 
         /// <summary>
         /// Returns the number of crashes sent. Overlapping calls return 0 at once instead of
-        /// waiting, because TryEnter does not block.
+        /// waiting, because Wait(0) does not block.
         /// </summary>
         public async Task<int> Send()
         {
@@ -68,7 +68,7 @@ namespace SYDENOR.Common.Crashes
 
             var crashesSent = 0;
 
-            if (System.Threading.Monitor.TryEnter(_senderLock))
+            if (_sendGate.Wait(0))
             {
                 try
                 {
@@ -88,9 +88,9 @@ namespace SYDENOR.Common.Crashes
                 {
                     try
                     {
-                        // Monitor ownership is per thread, and this exit can run on another thread
-                        // after an await, where Exit throws; that is reported instead of thrown.
-                        System.Threading.Monitor.Exit(_senderLock);
+                        // The gate is not tied to a thread, so it can be released on another thread
+                        // after an await; any failure is reported instead of thrown.
+                        _sendGate.Release();
                     }
                     catch (Exception e)
                     {
