@@ -299,6 +299,7 @@ namespace BrivaRix.Common.Screens
             {
             	_cointAnimationObject.Dispose();
             	_cointAnimationObject = null;
+            	_isCollecting = false;
             	return;
             }
             // The panel draws above other screens while the coins fly. The callback restores the
@@ -515,6 +516,7 @@ namespace BrivaRix.Common.Screens
         private void GoToWaitingState()
         {
             _isBonusRunning = true;
+            _collectButton.IsTouchable = false;
             UpdateProgress();
 
             if (_isSuperBonus)
