@@ -46,9 +46,10 @@ namespace BrivaRix.Common.Screens
 					// The counter is bumped inside the continuation, so the step number follows
 					// the order in which the continuations run, not the order in which the events
 					// were posted.
-					CoinAnimationCompleted(CalculateBalanceToDisplay(coinsBeforeBonus, bonus, gameSession, 12, ++currentCoinIndex));
+					int step = Interlocked.Increment(ref currentCoinIndex);
+					CoinAnimationCompleted(CalculateBalanceToDisplay(coinsBeforeBonus, bonus, gameSession, 12, step));
 
-					if(currentCoinIndex == 12) {
+					if(step == 12) {
 						CancelAnimation();
 					}
 				}, TaskContinuationOptions.OnlyOnRanToCompletion);
@@ -96,9 +97,10 @@ namespace BrivaRix.Common.Screens
 						return;
 					}
 					
-					CoinAnimationCompleted(CalculateBalanceToDisplay(coinsBeforeBonus, bonus, gameSession, totalCoins, ++currentCoinIndex));
+					int step = Interlocked.Increment(ref currentCoinIndex);
+					CoinAnimationCompleted(CalculateBalanceToDisplay(coinsBeforeBonus, bonus, gameSession, totalCoins, step));
 
-					if(currentCoinIndex == totalCoins) {
+					if(step == totalCoins) {
 						CancelAnimation();
 						Action ended = Interlocked.Exchange(ref endedCallback, null);
 						if(ended != null) {
