@@ -89,7 +89,6 @@ namespace BrivaRix.Common.Screens.Contests
       // The old panel is disposed before the new one is built, so its scene and handler reference
       // are released even if the new state yields no panel.
       DisposeIfNotNull(_state);
-      state = State.Coming;
       switch ((state))
       {
         case State.Coming:
