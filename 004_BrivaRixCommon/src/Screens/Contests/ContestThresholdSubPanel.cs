@@ -80,7 +80,8 @@ namespace BrivaRix.Common.Screens.Contests
                     if (progress >= 1)
                     {
                         // Fires only when the run that reaches full progress ends.
-                        ThresholdPassed();
+                        var handler = ThresholdPassed;
+                        if (handler != null) handler();
                     }
                 };
                 _progressActivator.Start();
