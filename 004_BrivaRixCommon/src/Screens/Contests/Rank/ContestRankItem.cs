@@ -86,7 +86,8 @@ namespace BrivaRix.Common.Screens.Contests.Rank
         public void SetData(ContestRankItemData data, SpriteFrameSheet avatar)
         {
             _model = data;
-            _model.IsOpened = _state == State.Opened;
+            _state = _model.IsOpened ? State.Opened : State.Closed;
+            UpdateState();
             // A weak handler, so a data item that outlives this row does not keep the row alive;
             // it unsubscribes itself.
             var eventHandler = new WeakEventHandler<ContestRankItemData, ContestRankItem, ContestRankItemData>(_model, this,
