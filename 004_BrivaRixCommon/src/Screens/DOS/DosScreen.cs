@@ -563,7 +563,7 @@ namespace BrivaRix.Common.Screens.DOS
 
         public void DisableStatusPoints()
         {
-            _statusPoints.StateMachine.PostEvent(new ParamEvent<FastString>("disable_status_points"));
+            _statusPoints.StateMachine.PostEvent(new ParamEvent<FastString>("disabled_status_points"));
         }
 
         /// <summary>
@@ -805,6 +805,7 @@ namespace BrivaRix.Common.Screens.DOS
         protected override void Dispose(bool disposing)
         {
             _isDisposed = true;
+            Disposing();
             base.Dispose(disposing);
         }
 
