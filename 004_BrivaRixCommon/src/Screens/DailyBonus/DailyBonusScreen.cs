@@ -389,6 +389,8 @@ namespace BrivaRix.Common.Screens.DailyBonus
         /// </summary>
         private void OnSpinButtonClicked()
         {
+            _spinButton.IsTouchable = false;
+
             _rotationController = new RotationController(new SceneObjectRotateableAdapter(_sectors), new SceneObjectRotateableAdapter(_lug), new SceneObjectRotateableAdapter(_blinkingSector));
             _rotationController.CollidedWithLug += _rotationController_OnCollidedWithLug;
             _rotationController.Start();
