@@ -62,7 +62,12 @@ namespace BrivaRix.Common.Screens.Jackpot {
             // MinigameFinished is raised only once the popup's "hide" animation is done, so
             // listeners never tear the screen down mid-animation.
             var state = _compensationPopup.StateMachine.FindStateById(FastString.Make("hide"));
-            state.EnterAction.Done += () => MinigameFinished.SafeInvoke();
+            state.EnterAction.Done -= OnPopupHideDone;
+            state.EnterAction.Done += OnPopupHideDone;
+        }
+
+        private void OnPopupHideDone() {
+            MinigameFinished.SafeInvoke();
         }
 
         private void OnMinigameFinished() {
