@@ -38,9 +38,8 @@ namespace BrivaRix.Common.Screens.Jackpot
         public override bool OnNavigateBack()
         {
             base.OnClosePopupCliked();
-            // Unlike EligibilityScreen, this returns false after closing, so the back action is
-            // not reported as handled.
-            return false;
+            // This returns true after closing, so the back action is reported as handled.
+            return true;
         }
         #endregion
     }
