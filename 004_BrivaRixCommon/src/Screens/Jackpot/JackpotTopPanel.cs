@@ -94,6 +94,7 @@ namespace BrivaRix.Common.Screens.Jackpot
     private Dictionary<JackpotPoolName, Button> _jackpotObjects = new Dictionary<JackpotPoolName, Button>();
 
     private List<JackpotPoolName>  _closedJackpots = new List<JackpotPoolName>();
+    private Dictionary<JackpotPoolName, string> _tooltipTemplates = new Dictionary<JackpotPoolName, string>();
     public event Action OnHideBtnPressed;
     public event Action OnShowBtnPressed;
         
@@ -199,8 +200,8 @@ namespace BrivaRix.Common.Screens.Jackpot
       _majorPoolCoins.Text = GetPoolValue(jpPools, JackpotPoolName.Major);
       _minorPoolCoins.Text = GetPoolValue(jpPools, JackpotPoolName.Minor);
 
-      // The tooltip text is used as its own format string, so the first call replaces "{0}" with
-      // the bet and later calls find no placeholder and keep the first bet. A bet of 1500 gives
+      // The first tooltip text seen for each pool is kept as its format string, so every call
+      // replaces "{0}" with the current bet. A bet of 1500 gives
       // "1,500" in place of {0}.
       _ultimateTxtInfo.Text = GetTultipInfoText(bets, JackpotPoolName.Ultimate, _ultimateTxtInfo.Text);
       _superTxtInfo.Text = GetTultipInfoText(bets, JackpotPoolName.Super, _superTxtInfo.Text);
@@ -213,7 +214,9 @@ namespace BrivaRix.Common.Screens.Jackpot
     {
       // Throws KeyNotFoundException when bets has no entry for name, so bets must hold all five
       // pools. Throws FormatException if infoText holds braces that are not a valid placeholder.
-      return string.Format(infoText, bets[name].ToCommaSeparatedString());
+      if (!_tooltipTemplates.ContainsKey(name))
+        _tooltipTemplates[name] = infoText;
+      return string.Format(_tooltipTemplates[name], bets[name].ToCommaSeparatedString());
     }
 
     private string GetPoolValue(List<JackpotPoolInfo> jpPools, JackpotPoolName poolName)
