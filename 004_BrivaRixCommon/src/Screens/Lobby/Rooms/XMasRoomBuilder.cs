@@ -163,7 +163,10 @@ namespace BrivaRix.Common.Screens.Lobby.Rooms
 			if( _spriteBackground != null )
                 _roomHolder.RemoveChild(_spriteBackground, ComponentRemoveMode.Remove);
 			if( _snowParticles != null )
+			{
 				_roomHolder.RemoveChild(_snowParticles, ComponentRemoveMode.RemoveAndDispose);
+				_snowParticles = null;
+			}
         }
 
         public override void UpdateRoomInfo(OpenRoomMessage roomInfo)
@@ -271,7 +274,7 @@ namespace BrivaRix.Common.Screens.Lobby.Rooms
             var machine = holder.FindById<SceneObject>("Machine");
             // Only the "Machine" child is kept, detached from its template root. The id follows
             // machineIndex1, and offsets get "Machine-1" until they are renamed.
-            holder.RemoveChild(machine, ComponentRemoveMode.RemoveAndDispose);
+            holder.RemoveChild(machine, ComponentRemoveMode.Remove);
             machine.Id = string.Format("Machine{0}", machineIndex1);
             return machine;
         }
@@ -354,7 +357,7 @@ namespace BrivaRix.Common.Screens.Lobby.Rooms
 			var progressBar = holder.FindById<SceneObject>("ProgrMask");
 			_maxProgressValueX = progressBar.Model.Size.Width;
 			_maxprogressValueY = progressBar.Model.Size.Height;
-			holder.RemoveChild(progressBar, ComponentRemoveMode.RemoveAndDispose);
+			holder.RemoveChild(progressBar, ComponentRemoveMode.Remove);
 			return progressBar;
 		}
 		private SceneObject LoadSnowParticlesObject()
