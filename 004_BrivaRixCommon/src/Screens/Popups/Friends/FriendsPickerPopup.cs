@@ -240,9 +240,9 @@ namespace BrivaRix.Common.Screens.Popups.Friends
             if (disposing)
             {
                 // Both were created in LoadFriends, so a popup disposed before it was shown
-                // reaches these calls with null fields.
-                m_friendsUIList.Release();
-                _friendsBinding.Release();
+                // has null fields, which are skipped.
+                m_friendsUIList?.Release();
+                _friendsBinding?.Release();
             }
         }
 
