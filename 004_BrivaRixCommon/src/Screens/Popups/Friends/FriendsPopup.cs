@@ -160,8 +160,8 @@ namespace BrivaRix.Common.Screens.Popups.Friends
 
         /// <summary>
         /// async void with no await: it runs to completion synchronously. It builds a new binding
-        /// and list each call instead of reusing _friendsBinding/_friendsList; these new objects
-        /// are not the ones released in Dispose.
+        /// and list each call instead of reusing _friendsBinding; the new list replaces
+        /// _friendsList, which is released in Dispose.
         /// </summary>
         public async void FillFriendsAsync(ScoreboardEntryData[] scores)
         {
@@ -177,6 +177,8 @@ namespace BrivaRix.Common.Screens.Popups.Friends
                 var friendsBinding = new FriendsBinding(Static.Game, _contentManager);
                 friendsBinding.AddReference();
                 friendsBinding.Model = new SimpleListModel<ScoreboardEntryData>(scores);
+                friendsBinding.SendCoinsClick += (snId) => { _soundManager.PlayButtonClick(); SendFreeCoins.SafeInvoke(snId); };
+                friendsBinding.SendSpinsClick += (snId) => { _soundManager.PlayButtonClick(); SendFreeSpins.SafeInvoke(snId); };
 
                 var list = UIUtils.CreateList(friendsBinding,
                     _placeItem.TouchableArea.Size);
@@ -185,6 +187,8 @@ namespace BrivaRix.Common.Screens.Popups.Friends
                 loadingOverlay.SceneObject.RemoveFromParent();
                 _placeItem.SetSingleChild(list, ComponentRemoveMode.Dispose);
                 list.AddReference();
+                _friendsList.Release();
+                _friendsList = list;
 
                 UIUtils.CreateScrollBar(list, _slider.Sprite);
             }
@@ -274,8 +278,8 @@ namespace BrivaRix.Common.Screens.Popups.Friends
         public void InvalidateFriends()
         {
             // The cast yields null when the list's model is not a SimpleListModel, and then
-            // nothing is invalidated. Only the list created in OnInitialized is looked at, not one
-            // added later by FillFriendsAsync.
+            // nothing is invalidated. The list looked at is the one most recently shown by
+            // FillFriendsAsync, or the one created in OnInitialized before any fill.
             var collection = _friendsList.DataModel as SimpleListModel<ScoreboardEntryData>;
             collection?.Invalidate();
         }
