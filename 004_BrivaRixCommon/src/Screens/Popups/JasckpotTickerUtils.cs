@@ -175,9 +175,10 @@ namespace BrivaRix.Common.Screens.Popups
 			try
 			{
 				var client = new Slots.Common.HttpClientFactory().Create(_cachedStreamManager.HttpMessageHandler);
-				var stream =
+				using (var stream =
 					await client
-					.GetStreamAsync(uri).ConfigureAwait (false);
+					.GetStreamAsync(uri).ConfigureAwait (false))
+				{
 
 				if (stream == null)
 					return null;
@@ -208,6 +209,7 @@ namespace BrivaRix.Common.Screens.Popups
 					});
 				}
 				return result;
+				}
 			}
 			catch
 			{
