@@ -81,7 +81,7 @@ namespace BrivaRix.Common.Screens.Popups.TotalRewardSocial
                     // wrong offset.
                     _light.Model.Position += leftButtonPosition - _light.Model.WorldPosition;
                     _light.Hidden = false;
-                });
+                }, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         public TrsNewUserWelcomePopup(IContentManager contentManager) : base(contentManager, "sceneTRS_Welcome2.object") { }
