@@ -80,7 +80,7 @@ namespace BrivaRix.Common
             if (newStatus == FeatureStatus.Enable) {
                 _assetsSwitchRequest = new AssetsSwitchRequest(true, "package_ny.zip", tmpPackageDownloaded);
             } else {
-                _assetsSwitchRequest = new AssetsSwitchRequest(false, "package.zip", false);
+                _assetsSwitchRequest = new AssetsSwitchRequest(false, "package.zip", tmpPackageDownloaded);
             }
         }
 
