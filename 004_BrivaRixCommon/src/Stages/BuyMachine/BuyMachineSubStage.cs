@@ -95,6 +95,7 @@ namespace BrivaRix.Common.Stages.BuyMachine
                         if (_unlockMachineCostInfo != null)
                         {
                             _popup = (BuyMachinePopup) await popupCreateTask;
+                            errorOccured = _popup == null;
                             if (_popup != null)
                             {
                                 var isCostPointsEnabled = _totalRewardController.IsEnabled;
