@@ -49,7 +49,8 @@ namespace BrivaRix.Common.Stages.DOS.DosStates
                 throw;
             }
             esPaymentsWriter.PostMonetizationDialogImpressionEvent(_currencyInfo, true);
-            dosContext.DosScreen.UpdateBuyBackText(_currencyInfo.cost);
+            if (_currencyInfo != null)
+                dosContext.DosScreen.UpdateBuyBackText(_currencyInfo.cost);
             await dosContext.DosScreen.ShowLoseAnimations();
             // The screen is told whether the player has any TrsPoints.
             await dosContext.DosScreen.ToBuyBackState(dosContext.DosDataProvider.TrsPoints > 0);
@@ -72,7 +73,7 @@ namespace BrivaRix.Common.Stages.DOS.DosStates
                 // run after Handle has set it.
                 EventStream.PostEvent(new DosUserBetActionResultEvent(dosContext.DosDataProvider.Token, (int)userAction,
                     dosContext.DosDataProvider.CurrentRound + 1, 3,
-                    dosContext.DosDataProvider.LoseOption.coinsReward, _currencyInfo.cost));
+                    dosContext.DosDataProvider.LoseOption.coinsReward, _currencyInfo != null ? _currencyInfo.cost : default));
             return buttonType;
         }
 
