@@ -134,9 +134,9 @@ namespace BrivaRix.Common.Stages.DOS.DosStates
 				return;
 			}
 
-			// Runs only if the full 60 s passed; _callback is never assigned in this class.
+			// Runs only if the full 60 s passed.
 			if (_cancelationTimer.IsCancellationRequested == false)
-			    await _callback.OnTimeElapsed();
+			    await _paymentCallback.OnTimeElapsed();
 
 			_callbackComplete.SetResult(new Unit());
 		}
