@@ -44,7 +44,10 @@ namespace BrivaRix.Common.Stages.DOS.DosStates
 			}
 
 			esPaymentsWriter.PostMonetizationDialogImpressionEvent(_currencyInfo, true);
-			dosContext.DosScreen.UpdateUndoText(_currencyInfo.cost);
+			if (_currencyInfo != null)
+			{
+				dosContext.DosScreen.UpdateUndoText(_currencyInfo.cost);
+			}
 			await dosContext.DosScreen.ShowLoseAnimations();
 			// The flag passed reports whether the player holds any TrsPoints.
 			await dosContext.DosScreen.ToUndoState(dosContext.DosDataProvider.TrsPoints > 0);
@@ -77,7 +80,7 @@ namespace BrivaRix.Common.Stages.DOS.DosStates
 				dosContext.DosDataProvider.CurrentRound > 0
 					? dosContext.DosDataProvider.RoundWinByIndex(dosContext.DosDataProvider.CurrentRound - 1)
 					: dosContext.DosDataProvider.OriginalWinAmount,
-				_currencyInfo.cost));
+				_currencyInfo != null ? _currencyInfo.cost : default));
 
 			return buttonType;
 		}
