@@ -30,8 +30,7 @@ namespace BrivaRix.Common.Stages.DepositBox
         }
 
         /// <summary>
-        /// Errors are only logged; unlike the deposit box stage, no result is set here after a
-        /// failure.
+        /// Errors are logged and the stage then completes with an empty result.
         /// </summary>
         protected override async void OnRun()
         {
@@ -52,6 +51,7 @@ namespace BrivaRix.Common.Stages.DepositBox
             catch (Exception e)
             {
                 Logger.Error("Unknown Exception in Deposit Box Video Stage", e);
+                CompleteStage(StageResultBase.Empty);
             }
         }
 
