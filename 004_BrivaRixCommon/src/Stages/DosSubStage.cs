@@ -195,7 +195,8 @@ namespace BrivaRix.Common.Stages
 
 		private void Unsubscribe()
 		{
-			DosScreen.Unsubscribe();
+			if (DosScreen != null)
+				DosScreen.Unsubscribe();
 		}
 
 		private void CancelDos()
