@@ -46,9 +46,10 @@ namespace BrivaRix.Common.Stages.Jackpot
         {
             base.OnUnload();
 
-            // This assumes OnRun has already set the screen; unsubscribing here stops late finish
+            // The screen may not be set yet while OnRun is still loading; unsubscribing here stops late finish
             // events after unload.
-            _compensationMinigameScreen.MinigameFinished -= CompleteStage;
+            if (_compensationMinigameScreen != null)
+                _compensationMinigameScreen.MinigameFinished -= CompleteStage;
             _compensationMinigameScreen.DisposeIfNotNull();
         }
 
