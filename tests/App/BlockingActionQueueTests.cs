@@ -76,5 +76,16 @@ namespace AppTests
             Assert.Equal(CompletedStatus.Cancel, _results["waiting"]);
             Assert.True(_results.ContainsKey("stuck"));
         }
+
+        [Fact]
+        public async Task AnActionThatFailsIsReportedAsAnException()
+        {
+            // LobbyStage.PlaySuperBonusClick reads only Success as a finished action.
+            BlockingActionQueue.Instance.AddAction(Command("failing", BlockingActionCommandType.LobbyStage_PlaySuperBonus, BlockingActionPriorityType.Normal,
+                Task.FromException(new InvalidOperationException())));
+
+            await WaitFor(() => _results.ContainsKey("failing"));
+            Assert.Equal(CompletedStatus.Exception, _results["failing"]);
+        }
     }
 }

@@ -107,8 +107,12 @@ namespace BrivaRix.Common.Stages.Lobby
                     {
                         // Sorting on every pass lets a higher-priority action added in the
                         // meantime run before older ones with lower priority.
-                        _listBlockingActions.Sort((x, y) => y.Priority.CompareTo(x.Priority));
-                        var actionToExecute = _listBlockingActions.FirstOrDefault();
+                        BlockingActionCommand actionToExecute;
+                        lock (_lockList)
+                        {
+                            _listBlockingActions.Sort((x, y) => y.Priority.CompareTo(x.Priority));
+                            actionToExecute = _listBlockingActions.FirstOrDefault();
+                        }
 
                         _currentAction = actionToExecute;
 
@@ -133,8 +137,14 @@ namespace BrivaRix.Common.Stages.Lobby
                                 // WhenAny does not throw when the cancel source is cancelled; it
                                 // returns the cancelled task, so a forced clear still leads to
                                 // Success, not Cancel.
-                                await Task.WhenAny(_taskCancelCurrentAction.Task, actionToExecute.Execute())
+                                var cancelTask = _taskCancelCurrentAction.Task;
+                                var executeTask = actionToExecute.Execute();
+                                var finishedTask = await Task.WhenAny(cancelTask, executeTask)
                                     .ConfigureAwait(false);
+                                if (finishedTask == executeTask)
+                                {
+                                    await executeTask.ConfigureAwait(false);
+                                }
 
                                 actionToExecute.OnResult(CompletedStatus.Success);
                             }
