@@ -144,9 +144,9 @@ namespace BrivaRix.Common.Stages.Lobby.Friends
             }
             catch (SocialNetworkException ex)
             {
-                // CompleteStage below still runs after this, so the stage is completed twice on
-                // this path.
+                // The stage is completed with the exception only on this path.
                 CompleteStageWithException(ex);
+                return;
             }
             CompleteStage(new StageResultWithException());
         }
