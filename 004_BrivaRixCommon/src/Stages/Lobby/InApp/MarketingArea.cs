@@ -142,7 +142,7 @@ namespace BrivaRix.Common.Stages.Lobby.InApp
 
             // Overlay is removed and the image takes the frame's size only after all loading, so
             // failures leave the overlay visible.
-            _frame.RemoveChild(_overlay, ComponentRemoveMode.Recursing);
+            _marketingAreaBtn.RemoveChild(_overlay, ComponentRemoveMode.Recursing);
             _sprite.Model.Size = _frame.Model.Size;
             _sprite.Sprite.DimensionSource = DimensionSource.Local;
             _frame.AddChild(_sprite);
