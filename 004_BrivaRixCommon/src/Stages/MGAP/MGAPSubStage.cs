@@ -158,7 +158,7 @@ namespace BrivaRix.Common.Stages.MGAP
             }
             catch (MGAPCollectException)
             {
-                throw;
+                CompleteStage(new StageResultBase());
             }
             catch (Exception)
             {
@@ -280,6 +280,8 @@ namespace BrivaRix.Common.Stages.MGAP
         protected override void OnUnload()
         {
             base.OnUnload();
+
+            CancellationTokenSource.Cancel();
 
             if (_mgapScreen != null)
             {
