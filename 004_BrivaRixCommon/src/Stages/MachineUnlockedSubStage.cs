@@ -1,5 +1,6 @@
 namespace BrivaRix.Common.Stages
 {
+    using System;
     using System.Threading.Tasks;
 
     using BrivaRix.Common.Screens;
@@ -32,13 +33,19 @@ namespace BrivaRix.Common.Stages
         /// </summary>
         protected override async void OnRun()
         {
-            _popup = await _screenFactory.NewGameUnlockedPopup().WithCancellation(CancellationToken);
+            try
+            {
+                _popup = await _screenFactory.NewGameUnlockedPopup().WithCancellation(CancellationToken);
 
-            _popup.SetUnlockedGame(this.Parameters.GameId, this.Parameters.IsReadyToRun);
-            // The popup is shown modally on the parent's screen, and its boolean outcome becomes
-            // Play.
-            var play = await Parent.Screen.ShowModal(_popup, this.CancellationToken);
-            this.CompleteStage(new MachineUnlockedResult() { Play = play });
+                _popup.SetUnlockedGame(this.Parameters.GameId, this.Parameters.IsReadyToRun);
+                // The popup is shown modally on the parent's screen, and its boolean outcome becomes
+                // Play.
+                var play = await Parent.Screen.ShowModal(_popup, this.CancellationToken);
+                this.CompleteStage(new MachineUnlockedResult() { Play = play });
+            }
+            catch (OperationCanceledException)
+            {
+            }
         }
     }
 }
