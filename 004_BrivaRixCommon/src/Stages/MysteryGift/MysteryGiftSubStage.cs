@@ -111,13 +111,18 @@ namespace BrivaRix.Common.Stages.MysteryGift
                 if (_bonusId == 0 || isError)
                 {
                     await SomethingWentWrong();
-                    return;
                 }
-
-                await Parent.Screen.ShowModal(_popup, CancellationToken, 0.75f);
+                else
+                {
+                    await Parent.Screen.ShowModal(_popup, CancellationToken, 0.75f);
+                }
             }
             catch (OperationCanceledException)
             {
+            }
+            catch (Exception exception)
+            {
+                Log.Error("Unknown exception: Mystery Gift stage is failed", exception);
             }
             finally
             {
