@@ -291,6 +291,8 @@ namespace BrivaRix.Common.Stages.Plugin
 
 			// Only one timer is live at a time: starting a contest drops the list timer, and
 			// finishing drops the contest timer.
+			if (_contestsUpdateTimer != null)
+				_contestsUpdateTimer.Elapsed -= UpdateContests;
 			_contestsUpdateTimer = null;
 			// First delay is 0, so standings are fetched right away and then every 15 s.
 			_currentContestUpdateTimer = new GameTimer(0f,
@@ -302,6 +304,8 @@ namespace BrivaRix.Common.Stages.Plugin
 		{
 			_endedContest = _runningContest;
 			_runningContest = null;
+			if (_currentContestUpdateTimer != null)
+				_currentContestUpdateTimer.Elapsed -= UpdateRunningContest;
 			_currentContestUpdateTimer = null;
 			_contestPanel.SwitchToState(ContestPanel.State.Ended);
 			ClosePopups();
@@ -311,6 +315,8 @@ namespace BrivaRix.Common.Stages.Plugin
 		{
 			_runningContest = null;
 			_endedContest = null;
+			if (_currentContestUpdateTimer != null)
+				_currentContestUpdateTimer.Elapsed -= UpdateRunningContest;
 			_currentContestUpdateTimer = null;
 			ClosePopups();
 
