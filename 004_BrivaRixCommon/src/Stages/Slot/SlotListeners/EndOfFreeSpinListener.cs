@@ -119,7 +119,12 @@ namespace BrivaRix.Common.Stages.Slot.SlotListeners
             }
 
             // Runs after the finally block, so on cancellation it still runs. If _currentSlot is
-            // null here it throws, even though the try block guarded against null.
+            // null here it is skipped, as in the try block.
+            if (_currentSlot == null)
+            {
+                return;
+            }
+
             _currentSlot.FreeSpinsEnded();
             if (FreeSpinsBgSound != null && _currentSlot.SlotStateListener.IsAutoSpins)
             {
