@@ -85,7 +85,7 @@ namespace BrivaRix.Common.Stages.Slot.SlotListeners
             }
             // Runs after the finally block, so it also runs on cancellation. It plays only during
             // auto or free spins, while the end-of-free-spins handler requires auto spins.
-            if (FreeSpinsBgSound != null)
+            if (_currentSlot != null && FreeSpinsBgSound != null)
             {
                 if (_currentSlot.SlotStateListener.IsAutoSpins || _currentSlot.SlotStateListener.IsFreeSpins)
                 {
