@@ -38,7 +38,7 @@ namespace BrivaRix.Common.Stages.Slot.SlotListeners
         {
             // The free-spin background is attached before the popup loads and stays attached until
             // after the awaiter is released, so it covers the whole modal lifetime.
-            _currentSlot.Tickable.AddChild(FreeSpinsBg);
+            _currentSlot?.Tickable.AddChild(FreeSpinsBg);
 
             _eventAggregator.SendMessage<SlotEvents.PopupIsOpened>();
             
@@ -96,6 +96,11 @@ namespace BrivaRix.Common.Stages.Slot.SlotListeners
 
             // These steps run after the awaiter is released, so the next stage may already be
             // running when the background is removed.
+            if (_currentSlot == null)
+            {
+                return;
+            }
+
             _currentSlot.Tickable.RemoveChild(FreeSpinsBg);
             ShowFreeSpinsBg(false);
         }
