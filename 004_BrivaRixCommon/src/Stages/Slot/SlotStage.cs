@@ -862,9 +862,11 @@ namespace BrivaRix.Common.Stages.Slot
             IPlugin minigame = null;
             var awaiter = message.Awaiter;
             var startParams = message.StartParams;
+            var launched = false;
             try
             {
                 await ProcessBonusGame(startParams, awaiter);
+                launched = !startParams.IsRestored || awaiter.Result;
             }
             catch (OperationCanceledException e)
             {
@@ -887,9 +889,10 @@ namespace BrivaRix.Common.Stages.Slot
             }
             finally
             {
-                // The round awaiter is released on every path so the slot never stays blocked
-                // after a bonus.
-                awaiter.Release();
+                // The round awaiter is released here when no bonus was launched. A launched bonus
+                // releases it when it closes.
+                if (!launched)
+                    awaiter.Release();
             }
         }
 
@@ -1054,6 +1057,8 @@ namespace BrivaRix.Common.Stages.Slot
                     awaiter.Release();
                 }
             }
+            else if (awaiter != null)
+                awaiter.Release();
         }
 
         private async void OnExtraWinGained(ReelsEngine.Awaiter awaiter, ExtraWinType winType, LevelChangedEventArgs e)
