@@ -138,6 +138,7 @@ namespace BrivaRix.Common.Stages
                 // propagates to the caller and skips the lines below.
                 subStage.Unload();
                 subStage.Dispose();
+                _currentSubStage = null;
             }
 
             // The first collection queues finalizers, WaitForPendingFinalizers runs them, and the
