@@ -105,8 +105,8 @@ namespace BrivaRix.Common.Widgets
 
             var sTouchDelta = new Vector2D(0, 0);
             
-            if ((ScrollDirection & ScrollFlags.Horizontal) == ScrollFlags.Horizontal) sTouchDelta.X += delta;
             if ((ScrollDirection & ScrollFlags.Vertical) == ScrollFlags.Vertical) sTouchDelta.Y += delta;
+            else if ((ScrollDirection & ScrollFlags.Horizontal) == ScrollFlags.Horizontal) sTouchDelta.X += delta;
 
             // A fixed 25 ms time step converts the wheel delta into a velocity, e.g. 36 / 0.025 =
             // 1440 before smoothing.
@@ -204,14 +204,14 @@ namespace BrivaRix.Common.Widgets
 			UpdateContainerSize ();
 
 			// Clamps to [0, container width - viewport width]; if the content is narrower than the
-			// viewport, the upper clamp goes negative.
+			// viewport, the offset stays at 0.
 			if (offset < 0)
 			{
 				offset = 0f;
 			}
 			else if (offset + Model.Size.Width > Container.Model.Size.Width)
 			{
-				offset = Container.Model.Size.Width - Model.Size.Width;
+				offset = Math.Max(0f, Container.Model.Size.Width - Model.Size.Width);
 			}
 
             if (withAnimation)
