@@ -216,13 +216,13 @@ namespace EventStreaming
             if (EventSender != null)
             {
                 Dictionary<string, Queue<EventModel>> urlEvents = new Dictionary<string, Queue<EventModel>>();
-                try
+                // Failed events go first so retries keep their place ahead of new ones.
+                foreach (EventModel ev in Enumerable.Concat(eventsFailedToSend, events))
                 {
-                    // Failed events go first so retries keep their place ahead of new ones.
-                    foreach (EventModel ev in Enumerable.Concat(eventsFailedToSend, events))
+                    try
                     {
                         // Throws when the event type has no config or there is no "event_type"
-                        // key; the catch then acts on the whole batch.
+                        // key; the catch then keeps that event alone for retry.
                         string url = _eventsConfig.Events[ev.Data["event_type"]].Url;
                         if (urlEvents.ContainsKey(url))
                         {
@@ -235,13 +235,10 @@ namespace EventStreaming
                             urlEvents[url] = q;
                         }
                     }
-                }
-                catch
-                {
-                    // Only the new events are kept for retry here; the copied failed events are
-                    // dropped, and anything already grouped is still sent below, so some new
-                    // events can be both sent and requeued.
-                    OnSendFailed(events);
+                    catch
+                    {
+                        OnSendFailed(new Queue<EventModel>(new[] { ev }));
+                    }
                 }
                 foreach (var urlEvent in urlEvents)
                 {
