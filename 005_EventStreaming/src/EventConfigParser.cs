@@ -58,10 +58,7 @@ namespace EventStreaming
                     if ( subGroup != null )
                         subGroups[ subGroup ] = g;
                     else if ( group != null )
-                    {
                         groups[ group ] = g;
-                        subGroups[ group ] = g;
-                    }
                     continue;
                 }
 

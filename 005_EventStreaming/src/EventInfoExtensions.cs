@@ -14,7 +14,7 @@ namespace EventStreaming
             var percent = @this.Percent;
 
             Group subGroup;
-            if ( cfg.SubGroups.TryGetValue( @this.Group, out subGroup ) )
+            if ( cfg.Groups.TryGetValue( @this.Group, out subGroup ) )
                 percent *= subGroup.Percent;
 
             Group subSubGroup;
@@ -35,7 +35,7 @@ namespace EventStreaming
                 yield return kvp;
 
             Group subGroup;
-            if ( cfg.SubGroups.TryGetValue( @this.Group, out subGroup ) )
+            if ( cfg.Groups.TryGetValue( @this.Group, out subGroup ) )
                 foreach ( var kvp in subGroup.Fields )
                     yield return kvp;
 
@@ -65,7 +65,7 @@ namespace EventStreaming
                     yield return kvp;
 
             Group subGroup;
-            if ( cfg.SubGroups.TryGetValue( @this.Group, out subGroup ) )
+            if ( cfg.Groups.TryGetValue( @this.Group, out subGroup ) )
                 foreach ( var kvp in subGroup.Fields )
                     yield return kvp;
 
