@@ -82,6 +82,15 @@ namespace Plugin.BonusGame8
 
             activator = new ActionActivator(game);
 
+            var package = new PackageInfo("game8.zip", "");
+            // The map is read from a separate package zip; when slot/map.xml is missing, the
+            // scatter map stays empty.
+            var packageStream = new ZipFileStorage(ZipFile.CreateZipFile(CompositeContentManager.GetStorage(game.Platform, package.PackageName), package.PackageName, false), String.Empty).OpenStream("slot/map.xml");
+            if (packageStream != null)
+            {
+                LoadMap(packageStream);
+            }
+
             {
                 string value;
                 m_scatterMap.TryGetValue("appearAnimation", out value);
@@ -91,15 +100,6 @@ namespace Plugin.BonusGame8
             }
 
             animAppearBlackAndWhite = contentManager.Load<Animation[]>(Path + "appearBW.tween", null)[0];
-
-            var package = new PackageInfo("game8.zip", "");
-            // The map is read from a separate package zip; when slot/map.xml is missing, the
-            // scatter map stays empty.
-            var packageStream = new ZipFileStorage(ZipFile.CreateZipFile(CompositeContentManager.GetStorage(game.Platform, package.PackageName), package.PackageName, false), String.Empty).OpenStream("slot/map.xml");
-            if (packageStream != null)
-            {
-                LoadMap(packageStream);
-            }
 
             for (var i = 0; i < FotosCount; i++)
             {
@@ -396,9 +396,9 @@ namespace Plugin.BonusGame8
 
         public void Destroy()
         {
-            if (m_activator != null)
+            if (activator != null)
             {
-                m_activator.Stop();
+                activator.Stop();
             }
 
             if (m_soundManager != null)
