@@ -278,6 +278,13 @@ namespace Plugin.BonusGame9
                 m_currActivatorsSet = null;
             }
 
+            if (m_restoreActivator != null)
+            {
+                m_restoreActivator.Stop();
+                m_restoreActivator = null;
+            }
+            m_dustActvtr.Stop();
+
             // The sound manager is disposed before the scene; the item_win and end_win handlers
             // check _mManager for null so that late-finishing actions play nothing.
             if (_mManager != null) { _mManager.Dispose(); _mManager = null; }

@@ -448,6 +448,10 @@ namespace Plugin.MiniGame
 
             if (activators != null)
             {
+                foreach (var activ in activators)
+                {
+                    activ.Stop();
+                }
                 activators.Clear();
             }
 
