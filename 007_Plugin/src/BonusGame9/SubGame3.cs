@@ -281,6 +281,18 @@ namespace Plugin.BonusGame9
 				m_currActivatorsSet = null;
 			}
 
+			if (m_RollActiovator != null)
+			{
+				m_RollActiovator.Stop();
+				m_RollActiovator = null;
+			}
+
+			if (m_buttonactionActivator != null)
+			{
+				m_buttonactionActivator.Stop();
+				m_buttonactionActivator = null;
+			}
+
 			if (_mManager != null)
 			{
 				_mManager.Dispose();
@@ -306,10 +318,12 @@ namespace Plugin.BonusGame9
 		private AbstractIntervalAction ShowItem(BonusLevelResponse response, int localSelection)
 		{
 			AbstractIntervalAction actionResult;
-			// A full icons list (all 18 picks made) means this is the last pick. It adds the
+			// A full icons list (all 18 picks made) means this is the last pick, and during a
+			// restore only the final replayed pick counts as last. It adds the
 			// winning-box highlight and raises AnimationFinished instead of advancing the queue.
 			// Earlier picks advance it through ToNextAction.
-			if (response.icons.Count == SELECTION_COUNT)
+			if (response.icons.Count == SELECTION_COUNT &&
+				(m_restoreResponse == null || m_count == response.icons.Count - 1))
 			{
 				var indexOfBox = GetIndexOfBox((int) response.amount);
 				var actions = new List<AbstractIntervalAction>();
