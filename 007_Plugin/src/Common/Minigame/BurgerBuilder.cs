@@ -215,7 +215,10 @@ namespace Plugin.Common.Minigame
                 // prize entry.
                 for (var j = 0; j < (prizes[i] == BACON ? _winBaconsCount : 1); ++j)
                 {
-                    moveDishAction += heightDelta;
+                    if (prizes[i] != CHILI && !SAUCES.Contains(prizes[i]))
+                    {
+                        moveDishAction += heightDelta;
+                    }
                     var prize = SceneHelper.LoadScene(scene.ContentManager, scene.Game, string.Format(PRIZE_PATH_PATTERN, prizes[i]), "root");
 
                     if (prizes[i] == BACON)
