@@ -40,6 +40,7 @@ namespace Plugin.Common.Minigame.Fluent
         private readonly SceneObject rootScene;
 
         private int restoredChoiceIndex;
+        private int choiceActivation;
 
         public MonosyneEngine(IFluentMiniGame miniGame, SlotsGame game, SceneObject rootScene, IContentManager contentManager, ISoundManager soundManager)
             : base(miniGame)
@@ -86,7 +87,10 @@ namespace Plugin.Common.Minigame.Fluent
                                       IsInRestore = false;
                                   }
 
-                                  restoredChoiceIndex = storedResponses[currentResponseIndex].LocalSelection;
+                                  if (currentResponseIndex + 1 < storedResponses.Length)
+                                  {
+                                      restoredChoiceIndex = storedResponses[currentResponseIndex + 1].LocalSelection;
+                                  }
 
                                   action(storedResponses[currentResponseIndex]);
                             }
@@ -113,6 +117,7 @@ namespace Plugin.Common.Minigame.Fluent
 
             var buttons = GetSceneObjects<Button>(name);
             var ids = buttons.Select(x => x.Id.ToString()).ToArray();
+            var activation = ++choiceActivation;
 
             for (var i = 0; i < buttons.Length; i++)
             {
@@ -122,6 +127,11 @@ namespace Plugin.Common.Minigame.Fluent
 
                 buttons[index].Clicked += () =>
                                           {
+                                              if (activation != choiceActivation)
+                                              {
+                                                  return;
+                                              }
+
                                               // disable buttons from further double clicking
                                               foreach (var button in buttons)
                                               {
@@ -179,6 +189,7 @@ namespace Plugin.Common.Minigame.Fluent
             if (preloadedSceneObjects.ContainsKey(resourceName))
             {
                 CurrentScene = preloadedSceneObjects[resourceName];
+                preloadedSceneObjects.Remove(resourceName);
             }
             else
             {
@@ -299,7 +310,7 @@ namespace Plugin.Common.Minigame.Fluent
                 }
 
                 var sound = new Sound(contentManager.Load<SoundResource>(soundName),
-                                      new SoundPlayer(game.Platform, contentManager.Load<SoundResource>(name)));
+                                      new SoundPlayer(game.Platform, contentManager.Load<SoundResource>(soundName)));
                 sounds.Add(soundName, sound);
                 var invoker = new MonosyneOnDoneInvoker(sound);
                 sound.Looped = loop;
