@@ -11,8 +11,8 @@ using Slots.Common.Plugin.Model;
 namespace Plugin.Common.Minigame
 {
     /// <summary>
-    /// A three-round pick game against a hand pick. Picking the hand's item loses, except past the
-    /// pick limit in the last round, which wins big.
+    /// A three-round pick game against a hand pick. Picking the hand's item loses, except on the last
+    /// allowed pick of the last round, which wins big.
     /// </summary>
     class GiantsCaveMinigame : ISubMinigame
     {
@@ -151,7 +151,7 @@ namespace Plugin.Common.Minigame
                 return WinType.Win;
             }
 
-            if (_currentRoundIndex == LAST_ROUND_INDEX && response.userChoices.Count > MAX_PICKS_IN_ROUNDS[_currentRoundIndex])
+            if (_currentRoundIndex == LAST_ROUND_INDEX && response.userChoices.Count >= MAX_PICKS_IN_ROUNDS[_currentRoundIndex])
             {
                 return WinType.BigWin;
             }
