@@ -145,7 +145,7 @@ namespace Plugin.Common.Minigame
                 selection.SetValue(STEP_INDEX_KEY, _currentWheelIndex + 1);
                 selection.DynamicActions.Add(START_WHEEL_KEY, StartWheelAnimation(_currentWheelIndex));
                 // 17 arrow objects per wheel, named wheel_N.arrow_0 to arrow_16.
-                selection.SetValue(ARROWS, Enumerable.Range(0, 17).Select(i => string.Format(WHEEL_ARROW_PATTERN, _currentWheelIndex, i )));
+                selection.SetValue(ARROWS, Enumerable.Range(0, 17).Select(i => string.Format(WHEEL_ARROW_PATTERN, _currentWheelIndex + 1, i )));
                 yield return selection;
                 if (_currentWheelIndex == 2)
                     yield return new RoundMessage (MessageResult.Bonus);
