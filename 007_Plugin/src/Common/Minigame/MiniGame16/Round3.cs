@@ -36,6 +36,9 @@ namespace Plugin.Common.Minigame.MiniGame16
         private RoundItem m_selectedItem = null;
         private bool m_isMinigameFinished = false;
         private bool m_isCoinsRemoved = false;
+        private AbstractAction m_pendingStateAction = null;
+        private BonusLevelResponse m_pendingResponse = null;
+        private bool m_pendingIsMinigameFinished = false;
 
         /// <summary>
         /// Each item button, when touched, marks itself selected with the first default state and
@@ -173,7 +176,19 @@ namespace Plugin.Common.Minigame.MiniGame16
             var paytableContainer = Scene.FindById<SceneObject>(m_configReader.m_paytableContainer);
             var paytable = paytableContainer.StateMachine;
 
-            ((AbstractAction)paytable.FindStateById<State>(state.StateKey).EnterAction).Done += () =>
+            if (m_pendingStateAction != null)
+                m_pendingStateAction.Done -= PaytableStateOnDone;
+            m_pendingStateAction = (AbstractAction)paytable.FindStateById<State>(state.StateKey).EnterAction;
+            m_pendingResponse = response;
+            m_pendingIsMinigameFinished = isMinigameFinished;
+            m_pendingStateAction.Done += PaytableStateOnDone;
+            paytable.PostEvent(new ParamEvent<FastString>(state.StateKey));
+        }
+
+        private void PaytableStateOnDone()
+        {
+            m_pendingStateAction.Done -= PaytableStateOnDone;
+            m_pendingStateAction = null;
             {
                 if (m_selectedItem != null)
                 {
@@ -181,8 +196,8 @@ namespace Plugin.Common.Minigame.MiniGame16
                     // entry; it unsubscribes itself on first call.
                     m_selectedItem.OnStateEntered += SelectedItemOnOnStateEntered;
                    
-                    m_isMinigameFinished = isMinigameFinished;
-                    UpdateTotalWin(response);
+                    m_isMinigameFinished = m_pendingIsMinigameFinished;
+                    UpdateTotalWin(m_pendingResponse);
 
                     if (m_selectedItem != null)
                     {
@@ -191,8 +206,7 @@ namespace Plugin.Common.Minigame.MiniGame16
                         m_selectedItem.SetState(m_configReader.WinStates.First().StateKey);
                     }
                 }
-            };
-            paytable.PostEvent(new ParamEvent<FastString>(state.StateKey));
+            }
         }
 
         /// <summary>
