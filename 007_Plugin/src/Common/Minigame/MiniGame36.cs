@@ -94,7 +94,7 @@ namespace Plugin.Common.Minigame
                     RestoreMessages.Add(GetLastRoundMessage(selectedValues, selectedIndexes, roundSelection, true, round));
                     // GetNextRoundMessage resets _roundPicks to the next round's count, so picks
                     // beyond this round are counted against it.
-                    RestoreMessages.Add(GetNextRoundMessage(round + 1, totalWin, false));
+                    RestoreMessages.Add(GetNextRoundMessage(++round, totalWin, false));
                 }
             }
 
