@@ -204,7 +204,7 @@ namespace Plugin.Common.Minigame.MiniGame43
 
         private string GetFinishType()
         {
-            if (_boneInvoke <= _maracasInvoke)
+            if (_maracasInvoke <= _boneInvoke)
             {
                 return "big";
             }
