@@ -271,9 +271,9 @@ namespace Plugin.Common.Minigame
             InitializeStartMessage(externalInit, bonusMessage);
 
             List<List<object>> stages = bonusMessage.savedDataByLevels;
-            // Throws if userChoices is null or is not a List<object>, so the null check below
-            // never sees a null.
-            List<int> userChoices = ((List<object>)bonusMessage.userChoices).OfType<int>().ToList();
+            // Throws if userChoices is not a List<object>; a null userChoices stays null and is
+            // handled by the check below.
+            List<int> userChoices = ((List<object>)bonusMessage.userChoices)?.OfType<int>().ToList();
 
             if (stages != null && userChoices != null)
             {
