@@ -55,9 +55,10 @@ namespace Plugin.Common.Minigame
                 _initValues = bonusMessage.values;
             }
 
-            // bonusMessage is used here without a null check, unlike the lines above, so a null
-            // message throws.
-            initMessage.SetValue("multi", "X" + Convert.ToString(bonusMessage.multiplayer));
+            // bonusMessage is checked here too, like the lines above, so a null message skips the
+            // multiplier.
+            if (bonusMessage != null)
+                initMessage.SetValue("multi", "X" + Convert.ToString(bonusMessage.multiplayer));
 
             if (_initValues != null)
             {
@@ -325,11 +326,11 @@ namespace Plugin.Common.Minigame
             // A win that overshoots the current goal is split: the first part fills the goal
             // exactly, and finalWin carries the rest into the next goal. For a goal of 100 with 80
             // banked and a win of 50, 20 fills the goal and 30 carries over.
-            if (_subStageIndex < _initValues.Count && _lastTotalWin + info._win > _initValues[_subStageIndex])
+            while (_subStageIndex < _initValues.Count && _lastTotalWin + finalWin > _initValues[_subStageIndex])
             {
-                finalWin = _lastTotalWin + info._win - _initValues[_subStageIndex];
+                finalWin = _lastTotalWin + finalWin - _initValues[_subStageIndex];
                 // The Win field gets only the part that filled the goal.
-                yield return GetSlotWinMessage(info._id, _lastTotalWin, _initValues[_subStageIndex], info._win - finalWin);
+                yield return GetSlotWinMessage(info._id, _lastTotalWin, _initValues[_subStageIndex], _initValues[_subStageIndex] - _lastTotalWin);
                 _subStageIndex++;
                 yield return GetGoalRichedMessage();
 
@@ -394,9 +395,9 @@ namespace Plugin.Common.Minigame
             RoundMessage externalInit = new RoundMessage();
             InitializeStartMessage(externalInit, bonusMessage);
 
-            // Throws if additionalIcons is null or not a List<object>, so the null test that
-            // follows never applies.
-            List<int> additionalIcons = ((List<object>)bonusMessage.additionalIcons).Cast<int>().ToList();
+            // Throws if additionalIcons is not a List<object>. A null value is handled by the test
+            // that follows.
+            List<int> additionalIcons = ((List<object>)bonusMessage.additionalIcons)?.Cast<int>().ToList();
             if (additionalIcons == null || additionalIcons.Count == 0)
             {
                 RestoreMessages.Add(new RoundMessage(MessageResult.StartNewRound));
