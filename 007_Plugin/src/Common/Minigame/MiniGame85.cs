@@ -146,9 +146,8 @@ namespace Plugin.Common.Minigame
                 if (isBigWin)
                 {
                     var msg2 = new RoundMessage(MessageResult.Winning);
-                    // lowest starts at 0, so it stays 0 unless some value is negative; highest
-                    // starts at the first value.
-                    int lowest = 0;
+                    // lowest and highest both start at the first value.
+                    int lowest = _values.First();
                     int highest = _values.First();
                     for (var i = 0; i < _values.Count(); i++)
                     {
