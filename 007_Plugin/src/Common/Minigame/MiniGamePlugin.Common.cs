@@ -442,6 +442,11 @@ namespace Plugin.Common.Minigame
             // are torn down, so listeners can still reach them.
             Unsubscribe();
 
+            if (_cancelSource != null)
+            {
+                _cancelSource.Cancel();
+            }
+
             // IsDisposed is already true while the Disposing handlers run.
             IsDisposed = true;
             if (Disposing != null)
