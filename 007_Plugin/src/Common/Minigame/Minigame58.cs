@@ -109,7 +109,7 @@ namespace Plugin.Common.Minigame
             {
                 if (selected != 0)
                 {
-                    var roundMessage = new RoundMessage(selected > 0 ? MessageResult.Win : MessageResult.Lose)
+                    var roundMessage = new RoundMessage(MessageResult.Win)
                     {
                         TotalWin = totalWin
                     };
