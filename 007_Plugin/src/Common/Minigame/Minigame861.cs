@@ -189,8 +189,8 @@ namespace Plugin.Common.Minigame
 
 			for (int i = 0; i < bonusMessage.icons.Count; i++)
 			{
-				// Unlike live picks, a zero restored value adds to coins rather than keys.
-				if (bonusMessage.icons[i] < 0)
+				// As with live picks, a zero or negative restored value adds a key rather than coins.
+				if (bonusMessage.icons[i] <= 0)
 				{
 					_keysCount++;
 				}
