@@ -147,9 +147,11 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
                             break;
                         default:
                             // Any name not listed above is passed on to the data object for the
-                            // current reader type. For the Default and RoundLobby types it is
-                            // dropped.
+                            // current reader type. For the Default type it is dropped; for the
+                            // RoundLobby type the node is passed to the lobby object.
                             ProcessConfigItem(xmlNode.Attribute("name"), xmlNode.Attribute("value"));
+                            if (ConfigReaderType == ConfigReaderType.RoundLobby)
+                                DataLobbyRounds.InitParametor(xmlNode);
                             break;
                     }
                 }
@@ -418,8 +420,8 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
                     LoseNotSelectedState = effect.Elements().First().Attribute("state");
                 }
 
-                // This branch never runs from Init, because "item" nodes are handled earlier
-                // there.
+                // "item" nodes reach this branch from the default case of the item switch in
+                // Init.
                 if (effect.Name == "item" && effect.Attribute("name") == "ItemSelectionPattern")
                 {
                     ItemSelectionPattern = effect.Attribute("value");
