@@ -84,8 +84,15 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
           if (!isNeedForgetEvent)
           {
             // Only the first unselected item reports completion, so OnFinishAnimationCompleted
-            // runs once for each of that item's state entries.
-            m_items[i].OnStateEntered += (sender, args) => OnFinishAnimationCompleted();
+            // runs once, on that item's first state entry.
+            bool isFinishReported = false;
+            m_items[i].OnStateEntered += (sender, args) =>
+            {
+              if (isFinishReported)
+                return;
+              isFinishReported = true;
+              OnFinishAnimationCompleted();
+            };
             isNeedForgetEvent = true;
           }
           m_items[i].Text = response.icons[i].ToString();
@@ -136,8 +143,12 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
         var mScene = m_items[selection].Container.StateMachine;
         m_items[selection].NumberText = response.icons[selection];
         // Finish starts when the selected item's win state has finished its enter action.
+        bool isFinishStarted = false;
         mScene.FindStateById<State>(new FastString(m_configReader.DataLobbyRounds.WinSelectState)).EnterAction.Done += () =>
         {
+          if (isFinishStarted)
+            return;
+          isFinishStarted = true;
           StartFinishAntimation(selection, response);
         };
         m_items[selection].SetState(m_configReader.DataLobbyRounds.WinSelectState);
