@@ -223,15 +223,27 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
             m_tokenSource = new CancellationTokenSource();
             m_token = m_tokenSource.Token;
 
+            var token = m_token;
             m_finishTask = BuildFinishSceneAsync();
             // The continuation runs whether the build finished, failed or was cancelled. If it did
-            // not finish, m_finishScene may still be null when InitializeFinishScene uses it.
+            // not finish, the popup is not initialized or added.
             m_finishTask.ContinueWith(continuation =>
             {
+                if (continuation.IsFaulted || continuation.IsCanceled || token.IsCancellationRequested)
+                {
+                    var error = continuation.Exception;
+                    return;
+                }
+
                 // Send blocks the worker until the scene work has run on the game thread, because
                 // scene objects are changed there.
                 m_game.Platform.GameThreadEnvironment.SynchronizationContext.Send(x =>
                 {
+                    if (token.IsCancellationRequested || m_finishScene == null)
+                    {
+                        return;
+                    }
+
                     InitializeFinishScene(result, finishStateIndex);
                     AddFinishPopup(result);
                 }, null);
@@ -400,7 +412,13 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
             if (m_finishTask != null)
             {
                 m_tokenSource.Cancel();
-                m_finishTask.Wait();
+                try
+                {
+                    m_finishTask.Wait();
+                }
+                catch (AggregateException)
+                {
+                }
                 m_finishTask = null;
 
                 this.m_tokenSource.Dispose();
