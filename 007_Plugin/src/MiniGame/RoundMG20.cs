@@ -334,7 +334,7 @@ namespace Plugin.MiniGame
         {
             SetAdditionalItemsToucheble(false);
             var abstractButton = sceneObject as Button;
-            var roundItem = m_itemsAdditional.FirstOrDefault(i => i.Container.Equals(abstractButton));
+            var roundItem = m_itemsAdditional.FirstOrDefault(i => i.Container != null && i.Container.Equals(abstractButton));
             // With IgnoreUserSelection the index is sent as -1, leaving the choice to the server.
             int selection = m_configReader.IgnoreUserSelection ? -1 : m_itemsAdditional.IndexOf(roundItem);
             OnRoundItemSelected(selection);
@@ -662,7 +662,7 @@ namespace Plugin.MiniGame
             // The tapped item is disabled before the whole round is locked, so it stays locked
             // when the round is enabled again.
             SetRoundTouchable(false);
-            var roundItem = m_items.FirstOrDefault(i => i.Container.Equals(abstractButton));
+            var roundItem = m_items.FirstOrDefault(i => i.Container != null && i.Container.Equals(abstractButton));
             roundItem.Enable = false;
             int selection = m_configReader.IgnoreUserSelection ? -1 : m_items.IndexOf(roundItem);
             OnRoundItemSelected(selection);

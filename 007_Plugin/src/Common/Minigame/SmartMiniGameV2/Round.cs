@@ -448,7 +448,7 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
             abstractButton.IsTouchable = false;
 
             // Config IgnoreUserSelection reports -1 instead of the tapped item's index.
-            RoundItem it = m_items.FirstOrDefault((i => i.Container.Equals(abstractButton)));
+            RoundItem it = m_items.FirstOrDefault((i => i.Container != null && i.Container.Equals(abstractButton)));
                         
             // An unmatched button gives IndexOf(null) = -1, so it is treated like an ignored
             // selection.
@@ -501,7 +501,7 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
             {
                 // Only items still in the default state get revealed. Example: an icon value of 0
                 // gives the lose state and 5 gives the win state.
-                if (m_items[i].Container.StateMachine != null
+                if (m_items[i].Container?.StateMachine != null
                     && m_items[i].Container.StateMachine.ActiveStates[0].Id.Equals(FastString.Make(defaultStateName)))
                 {
                     m_items[i].NumberText = icons[i].value;
