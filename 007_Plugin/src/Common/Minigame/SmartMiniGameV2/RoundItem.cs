@@ -344,7 +344,7 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
 			// CurrentState ends as the last key before any plays.
 			foreach (var stateKey in stateKeys)
 			{
-				if (prevState != null)
+				if (prevState != null && prevState.EnterAction != null)
 				{
 					var nextState = stateKey;
 					var wrapper = new SequenceActionWrapper(prevState.EnterAction, sm, nextState);
@@ -379,6 +379,14 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
 			if (m_nextState != null && m_nextState.EnterAction != null)
 			{
 				m_nextState.EnterAction.Done -= EnterActionOnDone;
+				foreach (var stateMachine in m_stateMachines)
+				{
+					var state = stateMachine.FindStateById<State>(CurrentState);
+					if (state != null && state.EnterAction != null)
+					{
+						state.EnterAction.Done -= EnterActionOnDone;
+					}
+				}
 				if (OnStateEntered != null)
 				{
 					OnStateEntered(this, EventArgs.Empty);
