@@ -133,9 +133,9 @@ namespace Plugin.MiniGame
                     {
                         // current round
                         count = m4.values.Count;
-                        // The cast assumes the key position is always present in a current-round
-                        // restore; a missing value would fail here rather than fall back to -1.
-                        keyPosition = (int)m4.GetAdditionalValue<object>("RESTORE_KEYPOSITION", null);
+                        // When RESTORE_KEYPOSITION is absent the fallback is -1, so no item shows
+                        // the key.
+                        keyPosition = (int)m4.GetAdditionalValue<object>("RESTORE_KEYPOSITION", -1);
                         m_keyFound = true;
                     }
 

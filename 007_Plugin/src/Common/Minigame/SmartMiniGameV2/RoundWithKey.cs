@@ -119,9 +119,9 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
                 else
                 {
                     length = mBonusStartGameMessage.values.Count;
-                    // The cast throws if RESTORE_KEYPOSITION is absent, because the fallback is
-                    // null.
-                    KeyIndex = (int)mBonusStartGameMessage.GetAdditionalValue<object>("RESTORE_KEYPOSITION", null);
+                    // When RESTORE_KEYPOSITION is absent the fallback is -1, so the key stays
+                    // unknown.
+                    KeyIndex = (int)mBonusStartGameMessage.GetAdditionalValue<object>("RESTORE_KEYPOSITION", -1);
                 }
                 
                 for (int i = 0; i < length; i++)
