@@ -100,8 +100,7 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
         {
             if (!string.IsNullOrEmpty(m_configReader.DataWithoutUserSelections.ItemStateToServer))
             {
-                // Every item gets its own handler, so with N items a round of waiting starts N new
-                // rounds.
+                // Every item gets its own handler, which restarts only that item while waiting.
                 foreach (RoundItem roundItem in m_items)
                 {
                     roundItem.OnStateEntered += RoundItemOnOnStateEntered;
@@ -115,7 +114,9 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
             (sender as RoundItem).OnStateEntered -= RoundItemOnOnStateEntered;
             if (!m_isResponseReceived)
             {
-                ProcessingServerState();
+                RoundItem roundItem = sender as RoundItem;
+                roundItem.OnStateEntered += RoundItemOnOnStateEntered;
+                roundItem.SetState(m_configReader.DataWithoutUserSelections.ItemStateToServer);
             }
         }
     }
