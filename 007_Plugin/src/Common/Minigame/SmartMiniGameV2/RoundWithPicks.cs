@@ -137,13 +137,13 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
                     string state;
                     if (icons > 0)
                     {
-                        // Index 1 needs at least two configured states; a list with only one entry
-                        // throws here.
-                        state = m_configReader.WinStates.Count > 0 ? m_configReader.WinStates[1].StateKey : "result_win_dim";
+                        // Index 1 is only read when at least two states are configured; otherwise
+                        // the default state is used.
+                        state = m_configReader.WinStates.Count > 1 ? m_configReader.WinStates[1].StateKey : "result_win_dim";
                     }
                     else
                     {
-                        state = m_configReader.LoseStates.Count > 0 ? m_configReader.LoseStates[1].StateKey : "result_pick_dim";
+                        state = m_configReader.LoseStates.Count > 1 ? m_configReader.LoseStates[1].StateKey : "result_pick_dim";
                         if (icons < 0)
                         {
                             RoundItem picksItem = GetPicksItem(-1);
