@@ -117,7 +117,7 @@ namespace Plugin.Common.Minigame.MiniGame16
             paytable.PostEvent(new ParamEvent<FastString>("roll"));
 
             ((AbstractAction)paytable.FindStateById<State>("acceleration").EnterAction).Done -= AccelerationActionOnDone;
-            base.ButtonOnUp(null, null, null);
+            base.ButtonOnUp(m_sendToServerButton, null, null);
         }
 
 

@@ -29,8 +29,8 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
         {
             base.Create(contentManager, response, soundManager, startParams);
 
-            // Every server button gets the handler, but the field keeps only the last one found,
-            // so the press handler disables only that button.
+            // Every server button gets the handler, but the field keeps only the last one found;
+            // the press handler disables the button that was pressed.
             for (int i = 0; i < m_configReader.DataWithoutUserSelections.ServerItemCount; i++)
             {
                 m_sendToServerButton = Scene.FindById<SceneObject>(string.Format(m_configReader.DataWithoutUserSelections.ServerItemPattern, i));
@@ -54,8 +54,8 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
 
         protected override void ButtonOnUp(SceneObject obj, Touch touch, Touch arg3)
         {
-            m_sendToServerButton.IsTouchable = false;
-            m_sendToServerButton.StateMachine.PostEvent(new Evtero.Events.ParamEvent<FastString>("dis"));
+            obj.IsTouchable = false;
+            obj.StateMachine.PostEvent(new Evtero.Events.ParamEvent<FastString>("dis"));
             // -1 marks a request with no item chosen by the player.
             OnRoundItemSelected(-1);
         }
