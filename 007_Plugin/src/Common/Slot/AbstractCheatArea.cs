@@ -66,10 +66,11 @@ namespace Plugin.Common.Slot
 			else if (e is MoveEvent && _swipeTouchId == e.Touch.Time)
 			{
 				var me = e as MoveEvent;
-				// The squared distance is compared against a quarter of the reel height, not its
-				// square. With a height of 200, any move longer than about 7 px (50 squared units)
-				// counts as a swipe.
-				if (Vector2D.DistanceSquared(new Vector2D(me.Touch.Location.X, me.Touch.Location.Y), new Vector2D(me.MoveTouch.Location.X, me.MoveTouch.Location.Y)) > (int)(_minReelSizeHeight * 0.25f))
+				// The squared distance is compared against the square of a quarter of the reel
+				// height. With a height of 200, a move must be longer than 50 px to count as a
+				// swipe.
+				var minSwipeDistance = (int)(_minReelSizeHeight * 0.25f);
+				if (Vector2D.DistanceSquared(new Vector2D(me.Touch.Location.X, me.Touch.Location.Y), new Vector2D(me.MoveTouch.Location.X, me.MoveTouch.Location.Y)) > minSwipeDistance * minSwipeDistance)
 				{
 					// Resetting the id lets a single touch fire at most one swipe, however many
 					// move events follow.
