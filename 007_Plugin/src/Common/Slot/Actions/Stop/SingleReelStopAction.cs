@@ -87,8 +87,8 @@ namespace Plugin.Common.Slot.Actions.Stop
                 return res;
             }
 
-            // This yields the icon id itself, not its row, because the predicate compares values.
-            var iconPosition = _iconsOnReel.First(x => x == anticipatedIconId);
+            // This yields the row of the first matching icon on the reel.
+            var iconPosition = _iconsOnReel.ToList().IndexOf(anticipatedIconId);
             res.Add(new FuncAction(() =>
                 {
                     // A null activator list skips only the visual part; the anticipator sound is
