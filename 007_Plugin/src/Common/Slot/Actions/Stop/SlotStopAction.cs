@@ -182,7 +182,7 @@ namespace Plugin.Common.Slot.Actions.Stop
             var res = new List<AbstractIntervalAction>();
 
             // Nothing is stopped when there were no hits or when the minimum was already reached.
-            if (count > 0 && count < AnticipationConfig.MinIconsForWin[index])
+            if (count > 0 && count < GetMinIconsForWin(index))
             {
                 // Copied into a local so the closure below captures this icon's index.
                 var iconIndex = index;
