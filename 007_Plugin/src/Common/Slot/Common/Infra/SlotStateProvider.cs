@@ -63,12 +63,14 @@ namespace Plugin.Common.Slot.Common.Infra
             
             stateMachine.EndOfFreeSpins.ParamedEntered += (c, p) => BeforeStopFreeSpins(c);
             // Leaving EndOfFreeSpins raises the stop events directly, without SetState. The
-            // general stop event is raised only for regular free spins. The state is then forced
-            // to Regular.
+            // gift stop event is raised for gift free spins, otherwise the general stop event for
+            // regular free spins. The state is then forced to Regular.
             stateMachine.EndOfFreeSpins.ParamedExited += (c, p) =>
                                                              {
                                                                  StopFreeSpins(c);
-                                                                 if (IsRegularFreeSpins(_state))
+                                                                 if (IsGiftFreeSpinsState(_state))
+                                                                     StopGiftFreeSpins(c);
+                                                                 else if (IsRegularFreeSpins(_state))
                                                                      StopGeneralFreeSpins(c);
                                                                  OnStateChanged(SlotState.Regular, _state, c);
                                                              };
