@@ -19,6 +19,8 @@ namespace Plugin.Common.Slot.Components
 
         protected StartGameResponse _startGameResponse;
 
+        private Task<StartGameResponse> _pendingStartGameResponse;
+
 		public override void Load(Slot.LoadContext context) {
 			base.Load(context);
 			_requestFacade = context.RequestFacade;
@@ -47,7 +49,12 @@ namespace Plugin.Common.Slot.Components
 		/// it without another request.
 		/// </summary>
 		public async void Handle(ProgressiveBonusCompleted message) {
-			_startGameResponse = await GetStartGameResponse();
+			var pending = GetStartGameResponse();
+			_pendingStartGameResponse = pending;
+			var response = await pending;
+			if (_pendingStartGameResponse == pending) {
+				_startGameResponse = response;
+			}
 		}
         
 		/// <summary>
@@ -110,7 +117,10 @@ namespace Plugin.Common.Slot.Components
             }
             MachineEnvironment.EventAggregator.SendMessage<BonusFinished>();
 
-			// The response may already be set by Handle; otherwise the server is called here.
+			// The response may already be set or being fetched by Handle; otherwise the server is called here.
+			if (_startGameResponse == null && _pendingStartGameResponse != null) {
+				_startGameResponse = await _pendingStartGameResponse;
+			}
 			if (_startGameResponse == null) {
 				_startGameResponse = await GetStartGameResponse();
 			}
@@ -126,6 +136,7 @@ namespace Plugin.Common.Slot.Components
 
 			// Cleared so the next bonus does not reuse a stale response.
 			_startGameResponse = null;
+			_pendingStartGameResponse = null;
 			
 			if (bonusCompleted) {
 				ResumeSlot(bonusCompleted);
