@@ -108,13 +108,13 @@ namespace Plugin.Common.Slot.Components
 		}
 
 		/// <summary>
-		/// The popup messages wrap the start call, but StartBonus is not awaited, so PopupIsClosed
-		/// is sent as soon as the first await yields, before the bonus ends.
+		/// The popup messages wrap the start call; StartBonus is awaited, so PopupIsClosed
+		/// is sent after the bonus ends.
 		/// </summary>
-		protected virtual void OnBonusRecovery()
+		protected virtual async void OnBonusRecovery()
 		{
 			MachineEnvironment.EventAggregator.SendMessage<PopupIsOpened>();
-			StartBonus(true);
+			await StartBonus(true);
 			MachineEnvironment.EventAggregator.SendMessage<PopupIsClosed>();
 		}
 
