@@ -44,7 +44,7 @@ namespace Plugin.Common.Slot.EnvironmentComponents
                 {
                     var iconIndex = viewReels[p % reelCount][p / reelCount];
                     return _bonusIcons.Contains(iconIndex) ? iconIndex : -1;
-                }).FirstOrDefault();
+                }).Where(i => i != -1).DefaultIfEmpty(-1).First();
                 if (_bonusIcons.Contains(bonusIconIndex))
                 {
                     // Cells of several lines can repeat here, so a shared cell is highlighted once
