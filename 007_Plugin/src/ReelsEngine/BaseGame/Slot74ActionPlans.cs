@@ -53,11 +53,11 @@ namespace ReelsEngine.BaseGame {
                                 var wild = animationData[0].Wilds[i];
 
                                 foreach (var icon in animationData[0].IconsBatch.FindAll(p => p.Reel == wild)) {
-                                    int viewReelCount = viewReels[icon.Line].Count;
+                                    int viewReelCount = viewReels[icon.Reel].Count;
                                     // Counts how many equal entries run on from the icon's line.
                                     // For example, [5,5,5,1] read from index 0 gives 3 when the
                                     // wild is 5.
-                                    int wildCount = viewReels[icon.Line].GetRange(icon.Line, viewReelCount - icon.Line).TakeWhile(p => p == wild).ToList().Count;
+                                    int wildCount = viewReels[icon.Reel].GetRange(icon.Line, viewReelCount - icon.Line).TakeWhile(p => p == icon.DrawableIndex).ToList().Count;
 
                                     int wildPosition = wildEnumerator.GetIconPosition(icon.Line, wildCount);
                                     int wildIndex = wildEnumerator.GetIconIndex(icon.DrawableIndex, icon.Reel, viewReels);
@@ -133,10 +133,8 @@ namespace ReelsEngine.BaseGame {
                 var lastIconsBatch = new HashSet<IconIndex>(animationData[animationDataIndex].IconsBatch);
 
                 firstIconsBatch.ExceptWith(lastIconsBatch);
-                // This runs after the first ExceptWith, so it removes only icons that are not in
-                // the current batch; the shared icons are already gone from firstIconsBatch. As a
-                // result, lastIconsBatch keeps all of the current icons, shared ones included.
-                lastIconsBatch.ExceptWith(firstIconsBatch);
+                // Both sets lose the icons the two entries share.
+                lastIconsBatch.ExceptWith(animationData[animationDataIndex - 1].IconsBatch);
 
                 foreach (IconIndex wild in firstIconsBatch) {
                     int iconIndex = wild.DrawableIndex;

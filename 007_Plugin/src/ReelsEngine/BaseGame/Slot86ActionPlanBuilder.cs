@@ -227,13 +227,13 @@ namespace ReelsEngine.BaseGame
 							                                 foreach (IconIndex index in animationData[0].IconsBatch.FindAll(p => p.Reel == wild))
 							                                 {
 								                                 //for every icon of current animation
-								                                 int reelSize = viewReels[index.Line].Count;
+								                                 int reelSize = viewReels[index.Reel].Count;
 								                                 // Counts how many cells in a row from the start
 								                                 // index match the wild, so the enumerator can map a
 								                                 // stacked wild to one position.
-								                                 int iconPosition = viewReels[index.Line]
+								                                 int iconPosition = viewReels[index.Reel]
 									                                 .GetRange(index.Line, reelSize - index.Line)
-									                                 .TakeWhile(p => p == wild)
+									                                 .TakeWhile(p => p == index.DrawableIndex)
 									                                 .ToList().Count;
 								                                 int wildPosition = wildEnumerator.GetIconPosition(index.Line, iconPosition);
 								                                 int wildIndex = wildEnumerator.GetIconIndex(index.DrawableIndex, index.Reel, viewReels);
@@ -249,14 +249,12 @@ namespace ReelsEngine.BaseGame
 			for (int dataIndex = 1; dataIndex < animationData.Count; dataIndex++)
 			{
 				previousLineDuration = 0;
-				// Icons in the previous batch only, and icons in the current batch only. The
-				// second ExceptWith removes nothing, because removedIcons no longer shares any
-				// icon with addedIcons.
+				// Icons in the previous batch only, and icons in the current batch only.
 				var removedIcons = new HashSet<IconIndex>(animationData[dataIndex - 1].IconsBatch);
 				var addedIcons  = new HashSet<IconIndex>(animationData[dataIndex].IconsBatch);
 
 				removedIcons.ExceptWith(addedIcons);
-				addedIcons.ExceptWith(removedIcons);
+				addedIcons.ExceptWith(animationData[dataIndex - 1].IconsBatch);
 
 				foreach (IconIndex wild in removedIcons)
 				{

@@ -118,10 +118,10 @@ namespace Plugin.Common.Slot.EnvironmentComponents
                             int wild = animationData[0].Wilds[i];
                             foreach (var ic in animationData[0].IconsBatch.FindAll(p => p.Reel == wild))
                             {
-                                // The view column is chosen by the icon's Line, not its Reel, and
-                                // the run length is the count of equal values from that row down.
-                                int yOffset = viewReels[ic.Line].Count;
-                                var iconIndexes = viewReels[ic.Line].GetRange(ic.Line, yOffset - ic.Line).TakeWhile(p => p == wild).ToList();
+                                // The view column is chosen by the icon's Reel, and the run length
+                                // is the count of rows from that row down showing the same drawable.
+                                int yOffset = viewReels[ic.Reel].Count;
+                                var iconIndexes = viewReels[ic.Reel].GetRange(ic.Line, yOffset - ic.Line).TakeWhile(p => p == ic.DrawableIndex).ToList();
                                 int wildPosition = wildEnumerator.GetIconPosition(ic.Line, iconIndexes.Count());
                                 int wildIndex = wildEnumerator.GetIconIndex(ic.DrawableIndex, ic.Reel, viewReels);
                                 wildActivator.Start(ic.Reel, wildPosition, wildIndex, WildActivator.CycleAnimation);
@@ -143,11 +143,9 @@ namespace Plugin.Common.Slot.EnvironmentComponents
                 duration = 0;
                 var toRemove = new HashSet<IconIndex>(animationData[rep - 1].IconsBatch);
                 var toAdd = new HashSet<IconIndex>(animationData[rep].IconsBatch);
-                // Order matters: toRemove loses the shared icons first, so the next line removes
-                // from toAdd only icons that were never shared and toAdd still holds the shared
-                // ones.
+                // Both sets lose the icons the two batches share.
                 toRemove.ExceptWith(toAdd);
-                toAdd.ExceptWith(toRemove);
+                toAdd.ExceptWith(animationData[rep - 1].IconsBatch);
                 foreach (IconIndex wild in toRemove)
                 {
                     int iconIndex = wild.DrawableIndex;

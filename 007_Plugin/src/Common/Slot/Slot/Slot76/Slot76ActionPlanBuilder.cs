@@ -351,9 +351,7 @@ namespace Plugin.Common.Slot.Slot.Slot76
                 var currIcons = new HashSet<IconIndex>(animationData[j].IconsBatch);
 
                 prewIcons.ExceptWith(currIcons);
-                // prewIcons has already lost the shared icons here, so this removes nothing more
-                // from currIcons.
-                currIcons.ExceptWith(prewIcons);
+                currIcons.ExceptWith(animationData[j - 1].IconsBatch);
 
                 foreach(var icon in prewIcons)
                 {
