@@ -64,14 +64,13 @@ namespace Plugin.Common.Slot.EnvironmentComponents
                 return;
             }
 
-            // Both idle checks are independent; when both the reel logic and the game state
-            // machine are idle, SpinPressed is sent twice.
+            // Either the reel logic or the game state machine being idle is enough; SpinPressed
+            // is sent at most once per swipe.
             if (_reelsGame.GameLogic != null && ReelsStates.ActiveStateIs(_reelsGame.GameLogic, ReelsStates.Idle))
             {
                 MachineEnvironment.EventAggregator.SendMessageAsync<SpinPressed>();
             }
-
-            if (GameStateMachine != null && GameStateMachine.ActiveStateIs(ReelsStates.Idle))
+            else if (GameStateMachine != null && GameStateMachine.ActiveStateIs(ReelsStates.Idle))
             {
                 MachineEnvironment.EventAggregator.SendMessageAsync<SpinPressed>();
             }
