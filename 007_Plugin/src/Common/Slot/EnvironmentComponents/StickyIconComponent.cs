@@ -13,12 +13,13 @@ namespace Plugin.Common.Slot.EnvironmentComponents
         {
             // The three systems share update order 101 and each works on one reel motion
             // component: acceleration, braking or velocity.
+            UnRegisterWildStickySystems();
             _antiAccelerationSystem = new ReelEngineExtentions.StickyWildSystem(environment.ReelEngine.EntitiesEngine, ComponentNames.AccelerationInterpolate) { UpdateOrder = 101 };
             _antiBreakingSystem = new ReelEngineExtentions.StickyWildSystem(environment.ReelEngine.EntitiesEngine, ComponentNames.BrakingCalculationInfo) { UpdateOrder = 101 };
             _antiMovementSystem = new ReelEngineExtentions.StickyWildSystem(environment.ReelEngine.EntitiesEngine, ComponentNames.Velocity) { UpdateOrder = 101 };
 
-            // Registration is guarded by a flag, so calling ProcessEnvironment again recreates the
-            // systems but never registers them twice.
+            // Calling ProcessEnvironment again unregisters the old systems above and registers the
+            // new ones.
             RegisterWildStickySystems();
         }
 
