@@ -1,4 +1,5 @@
 using System.Linq;
+using Plugin.Common.Slot.Factory.Components;
 using Plugin.Common.Slot.ReelNetAPI;
 using ReelsEngine.BaseGame.ReelNetAPI;
 using Slots.Common.Network;
@@ -67,6 +68,18 @@ namespace PluginTests
             Assert.True(first.FreeSpins.IsBegin);
             Assert.True(next.FreeSpins.IsGift);
             Assert.False(next.FreeSpins.IsBegin);
+        }
+
+        [Fact]
+        public void OnMachine52A15AboveALongIconOnTheBottomRowTakesItsId()
+        {
+            var converter = new ResponseConverter(new Slot52Builder.Slot52ResponseProviderFactory());
+            var reply = (SpinGameResponse)new DtoFormatter().Deserialize(typeof(SpinGameResponse),
+                "{ \"spinResult\": { \"viewReels\": [[9,9,9,9,9],[8,8,8,8,8],[15,1,1,1,1],[4,2,2,2,2]], \"bet\": { \"id\": 1, \"value\": 10 } } }");
+
+            var response = converter.Convert<SpinGameResponse, SpinResponse>(reply);
+
+            Assert.Equal(new[] { 9, 8, 4, 4 }, response.ViewReels[0]);
         }
     }
 }

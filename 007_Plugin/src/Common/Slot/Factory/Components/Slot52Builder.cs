@@ -46,7 +46,7 @@ namespace Plugin.Common.Slot.Factory.Components
                     // Copies upward from each row into the row above when that row is 15. Going
                     // top-down, each copy moves only one row. Example: [15, 4, 9] becomes [4, 4,
                     // 9].
-                    for (int _Row = 1; _Row < bufRoll.Count-1; _Row++)
+                    for (int _Row = 1; _Row < bufRoll.Count; _Row++)
                     {
                         if (bufRoll[_Row - 1] == 15 && lIds.Contains(bufRoll[_Row]))
                         {
