@@ -31,7 +31,7 @@ namespace Plugin.Common.Slot
 
 		protected override void RunInternal(Awaiter awaiter)
 		{
-			awaiter.AddRef();
+			if (awaiter != null) awaiter.AddRef();
 			CommunicationComponentsManager.SendMessage(Name, new BaseSlotComponentMessage());
 			MachineEnvironment.EventAggregator.SendMessage<SlotEvents.PopupIsOpened>();
 			// A null awaiter is replaced with a fresh one so the event always carries an awaiter.

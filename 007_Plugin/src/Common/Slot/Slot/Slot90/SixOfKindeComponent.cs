@@ -18,7 +18,7 @@ namespace Plugin.Common.Slot.Slot.Slot90
         protected override void RunInternal(Awaiter awaiter)
         {
             // AddRef keeps the awaiter pending until the popup releases it.
-            awaiter.AddRef();
+            if (awaiter != null) awaiter.AddRef();
             CommunicationComponentsManager.SendMessage(Name, new BaseSlotComponentMessage());
             MachineEnvironment.EventAggregator.SendMessage<PopupIsOpened>();
             MachineEnvironment.EventAggregator.SendMessage(new NKindeInRow(awaiter ?? new Awaiter(), SIX_COUNT, SCENE_PATH));
