@@ -66,7 +66,7 @@ namespace Plugin.Common.Slot.LongIcons
                         if (animationData[i].Wilds.Count > 0 && wildActivator != null)
                         {
                             var wild = animationData[i].IconsBatch
-                                                       .FindAll(p => wildIcons.Any(wildIcon => wildIcon.IconIndex == iconIndex.DrawableIndex))
+                                                       .FindAll(p => wildIcons.Any(wildIcon => wildIcon.IconIndex == p.DrawableIndex))
                                                        .FirstOrDefault();
 
                             if (wild != null)
