@@ -109,9 +109,8 @@ namespace Plugin.Common.Slot.MultiEngine
 						int index = winline.IconsIndexes[i];
 						if (_indexesMapping.ContainsKey(index))
 						{
-							// Here the field index is kept unchanged, unlike line 0, which uses
-							// the local index.
-							newLine.IconsIndexes.Add(index);
+							// As with line 0, the field index is rewritten to the local index.
+							newLine.IconsIndexes.Add(_indexesMapping[index]);
 						}
 					}
 
