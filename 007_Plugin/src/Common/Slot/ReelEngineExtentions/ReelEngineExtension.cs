@@ -87,12 +87,13 @@ namespace Plugin.Common.Slot.ReelEngineExtentions
 		}
 
 		/// <summary>
-		/// Skips when an entity with the substitute marker and drawbleId already sits at this cell;
-		/// the new entity is drawn with substituteId instead.
+		/// Skips when an entity with the substitute marker and drawbleId or substituteId already sits
+		/// at this cell; the new entity is drawn with substituteId.
 		/// </summary>
 		public static void SubstituteEntity(this ReelEngine engine, int reelIndex, int lineIndex, int drawbleId, int substituteId)
 		{
-			if (CheckEntity(engine, reelIndex, lineIndex, drawbleId, SubstituteSystem.SubstituteMarker))
+			if (CheckEntity(engine, reelIndex, lineIndex, drawbleId, SubstituteSystem.SubstituteMarker) &&
+			    CheckEntity(engine, reelIndex, lineIndex, substituteId, SubstituteSystem.SubstituteMarker))
 			{
 				var wild = engine.GetEntity(reelIndex, lineIndex, substituteId, SubstituteSystem.SubstituteMarker);
 
