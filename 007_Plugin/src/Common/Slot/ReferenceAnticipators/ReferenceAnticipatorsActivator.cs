@@ -102,7 +102,7 @@ namespace Plugin.Common.Slot.ReferenceAnticipators
                     }
                     if (_anticipatorsByReels.All(a => a != null && a.Value.IconId != anticipator.Value.IconId))
                     {
-                        anticipator.Value.Anticipator.PostStateMachineEvent(_animationConvention.GetStopStateName());
+                        ((SceneObject)anticipator.Value.Anticipator.Components.All[0]).PostStateMachineEvent(_animationConvention.GetStopStateName());
                     }
                 }
             }
