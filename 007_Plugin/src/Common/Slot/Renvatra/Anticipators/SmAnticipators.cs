@@ -83,7 +83,7 @@ namespace Plugin.Common.Slot.Renvatra.Anticipators
 				_anticipators[reelNum] != null)
 				_anticipators[reelNum].StateMachine.PostEvent(
 					new ParamEvent<FastString>(_nameConvention.GetStopStateName()));
-			EnableRenderAnticipation(reelNum, false);
+			EnableRenderAnticipation(animationNum, false);
 		}
 
 		public float AnimationDuration (int reelNumber, int iconPosition, int iconIndex, int animationNumber)
@@ -92,6 +92,7 @@ namespace Plugin.Common.Slot.Renvatra.Anticipators
 			// Returns 0 when the reel has no anticipator or no start action for this animation
 			// number.
 			if (reelNumber < _anticipators.Count &&
+				_anticipators [reelNumber] != null &&
 				_anticipators [reelNumber].Actions.TryGetValue (_nameConvention.GetStartStateName (animationNumber), out anticipatorAction))
 			{
 				return anticipatorAction.Duration;
