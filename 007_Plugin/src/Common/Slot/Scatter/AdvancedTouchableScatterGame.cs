@@ -90,9 +90,9 @@ namespace Plugin.Common.Slot.Scatter
                 }
             }
 
-            // selection indexes the compacted list; if a null slot comes before it, the selected
-            // icon is taken from a later slot.
-            roundElt.SetValue("SelectedIconIndex", iconIndexes[selection]);
+            // selection is an item number, so the selected icon is read from the full scatter
+            // info list rather than the compacted one.
+            roundElt.SetValue("SelectedIconIndex", scatterInfos[selection].Id);
             roundElt.SetValue("IconIndexes", iconIndexes);
             roundElt.SetValue("SelectedIndex", selection);
             roundElt.SetValue("ItemIndexes", itemIndexes);
