@@ -67,8 +67,8 @@ namespace Plugin.Common.Slot.ScatterGameSelector
             if (_startButton != null)
             {
                 // The start button reports _gameSelected as it is when clicked; before any pick it
-                // is null.
-                _startButton.Clicked += () => Finished(_gameSelected);
+                // reports a GameSelected with Type None.
+                _startButton.Clicked += () => Finished(_gameSelected ?? new GameSelected());
             }
         }
 
