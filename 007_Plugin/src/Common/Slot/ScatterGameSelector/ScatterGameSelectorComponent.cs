@@ -31,6 +31,8 @@ namespace Plugin.Common.Slot.ScatterGameSelector
     {
         #region Fields
         private GameStateMachine<SpinResponse> _gameStateMachine;
+
+        private SpinResponse _scatterResponse;
         #endregion
         #region Members
 
@@ -107,6 +109,7 @@ namespace Plugin.Common.Slot.ScatterGameSelector
                 // A new source per popup; OnFinished completes it, which lets ShowNormalEvent's
                 // receiver close the popup.
                 _taskCompletionSource = new TaskCompletionSource<bool>();
+                _scatterResponse = current;
 
                 Utils.CenterSceneFullPosition(popup.Scene);
 
@@ -139,7 +142,7 @@ namespace Plugin.Common.Slot.ScatterGameSelector
 
             // Clearing the scatter flags before DoStart keeps CheckScatterRecovery from reopening
             // the popup when Idle is entered with this response.
-            var response = this._gameStateMachine.Scatter.CurrentResponse;
+            var response = this._scatterResponse;
             response.ScatterType = null;
             response.IsScatter = false;
 
