@@ -48,7 +48,7 @@ namespace Plugin.Common.Slot.Slot
         private void LoadVideoScene(int reelNum, int iconPosition, int iconIndex, int animationNum) {
             // Only one video can be loaded at a time; a later Start with other arguments reuses
             // the current scene until Stop unloads it.
-            if (_videoScene != null) return;
+            if (_videoScene != null || _bigVideoHolder == null) return;
 
             _videoScene = LoadScene(_context.ContentManager, _context.Game, GetScenePath(iconIndex, animationNum));
             if (_videoScene != null) {
