@@ -415,7 +415,7 @@ namespace Plugin.Common.Slot.Slot
 					action.Done += OnReachProgressEnd;
 				}
 				actions.Add(action);
-				progress++;
+				progress = next;
 			}
 			return new SequenceAction(actions);
 		}
