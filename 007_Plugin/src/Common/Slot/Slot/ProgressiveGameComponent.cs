@@ -52,6 +52,7 @@ namespace Plugin.Common.Slot.Slot
 
 		protected virtual void Show()
 		{
+			_win = 0;
 			_progressiveGame = new ProgressiveGame(_prizesQuantity);
 			_progressiveGame.Create(_sceneBuilder, _contentManager, "progressive_bonus/sceneProgressiveBonus.object", _coins);
 			_progressiveGame.OnEnded += OnEnded;
@@ -79,7 +80,7 @@ namespace Plugin.Common.Slot.Slot
 
 			var serverResponse = await MiniGameRequestAsync(selection);
 
-			// With no response nothing is shown and the win stays at its earlier value.
+			// With no response nothing is shown and the win stays at zero.
 			if (serverResponse == null)
 			{
 				return;

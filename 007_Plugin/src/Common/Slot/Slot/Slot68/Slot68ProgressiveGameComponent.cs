@@ -65,6 +65,7 @@ namespace Plugin.Common.Slot.Slot.Slot68
 
 		protected override void Show()
 		{
+			_win = 0;
 			// A fresh game is built each time; IsPrepared is cleared so PrepareToShow runs again
 			// before the next bonus.
 			_progressiveGame = new Slot68ProgressiveGame(_prizesQuantity);
