@@ -303,7 +303,10 @@ namespace Plugin.Common.Slot.Slot.Slot101.Jackpot
                             return;
                         }
                     }
-                    _panelState = PanelStates.Show;
+                    if (_panelState != PanelStates.Disabled)
+                    {
+                        _panelState = PanelStates.Show;
+                    }
                     break;
                 case PanelStates.ToNext:
                     _isNeedToShift = true;
