@@ -187,7 +187,7 @@ namespace Plugin.Common.Slot.Slot.Slot104
                 // there with no splash.
                 var icon = i < data.IconsBatch.Count ? data.IconsBatch[i] : null;
                 var axisX = direction ? i : _config.ReelCount - i - 1;
-                var position = icon == null ? _linesMap.GetPosition(axisX, line) : _linesMap.GetPosition(data.LinesBatch[i]);
+                var position = icon == null ? _linesMap.GetPosition(axisX, line) : _linesMap.GetPosition(icon.Reel, line);
 
                 actions.Add(new MoveToPosition(_flame, position)
                     .WithInterpolateFunction(Vector2D.LinearInterpolation)
