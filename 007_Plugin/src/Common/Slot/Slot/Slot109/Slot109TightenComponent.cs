@@ -421,6 +421,8 @@ namespace Plugin.Common.Slot.Slot.Slot109
 					MachineEnvironment.ReelEngine.EntitiesEngine.RemoveAllStickyIconEntities();
 
 					await _zeus.PostStateMachineEventAsync(ZEUS_ANIM_ID);
+
+					return;
 				}
 				_animAwaiter.Release();
 			
@@ -915,7 +917,7 @@ namespace Plugin.Common.Slot.Slot.Slot109
 		}
 
 		/// <summary>
-		/// Scans each row from 1 up to LineCount-1 across the reels. Here the loop index is used as
+		/// Scans each reel from 1 up to ReelCount-2 across the rows. Here the loop index is used as
 		/// the reel. A full count marks the reel as full. A partial count gives Direction =
 		/// LineCount - count, negated when the last column is involved. stopIndex picks the entity
 		/// to track. For example, LineCount 3 and count 1 give direction 2 and stopIndex 1.
@@ -933,7 +935,7 @@ namespace Plugin.Common.Slot.Slot.Slot109
 		
 			List<int> ids = _zeusIconIds;
 
-			for (int i = 1; i < MachineEnvironment.ReelEngine.ReelConfig.LineCount; i++)
+			for (int i = 1; i < MachineEnvironment.ReelEngine.ReelConfig.ReelCount - 1; i++)
 			{
 				bool lastWhnningReel = false;
 				int count = 0;
