@@ -268,6 +268,7 @@ namespace Plugin.Common.Slot.Slot.Slot62
                 }));
             list.Add(Sounds.Stop(sounds.GetReelAccelerationSound()));
             list.Add(new FuncAction(() => { engine.ReelDirectionChange -= playstop; }));
+            list.Add(new FuncAction(() => { engine.ReelStoped -= stopReelAnticipationAnimation; }));
             return new SequenceAction(list);
         }
 
