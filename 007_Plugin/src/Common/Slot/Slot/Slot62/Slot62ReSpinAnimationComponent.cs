@@ -239,6 +239,7 @@ namespace Plugin.Common.Slot.Slot.Slot62
                             {
                                 _animObjectsData.Add(new AnimObjectData { Reel = i, Row = row, Size = size});
                                 j = k;
+                                break;
                             }
                             // A run ending before a non-special row records size minus one,
                             // because size already counts that row.
@@ -246,6 +247,7 @@ namespace Plugin.Common.Slot.Slot.Slot62
                             {
                                 _animObjectsData.Add(new AnimObjectData { Reel = i, Row = row, Size = size - 1 });
                                 j = k;
+                                break;
                             }
                             size++;
                         }
