@@ -329,7 +329,7 @@ namespace Plugin.Common.Slot.Slot.Slot67
                                 }
                             }
                             // Skips rows already covered by this big icon.
-                            line += newIconData.Size;
+                            line += newIconData.Size - 1;
                             for (int i = 0; i < winLines.Count; i++)
                             {
                                 for (int j = 0; j < winLines[i].icons.Count; j++)
