@@ -60,6 +60,9 @@ namespace Plugin.Common.Slot.Slot.Slot67
             _complexRenderTargets = new Dictionary<int, SceneObject>();
             _symbolRenderTargets = new Dictionary<int, SceneObject>();
             _stateMachines = new Dictionary<SceneObject, SceneObject>();
+            CollectRenderTargets(iconsScene, nameConvention);
+            ProcessMapping();
+            InitBonusIcons(iconsScene);
         }
 
         public IDictionary<int, SceneObject> SymbolRenderTargets { get { return _symbolRenderTargets; } }
