@@ -317,6 +317,8 @@ namespace Plugin.Common.Slot.Slot.Slot67
                                             break;
                                         }
                                     }
+                                    printMaxReel = true;
+                                    newIconData.Line = testColl;
                                 }
                                 // The run ends at the first reel whose cell at this row differs.
                                 // The position is derived from that reel, and the outer scan

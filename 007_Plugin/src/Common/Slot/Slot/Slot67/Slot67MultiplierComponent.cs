@@ -127,7 +127,7 @@ namespace Plugin.Common.Slot.Slot.Slot67
             Evtero.States.State wildPlayState = animObject.StateMachine.FindStateById<Evtero.States.State>("play");
             // One reference per sequence; released only when the win holder's "anim" state exits,
             // so the awaiter waits for the win display animation.
-            _animAwaiter.AddRef();
+            _animAwaiter?.AddRef();
             AbstractIntervalAction startWildAnimAction = new TimedAction(new FuncAction(() =>
             {
                 animObject.StateMachine.PostEvent(new ParamEvent<FastString>("play"));
@@ -155,7 +155,7 @@ namespace Plugin.Common.Slot.Slot.Slot67
             onWinWolderAnimEnded = () =>
             {
                 winHolderAnim.Exited -= onWinWolderAnimEnded;
-                _animAwaiter.Release();
+                _animAwaiter?.Release();
             };
             winHolderAnim.Exited += onWinWolderAnimEnded;
             SequenceAction sequenceAction = new SequenceAction(list);
@@ -213,6 +213,8 @@ namespace Plugin.Common.Slot.Slot.Slot67
                                         break;
                                     }
                                 }
+                                endOfShapeRow = true;
+                                bigIconData.Line = k;
                             }
                             if (bigIconData.Id != viewReels[k][j])
                             {
