@@ -20,6 +20,7 @@ namespace Plugin.Common.Slot.Slot.Slot54
 		private SceneObject _sun;
 		private SceneObject _moon;
 		private SceneObject _moonSunAnim;
+		private bool _introReady;
 
 		public Slot54ProgressiveGameComponent(SceneBuilder sceneBuilder, IContentManager contentManager, SceneObject gameScene, 
 			LoadContext.ScatterGameRequestAsync miniGameRequestAsync, int prizesQuantity, IEventAggregator eventAggregator)
@@ -30,6 +31,7 @@ namespace Plugin.Common.Slot.Slot.Slot54
 		public override void PrepareToShow()
 		{
 			// If the animation resource fails to load, Start falls back to Show directly.
+			_introReady = false;
 			var moonSunAnimRes = _contentManager.Load<SceneResource>("slot/progressAnim.object");
 			if (moonSunAnimRes != null)
 			{
@@ -44,6 +46,7 @@ namespace Plugin.Common.Slot.Slot.Slot54
 				var state = _moonSunAnim.StateMachine.FindStateById<State>("Anim");
 				if (state != null)
 				{
+					_introReady = true;
 					// Hides the static Sun and Moon while the transition plays so they are not
 					// drawn twice.
 					state.Entering += () =>
@@ -69,7 +72,7 @@ namespace Plugin.Common.Slot.Slot.Slot54
 		public override void Start(double coins)
 		{
 			_coins = coins;
-			if (_moonSunAnim != null)
+			if (_moonSunAnim != null && _introReady)
 				_moonSunAnim.PostStateMachineEvent("Anim");
 			else
 				Show();

@@ -15,6 +15,7 @@ namespace Plugin.Common.Slot.Slot.Slot68
 	public class Slot68ProgressiveGameComponent : ProgressiveGameComponent
 	{
 		private SceneObject	_christmasAnim;
+		private bool _introReady;
 
 		public Slot68ProgressiveGameComponent(SceneBuilder sceneBuilder, IContentManager contentManager, SceneObject gameScene, LoadContext.ScatterGameRequestAsync miniGameRequestAsync, int prizesQuantity, IEventAggregator eventAggregator) :
 			base(sceneBuilder, contentManager, gameScene, miniGameRequestAsync, prizesQuantity, eventAggregator)
@@ -25,6 +26,7 @@ namespace Plugin.Common.Slot.Slot.Slot68
 		{
 			// Intro animation played before the bonus popup; if absent, Start shows the popup at
 			// once.
+			_introReady = false;
 			var resource = _contentManager.Load<SceneResource>("slot/progressAnim.object");
 			if (resource != null)
 				_christmasAnim = _sceneBuilder.BuildSceneObject<SceneObject>("root", resource);
@@ -40,6 +42,7 @@ namespace Plugin.Common.Slot.Slot.Slot68
 				var state = _christmasAnim.StateMachine.FindStateById<State>("Anim");
 				if (state != null)
 				{
+					_introReady = true;
 					// When the intro ends, animations are unblocked and the popup opens.
 					state.Exited +=
 						delegate
@@ -58,7 +61,7 @@ namespace Plugin.Common.Slot.Slot.Slot68
 		public override void Start(double coins)
 		{
 			_coins = coins;
-			if (_christmasAnim != null)
+			if (_christmasAnim != null && _introReady)
 				_christmasAnim.PostStateMachineEvent("Anim");
 			else Show();
 		}
