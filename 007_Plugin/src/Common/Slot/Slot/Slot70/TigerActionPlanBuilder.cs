@@ -61,9 +61,9 @@ namespace Plugin.Common.Slot.Slot.Slot70
 				actions.Add(Sounds.Play(sounds.GetWinSound()));
 			}
 			bool start = false;
-			// When no batch holds icon 2, the win sound is stopped after one blink length, before
+			// When no batch holds the tiger icon, the win sound is stopped after one blink length, before
 			// any symbol sounds. Otherwise it is not stopped here.
-			var winTigerIcon = data.Select(a => a.IconsBatch).FirstOrDefault(i => i.Any(c => c.DrawableIndex == 2));
+			var winTigerIcon = data.Select(a => a.IconsBatch).FirstOrDefault(i => i.Any(c => c.DrawableIndex == TIGER_ICON_INDEX));
 			if (winTigerIcon == null)
 			{
 				actions.Add(ActionPlans.Delay(duration));
