@@ -57,7 +57,10 @@ namespace Plugin.Common.Slot.Slot.Slot72
 
         void OnSpin()
         {
-            _footer.Footer.SetPaysBothWaysEnable(false, true);
+            if(_footer != null)
+            {
+                _footer.Footer.SetPaysBothWaysEnable(false, true);
+            }
         }
     }
 }
