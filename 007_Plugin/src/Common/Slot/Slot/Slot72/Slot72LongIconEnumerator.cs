@@ -183,17 +183,17 @@ namespace Plugin.Common.Slot.Slot.Slot72
 
         int GetNextInternal(int reelIndex, uint enumerationIndex)
         {
-            // With no spin result there is nothing to show, and the modulo below would divide by
-            // zero.
-            if (spinedReels.Count == 0)
-                return 0;
-
             int result;
             if (TryGetWinIcon(reelIndex, enumerationIndex, out result) != -1)
                 return result;
 
             if (_map != null && _map[reelIndex] != null && _map[reelIndex].TryGetValue(enumerationIndex, out result))
                 return result;
+
+            // With no spin result there is nothing more to show, and the modulo below would divide
+            // by zero.
+            if (spinedReels == null || spinedReels.Count == 0)
+                return 0;
 
             // Indices past the result wrap around the spun rows; the long cast keeps a large uint
             // from turning negative.
@@ -235,7 +235,7 @@ namespace Plugin.Common.Slot.Slot.Slot72
             for (int i = 0; i < iconDescr.Length && result; i++)
             {
                 int winIcon;
-                if (TryGetWinIcon(reelIndex, window[i].Key, out winIcon) == -1)
+                if (TryGetWinIcon(reelIndex, window[window.Count - 1 - i].Key, out winIcon) == -1)
                 {
                     var kp = window[window.Count - 1 - i];
                     window[window.Count - 1 - i] = new KeyValuePair<uint, int>(kp.Key, iconDescr.IconIndex);
