@@ -49,7 +49,7 @@ namespace Plugin.Common.Slot.Slot.Slot76
                 var wildsCount = 0;
                 var lastReel = reel - 1;
                 var alternativeIcon = GetAlternatingIcon(icon);
-                while (lastReel >= 0)
+                while (iconPosition != NA && lastReel >= 0)
                 {
                     if (GetPosition(alternativeIcon, line, viewReels[lastReel]) != iconPosition)
                     {
@@ -62,6 +62,7 @@ namespace Plugin.Common.Slot.Slot.Slot76
                 }
 
                 var hasAlternatingIcon =
+                    iconPosition != NA &&
                     (reel < viewReels.Count - 1) &&
                     GetPosition(GetAlternatingIcon(icon), line, viewReels[reel + 1]) == iconPosition;
 
@@ -99,7 +100,7 @@ namespace Plugin.Common.Slot.Slot.Slot76
         private int GetPosition(int icon, int line, IReadOnlyList<int> viewReel)
         {
             line = Math.Max(line, 0);
-            line = Math.Min(line, viewReel.Count);
+            line = Math.Min(line, viewReel.Count - 1);
             if (viewReel.All(x => x == icon))
             {
                 // A reel made up only of this icon reports 0 for upper rows and WildSize for row 2
