@@ -89,23 +89,27 @@ namespace Plugin.Common.Slot.Slot.Slot80
 
         /// <summary>
         /// Only one activator is kept; a second call before the first finishes replaces the field,
-        /// and the first one's Done handler then stops the newer activator.
+        /// and each Done handler stops only its own activator.
         /// </summary>
         public Task StartActionAsync(SceneObject obj, AbstractAction abstractAction)
         {
             var taskSource = new TaskCompletionSource<object>();
-            _actionActivator = new ActionActivator(obj.FramePulse, abstractAction);
+            var activator = new ActionActivator(obj.FramePulse, abstractAction);
+            _actionActivator = activator;
             Action action = null;
             action = () =>
             {
                 // The handler detaches itself so the action's Done cannot complete the task twice.
-                _actionActivator.Stop();
-                _actionActivator = null;
+                activator.Stop();
+                if (_actionActivator == activator)
+                {
+                    _actionActivator = null;
+                }
                 abstractAction.Done -= action;
                 taskSource.TrySetResult(null);
             };
             abstractAction.Done += action;
-            _actionActivator.Start();
+            activator.Start();
             return taskSource.Task;
         }
 
