@@ -342,7 +342,7 @@ namespace Plugin.Common.Slot.Slot.Slot83
                     // case the Run sequence subtracted Respin.WinAmount before the animation, so
                     // this restores it once the clones have landed. A recovered respin skips this
                     // step.
-                    UserStausEventModel.Aggregator.SendMessageAsync(new UserStatusMessage(_gameSession.serverBalance.Balance + Respin.WinAmount));
+                    UserStausEventModel.Aggregator.SendMessageAsync(new UserStatusMessage(_gameSession.serverBalance.Balance));
                 }
                 // Replaces the stop response's win so later win handling uses the respin amount,
                 // not the original spin's.
@@ -412,9 +412,11 @@ namespace Plugin.Common.Slot.Slot.Slot83
             {
                 _utils.IsRunCloning = false;
             }
-            else if (MagicShowUtils.IsNeedRunCloning(response))
+            else
             {
-                UpdateCloningPositions(response);
+                Respin = response;
+                if (MagicShowUtils.IsNeedRunCloning(response))
+                    UpdateCloningPositions(response);
             }
         }
 
@@ -528,7 +530,7 @@ namespace Plugin.Common.Slot.Slot.Slot83
                     // Shows the balance without the respin win until the cloning animation ends;
                     // the amount is added back after the animation. For example, with a balance of
                     // 500 and a win of 40, the display reads 460 and then 500.
-                    UserStausEventModel.Aggregator.SendMessageAsync(new UserStatusMessage(_gameSession.serverBalance.Balance - Respin.WinAmount));
+                    UserStausEventModel.Aggregator.SendMessageAsync(new UserStatusMessage(_gameSession.serverBalance.Balance - (Respin?.WinAmount ?? 0)));
 
                     if (_cloningPositions.Count > 0)
                     {
