@@ -37,12 +37,11 @@ namespace Plugin.Common.Slot.Slot.Slot86
             int idA = a.Id > 100 ? a.Id / 100 : a.Id;
             int idB = b.Id > 100 ? b.Id / 100 : b.Id;
 
-            // b is tested before a, so when both are upper-list icons the result is -1 either way,
-            // and Compare(a, b) and Compare(b, a) can disagree for such a pair.
-            if (_upperDrawOrderIcons.Contains(idB))
-                return -1;
-            if (_upperDrawOrderIcons.Contains(idA))
-                return 1;
+            // When both or neither are upper-list icons, the order falls to column, then row.
+            bool upperA = _upperDrawOrderIcons.Contains(idA);
+            bool upperB = _upperDrawOrderIcons.Contains(idB);
+            if (upperA != upperB)
+                return upperA ? 1 : -1;
             int col = a.Position.X.CompareTo(b.Position.X);
             if (col != 0)
                 return col;
