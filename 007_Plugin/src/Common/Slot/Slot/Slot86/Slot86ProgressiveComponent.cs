@@ -251,7 +251,14 @@ namespace Plugin.Common.Slot.Slot.Slot86
         private AbstractIntervalAction GetTarzanJumpsAction(bool isBonus)
         {
             if (_tarzanJumpQueue.Count == 0 || _promotionObj == null || _promotionObj.StateMachine == null)
-                return new EmptyAction();
+                return new FuncAction(() =>
+                {
+                    if (_awaiter != null)
+                    {
+                        _awaiter.Release();
+                        _awaiter = null;
+                    }
+                }, true);
 
             List<AbstractIntervalAction> actions = new List<AbstractIntervalAction>();
 
