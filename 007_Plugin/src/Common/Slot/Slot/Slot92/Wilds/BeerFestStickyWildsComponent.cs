@@ -46,8 +46,8 @@ namespace Plugin.Common.Slot.Slot.Slot92.Wilds
 
         /// <summary>
         /// Plays in three phases: wild long icons already on the reels turn into their sticky form,
-        /// then the hidden sticky wilds appear, then everything stops. A cancellation between
-        /// phases leaves the animations running and _entitiesToTransform uncleared.
+        /// then the hidden sticky wilds appear, then everything stops. A cancellation skips the waits;
+        /// the animations are still stopped and _entitiesToTransform cleared.
         /// </summary>
         protected override async Task FeatureAnimation(List<Entity> entities, SpinResponse response)
         {
@@ -57,14 +57,12 @@ namespace Plugin.Common.Slot.Slot.Slot92.Wilds
                 _reelEngine.StartAnimation(entity, string.Empty);
             }
 
-            if (_cancellationTokenSource.Token.IsCancellationRequested)
-            {
-                return;
-            }
-
             // Sticky entities are created hidden in CheckIconForWild and only made visible here,
             // after the long-icon transformation has played for _duration.
-            await GameTimer.Wait(_duration);
+            if (!_cancellationTokenSource.Token.IsCancellationRequested)
+            {
+                await GameTimer.Wait(_duration);
+            }
 
             foreach (Entity entity in entities)
             {
@@ -72,12 +70,10 @@ namespace Plugin.Common.Slot.Slot.Slot92.Wilds
                 _reelEngine.StartAnimation(entity, string.Empty);
             }
 
-            if (_cancellationTokenSource.Token.IsCancellationRequested)
+            if (!_cancellationTokenSource.Token.IsCancellationRequested)
             {
-                return;
+                await GameTimer.Wait(_stickyTransformationDuration);
             }
-
-            await GameTimer.Wait(_stickyTransformationDuration);
             
             foreach (Entity entity in entities)
             {
