@@ -250,7 +250,7 @@ namespace Plugin.Common.Slot.Slot.Slot93
             }
 
             // LoadGiantIcon may leave _giantIcon null when the holder or object is missing.
-            if (_giantIcon.StateMachine == null)
+            if (_giantIcon == null || _giantIcon.StateMachine == null)
             {
                 return new EmptyAction();
             }
