@@ -170,9 +170,9 @@ namespace Plugin.Common.Slot.Slot.Slot96
 							{
 								if (isLose)
 								{
-									anticipatorActivators[0].Stop(j, -1, config.AnticipationIcons[0]);
+									anticipatorActivators[0].Stop(config.AnticipationReels[0][j], -1, config.AnticipationIcons[0]);
 								}
-								StopAnticipatorSound(sounds, j, config.AnticipationIcons[0]);
+								StopAnticipatorSound(sounds, config.AnticipationReels[0][j], config.AnticipationIcons[0]);
 							}
 						}, true));
 					}
@@ -264,7 +264,7 @@ namespace Plugin.Common.Slot.Slot.Slot96
 											anticipatorActivators[0].Stop(config.AnticipationReels[0][j], 0, config.AnticipationIcons[0], 0);
 										}
 
-										StopAnticipatorSound(sounds, j, config.AnticipationIcons[0]);
+										StopAnticipatorSound(sounds, config.AnticipationReels[0][j], config.AnticipationIcons[0]);
 									}
 								}, true));
 							}
