@@ -32,7 +32,7 @@ namespace Plugin.Common.Slot.Slot.Slot97
                     // Every reel points at the same shared trigger for the expected stage.
                     expectedTriggers[reel] = winHelpTrigger;
                     triggers[reel] = _slotScene.BFSearch<SceneObject>(string.Format("reel_{0}_anticipation_1", reel));
-                    _tickable.AddChild(triggers[reel]);
+                    if (i == 0) _tickable.AddChild(triggers[reel]);
                 }
 
                 // Combines the expected stage with the per-reel stage into one activator for each
