@@ -140,9 +140,9 @@ namespace Plugin.Common.Slot.Slot.Slot97
 
             RootSceneObject.BFSearch<SceneObject>(new FastString(BG_SOUNDS)).PostStateMachineEvent(DEFAULT_STATE);
 
-            // The task returned by the win popup is not awaited, so this method completes without
-            // waiting for the popup to close.
-            ShowWinPopup(clickResult.ScatterInfos[selectedIndex].ProgressiveMultiplier, clickResult.ProgressivePrize, _winAmount);
+            // The task returned by the win popup is awaited, so this method completes only after
+            // the popup closes.
+            await ShowWinPopup(clickResult.ScatterInfos[selectedIndex].ProgressiveMultiplier, clickResult.ProgressivePrize, _winAmount);
         }
         /// <summary>
         /// Optional callback that receives (multiplier, progressive prize, pool amount); with no
