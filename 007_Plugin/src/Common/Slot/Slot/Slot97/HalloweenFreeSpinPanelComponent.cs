@@ -72,13 +72,13 @@ namespace Plugin.Common.Slot.Slot.Slot97
             CurentResponse.IsNextSpinWillBeGift = false;
             CurentResponse.IsScatter = false;
             CurentResponse.FreeSpins.IsBegin = false;
-            // result.ScatterInfo is null when the popup finished without a result, which would
-            // throw here.
-            CurentResponse.FreeSpins.Count += result.ScatterInfo.FreeSpinCount;
+            // result.ScatterInfo is null when the popup finished without a result; no spins are
+            // added then.
+            CurentResponse.FreeSpins.Count += result.ScatterInfo?.FreeSpinCount ?? 0;
 
             CurentResponse.freeSpinModeId = ProgressId;
             CurentResponse.CurrentFreeSpins = CurentResponse.FreeSpins.Count;
-            CurentResponse.TotalFreeSpins += result.ScatterInfo.FreeSpinCount;
+            CurentResponse.TotalFreeSpins += result.ScatterInfo?.FreeSpinCount ?? 0;
             
             MachineEnvironment.EventAggregator.SendMessageAsync(new ReelsEngine.EventArgs.FreeSpins.Recovery(
                             CurentResponse.IsNextSpinWillBeGift,
