@@ -35,13 +35,13 @@ namespace Plugin.Common.Slot.Slot.Slot97
         }
 
         /// <summary>
-        /// Unlike Subscribe, this does not call the base method, so the base subscriptions stay in
-        /// place.
+        /// The free-spin handlers are removed, then the base unsubscription runs.
         /// </summary>
         public override void Unsubscribe()
         {
             _freeSpinStateProvider.EndFreeSpin -= OnEndFreeSpin;
             _freeSpinStateProvider.FreeSpin -= OnFreeSpin;
+            base.Unsubscribe();
         }
     }
 }
