@@ -61,12 +61,19 @@ namespace Plugin.Common.Slot.Slot
         }
 
         /// <summary>
-        /// Removes only from the main list; the item stays in Features, EnvironmentComponents and
+        /// Removes from the main list and also from Features, EnvironmentComponents and
         /// ResourceComponents.
         /// </summary>
         public bool Remove(SlotComponent item)
         {
-            return _components.Remove(item);
+            var removed = _components.Remove(item);
+            if (removed)
+            {
+                _featureComponents.Remove(item as IRunnerComponent);
+                _enviromentComponents.Remove(item as EnvironmentComponent);
+                _resourceComponents.Remove(item as ResourceSlotComponent);
+            }
+            return removed;
         }
 
         public int Count
