@@ -56,6 +56,10 @@ namespace Plugin.Common.Slot.Slot
         protected virtual async void OnEndFreeSpins(SpinResponse current, SpinResponse previous)
         {
             StartGameResponse response = await DoStartGameRequestAsync();
+            if (response == null)
+            {
+                return;
+            }
             ProcessStartGameResponse(response);
         }
 
@@ -112,6 +116,10 @@ namespace Plugin.Common.Slot.Slot
 
             // Level and status are taken from the raw response before conversion, since only the
             // raw model carries them.
+            if (_gameSession == null)
+            {
+                return null;
+            }
             _gameSession.UpdateData(response.userLevel, response.userStatus);
 
             return _respConverter.Convert<Slots.Common.Plugin.Model.StartGameResponse, ReelsEngine.BaseGame.ReelNetAPI.StartGameResponse>(response);

@@ -27,6 +27,10 @@ namespace Plugin.Common.Slot.Slot.Slot94
             {
                 return;
             }
+            if (response == null)
+            {
+                return;
+            }
             MachineEnvironment.EventAggregator.SendMessageAsync(new CabaretRougeRespins.Restored(response.SpinResponse.ViewReels));
         }
 
