@@ -11,7 +11,6 @@ namespace Plugin.Common.Slot
     public class Slot45WildEnumerator : IWildEnumerator
     {
         private readonly List<int> DoubledIcons = new List<int>{13, 14};
-        private int WildCounter;
 
         public Slot45WildEnumerator(int wildSize)
         {
@@ -35,21 +34,15 @@ namespace Plugin.Common.Slot
 
             if (DoubledIcons.Contains(icon))
             {
-                // The counter resets on reel 0, so calls must run reel by reel from the left
-                // within one view. An odd count looks right for a partner, an even count looks
-                // left.
-                if (reelIndex == 0)
-                {
-                    WildCounter = 0;
-                }
-
-                WildCounter++;
+                // Counts the reels up to this one that hold a double icon in this view. An odd
+                // count looks right for a partner, an even count looks left.
+                var wildCounter = viewReels.Take(reelIndex + 1).Count(reel => reel.Exists(p => DoubledIcons.Contains(p)));
 
                 var currentReelDoubled = viewReels[reelIndex].FindAll(p => DoubledIcons.Contains(p));
                 // Only the first occurrence of icon on this reel is compared.
                 var currentReelIconIndex = viewReels[reelIndex].FindIndex(p => p == icon);
 
-                if (reelIndex < viewReels.Count - 1 && WildCounter%2 > 0)
+                if (reelIndex < viewReels.Count - 1 && wildCounter%2 > 0)
                 {
                     var nextReelDoubled = viewReels[reelIndex + 1].FindAll(p => DoubledIcons.Contains(p));
                     var nextReelIcon = nextReelDoubled.FirstOrDefault();
@@ -64,7 +57,7 @@ namespace Plugin.Common.Slot
                     }
                 }
 
-                if (reelIndex > 0 && WildCounter%2 == 0)
+                if (reelIndex > 0 && wildCounter%2 == 0)
                 {
                     var prevReelDoubled = viewReels[reelIndex - 1].FindAll(p => DoubledIcons.Contains(p));
                     var prevReelIcon = prevReelDoubled.FirstOrDefault();
