@@ -292,7 +292,7 @@ namespace Plugin.Common.VideoSlot
 
                     case HAlignment.Right:
                         font.TextLineRenderer.HorizontalAlignment = HAlignment.Right;
-                        font.Model.Position = new Vector2D(0, font.Model.Position.Y);
+                        font.Model.Position = new Vector2D(textArea.Width, font.Model.Position.Y);
                         break;
 
                     case HAlignment.Center:
