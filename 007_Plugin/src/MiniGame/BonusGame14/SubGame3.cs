@@ -432,9 +432,9 @@ namespace Plugin.MiniGame.BonusGame14
             var highlightItem = scene.FindById<SceneObject>("panther" + (pId + 1) + (iId + 1) + ".sprite");
             var hlItemAnimation = BuildAction(highlightItem, m_highlight);
             // This is read when the result is built, after PickItem has already counted the
-            // current piece. A count of ITEMS_COUNT - 1 here means the piece picked before the
+            // current piece. A count of ITEMS_COUNT here means the piece picked before the
             // increment was the last one, which completes the character and lights it.
-            var isHighlightAll = (m_foundItemsCount[pId] == (ITEMS_COUNT - 1));
+            var isHighlightAll = (m_foundItemsCount[pId] == ITEMS_COUNT);
             hlItemAnimation.Beginning += () =>
             {
                 highlightItem.Visible = true;
