@@ -145,7 +145,7 @@ namespace Plugin.MiniGame
 
 			HoleTransitionEffectEndSceneObject holeEnd = new HoleTransitionEffectEndSceneObject (m_game, m_globalContentManager);
 			Utils.FixSlotCoordinateSystemPosition (holeBegin);
-			Utils.FixSlotCoordinateSystemPosition (holeBegin);
+			Utils.FixSlotCoordinateSystemPosition (holeEnd);
 
 			// The begin effect draws below everything and the end effect above everything, so the
 			// hole frames both round scenes.
