@@ -348,7 +348,7 @@ namespace Plugin.MiniGame
 
         protected override void OnStartBtnPressed()
         {
-            // The start scene is removed and disposed only after its closing animation, and the
+            // The start scene is hidden only after its closing animation, and the
             // button is locked meanwhile so it cannot be pressed twice.
             var action = BuildIntroSceneAnimation("close");
             var button = m_startScene.FindById<AbstractButton>("start.button");
@@ -360,7 +360,7 @@ namespace Plugin.MiniGame
             action.Done += () =>
                            {
                                button.IsTouchable = true;
-                               m_rootScene.RemoveChild(m_startScene, ComponentRemoveMode.Dispose);
+                               m_startScene.Visible = false;
                                var sprite = m_rootScene.FindById<SceneObject>("loadingSprite.spr");
                                if (sprite != null)
                                {
@@ -393,7 +393,7 @@ namespace Plugin.MiniGame
             {
                 loadingSprite.Visible = true;
             }
-            m_rootScene.AddChild(m_startScene);
+            m_startScene.Visible = true;
             m_startSceneActivator.End();
             var startText = m_startScene.FindById<TextSceneObject>("start.text");
             var returnText = m_startScene.FindById<TextSceneObject>("return.text");
@@ -472,6 +472,10 @@ namespace Plugin.MiniGame
             string selectionsPattern = GetSelectionsPattern(m_currRound);
             int selectionsAvailable = GetSelectionsAvailable(m_currRound);
             m_selectionControls.Clear();
+            foreach (var activator in m_selectionsAnimations)
+            {
+                activator.Stop();
+            }
             m_selectionsAnimations.Clear();
             for (int i = 0; i < selectionsAvailable; i++)
             {
@@ -628,6 +632,7 @@ namespace Plugin.MiniGame
                 else
                 {
                     m_mapsCounter = (int)items[lastItemIndex - 1]["mapsCounter"];
+                    m_multiplier = m_mapsCounter > 0 ? m_mapsCounter : 1;
                     m_totalWin = (double)items[lastItemIndex - 1]["levelAmount"];
                 }
             }
