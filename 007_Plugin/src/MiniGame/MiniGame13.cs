@@ -386,8 +386,9 @@ namespace Plugin.MiniGame
                     return;
                 foreach (var activator in activators)
                 {
-                    // The activator list also holds winAction itself, so it is started again here.
-                    activator.Start();
+                    // The activator list also holds winAction itself, which has already run and is skipped.
+                    if (activator != winAction)
+                        activator.Start();
                 }
             };
             winAction.Start();
