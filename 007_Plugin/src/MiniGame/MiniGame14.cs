@@ -150,9 +150,9 @@ namespace Plugin.MiniGame
 
 		protected override SceneObject BuildMainScene()
 		{
-			// A stored restoreSubGameId below RESTORE_LOBBY_ID, including the int.MinValue
-			// default, also passes this check.
-			m_restoredSubGame = m_startParams.IsRestored && ((StartParams14)m_startParams).restoreSubGameId != RESTORE_LOBBY_ID
+			// Only a stored restoreSubGameId above RESTORE_LOBBY_ID and below MINI_GAMES_AVAILABLE
+			// passes this check.
+			m_restoredSubGame = m_startParams.IsRestored && ((StartParams14)m_startParams).restoreSubGameId > RESTORE_LOBBY_ID
 			                     && ((StartParams14)m_startParams).restoreSubGameId <MINI_GAMES_AVAILABLE;
 			// On restore into a sub-game the lobby scene is never built. The round content manager
 			// is made here because StartSubGame loads the sub-game content through it.
@@ -665,6 +665,7 @@ namespace Plugin.MiniGame
             if (video != null)
             {
                 m_videPlayer = video.VideoPlayer;
+                m_rootScenePosition = m_rootScene.Model.Position;
                 m_videPlayer.Done += VideoOnDone;
                 Utils.FixSlotCoordinateSystemPosition(video);
                 video.Model.Origin = video.Model.Origin + m_rootScene.Model.Position - video.Model.Position;
@@ -682,8 +683,8 @@ namespace Plugin.MiniGame
 		{
 			m_videPlayer.Done -= VideoOnDone;
 			m_videPlayer = null;
-			// This puts the root back to m_rootScenePosition, which is never assigned in this
-			// class, so it is its default value unless set elsewhere.
+			// This puts the root back to m_rootScenePosition, which is stored when the start
+			// video is added.
 			m_rootScene.Model.Position = m_rootScenePosition;
 		}
 
