@@ -205,7 +205,7 @@ namespace Plugin.MiniGame
                     m_isAfterMermaid = icons.Count == 4;
                 
                     
-                GoToRound(m_bonusStartGameMessage, m_currRound);
+                GoToRound(m_bonusStartGameMessage, selectedIndex);
 
                 m_isMinigameRestored = false;
 
