@@ -701,10 +701,10 @@ namespace Plugin.MiniGame
             m_rootScene.AddChild(finishPopup);
 
             Rectangle reel = Utils.CoordinateSystem;
-            if (m_rootScene.Model.Size.IsZero)
+            if (finishPopup.Model.Size.IsZero)
             {
-                var x = m_rootScene.Model.Position.X - (1136 - reel.Width) / 2f + (Utils.IsIPad ? 0 : Utils.CoordinateSystem.Left);
-                m_rootScene.Model.Position = new Vector2D(x, m_rootScene.Model.Position.Y);
+                var x = finishPopup.Model.Position.X - (1136 - reel.Width) / 2f + (Utils.IsIPad ? 0 : Utils.CoordinateSystem.Left);
+                finishPopup.Model.Position = new Vector2D(x, finishPopup.Model.Position.Y);
             }
 
 
