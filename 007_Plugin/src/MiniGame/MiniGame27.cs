@@ -107,6 +107,7 @@ namespace Plugin.MiniGame
             // finish handler.
             if (m_currentRound is LobbyRound27)
             {
+                m_currentRound.FinishAnimationCompleted -= LobbyRoundFinished;
                 m_currentRound.FinishAnimationCompleted += LobbyRoundFinished;
             }
 
@@ -153,7 +154,7 @@ namespace Plugin.MiniGame
             }
             m_goToRoundCancellationSource = new CancellationTokenSource();
 
-            CancellationToken cancellation;
+            CancellationToken cancellation = m_goToRoundCancellationSource.Token;
 
             m_goToRoundTask = Task.Run(() =>
             {
@@ -161,19 +162,11 @@ namespace Plugin.MiniGame
                 {
                     Task.Delay(250).Wait();
 
-                    if (m_goToRoundCancellationSource != null)
-                    {
-                        cancellation = m_goToRoundCancellationSource.Token;
-                        m_goToRoundCancellationSource.Token.ThrowIfCancellationRequested();
-                    }
+                    cancellation.ThrowIfCancellationRequested();
 
                     GoToRound();
 
-                    if (m_goToRoundCancellationSource != null)
-                    {
-                        cancellation = m_goToRoundCancellationSource.Token;
-                        m_goToRoundCancellationSource.Token.ThrowIfCancellationRequested();
-                    }
+                    cancellation.ThrowIfCancellationRequested();
                 }
 
                 catch (Exception)
@@ -206,17 +199,13 @@ namespace Plugin.MiniGame
             {
                 try
                 {
-                    if (m_goToRoundCancellationSource != null)
-                    {
-                        m_goToRoundTask.Wait(m_goToRoundCancellationSource.Token);
-                    }
-                    else
-                    {
-                        m_goToRoundTask.Wait();
-                    }
+                    m_goToRoundTask.Wait();
                     m_goToRoundTask = null;
                 }
                 catch (OperationCanceledException)
+                {
+                }
+                catch (AggregateException)
                 {
                 }
             }
