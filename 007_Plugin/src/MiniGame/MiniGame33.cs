@@ -122,11 +122,11 @@ namespace Plugin.MiniGame
                 // The results round is created only after the engine finishes, so it can reuse the
                 // engine's final scene.
                 m_currRound = 1;
-                m_currentRound = new ChooseThePlayerRound(m_game, m_configFile.Root.Element("round1"), engine.CurrentScene, m_roundContentManager)
+                m_currentRound = new ChooseThePlayerRound(m_game, m_configFile.Root.Element("round1"), engine.CurrentScene, m_roundContentManager, round =>
                 {
-                    ShareResult = _socialService.IsSharingEnabled(),
-                    IsSharingActive = _socialService.IsSharingActive
-                };
+                    round.ShareResult = _socialService.IsSharingEnabled();
+                    round.IsSharingActive = _socialService.IsSharingActive;
+                });
                 Finish(finishResult, 2000d);
             };
             engine.SendRequest = (selection, callback) =>
@@ -183,11 +183,12 @@ namespace Plugin.MiniGame
 
         private class ChooseThePlayerRound : DynamicRound
         {
-            public ChooseThePlayerRound(SlotsGame game, XmlNode config, SceneObject scene, IContentManager contentManager)
+            public ChooseThePlayerRound(SlotsGame game, XmlNode config, SceneObject scene, IContentManager contentManager, Action<ChooseThePlayerRound> configure)
                 : base(game, "bonus/round1/", config)
             {
                 m_scene = scene;
                 m_contentManager = contentManager;
+                configure(this);
 
                 PopupRound = new PopupsRound();
                 PopupRound.Create(this, Game, m_contentManager, m_configReader, ShareResult, IsSharingActive);
