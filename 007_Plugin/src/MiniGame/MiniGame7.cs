@@ -647,6 +647,7 @@ namespace Plugin.MiniGame
             if (this.m_userpicSprite.Sprite.SpriteFrameSheet != null)
             {
                 this.m_userpicSprite.Sprite.SpriteFrameSheet.Dispose();
+                this.m_userpicSprite.Sprite.SpriteFrameSheet = null;
             }
 
             if (this.m_userpicSprite.Sprite.SpriteFrameSheet == null)
