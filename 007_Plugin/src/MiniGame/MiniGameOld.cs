@@ -97,7 +97,7 @@ namespace Plugin.MiniGame
             // Subscribing after the start animation is requested means only the current round's
             // finish and selection events reach this game.
             SubscribeRound(CurrentRound);
-            if (!initMessage.IsRestore)
+            if (initMessage == null || !initMessage.IsRestore)
             {
                 CurrentRound.Start();
             }
@@ -141,8 +141,7 @@ namespace Plugin.MiniGame
         }
 
         /// <summary>
-        /// An empty sequence with no replay running would make Dequeue throw, since the queue is
-        /// empty.
+        /// An empty sequence with no replay running starts nothing, since the queue is empty.
         /// </summary>
         public void ProceedMessage(IEnumerable<IRoundMessage> messages)
         {
@@ -153,7 +152,7 @@ namespace Plugin.MiniGame
                     _restoreMessages.Enqueue(message);
                 }
 
-                if (!_isProcessing)
+                if (!_isProcessing && _restoreMessages.Count > 0)
                 {
                     _isProcessing = true;
                     CurrentRound.ProceedMessage(_restoreMessages.Dequeue());
