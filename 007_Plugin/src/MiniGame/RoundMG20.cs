@@ -262,6 +262,7 @@ namespace Plugin.MiniGame
                     int selected = (int)mBonusStartGameMessage.userChoices[i];
                     m_items[selected].SetState("result");
                     (m_items[selected].Container as AbstractButton).IsTouchable = false;
+                    m_items[selected].Enable = false;
 
                     SceneObject sceneObject;
 
@@ -783,12 +784,15 @@ namespace Plugin.MiniGame
                 {
                     if (m_isNeedRememberTime)
                     {
-                        m_timeStart = gameTime;
+                        m_timeStart = 0;
                         m_isNeedRememberTime = false;
                     }
-                    if (Scene.Game.TotalTime.TotalMilliseconds + deltaTime <= Scene.Game.TotalTime.TotalMilliseconds && m_currenValue < toValue)
+                    // The pulse gives the milliseconds since the last frame, so they add up until
+                    // a step is due.
+                    m_timeStart += gameTime;
+                    if (deltaTime <= m_timeStart && m_currenValue < toValue)
                     {
-                        m_timeStart = gameTime;
+                        m_timeStart = 0;
                         // The post-increment shows the current value and then advances it, so the
                         // final shown value is set by SetStartTextAnimation(false).
                         m_txtTotalWin.Text = StringFormater.StringSeparatedByCommaFromNumber(m_currenValue++);
