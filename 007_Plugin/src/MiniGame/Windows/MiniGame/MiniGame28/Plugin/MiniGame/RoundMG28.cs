@@ -410,7 +410,7 @@ namespace MiniGame.Windows.MiniGame.MiniGame28.Plugin.MiniGame
             var actionList = new Dictionary<string, AbstractAction>();
             // This is the reverse of the win test in StartSelectedAnimation. Keep both conditions
             // in step, or a win may play the fall.
-            if (m_response.values == null || m_response.values[m_selection] == 0 && m_response.levelAmount == 0)            //Отлуп - анимации выбивания из вертолета
+            if ((m_response.values == null || m_response.values[m_selection] == 0) && m_response.levelAmount == 0)          //Отлуп - анимации выбивания из вертолета
             {
                 var actionFallDown = new EmptyAction();
                 actionFallDown.Beginning += ActionFallDownOnBeginning;
@@ -611,7 +611,7 @@ namespace MiniGame.Windows.MiniGame.MiniGame28.Plugin.MiniGame
 
         private void ShowUnSelectedResults(List<int> values, int currentRow)
         {
-            if (IsDestroyed) return;
+            if (IsDestroyed || values == null) return;
             var ctx = m_configReader.executorContexts[2][0];
             for (int i = 0; i < m_countItemsInRow; i++)
             {
