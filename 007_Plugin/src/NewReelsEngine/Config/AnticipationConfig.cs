@@ -27,9 +27,9 @@ namespace NewReelsEngine.Config
 		{
 			// MemberwiseClone copies the arrays by reference, so each array is cloned again below.
 			AnticipationConfig clone = (AnticipationConfig)this.MemberwiseClone();
-			// These two arrays are cloned without a null check, unlike the jagged arrays.
-			clone.anticipationIcons = (int[])(anticipationIcons.Clone());
-			clone.anticipationMinIconsForWin = (int[])(anticipationMinIconsForWin.Clone());
+			// These two arrays are cloned only when present, like the jagged arrays.
+			clone.anticipationIcons = anticipationIcons != null ? (int[])(anticipationIcons.Clone()) : null;
+			clone.anticipationMinIconsForWin = anticipationMinIconsForWin != null ? (int[])(anticipationMinIconsForWin.Clone()) : null;
 			if (anticipationReels != null)
 			{
 				clone.anticipationReels = (int[][])(anticipationReels.Clone ());
