@@ -42,10 +42,13 @@ namespace NewReelsEngine.Config
 		/// <returns></returns>
 		public SpinTypeConfig Clone ()
 		{
-			// The shallow copy shares arrays; directions is cloned without a null check.
+			// The shallow copy shares arrays; each non-null array is cloned.
 			SpinTypeConfig clone = (SpinTypeConfig)this.MemberwiseClone();
 			
-			clone.directions = (int[])(directions.Clone ());
+			if (directions != null)
+			{
+				clone.directions = (int[])(directions.Clone ());
+			}
 			
 			if (superSymbolsReels != null)
 			{

@@ -21,10 +21,13 @@ namespace NewReelsEngine.Config
 			StaticConfig clone = (StaticConfig)this.MemberwiseClone ();
 			
 			//reels
-			clone.reels = (int[][])(reels.Clone ());
-			for(int i = 0; i < reels.Length; ++i)
+			if (reels != null)
 			{
-				clone.reels[i] = (int[])reels[i].Clone();
+				clone.reels = (int[][])(reels.Clone ());
+				for(int i = 0; i < reels.Length; ++i)
+				{
+					clone.reels[i] = (int[])reels[i].Clone();
+				}
 			}
 			
 			//reelsHeight
