@@ -204,6 +204,11 @@ namespace NewReelsEngine
 		{
 			if (disposing)
 			{
+				FramePulse.FramePulsate -= UpdateSelf;
+				for (int reel = 0; reel < m_timings.Length; reel++)
+				{
+					m_reelsEngine.GetReel(reel).LeaveState -= OnReelLeaveState;
+				}
 				m_scene.Dispose();
 				m_contentManager.Dispose();
 			}
@@ -219,9 +224,9 @@ namespace NewReelsEngine
 		void Update(int reel, TimingState counter)
 		{
 			var times = m_timings[reel];
-			// Label ids are numbered from 1 across reels. The step is the reel count, not the
-			// counter count, e.g. reel 1, counter 2 with 5 reels gives "8.text".
-			string placeholder = (reel*m_timings.Length + (int)counter + 1) + ".text";
+			// Label ids are numbered from 1 across reels. The step is the counter count, e.g.
+			// reel 1, counter 2 gives "8.text".
+			string placeholder = (reel*(int)TimingState.Count + (int)counter + 1) + ".text";
 			TextSceneObject textScene = m_scene.FindById<TextSceneObject>(placeholder);
 			int value = times[(int) counter];
 			if (value >= 0)
