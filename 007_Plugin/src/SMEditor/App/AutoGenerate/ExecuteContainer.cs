@@ -299,7 +299,7 @@ namespace SMEditor.App.AutoGenerate
       // For "{2}" the first non-empty piece is "2", which selects parameters[2]. A string made
       // only of braces returns itself.
       string indexValue = formatCounter.Split(new[] { '{', '}' }).FirstOrDefault(x => !string.IsNullOrEmpty(x));
-      if (string.IsNullOrEmpty(indexValue))
+      if (string.IsNullOrEmpty(indexValue) || !formatCounter.Contains('{'))
       {
         return formatCounter;
       }
