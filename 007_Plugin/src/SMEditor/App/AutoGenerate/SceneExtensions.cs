@@ -67,6 +67,10 @@ namespace SMEditor.App.AutoGenerate
       foreach (var id in ids)
       {
         result = result.FindById<SceneObject>(id);
+        if (result == null)
+        {
+          return null;
+        }
       }
       return result;
     }
