@@ -105,14 +105,27 @@ namespace SMEditor.App.AutoGenerate
       var first = playingStates.First();
 
       // The handler is attached before Start because some executers raise Done synchronously
-      // inside Start.
+      // inside Start. Such a Done waits until the whole step is started, so the run cannot end
+      // and dispose executers of this step before they are started.
+      var starting = true;
+      var doneWhileStarting = false;
       first.Done += (sender, e) =>
       {
+        if (starting)
+        {
+          doneWhileStarting = true;
+          return;
+        }
         // Skip is lazy, so step n is reached through n nested Skip wrappers over the same list.
         ExecuteComplex(sequenceStates.Skip(1), argument);
       };
 
       ExecuteParallel(playingStates);
+      starting = false;
+      if (doneWhileStarting)
+      {
+        ExecuteComplex(sequenceStates.Skip(1), argument);
+      }
     }
 
     /// <summary>
