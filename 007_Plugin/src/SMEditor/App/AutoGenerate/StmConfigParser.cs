@@ -130,6 +130,7 @@ namespace SMEditor.App.AutoGenerate
 			executeElement.AddAtrribute(EventIdAttribute, string.IsNullOrEmpty(container.InitialStateName) ? container.EventId : CreateFormat(_formatIndex++));
 			executeElement.AddAtrribute(InitialEventIdAttribute, container.InitialStateName);
 			executeElement.AddAtrribute(PropertyNameAttribute, string.IsNullOrEmpty(container.InitialPropertyName) ? container.PropertyName : CreateFormat(_formatIndex++));
+			executeElement.AddAtrribute(InitialPropertyNameAttribute, container.InitialPropertyName);
 			if (!string.IsNullOrEmpty(container.PropertyName))
 				executeElement.AddAtrribute(PropertyValueAttribute, CreateFormat(_formatIndex++));
 			executeElement.AddAtrribute(ElementIdAttribute, string.IsNullOrEmpty(container.InitialElementId) ? container.ElementId : CreateFormat(_formatIndex++));
