@@ -43,8 +43,7 @@ namespace Plugin.VideoSlot
 			{
 				var video = m_videos[i];
 
-			    // Null entries are skipped here, but Draw does not skip them, so a visible null
-			    // entry must not reach Draw.
+			    // Null entries are skipped here, as they are in Draw.
 			    if (video == null) continue;
 
 			    if (video.X != x || video.Y != y) continue;
@@ -87,7 +86,7 @@ namespace Plugin.VideoSlot
 
 			for (var i = 0; i < m_videos.Length; i++)
 			{
-				if (!m_visible[i])
+				if (!m_visible[i] || m_videos[i] == null)
 				{
 					continue;
 				}
