@@ -321,15 +321,18 @@ namespace Plugin.VideoSlot
       }
       if (m_anticipationScenesList != null && m_anticipationScenesList.Count > reelIndex)
       {
-        var state =
-          string.Format(
+        var stateFormat =
             m_configuration.GetValue(ConfigurationSectionType.MachineMap,
-                                     string.Format("scenesStatePlacehoderFormat_{0}", m_currentAnticipationIconId)), index + 1);
+                                     string.Format("scenesStatePlacehoderFormat_{0}", m_currentAnticipationIconId));
         m_anticipationScenesList[m_anticipationScenesList.Count > rIndex ? rIndex : reelIndex].SetVisibility(true);
-        m_anticipationScenesList[m_anticipationScenesList.Count > rIndex ? rIndex : reelIndex].StateMachine
-                                                                                             .PostEvent(
-                                                                                               new ParamEvent
-                                                                                                 <FastString>(state));
+        if (stateFormat != null)
+        {
+          var state = string.Format(stateFormat, index + 1);
+          m_anticipationScenesList[m_anticipationScenesList.Count > rIndex ? rIndex : reelIndex].StateMachine
+                                                                                               .PostEvent(
+                                                                                                 new ParamEvent
+                                                                                                   <FastString>(state));
+        }
       }
     }
 
@@ -365,7 +368,7 @@ namespace Plugin.VideoSlot
         {
           if (m_actionsPlaceholders != null)
           {
-            for (int i = 0; i < reelIndex; i++)
+            for (int i = 0; i < Math.Min(reelIndex, m_actionsPlaceholders.Count); i++)
             {
               SceneObject actionPlaceholder = m_actionsPlaceholders[i];
               if (actionPlaceholder != null)
@@ -374,7 +377,7 @@ namespace Plugin.VideoSlot
               }
             }
           }
-          for (int i = 0; i < reelIndex; i++)
+          for (int i = 0; i < Math.Min(reelIndex, m_anticipationActvtrs.Length); i++)
           {
             var action = m_anticipationActvtrs[i];
             if (action != null)
