@@ -97,6 +97,11 @@ namespace Plugin.VideoSlot
 
                 if (_isNextWillBeGift)
                 {
+                    if (!_isDirty)
+                    {
+                        _oldFeatureIndex = FeatureIndex;
+                    }
+
                     // During a gifted free spin the gift multiplier is selected and returned
                     // instead of the current one.
                     if (_isFreeSpins)
@@ -112,16 +117,16 @@ namespace Plugin.VideoSlot
                         }
                     }
 
-                    // After a gift, the getter restores the saved index on this same read; each
+                    // After a gift, the getter restores the saved index on a later read; each
                     // FeatureIndex set saves to the session and raises an event, so this getter
                     // has side effects.
                     _isDirty = true;
                 }
-
-                if (_isDirty)
+                else if (_isDirty)
                 {
                     _isDirty = false;
                     FeatureIndex = _oldFeatureIndex;
+                    featureValue = base.FeatureValue;
                 }
 
                 return featureValue;
