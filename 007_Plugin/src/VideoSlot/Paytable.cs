@@ -50,7 +50,7 @@ namespace Plugin.VideoSlot {
 				// A missing or non-numeric value falls back to a shift based on whether a state
 				// for index 0 exists.
 				if (string.IsNullOrEmpty(paramPagesNumberingShift) || !int.TryParse(paramPagesNumberingShift, out this.m_pagesNumberingShift))
-					this.m_pagesNumberingShift = this.m_pagesStateMachine.FindStateById<State>(string.Format(this.m_pagesStateNamePattern, 0)) == null ? 0 : 1;
+					this.m_pagesNumberingShift = this.m_pagesStateMachine.FindStateById<State>(string.Format(this.m_pagesStateNamePattern, 0)) == null ? 1 : 0;
 				// Counting stops at the first gap, so states after a gap are never reached. With
 				// shift 1 and states page1..page4, the count is 4.
 				while (this.m_pagesStateMachine.FindStateById<State>(string.Format(this.m_pagesStateNamePattern, this.m_pagesCount + this.m_pagesNumberingShift)) != null)
