@@ -226,7 +226,7 @@ namespace Plugin.VideoSlot
 
         private bool NeedRunFreeSpinsAfterScatter(SpinResult spinResult)
         {
-            return spinResult.winLines.Any(line => TouchableSlot.IsFreeSpinWinLine(spinResult, line));
+            return spinResult.winLines != null && spinResult.winLines.Any(line => TouchableSlot.IsFreeSpinWinLine(spinResult, line));
         }
 
         protected virtual bool NeedsScatterInfoBorder()
