@@ -1356,8 +1356,8 @@ namespace Plugin.VideoSlot
                         {
                             // line animation + additional delegate delay
                             Utils.SubscribeFireOnceEvent(
-                                a => parallelLinesAnimation.Done += a,
-                                a => parallelLinesAnimation.Done -= a,
+                                a => (parallelLinesAnimation ?? winLinesSequence).Done += a,
+                                a => (parallelLinesAnimation ?? winLinesSequence).Done -= a,
                                 () =>
                                 {
                                     m_linesAnimation.End();
@@ -1369,7 +1369,10 @@ namespace Plugin.VideoSlot
                     {
                         // Manual play goes idle as soon as the all-lines pass starts, so the
                         // player can act while lines still animate.
-                        parallelLinesAnimation.Beginning += ToIdle;
+                        if (parallelLinesAnimation != null)
+                            parallelLinesAnimation.Beginning += ToIdle;
+                        else
+                            winLinesSequence.Beginning += ToIdle;
                     }
                 }
 
@@ -1687,7 +1690,7 @@ namespace Plugin.VideoSlot
                 m_reelsSceneObjects[i] = reelObj;
 
                 // create view reel based on configuration
-                var viewReel = new int[3]; // reel current view [3 symbols]
+                var viewReel = new int[IconsCount]; // reel current view [IconsCount symbols]
                 for (var j = 0; j < viewReel.Length; j++)
                 {
                     var viewReels = config.reelsToSpin[j];
@@ -1701,7 +1704,7 @@ namespace Plugin.VideoSlot
 
                 // Seeds the logic reel with the icon index at the current offset, so the first
                 // spin starts from what is shown.
-                reelLogicObject.Inject(reelObj.GetIconIndex(reelObj.Offset), 3);
+                reelLogicObject.Inject(reelObj.GetIconIndex(reelObj.Offset), IconsCount);
             }
         }
 
