@@ -559,16 +559,7 @@ namespace Plugin.VideoSlot
 					HideBonusBackgrounds();
 					videoPlaceholder.RemoveChild(video, ComponentRemoveMode.Deinitialize);
 					RemoveFakeIconsBackgrnds(iconPlaceholders, fakeBackgrnds);
-					if (m_freeSpinsCannonShotVideos != null)
-					{
-						foreach (var cannonShot in m_freeSpinsCannonShotVideos)
-						{
-							if (cannonShot != null)
-							{
-								cannonShot.Dispose();
-							}
-						}
-					}
+					m_freeSpinsCurrCannonShotVideo = null;
 				};
 				// The outro action is not started here; it is stored and started by
 				// OnFreeSpinsPopupClosed.
