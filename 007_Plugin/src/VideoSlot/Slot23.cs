@@ -133,7 +133,8 @@ namespace Plugin.VideoSlot
 					return;
 
 				// Hides the static scatter icon under the video once the video begins.
-				m_scatterAction.Line.SetIconVisible(slotPosX, slotPosY, false);
+				if (m_scatterAction.Line != null)
+					m_scatterAction.Line.SetIconVisible(slotPosX, slotPosY, false);
 			};
 
 			startScatterAction.Done += () =>
