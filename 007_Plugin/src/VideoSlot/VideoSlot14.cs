@@ -122,9 +122,9 @@ namespace Plugin.VideoSlot
                     }
                 }
 
-                // pairs keeps growing across resources, so actions from the first scene are added
-                // again for the second.
+                // pairs is cleared after each resource, so every scene's actions are added once.
                 actions.AddRange(pairs.Select(av_pair => av_pair.Value));
+                pairs.Clear();
             }
 
             var popupActions = new ParallelAction(actions);
