@@ -115,6 +115,19 @@ namespace Plugin.VideoSlot
             {
                 m_game.Platform.GameThreadEnvironment.SynchronizationContext.Post(state =>
                 {
+                    // A failed load leaves no popup; its content manager is released and the held
+                    // back free spins go on without it.
+                    if (state == null)
+                    {
+                        Log.Debug("Free spins popup load failed: " + t.Exception);
+                        freeSpinsContetManager.Dispose();
+                        m_awaitingFreeSpinsIntro = false;
+                        if (!this.CancellationToken.IsCancellationRequested && !this.IsDisposed)
+                        {
+                            base.OnFreeSpin();
+                        }
+                        return;
+                    }
                     // The plugin may have been cancelled while loading; in that case the freshly
                     // built content manager and scene are owned by nobody else and are disposed
                     // here instead of being attached.
@@ -129,7 +142,7 @@ namespace Plugin.VideoSlot
                         freeSpinsContetManager.Dispose();
                         ((SceneObject)state).Dispose();
                     }
-                }, t.Result);
+                }, t.Status == TaskStatus.RanToCompletion ? t.Result : null);
             });
         }
 
