@@ -219,6 +219,8 @@ namespace Plugin.VideoSlot
                 // The close work runs through m_game.MarshalAsync, off the button callback itself.
                 m_game.MarshalAsync(() =>
                 {
+                    if (m_popupScene == null)
+                        return;
                     RemovePopupScene();
                     FireScatterPopupClosed(new ScatterEventArgs(btnCheck.Down, SubGameId, totalWin, 1));
                 });
