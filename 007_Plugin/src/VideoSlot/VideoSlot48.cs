@@ -90,9 +90,9 @@ namespace Plugin.VideoSlot
             {
                 ShowFreeSpinIntroPopup(action, true);
             }
-            else if (!_isWinLinesAfterScatter)
+            else if (m_delayActionActivator == null)
             {
-                // The flag blocks a second delayed start, and it also stops the next win-line
+                // A pending delayed start blocks a second one. The flag stops the next win-line
                 // sound once after the scatter.
                 _isWinLinesAfterScatter = true;
 
@@ -103,6 +103,7 @@ namespace Plugin.VideoSlot
                 startScatter = () =>
                 {
                     delay.Done -= startScatter;
+                    m_delayActionActivator = null;
                     if (!IsDisposed)
                     {
                         base.OnStartScatter(action);
@@ -326,6 +327,7 @@ namespace Plugin.VideoSlot
                 _container.RemoveChild(icon);
 
             _stickyWildSprites.Clear();
+            _addedWildPositions.Clear();
         }
 
         private void RemoveGoblin()
