@@ -374,8 +374,8 @@ namespace Plugin.VideoSlot {
 
         /// <summary>
         /// The finally block always closes the gamble window. Coins are added only when the server
-        /// call completed. On cancellation or session loss the window closes without crediting the
-        /// bank locally.
+        /// call completed. On cancellation, session loss or any other failure the window closes
+        /// without crediting the bank locally.
         /// </summary>
         private async void OnDoubleCollect()
         {
@@ -394,6 +394,12 @@ namespace Plugin.VideoSlot {
             {
                 isNeedAddCoins = false;
                 VideoSlotPlugin.Log.Debug("Error with collect coins in VSP7 {0}", e.InnerException);
+                return;
+            }
+            catch (Exception e)
+            {
+                isNeedAddCoins = false;
+                VideoSlotPlugin.Log.Debug("Error with collect coins in VSP7 {0}", e);
                 return;
             }
             finally
@@ -546,7 +552,7 @@ namespace Plugin.VideoSlot {
         {
             // Callbacks may fire after the plugin was disposed, for example a delayed action or an
             // awaited call. In that case nothing is touched.
-            if (IsDisposed) return;
+            if (IsDisposed || m_sceneDouble == null) return;
 
             RemoveDimSprite();
             Scene.RemoveChild(m_sceneDouble);
