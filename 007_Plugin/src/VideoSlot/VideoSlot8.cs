@@ -101,7 +101,11 @@ namespace Plugin.VideoSlot {
             if (videoSlotPluginState != VideoSlotPluginState.FreeSpin || m_currentState == VideoSlotPluginState.Respin)
             {
                 if (m_spinResult == null)
+                {
+                    base.OnEnterState(videoSlotPluginState);
+                    m_currentState = videoSlotPluginState;
                     return;
+                }
 
                 // Example: recorded 10 and the result now reports 13, so 3 extra spins are shown
                 // before the state is entered.
