@@ -1795,6 +1795,7 @@ namespace Plugin.VideoSlot
                     crashReport += "m_slot == null";
 		        }
                 Log.Fatal(string.Format("VideoSlotPlugin.OnSlotStopped, message: {0}, crash: {1}",crashReport, e));
+                _canSwitchToState = true;
             }
 		}
 
