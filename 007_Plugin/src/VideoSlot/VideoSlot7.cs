@@ -429,10 +429,11 @@ namespace Plugin.VideoSlot {
             if (IsDisposed) return;
 
             // A null info means there is nothing to gamble or resume. The recovery flag is dropped
-            // and no scene is built, so the slot controls stay as they were left.
+            // and no scene is built, so the slot controls come back.
             if (result.userDONInfo == null)
             {
                 m_isDoubleRecovery = false;
+                EnableControls(true);
                 return;
             }
 

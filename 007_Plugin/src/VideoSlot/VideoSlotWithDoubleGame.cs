@@ -85,8 +85,13 @@ namespace Plugin.VideoSlot
 
         private void OnDoubleStartResult(UserDonResponse result)
         {
-            // Without gamble info there is nothing to show, and the main controls stay disabled.
-            if(result.userDONInfo == null) return;
+            // Without gamble info there is nothing to show, so the main controls come back.
+            if(result.userDONInfo == null)
+            {
+                m_isDoubleRecovery = false;
+                EnableControls(true);
+                return;
+            }
 
             m_doubleSoundManager = BaseSoundManager.Manager(m_game, ValvoRix.Infrastructure.State.StateType.MiniGame, new PackageInfo(this.GetGameCommonPacakgeName() + ".zip", "slot/sounds/double"));
             m_doubleSoundManager.Play("bg_music", true, false);
@@ -289,6 +294,7 @@ namespace Plugin.VideoSlot
 
         private void OnDoubleCollectResult(UserDonResponse result)
         {
+            m_isDoubleCollecting = true;
             // The gamble scene's second child is taken as the splash; DimSceneV2 adds the fader as
             // the first child.
             var splashComp = (SceneObject)m_sceneDouble.Components.All[1];
@@ -337,6 +343,9 @@ namespace Plugin.VideoSlot
 
         void DestroyDouble()
         {
+            m_doubleControls.Clear();
+            m_isDoubleCollecting = false;
+
             if(m_sceneDouble != null)
             {
                 m_sceneDouble.Dispose();
@@ -418,13 +427,23 @@ namespace Plugin.VideoSlot
 
         private async void OnDoubleCollect()
         {
+            if(m_isDoubleCollecting) return;
+            m_isDoubleCollecting = true;
+
             try
             {
                 var res = await _gameService.DonCollectAsync(GameId, m_subGameId).WithCancellation(CancellationToken);
 
                 OnDoubleCollectResult(res);
             }
-            catch (OperationCanceledException) { /* Do nothing when double cancelled */ }
+            catch (OperationCanceledException) { /* Collect may run again when double cancelled */ m_isDoubleCollecting = false; }
+            catch (Exception e)
+            {
+                // A failed collect leaves the gamble open, so collect may run again.
+                m_isDoubleCollecting = false;
+                EnableDoubleControls(true);
+                Log.Debug("Error with double collect", e);
+            }
         }
 
         private async void OnDoubleSelection(int selection, bool colors)
@@ -457,13 +476,9 @@ namespace Plugin.VideoSlot
         {
             string suit = null;
 
-            // Cards 0-51 form four suits of 13; rank values 0-8 become 2-10, e.g. 22 gives suit 1
-            // ("spades") and id 11.
-            int id = rawCardNum % 13;
-            if(id < 9)
-            {
-                id += 2;
-            }
+            // Cards 0-51 form four suits of 13; rank values 0-12 become 2-14 (jack 11 to ace 14),
+            // e.g. 22 gives suit 1 ("spades") and id 11.
+            int id = rawCardNum % 13 + 2;
 
             switch(rawCardNum / 13)
             {
@@ -486,6 +501,7 @@ namespace Plugin.VideoSlot
         private TextSceneObject m_textDoubleSuitWin;
         private double m_lastDoubleBalance;
         private bool m_isDoubleRecovery;
+        private bool m_isDoubleCollecting;
         private Button m_btnDouble;
 
         private bool m_doubleEnabled;
