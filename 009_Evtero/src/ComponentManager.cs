@@ -123,11 +123,12 @@ namespace Evtero
                 default:
                 {
                     int i = normalScenes.Count;
-                    // Normal scenes go below the trailing AlwaysTop and Modal block: [B, N, T, M]
-                    // inserts at 2.
+                    // Normal scenes go below the trailing AlwaysTop, Modal and AlwaysTopAbsolute
+                    // block: [B, N, T, M] inserts at 2.
                     while (i > 0 && 
                           (normalScenes[i - 1].Item2.Mode == Mode.AlwaysTop || 
-                           normalScenes[i - 1].Item2.Mode == Mode.Modal))
+                           normalScenes[i - 1].Item2.Mode == Mode.Modal ||
+                           normalScenes[i - 1].Item2.Mode == Mode.AlwaysTopAbsolute))
                     {
                         --i;
                     }
