@@ -171,12 +171,17 @@ namespace Evtero
             // the default pulser.
             var timer = new GameTimer(milliseconds, pulseSource, false);
 
-            Action onTimer = () => taskSource.SetResult(Unit.Nothing);
+            var registration = default(CancellationTokenRegistration);
+            Action onTimer = () =>
+            {
+                taskSource.SetResult(Unit.Nothing);
+                registration.Dispose();
+            };
             timer.Elapsed += onTimer;
 
             // Cancelling detaches the completion handler. TrySetCanceled does nothing if the task
             // has already completed.
-            cancellationToken.Register(() =>
+            registration = cancellationToken.Register(() =>
             {
                 timer.Elapsed -= onTimer;
                 taskSource.TrySetCanceled();
