@@ -14,7 +14,7 @@ namespace Evtero.Internal.NativeBindings.FreeType
 		/// Encoding maps to a native enum; its underlying int size must match.
 		/// </summary>
 		internal Encoding encoding;
-		internal int platform_id;
+		internal ushort platform_id;
 		internal ushort encoding_id;
 	}
 }
