@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net.Http;
+using System.Threading;
 
 namespace Evtero.Storage
 {
@@ -29,6 +30,7 @@ namespace Evtero.Storage
 			Timeout = timeout;
 			RootDirectory = string.Empty;
 			_client = new HttpClient();
+			_client.Timeout = System.Threading.Timeout.InfiniteTimeSpan;
 		}
 
 		public Stream OpenStream(string assetPath)
@@ -38,14 +40,19 @@ namespace Evtero.Storage
 			try
 			{
 				Uri requestUri = CreateUri(assetPath);
-				_client.Timeout = TimeSpan.FromSeconds(Timeout);
-				using (Stream source = _client.GetStreamAsync(requestUri).Result)
+				using (CancellationTokenSource cts = new CancellationTokenSource(TimeSpan.FromSeconds(Timeout)))
+				using (HttpResponseMessage response = _client.GetAsync(requestUri, HttpCompletionOption.ResponseHeadersRead, cts.Token).Result)
 				{
-					// The body is copied so that the response stream can be disposed here. The
-					// caller owns the MemoryStream.
-					MemoryStream memoryStream = new MemoryStream();
-					source.CopyTo(memoryStream);
-					return memoryStream;
+					response.EnsureSuccessStatusCode();
+					using (Stream source = response.Content.ReadAsStreamAsync().Result)
+					{
+						// The body is copied so that the response stream can be disposed here. The
+						// caller owns the MemoryStream.
+						MemoryStream memoryStream = new MemoryStream();
+						source.CopyTo(memoryStream);
+						memoryStream.Position = 0;
+						return memoryStream;
+					}
 				}
 			}
 			catch (Exception)
@@ -61,7 +68,8 @@ namespace Evtero.Storage
 			{
 				// A HEAD request checks existence without downloading the body. Non-success codes
 				// and exceptions both give false.
-				using (HttpResponseMessage httpResponseMessage = _client.SendAsync(new HttpRequestMessage(HttpMethod.Head, requestUri)).Result)
+				using (CancellationTokenSource cts = new CancellationTokenSource(TimeSpan.FromSeconds(Timeout)))
+				using (HttpResponseMessage httpResponseMessage = _client.SendAsync(new HttpRequestMessage(HttpMethod.Head, requestUri), cts.Token).Result)
 				{
 					return httpResponseMessage.IsSuccessStatusCode;
 				}
