@@ -225,7 +225,10 @@ namespace Evtero.Video
 						Action action = null;
 						if (Loop)
 						{
-							action = Looped;
+							if (num < _currentFrameNumber)
+							{
+								action = Looped;
+							}
 						}
 						else
 						{
