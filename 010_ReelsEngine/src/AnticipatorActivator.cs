@@ -59,11 +59,11 @@ namespace ReelsEngine
         /// <summary>
         /// Duration is that of the action named like the start state, or 0 when the reel has no
         /// anticipator or no such action. Unlike Start and Stop, this does not check for a null
-        /// list or entry.
+        /// list.
         /// </summary>
         public float AnimationDuration(int reelNumber, int iconPosition, int iconIndex, int animationNumber)
         {
-            if (reelNumber < _anticipators.Count)
+            if (reelNumber < _anticipators.Count && _anticipators[reelNumber] != null)
             {
                 if (_anticipators[reelNumber].Actions.TryGetValue(_nameConvention.GetStartStateName(animationNumber), out var action))
                 {
