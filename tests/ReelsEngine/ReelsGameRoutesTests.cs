@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Evtero;
 using Plugin.Common.Slot.ReelNetAPI;
@@ -146,6 +147,25 @@ namespace ReelsEngineTests
                 "MakeRequest", "Stopping", "NextProcess", "EndReSpin", "Idle"
             }, route);
             Assert.Equal(new[] { "Balance 0", "ReSpinStart", "Balance 0", "EndReSpin" }, _events);
+        }
+
+        [Fact]
+        public void OnlyTheReSpinCountedOneIsTheLast()
+        {
+            // The server counts the re spins down: 3, 2, 1, then none left.
+            var counts = new[] { 3, 2, 1, 0 }.Select(count => { var r = Response(); r.ReSpinCount = count; return r; });
+            _game.LastReSpin += e => { _events.Add("LastReSpin " + e.ReSpinsAmount); e.Awaiter.Release(); };
+
+            var route = Spin(counts.ToArray());
+
+            Assert.Equal(new[]
+            {
+                "MakeRequest", "Stopping", "NextProcess", "StartReSpin", "ReSpin",
+                "MakeRequest", "Stopping", "NextProcess", "ReSpin",
+                "MakeRequest", "Stopping", "NextProcess", "LastReSpin",
+                "MakeRequest", "Stopping", "NextProcess", "EndReSpin", "Idle"
+            }, route);
+            Assert.Equal(new[] { "LastReSpin 1" }, _events.Where(e => e.StartsWith("LastReSpin")));
         }
 
         [Fact]

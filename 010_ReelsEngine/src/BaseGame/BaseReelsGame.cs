@@ -268,7 +268,7 @@ namespace ReelsEngine.BaseGame
 
 			GameLogic.AutoSpinsToMakeRequest.Animation = new LazyAction(() => // запуск барабанов
 			{ 
-				return _behaviorProvider.FreeSpinBehavior.StartSpin();
+				return _behaviorProvider.AutoSpinBehavior.StartSpin();
 			});
 		}
 		
@@ -677,10 +677,10 @@ namespace ReelsEngine.BaseGame
 				{
 					OnReSpinInResponse.SafeInvoke();
 					// A re spin count below the maximum means the sequence is already running, so
-					// it goes to LastReSpin; a count at the maximum or above starts a new
-					// sequence.
+					// it goes to ReSpin, or to LastReSpin for a count of 1; a count at the maximum
+					// or above starts a new sequence.
 					ReelsStates.GoTo(GameLogic, currentResponse.ReSpinCount < _maxReSpinsQuantity
-					                            ? ReelsStates.LastReSpin
+					                            ? (currentResponse.ReSpinCount == 1 ? ReelsStates.LastReSpin : ReelsStates.ReSpin)
 					                            : ReelsStates.StartReSpin);
 				}
 				else if (previousResponse != null && previousResponse.ReSpinCount > 0 && currentResponse.ReSpinCount == 0)
