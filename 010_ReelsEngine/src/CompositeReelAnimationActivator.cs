@@ -52,8 +52,7 @@ namespace ReelsEngine
         }
 
         /// <summary>
-        /// Sums the wrapped durations rather than taking the longest, so activators played together
-        /// report their total.
+        /// Takes the longest of the wrapped durations, since activators are played together.
         /// </summary>
         public float AnimationDuration(int reelNumber, int iconPosition, int iconIndex, int animationNumber)
         {
@@ -61,7 +60,11 @@ namespace ReelsEngine
 
             foreach (var animationActivator in _wrapedActivators)
             {
-                longestTime += animationActivator.AnimationDuration(reelNumber, iconPosition, iconIndex, animationNumber);
+                float duration = animationActivator.AnimationDuration(reelNumber, iconPosition, iconIndex, animationNumber);
+                if (duration > longestTime)
+                {
+                    longestTime = duration;
+                }
             }
 
             return longestTime;
