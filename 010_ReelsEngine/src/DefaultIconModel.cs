@@ -57,7 +57,7 @@ namespace ReelsEngine
             var animatedIcon = icons.FindById<SceneObject>(nameConvention.GetName(index, true));
 
             // Sticky animations share animIcons with plain ones under key (index - 1) * 100; for
-            // icon 0 that is key 0, so the later animated-icon Add for the same key throws.
+            // icon 0 that is key 0, so the later animated icon for the same key replaces it.
             var animIcon = icons.FindById<SceneObject>("stickyAnim_" + index);
 
             // Each found icon is reparented under a new reference object in the same place, with
@@ -120,7 +120,7 @@ namespace ReelsEngine
                     CollectActions(activeIconRef, animation);
                 }
 
-                animIcons.Add(index - 1, activeIconRef);
+                animIcons[index - 1] = activeIconRef;
             }
 
             // Probes parts 0 up to the longest configured length, not this icon's own length;
@@ -223,7 +223,7 @@ namespace ReelsEngine
 
                 if (value == null)
                 {
-                    longStaticIcons.TryGetValue(iconIndex, out value);
+                    longStaticIcons.TryGetValue(_longIcons.Any(longIcon => longIcon.IconIndex == iconIndex) ? iconIndex * 100 + 1 : iconIndex, out value);
                 }
             }
 
