@@ -116,6 +116,10 @@ namespace ReelsEngine.Systems
                 }
                 else
                 {
+                    // A zero-length ramp is done before any step, so one empty step gives it its
+                    // end value.
+                    interp.Step(0);
+                    entity.Set(velocityIndex, interp.Value);
                     entity.RemoveComponent(ComponentNames.AccelerationInterpolate);
                     if (EntityAccelerated != null)
                     {
