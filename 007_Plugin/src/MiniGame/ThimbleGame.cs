@@ -165,16 +165,18 @@ namespace Plugin.MiniGame
             m_activator.Start();
 
             int i = 0;
+            var colors = isSetColor ? m_restoreResponse.GetAdditionalValueList<int>("RESTORE_ICONS") ?? m_restoreResponse.values : null;
 
             // Every Value is reset to 0 after the colour intro, so cups count as unrevealed for
             // matching. When isSetColor is true the colours are applied again from the restore
-            // response, one per cup, wrapping round the values list.
+            // response's colour list, the one RestoreResults built the colour map from, one per
+            // cup, wrapping round the list.
             foreach (ThimbleSelectedItem selectedItem in selectedItems)
             {
                 selectedItem.Value = 0;
                 if (isSetColor)
                 {
-                    selectedItem.SetColor(m_restoreResponse.values[i % m_restoreResponse.values.Count], m_activator);
+                    selectedItem.SetColor(colors[i % colors.Count], m_activator);
                     ++i;
                 }
             }
