@@ -4,15 +4,15 @@ error, and repeats until the project builds. Usage: python3 .ci/leftout.py [cspr
 (projects in dependency order; default: all in the solution's order below)."""
 import os, re, subprocess, sys
 
-ORDER = ["stubs/XLog/XLog.csproj", "stubs/Android/Android.csproj", "009_Evtero/Evtero.csproj",
-         "015_Core/Core.csproj", "013_LanmezaCommon/Lanmeza.Common.csproj",
-         "005_EventStreaming/EventStreaming.csproj", "008_ApiCommunication/ApiCommunication.csproj",
-         "014_SlotsCommon/Slots.Common.csproj", "stubs/GameServer/GameServer.csproj",
-         "010_ReelsEngine/ReelsEngine.csproj",
-         "006_MinigameEngineInfrastructureExec/MinigameEngine.csproj",
-         "004_BrivaRixCommon/BrivaRix.Common.csproj", "tests/Tests.csproj", "001_Com/Com.csproj",
-         "002_ComGalsazo/ComGalsazo.csproj", "012_LanmezaAndroid/Lanmeza.Android.csproj",
-         "011_SlotsAndroid/Slots.Android.csproj", "003_BrivaRixAndroid/BrivaRix.Android.csproj",
+ORDER = ["stubs/XLog/XLog.csproj", "stubs/Android/Android.csproj", "Evtero/Evtero.csproj",
+         "Core/Core.csproj", "Lanmeza.Common/Lanmeza.Common.csproj",
+         "EventStreaming/EventStreaming.csproj", "ApiCommunication/ApiCommunication.csproj",
+         "Slots.Common/Slots.Common.csproj", "stubs/GameServer/GameServer.csproj",
+         "ReelsEngine/ReelsEngine.csproj",
+         "MinigameEngine/MinigameEngine.csproj",
+         "BrivaRix.Common/BrivaRix.Common.csproj", "tests/Tests.csproj", "Com/Com.csproj",
+         "ComGalsazo/ComGalsazo.csproj", "Lanmeza.Android/Lanmeza.Android.csproj",
+         "Slots.Android/Slots.Android.csproj", "BrivaRix.Android/BrivaRix.Android.csproj",
          "stubs/AndroidHost/AndroidHost.csproj"]
 ERR = re.compile(r"^(/[^(]+\.cs)\(\d+,\d+\): error (CS\d+)")
 GROUP = re.compile(r"(<ItemGroup Label=\"LeftOut\"[^>]*>\n)(.*?)(  </ItemGroup>)", re.S)

@@ -119,7 +119,7 @@ namespace ApiCommunicationTests
         }
 
         /// <summary>
-        /// The game's side of 008: JSON DTOs in an {data, error} envelope, addresses below the
+        /// The game's side of ApiCommunication: JSON DTOs in an {data, error} envelope, addresses below the
         /// stand-in's base URL, settings with one retry after a 500 ms slice, a connected network.
         /// </summary>
         private sealed class GameApi : IServerCommunicator, IDtoFormatter, IApiUriResolver, IClientHttpSettings, INetworkStatusMonitor
@@ -187,7 +187,7 @@ namespace ApiCommunicationTests
             }
 
             /// <summary>
-            /// Joins 008 as the app does: HttpService over clients with the decompressing handler,
+            /// Joins ApiCommunication as the app does: HttpService over clients with the decompressing handler,
             /// the request manager, and a conveyor with the retry step.
             /// </summary>
             public RequestConveyor CreateConveyor()

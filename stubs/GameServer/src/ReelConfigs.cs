@@ -7,7 +7,7 @@ using Newtonsoft.Json.Linq;
 namespace GameServer
 {
     /// <summary>
-    /// The reel configs the app ships (003_BrivaRixAndroid/Assets, embedded here), read as the app's
+    /// The reel configs the app ships (BrivaRix.Android/Assets, embedded here), read as the app's
     /// ReelsEngineConfigManager reads them: a machine's own game{id}_common/slot/game_config.json (one
     /// config per reel set) first, else game_common's slot/nre/game_config_{id}.json, each over
     /// slot/nre/default_config.json. Each reel's height is its staticConfig's reelsHeight.

@@ -24,7 +24,7 @@ namespace Android.Runtime
 
         /// <summary>
         /// The Java classes this runtime gives, by JNI name: the Galsazo reward SDK's classes that its
-        /// binding (002) calls, loaded from their stand-in's assembly on first use.
+        /// binding (ComGalsazo) calls, loaded from their stand-in's assembly on first use.
         /// </summary>
         private static readonly Dictionary<string, string> ClassPath = new Dictionary<string, string>
         {
