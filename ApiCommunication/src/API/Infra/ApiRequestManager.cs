@@ -114,8 +114,8 @@ namespace ApiCommunication.API.Infra
 
         private async Task<HttpResponse<string>> ExecuteRequest(RpcAddress rpcAddress, object request)
         {
-            var resolveEx = _uriResolver.Resolve(rpcAddress);
-            var gameRequest = new HttpRequest(rpcAddress.HttpMethod, resolveEx, request, rpcAddress.RequestPlacement, null);
+            var resolvedUri = _uriResolver.Resolve(rpcAddress);
+            var gameRequest = new HttpRequest(rpcAddress.HttpMethod, resolvedUri, request, rpcAddress.RequestPlacement, null);
             // The callback sets up the client before the request goes out.
             var response = await _httpService.GetStringResponse(gameRequest, default(CancellationToken),
                 c =>
