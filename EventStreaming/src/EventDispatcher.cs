@@ -130,14 +130,14 @@ namespace EventStreaming
         /// </summary>
         internal void SendEvent(ESEventBase e, EventInfo eventInfo, EventsConfig cfg, Func<EventInfo, bool> cond)
         {
-            Queue<ESEventBase> eqq;
+            Queue<ESEventBase> collected;
             lock (_eventsCollection)
             {
-                eqq = new Queue<ESEventBase>(_eventsCollection);
+                collected = new Queue<ESEventBase>(_eventsCollection);
                 _eventsCollection.Clear();
             }
             // Runs outside the lock so formatting does not block Collect.
-            List<EventModel> ee = eqq.Select(t =>
+            List<EventModel> models = collected.Select(t =>
             {
                 EventInfo eInf = cfg.Get(t);
                 
@@ -149,13 +149,13 @@ namespace EventStreaming
             EventModel em = ModelFormatter.GetEventModel(e, eventInfo, cfg);
             if (em != null)
             {
-                ee.Add(em);
+                models.Add(em);
             }
 
             int cnt;
             lock (_events)
             {
-                foreach (EventModel eventModel in ee)
+                foreach (EventModel eventModel in models)
                 {
                     _events.Enqueue(eventModel);
                 }
