@@ -75,8 +75,7 @@ namespace Lanmeza.Android
                 Signature signature = info.Signatures[0];
                 Java.Security.MessageDigest md = Java.Security.MessageDigest.GetInstance("SHA");
                 md.Update(signature.ToByteArray());
-                string identifier = Base64.EncodeToString(md.Digest(), Base64Flags.Default).Trim('\n');
-                return identifier;
+                return Base64.EncodeToString(md.Digest(), Base64Flags.Default).Trim('\n');
             }
         }
 

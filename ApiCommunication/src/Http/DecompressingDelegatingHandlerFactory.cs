@@ -19,8 +19,7 @@ namespace ApiCommunication.Http
 		{
 			// The settings provider is shared, so every handler made here follows the same
 			// compression flag.
-			var decompressingDelegatingHandler = new CompressedHttpClientHandler(innerHandler, _httpSettingsSource);
-			return decompressingDelegatingHandler;
+			return new CompressedHttpClientHandler(innerHandler, _httpSettingsSource);
 		}
 	}
 }

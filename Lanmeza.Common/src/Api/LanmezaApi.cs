@@ -145,8 +145,7 @@ namespace Lanmeza.Common.Api
 			{
 				throw new LanmezaApiException("Authentication token is inValid");
 			}
-			var postData = new Dictionary<string, object> { { TOKEN_TEMPLATE, accessToken } };
-			return postData;
+			return new Dictionary<string, object> { { TOKEN_TEMPLATE, accessToken } };
 		}
 
 		private bool IsInValidToken(string accessToken)
