@@ -156,7 +156,7 @@ namespace EventStreaming
             {
                 // A failed parse leaves 0. "12345" gives 45.
                 long.TryParse(value, out _userIdSeed);
-                _userIdSeed %= 100;
+                _userIdSeed %= MaxPercent;
             }
         }
 
