@@ -13,13 +13,13 @@ namespace EventStreaming
         {
             var percent = @this.Percent;
 
-            Group subGroup;
-            if ( cfg.Groups.TryGetValue( @this.Group, out subGroup ) )
-                percent *= subGroup.Percent;
+            Group group;
+            if ( cfg.Groups.TryGetValue( @this.Group, out group ) )
+                percent *= group.Percent;
 
-            Group subSubGroup;
-            if ( cfg.SubGroups.TryGetValue( @this.SubGroup, out subSubGroup ) )
-                percent *= subSubGroup.Percent;
+            Group subGroup;
+            if ( cfg.SubGroups.TryGetValue( @this.SubGroup, out subGroup ) )
+                percent *= subGroup.Percent;
 
             return percent;
         }
@@ -34,14 +34,14 @@ namespace EventStreaming
             foreach ( var kvp in @this.Fields )
                 yield return kvp;
 
-            Group subGroup;
-            if ( cfg.Groups.TryGetValue( @this.Group, out subGroup ) )
-                foreach ( var kvp in subGroup.Fields )
+            Group group;
+            if ( cfg.Groups.TryGetValue( @this.Group, out group ) )
+                foreach ( var kvp in group.Fields )
                     yield return kvp;
 
-            Group subSubGroup;
-            if ( cfg.SubGroups.TryGetValue( @this.SubGroup, out subSubGroup ) )
-                foreach ( var kvp in subSubGroup.Fields )
+            Group subGroup;
+            if ( cfg.SubGroups.TryGetValue( @this.SubGroup, out subGroup ) )
+                foreach ( var kvp in subGroup.Fields )
                     yield return kvp;
 
             if ( cfg.BaseInfo != null )
@@ -59,14 +59,14 @@ namespace EventStreaming
                 foreach ( var kvp in cfg.BaseInfo )
                     yield return kvp;
 
-            Group subSubGroup;
-            if ( cfg.SubGroups.TryGetValue( @this.SubGroup, out subSubGroup ) )
-                foreach ( var kvp in subSubGroup.Fields )
+            Group subGroup;
+            if ( cfg.SubGroups.TryGetValue( @this.SubGroup, out subGroup ) )
+                foreach ( var kvp in subGroup.Fields )
                     yield return kvp;
 
-            Group subGroup;
-            if ( cfg.Groups.TryGetValue( @this.Group, out subGroup ) )
-                foreach ( var kvp in subGroup.Fields )
+            Group group;
+            if ( cfg.Groups.TryGetValue( @this.Group, out group ) )
+                foreach ( var kvp in group.Fields )
                     yield return kvp;
 
             foreach ( var kvp in @this.Fields )
