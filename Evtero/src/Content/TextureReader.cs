@@ -35,8 +35,7 @@ namespace Evtero.Content
 			{
 				return null;
 			}
-			Texture2D texture = new Texture2D(platform != null ? platform.GraphicsDevice : null, image.Width, image.Height, SurfaceFormat.Color);
-			return texture;
+			return new Texture2D(platform != null ? platform.GraphicsDevice : null, image.Width, image.Height, SurfaceFormat.Color);
 		}
 	}
 }
