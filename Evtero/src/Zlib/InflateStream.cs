@@ -27,11 +27,11 @@ namespace Evtero.Zlib
 		{
 			inStream = stream;
 			zStream = default(ZStream);
-			this.internalBuffer = new byte[4096];
+			this.internalBuffer = new byte[DefaultBufferSize];
 			// A return code other than 0 means zlib failed to set up the state, so the stream is
 			// never usable.
 			ReturnCode returnCode = ZLib.InflateInit(ref this.zStream, windowBits);
-			if (returnCode != 0)
+			if (returnCode != ReturnCode.Ok)
 			{
 				throw new Exception("Error during initialization ZLib: " + ZLib.GetErrorMessage(returnCode));
 			}
@@ -73,7 +73,7 @@ namespace Evtero.Zlib
 						{
 							this.internalBufferPos = 0;
 							this.zStream.next_in = intPtrArray2;
-							this.zStream.avail_in = (uint)this.inStream.Read(this.internalBuffer, 0, 4096);
+							this.zStream.avail_in = (uint)this.inStream.Read(this.internalBuffer, 0, DefaultBufferSize);
 							if (this.zStream.avail_in == 0)
 							{
 								break;
@@ -90,7 +90,7 @@ namespace Evtero.Zlib
 						{
 							break;
 						}
-						if (returnCode != 0)
+						if (returnCode != ReturnCode.Ok)
 						{
 							throw new Exception("ZLib Error: " + ZLib.GetErrorMessage(returnCode));
 						}
