@@ -14,7 +14,7 @@ namespace Evtero.Graphics
 
 		public override void Begin()
 		{
-			ProgramDefines defines = AbstractProgram.GetTextureDefines(Device.Textures[0]) | ProgramDefines.Coloring;
+			ProgramDefines defines = AbstractProgram.GetTextureDefines(Device.Textures[ProgramSamplers.Texture1Sampler]) | ProgramDefines.Coloring;
 			Device.Program = GetProgram<IDefaultProgram>((ulong)defines);
 		}
 

@@ -16,7 +16,7 @@ namespace Evtero.Graphics
 
 		public override void Begin()
 		{
-			ProgramDefines defines = AbstractProgram.GetTextureDefines(Device.Textures[0]) | ProgramDefines.Coloring | ToDefine(TextureFunction);
+			ProgramDefines defines = AbstractProgram.GetTextureDefines(Device.Textures[ProgramSamplers.Texture1Sampler]) | ProgramDefines.Coloring | ToDefine(TextureFunction);
 			Device.Program = GetProgram<IDefaultProgram>((ulong)defines);
 		}
 

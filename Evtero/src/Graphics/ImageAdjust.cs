@@ -22,7 +22,7 @@ namespace Evtero.Graphics
 
 		public override void Begin()
 		{
-			ProgramDefines defines = AbstractProgram.GetTextureDefines(Device.Textures[0]);
+			ProgramDefines defines = AbstractProgram.GetTextureDefines(Device.Textures[ProgramSamplers.Texture1Sampler]);
 			if (BrightnessFactor != 0f)
 			{
 				defines |= ProgramDefines.Brightness;

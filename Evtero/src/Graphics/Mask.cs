@@ -12,7 +12,7 @@ namespace Evtero.Graphics
 
 		public override void Begin()
 		{
-			ProgramDefines defines = AbstractProgram.GetTextureDefines(Device.Textures[0]) | ProgramDefines.Coloring | ProgramDefines.Mask;
+			ProgramDefines defines = AbstractProgram.GetTextureDefines(Device.Textures[ProgramSamplers.Texture1Sampler]) | ProgramDefines.Coloring | ProgramDefines.Mask;
 			Device.Program = GetProgram<IDefaultProgram>((ulong)defines);
 		}
 

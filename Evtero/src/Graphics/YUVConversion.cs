@@ -24,7 +24,7 @@ namespace Evtero.Graphics
 		{
 			// Slot 0 holds the brightness plane, and its texture defines pick the program variant.
 			ProgramDefines defines = 
-				AbstractProgram.GetTextureDefines (Device.Textures [0]) | ProgramDefines.YuvTexturing;
+				AbstractProgram.GetTextureDefines (Device.Textures [ProgramSamplers.Texture1Sampler]) | ProgramDefines.YuvTexturing;
 				
 			if (A != null)
 				defines |= ProgramDefines.YuvAlpha;
@@ -34,10 +34,10 @@ namespace Evtero.Graphics
 			
 			// Slot 4 is bound only with alpha, so End clears it anyway.
 			if (A != null)
-				Device.Textures [4] = A;
+				Device.Textures [ProgramSamplers.ASampler] = A;
 			
-			Device.Textures [2] =  U;
-			Device.Textures [3] = V;
+			Device.Textures [ProgramSamplers.USampler] =  U;
+			Device.Textures [ProgramSamplers.VSampler] = V;
 			program.TexFixVector = UVTexCoordScale;
 		}
 		
@@ -46,9 +46,9 @@ namespace Evtero.Graphics
 		/// </summary>
 		public override void End ()
 		{
-			Device.Textures [2] = null;
-			Device.Textures [3] = null;
-			Device.Textures [4] = null;
+			Device.Textures [ProgramSamplers.USampler] = null;
+			Device.Textures [ProgramSamplers.VSampler] = null;
+			Device.Textures [ProgramSamplers.ASampler] = null;
 			Device.Program = null;
 			
 		}
