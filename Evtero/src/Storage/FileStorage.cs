@@ -51,10 +51,10 @@ namespace Evtero.Storage
 			Stream result = null;
 			if (name != null)
 			{
-				string text = (RootDirectory == null) ? name : Path.GetFullPath(Path.Combine(RootDirectory, name));
-				if (File.Exists(text))
+				string path = (RootDirectory == null) ? name : Path.GetFullPath(Path.Combine(RootDirectory, name));
+				if (File.Exists(path))
 				{
-					result = File.OpenRead(text);
+					result = File.OpenRead(path);
 				}
 			}
 			return result;

@@ -56,13 +56,13 @@ namespace Evtero.Storage
 			{
 				// The array is sized from Count and filled by enumeration, so the two must agree.
 				array = new StorageEntry[_zipArchive.Count];
-				int num = 0;
+				int index = 0;
 				foreach (ZipArchiveEntry item in _zipArchive)
 				{
 					StorageEntry.EntryType type = (!item.IsDirectory) ? StorageEntry.EntryType.File : StorageEntry.EntryType.Directory;
 					// Names are the names stored in the archive, not full paths as FileStorage
 					// returns.
-					array[num++] = new StorageEntry(type, item.Name);
+					array[index++] = new StorageEntry(type, item.Name);
 				}
 			}
 			else

@@ -215,17 +215,17 @@ namespace Evtero.Video
 			if (!Pause && _ps == PlayerState.Playing)
 			{
 				_totalTime += elapsedTime;
-				int num = MathHelper.Mod((int)(_totalTime * _msFrameRate), _totalFrames, _inverseTotalFrames);
-				if (num != _currentFrameNumber)
+				int frameNumber = MathHelper.Mod((int)(_totalTime * _msFrameRate), _totalFrames, _inverseTotalFrames);
+				if (frameNumber != _currentFrameNumber)
 				{
 					// The last frame, or an index lower than the current one, means the clip has
 					// reached its end or wrapped past it.
-					if (num == _totalFrames - 1 || num < _currentFrameNumber)
+					if (frameNumber == _totalFrames - 1 || frameNumber < _currentFrameNumber)
 					{
 						Action action = null;
 						if (Loop)
 						{
-							if (num < _currentFrameNumber)
+							if (frameNumber < _currentFrameNumber)
 							{
 								action = Looped;
 							}
@@ -235,9 +235,9 @@ namespace Evtero.Video
 							action = Finish;
 							// Without Loop, playback holds on the last frame. ChangeFrame runs
 							// before Finish, so listeners see the last frame before Done.
-							num = _totalFrames - 1;
+							frameNumber = _totalFrames - 1;
 						}
-						ChangeFrame(num);
+						ChangeFrame(frameNumber);
 						if (action != null)
 						{
 							action();
@@ -245,7 +245,7 @@ namespace Evtero.Video
 					}
 					else
 					{
-						ChangeFrame(num);
+						ChangeFrame(frameNumber);
 					}
 				}
 			}

@@ -54,16 +54,16 @@ namespace Evtero.Zlib
 		/// </summary>
 		public override int Read(byte[] buffer, int offset, int count)
 		{
-			int num = 0;
-			using (IntPtrArray intPtrArray = new IntPtrArray(buffer))
+			int bytesRead = 0;
+			using (IntPtrArray outputPointers = new IntPtrArray(buffer))
 			{
-				using (IntPtrArray intPtrArray2 = new IntPtrArray(this.internalBuffer))
+				using (IntPtrArray inputPointers = new IntPtrArray(this.internalBuffer))
 				{
 					// The native pointers from IntPtrArray are used only inside these using
 					// blocks. next_in is therefore rebuilt on every call, and internalBufferPos
 					// places it at the input still unread from the previous call.
-					this.zStream.next_in = intPtrArray2[this.internalBufferPos];
-					this.zStream.next_out = intPtrArray[offset];
+					this.zStream.next_in = inputPointers[this.internalBufferPos];
+					this.zStream.next_out = outputPointers[offset];
 					this.zStream.avail_out = (uint)count;
 					while (this.zStream.avail_out != 0)
 					{
@@ -72,7 +72,7 @@ namespace Evtero.Zlib
 						if (this.zStream.avail_in == 0)
 						{
 							this.internalBufferPos = 0;
-							this.zStream.next_in = intPtrArray2;
+							this.zStream.next_in = inputPointers;
 							this.zStream.avail_in = (uint)this.inStream.Read(this.internalBuffer, 0, DefaultBufferSize);
 							if (this.zStream.avail_in == 0)
 							{
@@ -85,7 +85,7 @@ namespace Evtero.Zlib
 						// Advance by exactly what zlib consumed and produced. For example,
 						// avail_in going from 4096 to 1000 moves the position by 3096.
 						this.internalBufferPos += (int)(avail_in - this.zStream.avail_in);
-						num += (int)(avail_out - this.zStream.avail_out);
+						bytesRead += (int)(avail_out - this.zStream.avail_out);
 						if (returnCode == ReturnCode.StreamEnd)
 						{
 							break;
@@ -97,7 +97,7 @@ namespace Evtero.Zlib
 					}
 				}
 			}
-			return num;
+			return bytesRead;
 		}
 
 		public override void Write(byte[] buffer, int offset, int count)
