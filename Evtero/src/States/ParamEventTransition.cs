@@ -16,15 +16,15 @@ namespace Evtero.States
 
         protected override bool EventTest(Event e)
         {
-            bool ved = false;
+            bool matches = false;
             // Events of any other type, including ParamEvent of a different T, never match.
             ParamEvent<T> pe = e as ParamEvent<T>;
             if (pe != null)
             {
                 // Equality is checked from the event's value, so that value must not be null.
-                ved = pe.Param.Equals(Param);
+                matches = pe.Param.Equals(Param);
             }
-            return ved;
+            return matches;
         }
     }
 }
