@@ -66,16 +66,16 @@ namespace Plugin.Common.Slot.Slot.Slot106
 			_deceleration = deceleration;
 			// If Stop is called while still accelerating, the plan starts from the end of
 			// acceleration.
-			double num = ((_interval > _acceleration) ? _interval : _acceleration);
-			double num2 = Rotation(num) % 1.0;
-			double num3 = 0.5 * _frequency * _deceleration;
+			double planStart = ((_interval > _acceleration) ? _interval : _acceleration);
+			double startFraction = Rotation(planStart) % 1.0;
+			double brakingTurns = 0.5 * _frequency * _deceleration;
 			// Chooses how much extra rotation time is needed so that braking, which covers
 			// 0.5·f·decel turns, ends exactly on the target fraction.
-			double num4 = ((_target + 1.0 - num3 % 1.0) % 1.0 + 1.0 - num2) % 1.0 / _frequency;
-			_rotation = num + num4;
+			double extraTime = ((_target + 1.0 - brakingTurns % 1.0) % 1.0 + 1.0 - startFraction) % 1.0 / _frequency;
+			_rotation = planStart + extraTime;
 			_braking = _rotation + _deceleration;
 			// This is the time from now until braking begins.
-			delay = Convert.ToSingle(num - _interval + num4);
+			delay = Convert.ToSingle(planStart - _interval + extraTime);
 		}
 
 		private void Update(float elapsedTime)
@@ -104,12 +104,12 @@ namespace Plugin.Common.Slot.Slot.Slot106
 			_interval += value;
 			// Rounding means the sector changes halfway between boundaries, and the last sector
 			// rounds up to _sectors.
-			int num = Convert.ToInt32((double)_sectors * (_position % 1.0));
-			if (num != _current)
+			int sector = Convert.ToInt32((double)_sectors * (_position % 1.0));
+			if (sector != _current)
 			{
-				this.SectorChanged(num);
+				this.SectorChanged(sector);
 			}
-			_current = num;
+			_current = sector;
 		}
 
 		private double PeriodicAcceleration(double time)
