@@ -186,12 +186,12 @@ namespace Plugin.Common.Slot.Slot.Slot85
 			_iconsHolder = _gameScene.BFSearch<SceneObject>("icons_holder");
 			// The animated and static grill icons are separate objects, so the total text must be
 			// set on both to match whichever is drawn.
-			SceneObject sceneObject = reelsGame.ReelEngine.IconModel.Icon(24, true).Components.All[0] as SceneObject;
-			SceneObject sceneObject2 = reelsGame.ReelEngine.IconModel.Icon(24, false).Components.All[0] as SceneObject;
-			_winTextAnim = sceneObject.FindById<TextSceneObject>("win_text");
-			_totalWinTextAnim = sceneObject.FindById<TextSceneObject>("total_win_text");
-			_totalWinTextStatic = sceneObject2.FindById<TextSceneObject>("total_win_text");
-			_grillTextPlaceholder = sceneObject2.FindById<SceneObject>("bottom_text");
+			SceneObject animatedGrill = reelsGame.ReelEngine.IconModel.Icon(24, true).Components.All[0] as SceneObject;
+			SceneObject staticGrill = reelsGame.ReelEngine.IconModel.Icon(24, false).Components.All[0] as SceneObject;
+			_winTextAnim = animatedGrill.FindById<TextSceneObject>("win_text");
+			_totalWinTextAnim = animatedGrill.FindById<TextSceneObject>("total_win_text");
+			_totalWinTextStatic = staticGrill.FindById<TextSceneObject>("total_win_text");
+			_grillTextPlaceholder = staticGrill.FindById<SceneObject>("bottom_text");
 			_positionIndex = reelsGame.GameEnvironment.ReelEngine.EntitiesEngine.GetComponentIndex(ComponentNames.Position);
             // Wait times come from the icon actions' durations, so they follow the animation
             // assets.
@@ -258,16 +258,16 @@ namespace Plugin.Common.Slot.Slot.Slot85
 			}
 			PlaySound(21);
 			await GameTimer.Wait(_wildShowTransformDuraion);
-			foreach (Entity item2 in icons)
+			foreach (Entity item in icons)
 			{
-				item2.AddComponent(ComponentNames.DrawableIndex, 22);
-				_reelEngine.StopAnimation(item2, string.Empty);
-				_reelEngine.StartAnimation(item2, string.Empty);
+				item.AddComponent(ComponentNames.DrawableIndex, 22);
+				_reelEngine.StopAnimation(item, string.Empty);
+				_reelEngine.StartAnimation(item, string.Empty);
 			}
 			await GameTimer.Wait(_wildRegularTransformAnimationDuration);
-			foreach (Entity item3 in icons)
+			foreach (Entity item in icons)
 			{
-				_reelEngine.StopAnimation(item3, string.Empty);
+				_reelEngine.StopAnimation(item, string.Empty);
 			}
 			// Returns the grill to its looping idle animation.
 			_reelEngine.StartAnimation(entity, "static");
