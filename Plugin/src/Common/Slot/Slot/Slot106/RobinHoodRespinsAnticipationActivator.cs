@@ -30,14 +30,14 @@ namespace Plugin.Common.Slot.Slot.Slot106
 			_anticipators = new Anticipator[reelConfig.ReelCount];
 			for (int i = 0; i < reelConfig.ReelCount; i++)
 			{
-				SceneObject sceneObject = scene.FindById<SceneObject>((FastString)string.Format("reel_{0}_anticipation_respin_video", (object)i));
-				SceneObject sceneObject2 = scene.FindById<SceneObject>((FastString)string.Format("reel_{0}_anticipation_respin", (object)i));
-				if (sceneObject != null && sceneObject2 != null)
+				SceneObject video = scene.FindById<SceneObject>((FastString)string.Format("reel_{0}_anticipation_respin_video", (object)i));
+				SceneObject background = scene.FindById<SceneObject>((FastString)string.Format("reel_{0}_anticipation_respin", (object)i));
+				if (video != null && background != null)
 				{
 					_anticipators[i] = new Anticipator
 					{
-						Video = sceneObject,
-						Background = sceneObject2
+						Video = video,
+						Background = background
 					};
 				}
 			}
