@@ -103,9 +103,9 @@ namespace Plugin.Common.Slot.Slot.Slot105
 									(
 										() =>
 										{
-											for(int i1 = closureReel + 1; i1 < engine.ReelConfig.ReelCount; i1++)
+											for(int nextReel = closureReel + 1; nextReel < engine.ReelConfig.ReelCount; nextReel++)
 											{
-												engine.ChangeVelocity(i1, velocity, config.AcceleratedDuration);
+												engine.ChangeVelocity(nextReel, velocity, config.AcceleratedDuration);
 											}
 										}, true
 									)
@@ -117,18 +117,18 @@ namespace Plugin.Common.Slot.Slot.Slot105
 								actions.Add(ActionPlans.Spin.WaitForStopReel(engine, closureReel));
 							}
 
-							int num = anticipatorNum;
+							int activatorIndex = anticipatorNum;
 							actions.Add(new FuncAction
 							(
 								() =>
 								{
-									anticipatorActivators[num].Start(closureReel, closureAnticipator,
+									anticipatorActivators[activatorIndex].Start(closureReel, closureAnticipator,
 										config.AnticipationIcons[closureAnticipator], config.AnticipationIcons[closureAnticipator]);
 
-									BaseSoundSceneObject sound1 = sounds.GetAnticipatorSound(closureReel, closureAnticipator);
-									if(sound1 != null)
+									BaseSoundSceneObject sound = sounds.GetAnticipatorSound(closureReel, closureAnticipator);
+									if(sound != null)
 									{
-										sound1.Play();
+										sound.Play();
 									}
 								}, true
 							));
@@ -156,23 +156,23 @@ namespace Plugin.Common.Slot.Slot.Slot105
 										return new EmptyAction();
 									}));
 
-									int num = anticipatorNum;
+									int activatorIndex = anticipatorNum;
 									actions.Add(new FuncAction(() =>
 									{
-										for(int i1 = 0;
-											i1 < config.AnticipationReels[closureAnticipator].Length;
-											i1++)
+										for(int reelNum = 0;
+											reelNum < config.AnticipationReels[closureAnticipator].Length;
+											reelNum++)
 										{
 											if(isLose)
 											{
-												anticipatorActivators[num].Stop(config.AnticipationReels[closureAnticipator][i1],
+												anticipatorActivators[activatorIndex].Stop(config.AnticipationReels[closureAnticipator][reelNum],
 													closureAnticipator, config.AnticipationIcons[closureAnticipator], closureAnticipator);
 											}
 
-											BaseSoundSceneObject sound1 = sounds.GetAnticipatorSound(i1, closureAnticipator);
-											if(sound1 != null)
+											BaseSoundSceneObject sound = sounds.GetAnticipatorSound(reelNum, closureAnticipator);
+											if(sound != null)
 											{
-												sound1.Stop();
+												sound.Stop();
 											}
 										}
 									}, true));
