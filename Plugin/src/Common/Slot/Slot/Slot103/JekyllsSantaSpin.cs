@@ -113,13 +113,13 @@ namespace Plugin.Common.Slot.Slot.Slot103
                             compositions.Add(ActionPlans.Spin.WaitForStopReel(engine, closureReel));
                         }
                         
-                        int num = anticipatorNum;
+                        int activatorIndex = anticipatorNum;
 
                         compositions.Add(
                             new FuncAction(
                                 () =>
                                 {
-                                    anticipatorActivators[num].Start(closureReel, closureAnticipator, config.AnticipationIcons[closureAnticipator], config.AnticipationIcons[closureAnticipator]);
+                                    anticipatorActivators[activatorIndex].Start(closureReel, closureAnticipator, config.AnticipationIcons[closureAnticipator], config.AnticipationIcons[closureAnticipator]);
                                     BaseSoundSceneObject snd = sounds.GetAnticipatorSound(closureReel, closureAnticipator);
                                     snd?.Play();
                                 }));
@@ -140,7 +140,7 @@ namespace Plugin.Common.Slot.Slot.Slot103
                         compositions.Add(ActionPlans.Spin.WaitForStopReel(engine, closureReel));
                         compositions.Add(ActionPlans.Sounds.Stop(sounds.GetReelAccelerationSound()));
                         
-                        int num = anticipatorNum;
+                        int activatorIndex = anticipatorNum;
                         bool isLose = anticipatorCount[anticipatorNum] < config.MinIconsForWin[0];
                         
                         compositions.Add(
@@ -153,7 +153,7 @@ namespace Plugin.Common.Slot.Slot.Slot103
                                     for (int reelNum = 0; reelNum < config.AnticipationReels[closureAnticipator].Length; reelNum++)
                                     {
                                         if (isLose)
-                                            anticipatorActivators[num].Stop(config.AnticipationReels[closureAnticipator][reelNum], closureAnticipator, config.AnticipationIcons[closureAnticipator], closureAnticipator);
+                                            anticipatorActivators[activatorIndex].Stop(config.AnticipationReels[closureAnticipator][reelNum], closureAnticipator, config.AnticipationIcons[closureAnticipator], closureAnticipator);
 
                                         BaseSoundSceneObject snd = sounds.GetAnticipatorSound(reelNum, closureAnticipator);
                                         snd?.Stop();

@@ -83,10 +83,10 @@ namespace Plugin.Common.Slot.Slot.Slot72
                                     playIndex,
                                     new SequenceAction(actionsToPlay)
                                 );
-                                int num = anticipatorNum;
+                                int activatorIndex = anticipatorNum;
                                 actions.Add(new FuncAction(() =>
                                 {
-                                    anticipatorActivators[num].Start(closureReel, closureAnticipator, -1, config.AnticipationIcons[closureAnticipator]);
+                                    anticipatorActivators[activatorIndex].Start(closureReel, closureAnticipator, -1, config.AnticipationIcons[closureAnticipator]);
                                     Evtero.Scene.BaseSoundSceneObject a = sounds.GetAnticipatorSound(closureReel, closureAnticipator);
                                     if(a != null)
                                     {
@@ -105,7 +105,7 @@ namespace Plugin.Common.Slot.Slot.Slot72
                             {
                                 actions.Add(ActionPlans.Spin.WaitForStopReel(engine, closureReel));
                                 actions.Add(ActionPlans.Sounds.Stop(sounds.GetReelAccelerationSound()));
-                                var num = anticipatorNum;
+                                var activatorIndex = anticipatorNum;
                                 // Captured when the plan is built. Activators are stopped only for
                                 // a loss, and sounds are stopped either way.
                                 var isLose = count[anticipatorNum] < config.MinIconsForWin[0];
@@ -115,7 +115,7 @@ namespace Plugin.Common.Slot.Slot.Slot72
                                     {
                                         if (isLose)
                                         {
-                                            anticipatorActivators[num].Stop(
+                                            anticipatorActivators[activatorIndex].Stop(
                                                     config.AnticipationReels[closureAnticipator][j],
                                                     closureAnticipator,
                                                     -1,

@@ -155,7 +155,7 @@ namespace Plugin.Common.Slot.Slot.Slot75
 
 				// Insertion point so the acceleration sequence runs right after this reel's stop
 				// call.
-				int index2 = actionPlansList.Count;
+				int insertPosition = actionPlansList.Count;
 				for (int anticipator = 0; anticipator < config.AnticipationIcons.Length; anticipator++)
 				{
 					if (isFinished[anticipator] || Array.IndexOf(config.AnticipationReels[anticipator], reel) == -1)
@@ -188,15 +188,15 @@ namespace Plugin.Common.Slot.Slot.Slot75
 								}, true)
 							};
 
-							actionPlansList.Insert(index2, new SequenceAction(list, true));
+							actionPlansList.Insert(insertPosition, new SequenceAction(list, true));
 						}
 						else
 							actionPlansList.Add(ActionPlans.Spin.WaitForStopReel(engine, closureReel));
 
-						int anticipator1 = anticipator;
+						int activatorIndex = anticipator;
 						actionPlansList.Add(new FuncAction(() =>
 						{
-							anticipatorActivators[anticipator1].Start(closureReel, closureAnticipator, -1, config.AnticipationIcons[closureAnticipator]);
+							anticipatorActivators[activatorIndex].Start(closureReel, closureAnticipator, -1, config.AnticipationIcons[closureAnticipator]);
 							BaseSoundSceneObject sound = sounds.GetAnticipatorSound(closureReel, closureAnticipator);
 							sound?.Play();
 						}, true));
@@ -207,14 +207,14 @@ namespace Plugin.Common.Slot.Slot.Slot75
 						{
 							actionPlansList.Add(ActionPlans.Spin.WaitForStopReel(engine, closureReel));
 							actionPlansList.Add(global::ReelsEngine.BaseGame.ActionPlans.Sounds.Stop(sounds.GetReelAccelerationSound()));
-							int anticipator1 = anticipator;
+							int activatorIndex = anticipator;
 							bool isLose = reelAmounts[anticipator] < count;
 							actionPlansList.Add(new FuncAction(() =>
 							{
 								for (int reelIndex = 0; reelIndex < config.AnticipationReels[closureAnticipator].Length; reelIndex++)
 								{
 									if (isLose)
-										anticipatorActivators[anticipator1].Stop(config.AnticipationReels[closureAnticipator][reelIndex], closureAnticipator, -1, closureAnticipator);
+										anticipatorActivators[activatorIndex].Stop(config.AnticipationReels[closureAnticipator][reelIndex], closureAnticipator, -1, closureAnticipator);
 									BaseSoundSceneObject sound = sounds.GetAnticipatorSound(reelIndex, closureAnticipator);
 									sound?.Stop();
 								}

@@ -111,10 +111,10 @@ namespace Plugin.Common.Slot.Slot.Slot88
                                     // still points to the earlier delay, so it stays valid.
                                     result.Insert(setAnticipatorReelIndex, new SequenceAction(actions, true));
 
-                                    var anticipatorNum1 = anticipatorNum;
+                                    var startAnticipatorNum = anticipatorNum;
                                     result.Add(new FuncAction(() =>
                                     {
-                                        anticipatorActivators[anticipatorNum1]
+                                        anticipatorActivators[startAnticipatorNum]
                                             .Start(closureReel, closureAnticipator, -1,
                                                    config.AnticipationIcons[closureAnticipator]);
 

@@ -93,10 +93,10 @@ namespace Plugin.Common.Slot.Slot.Slot90
                                 actions.Add(ReelsEngine.BaseGame.ActionPlans.Spin.WaitForStopReel(engine, closureReel));
                             }
 
-                            var i1 = j;
+                            var activatorIndex = j;
                             actions.Add(new FuncAction(() =>
                             {
-                                anticipatorActivators[i1].Start(closureReel, closureAnticipator, -1,
+                                anticipatorActivators[activatorIndex].Start(closureReel, closureAnticipator, -1,
                                     config.AnticipationIcons[closureAnticipator]);
                                 var sound = sounds.GetAnticipatorSound(closureReel, closureAnticipator);
                                 if (sound != null)
@@ -111,7 +111,7 @@ namespace Plugin.Common.Slot.Slot.Slot90
                         {
                             if (winIcons[closureAnticipator] != 0)
                             {
-                                var i1 = j;
+                                var activatorIndex = j;
                                 actions.Add(ReelsEngine.BaseGame.ActionPlans.Spin.WaitForStopReel(engine, closureReel));
                                 actions.Add(Sounds.Stop(sounds.GetReelAccelerationSound()));
                                 // At this point the count is always below the minimum, so isLose
@@ -123,7 +123,7 @@ namespace Plugin.Common.Slot.Slot.Slot90
                                     {
                                         if (isLose)
                                         {
-                                            anticipatorActivators[i1].Stop(config.AnticipationReels[closureAnticipator][a],
+                                            anticipatorActivators[activatorIndex].Stop(config.AnticipationReels[closureAnticipator][a],
                                             closureAnticipator, -1, closureAnticipator);
                                         }
                                         var sound = sounds.GetAnticipatorSound(config.AnticipationReels[closureAnticipator][a], closureAnticipator);
