@@ -33,7 +33,7 @@ namespace Plugin.Common.Slot.Slot.Slot103
             // Per anticipator: how many of its eligible reels have been examined so far.
             int[] minIcons = new int[config.AnticipationIcons.Length];
             // Once set, the anticipator is finished for this spin and later reels skip it.
-            bool[] onlyLast2 = new bool[config.AnticipationIcons.Length];
+            bool[] isFinished = new bool[config.AnticipationIcons.Length];
             
             List<AbstractIntervalAction> compositions = new List<AbstractIntervalAction>();
             Vector2D velocity = new Vector2D(0, config.AnticipatedSpinSpeed);
@@ -66,7 +66,7 @@ namespace Plugin.Common.Slot.Slot.Slot103
 
                 for (int anticipatorNum = 0; anticipatorNum < config.AnticipationIcons.Length; anticipatorNum++)
                 {
-                    if (onlyLast2[anticipatorNum])
+                    if (isFinished[anticipatorNum])
                         continue;
                     if (Array.IndexOf(config.AnticipationReels[anticipatorNum], reel) == -1)
                         continue;
@@ -161,7 +161,7 @@ namespace Plugin.Common.Slot.Slot.Slot103
                                 }));
                     }
 
-                    onlyLast2[anticipatorNum] = true;
+                    isFinished[anticipatorNum] = true;
                 }
             }
 
