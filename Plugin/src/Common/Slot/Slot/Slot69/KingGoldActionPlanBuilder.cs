@@ -174,10 +174,10 @@ namespace Plugin.Common.Slot.Slot.Slot69
                 result.Add(new FuncAction(() =>
                     {
                         // With any other engine the swap is skipped but the timing stays the same.
-                        var engine4 = engine as KingGoldReelEngine;
-                        if (engine4 != null)
+                        var kingGoldEngine = engine as KingGoldReelEngine;
+                        if (kingGoldEngine != null)
                         {
-                            engine4.ForceUpdate(_iconsToBecomeWild, reel, GOLD_ICON_INCREMENT);
+                            kingGoldEngine.ForceUpdate(_iconsToBecomeWild, reel, GOLD_ICON_INCREMENT);
                         }
                     }));
                 if (reel != lastReelIndex)
