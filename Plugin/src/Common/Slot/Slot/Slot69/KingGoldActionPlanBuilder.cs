@@ -209,8 +209,7 @@ namespace Plugin.Common.Slot.Slot.Slot69
                 var reel = i;
                 for (var j = 0; j < viewReels[i].Count; j++)
                 {
-                    var j1 = j;
-                    actions.Add(ActionPlans.Line.StopAnimationOnIcon(engine, reel, j1, string.Empty));
+                    actions.Add(ActionPlans.Line.StopAnimationOnIcon(engine, reel, j, string.Empty));
                 }
             }
 
