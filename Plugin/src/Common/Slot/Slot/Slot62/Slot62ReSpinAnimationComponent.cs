@@ -219,23 +219,23 @@ namespace Plugin.Common.Slot.Slot.Slot62
             var animViewReels = GetNewAnimatedIcons(viewReels);
             _animatedObjects.Clear();
             _animObjectsData.Clear();
-            var count = animViewReels.Count;
+            var rowCount = animViewReels.Count;
             // Assumes a non-empty view; rows are the outer index and reels the inner one.
-            var count2 = animViewReels[0].Count;
+            var reelCount = animViewReels[0].Count;
 
-            for (int i = 0; i < count2; i++)
+            for (int i = 0; i < reelCount; i++)
             {
-                for (int j = 0; j < count; j++)
+                for (int j = 0; j < rowCount; j++)
                 {
                     var size = 1;
                     if (_specialIcons.Contains(animViewReels[j][i]))
                     {
                         var row = j;
-                        for (int k = j; k < count; k++)
+                        for (int k = j; k < rowCount; k++)
                         {
                             // A run reaching the last row ends there; j jumps past it so it is
                             // recorded once.
-                            if (k == count - 1 && _specialIcons.Contains(animViewReels[k][i]))
+                            if (k == rowCount - 1 && _specialIcons.Contains(animViewReels[k][i]))
                             {
                                 _animObjectsData.Add(new AnimObjectData { Reel = i, Row = row, Size = size});
                                 j = k;
