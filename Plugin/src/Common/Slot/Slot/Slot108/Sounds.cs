@@ -85,9 +85,9 @@ namespace Plugin.Common.Slot.Slot.Slot108
                             {
                                 int wildId = -1;
                                 // Keeps the last wild in the batch, not the first.
-                                foreach (var icon2 in batch.Where(batchIcon => wildIcons.Any(wild => wild.IconIndex == batchIcon.DrawableIndex)))
+                                foreach (var wildItem in batch.Where(batchIcon => wildIcons.Any(wild => wild.IconIndex == batchIcon.DrawableIndex)))
                                 {
-                                    wildId = icon2.DrawableIndex;
+                                    wildId = wildItem.DrawableIndex;
                                 }
 
                                 if (wildId != -1)

@@ -91,11 +91,11 @@ namespace Plugin.Common.Slot.Slot.Slot4
                             {
                                 // The wild index is mapped through the enumerator against the
                                 // visible reels before asking for its animation length.
-                                var iconIndex1 = wildEnumerator.GetIconIndex(index, iconIndex.Reel, viewReels);
+                                var wildOnScreenId = wildEnumerator.GetIconIndex(index, iconIndex.Reel, viewReels);
                                 duration = wildActivator.AnimationDuration(
                                     iconIndex.Reel,
                                     iconIndex.Line,
-                                    iconIndex1,
+                                    wildOnScreenId,
                                     WildActivator.CycleAnimation);
                             }
                         }

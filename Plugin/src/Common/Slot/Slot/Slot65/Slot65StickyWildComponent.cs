@@ -198,14 +198,14 @@ namespace Plugin.Common.Slot.Slot.Slot65
             }
 
             animationActions.Add(MusketeerHelper.GetMusketeerAnim(_holder, MusketeerHelper.SHOW_STATE_NAME));
-            var empty1 = new EmptyAction();
-            empty1.Beginning += () =>
+            var footerToIdle = new EmptyAction();
+            footerToIdle.Beginning += () =>
             {
                 // Runs after the final show animation, undoing the busy footer state set in
                 // CreateStickyWildAction.
                 _footerComponent.Footer.ToIdleSpin();
             };
-            animationActions.Add(empty1);
+            animationActions.Add(footerToIdle);
 
             return new SequenceAction(animationActions);
         }

@@ -84,7 +84,7 @@ namespace Plugin.Common.Slot.Slot.Slot72
                             // The wild position and index are captured before the closures below,
                             // so each action uses this wild's values.
                             int wildPosition = WildEnumerator.GetIconPosition(lineIndex, wildCount.Count());
-                            int wildIndex2 = WildEnumerator.GetIconIndex(wildDescr.IconIndex, reelIndex, viewReels);
+                            int wildOnScreenId = WildEnumerator.GetIconIndex(wildDescr.IconIndex, reelIndex, viewReels);
                           var wildRange = WildEnumerator.WildSize;
                           // A non-long wild that fills the whole reel is written into every row of
                           // viewReels, so the line animations that follow see a full wild reel.
@@ -98,12 +98,12 @@ namespace Plugin.Common.Slot.Slot.Slot72
                             #endregion
 
                             batchLinesDataItem.Wilds.Add(reelIndex);
-                            actions.Add(new FuncAction(() => wildActivator.Start(closureReel, wildPosition, wildIndex2, currentLine), true));
-                            actions.Add(ActionPlans.Delay(wildActivator.AnimationDuration(closureReel, wildPosition, wildIndex2, currentLine)));
+                            actions.Add(new FuncAction(() => wildActivator.Start(closureReel, wildPosition, wildOnScreenId, currentLine), true));
+                            actions.Add(ActionPlans.Delay(wildActivator.AnimationDuration(closureReel, wildPosition, wildOnScreenId, currentLine)));
                             actions.Add(new FuncAction(() => StartAdditionalWildAnimation(viewReels), true));
                             // Stop actions are collected apart from the rest and run only after
                             // the line and sound animations end.
-                            endWildAnimationActions.Add(new FuncAction(() => wildActivator.Stop(closureReel, wildPosition, wildIndex2, currentLine), true));
+                            endWildAnimationActions.Add(new FuncAction(() => wildActivator.Stop(closureReel, wildPosition, wildOnScreenId, currentLine), true));
                             batchLinesDataItem.IconsBatch.Add(new IconIndex(reelIndex, lineIndex, wildDescr.IconIndex, true));
                         }
                     }
