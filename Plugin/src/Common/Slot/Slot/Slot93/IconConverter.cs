@@ -15,11 +15,11 @@ namespace Plugin.Common.Slot.Slot.Slot93
                 // A top 12 is unpaired when the cell below is not 12, or when it starts a run of
                 // three, since the pairing from row 1 takes rows 1 and 2. For example, 12,12,12,5
                 // becomes 3,12,12,5.
-                bool b1 = reel[1] != 12;
-                bool b2 = reel[1] == 12
+                bool neighbourDiffers = reel[1] != 12;
+                bool runOfThree = reel[1] == 12
                           && reel[2] == 12 && reel[3] != 12;
 
-                if (b1 || b2)
+                if (neighbourDiffers || runOfThree)
                 {
                     reel[0] = 3;
                 }
@@ -29,11 +29,11 @@ namespace Plugin.Common.Slot.Slot.Slot93
             // here.
             if (reel[3] == 12)
             {
-                bool b1 = reel[2] != 12;
-                bool b2 = reel[2] == 12
+                bool neighbourDiffers = reel[2] != 12;
+                bool runOfThree = reel[2] == 12
                           && reel[1] == 12 && reel[0] != 12;
 
-                if (b1 || b2)
+                if (neighbourDiffers || runOfThree)
                 {
                     reel[3] = 3;
                 }

@@ -356,12 +356,12 @@ namespace Plugin.Common.Slot.Slot.Slot93
                 {
                     if (line == 0)
                     {
-                        bool b1 = !this.CheckIcon(winTapes[line + 1], 12);
-                        bool b2 = this.CheckIcon(winTapes[line + 1], 12)
+                        bool neighbourDiffers = !this.CheckIcon(winTapes[line + 1], 12);
+                        bool runOfThree = this.CheckIcon(winTapes[line + 1], 12)
                                   && this.CheckIcon(winTapes[line + 2], 12)
                                   && !this.CheckIcon(winTapes[line + 3], 12);
 
-                        if (!b1 || !b2)
+                        if (!neighbourDiffers || !runOfThree)
                         {
                             setReelActions.Add(new FuncAction(() => this._engine.StopEntity(reel, closureLine, winTapes[closureLine]), true));
                         }
@@ -379,12 +379,12 @@ namespace Plugin.Common.Slot.Slot.Slot93
                     }
                     else if (line == this._engine.ReelConfig.LineCount - 1)
                     {
-                        bool b1 = !this.CheckIcon(winTapes[line - 1], 12);
-                        bool b2 = this.CheckIcon(winTapes[line - 1], 12)
+                        bool neighbourDiffers = !this.CheckIcon(winTapes[line - 1], 12);
+                        bool runOfThree = this.CheckIcon(winTapes[line - 1], 12)
                                   && this.CheckIcon(winTapes[line - 2], 12)
                                   && !this.CheckIcon(winTapes[line - 3], 12);
 
-                        if (b1 || b2)
+                        if (neighbourDiffers || runOfThree)
                         {
                             setReelActions.Add(new FuncAction(() => this._engine.StopEntity(reel, closureLine, winTapes[closureLine]), true));
                         }
