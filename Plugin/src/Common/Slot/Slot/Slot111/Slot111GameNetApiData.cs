@@ -33,13 +33,13 @@ namespace Plugin.Common.Slot.Slot.Slot111
             foreach (var ic in reels)
             {
 
-                for (int num = 0; num < ic.Count; num++)
+                for (int i = 0; i < ic.Count; i++)
                 {
-                    if (ic[num] > 11)
+                    if (ic[i] > 11)
                     {
                         // Random.Next has an exclusive upper bound, so replacements fall in 3..10;
                         // 11 itself is never produced but is kept when present.
-                        ic[num] = _rnd.Next(3, 11);
+                        ic[i] = _rnd.Next(3, 11);
                     }
                 }
             }
