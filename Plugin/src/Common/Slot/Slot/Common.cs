@@ -288,8 +288,7 @@ namespace Plugin.Common.Slot.Slot {
                 // state matches the spin that is about to be returned.
                 _responseWrapper.ParseResponse(gameResponse, _gameFeatureManager);
 
-                var resp = _respConverter.Convert<SpinGameResponse, SpinResponse>(gameResponse);
-                return resp;
+                return _respConverter.Convert<SpinGameResponse, SpinResponse>(gameResponse);
             } catch (OperationCanceledException) {
                 return null;
             }
@@ -407,8 +406,7 @@ namespace Plugin.Common.Slot.Slot {
                 _cheatArea.LastCheat = ApiRequest.Cheat.None;
                 _responseWrapper.ParseResponse(gameResponse, _gameFeatureManager);
 
-                var respponse = _respConverter.Convert<SpinGameResponse, SpinResponse>(gameResponse);
-                return respponse;
+                return _respConverter.Convert<SpinGameResponse, SpinResponse>(gameResponse);
             } catch (OperationCanceledException) {
                 return null;
             }

@@ -21,8 +21,7 @@ namespace Plugin.Common.Slot.Slot
 
         public override IIconEnumerator CreateIconEnumerator()
         {
-            var enumerator = new SymbolEnumerator(SlotColumns, SlotRows, SuperSymbols, CorrectionFunc);
-            return enumerator;
+            return new SymbolEnumerator(SlotColumns, SlotRows, SuperSymbols, CorrectionFunc);
         }
 
         /// <summary>

@@ -169,11 +169,9 @@ namespace Plugin.Common.Slot.Slot.Slot65
 
             }
 
-            var action = new SequenceAction(
+            return new SequenceAction(
 				new TimedAction(new EmptyAction(), WILD_DELAY),
                 stopback);
-
-			return action;
 		}
 
 		private AbstractIntervalAction CreateAnimationActions(List<IconInfo> icons)

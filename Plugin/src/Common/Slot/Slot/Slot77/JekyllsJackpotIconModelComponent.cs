@@ -10,8 +10,7 @@ namespace Plugin.Common.Slot.Slot.Slot77 {
         /// model.
         /// </summary>
         protected override IIconModel CreateIconModel() {
-            var contentManager = _contentManager;
-            var resource = contentManager.Load<Evtero.SceneV2.Resource.SceneResource>(_slotParams.ResourceConvention.IconsSceneName, null);
+            var resource = _contentManager.Load<Evtero.SceneV2.Resource.SceneResource>(_slotParams.ResourceConvention.IconsSceneName, null);
             _icons = _sceneBuilder.BuildSceneObject<SceneObject>((FastString)_slotParams.ResourceConvention.RootSceneObjectName, resource);
 
             InitializeIcons();

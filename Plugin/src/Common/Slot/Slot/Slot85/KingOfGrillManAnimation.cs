@@ -404,8 +404,7 @@ namespace Plugin.Common.Slot.Slot.Slot85
 		{
             // Converts the entity position from icons-holder space into feature-scene space, where
             // the fly item moves.
-            var position = entity.Get<Vector2D>(_positionIndex) + _iconsHolder.Model.WorldPosition - _scene.Model.WorldPosition;
-            return position;
+            return entity.Get<Vector2D>(_positionIndex) + _iconsHolder.Model.WorldPosition - _scene.Model.WorldPosition;
 		}
 	}
 }

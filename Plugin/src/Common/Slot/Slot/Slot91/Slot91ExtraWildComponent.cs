@@ -340,8 +340,7 @@ internal class Slot91ExtraWildComponent : SlotComponent, IListener<SpinPressed>,
 
     private int GetNewIconId(int id)
     {
-        var newId = id + 4;
-        return newId;
+        return id + 4;
     }
 
     public virtual void Handle(SpinPressed message)

@@ -35,9 +35,7 @@ namespace Plugin.Common.Slot.Slot.Slot99
                 }
 
                 _responseWrapper.ParseResponse(response, _gameFeatureManager);
-                var resp = _respConverter.Convert<SpinGameResponse, SpinResponse>(response);
-
-                return resp;
+                return _respConverter.Convert<SpinGameResponse, SpinResponse>(response);
             }
             catch (OperationCanceledException)
             {
