@@ -89,7 +89,7 @@ namespace Plugin.Common.Slot.Slot.Slot106
 			InitializeComponents();
 			_wheelButtom.TouchUp += WheelButtomOnTouchUp;
 			// The 10 sectors and 144-degree offset match the SECTORS and OFFSET constants.
-			_wheelController = new RobinHoodWheelController(_wheel, 10, 144f);
+			_wheelController = new RobinHoodWheelController(_wheel, SECTORS, OFFSET);
 			_wheelController.SectorChanged += WheelControllerOnSector;
 		}
 
@@ -136,7 +136,7 @@ namespace Plugin.Common.Slot.Slot.Slot106
 				int interval;
 				// Sector numbers run opposite to result indices: index 3 stops at sector 7, and
 				// index 0 at sector 0.
-				_wheelController.Stop((10 - index) % 10, 5000, out interval);
+				_wheelController.Stop((SECTORS - index) % SECTORS, 5000, out interval);
 				// Waits the whole computed time until the wheel comes to rest.
 				await GameTimer.Wait(interval);
 				if (!completion.IsCanceled)

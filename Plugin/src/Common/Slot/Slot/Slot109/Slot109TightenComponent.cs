@@ -393,7 +393,7 @@ namespace Plugin.Common.Slot.Slot.Slot109
 				return;
 			}
 
-			if (_zeusMovingsData.Count == 3 && CheckBigZeusCondition())
+			if (_zeusMovingsData.Count == ZEUS_ANIMATED_REELS_COUNT && CheckBigZeusCondition())
 			{
 				_zeus = BuildBigZeusAnimation();
 			}
@@ -414,7 +414,7 @@ namespace Plugin.Common.Slot.Slot.Slot109
 			// over it.
 			if (_zeusMovingsData.All(item => item.Corrected))
 			{
-				if (_zeusMovingsData.Count == 3 && !_bigZeusAnimating)
+				if (_zeusMovingsData.Count == ZEUS_ANIMATED_REELS_COUNT && !_bigZeusAnimating)
 				{
 					_bigZeusAnimating = true;
 				

@@ -461,7 +461,7 @@ namespace Plugin.Common.Slot.Slot.Slot83
 
             // Targets in columns to the right of the cloner column use the mirrored "_flip" state.
             // The generic item, index 0, has no flipped variant.
-            if(columnIndex > 2 && flyIndex > 0)
+            if(columnIndex > CLONER_COLUMN && flyIndex > 0)
                 flyState += "_flip";
 
             // The state's duration becomes the flight time, so the flight and the skin animation

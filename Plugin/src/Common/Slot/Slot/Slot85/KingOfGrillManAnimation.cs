@@ -395,7 +395,7 @@ namespace Plugin.Common.Slot.Slot.Slot85
 			Vector2D controlPoint = new Vector2D((masterPosition.X + start.X) * 0.5f, 0f);
 			_flyItem.PostStateMachineEvent(itemState);
 			_flyItem.Model.Position = masterPosition;
-			await _flyItem.QuadraticBezierMoveAsync(250f, masterPosition, controlPoint, start);
+			await _flyItem.QuadraticBezierMoveAsync(FLY_DURATION, masterPosition, controlPoint, start);
 			// Resets the fly item so it is hidden until the next throw.
 			_flyItem.PostStateMachineEvent("default");
 		}

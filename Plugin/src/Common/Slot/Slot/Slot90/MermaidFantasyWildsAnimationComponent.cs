@@ -175,7 +175,7 @@ namespace Plugin.Common.Slot.Slot.Slot90
             List<int> wilds2 = shortReel.Where(icon => icon == 2).ToList();
             // Three wilds of either id count as a full reel; partial states are computed only for
             // icon 15.
-            if (wilds.Count == 3 || wilds2.Count == 3)
+            if (wilds.Count == SHORT_REEL_LENGHT || wilds2.Count == SHORT_REEL_LENGHT)
             {
                 return WildsState.Full;
             }
