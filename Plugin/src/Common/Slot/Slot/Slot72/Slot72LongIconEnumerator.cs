@@ -268,9 +268,9 @@ namespace Plugin.Common.Slot.Slot.Slot72
                         _map[reelIndex][window[i].Key] = icon;
 
                         int curWinIcon;
-                        var num = TryGetWinIcon(reelIndex, window[i].Key, out curWinIcon);
-                        if (num != -1)
-                            winTapes[reelIndex][num] = window[i].Value * _LONG_ICON_MULTIPLIER_COEFFICIENT + i + 1;
+                        var winTapeIndex = TryGetWinIcon(reelIndex, window[i].Key, out curWinIcon);
+                        if (winTapeIndex != -1)
+                            winTapes[reelIndex][winTapeIndex] = window[i].Value * _LONG_ICON_MULTIPLIER_COEFFICIENT + i + 1;
                     }
 
                     // Only the first long icon that matches is applied to a window.
