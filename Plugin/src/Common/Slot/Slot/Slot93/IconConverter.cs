@@ -10,14 +10,14 @@ namespace Plugin.Common.Slot.Slot.Slot93
     {
         public static void TransformReel(List<int> reel)
         {
-            if (reel[0] == 12)
+            if (reel[0] == Slot93Constants.COMPOSITE_ICON_ID)
             {
                 // A top 12 is unpaired when the cell below is not 12, or when it starts a run of
                 // three, since the pairing from row 1 takes rows 1 and 2. For example, 12,12,12,5
                 // becomes 3,12,12,5.
-                bool neighbourDiffers = reel[1] != 12;
-                bool runOfThree = reel[1] == 12
-                          && reel[2] == 12 && reel[3] != 12;
+                bool neighbourDiffers = reel[1] != Slot93Constants.COMPOSITE_ICON_ID;
+                bool runOfThree = reel[1] == Slot93Constants.COMPOSITE_ICON_ID
+                          && reel[2] == Slot93Constants.COMPOSITE_ICON_ID && reel[3] != Slot93Constants.COMPOSITE_ICON_ID;
 
                 if (neighbourDiffers || runOfThree)
                 {
@@ -27,11 +27,11 @@ namespace Plugin.Common.Slot.Slot.Slot93
 
             // Runs after the top check, so a top cell already rewritten to 3 counts as not 12
             // here.
-            if (reel[3] == 12)
+            if (reel[3] == Slot93Constants.COMPOSITE_ICON_ID)
             {
-                bool neighbourDiffers = reel[2] != 12;
-                bool runOfThree = reel[2] == 12
-                          && reel[1] == 12 && reel[0] != 12;
+                bool neighbourDiffers = reel[2] != Slot93Constants.COMPOSITE_ICON_ID;
+                bool runOfThree = reel[2] == Slot93Constants.COMPOSITE_ICON_ID
+                          && reel[1] == Slot93Constants.COMPOSITE_ICON_ID && reel[0] != Slot93Constants.COMPOSITE_ICON_ID;
 
                 if (neighbourDiffers || runOfThree)
                 {

@@ -352,14 +352,14 @@ namespace Plugin.Common.Slot.Slot.Slot93
 
                 // Icon 12 takes two cells. The cell above is stopped with the same icon in
                 // parallel, and line-- skips that cell.
-                if (winTapes[line] == 12)
+                if (winTapes[line] == Slot93Constants.COMPOSITE_ICON_ID)
                 {
                     if (line == 0)
                     {
-                        bool neighbourDiffers = !this.CheckIcon(winTapes[line + 1], 12);
-                        bool runOfThree = this.CheckIcon(winTapes[line + 1], 12)
-                                  && this.CheckIcon(winTapes[line + 2], 12)
-                                  && !this.CheckIcon(winTapes[line + 3], 12);
+                        bool neighbourDiffers = !this.CheckIcon(winTapes[line + 1], Slot93Constants.COMPOSITE_ICON_ID);
+                        bool runOfThree = this.CheckIcon(winTapes[line + 1], Slot93Constants.COMPOSITE_ICON_ID)
+                                  && this.CheckIcon(winTapes[line + 2], Slot93Constants.COMPOSITE_ICON_ID)
+                                  && !this.CheckIcon(winTapes[line + 3], Slot93Constants.COMPOSITE_ICON_ID);
 
                         if (!neighbourDiffers || !runOfThree)
                         {
@@ -379,10 +379,10 @@ namespace Plugin.Common.Slot.Slot.Slot93
                     }
                     else if (line == this._engine.ReelConfig.LineCount - 1)
                     {
-                        bool neighbourDiffers = !this.CheckIcon(winTapes[line - 1], 12);
-                        bool runOfThree = this.CheckIcon(winTapes[line - 1], 12)
-                                  && this.CheckIcon(winTapes[line - 2], 12)
-                                  && !this.CheckIcon(winTapes[line - 3], 12);
+                        bool neighbourDiffers = !this.CheckIcon(winTapes[line - 1], Slot93Constants.COMPOSITE_ICON_ID);
+                        bool runOfThree = this.CheckIcon(winTapes[line - 1], Slot93Constants.COMPOSITE_ICON_ID)
+                                  && this.CheckIcon(winTapes[line - 2], Slot93Constants.COMPOSITE_ICON_ID)
+                                  && !this.CheckIcon(winTapes[line - 3], Slot93Constants.COMPOSITE_ICON_ID);
 
                         if (neighbourDiffers || runOfThree)
                         {

@@ -30,7 +30,7 @@ namespace Plugin.Common.Slot.Slot.Slot93
                 for (int line = 0; line < spinedReels[reel].Count; line++)
                 {
                     // Every 12 becomes 3, so spinning reels never show the two-cell icon.
-                    if (spinedReels[reel][line] == 12)
+                    if (spinedReels[reel][line] == Slot93Constants.COMPOSITE_ICON_ID)
                     {
                         spinedReels[reel][line] = 3;
                     }

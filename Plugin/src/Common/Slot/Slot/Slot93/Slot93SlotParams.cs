@@ -12,7 +12,7 @@ namespace Plugin.Common.Slot.Slot.Slot93
         public Slot93SlotParams()
         {
             SlotRows = 4;
-            LongIcons = new List<IconDescr> { new IconDescr(12, 2) };
+            LongIcons = new List<IconDescr> { new IconDescr(Slot93Constants.COMPOSITE_ICON_ID, 2) };
         }
 
         public override IIconEnumerator CreateIconEnumerator()

@@ -14,7 +14,7 @@ namespace Plugin.Common.Slot.Slot.Slot93
             {
                 for (int index = 0; index < response.InitialReels[reelName].Count; index++)
                 {
-                    if (response.InitialReels[reelName][index] == 12)
+                    if (response.InitialReels[reelName][index] == Slot93Constants.COMPOSITE_ICON_ID)
                         response.InitialReels[reelName][index] = 3;
                 }
             }
