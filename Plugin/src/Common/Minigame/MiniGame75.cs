@@ -168,10 +168,10 @@ namespace Plugin.Common.Minigame
 							throw new AnalyticException(string.Format("Exception: ConvertResponceToMessage:case:1-1;\n Message:{0};\n StackTrace:{1};Responce:{2}", ex.Message, ex.StackTrace, response));
 						}
 						yield return roundMessage;
-						NextRoundMessage nextRoundMessage2 = null;
+						NextRoundMessage nextRoundMessage = null;
 						try
 						{
-							RoundMessage nextRoundMessage = new RoundMessage(MessageResult.RoundRestore)
+							RoundMessage restoreMessage = new RoundMessage(MessageResult.RoundRestore)
 							{
 								Picks = this._picks,
 								TotalWin = (long)totalWin,
@@ -180,13 +180,13 @@ namespace Plugin.Common.Minigame
 							// OnEnded is hooked here so that once round 1 ends the engine is told
 							// round 2 is ready. The handler unhooks itself after it runs once.
 							base.MiniGameEngine.CurrentRound.OnEnded += this.CurrentRoundOnOnEnded;
-							nextRoundMessage2 = new NextRoundMessage(2, nextRoundMessage);
+							nextRoundMessage = new NextRoundMessage(2, restoreMessage);
 						}
-						catch (Exception ex2)
+						catch (Exception ex)
 						{
-							throw new AnalyticException(string.Format("Exception: ConvertResponceToMessage:case:1-2;\n Message:{0};\n StackTrace:{1};Responce:{2}", ex2.Message, ex2.StackTrace, response));
+							throw new AnalyticException(string.Format("Exception: ConvertResponceToMessage:case:1-2;\n Message:{0};\n StackTrace:{1};Responce:{2}", ex.Message, ex.StackTrace, response));
 						}
-						yield return nextRoundMessage2;
+						yield return nextRoundMessage;
 						break;
 					}
 				case 2:
@@ -202,51 +202,51 @@ namespace Plugin.Common.Minigame
 							bool isLast = this._picks == 0 && this._positionsInfo.Count == 0;
 							this.Round2WinAnimation(isLast, (long)totalWin, (int)response.levelAmount, posInfo.Item2, posInfo.Item1);
 						}
-						catch (Exception ex3)
+						catch (Exception ex)
 						{
-							throw new AnalyticException(string.Format("Exception: ConvertResponceToMessage:case:2;\n Message:{0};\n StackTrace:{1};Responce:{2}", ex3.Message, ex3.StackTrace, response));
+							throw new AnalyticException(string.Format("Exception: ConvertResponceToMessage:case:2;\n Message:{0};\n StackTrace:{1};Responce:{2}", ex.Message, ex.StackTrace, response));
 						}
 						yield return new RoundMessage();
 						break;
 					}
 				case 3:
 					{
-						IRoundMessage roundMessage2;
+						IRoundMessage roundMessage;
 						try
 						{
-							roundMessage2 = this.GetRoundMessage(totalWin, 0, 0, selection);
+							roundMessage = this.GetRoundMessage(totalWin, 0, 0, selection);
 							// States cover only the choices that were not picked, in the same
 							// order with the picked index skipped; a value above zero is shown as
 							// a dimmed win.
-							roundMessage2.States =
+							roundMessage.States =
 								(from t in response.values.Where((int t, int i) => i != selection)
 								select (t > 0) ? "dim_win" : "dim_lose").ToList();
 						}
-						catch (Exception ex4)
+						catch (Exception ex)
 						{
-							throw new AnalyticException(string.Format("Exception: ConvertResponceToMessage:case:3;\n Message:{0};\n StackTrace:{1};Responce:{2}", ex4.Message, ex4.StackTrace, response));
+							throw new AnalyticException(string.Format("Exception: ConvertResponceToMessage:case:3;\n Message:{0};\n StackTrace:{1};Responce:{2}", ex.Message, ex.StackTrace, response));
 						}
 						// A closed bonus ends the game with a finish round. Otherwise play loops
 						// back to round 1 with the running total.
 						if (base.BonusGameState == BonusState.Closed)
 						{
-							roundMessage2.Result = MessageResult.RoundRightChoice;
-							yield return roundMessage2;
-							NextRoundMessage nextRoundMessage3 = null;
+							roundMessage.Result = MessageResult.RoundRightChoice;
+							yield return roundMessage;
+							NextRoundMessage nextRoundMessage = null;
 							try
 							{
-								nextRoundMessage3 = new NextRoundMessage(4, this.GetFinishMessage(response, null));
+								nextRoundMessage = new NextRoundMessage(4, this.GetFinishMessage(response, null));
 							}
-							catch (Exception ex5)
+							catch (Exception ex)
 							{
-								throw new AnalyticException(string.Format("Exception: ConvertResponceToMessage:case:3-1;\n Message:{0};\n StackTrace:{1};Responce:{2}", ex5.Message, ex5.StackTrace, response));
+								throw new AnalyticException(string.Format("Exception: ConvertResponceToMessage:case:3-1;\n Message:{0};\n StackTrace:{1};Responce:{2}", ex.Message, ex.StackTrace, response));
 							}
-							yield return nextRoundMessage3;
+							yield return nextRoundMessage;
 						}
 						else
 						{
-							roundMessage2.Result = MessageResult.RoundStop;
-							yield return roundMessage2;
+							roundMessage.Result = MessageResult.RoundStop;
+							yield return roundMessage;
 							RoundMessage freeSpinMessage = null;
 							try
 							{
@@ -254,9 +254,9 @@ namespace Plugin.Common.Minigame
 								freeSpinMessage.TotalWin = (long)totalWin;
 								MiniGame75.InitRound1Message(freeSpinMessage);
 							}
-							catch (Exception ex6)
+							catch (Exception ex)
 							{
-								throw new AnalyticException(string.Format("Exception: ConvertResponceToMessage:case:3-3;\n Message:{0};\n StackTrace:{1};Responce:{2}", ex6.Message, ex6.StackTrace, response));
+								throw new AnalyticException(string.Format("Exception: ConvertResponceToMessage:case:3-3;\n Message:{0};\n StackTrace:{1};Responce:{2}", ex.Message, ex.StackTrace, response));
 							}
 							yield return new NextRoundMessage(1, freeSpinMessage);
 						}
@@ -366,13 +366,13 @@ namespace Plugin.Common.Minigame
 			Vector2D correctPosition = this.GetCorrectPosition(button);
 			this._positionsInfo.Enqueue(new Tuple<Vector2D, int>(correctPosition, index));
 			button.PostStateMachineEvent("hide");
-			SceneObject sceneObject = this._winAnimations[index];
-			SceneObject sceneObject2 = sceneObject.BFSearch<SceneObject>("skins");
+			SceneObject winAnimation = this._winAnimations[index];
+			SceneObject winAnimationSkins = winAnimation.BFSearch<SceneObject>("skins");
 			// The revealed prize takes the same skin that was randomly chosen for this card.
 			var state = card.Skins.StateMachine.ActiveStates[0];
-			sceneObject2.PostStateMachineEvent(state.Id);
-			sceneObject.PostStateMachineEvent("default");
-			sceneObject.PostStateMachineEvent("show");
+			winAnimationSkins.PostStateMachineEvent(state.Id);
+			winAnimation.PostStateMachineEvent("default");
+			winAnimation.PostStateMachineEvent("show");
 		}
 
 		/// <summary>
