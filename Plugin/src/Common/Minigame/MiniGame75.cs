@@ -388,8 +388,7 @@ namespace Plugin.Common.Minigame
 			{
 				position.X = coordinateSystem.Right - this._winScoreSize.Width;
 			}
-			int num = coordinateSystem.Left - this._winScoreSize.Width;
-			if (num > position.X)
+			if (coordinateSystem.Left - this._winScoreSize.Width > position.X)
 			{
 				position.X = coordinateSystem.Left + this._winScoreSize.Width;
 			}
@@ -397,8 +396,7 @@ namespace Plugin.Common.Minigame
 			{
 				position.Y = coordinateSystem.Bottom - this._winScoreSize.Height;
 			}
-			int num2 = coordinateSystem.Top - this._winScoreSize.Height;
-			if (num2 > position.Y)
+			if (coordinateSystem.Top - this._winScoreSize.Height > position.Y)
 			{
 				position.Y = coordinateSystem.Top + this._winScoreSize.Height;
 			}
@@ -618,8 +616,7 @@ namespace Plugin.Common.Minigame
 		private static void ChangeText(ComplexGameComponent obj, long value)
 		{
 			string text = value.ToCommaSeparatedString();
-			IEnumerable<TextSceneObject> enumerable = obj.FindByType<TextSceneObject>();
-			foreach (TextSceneObject current in enumerable)
+			foreach (TextSceneObject current in obj.FindByType<TextSceneObject>())
 			{
 				current.Text = text;
 			}
