@@ -382,8 +382,7 @@ namespace Plugin.Common.Minigame.Fluent
             int i = 0;
             do
             {
-                string name2 = String.Format(objectName, i);
-                prevObj = node.FindById<T>(name2);
+                prevObj = node.FindById<T>(String.Format(objectName, i));
                 if (prevObj != null)
                 {
                     result.Add(prevObj);

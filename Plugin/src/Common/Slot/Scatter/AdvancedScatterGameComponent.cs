@@ -139,11 +139,9 @@ namespace Plugin.Common.Slot.Scatter
                 return;
             }
 
-            var responseScatter = response;
-
             // ScatterInfos is indexed by the picked item index; null entries are allowed and give
             // no free spin update.
-            var selectedScatterInfo = responseScatter.ScatterInfos[selection];
+            var selectedScatterInfo = response.ScatterInfos[selection];
 
             if (selectedScatterInfo != null)
             {
@@ -156,7 +154,7 @@ namespace Plugin.Common.Slot.Scatter
                 this._selectedScatterInfo = selectedScatterInfo;
             }                
 
-            this._scatterGame.ShowResults(responseScatter, selection);
+            this._scatterGame.ShowResults(response, selection);
         }
 
         protected void OnScatterGameEnded()

@@ -163,11 +163,9 @@ namespace Plugin.Common.Slot.Scatter
                 return;
             }                
 
-            var responseScatter = response;
-
             // All possible wins are added up, not only the selected one. Example: 100, 50 and 20
             // give 170.
-            foreach (var value in responseScatter.PossibleWins)
+            foreach (var value in response.PossibleWins)
             {
                 this._coinsScatterWin += value;
             }

@@ -64,8 +64,7 @@ namespace Plugin.Common.Slot.Actions.Lines
                                                                  // Amount runs from 0 to 1, so the result stays
                                                                  // within 0..255; from 255 to 0 at amount 0.5 gives
                                                                  // 127.
-                                                                 var result = (byte)(v1 + (v2 - v1) * amount);
-                                                                 return result;
+                                                                 return (byte)(v1 + (v2 - v1) * amount);
                                                              });
             action.ValueChange += OnAlphaChanged;
             return action;

@@ -120,8 +120,7 @@ namespace Plugin.Common.Slot.Factory.Components
         {
             public override StartGameResponse ConvertObject(Slots.Common.Plugin.Model.StartGameResponse gameResponse)
             {
-                var result = base.ConvertObject(gameResponse);
-                return result;
+                return base.ConvertObject(gameResponse);
             }
         }
 

@@ -108,8 +108,7 @@ namespace Plugin.Common.Slot.Factory.Components
         public override GameFeatureManager BuildFeatureManager(int gameSubTypeId, StartGameResponse startGame, Slots.Common.GameSession gameSession)
         {
             // A line step of ten is passed to the bet manager, and no static mode is set here.
-            BetManager manager = new BetManager(gameSubTypeId, startGame, gameSession, EventAggregator, 10);
-            return manager;
+            return new BetManager(gameSubTypeId, startGame, gameSession, EventAggregator, 10);
         }
 
         /// <summary>
