@@ -717,7 +717,7 @@ namespace Plugin.Common.Minigame
         {
              // The start request uses the StartRound value as its selection and never sends a
              // cheat.
-             var startGameMessage = await _gameService.BonusActionAsync<Slots.Common.Plugin.Model.BonusLevelResponse>(
+             return await _gameService.BonusActionAsync<Slots.Common.Plugin.Model.BonusLevelResponse>(
                 _startParams.StartRound,
                 _startParams.LinesCount,
                 _startParams.Bet.id,
@@ -726,7 +726,6 @@ namespace Plugin.Common.Minigame
                 SubGameId,
                 Slots.Common.Plugin.Model.BonusAction.NextBonus,
                 Slots.Common.Network.ApiRequests.ApiRequest.Cheat.None);
-             return startGameMessage;
         }
 
         /// <summary>
