@@ -256,8 +256,8 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
             var pickButtonsSceneObj = Scene.FindById<SceneObject>(m_configReader.GlobalStatesContainer);
             // Index 0 of GlobalStates is the begin state and index 1 the end state. The config
             // must list at least that many.
-            var state1 = pickButtonsSceneObj.StateMachine.FindStateById<State>(m_configReader.GlobalStates[0].StateValue);
-            pickButtonsSceneObj.StateMachine.PostEvent(new ParamEvent<FastString>(state1.Id));
+            var beginState = pickButtonsSceneObj.StateMachine.FindStateById<State>(m_configReader.GlobalStates[0].StateValue);
+            pickButtonsSceneObj.StateMachine.PostEvent(new ParamEvent<FastString>(beginState.Id));
         }
 
         
@@ -269,12 +269,12 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
         public void StartRoundEndAnimation()
         {
             var pickButtonsSceneObj = Scene.FindById<SceneObject>(m_configReader.GlobalStatesContainer);
-            var state1 = pickButtonsSceneObj.StateMachine.FindStateById<State>(m_configReader.GlobalStates[1].StateValue);
+            var endState = pickButtonsSceneObj.StateMachine.FindStateById<State>(m_configReader.GlobalStates[1].StateValue);
             // The subscription is made before the event is posted, so RoundEndAnimationFinished
             // fires once when the end state's enter action completes.
             Utils.SubscribeFireOnceEvent(
-                a => { state1.EnterAction.Done += a; },
-                a => { state1.EnterAction.Done -= a; },
+                a => { endState.EnterAction.Done += a; },
+                a => { endState.EnterAction.Done -= a; },
                 () =>
                 {
                     if (RoundEndAnimationFinished != null)
@@ -282,7 +282,7 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
                         RoundEndAnimationFinished(this, EventArgs.Empty);
                     }
                 });
-            pickButtonsSceneObj.StateMachine.PostEvent(new ParamEvent<FastString>(state1.Id));
+            pickButtonsSceneObj.StateMachine.PostEvent(new ParamEvent<FastString>(endState.Id));
         }
 
         /// <summary>

@@ -98,7 +98,7 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
             mBonusStartGameMessage.GameRestoreHack();
             var icons = mBonusStartGameMessage.icons;
             var values = mBonusStartGameMessage.values;
-            var values2 = mBonusStartGameMessage.GetAdditionalValueList<int>("RESTORE_ICONS");
+            var restoreIcons = mBonusStartGameMessage.GetAdditionalValueList<int>("RESTORE_ICONS");
             int totalWin = 0;
             
             // Saved state comes in two shapes: icons with values, or values holding the picked
@@ -139,7 +139,7 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
                         selection = values[i];
                         // Here values hold item indexes, so the amount is the RESTORE_ICONS entry
                         // at that index.
-                        amount = values2[selection];
+                        amount = restoreIcons[selection];
                     }
                     
                     m_items[selection].IsTouchable = false;

@@ -39,9 +39,9 @@ namespace Plugin.Common.Slot.EnvironmentComponents
             _cheatArea = CreateCheatArea(environment);
             // If the placeholder is missing the area is not attached, but it is still published
             // and subscribed.
-            var root1 = environment.SlotScene.BFSearch<SceneObject>(CheatAreaPlaceholderTemplate);
-            if (root1 != null)
-                root1.AddChild(_cheatArea);
+            var placeholder = environment.SlotScene.BFSearch<SceneObject>(CheatAreaPlaceholderTemplate);
+            if (placeholder != null)
+                placeholder.AddChild(_cheatArea);
             environment.CheatArea = _cheatArea;
             _cheatArea.Swipe += OnCheat;
             _reelsGame = environment.ReelsGame;
