@@ -28,19 +28,19 @@ namespace Plugin.Common.Minigame
 
 		private const string DEFAULT_STATE = "default";
 
-		private readonly SceneObject[] _placeholders = new SceneObject[6];
+		private readonly SceneObject[] _placeholders = new SceneObject[ROUND2_BUTTONS_COUNT];
 
 
-		private readonly Card[] _cards = new Card[6];
+		private readonly Card[] _cards = new Card[ROUND2_BUTTONS_COUNT];
 
 
-		private readonly SceneObject[] _winAnimations = new SceneObject[6];
+		private readonly SceneObject[] _winAnimations = new SceneObject[ROUND2_BUTTONS_COUNT];
 
 
-		private readonly SceneObject[] _winScore = new SceneObject[6];
+		private readonly SceneObject[] _winScore = new SceneObject[ROUND2_BUTTONS_COUNT];
 
 
-		private readonly ActionActivator[] _flyingObjActivator = new ActionActivator[6];
+		private readonly ActionActivator[] _flyingObjActivator = new ActionActivator[ROUND2_BUTTONS_COUNT];
 
 
 		private readonly Queue<Tuple<Vector2D, int>> _positionsInfo = new Queue<Tuple<Vector2D, int>>();
@@ -326,7 +326,7 @@ namespace Plugin.Common.Minigame
 		private void PrepareRound2()
 		{
 			SceneObject scene = base.MiniGameEngine.CurrentRound.Scene;
-			for (int i = 0; i < 6; i++)
+			for (int i = 0; i < ROUND2_BUTTONS_COUNT; i++)
 			{
 				this._placeholders[i] = scene.BFSearch<SceneObject>(string.Format("placeholder_{0}", i));
 				this._winAnimations[i] = scene.BFSearch<SceneObject>(string.Format("win_animation_{0}", i));
@@ -452,7 +452,7 @@ namespace Plugin.Common.Minigame
 						if (card.State != CardState.Restored && card.State != CardState.Start && this.IsPoint(this._startPlaceholder, button))
 						{
 							card.State = CardState.Start;
-							card.Skins.PostStateMachineEvent(string.Format("card_{0}", StaticRandom.Instance.Next(0, 3)));
+							card.Skins.PostStateMachineEvent(string.Format("card_{0}", StaticRandom.Instance.Next(0, SKINS_COUNT)));
 							button.PostStateMachineEvent("up");
 							if (this._isNeedRestoreSelectedItems)
 							{
