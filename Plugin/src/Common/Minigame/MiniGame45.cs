@@ -26,7 +26,7 @@ namespace Plugin.Common.Minigame
 		/// <summary>
 		/// Nine or more successful steps, matching triumph, count as a big win.
 		/// </summary>
-		private bool IsBigWin { get { return steps >= 9; } }
+		private bool IsBigWin { get { return steps >= triumph; } }
 		private string WinType { get { return IsBigWin ? "win" : "lose"; } }
 
 		public MiniGame45(GameService gameService, StartParams startParams)

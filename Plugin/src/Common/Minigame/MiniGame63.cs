@@ -35,7 +35,7 @@ namespace Plugin.Common.Minigame
         /// <summary>
         /// Picks left in the current pair. It is reset to 2 after each pair is resolved.
         /// </summary>
-        private int _picks = 2;
+        private int _picks = PICK_COUNT;
         private const int ITEM_COUNT = 12;
         private const int PICK_COUNT = 2;
         private const float ONE_GOAL_PERCENT = 0.2f;
@@ -70,7 +70,7 @@ namespace Plugin.Common.Minigame
         {
             // Resets for the next pair before the messages are generated. The pick messages were
             // already sent with the old count.
-            _picks = 2;
+            _picks = PICK_COUNT;
 
             IEnumerable<object> checkedIndexes = _itemInfos.Select(x => x._id).OfType<object>();
             RoundMessage checkedMessage = new RoundMessage(MessageResult.AutoMarked);

@@ -218,7 +218,7 @@ namespace Plugin.Common.Minigame
                     var boostTexts = new List<object>();
                     // Lists the sectors the boost affects, with the same every-fourth stride that
                     // DecreaseValues uses.
-                    for (int index = _currentWinIndex - 1; index < SECTORS_COUNT; index += 4)
+                    for (int index = _currentWinIndex - 1; index < SECTORS_COUNT; index += SECTOR_STEP)
                     {
                         boostTexts.Add(index);
                     }
@@ -258,7 +258,7 @@ namespace Plugin.Common.Minigame
         {
             foreach (var index in icons.Where(icon => icon > 0))
             {
-                for (var i = index - 1; i < bonusMessage.values.Count; i += 4)
+                for (var i = index - 1; i < bonusMessage.values.Count; i += SECTOR_STEP)
                 {
                     bonusMessage.values[i] /= 2;
                 }

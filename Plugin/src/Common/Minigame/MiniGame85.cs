@@ -77,7 +77,7 @@ namespace Plugin.Common.Minigame
             UpdateValues(initMessage, bonusMessage);
             initMessage.Picks = ITEMS_COUNT;
             // Persons are numbered 1 to 4, matching the levelAmount indices.
-            initMessage.SetValue(LIST_PERSONS_INDEXES, Enumerable.Range(1, 4));
+            initMessage.SetValue(LIST_PERSONS_INDEXES, Enumerable.Range(1, PERSONS_COUNT));
         }
 
         private void UpdateValues(IRoundMessage initMessage, Slots.Common.Plugin.Model.BonusLevelResponse bonusMessage)
@@ -103,7 +103,7 @@ namespace Plugin.Common.Minigame
             {
                 msg.Result = MessageResult.HighlightWinCounter;
                 UpdateValues(msg, response);
-                msg.SetValue(LIST_PERSONS_INDEXES, Enumerable.Range(1, 4));
+                msg.SetValue(LIST_PERSONS_INDEXES, Enumerable.Range(1, PERSONS_COUNT));
                 msg.SetValue(LIST_EAT_INDEXES, new List<int>(_eatPositions));
             }
             else
