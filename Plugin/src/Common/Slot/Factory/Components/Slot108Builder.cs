@@ -93,8 +93,8 @@ namespace Plugin.Common.Slot.Factory.Components
             // base additions as well.
             _components.Insert(0, new Slot108BurningAnimationComponent());
             _components.Add(new WelcomeSoundComponent());
-            _components.Add(new DefaultIconsDrawOrderComponent(new List<int> { 12, 13, 11 }, new List<int> { 22, 23, 12, 13, 11 }));
-            _components.Add(new AnticipatorIconActivatorComponent(11));
+            _components.Add(new DefaultIconsDrawOrderComponent(new List<int> { Slot108Constants.SMALL_BURNING_WILD_ID, Slot108Constants.BIG_BURNING_WILD_ID, Slot108Constants.SCATTER_ID }, new List<int> { Slot108Constants.SMALL_EXPLODING_WILD_ID, Slot108Constants.BIG_EXPLODING_WILD_ID, Slot108Constants.SMALL_BURNING_WILD_ID, Slot108Constants.BIG_BURNING_WILD_ID, Slot108Constants.SCATTER_ID }));
+            _components.Add(new AnticipatorIconActivatorComponent(Slot108Constants.SCATTER_ID));
             _components.Add(new RandomSlotSoundsComponent(false));
             _components.Add(_totalWinAnimationComponent);
             // The same manager instance that the substitute wild component holds.

@@ -36,8 +36,8 @@ namespace Plugin.Common.Slot.Factory.Components
             // Icons 2 and 21 are given to the draw-order component as its icon list.
             _components.Add(new DefaultIconsDrawOrderComponent(new List<int>
             {
-                2,
-                21
+                DragonChaseConstats.ORDINARY_WILD_INDEX,
+                DragonChaseConstats.TRANSFORMED_WILD_INDEX
             }, null));
 
             _components.Add(new AlternativeFreeSpinsBgSoundComponent("sound", "default", "one_dragon", "double_dragon"));

@@ -66,8 +66,8 @@ namespace Plugin.Common.Slot.Factory.Components
             // Icons 3 and 15 are passed to the draw-order component.
             _components.Add(new DefaultIconsDrawOrderComponent(new System.Collections.Generic.List<int>
             {
-                3,
-                15,
+                MagicShowConstats.CLONING_ICON_INDEX,
+                MagicShowConstats.CLONING_MAN_ANIMATION_INDEX,
             }, null));
 
             _components.Add(new AlternativeFreeSpinsBgSoundComponent("on", "default", "fs_sound"));

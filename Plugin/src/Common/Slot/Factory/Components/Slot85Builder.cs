@@ -36,8 +36,8 @@ namespace Plugin.Common.Slot.Factory.Components
             // Icons 21 and 24 are passed to the draw-order component.
             _components.Add(new DefaultIconsDrawOrderComponent(new System.Collections.Generic.List<int>
             {
-                21,
-                24
+                KingOfGrillConstants.GRILL_ICON_INDEX,
+                KingOfGrillConstants.GRILL_MASTER_ANIMATION_INDEX
             },null));
 
             _components.Add(new WelcomeSoundComponent());
