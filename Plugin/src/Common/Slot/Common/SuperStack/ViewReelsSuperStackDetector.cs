@@ -40,7 +40,7 @@ namespace Plugin.Common.Slot.Common.SuperStack
                             
                             // -1 means the block does not hold a single stack icon. Blocks with no
                             // icon on a win line are skipped too.
-                            if (iconId == -1 || !WinLinesContainStackIcons(selectedIcons))
+                            if (iconId == EmptyIconId || !WinLinesContainStackIcons(selectedIcons))
                                 continue;
                             
                             if (IsWild(iconId))
