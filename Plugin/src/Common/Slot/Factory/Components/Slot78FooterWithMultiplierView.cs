@@ -24,7 +24,7 @@ namespace Plugin.Common.Slot.Factory.Components
         protected override AbstractIntervalAction BuildAddPointsAction(long value)
         {
             // Counts the text from the current win to 0 over 1000, with values cut to long.
-            var winTextAction = new InterpolateAction<long>().WithParameters(1000, _win, 0, (x1, x2, amount) => (long)MathHelper.LinearInterpolation(x1, x2, amount));
+            var winTextAction = new InterpolateAction<long>().WithParameters(IncrementingDigitActionDuration, _win, 0, (x1, x2, amount) => (long)MathHelper.LinearInterpolation(x1, x2, amount));
             winTextAction.ValueChange += v =>
             {
                 _winText.Text = StringFormater.StringSeparatedByCommaFromNumber(v);
