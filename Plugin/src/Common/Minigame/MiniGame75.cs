@@ -157,9 +157,9 @@ namespace Plugin.Common.Minigame
 						IRoundMessage roundMessage = null;
 						try
 						{
-							int num = response.icons[selection];
-							this._picks = num;
-							roundMessage = this.GetRoundMessage(totalWin, 0, num, response.userSelection);
+							int wonPicks = response.icons[selection];
+							this._picks = wonPicks;
+							roundMessage = this.GetRoundMessage(totalWin, 0, wonPicks, response.userSelection);
 							roundMessage.Result = MessageResult.RoundStop;
 							roundMessage.AllValues = response.icons.Cast<object>();
 						}
