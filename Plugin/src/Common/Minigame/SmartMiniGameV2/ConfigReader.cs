@@ -102,9 +102,7 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
                 // overwrites the earlier value.
                 if (xmlNode.Name == "item")
                 {
-                    string item = xmlNode.Attribute("name");
-
-                    switch (item)
+                    switch (xmlNode.Attribute("name"))
                     {
                         case "CenterRound":
                             bool isNeedCenterRound;

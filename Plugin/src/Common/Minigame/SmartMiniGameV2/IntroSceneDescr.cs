@@ -41,8 +41,7 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
             
             foreach (XmlNode item in effect.Elements())
             {
-                string attribute = item.Attribute("name");
-                switch (attribute)
+                switch (item.Attribute("name"))
                 {
                     case "ScenePath":
                         ScenePath = item.Attribute("value");

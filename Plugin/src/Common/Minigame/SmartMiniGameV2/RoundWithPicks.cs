@@ -44,8 +44,7 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
                     XmlNode current = enumerator.Current;
                     if (current.Name == "item")
                     {
-                        string text = current.Attribute("name");
-                        switch (text)
+                        switch (current.Attribute("name"))
                         {
                             case "additionalStateName":
                                 AdditionalStateName = current.Attribute("value");
