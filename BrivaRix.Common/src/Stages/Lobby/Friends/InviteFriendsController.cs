@@ -29,7 +29,7 @@ namespace BrivaRix.Common.Stages.Lobby.Friends
 
         //Used to prevent repeat showing of the same friends
         //This cache is cleared when the authentication state changes
-        List<string> сachedInvitedFriends = new List<string>();
+        List<string> _cachedInvitedFriends = new List<string>();
 
         public InviteFriendsController(ScreenFactory screenFactory, ISocialService socialService,
                                        RequestFacade requestFacade)
@@ -49,7 +49,7 @@ namespace BrivaRix.Common.Stages.Lobby.Friends
                     // again; the trailing flags are passed to SafeCall unchanged.
                     SafeCallResult<SocialNetworkFriend[]> wrapper = await _requestFacade.SafeCall(async () =>
                         await _socialService.GetInvitableFriends(popup.ImageSize.Width, popup.ImageSize.Height,
-                                                                 сachedInvitedFriends),
+                                                                 _cachedInvitedFriends),
                                                                  viewContext, default(CancellationToken), false, true);
 
                     if (wrapper.Success)
@@ -89,7 +89,7 @@ namespace BrivaRix.Common.Stages.Lobby.Friends
 
                             // Union keeps the cache free of duplicates when the same id is invited
                             // twice.
-                            сachedInvitedFriends = сachedInvitedFriends.Union(selectedIds).ToList();
+                            _cachedInvitedFriends = _cachedInvitedFriends.Union(selectedIds).ToList();
                         }
                     }
                 }
@@ -108,7 +108,7 @@ namespace BrivaRix.Common.Stages.Lobby.Friends
         /// </summary>
         void IListener<AuthenticationStateChangedEvent>.Handle(AuthenticationStateChangedEvent message)
         {
-            сachedInvitedFriends.Clear();
+            _cachedInvitedFriends.Clear();
         }
     }
 }
