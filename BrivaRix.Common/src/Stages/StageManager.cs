@@ -141,8 +141,8 @@ namespace BrivaRix.Common.Stages
                 // Feature statuses are reloaded before building lobby parameters so the lobby sees
                 // current flags after a game.
                 await _featuresChecker.LoadFeatureStatuses();
-                var backToLobbyResult1 = (BackToLobbyPluginStageResult)result;
-                Lobby(backToLobbyResult1);
+                var backToLobbyResult = (BackToLobbyPluginStageResult)result;
+                Lobby(backToLobbyResult);
             }
             else if (result is LogoutStageResult)
             {

@@ -278,18 +278,18 @@ namespace BrivaRix.Common.Stages.Lobby
                                 break;
 
                             case AccountRestoreResult.Expired:
-                                var popup2 = await _screenFactory.RestorationTokenExpired();
-                                await _enterCodePopup.ShowModal(popup2, CancellationToken);
+                                var expiredTokenPopup = await _screenFactory.RestorationTokenExpired();
+                                await _enterCodePopup.ShowModal(expiredTokenPopup, CancellationToken);
                                 break;
 
                             case AccountRestoreResult.SameDevice:
-                                var popup3 = await _screenFactory.RestorationTokenSameDevice();
-                                await _enterCodePopup.ShowModal(popup3, CancellationToken);
+                                var sameDeviceTokenPopup = await _screenFactory.RestorationTokenSameDevice();
+                                await _enterCodePopup.ShowModal(sameDeviceTokenPopup, CancellationToken);
                                 break;
 
                             case AccountRestoreResult.WasUsed:
-                                var popup4 = await _screenFactory.RestorationTokenWasAlreadyUsed();
-                                await _enterCodePopup.ShowModal(popup4, CancellationToken);
+                                var usedTokenPopup = await _screenFactory.RestorationTokenWasAlreadyUsed();
+                                await _enterCodePopup.ShowModal(usedTokenPopup, CancellationToken);
                                 break;
 
                             // An unknown result is thrown and, in this async void handler, is not
