@@ -38,7 +38,7 @@ namespace BrivaRix.Common.Stages.Plugin
     {
         protected readonly IEventAggregator _eventAggregator;
         protected readonly IStageManager _stageManager;
-        protected readonly IContentManager bwp;
+        protected readonly IContentManager CommonContentManager;
         protected readonly NavigationStackService _navigationStackService;
         protected readonly LobbyService _lobbyService;
         protected readonly SocialNetworkRewardController _socialNetworkRewardController;
@@ -95,7 +95,7 @@ namespace BrivaRix.Common.Stages.Plugin
             _socialNetworkRewardController = socialNetworkRewardController;
             _eventAggregator = eventAggregator;
             _stageManager = stageManager;
-            bwp = commonContentManager;
+            CommonContentManager = commonContentManager;
             _navigationStackService = navigationStackService;
             _lobbyService = lobbyService;
             _featuresChecker = featuresChecker;

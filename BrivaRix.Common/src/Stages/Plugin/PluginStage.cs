@@ -604,7 +604,7 @@ namespace BrivaRix.Common.Stages.Plugin
 
             try
             {
-                await plugin.CreateAsync(Static.Game, bwp, _contestController.ContestPanelSceneObject, pluginFeatures, cancellationTokenSource.Token, _pluginRequestFacade, _socilaService, _eventAggregator);
+                await plugin.CreateAsync(Static.Game, CommonContentManager, _contestController.ContestPanelSceneObject, pluginFeatures, cancellationTokenSource.Token, _pluginRequestFacade, _socilaService, _eventAggregator);
                 // Load runs on the thread pool with the same token, so Back can cancel it
                 // mid-load.
                 await Task.Run(() => plugin.Load(cancellationTokenSource.Token));
@@ -962,7 +962,7 @@ namespace BrivaRix.Common.Stages.Plugin
         private void ShowLoadingScreen(IPlugin plugin)
         {
             _loadingPlugin = plugin;
-            plugin.CreateLoadingScreen(Static.Game, bwp);
+            plugin.CreateLoadingScreen(Static.Game, CommonContentManager);
             _screen.SceneObject.AddChild(plugin.LoadingScene);
         }
 
