@@ -1030,9 +1030,9 @@ namespace BrivaRix.Common.Stages.Slot
                 return;
             }
             // User info is requested repeatedly until it succeeds or the stage is cancelled.
-            var obj = await _pluginRequestFacade.CallAndRepeatWhileFails(() => _lobbyService.GetUserInfoAsync(), CancellationToken);
+            var userInfoResponse = await _pluginRequestFacade.CallAndRepeatWhileFails(() => _lobbyService.GetUserInfoAsync(), CancellationToken);
 
-            var xpMuliplier = obj.userInfo.GetFeature<Slots.Common.Lobby.Model.UserInfo.XPMultiplier>();
+            var xpMuliplier = userInfoResponse.userInfo.GetFeature<Slots.Common.Lobby.Model.UserInfo.XPMultiplier>();
             if (xpMuliplier != null && xpMuliplier.Status == Slots.Common.Lobby.Model.UserInfo.FeatureStatus.Awarded)
             {
                 GameSession.DoubleXpFree = true;
