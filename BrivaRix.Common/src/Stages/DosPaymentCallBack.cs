@@ -65,8 +65,7 @@ namespace BrivaRix.Common.Stages
 		public async Task<bool> OnErrorOccured()
 		{
 			var tryAgainPopup = await _dosContext.ScreenFactory.DosTryAgainPopup();
-			var result = await _dosContext.DosScreen.ShowModal<bool>(tryAgainPopup);
-			return result;
+			return await _dosContext.DosScreen.ShowModal<bool>(tryAgainPopup);
 		}
 
 		public async Task OnTransactionFailed()

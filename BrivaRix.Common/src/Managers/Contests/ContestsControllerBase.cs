@@ -79,14 +79,12 @@ namespace BrivaRix.Common.Managers.Contests {
         if (winningHistoryItemDto != null) {
           var popup = await _screenFactory.ContestFinishedWinPopup().WithCancellation(CancellationToken);
           popup.SetData(contestInfoResponseDto.clientContestInfoDto.name, winningHistoryItemDto.rank, winningHistoryItemDto.amount, _socialService.IsSharingActive);
-          ContestFinishedWinPopupResult modalResult = await ViewContext.ShowModal(popup, CancellationToken, 0.85f);
-          ContestFinishedWinPopupResult result = modalResult;
+          ContestFinishedWinPopupResult result = await ViewContext.ShowModal(popup, CancellationToken, 0.85f);
           try {
             // Refreshes user info after a win, presumably so balances reflect the prize; any
             // failure is ignored and does not block the follow-up actions.
             await _requestFacade.SafeCall(async () => {
-              GetUserInfoResponse userInfoResponse = await _lobbyService.GetUserInfoAsync();
-              return userInfoResponse;
+              return await _lobbyService.GetUserInfoAsync();
             });
           }
           catch (Exception) {

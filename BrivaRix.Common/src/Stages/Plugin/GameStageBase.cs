@@ -258,8 +258,7 @@ namespace BrivaRix.Common.Stages.Plugin
             try
             {
                 var popup = await _screenFactory.DownloadOnMeteredConnection().WithCancellation(CancellationToken);
-                var answer = await Screen.ShowModal(popup);
-                return answer;
+                return await Screen.ShowModal(popup);
             }
             catch (OperationCanceledException)
             {

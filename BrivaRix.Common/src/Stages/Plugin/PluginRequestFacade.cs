@@ -34,8 +34,7 @@ namespace BrivaRix.Common.Stages.Plugin
         {
             try
             {
-                var response = await _facade.CallAndRepeatWhileFails(task, _viewContext, cancelToken);
-                return response;
+                return await _facade.CallAndRepeatWhileFails(task, _viewContext, cancelToken);
             }
             catch (ApiRequestException e)
             {

@@ -806,8 +806,7 @@ namespace BrivaRix.Common.Stages.Slot
                         action();
                 };
 
-                var navigationBackResult = await Screen.ShowModal(popup, CancellationToken);
-                return navigationBackResult;
+                return await Screen.ShowModal(popup, CancellationToken);
             }
             finally
             {
