@@ -583,14 +583,14 @@ namespace BrivaRix.Common.Managers.Contests
 					return false;
 				}
 
-				var ch = ContestsSettings;
+				var settings = ContestsSettings;
 
-				if (ch == null || ch.availableClientTypes == null || !ch.availableInSa || !_featuresChecker.IsEnabled(FeatureType.SaContests))
+				if (settings == null || settings.availableClientTypes == null || !settings.availableInSa || !_featuresChecker.IsEnabled(FeatureType.SaContests))
 				{
 					return false;
 				}
 
-				if (!ch.availableClientTypes.Contains((int)_deviceInfo.StandaloneClientType))
+				if (!settings.availableClientTypes.Contains((int)_deviceInfo.StandaloneClientType))
 				{
 					return false;
 				}
@@ -608,14 +608,14 @@ namespace BrivaRix.Common.Managers.Contests
 					return false;
 				}
 
-				var ch = ContestsSettings;
+				var settings = ContestsSettings;
 
-				if (ch == null || ch.availableClientTypes == null || !ch.availableInSa || !_featuresChecker.IsEnabled(FeatureType.SaContests))
+				if (settings == null || settings.availableClientTypes == null || !settings.availableInSa || !_featuresChecker.IsEnabled(FeatureType.SaContests))
 				{
 					return false;
 				}
 
-				if (!ch.availableClientTypes.Contains((int)_deviceInfo.StandaloneClientType))
+				if (!settings.availableClientTypes.Contains((int)_deviceInfo.StandaloneClientType))
 				{
 					return false;
 				}
