@@ -377,8 +377,7 @@ namespace BrivaRix.Common.Managers.Contests
 				{
 					try
 					{
-						var settings = await _contestService.GetContestSettings().WithCancellation(CancellationToken);
-						ContestsSettings = settings;
+						ContestsSettings = await _contestService.GetContestSettings().WithCancellation(CancellationToken);
 					}
 					catch (BadResponseException)
 					{
