@@ -157,10 +157,8 @@ namespace BrivaRix.Common.Managers.DepositBox {
       
       // Retries the request until it succeeds, tied to the current stage's screen and cancellation
       // token, so leaving the stage cancels it.
-      var userInfo = _requestFacade.CallAndRepeatWhileFails(() => _gameService.GetDepositBoxData(), 
+      var res = await _requestFacade.CallAndRepeatWhileFails(() => _gameService.GetDepositBoxData(), 
         _stageManager.CurrentStage.Screen, _stageManager.CurrentStage.StageCancellationToken);
-
-      var res = await userInfo;
       Balance = res.depositBoxUserData.coins;
       Cap = res.depositBoxUserData.cap;
 
