@@ -81,10 +81,8 @@ namespace BrivaRix.Common.Managers.Plugins
 		/// Compares by position, so the same games in a new order count as a change. When nothing
 		/// differs, the old instance is kept and false is returned.
 		/// </summary>
-		private bool UpdateGamesInfo(GameType gamesInfo)
+		private bool UpdateGamesInfo(GameType gameInfo)
 		{
-			var gameInfo = gamesInfo;
-
 			//check if updated
 			bool giUpdated = false;
 
