@@ -58,12 +58,12 @@ namespace BrivaRix.Common.Managers.SocialSharing
         public event Action<SharingBase> ShareSucceeded = a => { };
 
         /// <summary>
-        /// Returns false without queuing anything when the authentication state is zero; otherwise
+        /// Returns false without queuing anything when the authentication state is Undefined; otherwise
         /// starts posting in the background and returns true before the post finishes.
         /// </summary>
         public bool SendSharingsAsync(BrivaRix.Common.Screens.IViewContext viewContext)
         {
-            if (_gameSession.AuthenticationState == 0)
+            if (_gameSession.AuthenticationState == Slots.Common.Authentication.Flow.AuthenticationState.Undefined)
             {
                 return false;
             }
