@@ -303,8 +303,8 @@ namespace BrivaRix.Common.Stages.Plugin
             var levelUpResult = await ShowSubStage(levelUpBonus, new LevelUpStageParams(new LevelChangedEventArgs(levelRewards, RateStatus.None), _pluginRequestFacade));
             if (levelUpResult.IsNeedSharing)
             {
-                var shareTask = await TryShare(new BrivaRix.Common.Managers.SocialSharing.LevelUpSharing(levelUpResult.UserInfo.userLevel.level));
-                if (shareTask == BonusSharingResult.ReloginedToSocialNetwork)
+                var sharingResult = await TryShare(new BrivaRix.Common.Managers.SocialSharing.LevelUpSharing(levelUpResult.UserInfo.userLevel.level));
+                if (sharingResult == BonusSharingResult.ReloginedToSocialNetwork)
                 {
                     return null;
                 }
