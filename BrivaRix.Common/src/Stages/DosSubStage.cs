@@ -65,8 +65,7 @@ namespace BrivaRix.Common.Stages
 		/// </summary>
 		public void ToNextRound()
 		{
-			var parameters = Parameters;
-			parameters.CurrentRound++;
+			Parameters.CurrentRound++;
 		}
 
 		public IGameSession GameSession { get; private set; }
