@@ -98,7 +98,7 @@ namespace BrivaRix.Android.Activities
 
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
-            if (requestCode == 777)
+            if (requestCode == AndroidAppToLanmezaCommunicator.ACTIVITY_RESULT_CODE)
             {
                 _isLanmezaActivityStarted = true;
             }
