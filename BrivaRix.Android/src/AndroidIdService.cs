@@ -61,7 +61,7 @@ namespace BrivaRix.Android
         {
             if (_udid == null)
             {
-                string guid = Native.Secure.GetString(_context.ContentResolver, Native.Secure.AndroidId);
+                string androidId = Native.Secure.GetString(_context.ContentResolver, Native.Secure.AndroidId);
                 string serialNo = global::Android.OS.Build.Serial;
                 if ( !string.IsNullOrEmpty(serialNo) &&
                      (serialNo.Length >= 10) &&
@@ -70,12 +70,12 @@ namespace BrivaRix.Android
                 {
                     _udid = SERIAL_NO + serialNo;
                 }
-                else if ( !string.IsNullOrEmpty(guid) && 
-                          (guid.Length >= 10) &&
-                          (guid != BLACK_LIST_ANDRID_ID)
+                else if ( !string.IsNullOrEmpty(androidId) && 
+                          (androidId.Length >= 10) &&
+                          (androidId != BLACK_LIST_ANDRID_ID)
                         )
                 {
-                    _udid = ANDROID_ID + guid;
+                    _udid = ANDROID_ID + androidId;
                 }
                 else
                 {
