@@ -5,8 +5,8 @@ namespace BrivaRix.Android
 {
 	public class AmazonUriResolver : RequestUriResolverBase
 	{
-		public AmazonUriResolver(DynamicConfig resolve)
-            : base(resolve)
+		public AmazonUriResolver(DynamicConfig dynamicConfig)
+            : base(dynamicConfig)
 		{
 		}
 

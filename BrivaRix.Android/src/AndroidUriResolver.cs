@@ -5,8 +5,8 @@ namespace BrivaRix.Android
 {
     public class AndroidUriResolver : RequestUriResolverBase
     {
-        public AndroidUriResolver(DynamicConfig resolve)
-            : base(resolve)
+        public AndroidUriResolver(DynamicConfig dynamicConfig)
+            : base(dynamicConfig)
         {
         }
 
