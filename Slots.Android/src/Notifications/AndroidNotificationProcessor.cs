@@ -108,17 +108,17 @@ namespace Slots.Android.Notifications
 				return;
 			}
 
-			var intent2 = new Intent();
+			var notificationIntent = new Intent();
 			// Opens the main activity class derived from the package name, carrying the message
 			// along.
-			intent2.SetClassName(context, NotificationConstants.GetNotificationIntentClass(context));
-			intent2.PutExtras(message.ToBundle());
+			notificationIntent.SetClassName(context, NotificationConstants.GetNotificationIntentClass(context));
+			notificationIntent.PutExtras(message.ToBundle());
 
 			var notification = new Notification(context.Resources.GetIdentifier("icon", "drawable", context.PackageName), message.Title);
 			notification.Flags = NotificationFlags.AutoCancel;
 			notification.Defaults = NotificationDefaults.Sound | NotificationDefaults.Vibrate;
 
-			var pi = PendingIntent.GetActivity(context, 0, intent2, (PendingIntentFlags) 0);
+			var pi = PendingIntent.GetActivity(context, 0, notificationIntent, (PendingIntentFlags) 0);
 
 			notification.SetLatestEventInfo(context, message.Title, message.Message, pi);
 
