@@ -73,13 +73,11 @@ namespace Slots.Android.Notifications
 				return null;
 			}
 
-			var message = new LocalNotificationMessage
+			return new LocalNotificationMessage
 			{
 				Title = bundle.GetString(Title) ?? string.Empty,
 				Message = bundle.GetString(Message) ?? string.Empty,
 			};
-
-			return message;
 		}
 	}
 
