@@ -158,9 +158,9 @@ namespace AppTests
                 var round = await games.StartDOSGameAsync();
                 Assert.Equal(spin.totalWin, round.originalWinAmount);
                 Assert.True(await dos.IsNeedRecovery);
-                var bet1 = await games.BetDOSGame("RED", ApiRequest.Cheat.DOS_ALWAYS);
-                Assert.True(bet1.userWin);
-                Assert.Contains(bet1.chosenCard, new[] { "HEARTS", "DIAMONDS" });
+                var betResponse = await games.BetDOSGame("RED", ApiRequest.Cheat.DOS_ALWAYS);
+                Assert.True(betResponse.userWin);
+                Assert.Contains(betResponse.chosenCard, new[] { "HEARTS", "DIAMONDS" });
                 await games.CollectDOS();
                 Assert.Equal(balance + spin.totalWin, (await lobby.GetUserInfoAsync()).userStatus.balance);
                 Assert.False(await dos.IsNeedRecovery);
