@@ -77,14 +77,14 @@ namespace AndroidTests
         {
         }
 
-        private static async Task Spin(int machine, int bet)
+        private static async Task Spin(int machineIndex, int betIndex)
         {
             var lobby = Static.Get<LobbyService>();
             var games = Static.Get<GameService>();
-            var game = (await lobby.GetGamesInfoAsync()).games[0].subGames.Where(g => g.levelTypeId <= 1).ElementAt(machine);
+            var game = (await lobby.GetGamesInfoAsync()).games[0].subGames.Where(g => g.levelTypeId <= 1).ElementAt(machineIndex);
             var start = await games.StartGameAsync(game.gameTypeId, game.gameSubTypeId);
-            var value = start.availableBets[bet];
-            await games.SpinAsync<SpinGameResponse>(start.linesCount, value.id, (int)value.value, game.gameTypeId, game.gameSubTypeId, null);
+            var bet = start.availableBets[betIndex];
+            await games.SpinAsync<SpinGameResponse>(start.linesCount, bet.id, (int)bet.value, game.gameTypeId, game.gameSubTypeId, null);
         }
 
         [Fact]
