@@ -15,8 +15,7 @@ namespace Plugin.Common.Slot.Components.ProgressPanel
 	/// </summary>
 	internal class ProgressPanelComponent : EnvironmentComponent
 	{
-		// The panel, under the name the Elvis panel component calls it.
-		protected readonly ProgressPanel hjr;
+		protected readonly ProgressPanel Panel;
 		private readonly SlotBonus _progressBonus;
 
 		protected ResponseWrapper ResponseWrapper;
@@ -24,7 +23,7 @@ namespace Plugin.Common.Slot.Components.ProgressPanel
 
 		protected ProgressPanelComponent(ProgressPanel progressPanel, SlotBonus progressBonus)
 		{
-			hjr = progressPanel;
+			Panel = progressPanel;
 			_progressBonus = progressBonus;
 		}
 
@@ -71,7 +70,7 @@ namespace Plugin.Common.Slot.Components.ProgressPanel
 
 		public override void ProcessEnvironment(MachineEnvironment environment)
 		{
-			hjr.Initialize(environment.SlotScene, environment);
+			Panel.Initialize(environment.SlotScene, environment);
 		}
 
 		public override void Initialize()
@@ -79,7 +78,7 @@ namespace Plugin.Common.Slot.Components.ProgressPanel
 			_progressBonus.Initialize();
 			var state = ProgressiveState;
 			if (state != null)
-				hjr.InitProgress(state);
+				Panel.InitProgress(state);
 		}
 
 		public override void Subscribe()
@@ -115,7 +114,7 @@ namespace Plugin.Common.Slot.Components.ProgressPanel
 
 			try
 			{
-				await hjr.UpdateProgress(state, SpinResult);
+				await Panel.UpdateProgress(state, SpinResult);
 				if (IsProgressFull(state))
 					RunBonus();
 			}
@@ -152,7 +151,7 @@ namespace Plugin.Common.Slot.Components.ProgressPanel
 				return;
 
 			state.currentProgress = 0;
-			hjr.InitProgress(state);
+			Panel.InitProgress(state);
 		}
 	}
 }

@@ -55,12 +55,12 @@ namespace Plugin.Common.Slot.Slot.Slot110.ProgressPanel
 
         private void UnlockPanel(SpinResponse spinResponse)
         {
-            hjr.Unlock();
+            Panel.Unlock();
         }
 
         private void PanelLock(SpinResponse spinResponse)
         {
-            hjr.Lock();
+            Panel.Lock();
         }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace Plugin.Common.Slot.Slot.Slot110.ProgressPanel
 
         public void Handle(SkipEvents.Triggered message)
         {
-            hjr.SkipAnimation();
+            Panel.SkipAnimation();
         }
     }
 }
