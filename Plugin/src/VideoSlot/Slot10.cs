@@ -96,17 +96,17 @@ namespace Plugin.VideoSlot
 			}
 			// This stays -1 when every icon on the line is wild, and then the plain wild video is
 			// used.
-			int icon2 = -1;
-			foreach (int num in resultWinLine.icons)
+			int nonWildIcon = -1;
+			foreach (int iconPos in resultWinLine.icons)
 			{
-				// Positions are flattened, with column = num % ReelsCount and row = num /
+				// Positions are flattened, with column = iconPos % ReelsCount and row = iconPos /
 				// ReelsCount. For example, with 5 reels, 7 gives column 2 and row 1.
-				int num2 = num % Slot.ReelsCount;
-				int num3 = num / Slot.ReelsCount;
-				List<int> list = viewReels[num3];
-				if (list[num2] != this.WildIcon)
+				int x = iconPos % Slot.ReelsCount;
+				int y = iconPos / Slot.ReelsCount;
+				List<int> list = viewReels[y];
+				if (list[x] != this.WildIcon)
 				{
-					icon2 = list[num2];
+					nonWildIcon = list[x];
 					break;
 				}
 			}
@@ -115,15 +115,15 @@ namespace Plugin.VideoSlot
                 // The bonus symbol's animation plays once instead of looping.
                 video.VideoPlayer.Loop = false;
             }
-			// An icon2 of 0 or less also falls back to the plain video, so icon 0 never gets a
+			// A nonWildIcon of 0 or less also falls back to the plain video, so icon 0 never gets a
 			// transformation.
-			if (icon != this.WildIcon || icon2 <= 0)
+			if (icon != this.WildIcon || nonWildIcon <= 0)
 			{
 				videos.Add(video);
 			}
 			else
 			{
-				IconVideo item = this.CreateTransformationVideo(icon2, pos);
+				IconVideo item = this.CreateTransformationVideo(nonWildIcon, pos);
 				if (item == null)
 				{
 					// If no transformation video is loaded for that symbol, the wild gets no video
@@ -144,12 +144,12 @@ namespace Plugin.VideoSlot
             {
                 return null;
             }
-            int num = pos % Slot.ReelsCount;
-            int num2 = pos / Slot.ReelsCount;
+            int x = pos % Slot.ReelsCount;
+            int y = pos / Slot.ReelsCount;
             // The transformation is drawn where the wild sits, so it uses the wild's icon offset
             // rather than the target symbol's offset.
-            Vector2D position = base.ReelsSceneObjects[num].GetIconWorldPosition(num2) + this.IconsOffsets[this.WildIcon];
-            return new IconVideo(trVideoPlayer, m_game, icon, num, num2, position);
+            Vector2D position = base.ReelsSceneObjects[x].GetIconWorldPosition(y) + this.IconsOffsets[this.WildIcon];
+            return new IconVideo(trVideoPlayer, m_game, icon, x, y, position);
         }
 
         public override void Dispose()
