@@ -77,33 +77,33 @@ namespace Plugin.VideoSlot
         protected override void ScatterFinished(object sender, ScatterFinishedEventArgs e)
         {
             base.ScatterFinished(sender, e);
-            TextSceneObject object2 = this.m_popupScene.FindById<TextSceneObject>("formula_text");
-            int num = 0;
+            TextSceneObject formulaText = this.m_popupScene.FindById<TextSceneObject>("formula_text");
+            int multiplier = 0;
             if (e.Response.possibleWins != null)
             {
                 int count = e.Response.possibleWins.Count;
                 if (count == 3)
                 {
-                    num = 6;
+                    multiplier = 6;
                 }
                 else if (count == 4)
                 {
-                    num = 12;
+                    multiplier = 12;
                 }
                 else if (count == 5)
                 {
-                    num = 0x12;
+                    multiplier = 0x12;
                 }
             }
-            // num is zero only when the count has no mapping, so the division below never divides
-            // by zero.
-            if (num == 0)
+            // multiplier is zero only when the count has no mapping, so the division below never
+            // divides by zero.
+            if (multiplier == 0)
             {
-                Utils.SetVisibility(object2, false);
+                Utils.SetVisibility(formulaText, false);
             }
             else
             {
-                object2.TextLineRenderer.Text = StringFormater.StringSeparatedByCommaFromNumber(e.WinAmount) + " = " + num + " x " + StringFormater.StringSeparatedByCommaFromNumber((double) (e.WinAmount / num));
+                formulaText.TextLineRenderer.Text = StringFormater.StringSeparatedByCommaFromNumber(e.WinAmount) + " = " + multiplier + " x " + StringFormater.StringSeparatedByCommaFromNumber((double) (e.WinAmount / multiplier));
             }
             if (this.m_soundManager != null)
             {
