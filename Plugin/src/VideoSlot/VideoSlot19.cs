@@ -231,17 +231,17 @@ namespace Plugin.VideoSlot
             Utils.FixSlotCoordinateSystemPosition(this.m_sceneClouds);
             base.Scene.AddChild(this.m_sceneClouds);
             SceneObject child = this.m_sceneClouds.FindById<SceneObject>("clouds_states");
-            Evtero.States.State state3 = child.StateMachine.FindStateById<Evtero.States.State>("clouds");
+            Evtero.States.State cloudsState = child.StateMachine.FindStateById<Evtero.States.State>("clouds");
             // This creates a new video layer. The intro from Create must already have been
             // removed, or its fields get overwritten.
             this.AddFullScreenVideo();
-            AbstractIntervalAction action2 = new VideoAction(this.m_fullScreenVideo.VideoPlayer);
-            action2.Done += new Action(this.RemoveFullScreenVideo);
-            action2.Beginning += () => this.m_soundManager.PlaySound("start_slot", false);
-            AbstractIntervalAction action3 = new Evtero.Actions.ParallelAction(new AbstractIntervalAction[] { action2, slot.ChangeIcons() });
-            action3.Done += () => action.Finish();
-            this.m_actionActivator = new ActionActivator(this.m_game, action3);
-            state3.EnterAction.Done += () => {
+            AbstractIntervalAction videoAction = new VideoAction(this.m_fullScreenVideo.VideoPlayer);
+            videoAction.Done += new Action(this.RemoveFullScreenVideo);
+            videoAction.Beginning += () => this.m_soundManager.PlaySound("start_slot", false);
+            AbstractIntervalAction introAction = new Evtero.Actions.ParallelAction(new AbstractIntervalAction[] { videoAction, slot.ChangeIcons() });
+            introAction.Done += () => action.Finish();
+            this.m_actionActivator = new ActionActivator(this.m_game, introAction);
+            cloudsState.EnterAction.Done += () => {
                 // Guards against the plugin being destroyed while the cloud animation is still
                 // running.
                 if (!this.IsDisposed && base.Scene.IsInitialized)
@@ -253,7 +253,7 @@ namespace Plugin.VideoSlot
             };
             // Posting the state id drives the machine into "clouds", which fires the EnterAction
             // above.
-            child.StateMachine.PostEvent(new ParamEvent<Evtero.FastString>(state3.Id));
+            child.StateMachine.PostEvent(new ParamEvent<Evtero.FastString>(cloudsState.Id));
         }
     }
 }
