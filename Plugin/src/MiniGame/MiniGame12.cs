@@ -913,11 +913,11 @@ namespace Plugin.MiniGame
         private AbstractIntervalAction BuildLevelAnimation(int level)
         {
             string levelName = string.Format("level{0}_icon", level);
-            SceneObject object1 = m_mapScene.FindById<SceneObject>(levelName);
+            SceneObject levelIcon = m_mapScene.FindById<SceneObject>(levelName);
             var actions = new List<AbstractIntervalAction>();
-            if (object1 != null)
+            if (levelIcon != null)
             {
-                actions = Utils.GetObjectActions(object1, levelName);
+                actions = Utils.GetObjectActions(levelIcon, levelName);
             }
             
             return new ParallelAction(actions);
