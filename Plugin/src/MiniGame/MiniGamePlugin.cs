@@ -512,11 +512,11 @@ namespace Plugin.MiniGame {
       // overrides both; the pattern takes the 1-based index, e.g. "item{0}" gives "item1" for i =
       // 0.
       string pattern = this.GetSelectionsPattern(m_currRound);
-      int num = this.GetSelectionsAvailable(m_currRound);
+      int selectionsCount = this.GetSelectionsAvailable(m_currRound);
       m_selectionControls.Clear();
 
       if (AreSelectionsButtons()) {
-        for (int i = 0; i < num; i++) {
+        for (int i = 0; i < selectionsCount; i++) {
           Button btnSelection = scene.FindById<Button>(string.Format(pattern, i + 1));
           // Copy of the loop index so each handler reports its own choice and not the final value
           // of i.
@@ -533,7 +533,7 @@ namespace Plugin.MiniGame {
         }
       }
       else {
-        for (int i = 0; i < num; i++) {
+        for (int i = 0; i < selectionsCount; i++) {
           SceneObject selectionControl = Utils.BuildButton(string.Format(pattern, i + 1), scene);
           int choise = i;
           selectionControl.Touch += (b, t) => {
