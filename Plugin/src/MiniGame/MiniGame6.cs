@@ -104,25 +104,25 @@ namespace Plugin.MiniGame
             }
             else
             {
-                var m4 = m_bonusStartGameMessage;
+                var startMessage = m_bonusStartGameMessage;
                 
                 // if restored from history
-                m4.GameRestoreHack();
+                startMessage.GameRestoreHack();
 
                 // Both lists null means a fresh round with nothing to replay, so controls stay
                 // enabled and no restore action is built.
-                if (m4.icons != null || m4.values != null)
+                if (startMessage.icons != null || startMessage.values != null)
                 {
                     EnableControls(false);
                     bool isNewLevel = false;
                     int count;
                     int keyPosition = -1;
-                    if (m4.icons != null)
+                    if (startMessage.icons != null)
                     {
                         // new round
                         isNewLevel = true;
-                        count = m4.icons.Count;
-                        var additionalValues = m4.additionalValues;
+                        count = startMessage.icons.Count;
+                        var additionalValues = startMessage.additionalValues;
                         if (additionalValues.ContainsKey("KEYPOSITION"))
                         {
                             keyPosition = (int)additionalValues["KEYPOSITION"];
@@ -132,16 +132,16 @@ namespace Plugin.MiniGame
                     else
                     {
                         // current round
-                        count = m4.values.Count;
+                        count = startMessage.values.Count;
                         // When RESTORE_KEYPOSITION is absent the fallback is -1, so no item shows
                         // the key.
-                        keyPosition = (int)m4.GetAdditionalValue<object>("RESTORE_KEYPOSITION", -1);
+                        keyPosition = (int)startMessage.GetAdditionalValue<object>("RESTORE_KEYPOSITION", -1);
                         m_keyFound = true;
                     }
 
                     var selectionActions = new List<AbstractIntervalAction>(count);
                     var restActions = new List<AbstractIntervalAction>();
-                    var allItemValues = m4.GetAdditionalValueList<int>("RESTORE_ICONS");
+                    var allItemValues = startMessage.GetAdditionalValueList<int>("RESTORE_ICONS");
                     for (int i = 0; i < count; i++)
                     {
                         int idx;
@@ -149,15 +149,15 @@ namespace Plugin.MiniGame
                         
                         if (isNewLevel)
                         {
-                            idx = m4.icons[i];
-                            value = m4.values[i];
+                            idx = startMessage.icons[i];
+                            value = startMessage.values[i];
                         }
                         else
                         {
                             // In current-round restores the values list holds selected indices,
                             // not amounts; the amount is looked up by index in the full
                             // RESTORE_ICONS list.
-                            idx = m4.values[i];
+                            idx = startMessage.values[i];
                             value = allItemValues[idx];
                         }
 
