@@ -469,10 +469,8 @@ namespace Plugin.BonusGame8
             // The upper bound of Random.Next is exclusive, so every pool entry can be chosen.
             var index = randomIcon.Next(0, source.Length);
 
-            var resultSprite = new SpriteSceneObject(m_scene.Game, m_scene.ContentManager,
+            return new SpriteSceneObject(m_scene.Game, m_scene.ContentManager,
                 GetIconSpriteName(source[index]));
-
-            return resultSprite;
         }
 
         private string GetIconSpriteName(int id)

@@ -298,8 +298,7 @@ namespace Plugin.MiniGame {
 		}
 
 		protected override SceneObject BuildMainScene() {
-			var result = base.BuildMainScene();
-			return result;
+			return base.BuildMainScene();
 		}
 
 		public override void Destroy() {

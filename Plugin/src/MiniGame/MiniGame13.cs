@@ -97,8 +97,7 @@ namespace Plugin.MiniGame
 
 		protected override SceneObject BuildMainScene()
 		{
-			var mainSceneRoot = base.BuildMainScene();
-			return mainSceneRoot;
+			return base.BuildMainScene();
 		}
 
 		protected override void OnItemSelected(int selection)

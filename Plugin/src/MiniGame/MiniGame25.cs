@@ -276,14 +276,12 @@ namespace Plugin.MiniGame
             {
                 return 3;
             }
-            var round = currentRoundIndex != 2 ? currentRoundIndex + 1 : currentRoundIndex - 1;
-            return round;
+            return currentRoundIndex != 2 ? currentRoundIndex + 1 : currentRoundIndex - 1;
         }
         private int GetSelections(int currentRoundIndex)
         {
             // Only the carrot round has several picks; the egg round always has one.
-            var selections = currentRoundIndex == 1 ? _roundMessageContext.Picks : 1;
-            return selections;
+            return currentRoundIndex == 1 ? _roundMessageContext.Picks : 1;
         }
         protected override void OnResponse(BonusLevelResponse response, int selection)
         {

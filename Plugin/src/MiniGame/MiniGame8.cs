@@ -91,14 +91,12 @@ namespace Plugin.MiniGame
 
         protected override SceneObject BuildMainScene()
         {
-            var so =  base.BuildMainScene();
-            return so;
+            return base.BuildMainScene();
         }
         
         protected override SceneObject BuildFinishScene(bool isWinning)
         {
-            var so = base.BuildFinishScene(isWinning);
-            return so;
+            return base.BuildFinishScene(isWinning);
         }
 
         protected override void UpdateTotalWinText()

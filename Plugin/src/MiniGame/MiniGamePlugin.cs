@@ -134,7 +134,7 @@ namespace Plugin.MiniGame {
     protected virtual void OnBeforeUpdateFrame(float gameTime){}
 
     protected virtual async Task<BonusLevelResponse> StartRequest() {
-      BonusLevelResponse response = await _gameService.BonusActionAsync<BonusLevelResponse>(m_startParams.StartRound,
+      return await _gameService.BonusActionAsync<BonusLevelResponse>(m_startParams.StartRound,
           m_startParams.LinesCount,
           m_startParams.Bet.id,
           (int) m_startParams.Bet.value,
@@ -144,7 +144,6 @@ namespace Plugin.MiniGame {
             ? BonusAction.REPLAY_START
             : BonusAction.NORMAL
       );
-      return response;
     }
 
     protected abstract void OnSelectionResponse(BonusLevelResponse response, int localSelection);

@@ -579,10 +579,9 @@ namespace Plugin.VideoSlot
 				{
 					Duration = 1000
 				};
-			var pal = new ParallelAction(
+			return new ParallelAction(
 				winVideoAction,
 				new SequenceAction(empty, textAppear));
-			return pal;
 		}
 
 		private AbstractIntervalAction MakeTextAppear(string text, bool userSelection, Animation animAppear, SceneObject components, Vector2D refCenter)

@@ -60,9 +60,7 @@ namespace Plugin.VideoSlot
         {
             // Needs m_slot to already be a Slot12, because the footer is built from its free-spins
             // scene.
-            var footer = new Footer12(game, ((Slot12)m_slot).FreeSpinsScene, cm);
-
-            return footer;
+            return new Footer12(game, ((Slot12)m_slot).FreeSpinsScene, cm);
         }
 
         public override void Pause(bool pause)
