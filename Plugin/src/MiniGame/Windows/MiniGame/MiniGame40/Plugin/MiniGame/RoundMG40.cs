@@ -258,7 +258,7 @@ namespace MiniGame.Windows.MiniGame.MiniGame40.Plugin.MiniGame
                 {
                     m_timeStart = m_game.TotalTime;
                     m_delay = 0;
-                    if (m_currentRunIndex == 3)
+                    if (m_currentRunIndex == CountScene)
                     {
                         m_currentRunIndex = 0;
                         if (++m_countCircle == 2)
