@@ -696,7 +696,7 @@ namespace Plugin.MiniGame.BonusGame14
             // Pack indices are 0-based and sprite ids 1-based; the loop covers the four
             // characters.
             var winPId = GetPack(m_winResult)+1;
-            for (int i = 1; i <= 4; i++)
+            for (int i = 1; i <= PANTHERS_COUNT; i++)
             {
                 if (i != winPId)
                 {
