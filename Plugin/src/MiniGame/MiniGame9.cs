@@ -84,7 +84,7 @@ namespace Plugin.MiniGame
 			// On restore with a known room, the lobby is skipped: a content manager is created and
 			// the room's state is fetched from the server, and this call returns the current main
 			// scene.
-			if (m_startParams.IsRestored && m_restoreSubGame != -1) {
+			if (m_startParams.IsRestored && m_restoreSubGame != RESTORE_LOBBY_ID) {
 				m_isInLobby = false;
 				this.m_roundContentManager = this.CreateManagedContentManager(this.m_game.Platform, this.m_globalContentManager, PluginExtensions.GetPackageName(this));
 				SendSubgameRestoreRequest(m_restoreSubGame);
@@ -166,7 +166,7 @@ namespace Plugin.MiniGame
 		public override void Start()
 		{
 			// Background music plays only on a fresh start; a restored room skips it.
-			if(m_restoreSubGame == -1)
+			if(m_restoreSubGame == RESTORE_LOBBY_ID)
 				m_soundManager.Play("bg_music", true);
 			
 			if(m_actionActivatorForHole != null)
