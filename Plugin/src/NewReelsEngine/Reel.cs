@@ -87,7 +87,7 @@ namespace NewReelsEngine
 			// or the bounce steps end it.
 			m_stateDuration = -1;
 
-			m_lastInjectionIndex = -1;
+			m_lastInjectionIndex = InvalidInjectionIndex;
 		}
 
 		private void SwitchToState (State state, float stateDuration)
