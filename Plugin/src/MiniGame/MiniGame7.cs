@@ -30,7 +30,7 @@ namespace Plugin.MiniGame
         private const int PLAYERS_COUNT = 6;
         private readonly SceneObject[] m_tableCardsPlaceholders = new SceneObject[5];
         private readonly SceneObject[] m_highlightedTableCards = new SceneObject[5];
-        private readonly PlayerComponents[] m_playersComponents = new PlayerComponents[6];
+        private readonly PlayerComponents[] m_playersComponents = new PlayerComponents[PLAYERS_COUNT];
         private readonly SpriteSceneObject[] m_playerIcons = new SpriteSceneObject[5];
         private readonly string[] m_playerNames = new string[5];
         private readonly SpriteSceneObject[] m_placesPlates = new SpriteSceneObject[5];
@@ -70,7 +70,7 @@ namespace Plugin.MiniGame
         /// buttons 1 and 4. The selection/button mappings below must stay consistent with these
         /// lists.
         /// </summary>
-        private readonly int[][] m_btnsOfRound = new int[5][];
+        private readonly int[][] m_btnsOfRound = new int[ROUNDS_COUNT][];
         /// <summary>
         /// Pool of opponent ids, which index m_playerIcons and m_playerNames. Ids of losing
         /// opponents are removed after each round, so later rounds draw from fewer ids.
@@ -179,7 +179,7 @@ namespace Plugin.MiniGame
             // is chosen by that seat's place.
             m_handsCombinations = new HandsCombination[7];
 
-            var hands = new Hand[6];
+            var hands = new Hand[PLAYERS_COUNT];
             // Hand arguments are (first, second, community-card indices, hole-card indices, name).
             // The community indices come before the hole indices, which is the reverse of the
             // field order.
@@ -191,7 +191,7 @@ namespace Plugin.MiniGame
             hands[5] = new Hand(new Card("d", "A"), new Card("d", 2), new[] { 3, 4 }, new int[] { }, HAND_NAME.ONE_PAIR);
             m_handsCombinations[0] = new HandsCombination(hands, new[] { new Card("h", "K"), new Card("h", 10), new Card("c", 9), new Card("h", 8), new Card("c", 8) });
 
-            hands = new Hand[6];
+            hands = new Hand[PLAYERS_COUNT];
             hands[0] = new Hand(new Card("s", 10), new Card("s", 9), new[] { 0, 2, 3 }, new[] { 0, 1 }, HAND_NAME.STRAIGHT_FLUSH);
             hands[1] = new Hand(new Card("c", "K"), new Card("d", "K"), new[] { 0, 1, 4 }, new[] { 0, 1 }, HAND_NAME.FULL_HOUSE);
             hands[2] = new Hand(new Card("s", "A"), new Card("s", "K"), new[] { 0, 2, 3 }, new[] { 0, 1 }, HAND_NAME.FLUSH);
@@ -200,7 +200,7 @@ namespace Plugin.MiniGame
             hands[5] = new Hand(new Card("d", "A"), new Card("d", "Q"), new[] { 0, 1 }, new int[] { }, HAND_NAME.ONE_PAIR);
             m_handsCombinations[1] = new HandsCombination(hands, new[] { new Card("s", "J"), new Card("d", "J"), new Card("s", 8), new Card("s", 7), new Card("h", "K") });
 
-            hands = new Hand[6];
+            hands = new Hand[PLAYERS_COUNT];
             hands[0] = new Hand(new Card("h", 2), new Card("h", 5), new[] { 0, 3, 4 }, new[] { 0, 1 }, HAND_NAME.FULL_HOUSE);
             // new int[1] is a one-element array holding 0, so only the first hole card is
             // highlighted.
@@ -211,7 +211,7 @@ namespace Plugin.MiniGame
             hands[5] = new Hand(new Card("s", 8), new Card("d", 7), new[] { 0, 3 }, new int[] { }, HAND_NAME.ONE_PAIR);
             m_handsCombinations[2] = new HandsCombination(hands, new[] { new Card("d", 2), new Card("c", "A"), new Card("c", "K"), new Card("s", 2), new Card("s", 5) });
 
-            hands = new Hand[6];
+            hands = new Hand[PLAYERS_COUNT];
             hands[0] = new Hand(new Card("s", 7), new Card("d", 7), new[] { 1, 4 }, new[] { 0, 1 }, HAND_NAME.QUADS);
             hands[1] = new Hand(new Card("d", "A"), new Card("s", "A"), new[] { 1, 2, 4 }, new[] { 0, 1 }, HAND_NAME.FULL_HOUSE);
             hands[2] = new Hand(new Card("c", 10), new Card("c", 9), new[] { 0, 2, 4 }, new[] { 0, 1 }, HAND_NAME.FLUSH);
@@ -220,7 +220,7 @@ namespace Plugin.MiniGame
             hands[5] = new Hand(new Card("h", "K"), new Card("h", "J"), new[] { 1, 4 }, new int[] { }, HAND_NAME.ONE_PAIR);
             m_handsCombinations[3] = new HandsCombination(hands, new[] { new Card("c", 6), new Card("h", 7), new Card("c", "A"), new Card("d", 5), new Card("c", 7) });
 
-            hands = new Hand[6];
+            hands = new Hand[PLAYERS_COUNT];
             hands[0] = new Hand(new Card("s", 10), new Card("s", 4), new[] { 0, 1, 4 }, new[] { 0, 1 }, HAND_NAME.FLUSH);
             hands[1] = new Hand(new Card("d", 2), new Card("c", 2), new[] { 4 }, new[] { 0, 1 }, HAND_NAME.TRIPS);
             hands[2] = new Hand(new Card("d", 8), new Card("d", 7), new[] { 0, 1 }, new[] { 0, 1 }, HAND_NAME.TWO_PAIR);
@@ -229,7 +229,7 @@ namespace Plugin.MiniGame
             hands[5] = new Hand(new Card("s", "A"), new Card("h", "K"), new[] { 3 }, new[] { 1 }, HAND_NAME.ONE_PAIR);
             m_handsCombinations[4] = new HandsCombination(hands, new[] { new Card("s", 8), new Card("s", 7), new Card("d", 5), new Card("c", "K"), new Card("s", 2) });
 
-            hands = new Hand[6];
+            hands = new Hand[PLAYERS_COUNT];
             hands[0] = new Hand(new Card("d", 8), new Card("d", 7), new[] { 0, 1, 4 }, new[] { 0, 1 }, HAND_NAME.FULL_HOUSE);
             hands[1] = new Hand(new Card("h", 6), new Card("c", 7), new[] { 1, 2, 3 }, new[] { 0, 1 }, HAND_NAME.FULL_HOUSE);
             hands[2] = new Hand(new Card("s", 9), new Card("s", 10), new[] { 1, 2, 3 }, new[] { 0, 1 }, HAND_NAME.STRAIGHT);
@@ -238,7 +238,7 @@ namespace Plugin.MiniGame
             hands[5] = new Hand(new Card("c", 2), new Card("h", 4), new[] { 0, 2, 3, 4 }, new int[] { }, HAND_NAME.TWO_PAIR);
             m_handsCombinations[5] = new HandsCombination(hands, new[] { new Card("s", 8), new Card("s", 7), new Card("d", 6), new Card("c", 6), new Card("h", 8) });
 
-            hands = new Hand[6];
+            hands = new Hand[PLAYERS_COUNT];
             hands[0] = new Hand(new Card("s", "A"), new Card("h", "K"), new[] { 0, 2, 3 }, new[] { 0, 1 }, HAND_NAME.FULL_HOUSE);
             hands[1] = new Hand(new Card("c", 10), new Card("s", 10), new[] { 1, 2, 3 }, new[] { 0, 1 }, HAND_NAME.FULL_HOUSE);
             hands[2] = new Hand(new Card("d", 5), new Card("d", 6), new[] { 0, 1, 4 }, new[] { 0, 1 }, HAND_NAME.FLUSH);
