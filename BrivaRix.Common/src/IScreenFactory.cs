@@ -351,7 +351,7 @@ namespace BrivaRix.Common
         /// <summary>
         /// Both values are given as doubles, so any rounding for display is left to the popup.
         /// </summary>
-        Task<AreYouSurePopup> SbrAreYouSurePopup(double maxWin, double sbrPriсe);
+        Task<AreYouSurePopup> SbrAreYouSurePopup(double maxWin, double sbrPrice);
 
         Task<TryAgainPopup> SbrTryAgainPopup();
 

@@ -118,9 +118,9 @@ namespace BrivaRix.Common
         /// Loads without an overlay. maxWin and the price are passed through to the popup
         /// unchanged.
         /// </summary>
-        public async Task<AreYouSurePopup> SbrAreYouSurePopup(double maxWin, double sbrPriсe)
+        public async Task<AreYouSurePopup> SbrAreYouSurePopup(double maxWin, double sbrPrice)
         {
-            return await Get(() => new AreYouSurePopup(_resourceManager.GetPopupContentManager(), maxWin, sbrPriсe), false);
+            return await Get(() => new AreYouSurePopup(_resourceManager.GetPopupContentManager(), maxWin, sbrPrice), false);
         }
 
         public async Task<TryAgainPopup> SbrTryAgainPopup()

@@ -20,10 +20,7 @@ namespace BrivaRix.Common.Screens.Popups.SuperBonus
         //*****************************************************
 
         private readonly double _maxWin;
-        /// <summary>
-        /// The "с" in this name is not a Latin letter, so references must use the same character.
-        /// </summary>
-        private readonly double _sbrPriсe;
+        private readonly double _sbrPrice;
 
         protected TextSceneObject _titleText0;
         protected TextSceneObject _forOnlyTxt;
@@ -36,10 +33,10 @@ namespace BrivaRix.Common.Screens.Popups.SuperBonus
 
         //*****************************************************
 
-        public AreYouSurePopup(IContentManager popupContentManager, double maxWin, double sbrPriсe) : this(popupContentManager)
+        public AreYouSurePopup(IContentManager popupContentManager, double maxWin, double sbrPrice) : this(popupContentManager)
         {
             _maxWin = maxWin;
-            _sbrPriсe = sbrPriсe;
+            _sbrPrice = sbrPrice;
         }
 
         //*****************************************************
@@ -59,7 +56,7 @@ namespace BrivaRix.Common.Screens.Popups.SuperBonus
 
             // The scene text is the format string, so this works only once per instance; a second
             // pass would find no placeholder left.
-            _forOnlyTxt.Text = string.Format(_forOnlyTxt.Text, _sbrPriсe);
+            _forOnlyTxt.Text = string.Format(_forOnlyTxt.Text, _sbrPrice);
 
             _closeBtn.Clicked += _closeBtn_Clicked;
             _spinNowBtn.Clicked += _spinNowButton_Clicked;
