@@ -34,14 +34,11 @@ namespace BrivaRix.Common.Payment.PaymentPageProvider
                    ? _lobbyService.GetPaymentPageAsync(paymentType)
                    : _requestFacade.CallAndRepeatWhileFails(async () =>
                    {
-                       PaymentPage paymentPage = await _lobbyService.GetPaymentPageAsync(paymentType);
-                       return paymentPage;
+                       return await _lobbyService.GetPaymentPageAsync(paymentType);
                    }, screen, cancellationToken, useSilentReconnect, isOpenLoader: true);
 
             // Cancelling stops the wait here, whether or not the underlying request has finished.
-            PaymentPage result = await task.WithCancellation(cancellationToken);
-
-            return result;
+            return await task.WithCancellation(cancellationToken);
         }
     }
 }

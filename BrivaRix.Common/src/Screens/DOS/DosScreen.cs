@@ -589,8 +589,7 @@ namespace BrivaRix.Common.Screens.DOS
         public void UpdateLoseCoinsIndicators()
         {
             CoinsWinAmount = _dosDataProvider.LoseOption.coinsReward.ToCommaSeparatedString();
-            string persentage = _dosDataProvider.LoseOption.rewardValue;
-            Percentage = persentage;
+            Percentage = _dosDataProvider.LoseOption.rewardValue;
         }
 
         /// <summary>

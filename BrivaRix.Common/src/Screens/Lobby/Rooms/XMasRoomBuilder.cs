@@ -233,11 +233,10 @@ namespace BrivaRix.Common.Screens.Lobby.Rooms
 			}
 			// Games are matched by sub-game id and ordered by their index, not by configuration
 			// order. Ids with no matching game are dropped.
-			GameSubType[] result = _gamesInfo
+			return _gamesInfo
 				.Where(g => subgameid.Contains(g.gameSubTypeId))
 				.OrderBy(g => g.index)
 				.ToArray();
-            return result;
         }
 
         protected override void CreateRoomHolder()
