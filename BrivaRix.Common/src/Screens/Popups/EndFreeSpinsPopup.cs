@@ -66,7 +66,7 @@ namespace BrivaRix.Common.Screens.Popups
             // spins and 0 won shows "10".
             SetText(_totalWinText, winAmount > 0 ? winAmount.ToCommaSeparatedString() : totalFreeSpins.ToString());
 
-            _backBtn.TouchUp += (o, arg2, arg3) => DoClose(_shareCheckbox != null ? _shareCheckbox.Down : false);
+            _backBtn.TouchUp += (o, touch, upTouch) => DoClose(_shareCheckbox != null ? _shareCheckbox.Down : false);
             // The state event is posted only after the texts are set and only if the state was
             // found.
             if(_page != null && state != null)

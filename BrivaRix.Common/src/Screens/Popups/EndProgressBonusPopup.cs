@@ -72,7 +72,7 @@ namespace BrivaRix.Common.Screens.Popups
                 );
 
             // Each Init call adds another TouchUp handler.
-            _backButton.TouchUp += (o, touch, arg3) => DoClose(_shareCheckbox != null ? _shareCheckbox.Down : false);
+            _backButton.TouchUp += (o, touch, upTouch) => DoClose(_shareCheckbox != null ? _shareCheckbox.Down : false);
         }
 
         protected override void InitializeComponents()

@@ -49,7 +49,7 @@ namespace BrivaRix.Common.Screens.Popups
 
             // Reads _share_checkbox without a null check, unlike the setup above; the scene must
             // contain share_checkbox.
-            _back_button.TouchUp += (o, touch, arg3) => DoClose(_share_checkbox.Down && _shareActive);
+            _back_button.TouchUp += (o, touch, upTouch) => DoClose(_share_checkbox.Down && _shareActive);
         }
 
         protected override void InitializeComponents()

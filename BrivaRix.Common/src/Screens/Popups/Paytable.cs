@@ -67,7 +67,7 @@ namespace BrivaRix.Common.Screens.Popups
             // 1 it is 4, and with a start of 0 it is 3.
             _lastPageIndex = PagesCount - (1 - _startPageIndex);
 
-            _backBtn.TouchUp += (o, touch, arg3) =>
+            _backBtn.TouchUp += (o, touch, upTouch) =>
                 {
                     // May step past either end; UpdatePage clamps the index and stores the clamped
                     // value back.
@@ -75,7 +75,7 @@ namespace BrivaRix.Common.Screens.Popups
                     UpdatePage(_currentPageIndex);
                 };
 
-            _nextBtn.TouchUp += (o, touch, arg3) =>
+            _nextBtn.TouchUp += (o, touch, upTouch) =>
                 {
                     _currentPageIndex++;
                     UpdatePage(_currentPageIndex);
@@ -84,7 +84,7 @@ namespace BrivaRix.Common.Screens.Popups
             // Sets the first page and the button states before anything is shown.
             UpdatePage(_currentPageIndex);
 
-            _backToGameBtn.TouchUp += (o, touch, arg3) =>
+            _backToGameBtn.TouchUp += (o, touch, upTouch) =>
                 {
                     DoClose(Unit.Nothing);
                 };

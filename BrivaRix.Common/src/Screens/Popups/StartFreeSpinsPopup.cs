@@ -46,7 +46,7 @@ namespace BrivaRix.Common.Screens.Popups {
 			if (prevFreeSpins == 0) {
 				currentState = _sceneObject.StateMachine.FindStateById<State>((FastString) "freespins");
 				if (_startBtn != null) {
-					_startBtn.TouchUp += (SceneObject o, Touch touch, Touch arg3) => DoCloseThroughHide(false);
+					_startBtn.TouchUp += (SceneObject o, Touch touch, Touch upTouch) => DoCloseThroughHide(false);
 				} else {
 					currentState.EnterAction.Done += () => DoClose(false);
 				}

@@ -45,7 +45,7 @@ namespace BrivaRix.Common.Screens.Popups {
 				currentState = _sceneObject.StateMachine.FindStateById<State>((FastString) "respins");
 
 				if (_startReSpinBtn != null) {
-					_startReSpinBtn.TouchUp += (SceneObject o, Touch touch, Touch arg3) => DoCloseThroughHide(false);
+					_startReSpinBtn.TouchUp += (SceneObject o, Touch touch, Touch upTouch) => DoCloseThroughHide(false);
 				} else {
 					currentState.EnterAction.Done += () => DoClose(false);
 				}
