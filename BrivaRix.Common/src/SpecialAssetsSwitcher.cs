@@ -15,10 +15,10 @@ namespace BrivaRix.Common
             public string SpecialAssetsFileName;
             public bool RenameTmpFile;
 
-            public AssetsSwitchRequest(bool sw, string fileName, bool rt) {
-                IsSwitchToSpecialAssetsPackage = sw;
+            public AssetsSwitchRequest(bool isSwitchToSpecialAssetsPackage, string fileName, bool renameTmpFile) {
+                IsSwitchToSpecialAssetsPackage = isSwitchToSpecialAssetsPackage;
                 SpecialAssetsFileName = fileName;
-                RenameTmpFile = rt;
+                RenameTmpFile = renameTmpFile;
             }
         }
 
