@@ -312,8 +312,8 @@ namespace BrivaRix.Common
 		{
 			try
 			{
-				GenericPopup popup = errorCode == -1103L ||
-				                     errorCode == -1101L
+				GenericPopup popup = errorCode == RequestManager.PlayingAroundCode ||
+				                     errorCode == RequestManager.SessionTakenCode
 					? await _screenFactory.PlayingAroundPopup()
 					: await _screenFactory.SessionExpiredPopup();
 
