@@ -397,15 +397,15 @@ namespace BrivaRix.Common.Widgets
         private void UpdateInternal(float dt)
         {
 			// The pulse delivers milliseconds; the physics works in seconds.
-			float dt2 = dt/1000.0f;
+			float dtSeconds = dt/1000.0f;
             UpdateContainerSize();
             // The hook area follows the widget's own area every frame so resizing does not leave a
             // stale hit region.
             _touchHook.TouchableArea = TouchableArea;
 
             // Skips zero-length frames, which would make 1/dt blow up in CalculateAcceleration.
-            if (dt2 > DtEps)
-                Update(dt2);
+            if (dtSeconds > DtEps)
+                Update(dtSeconds);
         }
 
         private void Update(float dt)
