@@ -203,7 +203,7 @@ namespace BrivaRix.Common.Screens.Jackpot
         /// </summary>
         private string GetPoolValue(JackpotPoolName poolName)
         {
-            var pool = _jpPools.FirstOrDefault(pool1 => pool1.Name == poolName);
+            var pool = _jpPools.FirstOrDefault(p => p.Name == poolName);
 
             if (pool != null && pool.Status != PoolStatus.Closed)
             {
