@@ -138,8 +138,8 @@ namespace BrivaRix.Common.Screens.Jackpot {
             for (var layer = 0; layer < (MAX_REEL_ITEM_COUNTS - reelValues.Length); layer++) {
                 // The upper bound of Random.Next is exclusive, so the last WinType name is never
                 // drawn as filler.
-                var item = random.Next(0, winLabels.Length - 1);
-                AddObjectToReel(winLabels[item]);
+                var labelIndex = random.Next(0, winLabels.Length - 1);
+                AddObjectToReel(winLabels[labelIndex]);
             }
 
             // The number of items visible in the slot. _reelItemSize is the width of the first
