@@ -427,10 +427,10 @@ namespace SYDENOR.Common.Crashes
         private static string GetEscapeDataString(string value)
         {
             var builder = new StringBuilder();
-            var subStringLen = value.Length/ MaxUriBufferSize;
-            for (int i = 0; i <= subStringLen; i++)
+            var fullChunkCount = value.Length/ MaxUriBufferSize;
+            for (int i = 0; i <= fullChunkCount; i++)
             {
-                if(i< subStringLen)
+                if(i< fullChunkCount)
                     builder.Append(Uri.EscapeDataString(value.Substring(MaxUriBufferSize * i, MaxUriBufferSize)));
                 else
                     builder.Append(Uri.EscapeDataString(value.Substring(MaxUriBufferSize * i)));
