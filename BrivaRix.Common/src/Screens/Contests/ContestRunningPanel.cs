@@ -667,7 +667,7 @@ namespace BrivaRix.Common.Screens.Contests
         {
             // A missing user info counts as 0, so the threshold view is shown unless eligibilityTh
             // is 0 or less.
-            var safeToPlay = dto.Dto.userInfoDto != null ? dto.Dto.userInfoDto.value : 0;
+            var points = dto.Dto.userInfoDto != null ? dto.Dto.userInfoDto.value : 0;
 
             // A standalone client gets the login view if the feature flag, the settings, SA
             // availability or its client type fails any check.
@@ -676,7 +676,7 @@ namespace BrivaRix.Common.Screens.Contests
             {
                 SwitchToState(State.Login);
             }
-            else if (safeToPlay < dto.Dto.clientContestInfoDto.eligibilityTh)
+            else if (points < dto.Dto.clientContestInfoDto.eligibilityTh)
             {
                 SwitchToState(State.Threshold);
             }
