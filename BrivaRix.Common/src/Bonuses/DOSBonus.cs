@@ -36,7 +36,7 @@ namespace BrivaRix.Common.Bonuses
 
         public Task<bool> IsNeedRecovery
         {
-            get { return CheckDosBonusAvailable(); }
+            get { return CheckDosRecovery(); }
         }
 
         public Task<bool> IsBonusAvailable
@@ -174,7 +174,7 @@ namespace BrivaRix.Common.Bonuses
         /// Any failure, thrown or reported, counts as "no recovery needed", so a network problem
         /// starts a fresh round.
         /// </summary>
-        private async Task<bool> CheckDosBonusAvailable()
+        private async Task<bool> CheckDosRecovery()
         {
             try
             {
