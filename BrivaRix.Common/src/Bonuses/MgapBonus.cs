@@ -79,8 +79,7 @@ namespace BrivaRix.Common.Bonuses
                 {
                     do
                     {
-                        var success = await CollectMgap();
-                        mgapCollected = success;
+                        mgapCollected = await CollectMgap();
                         // The delay runs even after a success, so the semaphore stays held for one
                         // more MgapLoopTime. With the defaults the worst case is 5 attempts x 3000
                         // ms = 15 s.
