@@ -19,18 +19,18 @@ namespace BrivaRix.Common.DeveloperTools
     /// </summary>
     public class GameDevTools : IGameDevTools, IDevTools
     {
-        private LobbyService _serviceFactory;
+        private LobbyService _lobbyService;
         private IStageManager _stageManager;
         private readonly RequestFacade _requestFacade;
         private readonly DepositBoxController _depositBoxController;
 
         public GameDevTools(
-            LobbyService serviceFactory,
+            LobbyService lobbyService,
             IStageManager stageManager,
             RequestFacade requestFacade,
             DepositBoxController depositBoxController)
         {
-            this._serviceFactory = serviceFactory;
+            this._lobbyService = lobbyService;
             this._stageManager = stageManager;
             this._requestFacade = requestFacade;
             this._depositBoxController = depositBoxController;
@@ -80,7 +80,7 @@ namespace BrivaRix.Common.DeveloperTools
                     {
                         // A NoResponseException from this call or the bonus processing is
                         // swallowed, so the action just ends quietly.
-                        await this._requestFacade.SafeCall<object>(() => this._serviceFactory.SendDailyBonusCheatAsync(), lobbyStage.Screen);
+                        await this._requestFacade.SafeCall<object>(() => this._lobbyService.SendDailyBonusCheatAsync(), lobbyStage.Screen);
                         await lobbyStage.ProcessDailyBonus();
                     }
                     catch (NoResponseException)
