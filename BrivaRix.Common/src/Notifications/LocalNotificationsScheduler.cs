@@ -63,7 +63,7 @@ namespace BrivaRix.Common.Notifications
                 var bonusInfo = message.Response.bonusInfo;
                 // A counter of 4 means the next bonus is the Super Bonus wheel, which gets its own
                 // wording in place of the coin amount.
-                if (bonusInfo.specialBonusCounter == 4)
+                if (bonusInfo.specialBonusCounter == Bonuses.SuperBonus.SUPER_BONUS_ID)
                 {
                     SetupSuperBonusNotification(bonusInfo.timeToNextBonus);
                 }
@@ -80,7 +80,7 @@ namespace BrivaRix.Common.Notifications
             if (bonus != null)
             {
                 var bonusInfo = bonus.bonusInfo;
-                if (bonusInfo.specialBonusCounter == 4)
+                if (bonusInfo.specialBonusCounter == Bonuses.SuperBonus.SUPER_BONUS_ID)
                 {
                     SetupSuperBonusNotification(bonusInfo.timeToNextBonus);
                 }

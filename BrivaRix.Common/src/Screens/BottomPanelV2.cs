@@ -461,7 +461,7 @@ namespace BrivaRix.Common.Screens
 
             // The super bonus applies on exactly step 4, or when recovering an interrupted super
             // bonus. Any other step value gives the ordinary coin bonus.
-            _isSuperBonus = _step == 4 || _isSuperBonusRecovery;
+            _isSuperBonus = _step == Bonuses.SuperBonus.SUPER_BONUS_ID || _isSuperBonusRecovery;
             _lastBonusId = bonus.BonusId;
 
             // The end time is fixed against the local clock once, when the state is set. Update
