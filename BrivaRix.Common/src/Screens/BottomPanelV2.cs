@@ -407,9 +407,9 @@ namespace BrivaRix.Common.Screens
             }
             else if (bonusResponse is CollectBonusResponse)
             {
-                var ubr = bonusResponse as CollectBonusResponse;
+                var collectResponse = bonusResponse as CollectBonusResponse;
 
-                var bonusInfo = ubr.bonusInfo;
+                var bonusInfo = collectResponse.bonusInfo;
                 // A collect response without bonus info clears the bonus. The step is left
                 // unchanged.
                 if (bonusInfo != null)
@@ -417,10 +417,10 @@ namespace BrivaRix.Common.Screens
                     _timeInverval = bonusInfo.interval * 60;
                     bonusDescription = new BonusDescription
                     {
-                        BonusId = ubr.bonusId,
-                        BonusType = ubr.bonusType,
+                        BonusId = collectResponse.bonusId,
+                        BonusType = collectResponse.bonusType,
                         BonusInfo = bonusInfo,
-                        BonusValue = ubr.bonusValue,
+                        BonusValue = collectResponse.bonusValue,
                         TimeInterval = _timeInverval
                     };
                     // The step advances once per collect response. When it reaches 4,
