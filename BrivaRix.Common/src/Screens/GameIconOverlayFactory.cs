@@ -153,9 +153,9 @@ namespace BrivaRix.Common.Screens
         {
             if (_lockAnimation != null)
             {
-                var hideLockState = _lockAnimation.StateMachine.FindStateById(ShowState);
-                if (hideLockState != null && hideLockState.EnterAction != null)
-                    hideLockState.EnterAction.End();
+                var lockShowState = _lockAnimation.StateMachine.FindStateById(ShowState);
+                if (lockShowState != null && lockShowState.EnterAction != null)
+                    lockShowState.EnterAction.End();
             }
         }
 
