@@ -131,12 +131,11 @@ namespace BrivaRix.Common.Screens.Tooltips
 
 		private void UpdateDoubleXpTime(TimeSpan doubleXpTimeToEnd)
 		{
-			var timeSpan = doubleXpTimeToEnd;
 			// A zero or negative span clears the text. The hh format drops whole days, so 1 day 2
 			// h 5 min 3 s shows 02:05:03.
-			if (timeSpan.Ticks > 0)
+			if (doubleXpTimeToEnd.Ticks > 0)
 			{
-				_xpMode.Text = string.Format("DOUBLE XP MODE ENDS IN {0:hh\\:mm\\:ss}", timeSpan);
+				_xpMode.Text = string.Format("DOUBLE XP MODE ENDS IN {0:hh\\:mm\\:ss}", doubleXpTimeToEnd);
 			}
 			else
 			{
