@@ -485,11 +485,10 @@ namespace BrivaRix.Common.Screens.Lobby.Rooms
 			}
 			
 			var mask = _roomInfo.backgroundUrl;
-			var bgFilename = BACKGROUND_FILENAME;
 
 			// The file name is formatted with the screen height, so each resolution gets its own
 			// background, which is appended to the room's base URL.
-			var name = string.Format(bgFilename,
+			var name = string.Format(BACKGROUND_FILENAME,
                 this.Game.GraphicsDevice.CoordinateSystem.Height.ToString());
 			var url = mask + name;
 
