@@ -484,13 +484,13 @@ namespace BrivaRix.Common.Screens.Lobby.Rooms
 				return;
 			}
 			
-			var mask = _roomInfo.backgroundUrl;
+			var baseUrl = _roomInfo.backgroundUrl;
 
 			// The file name is formatted with the screen height, so each resolution gets its own
 			// background, which is appended to the room's base URL.
 			var name = string.Format(BACKGROUND_FILENAME,
                 this.Game.GraphicsDevice.CoordinateSystem.Height.ToString());
-			var url = mask + name;
+			var url = baseUrl + name;
 
             // The old background is disposed before a new one replaces it.
             _spriteBackground.DisposeIfNotNull();
