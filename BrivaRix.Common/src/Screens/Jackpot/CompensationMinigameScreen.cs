@@ -77,16 +77,16 @@ namespace BrivaRix.Common.Screens.Jackpot {
                 MinigameFinished.SafeInvoke();
                 return;
             }
-            // winValue is the multiplier shown in the summary text, for example an amount of 500
+            // The multiplier shown in the summary text, for example an amount of 500
             // over a value of 100 gives 5.
-            double winValue = _winInfo.WinAmount/_winInfo.WinValue;
+            double multiplier = _winInfo.WinAmount/_winInfo.WinValue;
             _compenationAmount.Text = _winInfo.WinAmount.ToCommaSeparatedString();
             // The text already on the label is used as the format template, with {0} as the value,
             // {1} as the multiplier and {2} as the amount. After one call the placeholders are
             // gone, so a second call leaves the text unchanged.
             _totalWinAmount.Text = string.Format(_totalWinAmount.Text,
                                                  _winInfo.WinValue.ToCommaSeparatedString(),
-                                                 winValue.ToCommaSeparatedString(), _winInfo.WinAmount.ToCommaSeparatedString());
+                                                 multiplier.ToCommaSeparatedString(), _winInfo.WinAmount.ToCommaSeparatedString());
             // The celebration tier is picked per multiplier: x01 to x03 are sweet, x05 and x07 are
             // awesome, x10 to x15 are fantastic.
             switch (_winInfo.WinType) {
