@@ -67,8 +67,8 @@ namespace BrivaRix.Common.Screens.Contests
       : base(eventHandler)
     {
       var sceneBuilder = new SceneBuilder(Static.Game, contentManager);
-			var root = contentManager.Load<SceneResource>("sceneContestConnectToFacebook.object");
-      _sceneObject = sceneBuilder.BuildSceneObject<SceneObject>("root", root);
+			var resource = contentManager.Load<SceneResource>("sceneContestConnectToFacebook.object");
+      _sceneObject = sceneBuilder.BuildSceneObject<SceneObject>("root", resource);
       _login = _sceneObject.FindByType<Button>().First();
 			// Read EventHandler at click time, since Dispose sets it to null.
 			_login.Clicked += () => { EventHandler.OnLogin(); };

@@ -45,8 +45,8 @@ namespace BrivaRix.Common.Screens.Contests
     public ContestLoginSubPanel(SceneBuilder sceneBuilder, IContentManager contentManager, IContestPanelEventHandler eventHandler)
     {
       _eventHandler = eventHandler;
-      var root = contentManager.Load<SceneResource>("sceneContestFB.object");
-      _sceneObject = sceneBuilder.BuildSceneObject<Evtero.Scene.SceneObject>("root", root);
+      var resource = contentManager.Load<SceneResource>("sceneContestFB.object");
+      _sceneObject = sceneBuilder.BuildSceneObject<Evtero.Scene.SceneObject>("root", resource);
       _login = _sceneObject.FindById<Button>("FbButton");
       // Bound to the handler given here, so clicks still reach it after the panel is dropped
       // unless the scene is disposed.
