@@ -70,7 +70,7 @@ namespace BrivaRix.Common.Screens.Popups
 		{
 			// Resetting to "empty" first makes the animation state start fresh.
 			_sceneObject.PostStateMachineEvent("empty");
-			var stateStatic = _sceneObject.StateMachine.FindStateById<Evtero.States.State>(_stateAnim);
+			var stateShow = _sceneObject.StateMachine.FindStateById<Evtero.States.State>(_stateAnim);
 			var stateHide = _sceneObject.StateMachine.FindStateById<Evtero.States.State>("static");
 			// Closes once, when the "static" state's enter action finishes. The handler is removed
 			// after it fires.
@@ -85,7 +85,7 @@ namespace BrivaRix.Common.Screens.Popups
 					},
 				OnClosePopupCliked);
 			
-			_sceneObject.PostStateMachineEvent(stateStatic.Id);
+			_sceneObject.PostStateMachineEvent(stateShow.Id);
 		}
 		
 		/// <summary>
