@@ -223,10 +223,10 @@ namespace BrivaRix.Common.Screens.Popups
 
 			if (!_imageSize.HasValue)
 			{
-				var ss = ((IWebImageInfoProvider) result).ImageSize;
+				var imageSize = ((IWebImageInfoProvider) result).ImageSize;
 				// Capped at 128 per side; a 200x90 slot gives 128x90.
-				_imageSize = new Size(System.Math.Min(ss.Width, 128),
-					System.Math.Min(ss.Height, 128));
+				_imageSize = new Size(System.Math.Min(imageSize.Width, 128),
+					System.Math.Min(imageSize.Height, 128));
 			}
 
 			return result;
