@@ -157,9 +157,7 @@ namespace SYDENOR.Common.Crashes
                     httpClient.DefaultRequestHeaders.Add("User-Agent", _userAgentString);
                 using (HttpRequestMessage requestHttp = new HttpRequestMessage(HttpMethod.Post, url))
                 {
-                    var p = UriQueryBuilder.Build(request);
-                    
-                    requestHttp.Content = new StringContent(p, Encoding.UTF8, "application/x-www-form-urlencoded");
+                    requestHttp.Content = new StringContent(UriQueryBuilder.Build(request), Encoding.UTF8, "application/x-www-form-urlencoded");
                     HttpResponseMessage result = await httpClient.SendAsync(requestHttp);
                     // Non-success status codes throw, which Process records as a failed send.
                     result.EnsureSuccessStatusCode();
