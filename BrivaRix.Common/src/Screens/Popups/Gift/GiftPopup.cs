@@ -95,13 +95,13 @@ namespace BrivaRix.Common.Screens.Popups.Gift
             // The list area is split into six equal bands; the band containing the row's top edge
             // picks the animation level. Example: a height of 600 gives bands of 100, so y = 250
             // falls in band 2 and plays "level2".
-            var stepNum = _placeItem.TouchableArea.Height / 6;
+            var bandHeight = _placeItem.TouchableArea.Height / 6;
              // If y is not below any band limit (it can equal the height exactly), the loop ends
              // without a match and stateName stays "default", so no level animation plays.
              double limit = 0f;
              for (var i=0; i< 6; ++i)
              {             
-             limit += stepNum;
+             limit += bandHeight;
              if(y < limit)
              {
                  stateName = CoinsAnimationState.GetState(i);                  
