@@ -125,15 +125,15 @@ namespace BrivaRix.Common.Screens.Popups.Friends
 
             // The argument is the friend's ScoreboardEntryData row; the click sound plays before
             // the event is raised.
-            _friendsBinding.SendCoinsClick += (snId) =>
+            _friendsBinding.SendCoinsClick += (entry) =>
             {
                 _soundManager.PlayButtonClick();
-                SendFreeCoins.SafeInvoke(snId);
+                SendFreeCoins.SafeInvoke(entry);
             };
-            _friendsBinding.SendSpinsClick += (snId) =>
+            _friendsBinding.SendSpinsClick += (entry) =>
             {
                 _soundManager.PlayButtonClick();
-                SendFreeSpins.SafeInvoke(snId);
+                SendFreeSpins.SafeInvoke(entry);
             };
 
             _friendsList = UIUtils.CreateList(_friendsBinding, _placeItem.TouchableArea.Size);
@@ -177,8 +177,8 @@ namespace BrivaRix.Common.Screens.Popups.Friends
                 var friendsBinding = new FriendsBinding(Static.Game, _contentManager);
                 friendsBinding.AddReference();
                 friendsBinding.Model = new SimpleListModel<ScoreboardEntryData>(scores);
-                friendsBinding.SendCoinsClick += (snId) => { _soundManager.PlayButtonClick(); SendFreeCoins.SafeInvoke(snId); };
-                friendsBinding.SendSpinsClick += (snId) => { _soundManager.PlayButtonClick(); SendFreeSpins.SafeInvoke(snId); };
+                friendsBinding.SendCoinsClick += (entry) => { _soundManager.PlayButtonClick(); SendFreeCoins.SafeInvoke(entry); };
+                friendsBinding.SendSpinsClick += (entry) => { _soundManager.PlayButtonClick(); SendFreeSpins.SafeInvoke(entry); };
 
                 var list = UIUtils.CreateList(friendsBinding,
                     _placeItem.TouchableArea.Size);
