@@ -40,8 +40,8 @@ namespace BrivaRix.Common.Screens.Popups.Friends
         protected Button _closeBtn;
         protected TextSceneObject _btnName;
 
-        public FriendsPickerPopup(IContentManager getPopupContentManager, ScreenFactory screenFactory) : this(
-            getPopupContentManager)
+        public FriendsPickerPopup(IContentManager popupContentManager, ScreenFactory screenFactory) : this(
+            popupContentManager)
         {
             _screenFactory = screenFactory;
         }
