@@ -42,10 +42,10 @@ namespace BrivaRix.Common.Screens.Popups.Friends
         /// </summary>
         public bool IsVisible { get; set; } = true;
 
-        protected override void SetDataOverride(FriendsPickerItem friendItem, CheckboxItem<SocialNetworkFriend> score, Evtero.MVC.Index idx)
+        protected override void SetDataOverride(FriendsPickerItem friendItem, CheckboxItem<SocialNetworkFriend> friendModel, Evtero.MVC.Index idx)
         {
             SpriteFrameSheet frameSheet = GetWebImage(idx);
-            friendItem.SetData(score, frameSheet, idx);
+            friendItem.SetData(friendModel, frameSheet, idx);
             foreach (var view in friendItem.Views)
             {
                 view.IsTouchable = !IsLocked;
