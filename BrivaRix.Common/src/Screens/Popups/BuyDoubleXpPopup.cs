@@ -37,11 +37,11 @@ namespace BrivaRix.Common.Screens.Popups
 		/// Fills the labels from the cost info and shows the status-points panel only when there
 		/// are points to award.
 		/// </summary>
-		public void Initialize(XPMultiplierCurrencyInfo costInfo, int sp)
+		public void Initialize(XPMultiplierCurrencyInfo costInfo, int statusPoints)
 		{
-			// Only a positive sp shows the panel; zero or a negative value hides it.
-			_tRS.PostStateMachineEvent(sp > 0 ? "trs_on" : "trs_off");
-			_statusPointsText.Text = string.Format("Purchase bonus: {0} Status Points", sp.ToCommaSeparatedString());
+			// Only a positive statusPoints value shows the panel; zero or a negative value hides it.
+			_tRS.PostStateMachineEvent(statusPoints > 0 ? "trs_on" : "trs_off");
+			_statusPointsText.Text = string.Format("Purchase bonus: {0} Status Points", statusPoints.ToCommaSeparatedString());
 			_btnName.Text = "BUY";
 			// Whole hours show as hours, anything else as minutes: 120 gives "2 Hours", 90 gives
 			// "90 Minutes", 0 gives "0 Hours".
