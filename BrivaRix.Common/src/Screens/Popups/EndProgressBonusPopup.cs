@@ -60,15 +60,15 @@ namespace BrivaRix.Common.Screens.Popups
                 _multipierText.Text = "X" + multiplier;
             }
 
-            var winAmountString = progressivePrize.ToCommaSeparatedString();
+            var prizeString = progressivePrize.ToCommaSeparatedString();
             // _totalwinText and _formulaText are not null-checked; the scene must contain both
             // ids.
-            _totalwinText.Text = winAmountString;
+            _totalwinText.Text = prizeString;
 
             _formulaText.Text = string.Format("{0} X {1}={2}",
                 winAmount.ToCommaSeparatedString()
                 , multiplier
-                , winAmountString
+                , prizeString
                 );
 
             // Each Init call adds another TouchUp handler.
