@@ -54,10 +54,9 @@ namespace BrivaRix.Common.Screens.Popups {
 				currentState.EnterAction.Done += () => DoClose(false);
 			}
 
-			var reSpinText = currentReSpins.ToString();
 			// The text is optional in the scene, so a missing "respin_text" only skips the label.
 			if (_reSpinText != null) {
-				_reSpinText.Text = reSpinText;
+				_reSpinText.Text = currentReSpins.ToString();
 			}
 
 			_sceneObject.StateMachine.PostEvent(new ParamEvent<FastString>(currentState.Id));
