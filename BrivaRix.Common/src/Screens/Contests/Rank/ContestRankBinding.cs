@@ -9,14 +9,13 @@ using Evtero.MVC;
 using Index = Evtero.MVC.Index;
 using Evtero.Scene;
 using Evtero.SceneV2.Widgets;
-using It = BrivaRix.Common.Screens.Contests.Data.ContestRankItemData;
 
 namespace BrivaRix.Common.Screens.Contests.Rank
 {
     /// <summary>
     /// Binds the contest rank list and loads player avatars from the web for items of ImageSize.
     /// </summary>
-    class ContestRankBinding : SimpleDataViewBindingWithWebImage<ContestRankItem, It>
+    class ContestRankBinding : SimpleDataViewBindingWithWebImage<ContestRankItem, ContestRankItemData>
     {
         private readonly IContentManager _contentManager;
 
@@ -25,7 +24,7 @@ namespace BrivaRix.Common.Screens.Contests.Rank
             _contentManager = contentManager;
         }
 
-        protected override void SetDataOverride(ContestRankItem sceneItem, It data, Index index)
+        protected override void SetDataOverride(ContestRankItem sceneItem, ContestRankItemData data, Index index)
         {
             sceneItem.SetData(data, GetWebImage(index));
         }
@@ -35,7 +34,7 @@ namespace BrivaRix.Common.Screens.Contests.Rank
             return new ContestRankItem(_contentManager);
         }
 
-        protected override string GetUri(It model)
+        protected override string GetUri(ContestRankItemData model)
         {
             return model.GetAvatarUri(ImageSize);
         }
