@@ -40,7 +40,7 @@ namespace BrivaRix.Common.Screens.Contests
             var dtoList = contest.Rank;
             // A list whose names differ in any position, or in length, is treated as new: the
             // model and the binding's cached images are dropped.
-            if (currentModel == null || !currentModel.SequenceEqual(dtoList, new EqC()))
+            if (currentModel == null || !currentModel.SequenceEqual(dtoList, new NameComparer()))
             {
                 _list.DataModel = null;
                 _dataModel = null;
@@ -85,7 +85,7 @@ namespace BrivaRix.Common.Screens.Contests
         /// Rows match by name alone; points, rank or prize changes do not count as a different
         /// list.
         /// </summary>
-        private class EqC : IEqualityComparer<ContestRankItemData>
+        private class NameComparer : IEqualityComparer<ContestRankItemData>
         {
             public bool Equals(ContestRankItemData x, ContestRankItemData y)
             {
