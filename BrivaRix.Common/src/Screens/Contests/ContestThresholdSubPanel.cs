@@ -93,9 +93,9 @@ namespace BrivaRix.Common.Screens.Contests
             var points = info.Dto.userInfoDto != null ? info.Dto.userInfoDto.value : 0;
             // The gap is shown in hundredths, rounded up: threshold 1000 and 850 points gives 1.5,
             // shown as 2.
-            var coinsLeft = Math.Ceiling((info.Dto.clientContestInfoDto.eligibilityTh - points) * 0.01);
+            var pointsLeft = Math.Ceiling((info.Dto.clientContestInfoDto.eligibilityTh - points) * 0.01);
 
-            _pts.Text = string.Format("{0} PTS", ((long)Math.Max(0, coinsLeft)).ToCommaSeparatedString());
+            _pts.Text = string.Format("{0} PTS", ((long)Math.Max(0, pointsLeft)).ToCommaSeparatedString());
             // Clamped to 0..1, so points above the threshold still give a full bar.
             var progress = MathHelper.Clamp((float)(points / info.Dto.clientContestInfoDto.eligibilityTh), 0, 1);
             SetProgress(progress);
