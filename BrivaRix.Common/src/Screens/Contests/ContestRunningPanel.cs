@@ -730,13 +730,13 @@ namespace BrivaRix.Common.Screens.Contests
 
             // Whole seconds left, floored at 0. The text and progress bar refresh only when this
             // changes, not every frame; e.g. _ttf 61500 ms gives 61 until it drops below 61000.
-            var ttf = _ttf > 0 ? (long)(_ttf * 0.001) : 0;
+            var seconds = _ttf > 0 ? (long)(_ttf * 0.001) : 0;
 
-            if (_lastTtf != ttf)
+            if (_lastTtf != seconds)
             {
                 _time.Text = _ttf.ToTimeString();
 
-                _lastTtf = ttf;
+                _lastTtf = seconds;
 
                 // Fraction of the contest already spent; e.g. _duration 3600000 and _ttf 900000
                 // give 0.75.
