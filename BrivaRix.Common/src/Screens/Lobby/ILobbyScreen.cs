@@ -41,9 +41,9 @@ namespace BrivaRix.Common.Screens.Lobby
         void ClearContests();
 
         /// <summary>
-        /// The int argument is passed through without any meaning stated here.
+        /// level is the player level at which the golden room unlocks.
         /// </summary>
-        void DisplayLevelLimitationForGoldenRoom(int i);
+        void DisplayLevelLimitationForGoldenRoom(int level);
 
         void EnterToRoom(RoomName roomName, bool usingTransitions = true);
 

@@ -235,11 +235,11 @@ namespace BrivaRix.Common.Screens.Lobby
             _sceneObject.PostStateMachineEvent(FastString.Make(usingTransitions ? "go_to_lobby" : "lobby"));
         }
 
-        public void DisplayLevelLimitationForGoldenRoom(int i)
+        public void DisplayLevelLimitationForGoldenRoom(int level)
         {
             if (_goldenRoomLevelText != null)
             {
-                _goldenRoomLevelText.Text = string.Format("Unlocks at level {0}", i);
+                _goldenRoomLevelText.Text = string.Format("Unlocks at level {0}", level);
             }
             _sceneObject.PostStateMachineEvent(FastString.Make("golden_room_locked"));
         }
