@@ -69,7 +69,7 @@ namespace BrivaRix.Common.Screens.Contests.Running
         /// <summary>
         /// Runs every frame and redraws only when the seconds value changes.
         /// </summary>
-        private void OnUpdate(float obj)
+        private void OnUpdate(float dt)
         {
             if (_data != null)
             {
