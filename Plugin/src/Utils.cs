@@ -77,7 +77,7 @@ namespace Plugin
 
         public static void AddColorModultnEffect(SceneObject mainScene, Slots.Common.SlotsGame game)
         {
-            var effect = new ColorModulation(((Evtero.Game)game).RenderSupport);
+            var effect = new ColorModulation(game.RenderSupport);
             effect.TextureFunction = TextureFunction.Modulate;
             mainScene.Effect = effect;
         }
@@ -117,7 +117,7 @@ namespace Plugin
             var types = new Type[resp.Item2.Length + 1];
             Array.Copy(resp.Item2, types, resp.Item2.Length);
             types[resp.Item2.Length] = effect;
-            targetScObj.Effect = ((Evtero.Game)game).EffectRegistrator.CreateEffect(types);
+            targetScObj.Effect = game.EffectRegistrator.CreateEffect(types);
             return resp.Item1;
         }
 
@@ -759,7 +759,7 @@ namespace Plugin
 
         public static bool NeedToCutBorders(Slots.Common.SlotsGame game)
         {
-            var source = ((Evtero.Game)game).GraphicsDevice.GraphicsAdapter.CurrentDisplayMode.Size;
+            var source = game.GraphicsDevice.GraphicsAdapter.CurrentDisplayMode.Size;
             // True for 480x320 and 960x640 coordinate systems, or any display narrower than about
             // 1.63:1; for example 1024x768 is about 1.33, so it returns true.
             return (CoordinateSystem.Width == 480 && CoordinateSystem.Height == 320) ||

@@ -158,7 +158,7 @@ namespace Plugin.MiniGame
 		{
             // Context 2 of the config holds the start animation; contexts 0 and 1 are the win and
             // lose flights.
-            this.m_executorStates.Execute(this.Scene, this.m_configReader.executorContexts[2].MethodName, (object[])null, this.m_configReader.executorContexts[2].RuntimeActions);
+            this.m_executorStates.Execute(this.Scene, this.m_configReader.executorContexts[2].MethodName, null, this.m_configReader.executorContexts[2].RuntimeActions);
 			SoundManager.Stop("start_bonus_song");
 			this.PlaySound("bg_music");
 		}
@@ -219,7 +219,7 @@ namespace Plugin.MiniGame
 				}
 
 				var steepStepObject = this.Scene.FindById<SceneObject>(this.GetCurrentWinStepId(stepIndex));
-				lastAction = ((AbstractState)steepStepObject.StateMachine.FindStateById(FastString.Make("win"))).EnterAction;
+				lastAction = steepStepObject.StateMachine.FindStateById(FastString.Make("win")).EnterAction;
 
 				Utils.SubscribeFireOnceEvent(
 					a => lastAction.Beginning += a,
@@ -242,7 +242,7 @@ namespace Plugin.MiniGame
 				// the next fail.
 				var failIndex = this.failIndex++;
 
-				lastAction = ((AbstractState)this.Scene.FindById<SceneObject>("girls").StateMachine.FindStateById(FastString.Make(this.GetCurrentFailStepId(failIndex)))).EnterAction;
+				lastAction = this.Scene.FindById<SceneObject>("girls").StateMachine.FindStateById(FastString.Make(this.GetCurrentFailStepId(failIndex))).EnterAction;
 				Utils.SubscribeFireOnceEvent(
 					a => lastAction.Done += a,
 					a => lastAction.Done -= a,
@@ -468,7 +468,7 @@ namespace Plugin.MiniGame
 			var root = builder.BuildSceneObject<SceneObject>("root", resource);
 			root.Initialize();
 
-			var container = new SceneObject((Evtero.Game)this.Game, this.m_contentManager);
+			var container = new SceneObject(this.Game, this.m_contentManager);
 			// Highest draw order keeps the winner overlay above all round content.
 			container.DrawOrder = int.MaxValue;
 			container.AddChild(root);

@@ -456,10 +456,10 @@ namespace Plugin.MiniGame
 		protected override void HandleRestore (BonusLevelResponse bonusStartGameMessage)
 		{
 			// Bonus level 0 means no round has been played yet, so play resumes at round 1.
-			if ((int)((SpinGameResponse)bonusStartGameMessage).bonusLevel == 0)
+			if (((SpinGameResponse)bonusStartGameMessage).bonusLevel == 0)
 				m_currRound = 1;
 			else
-				m_currRound = (int)((SpinGameResponse)bonusStartGameMessage).bonusLevel;
+				m_currRound = ((SpinGameResponse)bonusStartGameMessage).bonusLevel;
 			m_totalWin = bonusStartGameMessage.amount;
 		}
 

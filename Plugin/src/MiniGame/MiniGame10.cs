@@ -104,7 +104,7 @@ namespace Plugin.MiniGame
                                                 		m_flies[selection].StopAnimation();
                                                 		m_totalSelectionsAvailable--;
                                                			if (win > 0)
-																m_totalWin += (int)win;
+																m_totalWin += win;
                                                 		else 
                                                 			m_totalSelectionsAvailable += Math.Abs(win);                                                			
                                                 		UpdateTotalWinText();

@@ -573,7 +573,7 @@ namespace Plugin.MiniGame
             if (Utils.NeedToCutBorders(m_game))
             {
                 var container = scene.FindById<SceneObject>("container");
-                container.Model.Position = new Vector2D((float)((int)(container.Model.Position.X * 0.5)), container.Model.Position.Y);
+                container.Model.Position = new Vector2D((int)(container.Model.Position.X * 0.5), container.Model.Position.Y);
             }
 
             Utils.CenterScene(scene, m_game);
@@ -619,7 +619,7 @@ namespace Plugin.MiniGame
             {
                 m_startParams.IsRestored = true;
                 m_additionalItems = bonusStartGameMessage.GetAdditionalValueList<IDictionary>("ADDITIONAL_ITEMS");
-                var items = ((IEnumerable)m_additionalItems).Cast<IDictionary>().Where((additionalItem) =>
+                var items = m_additionalItems.Cast<IDictionary>().Where((additionalItem) =>
                                                                              additionalItem != null).ToList();
                 int lastItemIndex = items.Count - 1;
                 m_currRound = (int)items[lastItemIndex]["level"] + 1;

@@ -207,7 +207,7 @@ namespace Plugin.MiniGame
             {
                 // The popup is centred against the main scene's width, not its own, so it lines up
                 // with the game field.
-                startScene.Model.Position = new Vector2D(((Game)m_game).GraphicsDevice.CoordinateSystem.Left + (((Game) m_game).GraphicsDevice.CoordinateSystem.Width - mainScene.Model.Size.Width)*0.5f, startScene.Model.Position.Y);
+                startScene.Model.Position = new Vector2D(m_game.GraphicsDevice.CoordinateSystem.Left + (m_game.GraphicsDevice.CoordinateSystem.Width - mainScene.Model.Size.Width)*0.5f, startScene.Model.Position.Y);
             }
         }
 
@@ -326,7 +326,7 @@ namespace Plugin.MiniGame
         {
             if (m_currRound != 5)
             {
-                ((State)m_buttonsStMachine.FindStateById<State>("goItem" + selection)).EnterAction.Done += () =>
+                m_buttonsStMachine.FindStateById<State>("goItem" + selection).EnterAction.Done += () =>
                                                                                                                 {
                                                                                                                     // Guards against callbacks that fire after the
                                                                                                                     // minigame has been disposed; the same check guards
@@ -548,7 +548,7 @@ namespace Plugin.MiniGame
                 }
             }
 
-            ((State)prevScene.StateMachine.FindStateById<State>("transition" + localSelection)).EnterAction.Done += () =>
+            prevScene.StateMachine.FindStateById<State>("transition" + localSelection).EnterAction.Done += () =>
                           {
                               if (IsDisposed)
                                   return;

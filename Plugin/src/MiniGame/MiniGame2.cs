@@ -406,7 +406,7 @@ namespace Plugin.MiniGame
             {
                 SetVisibility(m_angelSittingVideo, false);
                 Log.Debug($"Lock debug: type = {GetType().FullName}. Method name = MiniGame2.OnSelectionResponse(). Entering SynchronizationContext.Send(), going to UI thread. Current thread ID = {System.Environment.CurrentManagedThreadId}");
-                ContextMarshaller.MarshalAsync(m_game, (System.Action)delegate()
+                ContextMarshaller.MarshalAsync(m_game, delegate()
                 {
                     Log.Debug($"Lock debug: type = {GetType().FullName}. Method name = MiniGame2.OnSelectionResponse(). SynchronizationContext.Send() started. Current thread ID = {System.Environment.CurrentManagedThreadId}");
                         m_angelFlyingVideo.VideoPlayer.Start(0);
@@ -672,13 +672,13 @@ namespace Plugin.MiniGame
         {
             // A bonusLevel of 0 is treated as round 1; any other value is used as the round number
             // directly.
-            if ((int) bonusStartGameMessage.bonusLevel == 0)
+            if (bonusStartGameMessage.bonusLevel == 0)
             {
                 m_currRound = 1;
             }
             else
             {
-                m_currRound = (int) bonusStartGameMessage.bonusLevel;
+                m_currRound = bonusStartGameMessage.bonusLevel;
             }
 
             m_totalWin = bonusStartGameMessage.amount;

@@ -226,7 +226,7 @@ namespace Plugin.MiniGame
                 // When no choice was made in the new level, the server level is one ahead of the
                 // round still on screen, so the restore goes back one.
                 var hasUserChoice = !m_response.GetAdditionalValue("USER_CHOISE_IN_NEW_LEWEL", false);
-                var currLevel = (int)m_response.bonusLevel;
+                var currLevel = m_response.bonusLevel;
                 if (hasUserChoice)
                 {
                     currLevel--;

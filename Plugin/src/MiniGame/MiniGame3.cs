@@ -478,7 +478,7 @@ namespace Plugin.MiniGame
             {
                 int     finalIndex = closestSelections[i].index;
                 Icon    icon = (Icon)zIconsAdjacentInServerSense[i];
-                int     zFlyingShipPosition = (int)(icon.position);
+                int     zFlyingShipPosition = icon.position;
                 adjacentControls.Add(finalIndex);    //next  "closest"
                 // When the chosen nearby ship differs from the position the server named, the
                 // server position is remapped to the local ship. Later requests and responses for
@@ -573,7 +573,7 @@ namespace Plugin.MiniGame
                     VideoSceneObject        extraVideo1 = mainScene.FindById<VideoSceneObject>(string.Format(SELECTION_EXTRA_VIDEO1_PATTERN, index + 1));
                     VideoSceneObject        extraVideo2 = mainScene.FindById<VideoSceneObject>(string.Format(SELECTION_EXTRA_VIDEO2_PATTERN, index + 1));
                     Animation               animation = (mainScene_.Load<Animation[]>(GetRoundPath() + string.Format(UFO_FLY_AWAY_ANIMATION_PATTERN, index + 1), null))[0];
-                    AbstractIntervalAction  a = Utils.BuildAction((SceneObject)ufo, animation, actionBuilder, m_game);
+                    AbstractIntervalAction  a = Utils.BuildAction(ufo, animation, actionBuilder, m_game);
                     TextSceneObject         text = (TextSceneObject)mainScene.FindById(string.Format(TEXT_NOTSELECTED_PATTERN, index + 1));
                     int amount = response.icons[index];
                     a.Beginning += delegate

@@ -631,7 +631,7 @@ namespace Plugin.MiniGame
                 // A losing pick in rounds 2 to 4 shows the collect sprite instead of an amount.
                 if (!isWinning && roundParams.textCollectSelectedPattern != null)
                 {
-                    text = (SceneObject) scene.FindById(String.Format(roundParams.textCollectSelectedPattern, itemNum));
+                    text = scene.FindById(String.Format(roundParams.textCollectSelectedPattern, itemNum));
                 }
                 else
                 {
@@ -827,7 +827,7 @@ namespace Plugin.MiniGame
                 // the round has one.
                 if (amount == 0 && roundParams.textCollectNotselectedPattern != null)
                 {
-                    text = (SceneObject) scene.FindById(String.Format(roundParams.textCollectNotselectedPattern, itemNum));
+                    text = scene.FindById(String.Format(roundParams.textCollectNotselectedPattern, itemNum));
                 }
                 else
                 {
@@ -850,7 +850,7 @@ namespace Plugin.MiniGame
                     // round 2 the ice video leaves in place of the button.
                     if (amount == 0 || m_currRound == 4)
                     {
-                        var notSelectedObj = (SceneObject) scene.FindById(String.Format(roundParams.spriteCollectPattern, itemNum));
+                        var notSelectedObj = scene.FindById(String.Format(roundParams.spriteCollectPattern, itemNum));
                         objNotSelected = BuildFastDisappearAction(m_currRound == 2 ? scene.FindById<SceneObject>(String.Format(PATTERN_VIDEO, itemNum)) : currControl, cm, roundPath, actionBuilder);
                         objNotSelected.Beginning += () =>
                         {
@@ -920,10 +920,10 @@ namespace Plugin.MiniGame
         protected override void HandleRestore(BonusLevelResponse bonusStartGameMessage)
         {
             // The server sends level 0 before the first round has been played. It maps to round 1.
-            if ((Int32) bonusStartGameMessage.bonusLevel == 0)
+            if (bonusStartGameMessage.bonusLevel == 0)
                 m_currRound = 1;
             else
-                m_currRound = (Int32) bonusStartGameMessage.bonusLevel;
+                m_currRound = bonusStartGameMessage.bonusLevel;
             m_totalWin = bonusStartGameMessage.amount;
         }
     }

@@ -248,7 +248,7 @@ namespace Plugin.MiniGame
 
         protected override void HandleRestore(Slots.Common.Plugin.Model.BonusLevelResponse bonusStartGameMessage)
         {
-            int level = (int)bonusStartGameMessage.bonusLevel;
+            int level = bonusStartGameMessage.bonusLevel;
             if (bonusStartGameMessage.icons != null)
             {
                 // if just moved to the next round

@@ -121,7 +121,7 @@ namespace Plugin.MiniGame
             }
             else
             {
-                this.m_currRound = (int)bonusStartGameMessage.bonusLevel;
+                this.m_currRound = bonusStartGameMessage.bonusLevel;
             }
             this.m_totalWin = bonusStartGameMessage.amount;
         }
@@ -801,7 +801,7 @@ namespace Plugin.MiniGame
         private void PressedButton(int btnIndex)
         {
             PlayerComponents playerCompnts = this.m_playersComponents[btnIndex];
-            ((Evtero.Scene.Widgets.Widget)(Button)m_selectionControls[btnIndex]).Enable = false;
+            ((Button)m_selectionControls[btnIndex]).Enable = false;
 
             if (this.m_btnsHighlightActvtr != null)
             {
@@ -1421,7 +1421,7 @@ namespace Plugin.MiniGame
                 RefreshSprite(placePlate);
             }
 
-            ((Evtero.Scene.Widgets.Widget)(Button)m_selectionControls[this.GetButtonIndexForSelection(this.m_lastSelection)]).Enable = true;
+            ((Button)m_selectionControls[this.GetButtonIndexForSelection(this.m_lastSelection)]).Enable = true;
 
             this.m_soundManager.Play(isUserWinner ? "item_win" : "item_lose", false, false);
 
@@ -1439,7 +1439,7 @@ namespace Plugin.MiniGame
             {
                 // The button colour is saved before the appear animation and restored after it, so
                 // the next fade starts from the same colour.
-                var refColor = ((SceneObject)m_btnNextRound).Model.Color;
+                var refColor = m_btnNextRound.Model.Color;
                 var showNextBtnAct = new ParallelAction(
                     Plugin.Utils.BuildAction(m_btnNextRound, this.m_animAppear, this.m_actionBuilder, this.m_game),
                     Plugin.Utils.BuildAction(m_textstaticNextRound, this.m_animAppear, this.m_actionBuilder, this.m_game)

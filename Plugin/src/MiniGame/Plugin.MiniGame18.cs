@@ -151,7 +151,7 @@ namespace Plugin.MiniGame
                 var size = prevRound.Scene.Model.Size;
                 // Offset of the slot coordinate system relative to the round scene; its magnitude
                 // is used to centre the hole.
-                var position = new Vector2D((float)(Utils.CoordinateSystem.Width + Utils.CoordinateSystem.Left * 2 - size.Width), (float)(Utils.CoordinateSystem.Height - size.Height));
+                var position = new Vector2D(Utils.CoordinateSystem.Width + Utils.CoordinateSystem.Left * 2 - size.Width, Utils.CoordinateSystem.Height - size.Height);
                 holeBegin.Model.Position = new Vector2D((size.Width + System.Math.Abs(position.X)) * 0.5f, (size.Height + System.Math.Abs(position.Y)) * 0.5f);
                 holeBegin.R = r;
                 Utils.FixSlotCoordinateSystemPosition(holeBegin);

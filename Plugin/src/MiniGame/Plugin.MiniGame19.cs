@@ -123,7 +123,7 @@ namespace Plugin.MiniGame
             {
                 m_currentRound.Create(m_roundContentManager, response, m_soundManager, m_startParams);
 
-                ((SceneObject)m_currentRound.Scene.FindById<SceneObject>("lovec")).StateMachine.PostEvent(new ParamEvent<FastString>("lvl" + (localSelection + 1)));
+                m_currentRound.Scene.FindById<SceneObject>("lovec").StateMachine.PostEvent(new ParamEvent<FastString>("lvl" + (localSelection + 1)));
 
                 // FailStatePattern gets the miss limit filled into slot 0 and "{0}" kept as slot
                 // 1, so later formats only supply the current miss count; the display starts at 0
@@ -133,7 +133,7 @@ namespace Plugin.MiniGame
                     ((ConcreteRoundWithFail)m_currentRound).FailStatePattern =
                         string.Format(((ConcreteRoundWithFail)m_currentRound).FailStatePattern, response.icons[localSelection], "{0}");
 
-                    ((SceneObject)m_currentRound.Scene.FindById<SceneObject>(((ConcreteRoundWithFail)m_currentRound).FailPattern))
+                    m_currentRound.Scene.FindById<SceneObject>(((ConcreteRoundWithFail)m_currentRound).FailPattern)
                         .StateMachine.PostEvent(new ParamEvent<FastString>(string.Format(((ConcreteRoundWithFail)m_currentRound).FailStatePattern, 0)));
                 }
 

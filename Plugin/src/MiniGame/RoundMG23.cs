@@ -116,7 +116,7 @@ namespace Plugin.MiniGame
 				// must be the same length.
 				m_items[mBonusStartGameMessage.icons[index]].Enable = false;
                 var indexLocal = index;
-				m_queueAnimationManager.AddToQueue(() => StartItemAnimation(mBonusStartGameMessage.icons[indexLocal], (int)mBonusStartGameMessage.values[indexLocal])
+				m_queueAnimationManager.AddToQueue(() => StartItemAnimation(mBonusStartGameMessage.icons[indexLocal], mBonusStartGameMessage.values[indexLocal])
 					, Common.Minigame.SmartMiniGameV2.ActionType.ExecuterMachine);
 				m_queueAnimationManager.AddToQueue(ExecutorStatesOnOnExecuteEnded, Common.Minigame.SmartMiniGameV2.ActionType.Default);
 			}

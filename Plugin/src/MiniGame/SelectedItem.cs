@@ -72,7 +72,7 @@ namespace Plugin.MiniGame
 		    
         /// <summary>
         /// Returns an empty list when the object is missing, and this becomes an empty
-        /// ParallelAction. Every child found must be a GameComponent or the cast throws.
+        /// ParallelAction.
         /// </summary>
         private List<AbstractIntervalAction> BuildItemActions(ref SceneObject scene, string obj, string animation)
         {
@@ -82,7 +82,7 @@ namespace Plugin.MiniGame
             {
                 foreach(var s in resultedObj.FindByType<SceneObject>())
                 {
-                    foreach(var a in ((GameComponent)s).Actions)
+                    foreach(var a in s.Actions)
                     {
                         if(a.Key.Equals(animation))
                         {

@@ -148,7 +148,7 @@ namespace Plugin.VideoSlot
         WildVideos videos;
         if (m_wildVideosCached.ContainsKey(pair.Key))
         {
-          ((DrawableGameComponent) m_wildContainers[pair.Key]).DrawOrder = int.MaxValue;
+          m_wildContainers[pair.Key].DrawOrder = int.MaxValue;
           m_wildVideosCached.TryGetValue(pair.Key, out videos);
           if (videos != null)
           {
@@ -160,7 +160,7 @@ namespace Plugin.VideoSlot
         {
           videos = GetFullWildAnimation(pair.Value);
           m_wildVideosCached.Add(pair.Key, videos);
-          ((DrawableGameComponent)m_wildContainers[pair.Key]).DrawOrder = Int32.MaxValue;
+          m_wildContainers[pair.Key].DrawOrder = Int32.MaxValue;
           m_wildContainers[pair.Key].AddChild(videos.firstWild);
           m_wildContainers[pair.Key].AddChild(videos.secondWild);
           // Only the first newly created reel wires Done to its second video ending; cached reels

@@ -105,7 +105,7 @@ namespace Plugin.VideoSlot
 
         public long TotalFeatureValue
         {
-            get { return ((long)FeatureValue) * ((long)LinesCount); }
+            get { return FeatureValue * ((long)LinesCount); }
         }
 
         public int MinFeature
@@ -121,7 +121,7 @@ namespace Plugin.VideoSlot
                 // which would make this index out of range.
                 var pMaxBet = _availableBets[GetMaxFeatureIndex()].value;
 
-                return ((long)pMaxBet) * ((long)MaxLinesCount);
+                return pMaxBet * MaxLinesCount;
             }
         }
 

@@ -65,8 +65,8 @@ namespace Plugin.VideoSlot {
 		public float Duration {
 			get {
 				// Length in milliseconds: e.g. 75 frames at 25 fps gives 75 / 25 * 1000 = 3000.
-				return ((float)m_player.VideoDecoder.Description.
-						TotalFrames) / 
+				return m_player.VideoDecoder.Description.
+						TotalFrames / 
 						m_player.VideoDecoder.
 						Description.FrameRate * 1000;
 			}

@@ -851,7 +851,7 @@ namespace Plugin.VideoSlot
             }
 
             var pos1 = iconObj.Model.Position;
-            var rect = new Evtero.RectangleF(pos1.X, pos1.Y, (float)iconObj.Model.Size.Width, (float)iconObj.Model.Size.Height);
+            var rect = new Evtero.RectangleF(pos1.X, pos1.Y, iconObj.Model.Size.Width, iconObj.Model.Size.Height);
 
             return new Square(LineSprite, rect, color, LineWidth);
         }
@@ -1817,7 +1817,7 @@ namespace Plugin.VideoSlot
                 var sprite = new Sprite();
                 m_icons[j] = sprite;
                 var item = paytable[j];
-                m_iconsTypes[j] = (int) item.id;
+                m_iconsTypes[j] = item.id;
             }
 
             var iconsConfig = m_contentManager.Load<JObject>("slot/icons.json");

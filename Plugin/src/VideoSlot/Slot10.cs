@@ -75,12 +75,12 @@ namespace Plugin.VideoSlot
 					// reused and only a new decoder is attached.
 					if (m_transformationVideos.ContainsKey(j + 1))
 					{
-                        m_transformationVideos[j + 1].VideoDecoder = ((Evtero.Game)m_game).Platform.ContentProviderFactory.GetVideoDecoder(stream);
+                        m_transformationVideos[j + 1].VideoDecoder = m_game.Platform.ContentProviderFactory.GetVideoDecoder(stream);
 					}
 					else
 					{
-                        var trVideoPlayer2 = new VideoPlayer(((Evtero.Game)m_game).Platform, (IFramePulse)m_game);
-                        trVideoPlayer2.VideoDecoder = ((Evtero.Game)m_game).Platform.ContentProviderFactory.GetVideoDecoder(stream);
+                        var trVideoPlayer2 = new VideoPlayer(m_game.Platform, m_game);
+                        trVideoPlayer2.VideoDecoder = m_game.Platform.ContentProviderFactory.GetVideoDecoder(stream);
                         m_transformationVideos.Add(j + 1, trVideoPlayer2);
 					}
 				}

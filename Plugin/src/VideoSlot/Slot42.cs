@@ -53,7 +53,7 @@ namespace Plugin.VideoSlot
             foreach (var index in AnticipationIndexes)
             {
                 // Every anticipation reel gets a stack-aware item built for 5 reels.
-                result.Add(index, new StackAnticipationItem(Configuration, m_game, cm, scene, index, 5) as AnticipationItem);
+                result.Add(index, new StackAnticipationItem(Configuration, m_game, cm, scene, index, 5));
             }
 
             return result;

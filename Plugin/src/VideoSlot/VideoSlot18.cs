@@ -413,7 +413,7 @@ namespace Plugin.VideoSlot
             if (recovering)
             {
                 // Set selection directly.
-                this.SetFreespinsSelection((int)m_spinResult.lastScatterChoose);
+                this.SetFreespinsSelection(m_spinResult.lastScatterChoose);
                 FixFreespinsMultiplier(m_spinResult);
                 this.SetFreespinsInfoPanelMultiplier("X" + m_spinResult.freeSpinsMultiplier);
                 m_freeSpinsStateMachine.PostEvent(new ParamEvent<FastString>("safe_open_static"));
@@ -511,7 +511,7 @@ namespace Plugin.VideoSlot
                     {
                         return;
                     }
-                    SetFreespinsWin(StringFormater.StringSeparatedByCommaFromNumber((double)m_spinResult.winAmount));
+                    SetFreespinsWin(StringFormater.StringSeparatedByCommaFromNumber(m_spinResult.winAmount));
                 }, 1400, m_game.Platform.GameThreadEnvironment.SynchronizationContext, this);
             }
         }
@@ -556,7 +556,7 @@ namespace Plugin.VideoSlot
                 Utils.SetVisibility(checkbox, _socialService.IsSharingActive);
                 // Sum text
                 TextSceneObject findSceneTextFormat = popupScene.FindById<TextSceneObject>(winned ? "totalwin_text_popup" : "freespinsLose_text_popup");
-                findSceneTextFormat.Text = StringFormater.StringSeparatedByCommaFromNumber((double)winAmount);
+                findSceneTextFormat.Text = StringFormater.StringSeparatedByCommaFromNumber(winAmount);
                 Utils.FixTextScale(findSceneTextFormat);
                 // Single free spins text
                 TextSceneObject findSceneTextFormat1 = popupScene.FindById<TextSceneObject>(winned ? "freespinsWin_text_popup" : "freespinsLose_text_popup");
@@ -635,7 +635,7 @@ namespace Plugin.VideoSlot
         private void SetFreespinsBalance()
         {
             long currentCoins = _gameSession.CurrentCoins;
-            m_freeSpinsBalance.Text = StringFormater.StringSeparatedByCommaFromNumber((double)currentCoins);
+            m_freeSpinsBalance.Text = StringFormater.StringSeparatedByCommaFromNumber(currentCoins);
             Utils.FixTextScale(m_freeSpinsBalance);
         }
 
@@ -666,7 +666,7 @@ namespace Plugin.VideoSlot
                 }
                 else
                 {
-                    SetFreespinsWin(StringFormater.StringSeparatedByCommaFromNumber((double)m_spinResult.winAmount));
+                    SetFreespinsWin(StringFormater.StringSeparatedByCommaFromNumber(m_spinResult.winAmount));
                 }
                 EnableControls(false);
             }

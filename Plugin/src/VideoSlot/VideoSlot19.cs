@@ -73,7 +73,7 @@ namespace Plugin.VideoSlot
             this.m_sceneObjectContainer = new SceneObject(this.m_game, this.m_contentManager);
             this.m_sceneObjectContainer.BlendState = this.m_game.RenderSupport.BlendStatesManager.NonPremultAlphaBlend;
             this.m_sceneObjectContainer.Model.Size = new Evtero.Size(Utils.CoordinateSystem.Width, Utils.CoordinateSystem.Height);
-            this.m_sceneObjectContainer.Model.Position = new Evtero.Vector2D((float) Utils.CoordinateSystem.Left, (float) Utils.CoordinateSystem.Top);
+            this.m_sceneObjectContainer.Model.Position = new Evtero.Vector2D(Utils.CoordinateSystem.Left, Utils.CoordinateSystem.Top);
             // Draw order 1000 keeps the layer above the slot scene.
             this.m_sceneObjectContainer.DrawOrder = 0x3e8;
             Utils.FixSlotCoordinateSystemPosition(this.m_sceneObjectContainer);
@@ -227,7 +227,7 @@ namespace Plugin.VideoSlot
             SceneBuilder builder = new SceneBuilder(this.m_game, this.m_contentManager);
             Evtero.SceneV2.Resource.SceneResource resource = this.m_contentManager.Load<Evtero.SceneV2.Resource.SceneResource>("slot/scatter/clouds/scene.object", null);
             this.m_sceneClouds = builder.BuildSceneObject<SceneObject>("root", resource);
-            this.m_sceneClouds.Model.Position = new Evtero.Vector2D((float) Utils.CoordinateSystem.Left, (float) Utils.CoordinateSystem.Top);
+            this.m_sceneClouds.Model.Position = new Evtero.Vector2D(Utils.CoordinateSystem.Left, Utils.CoordinateSystem.Top);
             Utils.FixSlotCoordinateSystemPosition(this.m_sceneClouds);
             base.Scene.AddChild(this.m_sceneClouds);
             SceneObject child = this.m_sceneClouds.FindById<SceneObject>("clouds_states");

@@ -103,7 +103,7 @@ namespace Plugin.VideoSlot
             }
             else
             {
-                formulaText.TextLineRenderer.Text = StringFormater.StringSeparatedByCommaFromNumber(e.WinAmount) + " = " + multiplier + " x " + StringFormater.StringSeparatedByCommaFromNumber((double) (e.WinAmount / multiplier));
+                formulaText.TextLineRenderer.Text = StringFormater.StringSeparatedByCommaFromNumber(e.WinAmount) + " = " + multiplier + " x " + StringFormater.StringSeparatedByCommaFromNumber(e.WinAmount / multiplier);
             }
             if (this.m_soundManager != null)
             {

@@ -274,7 +274,7 @@ namespace Plugin.VideoSlot
         {
             var fsdescr3 = (FreeSpinsDescr3)base.GetFreeSpinsDescr(spinResult);
             // A result with no gift free spins counts as respins.
-            fsdescr3.respins = (int)spinResult.giftFreeSpins == 0;
+            fsdescr3.respins = spinResult.giftFreeSpins == 0;
             return fsdescr3;
         }
 	}

@@ -239,7 +239,7 @@ namespace Plugin.VideoSlot {
             }
             // The ratio is taken from the first history placeholder, so all six are assumed to
             // share its height.
-            m_smallToBigCardRatio = (float)m_prevCardsPlaceholders[0].Model.Size.Height / (float)m_mainCardPlaceholder.Model.Size.Height;
+            m_smallToBigCardRatio = m_prevCardsPlaceholders[0].Model.Size.Height / (float)m_mainCardPlaceholder.Model.Size.Height;
 
             m_textDoubleBank = sceneDouble.FindById<TextSceneObject>("bank.text");
             m_textDoubleColorWin = sceneDouble.FindById<TextSceneObject>("color.text");
@@ -448,7 +448,7 @@ namespace Plugin.VideoSlot {
             container.Model.Origin = new Vector2D(0, container.Model.Origin.Y);
             Utils.CenterScene(scene, m_game);
             Utils.FixSlotCoordinateSystemPosition(scene);
-            ((SceneObject)scene.FindById((FastString)"container")).BuildButton(null);
+            scene.FindById((FastString)"container").BuildButton(null);
             Scene.AddChild(scene);
             DimScene(scene);
 

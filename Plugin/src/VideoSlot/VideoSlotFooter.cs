@@ -65,9 +65,9 @@ namespace Plugin.VideoSlot
             // Duration in milliseconds is frames / frame rate * 1000. For example, 48 frames at 24
             // fps gives 2000 ms. Duration is the sum of both clips because they play one after the
             // other.
-            float firstVideoDuration = (float)firstWild.VideoPlayer.VideoDecoder.Description.TotalFrames /
+            float firstVideoDuration = firstWild.VideoPlayer.VideoDecoder.Description.TotalFrames /
                                        firstWild.VideoPlayer.VideoDecoder.Description.FrameRate * 1000;
-            float secondVideoDuration = (float)secondWild.VideoPlayer.VideoDecoder.Description.TotalFrames /
+            float secondVideoDuration = secondWild.VideoPlayer.VideoDecoder.Description.TotalFrames /
                                         secondWild.VideoPlayer.VideoDecoder.Description.FrameRate * 1000;
 
 		    m_totalDuration = firstVideoDuration + secondVideoDuration;

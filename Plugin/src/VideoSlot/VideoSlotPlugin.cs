@@ -362,13 +362,13 @@ namespace Plugin.VideoSlot
             }
 
             m_spinResult = config.lastSpinResult;
-            GameFeatureManager = new BetManager(m_subGameId, config, _gameSession, _eventAggregator,(int)GameId);
+            GameFeatureManager = new BetManager(m_subGameId, config, _gameSession, _eventAggregator,GameId);
 
             // if next spin bonus or freespin
             var lastSpinResult = config.lastSpinResult;
             if (lastSpinResult.nextSpinWillBeGift || IsFreeSpins(lastSpinResult))
             {
-                Bet bet = (Bet) lastSpinResult.bet;
+                Bet bet = lastSpinResult.bet;
                 GameFeatureManager.SetLinesCount(lastSpinResult.linesCount);
                 GameFeatureManager.SetFeatureValue((int)bet.value);
             }
@@ -457,7 +457,7 @@ namespace Plugin.VideoSlot
 		    _eventAggregator = eventAggregator;
             _cancellationTokenSource = new CancellationTokenSource();
 
-            var startGameRequest = _requestFacade.SafeCall( ()=> _gameService.StartGameAsync((int)GameId, m_subGameId), CancellationToken);
+            var startGameRequest = _requestFacade.SafeCall( ()=> _gameService.StartGameAsync(GameId, m_subGameId), CancellationToken);
 
             await Task.Run(() =>
 			{
@@ -930,7 +930,7 @@ namespace Plugin.VideoSlot
 	        try
 	        {
                 var response = await _requestFacade.SafeCall(() =>
-	                _gameService.StartGameAsync((int) GameId, m_subGameId), CancellationToken);
+	                _gameService.StartGameAsync(GameId, m_subGameId), CancellationToken);
 
 	            if (!response.bonusGameCompleted)
 	            {
@@ -1245,7 +1245,7 @@ namespace Plugin.VideoSlot
             miniGameRestorePopup.SendCloseRequest -= RestoreBonusGamePopupClosed;
             try
             {
-                await _gameService.CancelBonusRestore((int) GameId, m_subGameId);
+                await _gameService.CancelBonusRestore(GameId, m_subGameId);
             }
             catch (Exception)
             {
@@ -1584,7 +1584,7 @@ namespace Plugin.VideoSlot
             scene.DrawOrder = int.MaxValue;
 
             string txtElem = m_slot.Configuration.GetValue(ConfigurationSectionType.FreespeenMap, "startFreeSpinsText");
-            ((BaseTextLabel)scene.FindById<TextSceneObject>(!String.IsNullOrEmpty(txtElem) ? txtElem : "freespins")).Text = GetFreeSpinsCounter();
+            scene.FindById<TextSceneObject>(!String.IsNullOrEmpty(txtElem) ? txtElem : "freespins").Text = GetFreeSpinsCounter();
             
             AbstractButton startButton = GetStartButton(scene);
 
@@ -1843,7 +1843,7 @@ namespace Plugin.VideoSlot
 			{
 				var spinGameResponse = await _requestFacade.CallAndRepeatWhileFails(()=> 
 			            _gameService.SpinAsync<SpinGameResponse>(GameFeatureManager.LinesCount, GameFeatureManager.BetId,
-                        _freeSpinsState == FreeSpinsState.Gifts ? (int) m_spinResult.bet.value : GameFeatureManager.FeatureValue, (int) GameId,
+                        _freeSpinsState == FreeSpinsState.Gifts ? (int) m_spinResult.bet.value : GameFeatureManager.FeatureValue, GameId,
 			            m_subGameId, null, m_cheatOnNextSpin), CancellationToken);
 
                 m_cheatOnNextSpin = ApiRequest.Cheat.None;

@@ -325,7 +325,7 @@ namespace Plugin.VideoSlot
 
                 // Free spins left over from the spin that was gambled are resumed after the gamble
                 // ends.
-                if(IsFreeSpins(m_spinResult) || (int)m_spinResult.giftFreeSpins > 0)
+                if(IsFreeSpins(m_spinResult) || m_spinResult.giftFreeSpins > 0)
                 {
                     SwitchToState(VideoSlotPluginState.FreeSpin);
                 }

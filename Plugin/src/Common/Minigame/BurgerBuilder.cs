@@ -457,7 +457,7 @@ namespace Plugin.Common.Minigame
                 new SequenceAction(
                     beforeAnim ?? new EmptyAction(),
                     new LazyAction(() => round.Scene.FindById<SceneObject>(elementId).PostStateMachineEventAndWait(state, 0.0f)),
-                    (ingredientType == CHILI || SAUCES.Contains(ingredientType)) ? (AbstractIntervalAction)new EmptyAction() : new LazyAction(
+                    (ingredientType == CHILI || SAUCES.Contains(ingredientType)) ? new EmptyAction() : new LazyAction(
                         () => 
                         {
                             var dish = round.Scene.FindById<SceneObject>(DISH_ID);
@@ -484,9 +484,9 @@ namespace Plugin.Common.Minigame
                         round.Scene.FindByUniqueId(elementId)
                              .PostStateMachineEvent(state)),
                              new FuncAction(() =>
-                          ((TextSceneObject)round.Scene
+                          round.Scene
                                 .BFSearch<SceneObject>(string.Format(ITEM_PATTERN, userSelection))
-                                .BFSearch<TextSceneObject>(WIN_TXT_ID)).Text = amount.ToCommaSeparatedString()),
+                                .BFSearch<TextSceneObject>(WIN_TXT_ID).Text = amount.ToCommaSeparatedString()),
                     new FuncAction(() => round.Scene.BFSearch<SceneObject>(BACON_SOUND_ID).PostStateMachineEvent(string.Format(BACON_PATTERN, index % MAX_BACONS))));
         }
 

@@ -71,7 +71,7 @@ namespace Plugin.Common.Minigame
         public INextRoundMessage GetRestoreMessage(BonusLevelResponse bonusMessage, List<IMessageCore> restoreMessages,
                                                    System.Func<int, SelectionEventArgs> getSelectionArgs)
         {
-            _currentRoundIndex = (int)bonusMessage.bonusLevel;
+            _currentRoundIndex = bonusMessage.bonusLevel;
             var userChoices = bonusMessage.GetAdditionalValueList<int>("USER_CHOISE_IN_NEW_LEWEL");
             _selectedItems.UnionWith(userChoices);
             var totalWin = bonusMessage.bonusWinSum;
@@ -239,7 +239,7 @@ namespace Plugin.Common.Minigame
             // Jack alternates with the parity of the pick count. After the first pick there is no
             // old jack, so an empty array is sent and only one sound index.
             message.SetValue(CURRENT_JACK_KEY, iconsCount % 2);
-            message.SetValue(OLD_JACK_KEY, iconsCount == 1 ? (object)new object[] { } : (iconsCount - 1) % 2);
+            message.SetValue(OLD_JACK_KEY, iconsCount == 1 ? new object[] { } : (iconsCount - 1) % 2);
             message.SetValue(SOUND_INDEX_KEY, iconsCount == 1 ? new int[1] : new[] { 0, 1 });
         }
 

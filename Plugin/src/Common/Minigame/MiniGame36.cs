@@ -68,7 +68,7 @@ namespace Plugin.Common.Minigame
             // Starting total excludes the saved picks, so adding them back one by one replays the
             // running win; e.g. amount 500 with picks 100 and 50 starts at 350.
             int totalWin = (int)bonusMessage.amount - selectedTotalSum;
-            int round = (int)bonusMessage.bonusLevel;
+            int round = bonusMessage.bonusLevel;
             // When the saved pick was the first one in a new level, replay starts from the
             // following round.
             if (isNewLevel)

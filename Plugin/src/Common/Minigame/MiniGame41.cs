@@ -38,7 +38,7 @@ namespace Plugin.Common.Minigame
 			var startMessage = new RoundMessage();
 			// bonusLevel is the 1-based round being restored, and Init indexes multiplierValues
 			// with roundIndex - 1.
-			_roundIndex = (int)bonusMessage.bonusLevel;
+			_roundIndex = bonusMessage.bonusLevel;
 			_multiplierValues = bonusMessage.values;
 			// The restore start message gets a copy of the list, so the doubling done while
 			// replaying the restored round does not change the list it already carries.
@@ -306,8 +306,8 @@ namespace Plugin.Common.Minigame
 			message.SetValue("OtherStates", otherStates);
 			// On a gutter the other lanes' states are revealed; otherwise the literal "hide" is
 			// sent.
-			message.SetValue("Hide", isGutter ? (object)otherStates : "hide");
-			message.SetValue("HidePopup", isGutter ? (object)Enumerable.Empty<object>() : "empty");
+			message.SetValue("Hide", isGutter ? otherStates : "hide");
+			message.SetValue("HidePopup", isGutter ? Enumerable.Empty<object>() : "empty");
 			message.OtherValues = values.Cast<object>();
 		}
 

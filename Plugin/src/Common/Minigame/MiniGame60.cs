@@ -273,7 +273,7 @@ namespace Plugin.Common.Minigame
             List<List<object>> stages = bonusMessage.savedDataByLevels;
             // Throws if userChoices is not a List<object>; a null userChoices stays null and is
             // handled by the check below.
-            List<int> userChoices = ((List<object>)bonusMessage.userChoices)?.OfType<int>().ToList();
+            List<int> userChoices = bonusMessage.userChoices?.OfType<int>().ToList();
 
             if (stages != null && userChoices != null)
             {

@@ -397,13 +397,13 @@ namespace Plugin.Common.Minigame
 
             // Throws if additionalIcons is not a List<object>. A null value is handled by the test
             // that follows.
-            List<int> additionalIcons = ((List<object>)bonusMessage.additionalIcons)?.Cast<int>().ToList();
+            List<int> additionalIcons = bonusMessage.additionalIcons?.Cast<int>().ToList();
             if (additionalIcons == null || additionalIcons.Count == 0)
             {
                 RestoreMessages.Add(new RoundMessage(MessageResult.StartNewRound));
                 return new NextRoundMessage(1, externalInit);
             }
-            if ((List<object>)bonusMessage.userChoices == null || ((List<object>)bonusMessage.userChoices).Count == 0)
+            if (bonusMessage.userChoices == null || bonusMessage.userChoices.Count == 0)
             {
                 return new NextRoundMessage(1, externalInit);
             }
@@ -416,7 +416,7 @@ namespace Plugin.Common.Minigame
                 _itemInfos.Add(new ItemInfo()
                 {
                     _id = additionalIcons[0],
-                    _win = Convert.ToInt32(((List<object>)bonusMessage.userChoices)[0])
+                    _win = Convert.ToInt32(bonusMessage.userChoices[0])
                 });
                 RestoreMessages.Add(GetSlotPickMessage(additionalIcons[0]));
                 _picks--;
@@ -428,8 +428,8 @@ namespace Plugin.Common.Minigame
 
                 // Only wins from completed pairs are counted. The picks still to be replayed add
                 // their own wins through GetSlotWinMessages.
-                for (int k = 0; k < ((List<object>)bonusMessage.userChoices).Count - picked; k++)
-                    _lastTotalWin += (int)((List<object>)bonusMessage.userChoices)[k];
+                for (int k = 0; k < bonusMessage.userChoices.Count - picked; k++)
+                    _lastTotalWin += (int)bonusMessage.userChoices[k];
 
                 // Thresholds are cumulative, so the stage is one past the last threshold reached.
                 for (int k = 0; k < _initValues.Count; k++)
@@ -444,7 +444,7 @@ namespace Plugin.Common.Minigame
                 _itemInfos.Add(new ItemInfo()
                 {
                     _id = additionalIcons[i],
-                    _win = Convert.ToInt32(((List<object>)bonusMessage.userChoices)[i])
+                    _win = Convert.ToInt32(bonusMessage.userChoices[i])
                 });
                 RestoreMessages.Add(GetSlotPickMessage(additionalIcons[i], true));
                 _picks--;
@@ -457,13 +457,13 @@ namespace Plugin.Common.Minigame
                     _itemInfos.Add(new ItemInfo()
                     {
                         _id = additionalIcons[i],
-                        _win = Convert.ToInt32(((List<object>)bonusMessage.userChoices)[i])
+                        _win = Convert.ToInt32(bonusMessage.userChoices[i])
                     });
                     RestoreMessages.Add(GetSlotPickMessage(additionalIcons[i]));
                     _picks--;
 
 
-                    foreach (var msg in GetPickedSlotsFeedbackMessages(((List<List<object>>)bonusMessage.savedDataByLevels).Last().Cast<int>().ToList()))
+                    foreach (var msg in GetPickedSlotsFeedbackMessages(bonusMessage.savedDataByLevels.Last().Cast<int>().ToList()))
                         RestoreMessages.Add(msg);
                 }
             }

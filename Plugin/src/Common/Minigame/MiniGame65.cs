@@ -208,7 +208,7 @@ namespace Plugin.Common.Minigame
         {
             // bonusLevel counts rounds already finished: 0 resumes at the gate, 3 at the chest.
             // Other values leave _currentRound as it was.
-            var lastSelectionsCount = (int)bonusMessage.bonusLevel;
+            var lastSelectionsCount = bonusMessage.bonusLevel;
             // The saved win sum is rounded to the nearest whole number, e.g. 12.5 becomes 12 under
             // the default banker's rounding of Math.Round.
             _totalWin = (int)Math.Round(bonusMessage.bonusWinSum);

@@ -50,7 +50,7 @@ namespace Plugin.Common.Minigame
                 initMessage.Picks = ITEMS_COUNT;
                 // Picks left is the maximum level minus the levels already played, e.g. 5 - 2
                 // gives 3.
-                _picks = (int)(bonusMessage.bonusMaxLevel - bonusMessage.bonusLevel);
+                _picks = bonusMessage.bonusMaxLevel - bonusMessage.bonusLevel;
                 if (bonusMessage.icons != null)
                     _pressedButtons = bonusMessage.icons.ToList();
 
@@ -185,7 +185,7 @@ namespace Plugin.Common.Minigame
 
         private IRoundMessage CreateBigWinMessage(BonusLevelResponse response, int localSelection)
         {
-            _picks = (int)(response.bonusMaxLevel - response.bonusLevel);
+            _picks = response.bonusMaxLevel - response.bonusLevel;
             var winRoundMessage = new RoundMessage
                 {
                     Result = MessageResult.StartBigWinAnimation,

@@ -105,7 +105,7 @@ namespace Plugin.Common.Minigame
 		protected override INextRoundMessage CreateRestoreMessages(BonusLevelResponse bonusMessage)
 		{
 			RoundMessage roundMessage = new RoundMessage(MessageResult.RoundRestore);
-			roundMessage.TotalWin = (long)(int)bonusMessage.amount;
+			roundMessage.TotalWin = (int)bonusMessage.amount;
 			this._isRestored = true;
 			long bonusLevel = bonusMessage.bonusLevel;
 			if (bonusLevel != 0L)
@@ -116,14 +116,14 @@ namespace Plugin.Common.Minigame
 					// Picks still owed are the picks already spent (one per restored value) plus
 					// bonusMaxLevel, so the pick count for the whole round is rebuilt. Example: 2
 					// restored values and bonusMaxLevel 3 give 5 picks.
-					this._picks = this._restoredValues.Count + (int)bonusMessage.bonusMaxLevel;
+					this._picks = this._restoredValues.Count + bonusMessage.bonusMaxLevel;
 					roundMessage.Picks = this._picks;
 					// The restored prizes are taken back out of the total so the replay in
 					// RestoreAnimation can add each one again as its card is reached. Example:
 					// amount 500 with restored values 100 and 50 starts the total at 350.
 					for (int i = 0; i < this._restoredValues.Count; i++)
 					{
-						roundMessage.TotalWin -= (long)this._restoredValues[i];
+						roundMessage.TotalWin -= this._restoredValues[i];
 					}
 					this._totalWin = roundMessage.TotalWin;
 					// While set, taps are ignored and cards are revealed in order as they reach
@@ -174,8 +174,8 @@ namespace Plugin.Common.Minigame
 							RoundMessage restoreMessage = new RoundMessage(MessageResult.RoundRestore)
 							{
 								Picks = this._picks,
-								TotalWin = (long)totalWin,
-								SelectedValue = (long)selection
+								TotalWin = totalWin,
+								SelectedValue = selection
 							};
 							// OnEnded is hooked here so that once round 1 ends the engine is told
 							// round 2 is ready. The handler unhooks itself after it runs once.
@@ -200,7 +200,7 @@ namespace Plugin.Common.Minigame
 							// This is the last prize only when no picks are left and no other tap
 							// is still waiting for its response.
 							bool isLast = this._picks == 0 && this._positionsInfo.Count == 0;
-							this.Round2WinAnimation(isLast, (long)totalWin, (int)response.levelAmount, posInfo.Item2, posInfo.Item1);
+							this.Round2WinAnimation(isLast, totalWin, (int)response.levelAmount, posInfo.Item2, posInfo.Item1);
 						}
 						catch (Exception ex)
 						{
@@ -251,7 +251,7 @@ namespace Plugin.Common.Minigame
 							try
 							{
 								freeSpinMessage = new RoundMessage(MessageResult.RoundRestore);
-								freeSpinMessage.TotalWin = (long)totalWin;
+								freeSpinMessage.TotalWin = totalWin;
 								MiniGame75.InitRound1Message(freeSpinMessage);
 							}
 							catch (Exception ex)
@@ -506,7 +506,7 @@ namespace Plugin.Common.Minigame
 				// Restored values are used in the order the cards reach their placeholders, not by
 				// card index.
 				int totalWin = this._restoredValues[this._restoredIndex++];
-				this._totalWin += (long)totalWin;
+				this._totalWin += totalWin;
 				// This dequeues the position that OnRound2ItemClicked has just queued.
 				Tuple<Vector2D, int> info = this._positionsInfo.Dequeue();
 				this.Round2WinAnimation(false, this._totalWin, totalWin, index, info.Item1);
@@ -533,7 +533,7 @@ namespace Plugin.Common.Minigame
 		{
 			SceneObject animationItem = this._winScore[index];
 			animationItem.Model.Position = position;
-			MiniGame75.ChangeText(animationItem, (long)levelAmount);
+			MiniGame75.ChangeText(animationItem, levelAmount);
 			await animationItem.PostStateMachineEventAsync("show");
 			// The await can resume after Dispose, so the scene must not be touched then.
 			if (this._isDisposed)
@@ -585,7 +585,7 @@ namespace Plugin.Common.Minigame
 							base.MiniGameEngine.ProceedMessage(new RoundMessage(MessageResult.RoundNoTransaction), false);
 							RoundMessage nextRoundMessage = new RoundMessage
 							{
-								TotalWin = (long)totalWin
+								TotalWin = totalWin
 							};
 							base.MiniGameEngine.CurrentRound.OnEnded += this.CurrentRoundOnOnEnded;
 							base.MiniGameEngine.ProceedMessage(new NextRoundMessage(3, nextRoundMessage), false);

@@ -164,7 +164,7 @@ namespace Plugin.Common.Minigame
         {
             return new FuncAction(() => {
                 // Resets every particle system under the scene object with this id.
-                foreach (var parent in ((ComplexGameComponent)((ComplexGameComponent)MiniGameEngine.CurrentRound.Scene).FindById<SceneObject>((FastString)particleId)).FindByType<ParticleSceneObject>())
+                foreach (var parent in MiniGameEngine.CurrentRound.Scene.FindById<SceneObject>((FastString)particleId).FindByType<ParticleSceneObject>())
                     parent.Reset();
             }, true);
         }

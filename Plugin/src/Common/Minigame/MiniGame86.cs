@@ -370,13 +370,13 @@ namespace Plugin.Common.Minigame
 		}
 
 		/// <summary>
-		/// The multiplier is win over bet: 500 won on a bet of 50 reads "10 X 50 = 500". The double
-		/// cast keeps fractions such as 1.5.
+		/// The multiplier is win over bet: 500 won on a bet of 50 reads "10 X 50 = 500".
+		/// totalbet is a double, so fractions such as 1.5 are kept.
 		/// </summary>
 		private string GetFormula(BonusLevelResponse response)
 		{
 			return String.Format("{0} X {1} = {2}",
-				StringFormater.StringSeparatedByCommaFromNumber((double)response.totalWin / response.totalbet),
+				StringFormater.StringSeparatedByCommaFromNumber(response.totalWin / response.totalbet),
 				StringFormater.StringSeparatedByCommaFromNumber(response.totalbet),
 				StringFormater.StringSeparatedByCommaFromNumber(response.totalWin));
 		}

@@ -184,7 +184,7 @@ namespace Plugin.Common.Minigame
 		private string GetFormula(BonusLevelResponse response)
 		{
 			return string.Format("{0} X {1} = {2}",
-				StringFormater.StringSeparatedByCommaFromNumber((double)response.totalWin / response.totalbet),
+				StringFormater.StringSeparatedByCommaFromNumber(response.totalWin / response.totalbet),
 				StringFormater.StringSeparatedByCommaFromNumber(response.totalbet),
 				StringFormater.StringSeparatedByCommaFromNumber(response.totalWin));
 		}

@@ -199,9 +199,9 @@ namespace Plugin.Common.Minigame
 			// The base is derived from the total, e.g. total 1200 with multiplier 3 shows 400 X 3
 			// = 1200; a zero multiplier divides by zero in floating point.
 			return string.Format("{0} X {1} = {2}",
-				StringFormater.StringSeparatedByCommaFromNumber((double) response.totalWin/(double) response.multiplayer),
+				StringFormater.StringSeparatedByCommaFromNumber(response.totalWin/(double) response.multiplayer),
 				StringFormater.StringSeparatedByCommaFromNumber(response.multiplayer),
-				StringFormater.StringSeparatedByCommaFromNumber((double) response.totalWin));
+				StringFormater.StringSeparatedByCommaFromNumber(response.totalWin));
 		}
 	}
 }

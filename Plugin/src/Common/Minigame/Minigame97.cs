@@ -93,7 +93,7 @@ namespace Plugin.Common.Minigame
                 {
                     var newResponse = new BonusLevelResponse
                     {
-                        levelAmount = (double)bonusMessage.icons[i],
+                        levelAmount = bonusMessage.icons[i],
                         userSelection = (int)userChoices[i]
                     };
                     // A negative amount marks a big win. It is left out of the running total, and
@@ -280,7 +280,7 @@ namespace Plugin.Common.Minigame
             SetColor(response, msg);
             msg.DynamicActions.Add("BottleExplosionMove", BottleExplosionMove(string.Format("item_{0}", response.userSelection)));
             // Automatic picks carry the ghost name; manual picks carry an empty sequence.
-            msg.SetValue("Ghost", isAutoGame ? (object)"big_ghost" : Enumerable.Empty<string>());
+            msg.SetValue("Ghost", isAutoGame ? "big_ghost" : Enumerable.Empty<string>());
             msg.DynamicActions.Add(RESET_PARTICLE_KEY, ResetParticle(WIN_FLYING_PARTICLES));
             return msg;
         }

@@ -72,7 +72,7 @@ namespace Plugin.Common.NameConventions
 		{
 			var resourceConvention = slotParams.ResourceConvention;
 			return IsRenvatra 
-				? (IIconNameConvention) new SmIconModelNameConvetion(resourceConvention.StaticIconNamePattern, resourceConvention.AnimIconNamePattern) 
+				? new SmIconModelNameConvetion(resourceConvention.StaticIconNamePattern, resourceConvention.AnimIconNamePattern) 
 				: new DefaultIconNameConvention(resourceConvention.StaticIconNamePattern, resourceConvention.AnimIconNamePattern);
 		}
 	}

@@ -733,7 +733,7 @@ namespace Plugin.Common.Slot
             // changed.
             if (!pause && _responseWrapper.IsNeedUpdateBets)
             {
-                _eventAggregator.SendMessage(new BetChanged((long)GameFeatureManager.FeatureValue, GameFeatureManager.TotalFeatureValue));
+                _eventAggregator.SendMessage(new BetChanged(GameFeatureManager.FeatureValue, GameFeatureManager.TotalFeatureValue));
             }
             awaiter.Release();
         }
@@ -865,7 +865,7 @@ namespace Plugin.Common.Slot
         /// </summary>
         public void GiftSpinStarted()
         {
-            _eventAggregator.SendMessage(new BetChanged((long)GameFeatureManager.FeatureValue, GameFeatureManager.TotalFeatureValue));
+            _eventAggregator.SendMessage(new BetChanged(GameFeatureManager.FeatureValue, GameFeatureManager.TotalFeatureValue));
             _eventAggregator.SendMessage(new LinesChanged(GameFeatureManager.LinesCount, GameFeatureManager.TotalFeatureValue){Draw = false});
         }
 
@@ -881,7 +881,7 @@ namespace Plugin.Common.Slot
 
         public void FreeSpinsEnded()
         {
-            _eventAggregator.SendMessage(new BetChanged((long)GameFeatureManager.FeatureValue, GameFeatureManager.TotalFeatureValue));
+            _eventAggregator.SendMessage(new BetChanged(GameFeatureManager.FeatureValue, GameFeatureManager.TotalFeatureValue));
         }
 
         private void NotifyEnvironmentComponents()

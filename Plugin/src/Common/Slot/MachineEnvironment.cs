@@ -73,9 +73,7 @@ namespace Plugin.Common.Slot
 			// SlotParams must already be set, because the animation name is read through its
 			// resource convention.
 			AnimationName = SlotParams.ResourceConvention.AnimationName;
-			// The reels game must derive from AbstractReelsGame, or this cast throws
-			// InvalidCastException.
-			GameConfig = ((AbstractReelsGame)ReelsGame).GameConfig;
+			GameConfig = ReelsGame.GameConfig;
 			EventAggregator = context.EventAggregator;
 			// Publishes this environment back onto the context once every field has been copied.
 			context.GameEnvironment = this;

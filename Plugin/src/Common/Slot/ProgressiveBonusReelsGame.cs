@@ -29,7 +29,7 @@ namespace Plugin.Common.Slot {
         protected override void CreateGameLogic() {
             
             GameLogic.NextProcess.Entered += () => {
-                if (_isBonusCheckEnabled && IsProgressiveGameReceived(currentResponse.ProgressiveStates as List<ProgressiveState>)) {
+                if (_isBonusCheckEnabled && IsProgressiveGameReceived(currentResponse.ProgressiveStates)) {
                     currentResponse.IsBonus = true;
                 }   
             };

@@ -14,10 +14,10 @@ namespace Plugin.Common.Slot
 		    var resultAmount = winAmount;
 
 			// The win is divided back by the free-spin multiplier before crediting: 300 with
-			// multiplier 3 credits 100. The cast truncates any fraction.
+			// multiplier 3 credits 100. The integer division truncates any fraction.
 			if (currentResponse.FreeSpinsMultiplier > 0)
 			{
-				resultAmount = (long)(winAmount / currentResponse.FreeSpinsMultiplier);
+				resultAmount = winAmount / currentResponse.FreeSpinsMultiplier;
 			}
             
 			base.UpdateBalance(resultAmount, freeSpinsAmount);

@@ -97,10 +97,9 @@ namespace Plugin.Common.Slot
                 var baseReelsGame = new BaseReelsGame(GetConfig(gameInfo.gameSubTypeId));
                 // The Lazy defers creating UpdateIconSystem until its Value is first read. By then
                 // baseReelsGame.ReelEngine can be read, and the system is bound to this game
-                // instance's entities, icon enumerator and config. The cast to IReelsConfig throws
-                // InvalidCastException if InternalConfig does not implement that interface.
+                // instance's entities, icon enumerator and config.
                 return new GraphicsSlotGame<BaseReelsGame>(gameInfo, _game, baseReelsGame, _gameService, _gameSession, requestFacade, commonContentManager, new Slot45Builder(), _eventAggregator, new AdditionalSystemComponent(new Lazy<Evtero.Entities.AbstractSystem>(()
-                    => new ReelsEngine.Systems.UpdateIconSystem(baseReelsGame.ReelEngine.EntitiesEngine, baseReelsGame.ReelEngine.IconEnumerator, (IReelsConfig)baseReelsGame.ReelEngine.InternalConfig) { UpdateOrder = 301 }
+                    => new ReelsEngine.Systems.UpdateIconSystem(baseReelsGame.ReelEngine.EntitiesEngine, baseReelsGame.ReelEngine.IconEnumerator, baseReelsGame.ReelEngine.InternalConfig) { UpdateOrder = 301 }
                     )));
             });
             _slots.Add(49, (gameInfo, requestFacade, commonContentManager) =>
@@ -124,7 +123,7 @@ namespace Plugin.Common.Slot
             {
                 var baseReelsGame = new Slot52ReelsGame(GetConfig(gameInfo.gameSubTypeId));
                 return new GraphicsSlotGame<BaseReelsGame>(gameInfo, _game, baseReelsGame, _gameService, _gameSession, requestFacade, commonContentManager, new Slot52Builder(), _eventAggregator, new AdditionalSystemComponent(new Lazy<Evtero.Entities.AbstractSystem>(()
-                    => new ReelsEngine.Systems.UpdateIconSystem(baseReelsGame.ReelEngine.EntitiesEngine, baseReelsGame.ReelEngine.IconEnumerator, (IReelsConfig)baseReelsGame.ReelEngine.InternalConfig) { UpdateOrder = 301 }
+                    => new ReelsEngine.Systems.UpdateIconSystem(baseReelsGame.ReelEngine.EntitiesEngine, baseReelsGame.ReelEngine.IconEnumerator, baseReelsGame.ReelEngine.InternalConfig) { UpdateOrder = 301 }
                     )));
             });
             _slots.Add(53, (gameInfo, requestFacade, commonContentManager) =>
@@ -136,14 +135,14 @@ namespace Plugin.Common.Slot
             {
                 var baseReelsGame = new ProgressiveReelsGame(GetConfig(gameInfo.gameSubTypeId), 2);
                 return new GraphicsSlotGame<BaseReelsGame>(gameInfo, _game, baseReelsGame, _gameService, _gameSession, requestFacade, commonContentManager, new Slot54Builder(), _eventAggregator, new AdditionalSystemComponent(new Lazy<Evtero.Entities.AbstractSystem>(()
-                    => new ReelsEngine.Systems.UpdateIconSystem(baseReelsGame.ReelEngine.EntitiesEngine, baseReelsGame.ReelEngine.IconEnumerator, (IReelsConfig)baseReelsGame.ReelEngine.InternalConfig) { UpdateOrder = 301 }
+                    => new ReelsEngine.Systems.UpdateIconSystem(baseReelsGame.ReelEngine.EntitiesEngine, baseReelsGame.ReelEngine.IconEnumerator, baseReelsGame.ReelEngine.InternalConfig) { UpdateOrder = 301 }
                     )));
             });
             _slots.Add(55, (gameInfo, requestFacade, commonContentManager) =>
             {
                 var baseReelsGame = new BaseReelsGame(GetConfig(gameInfo.gameSubTypeId));
                 return new GraphicsSlotGame<BaseReelsGame>(gameInfo, _game, baseReelsGame, _gameService, _gameSession, requestFacade, commonContentManager, new Slot55Builder(), _eventAggregator, new AdditionalSystemComponent(new Lazy<Evtero.Entities.AbstractSystem>(()
-                    => new ReelsEngine.Systems.UpdateIconSystem(baseReelsGame.ReelEngine.EntitiesEngine, baseReelsGame.ReelEngine.IconEnumerator, (IReelsConfig)baseReelsGame.ReelEngine.InternalConfig) { UpdateOrder = 301 }
+                    => new ReelsEngine.Systems.UpdateIconSystem(baseReelsGame.ReelEngine.EntitiesEngine, baseReelsGame.ReelEngine.IconEnumerator, baseReelsGame.ReelEngine.InternalConfig) { UpdateOrder = 301 }
                     )));
             });
             _slots.Add(57, (gameInfo, requestFacade, commonContentManager) =>
@@ -155,7 +154,7 @@ namespace Plugin.Common.Slot
             {
                 var baseReelsGame = new NewReelsGame(GetConfig(gameInfo.gameSubTypeId));
                 return new GraphicsSlotGame<BaseReelsGame>(gameInfo, _game, baseReelsGame, _gameService, _gameSession, requestFacade, commonContentManager, new Slot58Builder(), _eventAggregator, new AdditionalSystemComponent(new Lazy<Evtero.Entities.AbstractSystem>(()
-                    => new ReelsEngine.Systems.UpdateIconSystem(baseReelsGame.ReelEngine.EntitiesEngine, baseReelsGame.ReelEngine.IconEnumerator, (IReelsConfig)baseReelsGame.ReelEngine.InternalConfig) { UpdateOrder = 301 }
+                    => new ReelsEngine.Systems.UpdateIconSystem(baseReelsGame.ReelEngine.EntitiesEngine, baseReelsGame.ReelEngine.IconEnumerator, baseReelsGame.ReelEngine.InternalConfig) { UpdateOrder = 301 }
                     )));
             });
             _slots.Add(59, (gameInfo, requestFacade, commonContentManager) =>
@@ -177,14 +176,14 @@ namespace Plugin.Common.Slot
             {
                 var baseReelsGame = new BaseReelsGame(GetConfig(gameInfo.gameSubTypeId), 2);
                 return new GraphicsSlotGame<BaseReelsGame>(gameInfo, _game, baseReelsGame, _gameService, _gameSession, requestFacade, commonContentManager, new Slot62Builder(), _eventAggregator, new AdditionalSystemComponent(new Lazy<Evtero.Entities.AbstractSystem>(()
-                    => new ReelsEngine.Systems.UpdateIconSystem(baseReelsGame.ReelEngine.EntitiesEngine, baseReelsGame.ReelEngine.IconEnumerator, (IReelsConfig)baseReelsGame.ReelEngine.InternalConfig) { UpdateOrder = 301 }
+                    => new ReelsEngine.Systems.UpdateIconSystem(baseReelsGame.ReelEngine.EntitiesEngine, baseReelsGame.ReelEngine.IconEnumerator, baseReelsGame.ReelEngine.InternalConfig) { UpdateOrder = 301 }
                     )));
             });
             _slots.Add(63, (gameInfo, requestFacade, commonContentManager) =>
             {
                 var baseReelsGame = new BaseReelsGame(GetConfig(gameInfo.gameSubTypeId));
                 return new GraphicsSlotGame<BaseReelsGame>(gameInfo, _game, baseReelsGame, _gameService, _gameSession, requestFacade, commonContentManager, new Slot63Builder(), _eventAggregator, new AdditionalSystemComponent(new Lazy<Evtero.Entities.AbstractSystem>(()
-                    => new ReelsEngine.Systems.UpdateIconSystem(baseReelsGame.ReelEngine.EntitiesEngine, baseReelsGame.ReelEngine.IconEnumerator, (IReelsConfig)baseReelsGame.ReelEngine.InternalConfig) { UpdateOrder = 301 }
+                    => new ReelsEngine.Systems.UpdateIconSystem(baseReelsGame.ReelEngine.EntitiesEngine, baseReelsGame.ReelEngine.IconEnumerator, baseReelsGame.ReelEngine.InternalConfig) { UpdateOrder = 301 }
                     )));
             });
             _slots.Add(65, (gameInfo, requestFacade, commonContentManager) =>
@@ -206,7 +205,7 @@ namespace Plugin.Common.Slot
             {
                 var baseReelsGame = new ProgressiveReelsGame(GetConfig(gameInfo.gameSubTypeId), 2);
                 return new GraphicsSlotGame<BaseReelsGame>(gameInfo, _game, baseReelsGame, _gameService, _gameSession, requestFacade, commonContentManager, new Slot68Builder(), _eventAggregator, new AdditionalSystemComponent(new Lazy<Evtero.Entities.AbstractSystem>(()
-                    => new ReelsEngine.Systems.UpdateIconSystem(baseReelsGame.ReelEngine.EntitiesEngine, baseReelsGame.ReelEngine.IconEnumerator, (IReelsConfig)baseReelsGame.ReelEngine.InternalConfig) { UpdateOrder = 301 }
+                    => new ReelsEngine.Systems.UpdateIconSystem(baseReelsGame.ReelEngine.EntitiesEngine, baseReelsGame.ReelEngine.IconEnumerator, baseReelsGame.ReelEngine.InternalConfig) { UpdateOrder = 301 }
                     )));
             });
             _slots.Add(69, (gameInfo, requestFacade, commonContentManager) =>
@@ -228,7 +227,7 @@ namespace Plugin.Common.Slot
             {
                 var baseReelsGame = new Slot72ReelsGame(GetConfig(gameInfo.gameSubTypeId));
                 return new MultiplierSlotGame<BaseReelsGame>(gameInfo, _game, baseReelsGame, _gameService, _gameSession, requestFacade, commonContentManager, new Slot72Builder(), _eventAggregator, new AdditionalSystemComponent(new Lazy<Evtero.Entities.AbstractSystem>(()
-                    => new ReelsEngine.Systems.UpdateIconSystem(baseReelsGame.ReelEngine.EntitiesEngine, baseReelsGame.ReelEngine.IconEnumerator, (IReelsConfig)baseReelsGame.ReelEngine.InternalConfig) { UpdateOrder = 301 }
+                    => new ReelsEngine.Systems.UpdateIconSystem(baseReelsGame.ReelEngine.EntitiesEngine, baseReelsGame.ReelEngine.IconEnumerator, baseReelsGame.ReelEngine.InternalConfig) { UpdateOrder = 301 }
                     )));
             });
             _slots.Add(73, (gameInfo, requestFacade, commonContentManager) =>
@@ -252,7 +251,7 @@ namespace Plugin.Common.Slot
                 // Unlike the similar entries, this one names its game variable slot. The lazy
                 // system still has to read the ReelEngine of this same instance.
                 return new GraphicsSlotGame<BaseReelsGame>(gameInfo, _game, slot, _gameService, _gameSession, requestFacade, commonContentManager, new Slot76Builder(), _eventAggregator, new AdditionalSystemComponent(new Lazy<Evtero.Entities.AbstractSystem>(()
-                    => new ReelsEngine.Systems.UpdateIconSystem(slot.ReelEngine.EntitiesEngine, slot.ReelEngine.IconEnumerator, (IReelsConfig)slot.ReelEngine.InternalConfig) { UpdateOrder = 301 }
+                    => new ReelsEngine.Systems.UpdateIconSystem(slot.ReelEngine.EntitiesEngine, slot.ReelEngine.IconEnumerator, slot.ReelEngine.InternalConfig) { UpdateOrder = 301 }
                     )));
             });
             _slots.Add(77, (gameInfo, requestFacade, commonContentManager) =>
@@ -308,7 +307,7 @@ namespace Plugin.Common.Slot
                 // this factory's state, so it is shared by every instance built here.
                 var baseReelsGame = new Slot86ReelsGame(GetConfig(gameInfo.gameSubTypeId), 2, 1, Slot86Helper.IsProgressiveGameReceived, _eventAggregator);
                 return new GraphicsSlotGame<BaseReelsGame>(gameInfo, _game, baseReelsGame, _gameService, _gameSession, requestFacade, commonContentManager, new Slot86Builder(), _eventAggregator, new AdditionalSystemComponent(new Lazy<Evtero.Entities.AbstractSystem>(()
-                    => new ReelsEngine.Systems.UpdateIconSystem(baseReelsGame.ReelEngine.EntitiesEngine, baseReelsGame.ReelEngine.IconEnumerator, (IReelsConfig)baseReelsGame.ReelEngine.InternalConfig) { UpdateOrder = 301 }
+                    => new ReelsEngine.Systems.UpdateIconSystem(baseReelsGame.ReelEngine.EntitiesEngine, baseReelsGame.ReelEngine.IconEnumerator, baseReelsGame.ReelEngine.InternalConfig) { UpdateOrder = 301 }
                     )));
 
             });

@@ -325,7 +325,7 @@ namespace Plugin.Common.VideoSlot
         {
             if (!string.IsNullOrEmpty(Text)) {
                 // An area width of 0 throws DivideByZeroException.
-                var LineCount = (int)Math.Ceiling((decimal)font.TextLineRenderer.TextBounds.Width / (decimal)(textArea.Width));
+                var LineCount = (int)Math.Ceiling(font.TextLineRenderer.TextBounds.Width / (decimal)(textArea.Width));
 
                 var slices = Text.Split(new char[] { ' ' });
                 var estimatedLength = Text.Length / LineCount + 1;
@@ -456,7 +456,7 @@ namespace Plugin.Common.VideoSlot
 
             SceneObject rootScene = parent;
 
-            var tooltip = new Tooltip(game, contentManager, (SceneObject)parent, spriteName, fontName);
+            var tooltip = new Tooltip(game, contentManager, parent, spriteName, fontName);
             // The frame sheet read next is assigned only in LoadComponentGfxContent, so
             // initialization must come first.
             tooltip.Initialize();

@@ -630,7 +630,7 @@ namespace Plugin.MiniGame.BonusGame14 {
 
             // Division picks the stop frame from PinkometerFrames, e.g. division 3 stops at frame
             // 47; any division of 10 or more runs to the clip's total frame count.
-            m_pinkometerTargetFrame = division < PinkometerFrames.Length ? (int)PinkometerFrames[division] : (int)m_pinkometer.VideoPlayer.VideoDecoder.Description.TotalFrames;
+            m_pinkometerTargetFrame = division < PinkometerFrames.Length ? PinkometerFrames[division] : (int)m_pinkometer.VideoPlayer.VideoDecoder.Description.TotalFrames;
             // Playback resumes from the frame already shown, so the meter only moves forward from
             // where it stopped; before any frame has been shown it starts at 0.
             m_pinkometer.VideoPlayer.Start( m_pinkometer.VideoPlayer.CurrentFrame != null ? m_pinkometer.VideoPlayer.CurrentFrame.FrameNumber : 0 );

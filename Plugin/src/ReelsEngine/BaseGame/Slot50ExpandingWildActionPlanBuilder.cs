@@ -27,7 +27,7 @@ namespace ReelsEngine.BaseGame
 			// there.
 			return winLines.Any(line => 
 				line.IconsIndexes
-				.Select(idx => idx % (int)reelCount)
+				.Select(idx => idx % reelCount)
 				.Any(reelIndex => reelIndex == reel));
 		}
 	}

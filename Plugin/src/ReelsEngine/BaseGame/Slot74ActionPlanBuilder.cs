@@ -52,7 +52,7 @@ namespace ReelsEngine.BaseGame
                 BuildStopAnticipatorAnimations(anticipatorConfig),
                 ActionPlans.Line.ClearLines(lineRenderer),
                 new FuncAction(() => _princessComponent.PlayReSpinSound(), true),
-                ActionPlans.Spin.SpinStart(engine, config.SpinStartDelay, new Vector2D(0f, (float)config.SpinSpeed), config.AccelerationDuration));            
+                ActionPlans.Spin.SpinStart(engine, config.SpinStartDelay, new Vector2D(0f, config.SpinSpeed), config.AccelerationDuration));            
         }
 
         /// <summary>

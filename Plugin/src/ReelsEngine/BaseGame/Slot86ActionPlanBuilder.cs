@@ -75,7 +75,7 @@ namespace ReelsEngine.BaseGame
 				BuildStopAnticipatorAnimations(anticipatorConfig),
 				ActionPlans.Line.ClearLines(lineRenderer),
 				stopMusicGroup,
-				ActionPlans.Spin.SpinStart(engine, config.SpinStartDelay, new Vector2D(0, (float) config.SpinSpeed), config.AccelerationDuration)
+				ActionPlans.Spin.SpinStart(engine, config.SpinStartDelay, new Vector2D(0, config.SpinSpeed), config.AccelerationDuration)
 			);
 		}
 
@@ -381,7 +381,7 @@ namespace ReelsEngine.BaseGame
 				resultActions.Add(ActionPlans.Line.ClearLines(renderer));
 			}
 
-			return resultActions.Count == 0 ? (AbstractIntervalAction)new EmptyAction() : new SequenceAction(resultActions);
+			return resultActions.Count == 0 ? new EmptyAction() : new SequenceAction(resultActions);
 		}
 
 		/// <param name="engine">Engine.</param>
@@ -406,7 +406,7 @@ namespace ReelsEngine.BaseGame
 			if (animationData[0].LinesBatch.Count != 0)
 			{
 				previousLineDuration =
-					ActionPlans.Line.Blink((IReelsLinesObject)null, blinkDuration, blinkIterations).Duration;
+					ActionPlans.Line.Blink(null, blinkDuration, blinkIterations).Duration;
 
 				if (wildActivator != null && animationData[0].Wilds.Count > 0)
 				{
@@ -491,7 +491,7 @@ namespace ReelsEngine.BaseGame
 				resultActions.Add(ActionPlans.Sounds.Stop(drawableSound));
 			}
 			
-			return resultActions.Count == 0 ? (AbstractIntervalAction)new EmptyAction() : new SequenceAction(resultActions);
+			return resultActions.Count == 0 ? new EmptyAction() : new SequenceAction(resultActions);
 		}
 
 
@@ -506,7 +506,7 @@ namespace ReelsEngine.BaseGame
 			if (!CheckWinLinesEnabled(winLines, viewReels))
 			{
 				// With no enabled win lines, the plan only waits for the no-win delay.
-				return ActionPlans.Delay((float)config.NoWinDelay);
+				return ActionPlans.Delay(config.NoWinDelay);
 			}
 
 			var data = new AnimationLinesData();

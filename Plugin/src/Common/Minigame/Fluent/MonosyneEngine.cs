@@ -246,7 +246,7 @@ namespace Plugin.Common.Minigame.Fluent
                 state = StatesDefiner.Eval(state);
 
                 // EnterAction executes at the first line available, but STATE event fires a bit later, so its safe to subscribe to EnterAction
-                ((AbstractAction)sceneObject.StateMachine.FindStateById<State>(state).EnterAction).Done += () =>
+                sceneObject.StateMachine.FindStateById<State>(state).EnterAction.Done += () =>
                                                                                   {
                                                                                       if (++completed == count)
                                                                                       {

@@ -101,7 +101,7 @@ namespace Plugin.Common.Minigame.MiniGame16
             m_sendToServerButton.IsTouchable = false;
             m_sendToServerButton.StateMachine.PostEvent(new ParamEvent<FastString>("dis"));
 
-            ((AbstractAction)paytable.FindStateById<State>("acceleration").EnterAction).Done += AccelerationActionOnDone;
+            paytable.FindStateById<State>("acceleration").EnterAction.Done += AccelerationActionOnDone;
             paytable.PostEvent(new ParamEvent<FastString>("acceleration"));
 
             SoundManager.Play("roll3");
@@ -116,7 +116,7 @@ namespace Plugin.Common.Minigame.MiniGame16
             // keeps spinning while the response is awaited.
             paytable.PostEvent(new ParamEvent<FastString>("roll"));
 
-            ((AbstractAction)paytable.FindStateById<State>("acceleration").EnterAction).Done -= AccelerationActionOnDone;
+            paytable.FindStateById<State>("acceleration").EnterAction.Done -= AccelerationActionOnDone;
             base.ButtonOnUp(m_sendToServerButton, null, null);
         }
 
@@ -178,7 +178,7 @@ namespace Plugin.Common.Minigame.MiniGame16
 
             if (m_pendingStateAction != null)
                 m_pendingStateAction.Done -= PaytableStateOnDone;
-            m_pendingStateAction = (AbstractAction)paytable.FindStateById<State>(state.StateKey).EnterAction;
+            m_pendingStateAction = paytable.FindStateById<State>(state.StateKey).EnterAction;
             m_pendingResponse = response;
             m_pendingIsMinigameFinished = isMinigameFinished;
             m_pendingStateAction.Done += PaytableStateOnDone;

@@ -104,7 +104,7 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
 			FailStatePattern = string.Format(FailStatePattern, MaxFailCount, "{0}");
 
 			Scene.FindById<SceneObject>(FailPattern).StateMachine.PostEvent(new ParamEvent<FastString>(string.Format(FailStatePattern, 0)));
-			var resetAction = ((State)m_itemStateMachine.FindStateById<State>("default")).EnterAction;
+			var resetAction = m_itemStateMachine.FindStateById<State>("default").EnterAction;
 			if (mBonusStartGameMessage.additionalIcons != null)
 			{
 				// Already-picked items, listed in icons, are disabled before replay.
@@ -118,7 +118,7 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
 					var index = i;
 					// Each restored pick is queued like a live pick, followed by a reset to
 					// "default", so animations replay in order.
-					var goingState = (int)mBonusStartGameMessage.additionalIcons[i] > 0 ? m_configReader.WinStates[0].StateKey : m_configReader.LoseStates[0].StateKey;					var restoreProcessAction = ((State)m_itemStateMachine.FindStateById<State>(goingState)).EnterAction;
+					var goingState = (int)mBonusStartGameMessage.additionalIcons[i] > 0 ? m_configReader.WinStates[0].StateKey : m_configReader.LoseStates[0].StateKey;					var restoreProcessAction = m_itemStateMachine.FindStateById<State>(goingState).EnterAction;
 					if ((int)mBonusStartGameMessage.additionalIcons[i] > 0)
 					{
 						m_queueAnimationManager.AddToQueue(() => ProcessSuccessResponse(mBonusStartGameMessage.icons[index], goingState),
@@ -144,17 +144,17 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
 				if (result > 0)
 				{
 					m_queueAnimationManager.AddToQueue(() => ProcessSuccessResponse(selection, goingState),
-						((State)m_itemStateMachine.FindStateById<State>(goingState)).EnterAction);
+						m_itemStateMachine.FindStateById<State>(goingState).EnterAction);
 				}
 				else
 				{
 					m_queueAnimationManager.AddToQueue(() => ProcessFailResponse(selection, goingState),
-						((State)m_itemStateMachine.FindStateById<State>(goingState)).EnterAction);
+						m_itemStateMachine.FindStateById<State>(goingState).EnterAction);
 				}
 
 				// Resets the shared after-pick display once the win or lose animation has ended.
 				m_queueAnimationManager.AddToQueue(() => m_itemStateMachine.PostEvent(new ParamEvent<FastString>("default")),
-					((State)m_itemStateMachine.FindStateById<State>("default")).EnterAction);
+					m_itemStateMachine.FindStateById<State>("default").EnterAction);
 
 				// Queued last so unpicked items are revealed only after this pick's animation.
 				if (isMinigameFinished)
@@ -240,7 +240,7 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
 					roundItem.Visible = false;
 				}
 				var meryFSM = Scene.FindById<SceneObject>("lovec").StateMachine;
-				var stateWin = (State)meryFSM.FindStateById<State>("win");
+				var stateWin = meryFSM.FindStateById<State>("win");
 				stateWin.EnterAction.Done += OnFinishAnimationCompleted;
 				Scene.FindById<SceneObject>("lovec").StateMachine.PostEvent(new ParamEvent<FastString>("win" + ""));
 			}

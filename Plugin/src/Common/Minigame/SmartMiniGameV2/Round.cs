@@ -412,7 +412,7 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
             // and no icons. Only a fresh round shows the intro; a resumed one becomes touchable at
             // once.
             bool isFreshRound = !startParams.IsRestored && response.values == null
-                                && (List<object>) response.zIcons == null;
+                                && response.zIcons == null;
             
             if (isFreshRound)
             {
@@ -489,7 +489,7 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
 
         protected virtual void ShowNonSelectedItemsAsDimmed(BonusLevelResponse response, string defaultStateName, string winStateName, string loseStateName)
         {
-            if ((List<object>) response.zIcons == null)
+            if (response.zIcons == null)
             {
                 return;
             }

@@ -200,7 +200,7 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
             m_items[selection].SetState(key);
             
             State characterState = m_characters.StateMachine.FindStateById<State>(cahractersStateId);
-            ((AbstractAction)characterState.EnterAction).Beginning += () =>
+            characterState.EnterAction.Beginning += () =>
             {
                 SoundManager.Play("item");
                 m_title.StateMachine.PostEvent(new ParamEvent<FastString>(titleState));
@@ -234,7 +234,7 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
             {
                 if (KeyIndex == selection)
                 {
-                    ((AbstractAction)m_characters.StateMachine.FindStateById<State>("item" + selection).EnterAction).Done += () =>
+                    m_characters.StateMachine.FindStateById<State>("item" + selection).EnterAction.Done += () =>
                     {
                         m_title.StateMachine.PostEvent(new ParamEvent<FastString>("round"));
                     };

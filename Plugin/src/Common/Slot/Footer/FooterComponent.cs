@@ -544,7 +544,7 @@ namespace Plugin.Common.Slot.Footer
             _footer.SetFreeSpinMode(true);
             _footer.SetAdditionalFreeSpinsMode(true);
             _footer.SetBalance(_gameSession.CurrentCoins);
-            _footer.SetFreeSpinsCounter((int) message.FreeSpinsAmount, message.TotalFreeSpins);
+            _footer.SetFreeSpinsCounter(message.FreeSpinsAmount, message.TotalFreeSpins);
         }
 
         public virtual void Handle(End message)

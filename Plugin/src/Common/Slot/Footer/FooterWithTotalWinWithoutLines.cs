@@ -23,10 +23,10 @@ namespace Plugin.Common.Slot.Footer
 		public FooterWithTotalWinWithoutLines(SceneObject footerSceneObject, bool autoSpinEnabled, bool maxBetEnabled, IEventAggregator eventAggregator)
 			: base(footerSceneObject, autoSpinEnabled, maxBetEnabled, eventAggregator)
 		{
-			_totalWinName = (TextSceneObject)this.Scene.BFSearch<TextSceneObject>(TOTAL_WIN_NAME);
-			_winName = (TextSceneObject)this.Scene.BFSearch<TextSceneObject>(WIN_NAME);
+			_totalWinName = this.Scene.BFSearch<TextSceneObject>(TOTAL_WIN_NAME);
+			_winName = this.Scene.BFSearch<TextSceneObject>(WIN_NAME);
 
-			TotalWinText = (TextSceneObject)this.Scene.BFSearch<TextSceneObject>(TOTAL_WIN_TEXT);
+			TotalWinText = this.Scene.BFSearch<TextSceneObject>(TOTAL_WIN_TEXT);
 
 			TotalWinText.Text = "0";
 

@@ -65,11 +65,11 @@ namespace Plugin.Common.Slot.MultiEngine
                 // e.g. start X 0, end X 400, 5 columns gives 100; a single column falls back to
                 // the end slot's own width.
                 var x = p.SlotColumns == 1 ?
-                    (float) slotEndModel.Size.Width :
+                    slotEndModel.Size.Width :
                     (float) (slotEndModel.Position.X - slotStartModel.Position.X) / (p.SlotColumns - 1);
 
                 var y = p.SlotRows == 1 ?
-                    (float) slotEndModel.Size.Height :
+                    slotEndModel.Size.Height :
                     (float) (slotEndModel.Position.Y - slotStartModel.Position.Y) / (p.SlotRows - 1);
 
                 var symbolSize = new Vector2D(x, y);

@@ -113,7 +113,7 @@ namespace Plugin.Common.Slot.ReelNetAPI
                             WinIcon = superStack.leadIconId
                         };
 
-                    var stackWithMultiplier = superStack as SuperStackWithMultiplier;
+                    var stackWithMultiplier = superStack;
                     if (stackWithMultiplier != null)
                     {
                         // A zero multiplier takes the stackedMultiplier of the first win line. The

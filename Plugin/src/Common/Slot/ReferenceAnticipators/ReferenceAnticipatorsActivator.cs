@@ -41,7 +41,7 @@ namespace Plugin.Common.Slot.ReferenceAnticipators
                 var model = new ReferenceModelSceneObject(referencedObject.Value.Game, null);
                 // The object must leave its parent before it is added under the wrapper.
                 root.RemoveChild(referencedObject.Value, ComponentRemoveMode.Remove);
-                ((SceneObject)model).AddChild(referencedObject.Value);
+                model.AddChild(referencedObject.Value);
                 root.AddChild(model);
                 _referencedObjects.Add(referencedObject.Key, model);
             }

@@ -43,7 +43,7 @@ namespace Plugin.Common.Slot.ReferenceAnticipators
                     prototype.Model.Position = anrec.Position;
 
                     prototype.Update(time, model, imageModel, null);
-                    ((DrawableGameComponent)prototype).Draw(time, manager);
+                    prototype.Draw(time, manager);
                     // The result is true if any drawn anticipator interrupts the sprite batch.
                     result |= prototype.IsInterruptBatch;
                 }

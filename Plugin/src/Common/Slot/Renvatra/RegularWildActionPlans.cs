@@ -299,7 +299,7 @@ namespace Plugin.Common.Slot.Renvatra
 
 				plans.AddRange(GetSingleLinesSoundActionList(engine, animationData, animation, blinkDuration, blinkIterations, sounds, wildIcons));
 
-				return plans.Count > 0 ? (AbstractIntervalAction) new SequenceAction(plans) : new EmptyAction();
+				return plans.Count > 0 ? new SequenceAction(plans) : new EmptyAction();
 			}
 
 			public static List<AbstractIntervalAction> GetWinningLinesSoundAction(float blinkDuration, int blinkIterations, IReelSoundModel sounds)

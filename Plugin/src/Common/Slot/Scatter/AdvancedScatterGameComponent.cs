@@ -146,7 +146,7 @@ namespace Plugin.Common.Slot.Scatter
             if (selectedScatterInfo != null)
             {
                 // Example: 2 gift spins held plus a pick worth 8 gives a count of 8 + 2 = 10.
-                var totalFreeSpinsCount = (int)(this._responseWrapper.SpinResult ?? this._responseWrapper.GameResponse.lastSpinResult).giftFreeSpins + selectedScatterInfo.FreeSpinCount;
+                var totalFreeSpinsCount = (this._responseWrapper.SpinResult ?? this._responseWrapper.GameResponse.lastSpinResult).giftFreeSpins + selectedScatterInfo.FreeSpinCount;
 
                 MachineEnvironment.EventAggregator.SendMessageAsync(
                     new FreeSpinEvents.UpdateCount(totalFreeSpinsCount, totalFreeSpinsCount, 0));

@@ -150,7 +150,7 @@ namespace Plugin.Common.Slot.Scatter
 
         protected virtual AbstractScatterGame CreateScatterGame(ScatterType scatterType)
         {
-            return scatterType.IsTouchable ? new TouchableScatterGame() : (AbstractScatterGame)new NotTouchableScatterGame();
+            return scatterType.IsTouchable ? new TouchableScatterGame() : new NotTouchableScatterGame();
         }
 
         protected virtual async void OnSelectionScatter(int selection)

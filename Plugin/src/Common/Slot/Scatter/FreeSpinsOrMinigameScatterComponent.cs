@@ -25,7 +25,7 @@ namespace Plugin.Common.Slot.Scatter
 				response.IsNextSpinWillBeGift = false;
 				// Count combines the scatter's spins with any gift spins still owed, e.g. 10 won
 				// plus 3 gifted gives 12... no: 10 + 3 = 13 spins to play.
-				response.FreeSpins.Count = result.ScatterInfo.FreeSpinCount + (int) response.giftFreeSpins;
+				response.FreeSpins.Count = result.ScatterInfo.FreeSpinCount + response.giftFreeSpins;
 
 				response.freeSpinModeId = result.ScatterInfo.Id;
 
@@ -56,7 +56,7 @@ namespace Plugin.Common.Slot.Scatter
 
 			// The popup is shown the won spins without the gift spins, since CurrentFreeSpins
 			// minus giftFreeSpins undoes the addition made above.
-			MachineEnvironment.EventAggregator.SendMessage(new FreeSpins.Start(awaiter, 0, response.TotalFreeSpins, response.CurrentFreeSpins - (int) response.giftFreeSpins, response.freeSpinModeId));
+			MachineEnvironment.EventAggregator.SendMessage(new FreeSpins.Start(awaiter, 0, response.TotalFreeSpins, response.CurrentFreeSpins - response.giftFreeSpins, response.freeSpinModeId));
 
 			// The popup handler is expected to release the awaiter's single reference when it
 			// closes; until then play stays paused.

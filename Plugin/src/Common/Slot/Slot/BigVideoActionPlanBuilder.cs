@@ -25,14 +25,11 @@ namespace Plugin.Common.Slot.Slot {
 
         protected bool _isPlayIconSound = true;
 
-        /// <summary>
-        /// Assumes the state machine's Stop state is a ResponseState; the cast throws otherwise.
-        /// </summary>
         protected SpinResponse CurrentResponse
         {
             get
             {
-                return ((ResponseState<SpinResponse>) _gameStateMachine.Stop).CurrentResponse;
+                return _gameStateMachine.Stop.CurrentResponse;
             }
         }
 

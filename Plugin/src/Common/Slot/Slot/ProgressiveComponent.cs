@@ -278,7 +278,7 @@ namespace Plugin.Common.Slot.Slot
 			// animated by the flying icons.
 			if (!_isInitialized)
 			{
-				UpdateProgress((float)state.currentProgress / (float)state.progressiveSize);
+				UpdateProgress(state.currentProgress / (float)state.progressiveSize);
 				if (_currentProgressTxt != null)
 				{
 					_currentProgressTxt.Text = _currentProgress.ToString();
@@ -393,10 +393,10 @@ namespace Plugin.Common.Slot.Slot
 			int progress = _prevProgress;
 			for (int i = 0; i < count; i++)
 			{
-				float from = (float)progress / (float)_progressSize;
+				float from = progress / (float)_progressSize;
 				// Past the bar size the step wraps to 1, e.g. size 10: 9 to 10, then 10 to 1.
 				int next = progress + 1 > _progressSize ? 1 : progress + 1;
-				float to = (float)next / (float)_progressSize;
+				float to = next / (float)_progressSize;
 				InterpolateAction<float> action = new InterpolateAction<float>()
 					.WithParameters(next < progress ? 0 : INCREASE_PROGRESS_TIME, from, to, MathHelper.LinearInterpolation)
 					.WithTimeFunction(Evtero.Tweeners.Quad.EaseIn);
@@ -502,7 +502,7 @@ namespace Plugin.Common.Slot.Slot
 			{
 				_currentProgressTxt.Text = _currentProgress.ToString();
 			}
-			UpdateProgress((float)_currentProgress / (float)_progressSize);
+			UpdateProgress(_currentProgress / (float)_progressSize);
 			if (_prizeCoinsTxt != null)
 			{
 				_prizeCoinsTxt.Text = "0";

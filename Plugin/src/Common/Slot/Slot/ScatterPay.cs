@@ -103,7 +103,7 @@ namespace Plugin.Common.Slot.Slot
             };
             flash.Exited += end;
             // Linear interpolation toward the win holder over _flyingTextTime, 300 by default.
-            var interpolateAction = (AbstractIntervalAction) new MoveToObject(scatterObject, youWin).WithInterpolateFunction((a, b, c) => a + (b - a) * c).WithDuration(_flyingTextTime);
+            var interpolateAction = new MoveToObject(scatterObject, youWin).WithInterpolateFunction((a, b, c) => a + (b - a) * c).WithDuration(_flyingTextTime);
             // The "fly" event is posted when the move begins, not when it is created.
             interpolateAction.Beginning += () => scatterObject.PostStateMachineEventAsync("fly");
             _flyingObjActivator = new ActionActivator(_game, interpolateAction);

@@ -105,7 +105,7 @@ namespace Plugin.Common.Slot.Slot
             }
             else if (_responseWrapper.IsNeedUpdateBets)
             {
-                MachineEnvironment.EventAggregator.SendMessageAsync(new BetChanged((long)_gameFeatureManager.FeatureValue, _gameFeatureManager.TotalFeatureValue));
+                MachineEnvironment.EventAggregator.SendMessageAsync(new BetChanged(_gameFeatureManager.FeatureValue, _gameFeatureManager.TotalFeatureValue));
             }
             // Reset here so that a refusal in IsValidBets only suppresses max lines until the next
             // spin attempt.
@@ -218,7 +218,7 @@ namespace Plugin.Common.Slot.Slot
                 Action betAction = () =>
                 {
                     _gameFeatureManager.FixFeature();
-                    MachineEnvironment.EventAggregator.SendMessageAsync(new BetChanged((long)_gameFeatureManager.FeatureValue, _gameFeatureManager.TotalFeatureValue));
+                    MachineEnvironment.EventAggregator.SendMessageAsync(new BetChanged(_gameFeatureManager.FeatureValue, _gameFeatureManager.TotalFeatureValue));
                     MachineEnvironment.EventAggregator.SendMessageAsync(new LinesChanged(_gameFeatureManager.LinesCount, _gameFeatureManager.TotalFeatureValue)
                     {
                         Draw = false

@@ -70,7 +70,7 @@ namespace Plugin.Common.Slot.Slot
             // twice.
             if(response.SpinResponse.IsCollapsing)
             {
-                var collapsedIcons = response.SpinResponse.PreviousCollapsedIcons as System.Collections.Generic.List<Slots.Common.Plugin.Model.CollapsedIcon>;
+                var collapsedIcons = response.SpinResponse.PreviousCollapsedIcons;
                 if (collapsedIcons != null && collapsedIcons.Count > 0)
                 {
                     var deleteLine = new Line() { IconsIndexes = new System.Collections.Generic.List<int>(collapsedIcons.Select(p => p.positionOnReel)) };

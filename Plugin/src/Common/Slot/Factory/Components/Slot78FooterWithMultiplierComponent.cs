@@ -29,7 +29,7 @@ namespace Plugin.Common.Slot.Factory.Components
             var sounds = new List<BaseSoundSceneObject>();
             for (int i = 0; i < DEFAULT_SOUNDS_COUNT; i++)
             {
-                var multiplier = ((ComplexGameComponent)folder).FindById<SceneObject>(FastString.Make(string.Format("multiplier_{0}", i)));
+                var multiplier = folder.FindById<SceneObject>(FastString.Make(string.Format("multiplier_{0}", i)));
                 // A missing object is skipped, which shifts later sounds to lower indexes.
                 if (multiplier != null)
                 {

@@ -23,7 +23,7 @@ namespace Plugin.Common.Slot.Slot.Slot101
             // "wild_stop" is either a sound object itself or a holder whose first component is the
             // sound.
             _sound = soundComplexRoot as BaseSoundSceneObject ??
-                     (BaseSoundSceneObject) ((SceneObject) soundComplexRoot).Components.All[0];
+                     (BaseSoundSceneObject) soundComplexRoot.Components.All[0];
         }
 
         public void Initialize(ReelEngine reelEngine)

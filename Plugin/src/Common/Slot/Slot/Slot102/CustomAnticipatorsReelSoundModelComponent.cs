@@ -24,7 +24,7 @@ namespace Plugin.Common.Slot.Slot.Slot102
         {
             List<Dictionary<int, BaseSoundSceneObject>> anticipators = 
                 new List<Dictionary<int, BaseSoundSceneObject>>();
-            IAnticipationConfig anticipationConfig = ((AbstractReelsGame)_loadContext.ReelsGame).GameConfig.AnticipationConfig;
+            IAnticipationConfig anticipationConfig = _loadContext.ReelsGame.GameConfig.AnticipationConfig;
             SceneObject sceneObject = _loadContext.Scene;
             
             for (int i = 0; i < anticipationConfig.AnticipationIcons.Length; i++)

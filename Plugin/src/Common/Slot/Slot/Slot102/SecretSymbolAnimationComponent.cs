@@ -49,7 +49,7 @@ namespace Plugin.Common.Slot.Slot.Slot102
 
             // Rewrites the Stop state's response in place, so later stages read real icon ids
             // instead of hidden ones.
-            var viewReels = ((ResponseState<SpinResponse>)_gameStateMachine.Stop).CurrentResponse.ViewReels;
+            var viewReels = _gameStateMachine.Stop.CurrentResponse.ViewReels;
             foreach (var icon in icons)
             {
                 viewReels[icon.Reel][icon.Line] = _secretParameters.SecretToIcon(viewReels[icon.Reel][icon.Line]);

@@ -25,7 +25,7 @@ namespace Plugin.Common.Slot.Slot.Slot105
 
 		private SpinResponse CurrentResponse
 		{
-			get { return ((ResponseState<SpinResponse>)_gameStateMachine.Stop).CurrentResponse; }
+			get { return _gameStateMachine.Stop.CurrentResponse; }
 		}
 
 		public override void Load(LoadContext context)

@@ -62,7 +62,7 @@ namespace Plugin.Common.Slot.Slot.Slot106
 							() =>
 							{
 								_anticipationActivator.Start(reel);
-								engine.ChangeVelocity(reel, new Vector2D(0,(float)anticipationConfig.AnticipatedSpinSpeed), (float)anticipationConfig.AcceleratedDuration);
+								engine.ChangeVelocity(reel, new Vector2D(0,anticipationConfig.AnticipatedSpinSpeed), anticipationConfig.AcceleratedDuration);
 								sounds.GetReelAccelerationSound().Play();
 							}));
 				}
@@ -117,7 +117,7 @@ namespace Plugin.Common.Slot.Slot.Slot106
 								() =>
 								{
 									_anticipationActivator.Start(reel);
-									engine.ChangeVelocity(reel, new Vector2D(0,(float)anticipationConfig.AnticipatedSpinSpeed), (float)anticipationConfig.AcceleratedDuration);
+									engine.ChangeVelocity(reel, new Vector2D(0,anticipationConfig.AnticipatedSpinSpeed), anticipationConfig.AcceleratedDuration);
 									sounds.GetReelAccelerationSound().Play();
 								}));
 					}
@@ -167,8 +167,8 @@ namespace Plugin.Common.Slot.Slot.Slot106
 							sounds.GetReelAccelerationSound().Play();
 						}));
 					}
-					plan.Add(Discrete(spinConfig.SpinStartDelay, () => engine.Start(reel, new Vector2D(0,(float)spinConfig.SpinSpeed),
-						(float)spinConfig.AccelerationDuration)));
+					plan.Add(Discrete(spinConfig.SpinStartDelay, () => engine.Start(reel, new Vector2D(0,spinConfig.SpinSpeed),
+						spinConfig.AccelerationDuration)));
 				}
 			}
 			// Runs until ended from the ReelAccelerated handler, which keeps the parallel action

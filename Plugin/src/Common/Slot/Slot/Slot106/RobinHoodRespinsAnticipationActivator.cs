@@ -30,8 +30,8 @@ namespace Plugin.Common.Slot.Slot.Slot106
 			_anticipators = new Anticipator[reelConfig.ReelCount];
 			for (int i = 0; i < reelConfig.ReelCount; i++)
 			{
-				SceneObject video = scene.FindById<SceneObject>((FastString)string.Format("reel_{0}_anticipation_respin_video", (object)i));
-				SceneObject background = scene.FindById<SceneObject>((FastString)string.Format("reel_{0}_anticipation_respin", (object)i));
+				SceneObject video = scene.FindById<SceneObject>((FastString)string.Format("reel_{0}_anticipation_respin_video", i));
+				SceneObject background = scene.FindById<SceneObject>((FastString)string.Format("reel_{0}_anticipation_respin", i));
 				if (video != null && background != null)
 				{
 					_anticipators[i] = new Anticipator

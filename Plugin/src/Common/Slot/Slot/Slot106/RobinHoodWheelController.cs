@@ -37,7 +37,7 @@ namespace Plugin.Common.Slot.Slot.Slot106
 			float delay;
 			// The target is a fraction of a turn: sector 7 of 10 with a 0.4 offset gives 1.1,
 			// which RotatoinSystem reduces to 0.1.
-			_system.Stop(deceleration, (float)sector / (float)_sectors + _offset, out delay);
+			_system.Stop(deceleration, sector / (float)_sectors + _offset, out delay);
 			// The returned interval covers the time left to braking start plus the whole
 			// deceleration, plus 1 ms.
 			interval = (int)delay + 1 + deceleration;

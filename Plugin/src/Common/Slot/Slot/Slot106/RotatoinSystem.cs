@@ -104,7 +104,7 @@ namespace Plugin.Common.Slot.Slot.Slot106
 			_interval += value;
 			// Rounding means the sector changes halfway between boundaries, and the last sector
 			// rounds up to _sectors.
-			int sector = Convert.ToInt32((double)_sectors * (_position % 1.0));
+			int sector = Convert.ToInt32(_sectors * (_position % 1.0));
 			if (sector != _current)
 			{
 				this.SectorChanged(sector);

@@ -60,7 +60,7 @@ namespace Plugin.Common.Slot.Slot.Slot107
         {
             get
             {
-                var spinResponse = ((ResponseState<SpinResponse>)GameStateMachine.Stop).CurrentResponse;
+                var spinResponse = GameStateMachine.Stop.CurrentResponse;
 
                 return spinResponse != null &&
                        spinResponse.WinLines != null &&
@@ -75,7 +75,7 @@ namespace Plugin.Common.Slot.Slot.Slot107
             {
                 // Writes the response symbols into the stopped entities before the anim engine
                 // turns on, so it shows the final symbols.
-                SetViewReels(((ResponseState<SpinResponse>)GameStateMachine.Stop).CurrentResponse.ViewReels);
+                SetViewReels(GameStateMachine.Stop.CurrentResponse.ViewReels);
                 SetActiveAnimEngine(true);
             }
         }

@@ -37,9 +37,7 @@ namespace Plugin.Common.Slot.Slot.Slot108
 
         private SpinResponse CurrentResponse
         {
-            // Assumes the Stop state is a ResponseState<SpinResponse>. Any other state throws an
-            // invalid cast.
-            get { return ((ResponseState<SpinResponse>)_gameStateMachine.Stop).CurrentResponse; }
+            get { return _gameStateMachine.Stop.CurrentResponse; }
         }
 
         public override void Unsubscribe()

@@ -122,7 +122,7 @@ namespace Plugin.Common.Slot.Slot.Slot108
 
                 // With no lines at all the caller gets an EmptyAction instead of an empty
                 // sequence.
-                return actions.Count > 0 ? new SequenceAction(actions) : (AbstractIntervalAction)new EmptyAction();
+                return actions.Count > 0 ? new SequenceAction(actions) : new EmptyAction();
             }
         }
     }

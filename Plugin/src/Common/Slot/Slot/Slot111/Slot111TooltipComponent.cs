@@ -23,7 +23,7 @@ namespace Plugin.Common.Slot.Slot.Slot111
         public override void OnGameSceneLoaded(SceneObject scene)
         {
             base.OnGameSceneLoaded(scene);
-            _tooltipButton = ((ComplexGameComponent)scene).FindById<Button>("tooltip_progress");
+            _tooltipButton = scene.FindById<Button>("tooltip_progress");
         }
 
         /// <summary>

@@ -35,7 +35,7 @@ namespace Plugin.Common.Slot.Slot.Slot4
             {
                 // The blink plan is built with a null renderer only to read its duration, which
                 // then sets how long the win sound lasts.
-                var linesDuration = ActionPlans.Line.Blink((IReelsLinesObject)null, blinkDuration, blinkIterations).Duration;
+                var linesDuration = ActionPlans.Line.Blink(null, blinkDuration, blinkIterations).Duration;
                 if (wildActivator != null && animationData[0].Wilds.Count > 0)
                 {
                     var wildIcon = animationData[0].IconsBatch.FindAll(

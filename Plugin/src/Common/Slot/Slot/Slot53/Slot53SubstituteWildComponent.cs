@@ -128,8 +128,8 @@ namespace Plugin.Common.Slot.Slot.Slot53
 						// offset is from the cell corner.
 						var entityPosition = _iconRendererObject.Model.Position + new Vector2D(_reelConfig.SymbolSize.X * i, _reelConfig.SymbolSize.Y * j);
 						var action =
-							((AbstractIntervalAction)new MoveToPosition(_flyingScene, entityPosition).WithInterpolateFunction(
-								(a, b, t) => a + (b - a) * t)).WithDuration(FlyDuration);
+							new MoveToPosition(_flyingScene, entityPosition).WithInterpolateFunction(
+								(a, b, t) => a + (b - a) * t).WithDuration(FlyDuration);
 						// Unique per cell for a grid of viewReels.Count columns; +122 offsets it
 						// into the substitute id range. Cell (2, 1) on 5 reels gives 7 + 122 =
 						// 129.
@@ -148,8 +148,8 @@ namespace Plugin.Common.Slot.Slot.Slot53
 				// Fade-in and "show" run first, then the hops, then the move back and "hide".
 				actionList.Insert(0, BuildStartFlyingAction());
 				var moveBackAction =
-					((AbstractIntervalAction)new MoveToPosition(_flyingScene, _startPosition).WithInterpolateFunction(
-						(a, b, t) => a + (b - a) * t)).WithDuration(FlyDuration);
+					new MoveToPosition(_flyingScene, _startPosition).WithInterpolateFunction(
+						(a, b, t) => a + (b - a) * t).WithDuration(FlyDuration);
 				moveBackAction.Done += () =>
 				{
 					_flyingScene.StateMachine.PostEvent(new ParamEvent<FastString>("hide"));

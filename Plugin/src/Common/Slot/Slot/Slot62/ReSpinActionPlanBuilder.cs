@@ -125,7 +125,7 @@ namespace Plugin.Common.Slot.Slot.Slot62
             var anticipationIsFinished = new bool[config.AnticipationIcons.Length];
             var list = new List<AbstractIntervalAction>();
 
-            var velocity = new Vector2D(0, (float)config.AnticipatedSpinSpeed);
+            var velocity = new Vector2D(0, config.AnticipatedSpinSpeed);
 
             Action<int> playstop = obj =>
             {
@@ -146,7 +146,7 @@ namespace Plugin.Common.Slot.Slot.Slot62
                 // The index of the delay is kept so it can later be replaced by the longer
                 // anticipation delay.
                 var lastStopIndex = list.Count;
-                list.Add(ActionPlans.Delay((float)spinConfig.SpinStopDelay));
+                list.Add(ActionPlans.Delay(spinConfig.SpinStopDelay));
                 list.Add(new FuncAction(() => engine.Stop(closureReel, viewReels[closureReel])));
                 // Inserted sub-sequences go between this reel's stop call and any later steps, so
                 // they wait for this reel to stop.
@@ -162,7 +162,7 @@ namespace Plugin.Common.Slot.Slot.Slot62
                     {
                         for (var i = closureReel + 1; i < engine.ReelConfig.ReelCount; i++)
                         {
-                            engine.ChangeVelocity(i, velocity, (float)config.AcceleratedDuration);
+                            engine.ChangeVelocity(i, velocity, config.AcceleratedDuration);
                             anticipatorActivators[2].Start(i, 0, -1, config.AnticipationIcons[0]);
                             var snd = sounds.GetAnticipatorSound(closureReel, 0);
                             if (snd != null)
@@ -186,7 +186,7 @@ namespace Plugin.Common.Slot.Slot.Slot62
                             // the normal stop delay.
                             if (curCounts[closureAnticipator] >= config.MinIconsForWin[0] - 1)
                             {
-                                list[lastStopIndex] = ActionPlans.Delay((float)config.ContinueDurationAnticipating);
+                                list[lastStopIndex] = ActionPlans.Delay(config.ContinueDurationAnticipating);
                             }
                             if (viewReels[viewReelCounter].Contains(config.AnticipationIcons[anticipationCounter]))
                             {
@@ -202,7 +202,7 @@ namespace Plugin.Common.Slot.Slot.Slot62
                                         {
                                             for (var i = closureReel + 1; i < engine.ReelConfig.ReelCount; i++)
                                             {
-                                                engine.ChangeVelocity(i, velocity, (float)config.AcceleratedDuration);
+                                                engine.ChangeVelocity(i, velocity, config.AcceleratedDuration);
                                             }
                                         }));
                                     list.Insert(secondLastStopIndex, new SequenceAction(newList));

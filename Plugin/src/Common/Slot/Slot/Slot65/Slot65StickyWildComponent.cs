@@ -159,7 +159,7 @@ namespace Plugin.Common.Slot.Slot.Slot65
             stickyWildEntityAction.Beginning += () => { _reelsGame.ReelEngine.CreateStickyWildEntity(icon.ReelIndex, icon.LineIndex, StickyWildId, _reelsGame.ReelEngine.IconModel); };
             // The step lasts as long as the sticky wild icon's parallel action for the empty
             // state, so the sequence does not end before the icon finishes.
-            stickyWildEntityAction.Duration = ((AbstractIntervalAction) _reelsGame.ReelEngine.IconModel.Icon(StickyWildId, true).CollectParallelAction(MusketeerHelper.EMPTY_STATE_NAME)).Duration;
+            stickyWildEntityAction.Duration = _reelsGame.ReelEngine.IconModel.Icon(StickyWildId, true).CollectParallelAction(MusketeerHelper.EMPTY_STATE_NAME).Duration;
 
             actions.Add(stickyWildEntityAction);
 

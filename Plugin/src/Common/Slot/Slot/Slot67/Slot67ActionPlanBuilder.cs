@@ -57,7 +57,7 @@ namespace Plugin.Common.Slot.Slot.Slot67
                 Slot67ActionPlans.Spin.SpinStart(
                     engine, 
                     config.SpinStartDelay,                    
-                    new Vector2D(0f, (float)config.SpinSpeed),
+                    new Vector2D(0f, config.SpinSpeed),
                     config.AccelerationDuration,
                     config.SymbolReels)});
         }

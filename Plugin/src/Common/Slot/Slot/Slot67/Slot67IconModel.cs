@@ -127,7 +127,7 @@ namespace Plugin.Common.Slot.Slot.Slot67
         {
             var regex = new Regex(BlurPattern);
             GameComponent blured = null;
-            foreach (GameComponent child in ((ComplexGameComponent)sceneObject).Components.All)
+            foreach (GameComponent child in sceneObject.Components.All)
             {
                 var id = child.Id;
                 if (id != null)
@@ -161,7 +161,7 @@ namespace Plugin.Common.Slot.Slot.Slot67
                 if (symbolRenderTarget == null)
                 {
                     string baseName = nameConvention.GetName(symbol.Index, true);
-                    symbolRenderTarget = ((ComplexGameComponent)iconsScene).FindById<SceneObject>(string.Format(RenderTargetFormat, baseName));
+                    symbolRenderTarget = iconsScene.FindById<SceneObject>(string.Format(RenderTargetFormat, baseName));
                     if (symbolRenderTarget == null)
                     {
                         // Falls back to a template named by index and height x width; a symbol
@@ -198,7 +198,7 @@ namespace Plugin.Common.Slot.Slot.Slot67
             _bonusIcons = new Dictionary<int, SceneObject>(_reelCount);
             for (int i = 0; i < _reelCount; i++)
             {
-                SceneObject icon = ((ComplexGameComponent)iconsScene).FindById<SceneObject>(string.Format(BonusIconFormat, i));
+                SceneObject icon = iconsScene.FindById<SceneObject>(string.Format(BonusIconFormat, i));
                 if (icon != null)
                 {
                     _bonusIcons[i] = CreateStaticIconWrap(i, icon);

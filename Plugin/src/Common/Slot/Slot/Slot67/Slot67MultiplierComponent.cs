@@ -94,7 +94,7 @@ namespace Plugin.Common.Slot.Slot.Slot67
                 return;
             }
             _winAmount = spinResult.winAmount;
-            _freeSpinsMultiplier = (int)spinResult.freeSpinsMultiplier;
+            _freeSpinsMultiplier = spinResult.freeSpinsMultiplier;
             FindBigIcons(spinResult.viewReels, spinResult.winLines);
             BuildSpecialObjects(_bigWildsIconsData, _wildAnimatedObjects);
             _animAwaiter = awaiter;

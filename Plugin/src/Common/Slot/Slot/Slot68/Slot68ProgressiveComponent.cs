@@ -389,10 +389,10 @@ namespace Plugin.Common.Slot.Slot.Slot68
 			var finish				= _promotionObj.StateMachine.FindStateById<State>(_nameConvention.WinState);
 			Action finishAction		= null;
 			finishAction		= delegate
-									{	((AbstractState)finish).Exited		-= finishAction;
+									{	finish.Exited		-= finishAction;
 										OnReachProgressEnd();
 									};
-			((AbstractState)finish).Exited		+= finishAction;
+			finish.Exited		+= finishAction;
 			
 			_promotionObj.PostStateMachineEventAsync(_nameConvention.WinState);
 			_targetPos.PostStateMachineEventAsync(_nameConvention.WinState);
@@ -406,7 +406,7 @@ namespace Plugin.Common.Slot.Slot.Slot68
 				// Queued steps are animated one at a time so rapid stars do not skip character
 				// moves.
 				_elfStepQueue.Enqueue						(_accurateProgress);
-				progress								= (float)_accurateProgress / (float)_progressSize;
+				progress								= _accurateProgress / (float)_progressSize;
 			}
 			else
 			{	_accurateProgress						= ((int)(progress*_progressSize+0.5f));

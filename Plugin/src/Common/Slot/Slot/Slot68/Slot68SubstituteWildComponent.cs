@@ -283,7 +283,7 @@ namespace Plugin.Common.Slot.Slot.Slot68
             // Detached first so a repeated anim-done cannot start a second gift sequence.
             _featureHolder.OnAnimDone -= this.OnSantaShowed;
 
-            _giftContainer = (SceneObject)holder.FindById<SceneObject>(new FastString(GIFT_HOLDER));
+            _giftContainer = holder.FindById<SceneObject>(new FastString(GIFT_HOLDER));
             _flyingScene = LoadGift(GIFT_OBJECT_NAME);
                        
             _giftContainer.AddChild(_flyingScene);

@@ -26,7 +26,7 @@ namespace Plugin.Common.Slot.Slot.Slot72
                 int[] anticipatorsMatched = new int[config.AnticipationIcons.Length];
                 int[] count = new int[config.AnticipationIcons.Length];
                 List<AbstractIntervalAction> actions = new List<AbstractIntervalAction>();
-                Vector2D velocity = new Vector2D(0f, (float)config.AnticipatedSpinSpeed);
+                Vector2D velocity = new Vector2D(0f, config.AnticipatedSpinSpeed);
                 Action<int> playstop = delegate(int obj)
                 {
                     var item = sounds.GetStopReelSound();
@@ -44,7 +44,7 @@ namespace Plugin.Common.Slot.Slot.Slot72
                     // Remembers the delay slot so it can be swapped for the longer anticipation
                     // delay.
                     int waitIndex = actions.Count;
-                    actions.Add(ActionPlans.Delay((float)spinConfig.SpinStopDelay));
+                    actions.Add(ActionPlans.Delay(spinConfig.SpinStopDelay));
                     actions.Add(new FuncAction(() => engine.Stop(closureReel, viewReels[closureReel])));
 
                     Action anticipatorEntered = null;
@@ -60,7 +60,7 @@ namespace Plugin.Common.Slot.Slot.Slot72
                             var closureAnticipator = anticipatorNum;
                             if (count[closureAnticipator] >= 1)
                             {
-                                actions[waitIndex] = ActionPlans.Delay((float)config.ContinueDurationAnticipating);
+                                actions[waitIndex] = ActionPlans.Delay(config.ContinueDurationAnticipating);
                             }
                             if (viewReels[reelNumber].Contains(config.AnticipationIcons[anticipatorNum]))
                             {
@@ -76,7 +76,7 @@ namespace Plugin.Common.Slot.Slot.Slot72
                                 {
                                     for (int j = closureReel + 1; j < engine.ReelConfig.ReelCount; ++j)
                                     {
-                                        engine.ChangeVelocity(j, velocity, (float)config.AcceleratedDuration);
+                                        engine.ChangeVelocity(j, velocity, config.AcceleratedDuration);
                                     }
                                 })));
                                 actions.Insert(

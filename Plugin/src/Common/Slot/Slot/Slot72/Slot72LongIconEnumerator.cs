@@ -195,9 +195,9 @@ namespace Plugin.Common.Slot.Slot.Slot72
             if (spinedReels == null || spinedReels.Count == 0)
                 return 0;
 
-            // Indices past the result wrap around the spun rows; the long cast keeps a large uint
-            // from turning negative.
-            var windowIndex = (int)((long)enumerationIndex % (long)spinedReels.Count);
+            // Indices past the result wrap around the spun rows; a uint modulo an int is worked out
+            // in long, which keeps a large uint from turning negative.
+            var windowIndex = (int)(enumerationIndex % spinedReels.Count);
             if (reelIndex < spinedReels[windowIndex].Count)
                 return spinedReels[windowIndex][reelIndex];
 
@@ -291,7 +291,7 @@ namespace Plugin.Common.Slot.Slot.Slot72
             // long this never ends.
             do
             {
-                iconIndex = (int)((long)enumerationIndex % (long)spinedReels.Count);
+                iconIndex = (int)(enumerationIndex % spinedReels.Count);
                 enumerationIndex++;
             }
             while (IsLongIcon(spinedReels[iconIndex][reelIndex]));

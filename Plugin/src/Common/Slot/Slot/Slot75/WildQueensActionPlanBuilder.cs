@@ -133,7 +133,7 @@ namespace Plugin.Common.Slot.Slot.Slot75
 			bool[] isFinished = new bool[config.AnticipationIcons.Length];
 			List<AbstractIntervalAction> actionPlansList = new List<AbstractIntervalAction>();
 
-			Vector2D velocity = new Vector2D(0, (float)config.AnticipatedSpinSpeed);
+			Vector2D velocity = new Vector2D(0, config.AnticipatedSpinSpeed);
 			System.Action<int> playstop = obj =>
 			{
 				BaseSoundSceneObject sound = sounds.GetStopReelSound();
@@ -149,7 +149,7 @@ namespace Plugin.Common.Slot.Slot.Slot75
 				// anticipation is active.
 				int index = actionPlansList.Count;
 
-				actionPlansList.Add(ActionPlans.Delay((float)spinConfig.SpinStopDelay));
+				actionPlansList.Add(ActionPlans.Delay(spinConfig.SpinStopDelay));
 
 				actionPlansList.Add(new FuncAction(() => engine.Stop(closureReel, viewReels[closureReel]), true));
 
@@ -167,7 +167,7 @@ namespace Plugin.Common.Slot.Slot.Slot75
 					int closureAnticipator = anticipator;
 
 					if (reelAmounts[closureAnticipator] >= count - 1)
-						actionPlansList[index] = ActionPlans.Delay((float)config.ContinueDurationAnticipating);
+						actionPlansList[index] = ActionPlans.Delay(config.ContinueDurationAnticipating);
 
 					if (viewReels[reel].Contains(config.AnticipationIcons[anticipator]))
 					{
@@ -183,7 +183,7 @@ namespace Plugin.Common.Slot.Slot.Slot75
 								{
 									for (int reelIndex = closureReel + 1; reelIndex < engine.ReelConfig.ReelCount; reelIndex++)
 									{
-										engine.ChangeVelocity(reelIndex, velocity, (float)config.AcceleratedDuration);
+										engine.ChangeVelocity(reelIndex, velocity, config.AcceleratedDuration);
 									}
 								}, true)
 							};

@@ -18,20 +18,20 @@ namespace Plugin.Common.Slot.Slot.Slot75
 		/// </summary>
 		protected override void CreateReSpinLogic()
 		{
-			(GameLogic.StartReSpin as AbstractState).Entered += async () =>
+			GameLogic.StartReSpin.Entered += async () =>
 			{
 				OnStartReSpinsEntered();
 			};
 
-			(GameLogic.ReSpin as AbstractState).Entered += OnReSpinEntered;
+			GameLogic.ReSpin.Entered += OnReSpinEntered;
 
-			(GameLogic.LastReSpin as AbstractState).Entered += () =>
+			GameLogic.LastReSpin.Entered += () =>
 			{
 				// The last re-spin issues a new request instead of ending directly.
 				GameLogic.GoTo(ReelsStates.MakeRequest);
 			};
 
-			(GameLogic.EndReSpin as AbstractState).Entered += () =>
+			GameLogic.EndReSpin.Entered += () =>
 			{
 				// Order matters: remaining free spins win, then a free-spin run that just ended or
 				// active autospin, else idle.

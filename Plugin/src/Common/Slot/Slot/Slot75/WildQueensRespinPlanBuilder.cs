@@ -50,7 +50,7 @@ namespace Plugin.Common.Slot.Slot.Slot75
 				BuildRespinAnimation(bonusReels),
 				Line.ClearLines(_lineRenderer),
 				Sounds.PlayLooping(sounds.GetStartSpinSound()),
-				BuildStartRespin(respinReels, config.SpinStartDelay, new Vector2D(0, (float)config.SpinSpeed), config.AccelerationDuration));
+				BuildStartRespin(respinReels, config.SpinStartDelay, new Vector2D(0, config.SpinSpeed), config.AccelerationDuration));
 		}
 
 		public AbstractIntervalAction BuildStopRespinPlan(List<int> respinReels, List<int> bonusReels, int delay, List<List<int>> viewReels, IReelSoundModel sounds)

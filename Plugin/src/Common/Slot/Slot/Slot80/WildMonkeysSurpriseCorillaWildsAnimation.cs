@@ -40,7 +40,7 @@ namespace Plugin.Common.Slot.Slot.Slot80
             _iconModel = _context.GameEnvironment.IconModel;
             _drawableIndex = _reelEngine.EntitiesEngine.GetComponentIndex(ComponentNames.DrawableIndex);
             // Throws during Initialize if the scene under this id holds no sound object.
-            _transformSound = ((ComplexGameComponent) _gameScene).BFSearch<SceneObject>(HI_TO_WILDS_ID)
+            _transformSound = _gameScene.BFSearch<SceneObject>(HI_TO_WILDS_ID)
                 .FindByType<BaseSoundSceneObject>().First();
         }
 

@@ -232,7 +232,7 @@ namespace Plugin.Common.Slot.Slot.Slot81
 
             _positions.Clear();
             _iconsRandomizer.Clear();
-            foreach (int wildId in (List<object>)_responseWrapper.SpinResult.wildIconInfo.wildIds)
+            foreach (int wildId in _responseWrapper.SpinResult.wildIconInfo.wildIds)
             {
                 // The id is split by SlotColumns for both parts. For example, with 5 columns,
                 // wildId 7 gives row 2 and column 1, and that pair indexes ViewReels[row][column].

@@ -44,7 +44,7 @@ namespace Plugin.Common.Slot.Slot.Slot81
 
         public void CheckForWilds(SpinResult spinResult)
         {
-            if (spinResult?.wildIconInfo != null && spinResult.wildIconInfo.wildIds != null && ((List<object>)spinResult.wildIconInfo.wildIds).Count > 0)
+            if (spinResult?.wildIconInfo != null && spinResult.wildIconInfo.wildIds != null && spinResult.wildIconInfo.wildIds.Count > 0)
             {
                 // Any wild ids switch dragons on. Only freeSpinModeId 2 gives the double chase,
                 // and every other value gives One.

@@ -15,7 +15,7 @@ namespace Plugin.Common.Slot.Slot.Slot83
     {
         protected override IIconModel CreateIconModel()
         {
-            var iconsScene = _contentManager.Load<SceneResource>(_slotParams.ResourceConvention.IconsSceneName, (Stream)null);
+            var iconsScene = _contentManager.Load<SceneResource>(_slotParams.ResourceConvention.IconsSceneName, null);
             _icons = _sceneBuilder.BuildSceneObject<SceneObject>(new Evtero.FastString(_slotParams.ResourceConvention.RootSceneObjectName), iconsScene);
             // Icons must be initialized before the model is created from them.
             InitializeIcons();

@@ -164,7 +164,7 @@ namespace Plugin.Common.Slot.Slot.Slot86
 
 				action.Beginning += () => _reelsGame.ReelEngine.CreateStickyWildEntity(reelIndex, 0, iconType * 100, _reelsGame.ReelEngine.IconModel);
 				// The action lasts as long as the last wild's one-frame animation.
-				action.Duration = _reelsGame.ReelEngine.IconModel.Icon((int)(iconType * 100), oneFrameAnimation: true).CollectParallelAction().Duration;
+				action.Duration = _reelsGame.ReelEngine.IconModel.Icon(iconType * 100, oneFrameAnimation: true).CollectParallelAction().Duration;
 			}
 
 			return action;

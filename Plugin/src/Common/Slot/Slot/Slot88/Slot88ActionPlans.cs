@@ -30,7 +30,7 @@ namespace Plugin.Common.Slot.Slot.Slot88
                 var isDoneAnt = false;
                 var isFirstAnimic = false;
                 var result = new List<AbstractIntervalAction>();
-                var velocity = new Vector2D(0, (float)config.AnticipatedSpinSpeed);
+                var velocity = new Vector2D(0, config.AnticipatedSpinSpeed);
 
                 Action<int> playstop = arg1 =>
                 {
@@ -54,7 +54,7 @@ namespace Plugin.Common.Slot.Slot.Slot88
                     // anticipation delay later.
                     int currentReelIndex = result.Count;
 
-                    result.Add(ActionPlans.Delay((float)spinConfig.SpinStopDelay));
+                    result.Add(ActionPlans.Delay(spinConfig.SpinStopDelay));
 
                     // Reels are stopped strictly in order. Each stop waits for the delay step
                     // queued just before it.
@@ -78,7 +78,7 @@ namespace Plugin.Common.Slot.Slot.Slot88
                             // ContinueDurationAnticipating instead of SpinStopDelay.
                             if (isStartAnim[closureAnticipator] >= 1 && !isDoneAnt)
                             {
-                                result[currentReelIndex] = ActionPlans.Delay((float)config.ContinueDurationAnticipating);
+                                result[currentReelIndex] = ActionPlans.Delay(config.ContinueDurationAnticipating);
                             }
                             // Id 0 counts as a match for every anticipation icon.
                             if (viewReels[i].Contains(config.AnticipationIcons[anticipatorNum]) || viewReels[i].Contains(0))
@@ -103,7 +103,7 @@ namespace Plugin.Common.Slot.Slot.Slot88
                                         // stopped.
                                         for (int iReel = closureReel + 1; iReel < engine.ReelConfig.ReelCount; iReel++)
                                         {
-                                            engine.ChangeVelocity(iReel, velocity, (float)config.AcceleratedDuration);
+                                            engine.ChangeVelocity(iReel, velocity, config.AcceleratedDuration);
                                         }
                                     }));
 
@@ -139,8 +139,8 @@ namespace Plugin.Common.Slot.Slot.Slot88
                                     {
                                         for (int iReel = closureReel; iReel < engine.ReelConfig.ReelCount; iReel++)
                                         {
-                                            engine.ChangeVelocity(iReel, new Vector2D(0, (float)spinConfig.SpinSpeed),
-                                                                  (float)config.AcceleratedDuration);
+                                            engine.ChangeVelocity(iReel, new Vector2D(0, spinConfig.SpinSpeed),
+                                                                  config.AcceleratedDuration);
                                         }
                                     }));
                                 }

@@ -296,7 +296,7 @@ namespace Plugin.Common.Slot.Slot.Slot93
                 startReelActions.Add(
                     new FuncAction(
                         () =>
-                        this._engine.StartEntity(reel, closereLine, new Vector2D(0, (float)config.SpinSpeed), 
+                        this._engine.StartEntity(reel, closereLine, new Vector2D(0, config.SpinSpeed), 
                             config.AccelerationDuration), true));
 
                 startReelActions.Add(new EmptyAction { Duration = config.SpinStartDelay });

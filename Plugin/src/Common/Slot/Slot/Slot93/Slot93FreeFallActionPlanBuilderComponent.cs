@@ -27,7 +27,7 @@ namespace Plugin.Common.Slot.Slot.Slot93
             base.Load(context);
 
             // The game config is only read in Load, so Load must run before ProcessEnvironment.
-            this._gameConfig = ((AbstractReelsGame)context.ReelsGame).GameConfig;
+            this._gameConfig = context.ReelsGame.GameConfig;
         }
 
         public override void ProcessEnvironment(MachineEnvironment environment)

@@ -143,7 +143,7 @@ namespace Plugin.Common.Slot.Slot.Slot94
             var stopedAnticipators = new bool[config.AnticipationIcons.Length];
 
             var plans = new List<AbstractIntervalAction>();
-            var velocity = new Vector2D(0, (float)config.AnticipatedSpinSpeed);
+            var velocity = new Vector2D(0, config.AnticipatedSpinSpeed);
 
             // Replays the reel stop sound on each direction change; the handler is removed at the
             // end of the sequence.
@@ -170,7 +170,7 @@ namespace Plugin.Common.Slot.Slot.Slot94
                 // Remembered so this reel's stop delay can later be swapped for the longer
                 // anticipation delay.
                 var indexSpinStopAction = plans.Count;
-                plans.Add(ActionPlans.Delay((float)spinConfig.SpinStopDelay));
+                plans.Add(ActionPlans.Delay(spinConfig.SpinStopDelay));
 
                 plans.Add(new FuncAction(delegate
                 {
@@ -193,7 +193,7 @@ namespace Plugin.Common.Slot.Slot.Slot94
                         // ContinueDurationAnticipating before stopping.
                         if (countShowedAnticipators[closureAnticipator] >= (config.MinIconsForWin[0] - 1))
                         {
-                            plans[indexSpinStopAction] = ActionPlans.Delay((float)config.ContinueDurationAnticipating);
+                            plans[indexSpinStopAction] = ActionPlans.Delay(config.ContinueDurationAnticipating);
                         }
 
                         if (viewReels[r].Contains(config.AnticipationIcons[i]))
@@ -222,7 +222,7 @@ namespace Plugin.Common.Slot.Slot.Slot94
                                 {
                                     for (var j = closureReel + 1; j < engine.ReelConfig.ReelCount; ++j)
                                     {
-                                        engine.ChangeVelocity(j, velocity, (float)config.AcceleratedDuration);
+                                        engine.ChangeVelocity(j, velocity, config.AcceleratedDuration);
                                     }
                                 }));
 

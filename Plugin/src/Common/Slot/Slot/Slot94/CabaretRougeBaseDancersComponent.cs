@@ -210,11 +210,11 @@ namespace Plugin.Common.Slot.Slot.Slot94
                                                                    symb.Height, symb.Width);
                                 var drawIndex = entity.Get<int>(_drawIdx);
                                 // Skips the Set call when the reel already shows this index.
-                                if (drawIndex == (int)index)
+                                if (drawIndex == index)
                                 {
                                     break;
                                 }
-                                entity.Set(_drawIdx, (int)index);
+                                entity.Set(_drawIdx, index);
                                 break;
                             }
                         }

@@ -54,7 +54,7 @@ namespace Plugin.Common.Slot.Slot.Slot97
         {
             // Looks up the "intro" state so the background sounds start only after the intro
             // animation has finished.
-            var introState = (AbstractState) RootSceneObject.StateMachine.FindStateById(new FastString("intro"));
+            var introState = RootSceneObject.StateMachine.FindStateById(new FastString("intro"));
             Action onEndIntroState = null;
 
             // The handler removes itself on the first Done, so the background sounds are posted

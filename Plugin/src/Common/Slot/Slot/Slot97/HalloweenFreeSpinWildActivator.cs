@@ -44,9 +44,9 @@ namespace Plugin.Common.Slot.Slot.Slot97
         public void Initialize(GameEnvironment gameEnvironment)
         {
             _gameEnvironment = gameEnvironment;
-            // Must run after the icon model exists; each wild icon is expected to be a
-            // ComplexGameComponent whose first component is a SceneObject, or the cast throws.
-            _statickWilds = _wildIds.Select(x => ((ComplexGameComponent)_gameEnvironment.IconModel.Icon(x, false)).Components.All.First() as SceneObject).ToArray();
+            // Must run after the icon model exists; a wild icon whose first component is not a
+            // SceneObject gives null.
+            _statickWilds = _wildIds.Select(x => _gameEnvironment.IconModel.Icon(x, false).Components.All.First() as SceneObject).ToArray();
         }
 
         public void StaticToWild(int index)

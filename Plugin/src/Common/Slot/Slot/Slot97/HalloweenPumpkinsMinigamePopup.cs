@@ -59,13 +59,13 @@ namespace Plugin.Common.Slot.Slot.Slot97
             // the particle is switched off, as the light lands.
             var actions = new List<AbstractIntervalAction>
                               {
-                                  ((AbstractIntervalAction)new MoveToObject(particle, PressedButton).WithInterpolateFunction
-                                      (Vector2D.LinearInterpolation)).WithDuration(10),
+                                  new MoveToObject(particle, PressedButton).WithInterpolateFunction
+                                      (Vector2D.LinearInterpolation).WithDuration(10),
                                   new FuncAction(() => particle.PostStateMachineEvent(FLY_STATE)),
                                   new FuncAction(sound.Stop),
                                   new FuncAction(sound.Play),
-                                  ((AbstractIntervalAction)new MoveToObject(particle, freeSpinsObject).WithInterpolateFunction(
-                                      Vector2D.LinearInterpolation)).WithDuration(FLY_DURATION),
+                                  new MoveToObject(particle, freeSpinsObject).WithInterpolateFunction(
+                                      Vector2D.LinearInterpolation).WithDuration(FLY_DURATION),
                                   new FuncAction(() => particle.PostStateMachineEvent(OFF_STATE)),
                                   new FuncAction(() => SetObjectText(freeSpinsObject,StringFormater.StringSeparatedByCommaFromNumber( _freeSpins + freeSpinCount)))
                               };

@@ -386,7 +386,7 @@ namespace MiniGame.Windows.MiniGame.MiniGame27
             var bonusIcons = useRoundCntr ? mBonusStartGameMessage.icons.ToList() 
                                          : mBonusStartGameMessage.GetAdditionalValueList<int>("RESTORE_ICONS");
 
-            var choises = ((List<object>)mBonusStartGameMessage.userChoices).ToList();
+            var choises = mBonusStartGameMessage.userChoices.ToList();
             // Picks shown equal the remaining picks plus the ones already made; the count drops by
             // one as each pick is replayed.
             var picksCount = mBonusStartGameMessage.GetAdditionalValue<int>("BONUS_ROUND") + choises.Count;

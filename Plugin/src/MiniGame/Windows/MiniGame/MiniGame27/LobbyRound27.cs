@@ -39,7 +39,7 @@ namespace MiniGame.Windows.MiniGame.MiniGame27
             SetRoundTouchable(false);
 
             // Only the first saved choice is used; userChoices must not be empty.
-            var index = (int) ((System.Collections.Generic.List<object>) mBonusStartGameMessage.userChoices)[0];
+            var index = (int) mBonusStartGameMessage.userChoices[0];
             //workaround - this stub that is used to get around the server issue
             var iconsList = mBonusStartGameMessage.GetAdditionalValueList<int>("RESTORE_ICONS");
             mBonusStartGameMessage.icons = iconsList;

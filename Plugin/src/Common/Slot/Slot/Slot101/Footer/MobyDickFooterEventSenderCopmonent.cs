@@ -40,8 +40,7 @@ namespace Plugin.Common.Slot.Slot.Slot101.Footer
         /// </summary>
         protected override void SendWinMessage(SpinResponse current, SpinResponse previous)
         {
-            // Direct cast, so ProgressiveStates must be a List or null, or this throws.
-            var states = (List<ProgressiveState>)current.ProgressiveStates;
+            var states = current.ProgressiveStates;
             if (states != null &&
                 states.Any(t => t.checkpoints != null))
                 return;

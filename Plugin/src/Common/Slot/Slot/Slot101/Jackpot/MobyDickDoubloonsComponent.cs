@@ -166,7 +166,7 @@ namespace Plugin.Common.Slot.Slot.Slot101.Jackpot
                 return;
             }
 
-            var states = current.ProgressiveStates as List<ProgressiveState>;
+            var states = current.ProgressiveStates;
             if (states != null)
             {
                 foreach (var state in states)

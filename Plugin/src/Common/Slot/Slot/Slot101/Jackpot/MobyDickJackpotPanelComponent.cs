@@ -153,9 +153,7 @@ namespace Plugin.Common.Slot.Slot.Slot101.Jackpot
                 return null;
             }
 
-            // A direct cast, so a collection type other than List throws here instead of returning
-            // null.
-            return (List<ProgressiveState>)current.ProgressiveStates;
+            return current.ProgressiveStates;
         }
 
         private void GetMultipliers(SpinResponse current)
@@ -202,7 +200,7 @@ namespace Plugin.Common.Slot.Slot.Slot101.Jackpot
                 return;
             }
 
-            var states = current.ProgressiveStates as List<ProgressiveState>;
+            var states = current.ProgressiveStates;
             if (states == null)
             {
                 return;

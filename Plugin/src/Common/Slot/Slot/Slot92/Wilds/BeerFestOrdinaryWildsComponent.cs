@@ -108,7 +108,7 @@ namespace Plugin.Common.Slot.Slot.Slot92.Wilds
                 {
                     var isWinning = false;
                     var stopResponse =
-                        ((ResponseState<SpinResponse>)_gameStateMachine.Stop).CurrentResponse;
+                        _gameStateMachine.Stop.CurrentResponse;
                     var winLines = stopResponse.WinLines;
 
                     // With no win lines the whole check returns, so no wild is added.

@@ -157,9 +157,9 @@ namespace MiniGame.Windows.MiniGame.MiniGame28.Plugin.MiniGame
             m_sceneJackPot = sceneBuilder.BuildSceneObject<SceneObject>(new FastString("root"), res);
             m_sceneJackPot.Model.Position = Vector2D.Zero;
 
-            ((DrawableGameComponent) m_sceneJackPot).DrawOrder = 10;
+            m_sceneJackPot.DrawOrder = 10;
 
-            ((GameComponent) m_sceneJackPot).Initialize();
+            m_sceneJackPot.Initialize();
         }
 
         private void ActionItemSelectionPlayOnBeginning()
