@@ -56,7 +56,7 @@ namespace BrivaRix.Common.Bonuses
                 SpinResultSuperBonusInfo bonusInfo = null;
                 // Only a recovering bonus passes its existing info on to the sub stage.
                 if (megaBonus.RecoveringNeeded && megaBonus.CurrentSuperBonus != null)
-                    bonusInfo = megaBonus.CurrentSuperBonus.bonusInfo as SpinResultSuperBonusInfo;
+                    bonusInfo = megaBonus.CurrentSuperBonus.bonusInfo;
 
                 // When a respin recovery is pending but no RESPIN_MEGABONUS entry was found, the
                 // type is forced so the info request can still run.

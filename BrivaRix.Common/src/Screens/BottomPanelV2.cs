@@ -263,7 +263,7 @@ namespace BrivaRix.Common.Screens
             // child is kept; it is detached before its parent is disposed so it survives.
             var boardEndScene = await Task.Run(() =>
             {
-                var animationRes = _contentManager.Load<SceneResource>("sceneCoins.object", (Stream)null);
+                var animationRes = _contentManager.Load<SceneResource>("sceneCoins.object", null);
                 var _currentLoadedScene = new SceneBuilder(Game, _contentManager)
                     .BuildSceneObject<SceneObject>(sceneId: FastString.Make(Game.DeviceScreen.CreateAspectSpecificName("Coins{0}")),
                         resource: animationRes);

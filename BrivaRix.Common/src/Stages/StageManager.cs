@@ -257,7 +257,7 @@ namespace BrivaRix.Common.Stages
 
             // The switch always runs on the game context; the returned task completes once the new
             // stage is loaded and current, not when it finishes running.
-            ContextMarshaller.MarshalAsync((Game)Static.Game, async () =>
+            ContextMarshaller.MarshalAsync(Static.Game, async () =>
             {
                 try
                 {

@@ -91,7 +91,7 @@ namespace BrivaRix.Common.Widgets
         /// <summary>
         /// An area of the given size whose content brings its own content manager.
         /// </summary>
-        public ScrollArea(Game game, Size size) : this(game, (IContentManager)null)
+        public ScrollArea(Game game, Size size) : this(game, null)
         {
             Model.Size = size;
         }

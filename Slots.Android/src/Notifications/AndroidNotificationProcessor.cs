@@ -116,7 +116,7 @@ namespace Slots.Android.Notifications
 			notification.Flags = NotificationFlags.AutoCancel;
 			notification.Defaults = NotificationDefaults.Sound | NotificationDefaults.Vibrate;
 
-			var pi = PendingIntent.GetActivity(context, 0, notificationIntent, (PendingIntentFlags) 0);
+			var pi = PendingIntent.GetActivity(context, 0, notificationIntent, 0);
 
 			notification.SetLatestEventInfo(context, message.Title, message.Message, pi);
 

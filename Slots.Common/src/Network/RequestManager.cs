@@ -74,7 +74,7 @@ namespace Slots.Common.Network
                 }
                 catch (ApiResponseException e)
                 {
-                    completion.TrySetException(Translate(e) ?? (translateAll ? new ApiRequestException(e.Message, e.ErrorCode) : (Exception)e));
+                    completion.TrySetException(Translate(e) ?? (translateAll ? new ApiRequestException(e.Message, e.ErrorCode) : e));
                 }
                 catch (Exception e)
                 {

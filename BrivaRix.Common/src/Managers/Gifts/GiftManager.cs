@@ -265,7 +265,7 @@ namespace BrivaRix.Common.Managers.Gifts
                     Analytics.Instance.CollectCompensationOk();
 
                     return new GiftCollectionResult(
-						GiftCollectionResultType.Success, (decimal)response.bonusValue);
+						GiftCollectionResultType.Success, response.bonusValue);
                 }
             }
             catch (MaintenanceModeException)

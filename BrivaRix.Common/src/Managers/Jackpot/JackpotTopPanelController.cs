@@ -206,8 +206,7 @@ namespace BrivaRix.Common.Managers.Jackpot
 
         public void Handle(BetEvents.BetChanged message)
         {
-            // The cast throws InvalidCastException unless the event is really a BetCountChanged.
-            UpdateAvalibilityJackpot(((BetEvents.BetCountChanged) message).TotalBet);
+            UpdateAvalibilityJackpot(message.TotalBet);
         }
 
         public async void Handle(PackageReady message)

@@ -88,7 +88,7 @@ namespace BrivaRix.Common.Managers.TotalRewardSocial
             }
 
             Initialized();
-            StatusUpdate(IsEnabled ? CurrentStatus : (TrsStatusType?)null);
+            StatusUpdate(IsEnabled ? CurrentStatus : null);
         }
 
         private void OnDataUpdated()
@@ -140,7 +140,7 @@ namespace BrivaRix.Common.Managers.TotalRewardSocial
             _storage.Put(WelcomePopupShownKey, (int)(shown == PopupType.None ? PopupType.FirstSession : PopupType.SecondSession));
 
             TrsWelcomePopupBase popup = shown == PopupType.None
-                ? (TrsWelcomePopupBase)await _screenFactory.TotalRewardForExistingUserWelcomePopup()
+                ? await _screenFactory.TotalRewardForExistingUserWelcomePopup()
                 : await _screenFactory.TotalRewardForNewUserSecondSessionWelcomePopup();
             popup.Init(CurrentStatus, _gameSession.UserInfo != null ? _gameSession.UserInfo.userFirstName : null);
             if (await _stageManager.CurrentStage.Screen.ShowModal(popup))

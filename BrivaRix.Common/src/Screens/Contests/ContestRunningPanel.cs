@@ -156,7 +156,7 @@ namespace BrivaRix.Common.Screens.Contests
             _digitsPool = new List<TextSceneObject>();
             _delimitersPool = new List<SceneObject>();
 
-            _sceneBuilder = new SceneBuilder((Game)Static.Game, contentManager);
+            _sceneBuilder = new SceneBuilder(Static.Game, contentManager);
 
             _sceneResource = _contentManager.Load<SceneResource>(@"scene.object");
             _sceneObject = _sceneBuilder.BuildSceneObject<SceneObject>(@"root".Make(), _sceneResource);

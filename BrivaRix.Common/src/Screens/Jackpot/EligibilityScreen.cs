@@ -161,11 +161,11 @@ namespace BrivaRix.Common.Screens.Jackpot
             {
                 if (_betsButtons.ContainsKey(poolName))
                 {
-                    ((BaseTextLabel)_betsButtons[poolName].FindByType<TextSceneObject>().First()).Text = GetBetValue(poolName);
+                    _betsButtons[poolName].FindByType<TextSceneObject>().First().Text = GetBetValue(poolName);
                 }
             }
 
-            ((BaseTextLabel)_btnNoJackpot.FindByType<TextSceneObject>().First()).Text = BET_WITHOUT_JACKPOT.ToCommaSeparatedString();
+            _btnNoJackpot.FindByType<TextSceneObject>().First().Text = BET_WITHOUT_JACKPOT.ToCommaSeparatedString();
         }
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace BrivaRix.Common.Screens.Jackpot
             {
                 if (_poolsValues.ContainsKey(poolName))
                 {
-                    ((BaseTextLabel)_poolsValues[poolName]).Text = GetPoolValue(poolName);
+                    _poolsValues[poolName].Text = GetPoolValue(poolName);
                 }
             }
         }

@@ -154,7 +154,7 @@ namespace BrivaRix.Common.Screens.Overlay
             // Nothing was created before Initialize, so there is nothing to dispose.
             if (_initialized)
             {
-                ((IDisposable)_contentManager).Dispose();
+                _contentManager.Dispose();
                 _pool.Dispose();
             }
         }

@@ -114,12 +114,11 @@ namespace BrivaRix.Common.Screens.Plugin
 
         /// <summary>
         /// Order matters: the plug-in goes first, then the contest panel, then HandleBack. The base
-        /// handler runs only if none of them acts. This cast throws if the plug-in does not
-        /// implement INavigationBackSupport.
+        /// handler runs only if none of them acts.
         /// </summary>
         public override bool OnNavigateBack()
         {
-            if (_plugin != null && ((INavigationBackSupport)_plugin).OnNavigateBack())
+            if (_plugin != null && _plugin.OnNavigateBack())
                 return true;
 
             if (_contestPanel != null && _contestPanel.OnNavigateBack())

@@ -46,7 +46,7 @@ namespace BrivaRix.Common.Screens.Popups {
 		/// This constructor passes a null hierarchic content manager and loads the scene from the
 		/// "Popups/Welcome" folder.
 		/// </summary>
-		public WelcomePopup() : base("Popups/Welcome", "scene.object", (IHierarchicContentManager) null) {}
+		public WelcomePopup() : base("Popups/Welcome", "scene.object", null) {}
 
 		public WelcomePopup(IContentManager contentManager) : base(contentManager, "scene.object") {}
 		#endregion Instancing

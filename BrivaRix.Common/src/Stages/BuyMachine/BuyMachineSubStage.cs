@@ -94,7 +94,7 @@ namespace BrivaRix.Common.Stages.BuyMachine
 
                         if (_unlockMachineCostInfo != null)
                         {
-                            _popup = (BuyMachinePopup) await popupCreateTask;
+                            _popup = await popupCreateTask;
                             errorOccured = _popup == null;
                             if (_popup != null)
                             {

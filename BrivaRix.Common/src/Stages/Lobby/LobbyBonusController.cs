@@ -281,7 +281,7 @@ namespace BrivaRix.Common.Stages.Lobby
         /// </summary>
         public async void UpdatePromotionIndicators()
         {
-            await UpdatePromotionIndicators(true, (BonusInfo)null);
+            await UpdatePromotionIndicators(true, null);
         }
 
         public async Task UpdatePromotionIndicators(bool needUpdateFeatureChecker, BonusInfo bonusInfo = null)

@@ -120,7 +120,7 @@ namespace BrivaRix.Common.Stages.Lobby
             {
                 // Waits until the lobby is idle before scrolling to the games and blinking the
                 // contest button under the modal.
-                await ((IViewContext) _lobbyScreen).WaitForIdle(CancellationToken);
+                await _lobbyScreen.WaitForIdle(CancellationToken);
                 _lobbyScreen.SctollToGames();
                 _lobbyScreen.BlinkContestButton(true);
                 await _lobbyScreen.ShowModal(popup, CancellationToken, fade: 0.2f);

@@ -101,7 +101,7 @@ namespace BrivaRix.Common.Stages.MysteryGift
                             // Closing the notice runs Dispose(bool), which takes it off the scene
                             // and unsubscribes before disposing.
                             _mysteryBoxNotification.Close += new Action<bool>(Dispose);
-                            _componentManager.Add((DrawableGameComponent)_mysteryBoxNotification.SceneObject);
+                            _componentManager.Add(_mysteryBoxNotification.SceneObject);
                             _mysteryBoxNotification.StartAnimation();
                         }
                     }
@@ -130,7 +130,7 @@ namespace BrivaRix.Common.Stages.MysteryGift
         {
             if (_mysteryBoxNotification != null)
             {
-                _componentManager.Remove((DrawableGameComponent)_mysteryBoxNotification.SceneObject);
+                _componentManager.Remove(_mysteryBoxNotification.SceneObject);
                 _mysteryBoxNotification.Close -= new Action<bool>(Dispose);
                 _mysteryBoxNotification.Dispose();
                 _mysteryBoxNotification = null;

@@ -226,7 +226,7 @@ namespace BrivaRix.Common.Stages.Panels
                         Level = _gameSession.UserLevel.level + 1,
                         LevelUpBonus = _gameSession.UserLevel.nextLevelReward,
                         DailyBonus = _gameSession.DailyBonusInfo.maxAmount,
-                        FreeCoins = (double)(_gameSession.UserBonusInfo != null ? _gameSession.UserBonusInfo.GetSpecialBonusValue() : 0),
+                        FreeCoins = _gameSession.UserBonusInfo != null ? _gameSession.UserBonusInfo.GetSpecialBonusValue() : 0,
                         DoubleXpTimeToEnd = _gameSession.DoubleXpEndTime - DateTime.Now,
                         IsDoubleXpOn = _doubleXpActivated
                     };

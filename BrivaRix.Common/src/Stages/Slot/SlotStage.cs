@@ -1045,7 +1045,7 @@ namespace BrivaRix.Common.Stages.Slot
                     popup.Initialize((int)Math.Ceiling(TimeSpan.FromMilliseconds(xpMuliplier.timeToEnd).TotalMinutes),
                         GameSession.UserLevel.nextLevelExperience - GameSession.ExperienceController.CurrentExperience,
                         GameSession.CurrentLevel + 1,
-                        _totalRewardController.IsFeatureEnabled ? _totalRewardController.CurrentStatus : (TrsStatusType?)null);
+                        _totalRewardController.IsFeatureEnabled ? _totalRewardController.CurrentStatus : null);
 
                     await Screen.ShowModal(popup, CancellationToken);
                     return;

@@ -52,7 +52,7 @@ namespace BrivaRix.Common.Screens.Contests.Prizes
 	        var priceTextSize = priceText.TextLineRenderer.TextBounds;
 			// Shifts the coin left by the text width plus half the coin width. For example, text
 			// 80 wide and a coin 20 wide moves it 90 left of its base.
-			_coin.Model.Position = _coinPosition - new Vector2D((float)(priceTextSize.Width + _coin.Model.Size.Width / 2), 0);
+			_coin.Model.Position = _coinPosition - new Vector2D(priceTextSize.Width + _coin.Model.Size.Width / 2, 0);
         }
     }
 }

@@ -430,12 +430,12 @@ namespace BrivaRix.Common.Screens.Lobby.Rooms
 		{
 			// Both animators run 2000 ms from the current width or position to the target, clamped
 			// to the track width.
-			_progressAnimator.LinearInterpolation(2000.0f, progressItem.progressBar.MaskModel.Size.Width, MathHelper.Clamp(value, 0.0f, (float)_maxProgressValueX), f =>
+			_progressAnimator.LinearInterpolation(2000.0f, progressItem.progressBar.MaskModel.Size.Width, MathHelper.Clamp(value, 0.0f, _maxProgressValueX), f =>
 				{
                     progressItem.progressBar.MaskModel.Size = new Size((int)f, progressItem.progressBar.MaskModel.Size.Height);
                 }, null);
 
-			_progressDeerAnimator.LinearInterpolation(2000.0f, progressItem.progressSleigh.Model.Position.X, MathHelper.Clamp(value, 0.0f, (float)_maxProgressValueX), f =>
+			_progressDeerAnimator.LinearInterpolation(2000.0f, progressItem.progressSleigh.Model.Position.X, MathHelper.Clamp(value, 0.0f, _maxProgressValueX), f =>
 				{
 					progressItem.progressSleigh.Model.Position = CalculateSleighPosition(f);
 					progressItem.progressSleigh.Model.Skew = CalculateSkewForDeer(f);

@@ -65,7 +65,7 @@ namespace BrivaRix.Common.Screens.Popups.Friends
                 foreach (var resource in
                     scene.Objects)
                 {
-                    var properties = ((GameComponentResource) resource.Value).Properties;
+                    var properties = resource.Value.Properties;
                     if (properties.ContainsKey("Id") && properties["Id"].ToString() == "UserAva")
                     {
                         if (properties.ContainsKey("TouchArea"))

@@ -114,7 +114,7 @@ namespace BrivaRix.Common.Stages.Lobby.InApp
                                                    (int) (_sprite.Model.Size.Height*CloseButtonSize));
             closeBtn.IsTouchable = true;
             closeBtn.Touch += (o, touch) => OnClose(false);
-            closeBtn.Model.Position = new Vector2D((float) (_sprite.Model.Size.Width - closeBtn.TouchableArea.Width), 0);
+            closeBtn.Model.Position = new Vector2D(_sprite.Model.Size.Width - closeBtn.TouchableArea.Width, 0);
             closeBtn.DrawOrder = 1;
             _sprite.AddChild(closeBtn);
 

@@ -82,7 +82,7 @@ namespace BrivaRix.Common.Stages.Lobby.InApp
             _trsPoints = _marketingAreaBtn.FindById<SceneObject>("TRSPoints");
 
             // A loading overlay sits centred over the frame until the image arrives.
-            _overlay = (BrivaRix.Common.Screens.Screen)Static.OverlayManager.CreateNew();
+            _overlay = Static.OverlayManager.CreateNew();
             _overlay.Model.Position = new Vector2D(_frame.Model.Size.Width * _frame.Model.Scale.X * 0.5f,
                                                    _frame.Model.Size.Height * _frame.Model.Scale.Y * 0.5f);
             // Sums the positions of the frame and its ancestors up to the button, giving the frame

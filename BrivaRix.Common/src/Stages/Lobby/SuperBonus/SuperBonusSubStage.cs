@@ -356,7 +356,7 @@ namespace BrivaRix.Common.Stages.Lobby.SuperBonus
                 // The respin is offered only if the feature is on and the server marks it
                 // available for this bonus. Otherwise the stage ends with the normal win.
                 if (_featuresChecker.IsEnabled(FeatureType.SuperBonusRespin) &&
-                     ((SuperBonusInfo)collect.Result.bonusInfo).reSpinAvailable)
+                     collect.Result.bonusInfo.reSpinAvailable)
                 {
                     // A new funnel id groups every payment event of this respin offer. The
                     // spin-again, no-thanks and exit handlers use this writer, so they depend on
@@ -555,7 +555,7 @@ namespace BrivaRix.Common.Stages.Lobby.SuperBonus
                                spinResultDto.bonusSegments.First(
                                s => s.segmentId == spinResultDto.winId).value,
                            Multiplier =
-                               (int)spinResultDto.multiplierSegments[spinResultDto.multiplierId],
+                               spinResultDto.multiplierSegments[spinResultDto.multiplierId],
                            ShowInfoPopup = spinResultDto.firstTimeSuperBonus
                        };
         }

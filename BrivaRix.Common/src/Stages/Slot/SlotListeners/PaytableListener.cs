@@ -48,7 +48,7 @@ namespace BrivaRix.Common.Stages.Slot.SlotListeners
                     // Adds half the gap between the screen height and the slot height, e.g. 720
                     // and 600 give an offset of 60.
                     if (PopupConfig.NeedCenterVertical)
-                        popup.SceneObject.Model.Position += new Vector2D(0, (Static.Game.DeviceScreen.SlotCoordinateSystem.Height - ((SceneObject)_currentSlot).Model.Size.Height) * 0.5f);                    
+                        popup.SceneObject.Model.Position += new Vector2D(0, (Static.Game.DeviceScreen.SlotCoordinateSystem.Height - _currentSlot.Model.Size.Height) * 0.5f);                    
 
                     // Unlike the N-in-a-row popup, this handler is never removed from the popup.
                     popup.Show += OnShow;

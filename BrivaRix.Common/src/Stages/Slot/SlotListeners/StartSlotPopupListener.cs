@@ -59,7 +59,7 @@ namespace BrivaRix.Common.Stages.Slot.SlotListeners
                         // The device screen is taken from the slot's own Game, where the spin
                         // listeners use Static.Game. The cast result is used without a null check,
                         // so the slot's Game must be a SlotsGame.
-                        var game = ((global::Evtero.GameComponent)_currentSlot).Game as SlotsGame;
+                        var game = _currentSlot.Game as SlotsGame;
                         popup.SceneObject.Model.Position += new Evtero.Vector2D(0, (game.DeviceScreen.SlotCoordinateSystem.Height - _currentSlot.Model.Size.Height) * 0.5f);
                     }
 
