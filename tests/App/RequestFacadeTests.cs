@@ -61,7 +61,7 @@ namespace AppTests
                 _reloads += method.Name == "ReloadGame" ? 1 : 0;
                 return null;
             });
-            var network = Fake<INetworkConnectionManager>.Of((method, args) => method.Name == "get_ConnectionType" ? (object)_connection : null);
+            var network = Fake<INetworkConnectionManager>.Of((method, args) => method.Name == "get_ConnectionType" ? _connection : null);
             return new RequestFacade(stages, screens, _rig.Requests, _rig.Settings, new MaintenanceChecker(_rig.Requests), network);
         }
 

@@ -26,7 +26,7 @@ namespace Evtero.Graphics
 		public override bool Equals(Effect other)
 		{
 			Blur o = other as Blur;
-			return (object)o != null && o.Radius == Radius;
+			return o != null && o.Radius == Radius;
 		}
 	}
 }

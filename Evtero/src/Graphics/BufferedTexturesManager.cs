@@ -21,7 +21,7 @@ namespace Evtero.Graphics
 				_sets[i] = new Texture2D[sizes.Length];
 				for (int j = 0; j < sizes.Length; j++)
 				{
-					_sets[i][j] = new Texture2D(device, (int)sizes[j].Width, (int)sizes[j].Height, format);
+					_sets[i][j] = new Texture2D(device, sizes[j].Width, sizes[j].Height, format);
 				}
 			}
 			_current = _sets.Length - 1;

@@ -28,7 +28,7 @@ namespace Evtero.Graphics
 		public override bool Equals(Effect other)
 		{
 			ColorModulation o = other as ColorModulation;
-			return (object)o != null && o.TextureFunction == TextureFunction;
+			return o != null && o.TextureFunction == TextureFunction;
 		}
 
 		private static ProgramDefines ToDefine(TextureFunction function)

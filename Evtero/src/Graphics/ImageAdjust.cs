@@ -50,7 +50,7 @@ namespace Evtero.Graphics
 		public override bool Equals(Effect other)
 		{
 			ImageAdjust o = other as ImageAdjust;
-			return (object)o != null && o.BrightnessFactor == BrightnessFactor && o.ContrastScale == ContrastScale
+			return o != null && o.BrightnessFactor == BrightnessFactor && o.ContrastScale == ContrastScale
 				&& o.SaturationScale == SaturationScale && o.HueAngle == HueAngle;
 		}
 	}

@@ -10,8 +10,8 @@ namespace Evtero.Graphics
 		/// </summary>
 		public int Compare (SpriteFrame x, SpriteFrame y)
 		{
-			return ((int)y.sourceRectangle.Width * (int)y.sourceRectangle.Height) - 
-				((int)x.sourceRectangle.Width * (int)x.sourceRectangle.Height);
+			return (y.sourceRectangle.Width * y.sourceRectangle.Height) - 
+				(x.sourceRectangle.Width * x.sourceRectangle.Height);
 			
 		}
 	}

@@ -24,7 +24,7 @@ namespace Evtero.Graphics
 			{
 				if (!_textures.TryGetValue(key, out texture))
 				{
-					texture = new Texture2D(_device, (int)description.Size.Width, (int)description.Size.Height, SurfaceFormat.Color);
+					texture = new Texture2D(_device, description.Size.Width, description.Size.Height, SurfaceFormat.Color);
 					texture.PremultipliedAlpha = description.PremultipliedAlpha;
 					_textures.Add(key, texture);
 				}

@@ -59,7 +59,7 @@ namespace Evtero.Graphics
 		public override bool Equals (Effect other)
 		{
 			var o = other as YUVConversion;
-			return ((object)o != null) && ((object)U == (object)o.U) && ((object)V == (object)o.V) && ((object)A == (object)o.A);
+			return (o != null) && (U == o.U) && (V == o.V) && (A == o.A);
 		}
 	}
 }

@@ -77,12 +77,12 @@ namespace Evtero.Scene
                 case "ScaleTo":
                     return Tween(duration, () => model.Scale, Vector(props, "To"), Vector2D.LinearInterpolation, v => model.Scale = v);
                 case "RotateTo":
-                    return Tween(duration, () => model.Angle, (object)Get(props, "To", 0f), Lerp, v => model.Angle = v);
+                    return Tween(duration, () => model.Angle, Get(props, "To", 0f), Lerp, v => model.Angle = v);
                 case "FadeTo":
                 {
                     AddEffect(effects, typeof(IColorModulation));
                     float alpha = Get(props, "Alpha", Get(props, "To", 1f));
-                    return Tween(duration, () => model.Color.A / 255f, (object)alpha, Lerp, a =>
+                    return Tween(duration, () => model.Color.A / 255f, alpha, Lerp, a =>
                     {
                         var color = model.Color;
                         color.A = (byte)(System.Math.Max(0f, System.Math.Min(1f, a)) * 255);

@@ -58,7 +58,7 @@ namespace Evtero.Video
 				if (value != null)
 				{
 					_totalFrames = (int)value.Description.TotalFrames;
-					_inverseTotalFrames = 1.0 / (double)_totalFrames;
+					_inverseTotalFrames = 1.0 / _totalFrames;
 					// Frames per time unit of the pulse. For example, FrameRate 25 gives 0.025, so
 					// frame 50 is reached at a total time of 2000.
 					_msFrameRate = value.Description.FrameRate / 1000f;
@@ -126,7 +126,7 @@ namespace Evtero.Video
 			if (_ps == PlayerState.Stopped)
 			{
 				// Starting mid-clip sets the clock so that the next tick resolves to frameNumber.
-				_totalTime = (double)frameNumber / _msFrameRate;
+				_totalTime = frameNumber / _msFrameRate;
 				// The handler receives the player as c instead of capturing this. The second
 				// delegate is how the handler detaches itself from the pulse.
 				_eventHandler = WeakEventHandler.Make(_pulse, this, delegate(VideoPlayer c, float p)

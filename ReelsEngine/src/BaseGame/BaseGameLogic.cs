@@ -209,7 +209,7 @@ namespace ReelsEngine.BaseGame
         public void AddParallelAction(AbstractTransition transition, LazyAction action)
         {
             transition.Animation = transition.Animation == null
-                ? (AbstractIntervalAction)action
+                ? action
                 : new ParallelAction(transition.Animation, action);
         }
 

@@ -60,7 +60,7 @@ namespace Android.App
 
         public override Context ApplicationContext
         {
-            get { return Application != null ? (Context)Application : this; }
+            get { return Application != null ? Application : this; }
         }
 
         public override string PackageName

@@ -29,7 +29,7 @@ namespace Android.Runtime
 
         public JValue(IntPtr handle)
         {
-            _value = (long)handle;
+            _value = handle;
         }
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace Android.Runtime
         /// </summary>
         public JValue(IJavaObject value)
         {
-            _value = (long)JNIEnv.ToHandle(value);
+            _value = JNIEnv.ToHandle(value);
         }
 
         internal long Value
