@@ -35,7 +35,7 @@ namespace Plugin.Common.Slot.Slot.Slot111
 
                 for (int i = 0; i < ic.Count; i++)
                 {
-                    if (ic[i] > 11)
+                    if (ic[i] > Slot111Helper.LAST_ORDINARY_ICON_ID)
                     {
                         // Random.Next has an exclusive upper bound, so replacements fall in 3..10;
                         // 11 itself is never produced but is kept when present.
