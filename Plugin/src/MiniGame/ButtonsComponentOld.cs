@@ -172,7 +172,7 @@ namespace Plugin.MiniGame
         /// A button turns itself untouchable as soon as it is touched. A repeat touch on an index
         /// and id that are already selected raises no event.
         /// </summary>
-        void OnButtonTouch(SceneObject obj, Touch arg2, Touch arg3)
+        void OnButtonTouch(SceneObject obj, Touch touch, Touch upTouch)
         {
             // This runs before the early return, so a touch with no picks left still disables the
             // whole group.

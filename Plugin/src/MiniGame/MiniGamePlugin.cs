@@ -935,7 +935,7 @@ namespace Plugin.MiniGame {
         RemoveFromMainScene(videoBig);
       };
       Utils.BuildButton(videoBig);
-      videoBig.TouchUp += (SceneObject o, Touch touch, Touch arg3) => {
+      videoBig.TouchUp += (SceneObject o, Touch touch, Touch upTouch) => {
         m_soundManager.Stop("start_bonus");
         RemoveFromMainScene(videoBig);
       };

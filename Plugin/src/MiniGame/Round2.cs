@@ -242,7 +242,7 @@ namespace Plugin.MiniGame
             m_coins.StateMachine.PostEvent(new ParamEvent<FastString>("coins_" + m_selectionsLeft));                       
         }
 
-        protected override void ButtonOnUp(SceneObject obj, Touch touch, Touch arg3)
+        protected override void ButtonOnUp(SceneObject obj, Touch touch, Touch upTouch)
         {
             var button = obj as Button;
             var item = m_items.FirstOrDefault(i => i.Container.Equals(button));

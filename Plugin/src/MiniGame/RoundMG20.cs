@@ -331,7 +331,7 @@ namespace Plugin.MiniGame
             return sugarRush;
         }
 
-        private void ContainerOnTouchUp(SceneObject sceneObject, Touch touch, Touch arg3)
+        private void ContainerOnTouchUp(SceneObject sceneObject, Touch touch, Touch upTouch)
         {
             SetAdditionalItemsToucheble(false);
             var abstractButton = sceneObject as Button;
@@ -656,7 +656,7 @@ namespace Plugin.MiniGame
             SetRoundTouchable(true);
         }
 
-        protected override void ButtonOnUp(SceneObject obj, Touch touch, Touch arg3)
+        protected override void ButtonOnUp(SceneObject obj, Touch touch, Touch upTouch)
         {
             var abstractButton = obj as Button;
             abstractButton.IsTouchable = false;

@@ -89,10 +89,10 @@ namespace Plugin.MiniGame
             {
                 ThimbleSelectedItem item = new ThimbleSelectedItem(m_configuration, Scene, i, response.values);
                 var index = i;
-                item.Button.TouchUp += delegate(SceneObject arg1, Touch arg2, Touch arg3)
+                item.Button.TouchUp += delegate(SceneObject sceneObject, Touch touch, Touch upTouch)
                 {
                     // The cup disables itself on release, so a second tap cannot select it again.
-                    arg1.IsTouchable = false;
+                    sceneObject.IsTouchable = false;
                     if (ItemSelected != null)
                     {
                         ItemSelected(this, new ItemSelectedEventArgs(index));
@@ -308,7 +308,7 @@ namespace Plugin.MiniGame
             {
                 ThimbleSelectedItem item = new ThimbleSelectedItem(m_configuration, Scene, i, values);
                 var index = i;
-                item.Button.TouchUp += delegate(SceneObject sceneObject, Touch arg2, Touch arg3)
+                item.Button.TouchUp += delegate(SceneObject sceneObject, Touch touch, Touch upTouch)
                 {
                     sceneObject.IsTouchable = false;
                     if (ItemSelected != null)

@@ -132,7 +132,7 @@ namespace Plugin.MiniGame
             SetPrizes(values.ToList());
         }
 
-        private void HideYellowBorder(SceneObject arg1, Touch arg2, Touch arg3)
+        private void HideYellowBorder(SceneObject sceneObject, Touch touch, Touch upTouch)
         {
             new ActionActivator(Game)
             {
@@ -140,11 +140,11 @@ namespace Plugin.MiniGame
             }.Start();
         }
 
-        private void SetYellowBorder(SceneObject arg1, Touch arg2)
+        private void SetYellowBorder(SceneObject sceneObject, Touch touch)
         {
             // The touched container's index picks the border highlight action named by
             // ItemPattern.
-            int selection = m_items.Select(x => x.FirstButtonContainer).ToList().IndexOf(arg1);
+            int selection = m_items.Select(x => x.FirstButtonContainer).ToList().IndexOf(sceneObject);
             string actionName = string.Format(m_configReader.ItemPattern, selection);
             new ActionActivator(Game)
             {

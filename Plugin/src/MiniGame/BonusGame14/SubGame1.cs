@@ -152,7 +152,7 @@ namespace Plugin.MiniGame.BonusGame14 {
 
                 videoBig.BuildButton(null, false);
                 // Tapping the intro skips to its end and enables the doors at once.
-                videoBig.TouchUp += (o, touch, arg3) => {
+                videoBig.TouchUp += (o, touch, upTouch) => {
                     videoBig.VideoPlayer.Finish();
                     ControlsEnabled.Invoke(true);
                 };

@@ -138,7 +138,7 @@ namespace Plugin.MiniGame.BonusGame14
                 Utils.BuildButton(videoBig);
                 // Tapping the intro finishes it early, which raises Done, so the intro sound stops
                 // and the music starts the same way as a natural end.
-                videoBig.TouchUp += (o, touch, arg3) => videoBig.VideoPlayer.Finish();
+                videoBig.TouchUp += (o, touch, upTouch) => videoBig.VideoPlayer.Finish();
                 // The full-screen video is offset by the root scene position so it lines up with
                 // the screen and not with the bonus scene.
                 videoBig.Model.Origin = videoBig.Model.Origin + rootScene.Model.Position;

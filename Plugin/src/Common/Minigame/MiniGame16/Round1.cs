@@ -35,7 +35,7 @@ namespace Plugin.Common.Minigame.MiniGame16
         /// A new throw clears the last win text and paytable highlight, and resets the icon and
         /// stop counters before the base class sends the request.
         /// </summary>
-        protected override void ButtonOnUp(SceneObject obj, Touch touch, Touch arg3)
+        protected override void ButtonOnUp(SceneObject obj, Touch touch, Touch upTouch)
         {
             if (m_roundWin != null)
                 m_roundWin.Text = string.Empty;
@@ -47,7 +47,7 @@ namespace Plugin.Common.Minigame.MiniGame16
                                                                                                             "default"));
             m_icons = null;
             countOfStoppedDices = 0;
-            base.ButtonOnUp(obj, touch, arg3);
+            base.ButtonOnUp(obj, touch, upTouch);
             UpdateLeftObjects();
             SoundManager.Play("coins_insert");
         }

@@ -48,7 +48,7 @@ namespace Plugin.Common.Minigame.MiniGame16
         {
             var roundItem = base.CreateRoundItem(i);
             var button = Scene.FindById<SceneObject>(string.Format(m_configReader.ItemPattern, i));
-            button.TouchUp += (o, touch, arg3) =>
+            button.TouchUp += (o, touch, upTouch) =>
                               {
                                   foreach (var item in m_items)
                                   {
@@ -90,7 +90,7 @@ namespace Plugin.Common.Minigame.MiniGame16
         /// Locks items and the send button before the spin, then waits for the paytable's
         /// acceleration state to finish before the base request is sent.
         /// </summary>
-        protected override void ButtonOnUp(SceneObject obj, Touch touch, Touch arg3)
+        protected override void ButtonOnUp(SceneObject obj, Touch touch, Touch upTouch)
         {
             UpdateroundItemsState(isEnabled: false);
             m_isCoinsRemoved = false;

@@ -210,10 +210,10 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
     /// Touch is turned off before the base handler runs, which blocks a second pick during the
     /// animation.
     /// </summary>
-    protected override void ButtonOnUp(Evtero.Scene.SceneObject obj, Evtero.Input.Touch touch, Evtero.Input.Touch arg3)
+    protected override void ButtonOnUp(Evtero.Scene.SceneObject obj, Evtero.Input.Touch touch, Evtero.Input.Touch upTouch)
     {
       SetRoundTouchable(false);
-      base.ButtonOnUp(obj, touch, arg3);
+      base.ButtonOnUp(obj, touch, upTouch);
     }
   }
 }

@@ -442,7 +442,7 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
                                  string.Format(m_configReader.PrizeTextPattern ?? string.Empty, i));
         }
 
-        protected virtual void ButtonOnUp(SceneObject obj, Touch touch, Touch arg3)
+        protected virtual void ButtonOnUp(SceneObject obj, Touch touch, Touch upTouch)
         {
             Button abstractButton = obj as Button;
             abstractButton.IsTouchable = false;

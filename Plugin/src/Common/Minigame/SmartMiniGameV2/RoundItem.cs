@@ -168,10 +168,10 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
 			}
 		}
 
-		private void AbstractButtonOnTouchUp(SceneObject sceneObject, Touch touch, Touch arg3)
+		private void AbstractButtonOnTouchUp(SceneObject sceneObject, Touch touch, Touch upTouch)
 		{
 			// A release outside the object counts as a cancelled tap and selects nothing.
-			if (!sceneObject.IsInPoint(arg3.Location))
+			if (!sceneObject.IsInPoint(upTouch.Location))
 			{
 				return;
 			}

@@ -105,14 +105,14 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
 
         }
 
-        protected override void ButtonOnUp(SceneObject obj, Touch touch, Touch arg3)
+        protected override void ButtonOnUp(SceneObject obj, Touch touch, Touch upTouch)
         {
             m_isResponseReceived = false;
             // Counted down before the check, so it reaches -1 on a tap with none left and that tap
             // is dropped.
             FakePicksAvailable--;
             if (FakePicksAvailable >= 0)
-                base.ButtonOnUp(obj, touch, arg3);
+                base.ButtonOnUp(obj, touch, upTouch);
         }
 
         protected void UpdateLeftObjects()

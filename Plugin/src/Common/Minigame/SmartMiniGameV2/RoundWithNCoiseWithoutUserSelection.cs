@@ -67,10 +67,10 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
         }
 
 
-        protected override void ButtonOnUp(SceneObject obj, Touch touch, Touch arg3)
+        protected override void ButtonOnUp(SceneObject obj, Touch touch, Touch upTouch)
         {
             m_isResponseReceived = false;
-            base.ButtonOnUp(obj, touch, arg3);
+            base.ButtonOnUp(obj, touch, upTouch);
         }
 
         protected void UpdateLeftObjects()

@@ -179,13 +179,13 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
             return picksItem;
         }
 
-        protected override void ButtonOnUp(SceneObject obj, Touch touch, Touch arg3)
+        protected override void ButtonOnUp(SceneObject obj, Touch touch, Touch upTouch)
         {
             // Counted down before the check, so taps beyond the picks left are dropped until the
             // server count resets it.
             FakePicksAvailable--;
             if (FakePicksAvailable >= 0)
-                base.ButtonOnUp(obj, touch, arg3);
+                base.ButtonOnUp(obj, touch, upTouch);
         }
 
         protected override void OnRoundItemSelected(int selection = -1)

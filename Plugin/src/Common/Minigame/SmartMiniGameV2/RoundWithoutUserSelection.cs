@@ -52,7 +52,7 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
             return new RoundItem(Scene.FindById<SceneObject>(string.Format(m_configReader.ItemPattern, i))) { Container = null };
         }
 
-        protected override void ButtonOnUp(SceneObject obj, Touch touch, Touch arg3)
+        protected override void ButtonOnUp(SceneObject obj, Touch touch, Touch upTouch)
         {
             obj.IsTouchable = false;
             obj.StateMachine.PostEvent(new Evtero.Events.ParamEvent<FastString>("dis"));

@@ -89,7 +89,7 @@ namespace Plugin.Common.Slot.NoWinLineTooltips
 		/// Replaces the running sequence with the hide action alone, starting from whatever value
 		/// the bar has reached.
 		/// </summary>
-		private void TouchPanelOnUp(Touch touch, Touch touch1)
+		private void TouchPanelOnUp(Touch touch, Touch upTouch)
 		{
 			_game.Platform.TouchPanel.Up -= TouchPanelOnUp;
 			_actionActivator.Action = _hideAction;

@@ -101,7 +101,7 @@ namespace Plugin.Common.Slot.Slot.Slot4
             _cleopatraFooter.UpdateLineButtons(_lastLinesCount, _avalableLinesCount);
         }
 
-        private void LineBtnOnTouchUp(SceneObject btn, Touch arg2, Touch arg3)
+        private void LineBtnOnTouchUp(SceneObject btn, Touch touch, Touch upTouch)
         {
             // The line count sent is the button's position plus one, so the first found button
             // selects one line.

@@ -526,7 +526,7 @@ namespace MiniGame.Windows.MiniGame.MiniGame28.Plugin.MiniGame
                     m_videoBig.BuildButton();
                     // Tapping the video ends it. Both Stopped and Done lead to the same handler,
                     // so a skipped video and a finished one restore the scene in the same way.
-                    m_videoBig.TouchUp += (o, touch, arg3) => m_videoBig.VideoPlayer.Finish();
+                    m_videoBig.TouchUp += (o, touch, upTouch) => m_videoBig.VideoPlayer.Finish();
                     m_videoBig.VideoPlayer.Stopped += PrepareSceneAfterBigVideo;
                     m_videoBig.VideoPlayer.Done += PrepareSceneAfterBigVideo;
                 }
@@ -637,7 +637,7 @@ namespace MiniGame.Windows.MiniGame.MiniGame28.Plugin.MiniGame
             return new RoundItem(Scene.FindById<SceneObject>(new FastString("line" + prevRowCount)).FindById<SceneObject>(new FastString(String.Format(m_configReader.ItemPattern, i - prevRowCount * m_countItemsInRow))), String.Format(m_configReader.PrizeTextPattern ?? String.Empty, i));
         }
 
-        protected override void ButtonOnUp(SceneObject obj, Touch touch, Touch arg3)
+        protected override void ButtonOnUp(SceneObject obj, Touch touch, Touch upTouch)
         {
             var abstractButton = obj as Evtero.SceneV2.Widgets.Button;
 
