@@ -491,7 +491,7 @@ namespace Plugin.BonusGame9
                         action = new SequenceAction(moveStickAction, stickAction, new ParallelAction(hatAction, circleAction, rabbitAction, textAction, sparkAction, moveStickActionBack));
                         break;
                     case 2:
-                        IsBorderContainerEmpty();
+                        EnsureBorderContainer();
                         List<AbstractIntervalAction> actionBorderList = new List<AbstractIntervalAction>();
                         for (int i = 0; i < 2; i++)
                         {
@@ -513,7 +513,7 @@ namespace Plugin.BonusGame9
                         action = new SequenceAction(moveStickAction, stickAction, new ParallelAction(hatAction, circleAction, rabbitAction, textAction, sparkAction, moveStickActionBack), new ParallelAction(actionBorderList));
                         break;
                     default:
-                        IsBorderContainerEmpty();
+                        EnsureBorderContainer();
                         List<AbstractIntervalAction> borderDisappearList = null;
 
                         // Анимация обычных бордюров уходят в случае выигрыше больше одного
@@ -673,7 +673,7 @@ namespace Plugin.BonusGame9
         /// <summary>
         /// Делаем проверку не нулевая ли ссылка на лист с обычной бордюрой
         /// </summary>
-        private void IsBorderContainerEmpty()
+        private void EnsureBorderContainer()
         {
             if (m_borderContiner == null)
             {

@@ -47,11 +47,11 @@ namespace Plugin.MiniGame
 
         protected override void ProcessResponse(BonusLevelResponse response, int localSelection)
         {
-            IsNeedChangeNameExecuter();
+            ChangeNameExecuterIfNeeded();
             m_currentRound.StartSelectedAnimation(localSelection, response, m_isMinigameFinished);
         }
 
-        private void IsNeedChangeNameExecuter()
+        private void ChangeNameExecuterIfNeeded()
         {
             // A zero icon for the current pick, outside the last round, sends the player to the
             // last round.
@@ -173,7 +173,7 @@ namespace Plugin.MiniGame
                 m_currRound--;
                 m_currentRound = CreateRound();
                 m_currentRound.SetRoundTouchable(false);
-                IsNeedChangeNameExecuter();
+                ChangeNameExecuterIfNeeded();
                 m_currentRound.StartSelectedAnimation(m_response.userSelection, m_response, false);
                 m_soundManager.Play("bg_music" + m_currRound, true, false);
             }
