@@ -424,9 +424,9 @@ namespace Plugin.Common.Minigame
 			{
 				return;
 			}
-			for (int num = 0; num < this._cards.Length; num++)
+			for (int i = 0; i < this._cards.Length; i++)
 			{
-				Card card = this._cards[num];
+				Card card = this._cards[i];
 				if (card != null)
 				{
 					AbstractButton button = card.Button;
@@ -466,7 +466,7 @@ namespace Plugin.Common.Minigame
 						}
 						if (this._isNeedRestoreSelectedItems)
 						{
-							this.RestoreAnimation(card, num);
+							this.RestoreAnimation(card, i);
 						}
 						else
 						{
@@ -574,11 +574,11 @@ namespace Plugin.Common.Minigame
 						// the ready message is sent once the round has ended.
 						if (isLast)
 						{
-							int num = 0;
-							while (num < this._flyingObjActivator.Length)
+							int i = 0;
+							while (i < this._flyingObjActivator.Length)
 							{
-								this._flyingObjActivator[num].Stop();
-								num++;
+								this._flyingObjActivator[i].Stop();
+								i++;
 							}
 							base.MiniGameEngine.CurrentRound.Stop(true);
 							this._isRound2Initiliazed = false;
