@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using BrivaRix.Common;
@@ -9,9 +10,11 @@ using BrivaRix.Common.Screens;
 using BrivaRix.Common.Stages;
 using Slots.Android.Payments;
 using Slots.Common;
+using Slots.Common.Analytics.EventStreaming;
 using Slots.Common.Events;
 using Slots.Common.Exceptions;
 using Slots.Common.Lobby;
+using Slots.Common.Lobby.Model.Bonus.MGAP;
 using Slots.Common.Lobby.Model.Payments;
 using Slots.Common.Payments;
 using Xunit;
@@ -103,6 +106,23 @@ namespace AppTests
                 {
                     billing.Pays = false;
                 }
+            }
+        }
+
+        [Fact]
+        public async Task ACollectedMiniGameAfterPurchaseGivesAResult()
+        {
+            using (var server = new StandInServer())
+            {
+                await server.LogIn(Guid.NewGuid().ToString());
+                await Static.Get<FeaturesChecker>().LoadFeatureStatuses();
+                var mgap = Static.Get<MgapBonus>();
+                mgap.Handle(new CoinsPurchasedEvent(new MgapInfo { transactions = new List<int> { 4242 } }));
+                Assert.True(await mgap.IsBonusAvailable);
+
+                // Asked for by a stage that is no longer the current one: nothing is played, a result is given.
+                Assert.NotNull(await mgap.TryCollect<StageResultWithException>(null));
+                mgap.Handle(new GameLaunchEvent());
             }
         }
 

@@ -171,8 +171,8 @@ namespace BrivaRix.Common.Bonuses
         public async Task<T> TryCollect<T>(StageBase requestedStage, CancellationToken cancellationToken = default(CancellationToken))
             where T : StageResultWithException, new()
         {
-            // Returns a new T instead of null when there is nothing to play or a collection is
-            // already running.
+            // Returns a new T instead of null, also when there is nothing to play or a collection
+            // is already running.
             if (!await IsBonusAvailable || (_currentCollectingMgap != null && !_currentCollectingMgap.IsCompleted) )
             {
                 return new T();
@@ -180,7 +180,7 @@ namespace BrivaRix.Common.Bonuses
             
             _currentCollectingMgap = TryCollectMiniGameInternal(requestedStage);
             await _currentCollectingMgap;
-            return default(T);
+            return new T();
         }
 
         private async Task TryCollectMiniGameInternal(StageBase requestedStage) {
