@@ -67,9 +67,8 @@ namespace BrivaRix.Common.Screens.Contests.History
             // Amounts of 10000 or more use the "F2" format and smaller ones use "#,0".
             _coins.Text = data.Dto.amount.ToShortenedString(4, precise: data.Dto.amount >= 10000 ? "F2" : "#,0");
             _place.Text = data.Dto.rank.ToString(CultureInfo.InvariantCulture);
-            DateTime dt = new DateTime();
+            DateTime dt = new DateTime(1970, 1, 1);
             dt = dt.AddSeconds(data.Dto.contestEndTs * 0.001);
-            dt = dt.AddYears(1969);
             _time.Text = dt.ToString("dd'/'MM'/'yyyy");
             
             // The machine button can only have one parent. It is detached from any previous row
