@@ -146,8 +146,8 @@ namespace BrivaRix.Common.Screens.Jackpot
 
         private void InitScreen()
         {
-            // SetIcon adds a new child each time, so repeated UpdateEligibilityData calls stack
-            // icons in the holder.
+            // SetIcon replaces the holder's icon each time, so repeated UpdateEligibilityData calls
+            // show only the current machine.
             SetIcon();
             SetBetsValue();
             SetJackpotPools();
@@ -183,7 +183,7 @@ namespace BrivaRix.Common.Screens.Jackpot
 
         private void SetIcon()
         {
-            _iconHolder.AddChild(_gameIconFactory.GetMachineIcon(_machineSubTypeId, false));
+            _iconHolder.SetSingleChild(_gameIconFactory.GetMachineIcon(_machineSubTypeId, false));
         }
 
         private void SetJackpotPools()
