@@ -231,11 +231,10 @@ namespace BrivaRix.Common.Screens.Lobby.Rooms
 			{
 				subgameid.Add(_roomInfo.configuration[x].subGameId);
 			}
-			// Games are matched by sub-game id and ordered by their index, not by configuration
-			// order. Ids with no matching game are dropped.
-			return _gamesInfo
-				.Where(g => subgameid.Contains(g.gameSubTypeId))
-				.OrderBy(g => g.index)
+			// Games are matched by sub-game id in configuration order, the order of the holders and
+			// progress tracks. An id with no matching game keeps its place as null.
+			return subgameid
+				.Select(id => _gamesInfo.FirstOrDefault(g => g.gameSubTypeId == id))
 				.ToArray();
         }
 
