@@ -71,6 +71,16 @@ namespace PluginTests
         }
 
         [Fact]
+        public void AStackWithoutAMultiplierKeepsZeroWhenNoLineWins()
+        {
+            var response = Convert(
+                "\"viewReels\": [[1,2,3],[4,5,6],[7,8,9]], \"winLines\": [], \"bet\": { \"id\": 1, \"value\": 10 }," +
+                "\"superStacks\": [{ \"positions\": [0,3], \"leadIconId\": 7, \"multiplier\": 0 }]");
+
+            Assert.Equal(0, Assert.Single(response.SuperStacks).Multiplier);
+        }
+
+        [Fact]
         public void OnMachine52A15AboveALongIconOnTheBottomRowTakesItsId()
         {
             var converter = new ResponseConverter(new Slot52Builder.Slot52ResponseProviderFactory());

@@ -117,9 +117,9 @@ namespace Plugin.Common.Slot.ReelNetAPI
                     if (stackWithMultiplier != null)
                     {
                         // A zero multiplier takes the stackedMultiplier of the first win line. The
-                        // value is written back into the source object. An empty winLines list
-                        // gives null from FirstOrDefault, so the read throws.
-                        if (stackWithMultiplier.multiplier == 0 && result.winLines != null)
+                        // value is written back into the source object. With no win line it stays
+                        // zero.
+                        if (stackWithMultiplier.multiplier == 0 && result.winLines != null && result.winLines.Count > 0)
                         {
                             stackWithMultiplier.multiplier = result.winLines.FirstOrDefault().stackedMultiplier;
                         }
