@@ -1,7 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Evtero;
+using Evtero.Events;
+using Evtero.Scene;
+using Evtero.SceneV2.Widgets;
+using Evtero.States;
 using Plugin.Common.Slot;
+using Plugin.Common.Slot.Events;
+using Plugin.Common.Slot.Footer.SpinButtons;
 using Slots.Common;
 using Slots.Common.Lobby.Model.Games;
 using SlotsCommonTests.Services;
@@ -35,6 +42,24 @@ namespace PluginTests
 
             Assert.Equal(63, machines.Count);
             Assert.Empty(failed);
+        }
+
+        [Fact]
+        public void AutoSpinButtonTurnsBackToSpinWhenAutoSpinEnds()
+        {
+            var game = PluginRig.CreateGame();
+            var button = new Button(game, null) { StateMachine = new StateMachine(game) };
+            button.AddChild(new TextSceneObject(game, null) { Id = "SpinsCountText" });
+            var posted = new List<string>();
+            button.StateMachine.EventPosted += e => posted.Add(((ParamEvent<FastString>)e).Param.ToString());
+            var aggregator = new EventAggregator(null);
+            var view = new AutoSpinButtonView(button, aggregator);
+
+            aggregator.SendMessage(new AutoSpinEvents.Start(5));
+            aggregator.SendMessage(new AutoSpinEvents.End(0));
+
+            Assert.Equal("autospin_enabled_spin", posted.Last());
+            GC.KeepAlive(view);
         }
     }
 }

@@ -69,8 +69,8 @@ namespace Plugin.Common.Slot.Footer.SpinButtons
 		public void Handle(End message)
 		{
 			StateIds = SpinButtonStateIds.AutoSpin;
-			ToEnabledSpin();
 			_isInAutoSpin = false;
+			ToEnabledSpin();
 			_spinsCountText.TextLineRenderer.Text = string.Empty;
 		}
 
