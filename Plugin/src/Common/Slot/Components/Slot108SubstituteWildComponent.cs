@@ -88,6 +88,13 @@ namespace Plugin.Common.Slot.Components
 
         public void Run(Awaiter<bool> awaiter)
         {
+            // A sequence already in progress is left running and the new awaiter is not retained,
+            // so the caller is not held a second time.
+            if (_substituteActionActivator != null && _substituteActionActivator.Started)
+            {
+                return;
+            }
+
             // Falls back to the last spin result from the game response when no fresh spin result
             // is present.
             var spinResult = _responseWrapper.SpinResult ?? _responseWrapper.GameResponse.lastSpinResult;
@@ -112,13 +119,6 @@ namespace Plugin.Common.Slot.Components
             for (var i = 0; i < _explodingIconData.Count; i++)
             {
                 CollectIconDataForTransformation(_explodingIconData[i], i);
-            }
-
-            // A sequence already in progress is left running and the new awaiter is not retained,
-            // so the caller is not held a second time.
-            if (_substituteActionActivator != null && _substituteActionActivator.Started)
-            {
-                return;
             }
 
             _wildComponentAwaiter = awaiter;
