@@ -137,6 +137,14 @@ namespace MinigameEngineTests
             Assert.Throws<ArgumentException>(() => Load("<data><properties><property name=\"Text\" value=\"1\"/><property name=\"Text\" value=\"2\"/></properties></data>"));
         }
 
+        [Fact]
+        public void APathThatNamesNoObjectIsNotUnique()
+        {
+            var scene = _scenes.LoadScene("pick");
+            Assert.True(SMEditor.App.AutoGenerate.SceneExtensions.IsIdUnique(scene, "item1.valuetext"));
+            Assert.False(SMEditor.App.AutoGenerate.SceneExtensions.IsIdUnique(scene, "item2.valuetext"));
+        }
+
         private static IExecuteContainer Load(string xml)
         {
             var container = ExecuteFactory.CreateContainer(ExecuteType.ComponentAction);

@@ -104,9 +104,8 @@ namespace SMEditor.App.AutoGenerate
       foreach (var id in ids)
       {
         var collection = result.FindAllById<SceneObject>(id);
-        // More than one match at any level means the path is ambiguous. With zero matches, Single
-        // throws instead.
-        if (collection.Count() > 1)
+        // No match or more than one at any level means the path names no single object.
+        if (collection.Count() != 1)
         {
           return false;
         }
