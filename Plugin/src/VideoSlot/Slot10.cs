@@ -154,11 +154,8 @@ namespace Plugin.VideoSlot
 
         public override void Dispose()
         {
-            if (m_contentManager != null)
-            {
-                m_contentManager.Dispose();
-                m_contentManager = null;
-            }
+            // The plugin that made this slot owns the content manager and disposes it.
+            m_contentManager = null;
            
             foreach (var i in m_transformationVideos)
             {

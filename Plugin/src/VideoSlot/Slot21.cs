@@ -336,16 +336,13 @@ namespace Plugin.VideoSlot
         }
 
         /// <summary>
-        /// Removes the stack video before releasing the content manager it was loaded from.
+        /// Removes the stack video before dropping the content manager it was loaded from, which
+        /// the plugin that made this slot owns and disposes.
         /// </summary>
         public override void Dispose()
         {
             RemoveAdditionalVideo();
-            if (m_slotContentManager != null)
-            {
-                m_slotContentManager.Dispose();
-                m_slotContentManager = null;
-            }
+            m_slotContentManager = null;
             base.Dispose();
         }
         public void Pause(bool pause)

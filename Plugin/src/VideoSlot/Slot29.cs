@@ -264,11 +264,8 @@ namespace Plugin.VideoSlot
 		{
 			RemoveAdditionalVideo();
 
-			if (slotContentManager != null)
-			{
-				slotContentManager.Dispose();
-				slotContentManager = null;
-			}
+			// The plugin that made this slot owns the content manager and disposes it.
+			slotContentManager = null;
 
 			base.Dispose();
 		}

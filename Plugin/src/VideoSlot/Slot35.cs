@@ -26,12 +26,11 @@ namespace Plugin.VideoSlot
         }
 
         /// <summary>
-        /// The common content manager passed in is disposed here, so it must not be shared with
-        /// anything that outlives this slot.
+        /// The content manager passed in is left to the plugin that made this slot, which owns and
+        /// disposes it.
         /// </summary>
         public override void Dispose()
         {
-            if (m_commonContentManager != null) m_commonContentManager.Dispose();
             base.Dispose();
         }
     }

@@ -224,12 +224,8 @@ namespace Plugin.VideoSlot
         public override void Dispose()
         {
             RemoveAdditionalVideo();
-            // This plugin owns the content manager passed in, and disposes it only once.
-            if (slotContentManager != null)
-            {
-                slotContentManager.Dispose();
-                slotContentManager = null;
-            }
+            // The plugin that made this slot owns the content manager passed in and disposes it.
+            slotContentManager = null;
 
             base.Dispose();
         }
