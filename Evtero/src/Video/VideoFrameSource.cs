@@ -102,7 +102,10 @@ namespace Evtero.Video
 				FreeTexture();
 				_device.DeviceReady -= OnDeviceReady;
 				_device.DeviceLost -= OnDeviceLost;
-				_decoder.Release();
+				if (_decoder != null)
+				{
+					_decoder.Release();
+				}
 				_decoder = null;
 			}
 		}

@@ -6,6 +6,7 @@ using Evtero.Input;
 using Evtero.Scene;
 using Evtero.SceneV2.Resource;
 using Evtero.SceneV2.Widgets;
+using Evtero.Video;
 using Xunit;
 
 namespace EngineTests.Scene
@@ -163,6 +164,17 @@ namespace EngineTests.Scene
             Assert.Equal("down", button.StateMachine.ActiveStates.Single().Id.String);
             button.Down = false;
             Assert.Equal("up", button.StateMachine.ActiveStates.Single().Id.String);
+        }
+
+        [Fact]
+        public void VideoFrameSourceWithoutADecoderDisposesAndDisposesAgain()
+        {
+            var source = new VideoFrameSource(new Evtero.Graphics.GraphicsDevice(new Rectangle(0, 0, 100, 100)));
+
+            source.Dispose();
+            source.Dispose();
+
+            Assert.Null(source.Decoder);
         }
     }
 }
