@@ -38,7 +38,10 @@ namespace Evtero.Video
 					_decoder.Release();
 				}
 				_decoder = value;
-				_decoder.AddReference();
+				if (_decoder != null)
+				{
+					_decoder.AddReference();
+				}
 			}
 		}
 

@@ -176,5 +176,16 @@ namespace EngineTests.Scene
 
             Assert.Null(source.Decoder);
         }
+
+        [Fact]
+        public void VideoFrameSourceTakesADecoderAndDropsItForNull()
+        {
+            var source = new VideoFrameSource(new Evtero.Graphics.GraphicsDevice(new Rectangle(0, 0, 100, 100)), new StandInVideoDecoder());
+            Assert.NotNull(source.GetFrame(0));
+
+            source.Decoder = null;
+
+            Assert.Null(source.GetFrame(0));
+        }
     }
 }
