@@ -22,25 +22,18 @@ namespace ApiCommunication.API.Infra.Conveyor {
 
     public async Task<T> MakeRequest<T>(RpcAddress rpcAddress, Func<object> requestDtoFactory, RequestExecutionParams reqParams)
         where T : class {
-      ApiResponse<T> apiResponse = null;
-      try {
-        // AppException from any step is swallowed here, so a failed call surfaces as
-        // NoResponseException below instead.
-        apiResponse = await Decorate(() => _apiRequestManager.MakeRawRequest<T>(rpcAddress, requestDtoFactory(), ignoreAllErrorCodes: false), reqParams)();
-      } catch (AppException) { }
+      // An AppException from a step or the raw request reaches the caller as it is.
+      ApiResponse<T> apiResponse = await Decorate(() => _apiRequestManager.MakeRawRequest<T>(rpcAddress, requestDtoFactory(), ignoreAllErrorCodes: false), reqParams)();
 
       if (apiResponse != null) return apiResponse.GetResult().Data;
 
-      // Reached when a step returned null or an AppException was caught.
+      // Reached when a step returned null.
       throw new NoResponseException("Improper conveyor step implementation");
     }
 
     public async Task<UniformResponse<T>> MakeRequestSafe<T>(RpcAddress rpcAddress, Func<object> requestDtoFactory, RequestExecutionParams reqParams,
         params long[] allowedErrorCodes) where T : class {
-      ApiResponse<T> apiResponse = null;
-      try {
-        apiResponse = await Decorate(() => _apiRequestManager.MakeRawRequest<T>(rpcAddress, requestDtoFactory(), allowedErrorCodes), reqParams)();
-      } catch (AppException) { }
+      ApiResponse<T> apiResponse = await Decorate(() => _apiRequestManager.MakeRawRequest<T>(rpcAddress, requestDtoFactory(), allowedErrorCodes), reqParams)();
 
       // Unlike MakeRequest, this returns the whole uniform response so allowed error codes reach
       // the caller.
