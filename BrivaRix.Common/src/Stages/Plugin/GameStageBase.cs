@@ -234,15 +234,15 @@ namespace BrivaRix.Common.Stages.Plugin
         }
 
         /// <summary>
-        /// The default is a plugin start. A slot start is chosen when the factory kind matches the
-        /// game kind: both slot, or both not slot.
+        /// The default is a plugin start. A slot start is chosen only when the factory is a slot
+        /// factory and holds the game as a slot.
         /// </summary>
         protected StageResultBase GetStageResult(GameSubType game, long bet = 0L)
         {
             StageResultBase stageResult = new Lobby.StartPluginStageResult(game, bet);
             var isSlotFactory = _pluginsFactory is global::Plugin.Common.Slot.ISlotGameFactory;
             var isSlotGame = _pluginsFactory.ContainsSlotGame(game);
-            if (isSlotFactory == isSlotGame)
+            if (isSlotFactory && isSlotGame)
             {
                 stageResult = new Lobby.StartSlotStageResult(game, bet);
             }
