@@ -18,7 +18,7 @@ namespace Plugin.Common.Minigame.MiniGame43
         private const int SIDE_SPLITTER = 9;
         private const int ItemIdxIncludeLeft = 5;
         private const int ItemIdxIncludeRight = 14;
-        private const int Multiplier = 4;
+        private const int Multiplier = 2;
         private const string DefaultState = "deafult";
         private const string DefaultGoAroundManValue = "default";
 
@@ -255,7 +255,7 @@ namespace Plugin.Common.Minigame.MiniGame43
             {
                 if (_maracasInvoke > _boneInvoke)
                 {
-                    // Integer division by Multiplier truncates, so a TotalWin of 10 becomes 2.
+                    // Integer division by Multiplier truncates, so a TotalWin of 11 becomes 5.
                     afterSelectionMessage.TotalWin /= Multiplier;
                 }
             }
