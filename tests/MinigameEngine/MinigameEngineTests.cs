@@ -17,6 +17,7 @@ using MinigameEngine.Infrastructure.Executor.Container;
 using MinigameEngine.Infrastructure.Executor.OnceExecute;
 using MinigameEngine.Infrastructure.Interface;
 using MinigameEngine.Infrastructure.Messaging;
+using Plugin.Common.Minigame.SmartMiniGameV2;
 using Xunit;
 
 namespace MinigameEngineTests
@@ -143,6 +144,17 @@ namespace MinigameEngineTests
             var scene = _scenes.LoadScene("pick");
             Assert.True(SMEditor.App.AutoGenerate.SceneExtensions.IsIdUnique(scene, "item1.valuetext"));
             Assert.False(SMEditor.App.AutoGenerate.SceneExtensions.IsIdUnique(scene, "item2.valuetext"));
+        }
+
+        [Fact]
+        public void AFinishSceneWithoutALoseTextItemKeepsTheDefaultLoseText()
+        {
+            using (var document = Xml.Load(new MemoryStream(Encoding.UTF8.GetBytes(
+                "<round><FinishScene stateContainer=\"elements\" winState=\"win\" loseState=\"lose\"/></round>"))))
+            {
+                var finish = new ConfigReader(document.Root, ConfigReaderType.Default).FinishSceneDescription;
+                Assert.Equal("totalwin.text", finish.LoseText);
+            }
         }
 
         private static IExecuteContainer Load(string xml)

@@ -65,8 +65,6 @@ namespace Plugin.Common.Minigame.SmartMiniGameV2
             FinishStateContainer = effect.Attribute("stateContainer");
             WinState = effect.Attribute("winState");
             LoseState = effect.Attribute("loseState");
-            // LoseText is taken from "loseState". A later "loseText" item overrides it.
-            LoseText = effect.Attribute("loseState");
             
             foreach (XmlNode item in effect.Elements())
             {
