@@ -141,7 +141,7 @@ namespace Plugin.MiniGame
 
         /// <summary>
         /// Cancels any pending round change and schedules a new one after 250 ms on a worker
-        /// thread, so only the most recent request changes rounds.
+        /// thread, which hands it to the game thread, so only the most recent request changes rounds.
         /// </summary>
         private void GoToRoundAsync()
         {
@@ -164,7 +164,11 @@ namespace Plugin.MiniGame
 
                     cancellation.ThrowIfCancellationRequested();
 
-                    GoToRound();
+                    ContextMarshaller.MarshalAsync(m_game, () =>
+                    {
+                        if (!cancellation.IsCancellationRequested)
+                            GoToRound();
+                    });
 
                     cancellation.ThrowIfCancellationRequested();
                 }
