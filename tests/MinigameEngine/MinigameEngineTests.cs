@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using Evtero;
 using Evtero.Actions;
 using Evtero.Scene;
@@ -18,7 +19,9 @@ using MinigameEngine.Infrastructure.Executor.OnceExecute;
 using MinigameEngine.Infrastructure.Interface;
 using MinigameEngine.Infrastructure.Messaging;
 using Plugin.Common.Minigame.SmartMiniGameV2;
+using Plugin.MiniGame;
 using Xunit;
+using Stand = EngineTests.Content.ContentManagerTests.Stand;
 
 namespace MinigameEngineTests
 {
@@ -157,6 +160,30 @@ namespace MinigameEngineTests
             }
         }
 
+        [Fact]
+        public void TheOldEngineSwitchesRoundsOnTheGameThread()
+        {
+            var gameThread = new Posts();
+            var game = new Game(Stand.Create<IPlatform>("GameThreadEnvironment", Stand.Create<IThreadEnvironment>("SynchronizationContext", gameThread)));
+            var root = new SceneObject(game, null);
+            var config = new XmlMiniGameConfigurationReader(new MemoryStream(Encoding.UTF8.GetBytes(
+                "<minigame>" +
+                "<round name=\"pick\" type=\"Background\" scene=\"pick\" sceneAlign=\"AutoAlign\"><component name=\"items\" type=\"Button\" elementId=\"items\"/></round>" +
+                "<round name=\"final\" type=\"Background\" scene=\"final\" sceneAlign=\"AutoAlign\"><component name=\"collect\" type=\"Button\"/></round>" +
+                "</minigame>"))).Read();
+            var engine = new MiniGameOld(root, config, null, DispatchProxy.Create<ICommonService, NoCalls>(), new Scenes(game));
+            engine.LoadRound(0);
+            engine.Start(new RoundMessage());
+
+            // The switch waits for the game thread; it runs there and the new round's scene joins the root.
+            engine.GoToRound(1, new RoundMessage());
+            Assert.Equal("pick", engine.CurrentRound.SceneFile);
+            Assert.Single(gameThread.Work);
+            gameThread.Work[0]();
+            Assert.Equal("final", engine.CurrentRound.SceneFile);
+            Assert.Contains(engine.CurrentRound.Scene, root.Components.All);
+        }
+
         private static IExecuteContainer Load(string xml)
         {
             var container = ExecuteFactory.CreateContainer(ExecuteType.ComponentAction);
@@ -238,6 +265,19 @@ namespace MinigameEngineTests
             public void Clear(SceneObject scene)
             {
                 Cleared.Add(scene);
+            }
+        }
+
+        /// <summary>
+        /// A game thread's context that keeps the work posted to it until the test runs it.
+        /// </summary>
+        private class Posts : SynchronizationContext
+        {
+            public List<Action> Work { get; } = new List<Action>();
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                Work.Add(() => d(state));
             }
         }
 

@@ -162,7 +162,7 @@ namespace Plugin.MiniGame
 
         /// <summary>
         /// Only the upper bound is checked; a negative index fails later inside LoadRoundCore. The
-        /// switch runs on a thread-pool task and is not awaited, so CurrentRound changes after this
+        /// switch is posted to the game thread and is not awaited, so CurrentRound changes after this
         /// call returns.
         /// </summary>
         public void GoToRound(int i, 
@@ -278,8 +278,12 @@ namespace Plugin.MiniGame
         private Task GoToRoundAsync(int i, 
             IRoundMessage initMessage = null)
         {
-            return Task.Run(() =>
+            return ContextMarshaller.MarshalAsync(_rootScene.Game, () =>
             {
+                if (_token.IsCancellationRequested)
+                {
+                    return;
+                }
                 // The old round is unsubscribed before loading so its late finish events no longer
                 // advance the game.
                 UnSubscribeRound(CurrentRound);
@@ -295,7 +299,7 @@ namespace Plugin.MiniGame
 				CurrentRound = round;
                 Start(initMessage);
                 return;
-            }, _token.Token);
+            });
         }
 
         /// <summary>
